@@ -1,0 +1,56 @@
+using Microsoft.Xna.Framework;
+using TopDownEditor.Editor;
+
+namespace TopDownEditor.AI
+{
+    /// <summary>
+    /// sets the variable to the int.
+    /// </summary>
+    [BehaviourCategory(BehaviourCategoryType.Variable)]
+    [EditorTooltip("MISSING.")]
+    public class SetVariableInt : Behaviour
+    {
+        public BehaviourData Data;
+
+        public SetVariableInt(BehaviourTree tree, BehaviourData data) : base(tree, BehaviourType.SetVariableInt, data)
+        {
+            this.Data = data;
+        }
+
+        public override BehaviourStatus Run()
+        {
+            // CheckIfAlreadySet makes this a one-time initializer. The check looks only in this
+            // tree's own table, whatever SharedVariable says.
+            if (this.Data.CheckIfAlreadySet && this.Tree.State.Variables.ContainsKey(this.Data.VariableName))
+            {
+                return BehaviourStatus.Success;
+            }
+
+
+            // Otherwise Value replaces any earlier int under this name.
+            TreeVariableManager.SetVariable<int>(this.Data.Value, this.Tree, this.Data.VariableName, this.Data.SharedVariable);
+            // Always succeeds.
+            return BehaviourStatus.Success;
+        }
+        
+
+        public class BehaviourData : BaseBehaviourData
+        {
+            [EditorTooltip("MISSING.")]
+            public int Value;
+
+            [EditorTooltip("MISSING.")]
+            public string VariableName;
+
+            [EditorTooltip("MISSING.")]
+            public bool CheckIfAlreadySet;
+
+            [EditorTooltip("MISSING.")]
+            public bool SharedVariable;
+
+            public BehaviourData() : base(BehaviourType.SetVariableInt)
+            {
+            }
+        }
+    }
+}

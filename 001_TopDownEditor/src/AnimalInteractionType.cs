@@ -1,0 +1,10 @@
+namespace TopDownEditor
+{
+	/// <summary>
+	/// Has a single member.
+	/// </summary>
+	public enum AnimalInteractionType
+	{
+		General
+	}
+}

@@ -1,0 +1,13 @@
+namespace TopDownEditor
+{
+    /// <summary>
+    /// Banner styles.
+    /// </summary>
+    public enum BannerType
+    {
+        ConciseError,
+        ConciseNeutral,
+        Large,
+        TaskComplete
+    };
+}

@@ -1,0 +1,13 @@
+namespace TopDownEditor
+{
+	/// <summary>
+	/// Kinds of box contents.
+	/// </summary>
+	public enum BoxContentType
+	{
+		BRASS,
+		ITEMS,
+		TOOLXP,
+		LOOTTABLERECIPE
+	}
+}

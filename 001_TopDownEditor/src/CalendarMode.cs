@@ -1,0 +1,13 @@
+namespace TopDownEditor
+{
+    /// <summary>
+    /// MAX counts the calendar modes.
+    /// </summary>
+    public enum CalendarMode
+    {
+        TASK,
+        DATE,
+        REMINDERS,
+        MAX
+    }
+}

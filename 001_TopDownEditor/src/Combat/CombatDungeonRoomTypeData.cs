@@ -1,0 +1,14 @@
+namespace TopDownEditor.Combat
+{
+    struct CombatDungeonRoomTypeData
+    {
+        public CombatRoomType RoomType;
+        public int Count;
+
+        public CombatDungeonRoomTypeData(CombatRoomType roomType, int count)
+        {
+            RoomType = roomType;
+            Count = count;
+        }
+    }
+}

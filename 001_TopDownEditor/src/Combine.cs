@@ -1,0 +1,11 @@
+namespace TopDownEditor
+{
+	/// <summary>
+	/// How conditions are joined together.
+	/// </summary>
+	public enum Combine
+	{
+		AND,
+		OR
+	}
+}

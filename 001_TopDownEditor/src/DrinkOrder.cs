@@ -1,0 +1,11 @@
+namespace TopDownEditor
+{
+	public class DrinkOrder
+	{
+		/// <summary>
+		/// This holds a reference to the ordering sim.
+		/// </summary>
+		public SimOrder_Tavern orderer;
+		public int DrinkType;
+	}
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using MonoProtoFramework;
+using Microsoft.Xna.Framework;
+
+namespace TopDownEditor
+{
+    /// <summary>
+    /// An object. Keeps track of numbers to be saved 
+    /// </summary>
+    public class Favour 
+    {
+        public TaskType favourType;
+
+        public int NPCID;
+
+        public NoticeboardTask Task;
+        public string Text = "";
+
+        /// <summary>
+        /// A villager request built from one of that villager's favour triggers.
+        /// </summary>
+        public Favour(int requestingNPC)
+        {
+            GenerateFavour(requestingNPC);
+        }
+
+        private void GenerateFavour(int requestingNPC)
+        {
+            NPCID = requestingNPC;
+
+            ScriptSim_NPC npc = SimManager.GetSimFromPermOrTempLists(NPCID) as ScriptSim_NPC;
+
+            List<NoticeboardTaskTrigger> triggers = NoticeboardTaskManager.GetFavourTriggers(NPCID);
+
+            NoticeboardTaskTrigger trigger = null;
+            // Retries random triggers until one yields a task; this only ends if some trigger can
+            // produce one.
+            do
+            {
+                trigger = triggers.GetRandomItem(BaseGame.randgenerator);
+                Task = trigger.CreateTask(npc.GetAssociatedRegion(), npc.UniqueID);
+            }
+            //Honestly, there could be none possible and it'd be better to not give a favour
+            while (Task == null);
+            
+            if (string.IsNullOrEmpty(trigger.Description))
+            {
+                Text = "";
+            }
+            else if (trigger.Description.StartsWith("#"))
+            {
+                Text = Task.GetFavourText(trigger.Description.Replace("#", "") + "_Favour", requestingNPC);
+            }
+            else
+            {
+                Text = trigger.Description;
+            }
+        }
+    }
+}

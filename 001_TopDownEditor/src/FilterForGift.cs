@@ -1,0 +1,14 @@
+namespace TopDownEditor
+{
+    /// <summary>
+    /// Item filter used when choosing a gift.
+    /// </summary>
+    public enum FilterForGift
+    {
+        ANY,
+        SEEDS,
+        FOOD,
+        COOK_FOOD,
+        QUERY
+    };
+}

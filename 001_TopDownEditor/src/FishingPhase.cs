@@ -1,0 +1,15 @@
+namespace TopDownEditor
+{
+    /// <summary>
+    /// Fishing steps.
+    /// </summary>
+    public enum FishingPhase
+    {
+        Neutral,
+        Casting,
+        Waiting,
+        Hooked,
+        Reeling,
+		Recovery
+    };
+}

@@ -1,0 +1,59 @@
+using Microsoft.Xna.Framework;
+using MonoProtoFramework;
+using MonoProtoFramework.GUI;
+
+namespace TopDownEditor
+{
+    class GrowableValue : RowValue
+    {
+        private GrowablePreset preset;
+
+        public GrowableValue(GrowablePreset preset)
+        {
+            this.preset = preset;
+            Name = preset.ResultName;
+        }
+
+        internal override void Draw(BaseGame game, Vector2 vector2, ColumnType colType)
+        {
+            switch (colType)
+            {
+                case ColumnType.Spring:
+                    // Invalid seasons are drawn in the highlight style so they stand out from
+                    // valid ones.
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.Spring) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.Spring) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    break;
+                case ColumnType.Summer:
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.Summer) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.Summer)?TextStyleEnum.Title1: TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    break;
+                case ColumnType.Autumn:
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.Autumn) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.Autumn) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    break;
+                case ColumnType.Winter:
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.Winter) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.Winter) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    break;
+            }
+        }
+        /// <summary>
+        /// The amount is ignored; each call toggles the season by passing its current validity, so
+        /// any adjustment flips True and False.
+        /// </summary>
+        internal override void AdjustValue(ColumnType currentColumn, int amount)
+        {
+            if(currentColumn == ColumnType.Spring)
+            {
+                // seasonUse is passed by ref so the mask change is written back into the preset.
+                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.Spring, preset.ValidForSeason(SeasonEnum.Spring));
+            } else if(currentColumn == ColumnType.Summer)
+            {
+                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.Summer, preset.ValidForSeason(SeasonEnum.Summer));
+            } else if(currentColumn == ColumnType.Autumn)
+            {
+                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.Autumn, preset.ValidForSeason(SeasonEnum.Autumn));
+            } else if(currentColumn == ColumnType.Winter)
+            {
+                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.Winter, preset.ValidForSeason(SeasonEnum.Winter));
+            }
+        }
+    }
+}

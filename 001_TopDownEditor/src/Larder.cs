@@ -1,0 +1,17 @@
+using MonoProtoFramework.Physics;
+using MonoProtoFramework.UI;
+using Steamworks;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+
+namespace TopDownEditor
+{
+    /// <summary>
+    /// Older flat stock format; NewLarder.InitFromOldStock converts it.
+    /// </summary>
+    public class Larder
+    {
+        public List<Stock> stock = new List<Stock>();
+    }
+}

@@ -1,0 +1,328 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using MonoProtoFramework;
+
+namespace TopDownEditor
+{
+	/// <summary>
+	/// One node on the overview map, tracking which 2x2-tile sectors of its map have been seen, hit
+	/// walls or held water.
+	/// </summary>
+	public class MapNode
+	{
+		public Rectangle position;
+		public string Name;
+		private static int SECTOR_SIZE = 2;
+		private static int DRAW_SECTOR_SIZE = 8;
+		private const int SECTOR_UNSEEN = 0;
+		private const int SECTOR_SEEN = 1;
+		private const int SECTOR_COLLISION = -1;
+		private const int SECTOR_WATER = -2;
+		private Color CoveredColor = new Color(60, 48, 30);
+		private Color UncoveredColor = new Color(213, 200, 143);
+		private Color CollisionColor = new Color(232, 40, 43);
+		private int[,] UncoveredSectors;
+		public List<MapNode> Links = new List<MapNode>();
+		public bool UpdatedCollision;
+
+		public MapNode(Point point, string name)
+		{
+			position = new Rectangle(point, new Point(16));
+			Name = name;
+			if (GameStatePlayGame.Overview != null)
+			{
+				SelectableMap map = GameStatePlayGame.Overview.GetSelectableMap(Name);
+				if (map != null)
+				{
+					// Integer division drops a trailing odd row or column, so a 33-tile-wide map
+					// gives 16 sectors and its last tile column is never tracked.
+					UncoveredSectors = new int[map.MapWidth / SECTOR_SIZE, map.MapHeight / SECTOR_SIZE];
+					for (int x = 0; x<UncoveredSectors.GetLength(0); x++)
+					{
+						for (int y = 0; y< UncoveredSectors.GetLength(1); y++)
+						{
+							UncoveredSectors[x, y] = SECTOR_UNSEEN;
+						}
+					}
+				}
+			}
+			
+		}
+
+		internal void Draw(BaseGame game)
+		{
+			// The sector grid and player marker are drawn only for the map the player is on, so
+			// UncoveredSectors is read only there.
+			if (IsCurrentMap())
+			{
+				game.DrawBackgroundTexture(GameStatePlayGame.PARCHMENT_TEXTURE, BaseGame.GameWindowRect, Color.White);
+				int x_offset = 180;
+				int y_offset = 80;
+				Rectangle sectorRect = new Rectangle(0,0,DRAW_SECTOR_SIZE,DRAW_SECTOR_SIZE);
+				for (int x = 0; x < UncoveredSectors.GetLength(0); x++)
+				{
+					for (int y = 0; y < UncoveredSectors.GetLength(1); y++)
+					{
+						// Each sector is drawn as an 8-pixel square, four times its 2-tile size in
+						// grid units, offset from the top-left of the parchment.
+						sectorRect.X = x_offset + x * sectorRect.Width;
+						sectorRect.Y = y_offset + y * sectorRect.Height;
+
+						Color sectorColor = CoveredColor;
+						// Walls are checked before seen, so a sector marked as a wall stays red
+						// even after the player walks near it.
+						if (UncoveredSectors[x, y] == SECTOR_COLLISION)
+						{
+							sectorColor = CollisionColor;
+						}
+						else if (UncoveredSectors[x, y] == SECTOR_SEEN)
+						{
+							sectorColor = UncoveredColor;
+						}
+						else if (UncoveredSectors[x, y] == SECTOR_WATER)
+						{
+							sectorColor = GameStatePlayGame.DARK_WATER_COLOR;
+						}
+						else{
+							sectorColor = CoveredColor;
+						}
+						game.DrawColoredRectangle(sectorRect, sectorColor);
+					}
+				}
+				game.DrawRectOutline(Color.Black, new Rectangle(x_offset, y_offset, UncoveredSectors.GetLength(0)*DRAW_SECTOR_SIZE, UncoveredSectors.GetLength(1)*DRAW_SECTOR_SIZE), 4f);
+				//Player pos
+				sectorRect.X = (int)(x_offset + (int)((GameStatePlayGame.player.MovementComp.Location.X / GameStatePlayGame.currentMap.actualTileSize) / (float)SECTOR_SIZE * DRAW_SECTOR_SIZE));
+				sectorRect.Y = (int)(y_offset + (int)((GameStatePlayGame.player.MovementComp.Location.Y / GameStatePlayGame.currentMap.actualTileSize) / (float)SECTOR_SIZE * DRAW_SECTOR_SIZE));
+				sectorRect.Size = new Point(4);
+				game.DrawColoredRectangle(sectorRect, Color.Green);
+
+				game.DrawOutlinedString(Name, new Vector2(300, 10), Color.Gold, Color.Black, GlobalFonts.HeadingsFont);
+			}
+			// The close hint is drawn on every map node, current or not, and shows the controller
+			// label only while the mouse override is off.
+			game.DrawOutlinedString((BaseGame.LastUsedController && !GameStatePlayGame.MouseOverride ?"B to Close":"RMB to Close"), new Vector2(BaseGame.PixelWindowRect.Width - 130, BaseGame.PixelWindowRect.Height-25), Color.Black, Color.White);
+		}
+
+		public bool IsCurrentMap()
+		{
+			return Name == GameStatePlayGame.currentMap.MapName;
+		}
+
+		internal void CheckForUncover(Point center)
+		{
+			// Pixel point to sector index: with 16-pixel tiles, (100, 40) becomes tile (6, 2) and
+			// sector (3, 1).
+			Point sector = center / new Point(GameStatePlayGame.currentMap.actualTileSize) / new Point(SECTOR_SIZE);
+			// Only the upper bounds are checked, so a point with a negative coordinate would index
+			// out of range.
+			if (sector.X < UncoveredSectors.GetLength(0) && sector.Y < UncoveredSectors.GetLength(1) && UncoveredSectors[sector.X, sector.Y] == SECTOR_UNSEEN)
+			{
+				// Only unseen sectors flip to seen, so wall and water marks are never overwritten
+				// by exploring.
+				UncoveredSectors[sector.X, sector.Y] = SECTOR_SEEN;
+			}
+		}
+
+		/// <summary>
+		/// Fills unseen sectors with wall or water marks by probing the top-left pixel of each
+		/// sector on the current map.
+		/// </summary>
+		internal void SetupCollisionBorder()
+		{
+			for (int x = 0; x < UncoveredSectors.GetLength(0); x++)
+			{
+				for (int y = 0; y < UncoveredSectors.GetLength(1); y++)
+				{
+					if (UncoveredSectors[x, y] == SECTOR_UNSEEN)
+					{
+						// Wall is tested first; water is probed only where no wall was found, so a
+						// sector with both shows as a wall.
+						UncoveredSectors[x, y] = GameStatePlayGame.currentMap.DoesPositionHaveCollision(new Point(x * GameStatePlayGame.currentMap.actualTileSize * SECTOR_SIZE, y * GameStatePlayGame.currentMap.actualTileSize * SECTOR_SIZE), 0) ? SECTOR_COLLISION : SECTOR_UNSEEN;
+						if (UncoveredSectors[x, y] == SECTOR_UNSEEN)
+						{
+							UncoveredSectors[x, y] = GameStatePlayGame.currentMap.IsInWater( new Point(x * GameStatePlayGame.currentMap.actualTileSize * SECTOR_SIZE, y * GameStatePlayGame.currentMap.actualTileSize * SECTOR_SIZE)) ? SECTOR_WATER : SECTOR_UNSEEN;
+						}
+					}
+				}
+			}
+			// Flags that the wall and water marks have been filled in for this node.
+			UpdatedCollision = true;
+		}
+	}
+
+	public class UI_OnscreenMessage
+	{
+
+		public bool Finished;
+
+		public void Update()
+		{
+			if (BaseGame.WasKeyPressed(Keys.E, false) || BaseGame.WasButtonPressed(Buttons.A) || BaseGame.WasButtonPressed(Buttons.B))
+			{
+				Finished = true;
+			}
+		}
+
+		internal void Cleanup()
+		{
+			Finished = false;
+		}
+	}
+
+	public abstract class UI_ScreenBase
+	{
+		protected PlayerEntity _parent;
+		public bool Finished;
+		protected bool buttonDownOnUI = false;
+
+		internal abstract void Update();
+
+		internal abstract void ResolutionChange();
+
+		internal abstract void Draw(BaseGame game);
+
+		public UI_ScreenBase(PlayerEntity parent)
+		{
+			_parent = parent;
+			ResolutionChange();
+		}
+
+		public virtual void Cleanup()
+		{
+			BaseGame.EnableBlur = false;
+			Finished = false;
+			buttonDownOnUI = false;
+		}
+
+		/// <summary>
+		/// Records that a close key or button was pressed after the screen opened, so a press that
+		/// opened the dialogue cannot also close it.
+		/// </summary>
+		protected void CommonUpdate()
+		{
+			if (BaseGame.IsButtonJustDown(Buttons.A)
+				||
+				BaseGame.IsKeyJustDown(Keys.A)
+				||
+				BaseGame.IsKeyJustDown(Keys.E)
+				||
+				BaseGame.IsButtonJustDown(Buttons.B)
+				||
+				BaseGame.IsKeyJustDown(Keys.B)
+				||
+				BaseGame.mouseInput.MouseRightButtonJustPressed
+				)
+			{
+				buttonDownOnUI = true;
+			}
+		}
+	}
+
+	public class UI_Talking : UI_ScreenBase
+	{
+		int giftIdx;
+		private int MaxGift = 9;
+		private int CUTSCENE_BAR_MAX = 70;
+		private bool Note;
+		private bool Event;
+		private ScriptSimBase simInteract;
+		private int CutsceneBarHeight;
+
+		public UI_Talking(PlayerEntity parent)
+			: base(parent)
+		{
+		}
+
+		public void UpdateLineStatus()
+		{
+			Note = false;
+			Event = false;
+		}
+
+		/// <summary>
+		/// A close input is accepted only once buttonDownOnUI has been set by a fresh press.
+		/// </summary>
+		internal override void Update()
+		{
+			CommonUpdate();
+			if (Note && BaseGame.WasKeyPressed(Keys.I, false))
+			{
+				Note = false;
+				_parent.AddNote();
+			}
+			if (Event && BaseGame.WasKeyPressed(Keys.I, false))
+			{
+				Event = false;
+				_parent.AddEvent();
+			}
+
+			if (buttonDownOnUI)
+			{
+				if (BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.E, false)
+					||
+					BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.Enter, false)
+					||
+					BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.A)
+					||
+					BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.A, false)
+					||
+					BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.B, false)
+					||
+					BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.B)
+					||
+					BaseGame.mouseInput.mouseRightClickedOnScreen
+					)
+				{
+					SoundManager.PlaySound("UITick");
+					Finished = true;
+				}
+			}
+			// The cinematic bars grow 4 pixels a frame up to 70, about 18 frames, with the last
+			// step clamped.
+			if (CutsceneBarHeight < CUTSCENE_BAR_MAX)
+			{
+				CutsceneBarHeight += 4;
+				if (CutsceneBarHeight > CUTSCENE_BAR_MAX)
+				{
+					CutsceneBarHeight = CUTSCENE_BAR_MAX;
+				}
+			}
+		}
+
+		internal override void Draw(BaseGame game)
+		{
+			if (CutsceneBarHeight > 0)
+			{
+				game.DrawColoredRectangle(new Rectangle(0, 0, BaseGame.GameWindowWidth, CutsceneBarHeight), Color.Black);
+				game.DrawColoredRectangle(new Rectangle(0, BaseGame.GameWindowHeight - CutsceneBarHeight, BaseGame.GameWindowWidth, CutsceneBarHeight), Color.Black);
+			}
+			// The text box sits 250 pixels above the bottom bar, so it rises as the bars grow in.
+			int bufferY = BaseGame.GameWindowHeight - CutsceneBarHeight - 250;
+			Rectangle textRect = new Microsoft.Xna.Framework.Rectangle(80, bufferY, BaseGame.GameWindowWidth - 160, 200);
+			game.DrawColoredRectangle(textRect, (Note || Event? Color.Blue: Color.Black)*0.8f);
+			game.DrawRectOutline(Color.White * 0.9f, textRect, 1);
+			game.DrawString(simInteract.Name, new Vector2(110, bufferY + 10), Color.YellowGreen, GlobalFonts.HeadingsFont);
+			game.DrawWrappedString(simInteract.GetInteractDialogue(), new Vector2(105, bufferY + 45), Color.White, BaseGame.GameWindowWidth - 210);
+			
+			game.DrawOutlinedString(BaseGame.LastUsedController && !GameStatePlayGame.MouseOverride ? "A to Close" : "RMB to Close", new Vector2(textRect.Right - 100, textRect.Bottom), Color.White, Color.Black);
+
+		}
+
+		internal void Setup(ScriptSimBase simInteract)
+		{
+			// Bars restart from zero each time a dialogue opens, so they slide in again.
+			CutsceneBarHeight = 0;
+			this.simInteract = simInteract;
+			simInteract.SetText();
+			
+			UpdateLineStatus();
+		}
+
+		internal override void ResolutionChange()
+		{
+			
+		}
+	}
+
+}

@@ -1,0 +1,166 @@
+using Microsoft.Xna.Framework;
+using MonoProtoFramework;
+using System.Collections.Generic;
+
+namespace TopDownEditor
+{
+    /// <summary>
+    /// Class to keep track of the overall opinion the creater has of the player.
+    /// Will determine what reward may be granted for a piece of keeping or not.
+    /// </summary>
+    public class PlayerOpinion
+    {
+        /// <summary>
+        /// Opinions are shown until their countdown runs out, and Update drops them again, so this
+        /// list only holds bubbles still on screen.
+        /// </summary>
+        List<Opinion> ActiveOpinions = new List<Opinion>();
+
+        /// <summary>
+        /// AwarenessCumulative and OpinionCanChange are read or written nowhere else in this class.
+        /// </summary>
+        private double AwarenessCumulative;
+        private int HappinessCumulative;
+        public bool OpinionCanChange = true;
+
+        // Keep track of last time receiving food and petting for happiness to limit the number of times this can
+        // be abused.
+        public int LastEatingHappinessDay = -1;
+        public int LastPettingHappinessDay = -1;
+        public PlayerOpinion()
+        {
+
+        }
+
+        /// <summary>
+        /// IsDead counts an opinion down every time it is asked, so this must run once per frame;
+        /// each bubble lasts about 100 calls.
+        /// </summary>
+        public void Update()
+        {
+            // clean up dead emoticons
+            for (int i = ActiveOpinions.Count - 1; i >= 0; i--)
+            {
+                if (ActiveOpinions[i].IsDead())
+                {
+                    ActiveOpinions.RemoveAt(i);
+                }
+            }
+        }
+
+        public void DrawUI(BaseGame game, Vector2 location)
+        {
+            for (int i = 0; i < ActiveOpinions.Count; i++)
+            {
+                ActiveOpinions[i].Draw(game, location);
+            }
+        }
+
+        /// <summary>
+        /// A happy reaction is accepted at most once per day from eating and once per day from
+        /// petting; a repeat on the same day returns before the bubble, the score or the event is
+        /// added.
+        /// </summary>
+        internal void AddReaction(OpinionType intype, bool eating = false)
+        {
+            if (intype == OpinionType.HAPPY)
+            {
+                // happy is linked to eating and petting only, can run once per day per source
+                if (eating)
+                {
+                    if (LastEatingHappinessDay == GameStatePlayGame.CURRENT_DAY)
+                        return;
+                    LastEatingHappinessDay = GameStatePlayGame.CURRENT_DAY;
+                } else
+                {
+                    if (LastPettingHappinessDay == GameStatePlayGame.CURRENT_DAY)
+                        return;
+                    LastPettingHappinessDay = GameStatePlayGame.CURRENT_DAY;
+                }
+            }
+
+            // FOLLOW shows a bubble but changes neither the score nor the events.
+            ActiveOpinions.Add(new Opinion(intype));
+            if (intype == OpinionType.HAPPY)
+            {
+                // Each happy reaction adds 20 and each sad or angry one takes 20, so a single
+                // happy reaction (20) already passes the threshold of 10.
+                HappinessCumulative += 20;
+
+                GameStatePlayGame.player.eventsController.Add(EventType.POSITIVE, 0);
+            }
+            else if (intype == OpinionType.SAD || intype == OpinionType.ANGRY)
+            {
+                HappinessCumulative -= 20;
+                GameStatePlayGame.player.eventsController.Add(EventType.NEGATIVE, 0);
+            }
+
+        }
+
+        internal bool IsHappyWithPlayer()
+        {
+            // Because steps are 20, a score of 0 reads as neutral, 20 and up as happy and -20 and
+            // below as sad.
+            return HappinessCumulative > 10;
+        }
+
+        internal int GetHappinessAsIcon()
+        {
+            if (IsHappyWithPlayer())
+            {
+                return UI_GiftGiving.happyFace;
+            }
+            else if (HappinessCumulative < 0)
+            {
+                return UI_GiftGiving.sadFace;
+            }
+            return UI_GiftGiving.neutralFace;
+        }
+    }
+
+    public class Opinion
+    {
+        private OpinionType type;
+        private int duration = 100;
+
+        public Opinion(OpinionType inType)
+        {
+            type = inType;
+        }
+
+        /// <summary>
+        /// Calling this has a side effect: it uses up one step of the lifetime, so checking twice a
+        /// frame halves how long a bubble shows.
+        /// </summary>
+        public bool IsDead()
+        {
+            duration--;
+            if (duration <= 0)
+                return true;
+
+            return false;
+        }
+
+        public void Draw(BaseGame game, Vector2 location)
+        {
+            switch (type)
+            {
+                case OpinionType.HAPPY:
+                    // As duration falls from 100 to 0 the offset goes from 0 to -100, so the
+                    // sprite rises 100 pixels while its alpha fades from 1 to 0.
+                    game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25167), location + new Vector2(0, duration - 100), Color.White * (duration / 100.0f));
+                    break;
+                case OpinionType.SAD:
+                    game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25168), location + new Vector2(0, duration - 100), Color.White * (duration / 100.0f));
+                    break;
+                case OpinionType.ANGRY:
+                    game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25168), location + new Vector2(0, duration - 100), Color.White * (duration / 100.0f));
+                    break;
+                case OpinionType.FOLLOW:
+                    game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25167), location + new Vector2(0, duration - 100), Color.White * (duration / 100.0f));
+                    break;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,1140 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using MonoProtoFramework;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace TopDownEditor
+{
+    public class SimHome
+    {
+        public int HomeLevel = -1;
+        public Point Position;
+
+        public SimHome()
+        {
+            HomeLevel = GameStatePlayGame.GetCurrentMapID();
+            Position = new Point(200, 200);
+        }
+    }
+
+    /// <summary>
+    /// Shared base for every sim: movement, animation, hunger, food traits, hits, death and
+    /// floating.
+    /// </summary>
+    public abstract class ScriptSimBase : IDraw
+    {
+        private static double FLOAT_DURATION = 4.0;
+        private static int MIN_FLOAT = 57;
+        private static int MAX_FLOAT= 60;
+
+        public bool Active = true;
+
+        public PlayerOpinion Opinion;
+        public SimPersonality Personality;
+        public SimOrders BrainOrders;
+        public SimHome Home;
+
+        public Color ColorCoding = Color.White;
+        public Point Destination;
+        public String Name = "";
+        public Point StartPosition;
+        public String Script;
+        public PickupType FavouredFoodType = PickupType.FRUIT_VEG;
+        public SlotMappingRanged RangedWeapon;
+        public SlotMappingMelee MeleeWeapon;
+        public SpillType FavouredSpillType;
+
+        public Point ShadowOffset = new Point(0, 5);
+        public Point ShadowSize = new Point(64);
+        public bool ShowShadow = true;
+        public bool ShowShadowAsleep = true;
+
+        public string SummaryInfo = "";
+
+        protected int TourettesCount;
+        private int ShrunkCount;
+        private Point originalsize;
+
+        public int FullnessLevel;
+        /// <summary>
+        /// Counts frames down until the next drop in fullness; see UpdateFullness.
+        /// </summary>
+        public int FullnessCounter = FULLNESS_COUNTER;
+        public int thirsty;
+
+        public bool Sleeping;
+        public bool Working;
+        public bool Eating;
+        public bool Pooping;
+
+        public bool DrawOverride = false;
+        public int FramesToShowHit = 0;
+
+        public int Health = 3;
+        public bool IsKillable = true;
+        public bool CanFollow = true;
+        public bool CanInteract = true;
+        protected bool CanHitReact = true;
+        protected bool CanFloat = true;
+        public bool Dead = false;
+        protected bool Ill = false;
+        public bool Dehydrated = false;
+        protected bool floating;
+        private int FloatingHeight;
+        public Rectangle FloatingPosition;
+        private double FloatingStart = -1;
+        private bool floatUp = true;
+        /// <summary>
+        /// Holds the normal speed while the player targets this sim; -1 means nothing is stored.
+        /// </summary>
+        private float NormalSpeed = -1;
+
+        public int Fatness;
+        public int Gathered;
+
+        private List<PickupableObject> giftedThings = new List<PickupableObject>();
+
+        /// <summary>
+        /// MAX means no override is set.
+        /// </summary>
+        public AnimationState PermanentOverrideAnimState = AnimationState.MAX;
+        public AnimationState TemporaryOverrideAnimState = AnimationState.MAX;
+
+        public MovementComponent moveComp;
+        protected String InteractText = "";
+        public Component_Talk talkComponent;
+        public int layer = 1;
+        public bool IsRideable;
+        public bool IsBeingRidden { get; internal set; }
+        private int sleepcount;
+        private int sleepspeed = SLEEP_SPEED;
+        internal BottleContent AttractedToBottleContent;
+        protected bool FlipSpriteRight = true;
+        private ParticleEmitter sleepEmitter;
+
+        protected CharacterInfo animInfo;
+        private ActiveAnimation activeAnim;
+        private AnimationState stateToUse;
+
+        private const int SHADOW_IDX = 27973;
+
+        private const int SLEEP_SHADOW_IDX = 27974;
+
+        public ScriptSimBase()
+        {
+            
+        }
+
+        public ScriptSimBase(int x, int y, CharacterInfo animInfo)
+        {
+            Init(x, y, animInfo);
+        }
+
+        /// <summary>
+        /// Destination starts at the collision corner, so a new sim has nowhere to walk.
+        /// </summary>
+        protected virtual void Init(int x, int y, CharacterInfo inAnimInfo)
+        {
+            animInfo = inAnimInfo;
+            AttractedToBottleContent = BottleContent.MAX;
+            moveComp = new MovementComponent(x, y, 32, 32, 26, 26, null);
+            Destination.X = moveComp.Collision.X;
+            Destination.Y = moveComp.Collision.Y;
+            talkComponent = new Component_Talk(this);
+            Opinion = new PlayerOpinion();
+            Personality = new SimPersonality();
+            Personality.Init(this);
+            BrainOrders = new SimOrders(moveComp.Location.X,
+                moveComp.Location.Y, this);
+            Home = new SimHome();
+
+            Script = "None";
+
+            // The idle pose is the starting animation, so Draw has a state before the first
+            // Update.
+            activeAnim = new ActiveAnimation(animInfo.TryGettingState(AnimationState.DOWN_IDLE));
+        }
+
+        internal abstract bool IsType(string simType);
+
+        /// <summary>
+        /// Every sim returns the same address, -2.
+        /// </summary>
+        public int GetAddress()
+        {
+            return -2; //-2 for sims  
+        }
+
+        public bool Floating
+        {
+            get { return floating; }
+        }
+
+        internal virtual string GetSuitableDialogue()
+        {
+            return "Give me some Bass";
+        }
+
+        internal string GetSoldDialogue(string name)
+        {
+            return TextManager.GiveMeText("TraderSoldItem", true);
+        }
+
+        internal string GetInteractDialogue()
+        {
+            return InteractText;
+        }
+
+        internal void SetText()
+        {
+            InteractText = TextManager.GiveMeText(GetContextID(), true);
+        }
+
+        protected virtual string GetContextID()
+        {
+            return "NOTVALID";
+        }
+
+        internal virtual SpriteFont GetFont()
+        {
+            return GlobalFonts.LooseFont;
+        }
+
+        internal virtual bool CanPutInBottle(bool Enclosed)
+        {
+            return false;
+        }
+
+        internal string CommonInternalSavedInfo()
+        {
+            // Format is "x,y|script".
+            return StartPosition.X + "," + StartPosition.Y + "|" + Script;
+        }
+
+        internal virtual void GiveItem(PickupableObject pickupableGameObject)
+        {
+            giftedThings.Add(pickupableGameObject);
+        }
+
+        internal void GiveIllness()
+        {
+            Ill = true;
+        }
+
+        internal bool MetConditionsForAttacking()
+        {
+            return (MeleeWeapon != null || RangedWeapon != null) && IsPlayerVisible(500);
+        }
+
+        internal virtual List<PickupableObject> GetSellingList()
+        {
+            return null;
+        }
+
+        internal virtual bool CanQuery(string name)
+        {
+            return false;
+        }
+        internal virtual void QueryItem(string name)
+        {
+
+        }
+
+        internal virtual bool CanShowHint(string name)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Order matters: the targeting check runs before everything else, floating returns early
+        /// and skips the brain and hunger, and a ridden sim only animates.
+        /// </summary>
+        public virtual void Update()
+        {
+            if (Dead)
+                return;
+
+            // While the player is choosing an interaction, the sim only turns to face the player
+            // and animates.
+            if (GameStatePlayGame.player.TargettedSim == this && GameStatePlayGame.player.ChoosingOrInInteractOption)
+            {
+                moveComp.TurnToFaceObject(GameStatePlayGame.player.MovementComp.Centre);
+                activeAnim.Update(this);
+                DetermineActiveAnim();
+                return;
+            }
+            else if (GameStatePlayGame.player.TargettedSim == this && NormalSpeed == -1)
+            {
+                NormalSpeed = moveComp.NormalSpeed;
+                moveComp.NormalSpeed = 0;
+            }
+            else if (GameStatePlayGame.player.TargettedSim != this && NormalSpeed != -1)
+            {
+                moveComp.NormalSpeed = NormalSpeed;
+                NormalSpeed = -1;
+            }
+
+            if (TourettesCount > 0)
+                TourettesCount--;
+
+            // Shrinking keeps the size in originalsize and cuts it to a quarter, e.g. 32x32
+            // becomes 8x8, then restores it when the count reaches zero. Point.Zero marks that no
+            // size is stored.
+            if (ShrunkCount > 0)
+            {
+                if (originalsize == Point.Zero)
+                {
+                    originalsize = moveComp.Location.Size;
+                    moveComp.Location.Size = new Point((int)(originalsize.X*0.25f), (int)(originalsize.Y * 0.25f));
+                }
+
+                ShrunkCount--;
+                if (ShrunkCount == 0)
+                {
+                    moveComp.Location.Size = originalsize;
+                    originalsize = Point.Zero;
+                }
+            }
+            Opinion.Update();
+
+            // Height drifts up and down between MIN_FLOAT and MAX_FLOAT. Rising has a 2 in 8
+            // chance per frame, falling 2 in 10, and height drops at once when it reaches the top.
+            if (floating)
+            {
+                if (FloatingHeight < MAX_FLOAT)
+                {
+                    if (floatUp)
+                        FloatingHeight += (BaseGame.randgenerator.Next(8) < 2 ? 1 : 0);
+                    else
+                        FloatingHeight -= (BaseGame.randgenerator.Next(10) < 2 ? 1 : 0);
+
+
+                    if (FloatingHeight < MIN_FLOAT)
+                        floatUp = true;
+                }
+                else
+                {
+                    floatUp = false;
+                    FloatingHeight--;
+                }
+                FloatingPosition.X = moveComp.Location.X;
+                FloatingPosition.Y = moveComp.Location.Y - FloatingHeight;
+
+                FloatingPosition.Width = moveComp.Location.Width;
+                FloatingPosition.Height = moveComp.Location.Height;
+
+                // Floating stops after TIME_FLOATING seconds (60) of game time.
+                if (BaseGame.gametime.TotalGameTime.TotalSeconds > FloatingStart + TIME_FLOATING)
+                {
+                    floating = false;
+                }
+
+                activeAnim.Update(this);
+                DetermineActiveAnim();
+                return;
+            }
+
+            // The brain is the Personality unless a script name other than "None" is set.
+            if (!IsBeingRidden)
+            {
+                if (Script == "None")
+                {
+                    Personality.Update();
+                }
+                else
+                {
+                    UpdateScript();
+                }
+                BrainOrders.Update();
+                moveComp.Update();
+
+                // The destination is applied after moveComp.Update, so this frame's orders are
+                // already in place.
+                moveComp.ProcessMoveTowardsDestination(Destination);
+                talkComponent.Update();
+                UpdateFullness();
+            }
+
+            activeAnim.Update(this);
+            DetermineActiveAnim();
+
+            if (FramesToShowHit > 0)
+                FramesToShowHit--;
+        }
+
+        /// <summary>
+        /// Facing up uses the left bark; every other direction uses the right bark.
+        /// </summary>
+        public void PlayBarkAnim()
+        {
+            StickDirection dir = BaseGame.GetDirectionFromVector(moveComp.FacingDirection);
+
+            if(dir == StickDirection.UP)
+            {
+                TemporaryOverrideAnimState = AnimationState.LEFT_BARK;
+                return;
+            }
+
+           TemporaryOverrideAnimState = AnimationState.RIGHT_BARK;                
+            
+        }
+
+        /// <summary>
+        /// Priority runs from lowest to highest: direction, sleep, inflate, permanent override,
+        /// temporary override.
+        /// </summary>
+        private void DetermineActiveAnim()
+        {
+            StickDirection lastMovementDirection = BaseGame.GetDirectionFromVector(moveComp.FacingDirection);
+            bool loopAnimation = true;
+
+            stateToUse = AnimationState.DOWN_IDLE;
+
+            // Directions are mapped crosswise, e.g. UP gives the LEFT states and DOWN gives the UP
+            // states; the art depends on this mapping.
+            if (lastMovementDirection == StickDirection.UP)
+                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.LEFT_MOUNT_SPRINT : AnimationState.LEFT_MOVE) : AnimationState.LEFT_IDLE;
+            else if (lastMovementDirection == StickDirection.RIGHT)
+                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.RIGHT_MOUNT_SPRINT : AnimationState.RIGHT_MOVE) : AnimationState.RIGHT_IDLE;
+            else if (lastMovementDirection == StickDirection.DOWN)
+                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.UP_MOUNT_SPRINT : AnimationState.UP_MOVE) : AnimationState.UP_IDLE;
+            else if (lastMovementDirection == StickDirection.LEFT)
+                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.DOWN_MOUNT_SPRINT : AnimationState.DOWN_MOVE) : AnimationState.DOWN_IDLE;
+
+
+            if (Sleeping && animInfo.animationStates.ContainsKey(AnimationState.SLEEP))
+                stateToUse = AnimationState.SLEEP;
+
+            if (floating && animInfo.animationStates.ContainsKey(AnimationState.INFLATE))
+            {
+                stateToUse = AnimationState.INFLATE;
+                loopAnimation = false;
+            }
+
+            if(PermanentOverrideAnimState != AnimationState.MAX)
+            {
+                this.stateToUse = PermanentOverrideAnimState;
+            }
+
+            // A temporary override plays once. It is dropped at once if the character lacks that
+            // state, and cleared when its animation ends.
+            if(TemporaryOverrideAnimState != AnimationState.MAX)
+            {
+                if (animInfo.HasState(TemporaryOverrideAnimState))
+                {
+                    this.stateToUse = TemporaryOverrideAnimState;
+                    loopAnimation = false;
+                }
+                else
+                {
+                    TemporaryOverrideAnimState = AnimationState.MAX;
+                }
+            }
+
+            activeAnim.SetState(animInfo.TryGettingState(this.stateToUse), loopAnimation);
+
+            if(TemporaryOverrideAnimState != AnimationState.MAX && activeAnim.Finished)
+            {
+                TemporaryOverrideAnimState = AnimationState.MAX;
+            }
+
+            
+        }
+
+        /// <summary>
+        /// Line format is "&lt;kind&gt;...Name:&lt;name&gt;|x,y|script". The first letter picks
+        /// Animal, Creature or NPC; any other letter leaves newSim null and the code after it
+        /// throws.
+        /// </summary>
+        public static ScriptSimBase CreateSim(String line)
+        {
+            String[] split = line.Split('|');
+
+            ScriptSimBase newSim = null;
+
+            if (line.StartsWith("A"))
+            {
+                // The result is thrown away, but the call still moves the shared random sequence
+                // on.
+                BaseGame.randgenerator.Next(3);
+                
+                AnimalType type = AnimalType.Cat;
+                String name = "";
+                int speed = 1;
+
+                bool rideable = false;
+                CharacterInfo animInfo = null;
+
+                // Contains checks run in order, so the first name found wins.
+                if (line.Contains("Dog"))
+                {
+                    type = AnimalType.Dog;
+                    name = "Dog";
+                    speed = 2;
+                    animInfo = CharacterManager.GetCharacter("Dog");
+                }
+                else if (line.Contains("Cat"))
+                {
+                    name = "Cat";
+                    type = AnimalType.Cat;
+                    speed = 2;
+                    animInfo = CharacterManager.GetCharacter("Cat");
+                }
+                else if (line.Contains("Cow"))
+                {
+                    name = "Cow";
+                    type = AnimalType.Cow;
+                    animInfo = CharacterManager.GetCharacter("Cow");
+                }
+                else if (line.Contains("Pig"))
+                {
+                    name = "Pig";
+                    rideable = true;
+                    type = AnimalType.Pig;
+
+                    // Pigs cycle through pink, brown and white by creation count.
+                    if(PigCount % 3 == 0)
+                    {
+                        animInfo = CharacterManager.GetCharacter("PigPink");
+                    }
+                    else if (PigCount % 3 == 1)
+                    {
+                        animInfo = CharacterManager.GetCharacter("PigBrown");
+                    }
+                    else if(PigCount%3 == 2)
+                    {
+                        animInfo = CharacterManager.GetCharacter("PigWhite");
+                    }
+
+                    PigCount++;
+                }
+                else if (line.Contains("Sheep"))
+                {
+                    name = "Sheep";
+                    rideable = true;
+                    type = AnimalType.Sheep;
+                    animInfo = CharacterManager.GetCharacter("Sheep");
+                }
+
+                // Animals spawn at a random point in x 800-1199, y 700-999 until a start position
+                // replaces it.
+                ScriptSim_Animal newAnimal = new ScriptSim_Animal(800 + BaseGame.randgenerator.Next(400),
+                    700 + BaseGame.randgenerator.Next(300),
+                    type, animInfo);
+                newSim = newAnimal;
+                newSim.Name = name;
+                newSim.moveComp.NormalSpeed = speed;
+                newAnimal.IsRideable = rideable;
+            }
+            else if (line.StartsWith("C"))
+            {
+                CreatureType type = CreatureType.Firefly;
+
+                if(line.Contains("Bandit"))
+                {
+                    type = CreatureType.Bandit;
+                }
+                else if (line.Contains("Bat"))
+                {
+                    type = CreatureType.Bat;
+                }
+                else if (line.Contains("Firefly"))
+                {
+                    type = CreatureType.Firefly;
+                }
+                else if (line.Contains("Fly"))
+                {
+                    type = CreatureType.Fly;
+                }
+                else if (line.Contains("Bee"))
+                {
+                    type = CreatureType.Bee;
+                }
+                else if (line.Contains("Butterfly"))
+                {
+                    type = CreatureType.Butterfly;
+                }
+                else if (line.Contains("Wisp"))
+                {
+                    type = CreatureType.Wisp;
+                }
+                else if (line.Contains("Wolf"))
+                {
+                    type = CreatureType.Wolf;
+                }
+                else if (line.Contains("Moth"))
+                {
+                    type = CreatureType.Moth;
+                }
+
+                ScriptSim_Creature newCreature = new ScriptSim_Creature(600, 400, type, CharacterManager.GetCharacter("Placeholder"));
+                newSim = newCreature;
+                // Creatures that can go in a bottle, enclosed or not, get no shadow.
+                newSim.ShowShadow = !newCreature.CanPutInBottle(true) && !newCreature.CanPutInBottle(false) ? true : false;
+                newSim.Name = type.ToString();
+            }
+            else if (line.StartsWith("N"))
+            {
+                // Needs at least three fields. "ScriptedTrader" uses the Trader art and anything
+                // else uses Father.
+                String characterType = split[2] == "ScriptedTrader" ? "Trader" : "Father";
+                
+                newSim = new ScriptSim_NPC(600, 400, CharacterManager.GetCharacter(characterType));
+            }
+
+            if (split[0].Contains("Name:"))
+            {
+                // Takes the text after "Name:"; its 5 characters are skipped.
+                newSim.Name = split[0].Substring(split[0].IndexOf("Name:") + 5);
+            }
+
+            if (split.Length > 1)
+            {
+                newSim.StartPosition = UtilityFunctions.ParsePoint(split[1]);
+
+                // A zero start position means unset, so the spawn point and home are kept.
+                if (newSim.StartPosition != Point.Zero)
+                {
+                    newSim.UseStartPosition();
+
+                    newSim.Home.Position = newSim.StartPosition;
+                }
+
+                if (split.Length > 2)
+                    newSim.Script = split[2];
+            }
+
+            return newSim;
+        }
+
+        public static int FULLNESS_COUNTER = 2000;
+        private static int FULLNESS_MINIMUM = 0;
+
+        private static int TIME_FLOATING = 60;
+        private static int SLEEP_SPEED = 1;
+
+        public virtual bool IsOnScreen()
+        {
+            return this.moveComp.Location.Intersects(BaseGame.PixelWindowRect);
+        }
+
+        internal int GetDefaultSprite()
+        {
+            if (this.activeAnim != null)
+                return activeAnim.StartFrame;
+
+            return 0;
+        }
+
+        internal void DrawDetailedDebug(BaseGame game)
+        {
+            int y = BrainOrders.DrawDetailedDebug(game);
+            game.DrawString("Hunger:" + FullnessLevel, new Vector2(BaseGame.GameWindowWidth - 160, y), Color.White);
+            game.DrawString("Thirst:" + thirsty, new Vector2(BaseGame.GameWindowWidth - 160, y + 20), Color.White);
+        }
+
+        internal virtual bool HasQueryInfo(string name)
+        {
+            return false;
+        }
+
+        internal string OverviewInfo()
+        {
+            return String.Format("{0} {1} {2} {3} {4} {5} {6}", this.Name, moveComp.Location.Location, Home.HomeLevel, Home.Position, this.BrainOrders.GetTopOrder(), Personality.ToldToFollow, Ill);
+        }
+
+        protected virtual void UpdateScript()
+        {
+
+        }
+
+        /// <summary>
+        /// Fullness drops by one every FULLNESS_COUNTER frames (2000) and never goes below 0.
+        /// </summary>
+        private void UpdateFullness()
+        {
+            FullnessCounter--;
+
+            if (FullnessCounter <= 0)
+            {
+                FullnessLevel--;
+
+                if (FullnessLevel < FULLNESS_MINIMUM)
+                    FullnessLevel = FULLNESS_MINIMUM;
+
+                FullnessCounter = FULLNESS_COUNTER;
+            }
+        }
+
+        public virtual void Draw(BaseGame game)
+        {
+            // A dead sim that is floating is not drawn; otherwise it is drawn grey and then drawn
+            // as normal on top.
+            if (Dead)
+            {
+                if (floating)
+                    return;
+                else
+                {
+                    game.DrawColoredRectangle(moveComp.Location, Color.Gray);
+                }
+            }
+
+            if (FramesToShowHit != 0)
+            {
+                game.DrawColoredRectangle(moveComp.Location, Color.White);
+            }
+
+            if (GameStatePlayGame.DrawDebug)
+            {
+                moveComp.DrawNavRoute(game);
+                game.DrawLine(Color.White, moveComp.Centre, moveComp.Centre + moveComp.FacingDirection * 50, 2);
+                game.DrawLine(Color.White, moveComp.Centre, Destination.ToVector2(), 2);
+                game.DrawColoredRectangle(new Rectangle(Destination - new Point(7), new Point(15)), Color.Purple);
+            }
+
+            if(!DrawOverride)
+            {
+                // Illness tint wins over dehydration.
+                Color MixedHealthColours = Ill ? Color.LightGreen : Color.White;
+
+                if (!Ill)
+                {
+                    MixedHealthColours = Dehydrated ? Color.LightBlue : Color.White;
+                }
+
+                if (ShowShadow && !floating)
+                {
+                    if(!Sleeping || ShowShadowAsleep)
+                        game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(Sleeping ? SLEEP_SHADOW_IDX : SHADOW_IDX),
+                        new Rectangle(moveComp.Location.Location + this.ShadowOffset, this.ShadowSize), Color.White);
+                }
+
+                if (activeAnim != null)
+                {
+                    if (floating)
+                    {
+                        // While floating, a half-transparent black copy stays on the ground as a
+                        // shadow and the sim is drawn raised.
+                        activeAnim.Draw(game, moveComp.Location, Color.Black*0.5f);
+                        activeAnim.Draw(game, FloatingPosition, MixedHealthColours);
+                    }
+                    else
+                    {
+                        activeAnim.Draw(game, moveComp.Location, MixedHealthColours);
+                    }
+                        
+                }
+            }
+            else
+            {
+                CustomDrawOverride(game);
+            }
+            
+            BrainOrders.Draw(game, this);
+
+            if (GameStatePlayGame.DrawCollision)
+                moveComp.DrawCollision(game);
+
+        }
+
+        public virtual void DrawDebug(BaseGame game)
+        {
+            BrainOrders.DrawDebug(game, this);
+            game.DrawString(stateToUse.ToString(), moveComp.Centre + new Vector2(0, -30), Color.White);
+            game.DrawString(moveComp.MovedThisFrame.ToString() + " ", moveComp.Centre, Color.White);
+        }
+
+        internal void ClearDestination()
+        {
+            this.Destination = moveComp.Collision.Location;
+        }
+
+        protected virtual void CustomDrawOverride(BaseGame game)
+        {
+            
+        }
+
+        public virtual void DrawUI(BaseGame game)
+        {
+            Opinion.DrawUI(game, moveComp.Centre);
+            
+            if (Sleeping)
+            {
+                // One emitter per sleep spell. It is removed when the sim wakes so it does not
+                // leak into the engine.
+                if(this.sleepEmitter == null)
+                {
+                    sleepEmitter = new ParticleEmitter(moveComp.Centre + new Vector2(12, 4), new Vector2(0, -10), 0.5f, -1, -90, 7,
+    160, Color.White, 18, true, true, 30);
+                    sleepEmitter.SetSourceRect(672, 0, 32, 32);
+                    sleepEmitter.particleSize = new Point(8);
+                    sleepEmitter.textureIdx = GameStatePlayGame.SLEEP_TEXTURE;
+
+                    GameStatePlayGame.pengine.AddEmitter(sleepEmitter);
+                }
+            }
+            else
+            {
+                if (sleepEmitter != null)
+                {
+                    GameStatePlayGame.pengine.RemoveEmitter(sleepEmitter);
+                    sleepEmitter = null;
+                }
+
+                talkComponent.Draw(game);
+            }
+
+            if (GameStatePlayGame.DisplaySummaryInfo && IsPlayerVisible())
+            {
+                DrawSummaryInfo(game);
+            }
+        }
+
+        public virtual void DrawSummaryInfo(BaseGame game)
+        {
+            String FullName="";
+
+            if(this is ScriptSim_Creature)
+            {
+                FullName = Name;
+            }
+            else
+            {
+                FullName = Name + " : " + SummaryInfo;
+            }
+
+            if(!String.IsNullOrWhiteSpace(FullName))
+            {
+                Rectangle Background = new Rectangle(moveComp.Location.X, moveComp.Location.Y - 15, (int)GlobalFonts.GUIFont.MeasureString(FullName).X + 30, 30);
+                game.DrawColoredRectangle(Background, ColorCoding * 0.2f);
+                
+                // The icon sits just past the measured text width.
+                game.DrawBackgroundTexture(this.Opinion.GetHappinessAsIcon(), new Vector2(moveComp.Location.X + (int)GlobalFonts.GUIFont.MeasureString(FullName).X + 5, moveComp.Location.Y - 15), Color.White);
+                game.DrawOutlinedString(FullName, new Vector2(moveComp.Location.X +2, moveComp.Location.Y - 10), Color.White, Color.Black);
+                
+                if (Personality.ToldToFollow)
+                {
+                    game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25084), new Rectangle(Background.Right +8, moveComp.Location.Y - 10, 24, 24), Color.White);
+                }
+                else if (BrainOrders.GetTopOrder().Contains("Follow"))
+                {
+                    game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25116), new Rectangle(Background.Right+8, moveComp.Location.Y - 10, 24, 24), Color.White);
+                }
+            }
+        }
+
+        internal void SetLocation(int x, int y)
+        {
+            StartPosition.X = x;
+            StartPosition.Y = y;
+        }
+
+        internal void AdjustLocation(int xChange, int yChange)
+        {
+            StartPosition.X += xChange;
+            StartPosition.Y += yChange;
+        }
+
+        internal bool IsPlayerVisible(float distance=300)
+        {
+            return Vector2.Distance(moveComp.Position,
+                GameStatePlayGame.player.MovementComp.Position) < distance;
+        }
+
+        internal void Move(int x, int y)
+        {
+            Destination.X = x;
+            Destination.Y = y;
+        }
+
+        internal void Move(Point destination)
+        {
+            Destination = destination;
+        }
+
+        /// <summary>
+        /// Any hit shows a flash for 3 frames and pushes the destination 3 times attackDir away
+        /// from the sim.
+        /// </summary>
+        internal void ReactToHit(Vector2 attackDir, bool causeDamage)
+        {
+            FramesToShowHit = 3;
+
+            if (CanHitReact)
+            {
+                Destination.X = (int)(moveComp.Position.X + (attackDir.X * 3));
+                Destination.Y = (int)(moveComp.Position.Y + (attackDir.Y * 3));
+            }
+
+            if (causeDamage && IsKillable && !Dead)
+            {
+                Health--;
+
+                // A damaging hit on a floating sim pops it, whatever health is left.
+                if (Health == 0||floating)
+                {
+                    HandleDeath();
+                }
+                else
+                {
+
+                    if (this is ScriptSim_NPC)
+                        OnHitDialogue();
+
+                    Opinion.AddReaction(OpinionType.SAD);
+                }
+            }
+            else if(floating)
+            {
+                if(IsKillable)
+                    HandleDeath();
+                else
+                {
+                    Opinion.AddReaction(OpinionType.SAD);
+
+                    this.floating = false;
+                }
+            }
+            else
+            {
+                if (this is ScriptSim_NPC)
+                    OnHitDialogue();
+
+                Opinion.AddReaction(OpinionType.SAD);
+            }
+
+            
+
+        }
+
+        protected virtual void OnHitDialogue()
+        {
+            talkComponent.AddDialogue("Ow", 2);
+        }
+
+        /// <summary>
+        /// Health is forced to 0 so later checks agree. Loot drops at the bottom edge of the sim.
+        /// </summary>
+        private void HandleDeath()
+        {
+            Health = 0;
+            Dead = true;
+            talkComponent.ClearDialogue();
+            GameStatePlayGame.currentMap.AddLoot(moveComp.Location.X, moveComp.Location.Bottom, GetLootTable(), false);
+            SummaryInfo = "Dead";
+
+            if (floating)
+            {
+                SoundManager.PlaySound("FloatingPop");
+                GameStatePlayGame.pengine.AddEmitter(new ParticleEmitter(FloatingPosition.Center.ToVector2(), new Vector2(0, -1), 0.5f, 20, 90, 90,
+                        10, Color.White, 200, true, false, 0));
+                SimManager.SimTalkEvent(this.moveComp.Centre, "Floating Death");
+
+                GameStatePlayGame.player.eventsController.Add(EventType.POP);
+            }
+        }
+
+        protected virtual int GetLootTable()
+        {
+            //overriden!
+            return -1;
+        }
+
+        /// <summary>
+        /// The held object is placed by facing quarter, measured from the centre of the bounds.
+        /// </summary>
+        internal Point GetCarryObjectPoint()
+        {
+            Point point = new Point();
+
+            point.X = moveComp.Location.Center.X + GetObjectOffsetX();
+            point.Y = moveComp.Location.Center.Y + GetObjectOffsetY();
+
+            return point;
+        }
+
+        private int GetObjectOffsetY()
+        {
+            float dirInDegrees = VectorMath.GetAngleForVectorInDegrees(moveComp.FacingDirection, false);
+
+            //pointing left
+            if (dirInDegrees >= 135 && dirInDegrees < 225)
+            {
+                return -3;
+            }
+            else if (dirInDegrees >= 315 || dirInDegrees < 45)
+            {
+                //facing right
+                return -3;
+            }
+            else if (dirInDegrees >= 225 && dirInDegrees < 315)
+            {
+                return -12;
+            }
+            else if (dirInDegrees >= 45 && dirInDegrees < 135)
+            {
+                return 5;
+            }
+
+            return 0;
+        }
+
+        private int GetObjectOffsetX()
+        {
+            float dirInDegrees = VectorMath.GetAngleForVectorInDegrees(moveComp.FacingDirection, false);
+
+            //pointing left
+            if (dirInDegrees >= 135 && dirInDegrees < 225)
+            {
+                return -23;
+            }
+            else if (dirInDegrees >= 315 || dirInDegrees < 45)
+            {
+                //facing right
+                return -5;
+            }
+            else if (dirInDegrees >= 225 && dirInDegrees < 315)
+            {
+                return -11;
+            }
+            else if (dirInDegrees >= 45 && dirInDegrees < 135)
+            {
+                return -14;
+            }
+
+            return 0;
+        }
+
+        internal void UseStartPosition()
+        {
+            moveComp.SetPosition(StartPosition.X, StartPosition.Y);
+            Destination.X = moveComp.Collision.X;
+            Destination.Y = moveComp.Collision.Y;
+        }
+
+        internal void UseHomePosition()
+        {
+            moveComp.SetPosition(Home.Position.X, Home.Position.Y);
+            Destination.X = moveComp.Collision.X;
+            Destination.Y = moveComp.Collision.Y;
+        }
+        /// <summary>
+        ///  meant for DryManager level sorting
+        /// </summary>
+        /// <returns></returns>
+        public int GetMaxHeight()
+        {
+            return this.moveComp.Location.Bottom;
+        }
+
+        public virtual int GetLayer()
+        {
+            
+            // Floating sims draw on layer 2, above grounded ones.
+            if (!floating)
+                return 1;
+
+            return 2;
+        }
+
+        internal void ReactToEating(PickupableObject nearestFood)
+        {
+            // Favoured food gives 10 fullness and a happy reaction; other food gives 5 and a sad
+            // one.
+            if (nearestFood.pickupType == FavouredFoodType)
+            {
+                FullnessLevel += 10;
+                Opinion.AddReaction(OpinionType.HAPPY, true);
+            }
+            else
+            {
+                FullnessLevel += 5;
+                Opinion.AddReaction(OpinionType.SAD);
+            }
+
+            if(FullnessLevel > 5)
+                SummaryInfo = "Doesn't want food";
+            // The fed event carries this sim's index in PermanentSims, which is -1 if the sim is
+            // not listed.
+            GameStatePlayGame.player.eventsController.Add(EventType.FED, SimManager.PermanentSims.IndexOf(this));
+
+            ReactToTrait(nearestFood.DetermineTrait());
+
+            SoundManager.PlaySound("EatSomething");
+            GameStatePlayGame.pengine.AddEmitter(new ParticleEmitter(this.moveComp.Centre, new Vector2(0, -1), 0.5f, 20, 90, 90,
+                    10, Color.White, 200, true, false, 0));
+        }
+
+        protected virtual int GetTypeID()
+        {
+            return -1;
+        }
+
+        protected virtual void ReactToTrait(ItemTraitType trait)
+        {
+            switch (trait)
+            {
+                case ItemTraitType.NONE:
+                    break;
+                case ItemTraitType.GASSY:
+                    if (CanFloat)
+                    {
+                        SoundManager.PlaySound("Inflate");
+                        // FloatingStart begins the 60 second float timer checked in Update.
+                        this.floating = true;
+                        this.talkComponent.ClearDialogue();
+                        FloatingStart = BaseGame.gametime.TotalGameTime.TotalSeconds;
+                    }
+                    break;
+                case ItemTraitType.LAXATIVE:
+                    Personality.LaxativeEffect();
+                    break;
+                case ItemTraitType.INSOMNIA:
+                    Personality.Insomnia();
+                    break;
+                case ItemTraitType.HEALING:
+                    // Healing has no upper limit on health, and it cures illness.
+                    this.Health++;
+
+                    if (this.Ill)
+                    {
+                        GameStatePlayGame.player.AddFatherIllTask();
+                        GameStatePlayGame.player.eventsController.Add(EventType.CURED);
+                        this.Ill = false;
+                    }
+
+                    break;
+                case ItemTraitType.NARCOLEPSY:
+                    //make sims randomly fall asleep
+                    Personality.ActivateNarcolepsy();
+
+                    break;
+                case ItemTraitType.FATTENING:
+                    Fatness++;
+                    break;
+                case ItemTraitType.SHRINKING:
+                    // The counts are in frames and count down in Update.
+                    ShrunkCount = 500;
+                    break;
+                case ItemTraitType.TOURETTES:
+                    TourettesCount=2000;
+                    break;
+            }
+        }
+
+        internal virtual bool IsShearable()
+        {
+            return false;
+        }
+
+        public virtual void Shear()
+        {
+           
+        }
+
+        private static int PigCount=0;
+    }
+}

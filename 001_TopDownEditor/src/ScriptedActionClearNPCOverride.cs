@@ -1,0 +1,48 @@
+using MonoProtoFramework;
+using System;
+
+namespace TopDownEditor
+{
+    public class ScriptedActionClearNPCOverride : ScriptedActionBase
+    {
+        /// <summary>
+        /// This class shares the action type value of the set override action.
+        /// </summary>
+        public static new ScriptedActionType ID = ScriptedActionType.NPC_OVERRIDE;
+
+        [NPC]
+        public int NPC_ID;
+        public int ROUTINE_ID;
+
+        public ScriptedActionClearNPCOverride() { }
+        public ScriptedActionClearNPCOverride(string line)
+        {
+            string[] data = line.Split(':');
+            // The same field layout as the set override action: the NPC at position 1 and the
+            // routine at position 2.
+            NPC_ID = UtilityFunctions.ParseInt(data[1]);
+            ROUTINE_ID = UtilityFunctions.ParseInt(data[2]);
+        }
+        public ScriptedActionClearNPCOverride(NPCLookup npcID, NPCRoutineOverride routineID)
+        {
+            NPC_ID = (int)npcID;
+            ROUTINE_ID = (int)routineID;
+        }
+        public override void DoStuff(int uid)
+        {
+            // This only changes save data. Nothing in this method moves or replans the sim.
+            GameStatePlayGame.saveData.ClearNPCRoutineOverride(NPC_ID, (NPCRoutineOverride)(ROUTINE_ID));
+        }
+
+        public override string GetDetails()
+        {
+            // The details text is identical to the set override action's text.
+            return "Set NPC ID " + NPC_ID + " to do routine " + ROUTINE_ID;
+        }
+
+        public override string GetSaveInfo()
+        {
+            return ID + ":" + NPC_ID + ":" + ROUTINE_ID;
+        }
+    }
+}

@@ -1,0 +1,402 @@
+using System;
+using System.Xml.Serialization;
+using MonoProtoFramework;
+
+namespace TopDownEditor
+{
+    /// <summary>
+    /// Per-sim behaviour driver, called once per update to decide which order goes on top of the
+    /// sim's BrainOrders stack. Init must be called before Update, since every branch reads the sim
+    /// field.
+    /// </summary>
+    public class SimPersonality
+    {
+        public bool ChasesFood;
+        public bool AttacksPlayer;
+        protected int NarcoEffectCount = 0;
+        protected bool Narcoleptic = false;
+        protected bool UnderLaxativeEffect = false;
+        protected int ToiletUrgency;
+        public int lastToiletHour=-1;
+        protected int expectedToiletHour = -1;
+        protected int SleepTime = 22;
+        public static int SIM_RISE_TIME = 7;
+
+
+        protected bool toldToFollow;
+        public bool ToldToFollow
+        {
+            get { return toldToFollow; }
+        }
+        protected int ForcedSleepTimeRemaining;
+        protected ScriptSimBase sim;
+
+        public void Init(ScriptSimBase sim)
+        {
+            this.sim = sim;
+        }
+
+        /// <summary>
+        /// Order of checks is priority: follow override, forced sleep, narco sleep, then the NPC
+        /// schedule or animal needs. Each early return stops lower-priority orders from displacing
+        /// a higher one.
+        /// </summary>
+        internal virtual void Update()
+        {
+            // While following, only hunger is handled, so forced sleep, toilet and the daily
+            // schedule are all suspended until the override is toggled off.
+            if (toldToFollow)
+            {
+                HandleHunger();
+                return;
+            }
+            // Narcolepsy lasts for NarcoEffectCount updates (5000 from ActivateNarcolepsy), not
+            // game hours.
+            if (NarcoEffectCount > 0)
+            {
+                NarcoEffectCount--;
+                if (NarcoEffectCount == 0)
+                    Narcoleptic = false;
+            }
+            // Next(500)==1 is a 1 in 500 chance per update of dropping into narco sleep.
+            if (Narcoleptic && BaseGame.randgenerator.Next(500) == 1)
+            {
+                sim.BrainOrders.PushToTop<SimOrder_NarcoSleep>();
+            }
+            // Forced sleep counts down in game hours, not updates, and blocks every other
+            // behaviour until it reaches zero.
+            if (ForcedSleepTimeRemaining > 0)
+            {
+                if (!sim.BrainOrders.IsTop<SimOrder_Sleep>())
+                {
+                    sim.ClearDestination();
+                    sim.BrainOrders.PushToTop<SimOrder_Sleep>();
+                    if (sim is ScriptSim_NPC && sim.IsOnScreen())
+                        SoundManager.PlaySound("Yawn");
+                    sim.SummaryInfo = "Forced Sleep";
+                }
+                // SummaryInfo is only rewritten on an hour change, so "Forced Sleep" stays shown
+                // between hours.
+                if (GameStatePlayGame.HourChanged)
+                {
+                    ForcedSleepTimeRemaining--;
+                    if (ForcedSleepTimeRemaining == 0 && sim.FullnessLevel<5)
+                        sim.SummaryInfo = "Hungry";
+                    else
+                        sim.SummaryInfo = "Idle";
+                }
+
+
+                return;
+            }
+
+            // Music keeps re-arming forced sleep at 2 hours each update while the player is within
+            // 300, so sleep only starts counting down once the music stops or the player leaves.
+            if (GameStatePlayGame.player.PlayingMusic && sim.IsPlayerVisible(300))
+                ForcedSleepTimeRemaining = 2;
+
+            if (sim.BrainOrders.IsTop<SimOrder_NarcoSleep>())
+                return;
+
+            if (sim is ScriptSim_NPC)
+            {
+                // Abs of the hour difference also counts wrapping past midnight: last 22, now 3
+                // gives 19, so urgency can build again.
+                if (!sim.BrainOrders.IsTop<SimOrder_NPCSleep>() && Math.Abs(lastToiletHour - GameStatePlayGame.TimeOfDay)>5)
+                {
+                    // A 1 in 100 chance per update to add one, so crossing 10 takes on average
+                    // about 1100 updates.
+                    ToiletUrgency += BaseGame.randgenerator.Next(100)==1?1:0;
+                    if (ToiletUrgency>10)
+                    {
+                        sim.BrainOrders.PushToTop<SimOrder_NPCPoop>();
+                        lastToiletHour = GameStatePlayGame.TimeOfDay;
+                        // Under laxative, urgency resets to 9, so a single further increment
+                        // triggers the next visit.
+                        ToiletUrgency = UnderLaxativeEffect?9:0;
+                        if (UnderLaxativeEffect && BaseGame.randgenerator.Next(100) < 10)
+                        {
+                            UnderLaxativeEffect = false;
+                        }
+
+                    }
+                }
+
+                if (!sim.BrainOrders.IsTop<SimOrder_NPCPoop>())
+                {
+                    // Sleep covers SleepTime up to midnight; the second clause lets sleep also
+                    // start after midnight when SleepTime is before the rise hour (e.g. Insomnia's
+                    // 0 with rise 7 means sleep from 0 to 6).
+                    if (GameStatePlayGame.TimeOfDay >= SleepTime &&
+                       (SIM_RISE_TIME<SleepTime || GameStatePlayGame.TimeOfDay < SIM_RISE_TIME))
+                    {
+                        if (!sim.BrainOrders.IsTop<SimOrder_NPCSleep>())
+                        {
+                            sim.SummaryInfo = "Sleepy";
+                            sim.BrainOrders.PushToTop<SimOrder_NPCSleep>();
+                        }
+
+                    }
+                    else if (GameStatePlayGame.TimeOfDay > 20)
+                    {
+                        //evening
+                        if (!sim.BrainOrders.IsTop<SimOrder_ReturnHome>())
+                        {
+                            sim.SummaryInfo = "Returning home";
+                            sim.BrainOrders.PushToTop<SimOrder_ReturnHome>();
+                        }
+
+                    }
+                    else if (GameStatePlayGame.TimeOfDay > 18)
+                    {
+                        //meal time
+                        if (!sim.BrainOrders.IsTop<SimOrder_FindFood>())
+                        {
+                            sim.SummaryInfo = "Hungry";
+                            sim.BrainOrders.PushToTop<SimOrder_FindFood>();
+                        }
+                    }
+                    else if (GameStatePlayGame.TimeOfDay > 13)
+                    {
+                        //afternoon
+                        if (!sim.BrainOrders.IsTop<SimOrder_Work>())
+                        {
+                            sim.SummaryInfo = "Worktime";
+                            sim.BrainOrders.PushToTop<SimOrder_Work>();
+                        }
+
+                    }
+                    else if (GameStatePlayGame.TimeOfDay > 12)
+                    {
+                        //meal time
+                        if (!sim.BrainOrders.IsTop<SimOrder_FindFood>())
+                        {
+                            sim.SummaryInfo = "Hungry";
+                            sim.BrainOrders.PushToTop<SimOrder_FindFood>();
+                        }
+
+                    }
+                    else if (GameStatePlayGame.TimeOfDay > SIM_RISE_TIME)
+                    {
+                        //day
+                        if (!sim.BrainOrders.IsTop<SimOrder_Work>())
+                        {
+                            // Only yawns on the first hour after rising, so the sound isn't
+                            // repeated through the morning.
+                            if (sim is ScriptSim_NPC && sim.IsOnScreen() && GameStatePlayGame.TimeOfDay == SIM_RISE_TIME + 1)
+                                SoundManager.PlaySound("Yawn");
+                            sim.SummaryInfo = "Worktime";
+                            sim.BrainOrders.PushToTop<SimOrder_Work>();
+                        }
+
+                    }
+                    else
+                    {
+                        //night
+                        if (!sim.BrainOrders.IsTop<SimOrder_NPCSleep>())
+                        {
+                            sim.SummaryInfo = "Sleepy";
+                            sim.BrainOrders.PushToTop<SimOrder_NPCSleep>();
+                        }
+                    }
+
+                }
+            }
+            else
+            {
+                if (UnderLaxativeEffect)
+                {
+                    // Only laxative builds animal urgency; without it the animal toilet trip comes
+                    // from expectedToiletHour alone.
+                    ToiletUrgency += BaseGame.randgenerator.Next(100)==0?1:0;
+                }
+                if (GameStatePlayGame.TimeOfDay >= SIM_RISE_TIME)
+                {
+                    // Removes the sleep order once instead of stacking another on top, and returns
+                    // so a new order waits a frame.
+                    if (sim.BrainOrders.IsTop<SimOrder_Sleep>() && GameStatePlayGame.TimeOfDay >= SIM_RISE_TIME && GameStatePlayGame.TimeOfDay < SleepTime)
+                    {
+                        //no more sleep
+                        sim.BrainOrders.RemoveAndCleanup<SimOrder_Sleep>();
+                        return;
+                    }
+                    if (sim.MetConditionsForAttacking())
+                    {
+                        // Both attack orders can be pushed in one update; melee ends up on top
+                        // when the sim has a melee weapon.
+                        if (!sim.BrainOrders.IsTop<SimOrder_AttackRanged>() && sim.RangedWeapon != null)
+                        {
+                            sim.BrainOrders.PushToTop<SimOrder_AttackRanged>();
+                        }
+
+                        if (!sim.BrainOrders.IsTop<SimOrder_AttackMelee>() && sim.MeleeWeapon != null)
+                        {
+                            sim.BrainOrders.PushToTop<SimOrder_AttackMelee>();
+                            return;
+                        }
+                    }
+                    else if (expectedToiletHour == GameStatePlayGame.TimeOfDay || ToiletUrgency >= 10)
+                    {
+                        if (!sim.BrainOrders.IsTop<SimOrder_Poop>())
+                        {
+                            sim.SummaryInfo = "Needs loo";
+                            sim.BrainOrders.PushToTop<SimOrder_Poop>();
+                            expectedToiletHour = -1;
+                            if (ToiletUrgency >= 10)
+                            {
+                                ToiletUrgency = UnderLaxativeEffect?9:0;
+                                // Laxative effect continues with 95% probability, so the effect
+                                // usually lasts several visits.
+                                UnderLaxativeEffect = BaseGame.randgenerator.Next(100)<95;
+                            }
+                        }
+                    }
+                    else if (sim.FullnessLevel < 5)
+                    {
+                        HandleHunger();
+                    }
+                    else if (!sim.BrainOrders.IsTop<SimOrder_DogPlayBall>() && IsDog())
+                    {
+                        sim.SummaryInfo = "Wants to play ball!";
+                        sim.BrainOrders.PushToTop<SimOrder_DogPlayBall>();
+                    }
+                    else if (!sim.BrainOrders.IsTop<SimOrder_CatPlayBall>() && IsCat())
+                    {
+                        sim.SummaryInfo = "Wants to play ball!";
+                        sim.BrainOrders.PushToTop<SimOrder_CatPlayBall>();
+                    }
+                }
+                else
+                {
+                    if (!sim.BrainOrders.IsTop<SimOrder_Sleep>())
+                    {
+                        sim.SummaryInfo = "Sleepy";
+                        sim.BrainOrders.PushToTop<SimOrder_Sleep>();
+                    }
+
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shared hunger logic: nearby food first, then a spill, then following a player carrying
+        /// liked food, else stop following and go home. Does nothing unless the sim is below
+        /// fullness 5 and ChasesFood is set.
+        /// </summary>
+        protected void HandleHunger()
+        {
+            if (sim.FullnessLevel < 5 && ChasesFood)
+            {
+                sim.SummaryInfo = "Hungry";
+                if (!sim.BrainOrders.IsTop<SimOrder_EatFood>())
+                {
+                    SimOrder_ChaseFood FoodCheckOrder = sim.BrainOrders.GetOrAdd<SimOrder_ChaseFood>();
+                    if (ChasesFood && GameStatePlayGame.CheckForNearbyAvailableObject(sim.moveComp.Location, FoodCheckOrder.Range, sim.FavouredFoodType) != null)
+                    {
+                        sim.BrainOrders.PushToTop<SimOrder_ChaseFood>();
+                    }
+                    else if (ChasesFood && GameStatePlayGame.CheckForNearbySpill(sim.moveComp.Location, FoodCheckOrder.Range, sim.FavouredSpillType) != null)
+                    {
+                        sim.BrainOrders.PushToTop<SimOrder_DrinkSpill>();
+                    }
+                    else if (!sim.BrainOrders.IsTop<SimOrder_ChaseFood>() && IsPlayerCarryingFoodILike() && sim.IsPlayerVisible(500))
+                    {
+                        if (!sim.BrainOrders.IsTop<SimOrder_FollowPlayer>() && !sim.BrainOrders.IsTop<SimOrder_FollowPlayerAndFindDigSpots>())
+                            sim.BrainOrders.PushToTop<SimOrder_FollowPlayer>();
+                    }
+                    else if (!toldToFollow && sim.BrainOrders.IsTop<SimOrder_FollowPlayer>())
+                    {
+                        sim.BrainOrders.Remove<SimOrder_FollowPlayer>();
+                        sim.BrainOrders.PushToTop<SimOrder_ReturnHome>();
+                    }
+                }
+                else
+                {
+                    // Reached while eating; schedules a toilet visit for about 5 hours later.
+                    SetExpectedToiletHour(5);
+                }
+            }
+        }
+
+        protected bool IsPlayerCarryingFoodILike()
+        {
+            return GameStatePlayGame.player.buttonSlots.Carrying(sim.AttractedToBottleContent) ||
+                   (GameStatePlayGame.player.ActionComponent.objInHands != null &&
+                    GameStatePlayGame.player.ActionComponent.objInHands.pickupType == sim.FavouredFoodType);
+        }
+
+        internal virtual void LetOutOfBottle()
+        {
+        }
+
+        /// <summary>
+        /// Clamps the target hour: over 24 becomes 23, and anything before rising becomes
+        /// SIM_RISE_TIME + 2. With rise 7, 22 + 5 = 27 becomes 23.
+        /// </summary>
+        private void SetExpectedToiletHour(int hourstill)
+        {
+            expectedToiletHour = GameStatePlayGame.TimeOfDay + hourstill;
+            if (expectedToiletHour > 24)
+                expectedToiletHour = 23;
+            if (expectedToiletHour < SIM_RISE_TIME)
+                expectedToiletHour = SIM_RISE_TIME + 2;
+        }
+
+        private bool IsDog()
+        {
+            ScriptSim_Animal anim = sim as ScriptSim_Animal;
+            return anim != null && anim.animalType==AnimalType.Dog;
+        }
+
+        private bool IsCat()
+        {
+            ScriptSim_Animal anim = sim as ScriptSim_Animal;
+            return anim != null && anim.animalType == AnimalType.Cat;
+        }
+
+        internal void LaxativeEffect()
+        {
+            ToiletUrgency += 8;
+            SetExpectedToiletHour(1);
+            UnderLaxativeEffect = true;
+        }
+
+        internal void ActivateNarcolepsy()
+        {
+            NarcoEffectCount = 5000;
+            Narcoleptic = true;
+        }
+
+        /// <summary>
+        /// Turning follow off removes both follow variants, because a dog may have been given the
+        /// dig-spot one.
+        /// </summary>
+        internal void ToggleFollowOverride()
+        {
+            toldToFollow = !toldToFollow;
+            if (toldToFollow)
+            {
+                if (IsDog())
+                    sim.BrainOrders.PushToTop<SimOrder_FollowPlayerAndFindDigSpots>();
+                else
+                    sim.BrainOrders.PushToTop<SimOrder_FollowPlayer>();
+            }
+            else
+            {
+                sim.BrainOrders.RemoveAndCleanup<SimOrder_FollowPlayerAndFindDigSpots>();
+                sim.BrainOrders.RemoveAndCleanup<SimOrder_FollowPlayer>();
+                sim.BrainOrders.PushToTop<SimOrder_ReturnHome>();
+            }
+        }
+
+        /// <summary>
+        /// SleepTime 0 combined with the rise-time test in Update means sleep only between midnight
+        /// and SIM_RISE_TIME.
+        /// </summary>
+        internal void Insomnia()
+        {
+            SleepTime = 0;
+        }
+
+    }
+}

@@ -1,0 +1,22 @@
+using Protogame;
+using Microsoft.Xna.Framework;
+
+namespace TopDownEditor
+{
+    public class SlotMappingNonCombatRanged : SlotMappingRanged
+    {
+        public SlotMappingNonCombatRanged(string name, int insprite) : base(name, insprite)
+        {
+        }
+
+        protected override void Init()
+        {
+            // Runs first so the assignments below override whatever the ranged base class sets.
+            base.Init();
+            type = AbilityType.Tool;
+            projectilePosition.Width = 6;
+            projectilePosition.Height = 6;
+            CauseDamage = false;
+        }
+    }
+}

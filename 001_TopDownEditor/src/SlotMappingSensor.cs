@@ -1,0 +1,58 @@
+using MonoProtoFramework;
+
+namespace TopDownEditor
+{
+    //---------------------------------------------------------
+    public class SlotMappingSensor : SlotMappingBase
+    {
+        /// <summary>
+        /// The parameterless constructor still runs Init so the type is never left unset.
+        /// </summary>
+        public SlotMappingSensor()
+        {
+            Init();
+        }
+        //---------------------------
+        public SlotMappingSensor(string name, int inSprite) : base(name, inSprite)
+        {            
+            Init();
+        }
+        //---------------------------
+        private void Init()
+        {
+            // Sensors share the Container ability type; the empty overrides below give them no
+            // drawing, charge or update behaviour.
+            type = AbilityType.Container;
+        }
+
+        //---------------------------------------------------------
+        #region Interface Functions
+        //---------------------------
+        public override void Draw(BaseGame game, PlayerEntity parent)
+        {
+        }
+        //---------------------------
+        protected override void ReactToChargeRelease(PlayerEntity parent)
+        {
+        }
+        //---------------------------
+        protected override void SpecificUpdate(PlayerEntity parent)
+        {
+        }
+        //---------------------------
+        internal override string GetRightBumperAction()
+        {
+            // An empty label means no bumper action is offered.
+            return "";
+        }
+        //---------------------------
+        internal override string GetRightTriggerAction()
+        {
+            // An empty label means no trigger action is offered.
+            return "";
+        }
+        //---------------------------
+        #endregion
+        //---------------------------
+    }
+}

@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using MonoProtoFramework;
+
+namespace TopDownEditor
+{
+    /// <summary>
+    /// Spawn settings picked by index from SpawnPresetManager.Presets.
+    /// </summary>
+    public class SpawnPreset
+    {
+        public bool Pond = false;
+        public int SpawnCount;
+        public string Name;
+        public int MainSpawn;
+        public int RainSpawn;
+        public int OtherSpawn;
+
+        /// <summary>
+        /// Default fields keep Pond false and spawn indices 0 unless set by an initializer.
+        /// </summary>
+        public SpawnPreset()
+        {
+
+        }
+
+        /// <summary>
+        /// The line argument is not read, so every preset loaded from the file keeps default field
+        /// values.
+        /// </summary>
+        public SpawnPreset(string line)
+        {
+
+        }
+    }
+
+    public class SpawnPresetManager
+    {
+        public static List<SpawnPreset> Presets = new List<SpawnPreset>();
+
+        /// <summary>
+        /// Clears and reloads the list; without the data file four built-in presets are used, so
+        /// their order fixes the indices that saved objects refer to.
+        /// </summary>
+        public static void LoadPresets()
+        {
+            Presets.Clear();
+            var filepath = System.IO.Path.Combine(BaseGame.DataPath, "SpawnPresets.txt");
+            if (System.IO.File.Exists(filepath))
+            {
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(filepath))
+                {
+                    string line;
+                    while ((line = sr.ReadLine()) != null)
+                    {
+                        // Blank lines are skipped, so they do not take up a preset index.
+                        if (!string.IsNullOrWhiteSpace(line))
+                        {
+                            Presets.Add(new SpawnPreset(line));
+                        }
+                    }
+                }
+            }
+            else
+            {
+                Presets.Add(new SpawnPreset()
+                {
+                    Pond = false,
+                    SpawnCount = 5,
+                    Name = "Bees",
+                }); 
+                Presets.Add(new SpawnPreset()
+                {
+                    Pond = true,
+                    SpawnCount = 5,
+                    RainSpawn = 35,
+                    MainSpawn = 34,
+                    OtherSpawn = 91,
+                    Name = "LargePond",
+                }); 
+                Presets.Add(new SpawnPreset()
+                {
+                    Pond = true,
+                    SpawnCount = 3,
+                    RainSpawn = -1,
+                    MainSpawn = 89,
+                    OtherSpawn = 91,
+                    Name = "MediumPond",
+                }); 
+                Presets.Add(new SpawnPreset()
+                {
+                    Pond = true,
+                    SpawnCount = 1,
+                    RainSpawn = -1,
+                    MainSpawn = 85,
+                    OtherSpawn = 91,
+                    Name = "SmallPond",
+                });
+            }
+        }
+
+        /// <summary>
+        /// SpawnPreset on the object is a list index; an index outside the list throws.
+        /// </summary>
+        internal static Component_Spawn CreateBasedOnPreset(InteractableObject interactableObject)
+        {
+            var old = Presets[interactableObject.SpawnPreset];
+            return new Component_Spawn(interactableObject, old);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using MonoProtoFramework;
+using Microsoft.Xna.Framework;
+using PrototypeMono;
+
+namespace TopDownEditor;
+
+public class TestDataEditingClass
+{
+    /// <summary>
+    /// Test data for the LinkedTag attribute in the generic data editor.
+    /// </summary>
+    [LinkedTag("NPCRidingPigReaction", "TAG_{0}Test", "TAG_{0}Test2", "TAG_{0}Test3")]
+    public string Tag;
+}

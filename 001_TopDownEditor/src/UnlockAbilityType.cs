@@ -1,0 +1,14 @@
+namespace TopDownEditor
+{
+
+	//-----------------------------------------------------------------------
+	//-----------------------------------------------------------------------
+	public enum UnlockAbilityType
+	{
+		/// <summary>
+		/// CAT_BUYING is value 0, the default when nothing is set.
+		/// </summary>
+		CAT_BUYING,
+		SIBLINGRPS,
+	}
+}

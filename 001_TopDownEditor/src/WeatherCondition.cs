@@ -1,0 +1,14 @@
+namespace TopDownEditor
+{
+
+    public enum WeatherCondition
+    {
+        /// <summary>
+        /// Sun is value 0, so unset weather reads as Sun.
+        /// </summary>
+        Sun,
+        Rain,
+        Snow
+    }
+
+}

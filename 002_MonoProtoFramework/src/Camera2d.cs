@@ -1,0 +1,223 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using MonoProtoFramework.Debug;
+using System;
+using System.Linq;
+
+namespace MonoProtoFramework
+{
+    /// <summary>
+    /// Handles how the camera moves and zooms
+    /// While not managed by the entity class, will refer to the instance of the spritebatch class
+    /// Derived from https://gamedev.stackexchange.com/questions/101451/how-to-zoom-in-on-screen-location-2d-xna
+    /// </summary>
+    public class Camera2d
+    {        
+        /// <summary>
+        /// Zoom, rotation and position live in debug-menu variables, so the menu edits the same
+        /// values the properties read.
+        /// </summary>
+        protected FloatVariable zoom = new FloatVariable(1.0f, MIN_ZOOM, MAX_ZOOM, 0.1f, 2, "Camera Zoom:  {0}");
+        protected FloatVariable rotation = new FloatVariable(0.0f, -360, 360, 1, 1, "Camera Rotation:  {0}");
+        protected Vector2Variable midPointPos = new Vector2Variable(new Vector2(BaseGame.GameWindowWidth * .5f, BaseGame.GameWindowHeight * .5f), new Vector2(-10000, -10000), new Vector2(10000, 10000), new Vector2(1, 1), 1, "Camera Position: {0}");
+        private FloatVariable maxposchangeperframe = new FloatVariable(1, .1f, 100, 1, 2, "Camera Change Per Frame: {0}");
+        private FloatVariable maxzoomchangeperframe = new FloatVariable(.25f, .1f, 100, 1, 2, "Camera Zoom Change Per Frame: {0}");
+        private BoolVariable usechangeperframesettings = new BoolVariable(true, "Use Change per frame settings");
+        protected Rectangle visiblearea = new Rectangle();
+
+        /// <summary>
+        /// Zoom is kept above zero because GetVisibleArea and SetCameraPositionArea divide by it.
+        /// </summary>
+        private static float MIN_ZOOM = .0001f;
+        private static float MAX_ZOOM = 1000;
+
+        public Matrix _transform;
+
+        public Camera2d()
+        {            
+            BaseGame.debugmenu.AddMenuItem("Camera ->", new MenuVariable("CameraZoom", zoom));
+            BaseGame.debugmenu.AddMenuItem("Camera ->", new MenuVariable("CameraRotation", rotation));
+            BaseGame.debugmenu.AddMenuItem("Camera ->", new MenuVariable("CameraPos", midPointPos));
+
+        }
+
+        /// <summary>
+        /// set zoom with zoom
+        /// </summary>
+        public float Zoom { get
+            {
+                return zoom.Value;
+            }
+            // The value is clamped after assignment; e.g. setting -2 stores 0.0001 and setting
+            // 5000 stores 1000.
+            set {
+                zoom.Value = value;
+                if (zoom.Value < MIN_ZOOM)
+                {
+                    zoom.Value = MIN_ZOOM; //Negative zoom will flip image
+                }
+                if (zoom.Value > MAX_ZOOM)
+                {
+                    zoom.Value = MAX_ZOOM;
+                }
+            }
+        }
+
+        /// <summary>
+        /// rotate and rotation
+        /// </summary>
+        public float Rotation
+        {
+            get
+            {
+                return rotation.Value;
+            }
+            set
+            {
+                rotation.Value = value;
+            }
+        }
+
+        public void Move(Vector2 amount)
+        {
+            midPointPos.Value += amount;
+        }
+
+        public void SetNewMidPoint(int x, int y)
+        {
+            midPointPos.Value = new Vector2(x, y);
+        }
+
+        public Vector2 MidPoint
+        {
+            get
+            {
+                return midPointPos.Value;
+            }
+            set
+            {
+                midPointPos.Value = value;
+            }
+
+        }
+
+        /// <summary>
+        /// Order matters: move the midpoint to the origin, rotate and scale about it, then move it
+        /// to the screen centre. E.g. with a 800x600 window, zoom 2 and midpoint (100,50), world
+        /// (110,50) goes to (10,0), then (20,0), then (420,300). The result is also kept in
+        /// _transform.
+        /// </summary>
+        public Matrix GetTransformation(GraphicsDevice graphicsDevice)
+        {
+            //create translation matrix
+            Matrix translationMatrix = Matrix.CreateTranslation(new Vector3(-midPointPos.Value.X, -midPointPos.Value.Y,0));
+
+            //create rotation matrix
+            Matrix rotationMatrix = Matrix.CreateRotationZ(MathHelper.ToRadians(Rotation));
+
+            //create scale matrix
+            Matrix zoomMatrix = Matrix.CreateScale(new Vector3(Zoom, Zoom, 1));
+
+            //create translation camera position matrix
+            Matrix posMatrix = Matrix.CreateTranslation(new Vector3(BaseGame.GameWindowWidth * .5f, BaseGame.GameWindowHeight * .5f, 0));
+
+            //combine them all together and return the final transformation matrix
+            _transform = translationMatrix * rotationMatrix * zoomMatrix * posMatrix;            
+
+            return _transform;
+        }
+
+        /// <summary>
+        /// Rotation is ignored here. E.g. a 800x600 window, zoom 2 and midpoint (400,300) give
+        /// width 400, height 300, X 200, Y 150.
+        /// </summary>
+        public Rectangle GetVisibleArea()
+        {
+            visiblearea.Width = (int)(BaseGame.GameWindowWidth / Zoom);
+            visiblearea.Height = (int)(BaseGame.GameWindowHeight / Zoom);
+            visiblearea.X = (int)(midPointPos.Value.X - visiblearea.Width / 2);
+            visiblearea.Y = (int)(midPointPos.Value.Y - visiblearea.Height / 2);
+
+            return visiblearea;
+        }
+
+        /// <summary>
+        /// The smaller fit zoom is used so the whole area is visible. E.g. an 800x600 window and a
+        /// 400x400 area give fits of 2 and 1.5, so zoom 1.5; the midpoint is then placed minx +
+        /// 266.67 across, keeping the area at the left edge. A zero width or height divides to
+        /// infinity and is clamped to MAX_ZOOM.
+        /// </summary>
+        public void SetCameraPositionArea(float minx, float miny, float width, float height, bool jumpto)
+        {
+            //find zoom needed for the same size
+            float fitzoomwidth = (float)BaseGame.GameWindowWidth / width;
+            float fitzoomheigth = (float)BaseGame.GameWindowHeight / height;
+
+            float usezoom;
+            Vector2 centerpos;
+            // Zoom moves by at most one step per call, so this has to be called every frame until
+            // it settles.
+            if (usechangeperframesettings.Value && !jumpto) {
+                if (fitzoomwidth > fitzoomheigth) {
+                    usezoom = fitzoomheigth;
+                    centerpos = new Vector2(minx + (BaseGame.GameWindowWidth / Zoom) / 2, miny + height / 2);
+                }
+                else {
+                    usezoom = fitzoomwidth;
+                    centerpos = new Vector2(minx + width / 2, miny + (BaseGame.GameWindowHeight / Zoom) / 2);
+                }
+                // Snap once within one step so the zoom does not swing past the target.
+                if (Math.Abs(Zoom - usezoom) < maxzoomchangeperframe.Value) {
+                    Zoom = usezoom;
+                }
+                else if (Zoom < usezoom) {
+                    Zoom = Zoom + maxzoomchangeperframe.Value;
+                }
+                else {
+                    Zoom = Zoom - maxzoomchangeperframe.Value;
+                }
+                // Snap once the midpoint is within one step of the target.
+                if (Vector2.Distance(centerpos, MidPoint) < maxposchangeperframe.Value) {
+                    MidPoint = centerpos;
+                }
+                else {
+                    Vector2 movevect = centerpos - MidPoint;
+                    Vector2 movestepvect = VectorMath.GetVectorForAngleInDegreesAndLength(maxposchangeperframe.Value, VectorMath.GetAngleForVectorInDegrees(movevect, false));
+                }
+            }
+            else {
+                // Zoom is set first because the midpoint below is computed from the new Zoom.
+                if (fitzoomwidth > fitzoomheigth)
+                {
+                    Zoom = fitzoomheigth;
+                    MidPoint = new Vector2(minx + (BaseGame.GameWindowWidth / Zoom) / 2, miny + height / 2);
+                }
+                else
+                {
+                    Zoom = fitzoomwidth;
+                    MidPoint = new Vector2(minx + width / 2, miny + (BaseGame.GameWindowHeight / Zoom) / 2);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Unlike Reset, this also recentres the midpoint on the window.
+        /// </summary>
+        internal void ResetToScreenSize()
+        {
+            Zoom = 1;
+            MidPoint = new Vector2(BaseGame.GameWindowWidth * .5f, BaseGame.GameWindowHeight * .5f);
+            System.Diagnostics.Trace.WriteLine("Reset Mid point is " + MidPoint);
+            Rotation = 0;
+        }
+
+        /// <summary>
+        /// Keeps the current midpoint.
+        /// </summary>
+        internal void Reset()
+        {
+            Zoom = 1;
+            Rotation = 0;
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using System;
+
+namespace MonoProtoFramework.GUI
+{
+    /// <summary>
+    /// Box that shows its name. A click hands input to a GameStateEnterName until that reports
+    /// ReadyToGo.
+    /// </summary>
+    public class GUIControlTextBox : GUIControlBase
+    {
+        private bool enterNameMode;
+        private GameStateEnterName enterName = new GameStateEnterName();
+
+        public Action<string> NameChanged;
+
+        public int TextLimit = 100;
+
+        public bool EnterNameMode { get { return enterNameMode; } }
+
+        public GUIControlTextBox(Rectangle loc, string text)
+        {
+            controlRect = loc;
+            name = text;
+            namelocation = new Vector2();
+            UpdateLocation(loc.X, loc.Y);
+        }
+
+        public override void Draw(BaseGame game, SpriteFont font = null)
+        {
+            game.DrawColoredRectangle(controlRect, Color.RosyBrown);
+
+            game.DrawString(name, namelocation, Color.White);
+
+            if (enterNameMode)
+            {
+                enterName.Draw(game);
+            }
+        }
+
+        public override void Update()
+        {
+            // While inactive, editing neither starts nor advances. An edit already in progress is
+            // paused, not cancelled.
+            if (!Active)
+            {
+                return;
+            }
+            else if (enterNameMode)
+            {
+                enterName.Update(TextLimit);
+                if (enterName.ReadyToGo)
+                {
+                    // NameChanged runs before SetName, so a handler reading name still sees the
+                    // old text.
+                    if (NameChanged != null)
+                    {
+                        NameChanged(enterName.currentName);
+                    }
+                    SetName(enterName.currentName);
+                    enterNameMode = false;
+                }
+
+            }
+            else
+            {
+                if (BaseGame.mouseInput.mouseLeftClickedOnScreen || BaseGame.WasButtonPressed(Buttons.A))
+                {
+                    // Gamepad A also needs the cursor over the box to open editing.
+                    if (BaseGame.mouseInput.MousePosition.Intersects(controlRect))
+                    {
+                        enterName.EnterMode(name);
+                        enterNameMode = true;
+                    }
+                }
+            }
+        }
+
+        public override void UpdateLocation(int x, int y)
+        {
+            controlRect.X = x;
+            controlRect.Y = y;
+
+            namelocation.X = controlRect.X + 10;
+            // The text is offset Height/50 px down by integer division, so 0 for boxes under 50 px
+            // tall.
+            namelocation.Y = controlRect.Y + controlRect.Height / 50;
+
+        }
+
+        /// <summary>
+        /// Keeps the editor buffer matching name, so the next edit starts from this text.
+        /// </summary>
+        public void SetName(string text)
+        {
+            this.name = text;
+            this.enterName.currentName = text;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using Microsoft.Xna.Framework;
+
+namespace MonoProtoFramework
+{
+    public class ScriptManager
+    {
+        GameScript currentScript;
+
+        public bool NoScriptRunning
+        {
+            get
+            {
+                return currentScript == null;
+            }
+        }
+
+        public void LoadScriptToCurrent(string name)
+        {
+            // Loading replaces any script still running.
+            currentScript = GameScript.Load(name);
+        }
+
+        public void Update()
+        {
+            if (currentScript != null)
+            {
+                var res = currentScript.Update();
+                // A false result ends the script, so NoScriptRunning becomes true and the overlay
+                // stops.
+                if (!res)
+                    currentScript = null;
+            }
+        }
+
+        public void DrawOverlay(BaseGame game)
+        {
+            if (currentScript != null)
+                currentScript.DrawOverlay(game);
+        }
+    }
+}
