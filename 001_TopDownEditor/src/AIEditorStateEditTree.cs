@@ -1,14 +1,9 @@
 using MonoProtoFramework;
-using MonoProtoFramework.GlobalFonts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using TopDownEditor.AI;
-using TopDownEditor.AI.Action;
-using TopDownEditor.AI.Composite;
-using TopDownEditor.AI.Decorator;
-using TopDownEditor.AI.ScriptedCondition;
 using TopDownEditor.AIEditor;
 using Microsoft.Xna.Framework;
 

@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using System.Reflection;
 using Microsoft.Xna.Framework.Graphics;
 using TopDownEditor.AIEditor;
-using MonoProtoFramework.Extensions;
 
 namespace TopDownEditor
 {

@@ -3,7 +3,6 @@ using MonoProtoFramework;
 using System;
 using System.Collections.Generic;
 using TopDownEditor.NewUI;
-using TopDownEditor.NewUI.WorldMap;
 
 namespace TopDownEditor
 {

@@ -1,4 +1,3 @@
-using Kynseed;
 using MonoProtoFramework;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.Utility;
 using System;
 using System.IO;
 using TopDownEditor.NewUI;

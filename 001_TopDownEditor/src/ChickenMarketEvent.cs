@@ -42,7 +42,7 @@ namespace TopDownEditor
 
         internal override int GetMapSprite()
         {
-            return (int)SpriteId.MapIconSale;
+            return (int)SpriteName.MapIconSale;
         }
 
         internal override void Update()

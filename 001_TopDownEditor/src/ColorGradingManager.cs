@@ -1,4 +1,3 @@
-using MonoProtoApp;
 using MonoProtoFramework;
 using System.Collections.Generic;
 

@@ -762,18 +762,18 @@ namespace TopDownEditor
                     {
                         return;
                     }
-                    Rectangle sourceRect = SpriteSheets.GetSource(info.StartFrame, SpriteTypes.CHARACTERSPRITES);
+                    Rectangle sourceRect = SpriteSheets.GetSource(info.StartFrame, SpriteTypes.Expanded);
 
 
-                    if (SpriteSheets.HasSpriteFrame(info.StartFrame, SpriteTypes.CHARACTERSPRITES))
+                    if (SpriteSheets.HasSpriteFrame(info.StartFrame, SpriteTypes.Expanded))
                     {
                         // The crop rectangle's height here is given in percent, so 100 wide by
                         // heightPercent tall. The other branch passes source pixels instead.
-                        SpriteSheets.DrawFrame(info.StartFrame, SpriteTypes.CHARACTERSPRITES, drawlocation, playerColor, 0f, null, SpriteEffects.FlipHorizontally, SeasonEnum.NONE, true, new Rectangle(new Point(0, 0), new Point(100, (int)(heightPercent))),true);
+                        SpriteSheets.DrawFrame(info.StartFrame, SpriteTypes.Expanded, drawlocation, playerColor, 0f, null, SpriteEffects.FlipHorizontally, SeasonEnum.NONE, true, new Rectangle(new Point(0, 0), new Point(100, (int)(heightPercent))),true);
                     }
                     else
                     {
-                        SpriteSheets.DrawFrame(info.StartFrame, SpriteTypes.CHARACTERSPRITES, drawlocation, playerColor, 0f, null, SpriteEffects.FlipHorizontally, SeasonEnum.NONE, true, new Rectangle(new Point(0, 0), new Point(BaseGame.allSprites.expandedSprites[info.StartFrame].sourceSize.X, drawlocation.Height / 2)));
+                        SpriteSheets.DrawFrame(info.StartFrame, SpriteTypes.Expanded, drawlocation, playerColor, 0f, null, SpriteEffects.FlipHorizontally, SeasonEnum.NONE, true, new Rectangle(new Point(0, 0), new Point(BaseGame.allSprites.expandedSprites[info.StartFrame].sourceSize.X, drawlocation.Height / 2)));
                     }
             }
         }
@@ -794,13 +794,13 @@ namespace TopDownEditor
                     {
                         return;
                     }
-                    if (SpriteSheets.HasSpriteFrame(info.StartFrame, SpriteTypes.CHARACTERSPRITES))
+                    if (SpriteSheets.HasSpriteFrame(info.StartFrame, SpriteTypes.Expanded))
                     {
-                        SpriteSheets.DrawFrame(info.StartFrame, SpriteTypes.CHARACTERSPRITES, drawlocation, playerColor, 0f, null, SpriteEffects.FlipHorizontally,SeasonEnum.NONE, true, null,false, null);
+                        SpriteSheets.DrawFrame(info.StartFrame, SpriteTypes.Expanded, drawlocation, playerColor, 0f, null, SpriteEffects.FlipHorizontally,SeasonEnum.NONE, true, null,false, null);
                     }
                     else
                     {
-                        SpriteSheets.DrawFrame(info.StartFrame, SpriteTypes.CHARACTERSPRITES, drawlocation, playerColor, 0f, null, SpriteEffects.FlipHorizontally, SeasonEnum.NONE, true, crectangle, true);
+                        SpriteSheets.DrawFrame(info.StartFrame, SpriteTypes.Expanded, drawlocation, playerColor, 0f, null, SpriteEffects.FlipHorizontally, SeasonEnum.NONE, true, crectangle, true);
                     }
                 }
             }

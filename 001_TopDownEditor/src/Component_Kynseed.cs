@@ -195,11 +195,11 @@ namespace TopDownEditor
                     // Shop ranks run 1 to 3 and index the three-entry arrays as rank minus 1. A
                     // rank of 0 means no badge.
                     if (data.ShopApoth > 0)
-                        extraSprites.Add(new NewSprite(SpriteGroup, SpriteShopApoths[data.ShopApoth - 1], 2).SetOrigin(NewSprite.Origins.TopMiddle));
+                        extraSprites.Add(new NewSprite(SpriteGroup, SpriteShopApoths[data.ShopApoth - 1], 2).SetOrigin(NewSprite.Origins.TopCenter));
                     if (data.ShopBlack > 0)
-                        extraSprites.Add(new NewSprite(SpriteGroup, SpriteShopBlacks[data.ShopBlack - 1], 2).SetOrigin(NewSprite.Origins.TopMiddle));
+                        extraSprites.Add(new NewSprite(SpriteGroup, SpriteShopBlacks[data.ShopBlack - 1], 2).SetOrigin(NewSprite.Origins.TopCenter));
                     if (data.ShopGood > 0)
-                        extraSprites.Add(new NewSprite(SpriteGroup, SpriteShopGoods[data.ShopGood - 1], 2).SetOrigin(NewSprite.Origins.TopMiddle));
+                        extraSprites.Add(new NewSprite(SpriteGroup, SpriteShopGoods[data.ShopGood - 1], 2).SetOrigin(NewSprite.Origins.TopCenter));
 
                     // This draw on random happens before SetSprite draws its sprite choice. Moving
                     // it changes which sprite every fore leaf picks.
@@ -216,7 +216,7 @@ namespace TopDownEditor
                             offsetY = 4;
                         // Tags sit at x = -28, -10 and 8. Cycle picks which of the four tag
                         // sprites comes first, so neighbouring leaves vary.
-                        extraSprites.Add(new NewSprite(SpriteGroup, SpriteCombatTags[(i + cycle) % SpriteCombatTags.Length], 2).SetOrigin(NewSprite.Origins.TopMiddle).SetPosition(new Vector2(i * 18 - 28, -4 + offsetY)));
+                        extraSprites.Add(new NewSprite(SpriteGroup, SpriteCombatTags[(i + cycle) % SpriteCombatTags.Length], 2).SetOrigin(NewSprite.Origins.TopCenter).SetPosition(new Vector2(i * 18 - 28, -4 + offsetY)));
                     }
                 }
             }
@@ -264,7 +264,7 @@ namespace TopDownEditor
 
                 // The type suffix is appended to the base name, so each variant such as
                 // "foliage_top_2_tax" must exist in the sprite group.
-                this.sprite = new NewSprite(SpriteGroup, sprite, 2).SetOrigin(NewSprite.Origins.Center);
+                this.sprite = new NewSprite(SpriteGroup, sprite, 2).SetOrigin(NewSprite.Origins.MiddleCenter);
             }
 
             public void Update()
@@ -708,7 +708,7 @@ namespace TopDownEditor
                     // the season.
                     var toAdd = new SpriteIDraw("KynseedTree/RootsSummer", SpriteRoots[random.Next(SpriteRoots.Length)], 2f);
 
-                    toAdd.sprite.SetOrigin(NewSprite.Origins.Center);
+                    toAdd.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                     toAdd.layer = DrawLayer.PLAYER;
                     toAdd.sprite.SetPosition(location.ToVector2() + pointOffset + offset + VectorMath.Move(radianOffset + randomOff, j * (17 * 2)));
                     roots.Add(toAdd);

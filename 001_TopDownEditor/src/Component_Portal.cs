@@ -33,7 +33,7 @@ namespace TopDownEditor
 
         float fullHeight = 0;
 
-        NewSprites.SpriteFrame spriteFrame;
+        MonoProtoFramework.NewSprites.SpriteFrame spriteFrame;
         public Component_Portal(Rectangle loc, PortalExtras extras,bool bigPortal,int? overrideHeight = null)
         {
             this.bigPortal = bigPortal;
@@ -78,7 +78,7 @@ namespace TopDownEditor
                 {
 
 
-                    var d = new NewSprites.SpriteFrame.DrawData(spriteFrame, r, Color.White, 0, Vector2.Zero, SpriteEffects.None);
+                    var d = new MonoProtoFramework.NewSprites.SpriteFrame.DrawData(spriteFrame, r, Color.White, 0, Vector2.Zero, SpriteEffects.None);
                     Renderer.Instance.EmissionSprites.Add(d);
 
                 }
@@ -117,7 +117,7 @@ namespace TopDownEditor
                 AllTargets.Add(render, BaseGame.UpdateFrames);
                 AllTargets.Add(render2, BaseGame.UpdateFrames);
 
-                this.spriteFrame = new NewSprites.SpriteFrame();
+                this.spriteFrame = new MonoProtoFramework.NewSprites.SpriteFrame();
                 this.spriteFrame.OverrideTexture = render2;
                 this.spriteFrame.SetFrameFullImage();
             }
@@ -156,7 +156,7 @@ namespace TopDownEditor
 
             Renderer.EffectPortal.Parameters["time"].SetValue((float)BaseGame.UpdateFrames);
             Renderer.EffectPortal.Parameters["bigPortal"].SetValue(this.bigPortal);
-            Renderer.EffectPortal.Parameters["OtherTexture"].SetValue(NewSprites.SpriteSheets.GetSpriteFrame("FullScreens", "Dissolve64").Texture);
+            Renderer.EffectPortal.Parameters["OtherTexture"].SetValue(MonoProtoFramework.NewSprites.SpriteSheets.GetSpriteFrame("FullScreens", "Dissolve64").Texture);
 
             Renderer.StaticSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, Renderer.EffectPortal);
 

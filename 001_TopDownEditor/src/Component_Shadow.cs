@@ -25,7 +25,7 @@ namespace TopDownEditor
         {
             for (int index = 0; index < SHADOWS.Length; ++index)
             {
-                SpriteFrame spriteFrame = SpriteSheets.GetSpriteFrame(SHADOWS[index], SpriteTypes.Object);
+                SpriteFrame spriteFrame = SpriteSheets.GetSpriteFrame(SHADOWS[index], SpriteTypes.Expanded);
                 spriteFrame.DisableAutoBlackEmission_ThisIsForAllUsesOfThisSpriteFrame();
             }
         }

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
-using MonoProtoFramework.AnimatedGraphics;
-using MonoProtoFramework.particles;
 using System;
 using System.IO;
 

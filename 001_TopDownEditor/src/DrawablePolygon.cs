@@ -80,14 +80,14 @@ namespace TopDownEditor
                         if (this.sprites.Count < index + 1)
                         {
                             SpriteIDraw spriteIdraw = new SpriteIDraw("OvalZone", this.sprite, 2f);
-                            spriteIdraw.sprite.SetOrigin(NewSprite.Origins.Centered);
+                            spriteIdraw.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                             spriteIdraw.layer = DrawLayer.PLAYER;
                             this.sprites.Add(spriteIdraw);
                         }
                         if (this.spriteShadows.Count < index + 1)
                         {
                             SpriteIDraw spriteIdraw = new SpriteIDraw("OvalZone", this.sprite, 2f);
-                            spriteIdraw.sprite.SetOrigin(NewSprite.Origins.Centered);
+                            spriteIdraw.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                             spriteIdraw.layer = DrawLayer.GROUND;
                             this.spriteShadows.Add(spriteIdraw);
                         }

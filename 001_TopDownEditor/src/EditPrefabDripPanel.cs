@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using MonoProtoFramework;
 using Microsoft.Xna.Framework;
-using PrototypeMono;
 
 
 

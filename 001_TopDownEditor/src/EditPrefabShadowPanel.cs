@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using System;
 using System.Linq;
-using TopDownEditor.EditorControls;
 
 namespace TopDownEditor
 {

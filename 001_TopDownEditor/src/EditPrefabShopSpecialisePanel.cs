@@ -1,5 +1,4 @@
 using MonoProtoFramework;
-using PrototypeMono;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

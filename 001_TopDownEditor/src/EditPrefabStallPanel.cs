@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.Managers;
 using System;
 using System.Linq;
 

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using TopDownEditor.Editor;
-using MonoProtoFramework.Extensions;
 using TopDownEditor.AIEditor;
 
 namespace TopDownEditor

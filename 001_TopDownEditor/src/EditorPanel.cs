@@ -98,7 +98,7 @@ namespace TopDownEditor
 
             // hideRect is still empty here; ChangedResolution just below gives the button its real
             // size and place.
-            hideShowButton = new GUIControlButton(hideRect, "<", TextLocation.Center);
+            hideShowButton = new GUIControlButton(hideRect, "<", TextLocation.MiddleMiddle);
             hideShowButton.Clicked += HandleShowHide;
 
             ChangedResolution();

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
-using TopDownEngine;
-using TopDownEngine.Animation;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.Utility;
 
 namespace TopDownEditor
 {

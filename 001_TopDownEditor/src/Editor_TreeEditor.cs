@@ -4,11 +4,8 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework.GUI;
-using TopDownEditor.AdventureModes;
 using Microsoft.Xna.Framework.Content;
-using MonoProtoFramework.Other_Classes;
 using System.Xml.Serialization;
-using System.Windows.Input;
 namespace TopDownEditor
 {
 	class DebugDrawnInfo

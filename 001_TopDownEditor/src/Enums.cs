@@ -206,56 +206,6 @@ namespace TopDownEditor
         DateSpots
     }
 
-    public enum LogEntryType
-    {
-        ENTERED_LEVEL,
-        OPENED_SHOP,
-        SIM_ORDER_CHANGED,
-        TASK_COMPLETE,
-        GOT_ITEM,
-        PLAYER_STATE_CHANGED,
-        SIM_POSITION_SET,
-        OUT_OF_LEVEL_TRANSACTION,
-        TRANSACTION_RANDOM_CHANCE,
-        TRANSACTION_NO_ITEMS_OR_FLAGGED_INTEREST,
-        ALREADY_GIFTED_NPC,
-        EVENT_STARTED,
-        EVENT_ENDED,
-        RACE_STATE,
-        XP_GAINED,
-        OPINION_CHANGED,
-        SLEPT,
-        FRIENDSHIP_CHANGED,
-        NAV_FAILED,
-        CONVERSATION_START,
-        CONVERSATION_END,
-        MENU_ACTION,
-        GIFTED_CHARACTER,
-        LOST_ITEM_COMPLETE,
-        COOKING_COMPLETE,
-        ITEMWANTED_COMPLETE,
-        FARMWATERING_COMPLETE,
-        REQUEST_COMPLETE,
-        NPC_INFO,
-        SHOP_SIM_SPAWNED,
-        SHOP_SIM_ENTEREDSHOP,
-        SHOP_SIM_FIRSTINLINE,
-        SHOP_SIM_SERVED,
-        SCRIPTED_BEHAVIOUR,
-        SET_ACTIVE_TASK,
-        SCRIPTED_BEHAVIOUR_ALREADY_SET,
-        SHOP_PERK_TRIGGERED,
-        OUT_OF_LEVEL_PATIENT,
-        OUT_OF_LEVEL_WINDOW_SHOPPER,
-        SHOP_PERK_FAILED,
-        PODIUM_REFRESH,
-        SOLD_SHOP,
-        RESCUE_COMPLETE,
-        CLEARLINES,
-        OVERRIDELINES,
-        PENDANT_OR_RING_BONUS
-    }
-
     /// <summary>
     /// Members take implicit values from 0 in declaration order, and LootTableIndex hard-codes
     /// several of those positions. New tables belong only at the end.

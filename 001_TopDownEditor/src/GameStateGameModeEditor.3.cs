@@ -5,15 +5,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
-using MonoProtoFramework.Graphics.Sprites;
-using TopDown;
-using TopDown.NewUI.Screens;
-using EntityManagement;
 using System.Diagnostics;
 using MonoProtoFramework.Debug;
-using MonoProtoFramework.AssetStateManagement;
 using Newtonsoft.Json;
-using TopDown.ApothecarySystem.Data;
 using System.IO;
 
 #if WINDOWS

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
-using MonoProtoFramework.Rendering;
 using TopDownEditor.NewUI.Overlays;
 using System.IO;
 

@@ -1,4 +1,3 @@
-using Editor;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
@@ -6,8 +5,6 @@ using Steamworks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cloth;
-using MonoProtoFramework.AI;
 using MonoProtoFramework.GUI;
 
 namespace TopDownEditor

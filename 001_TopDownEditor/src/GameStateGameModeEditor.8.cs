@@ -1,11 +1,8 @@
 using MonoProtoFramework;
 using Newtonsoft.Json;
-using NPC_Automation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using kynseed.Movement;
-using kynseed.Enums;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -46,7 +43,7 @@ namespace TopDownEditor
 
 		public static bool PreviewingPlayerMovement = false;
 
-		public static UndoManager undoManager = new UndoManager();
+		public static TileEditorUndoManager undoManager = new TileEditorUndoManager();
 
 		public static int PrefabToPlaceID = -1;
 

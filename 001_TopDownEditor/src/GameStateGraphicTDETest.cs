@@ -8,7 +8,6 @@ using MonoProtoFramework.Debug;
 using MonoProtoFramework.GUI;
 using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.Renderer;
 namespace TopDownEditor;
 
 public class GameStateGraphicTDETest : GameStateBase

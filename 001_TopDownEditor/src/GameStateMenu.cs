@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.GameStates;
 using MonoProtoFramework.GUI;
-using TopDownCore;
 
 namespace TopDownEditor
 {
@@ -26,19 +25,19 @@ namespace TopDownEditor
             // Buttons are stacked at fifths of the window height, centred across the middle third
             // of its width.
             newGameButton = new GUIControlButton(new Rectangle(BaseGame.GameWindowWidth / 3, (BaseGame.GameWindowHeight / 5) * 1, BaseGame.GameWindowWidth / 3, 64),
-                "_Map Overview...", TextLocation.CENTER);
+                "_Map Overview...", TextLocation.MiddleMiddle);
             newGameButton.Clicked += new GUIControlButton.EventHandler(this.HandleMapOverviewClick);
 
             loadEditorButton = new GUIControlButton(new Rectangle(BaseGame.GameWindowWidth / 3, (BaseGame.GameWindowHeight / 5) * 2, BaseGame.GameWindowWidth / 3, 64),
-                "_Editor", TextLocation.CENTER);
+                "_Editor", TextLocation.MiddleMiddle);
             loadEditorButton.Clicked += new GUIControlButton.EventHandler(this.LoadEditor_Clicked);
 
             loadDemoButton = new GUIControlButton(new Rectangle(BaseGame.GameWindowWidth / 3, (BaseGame.GameWindowHeight / 5) * 3, BaseGame.GameWindowWidth / 3, 64),
-                "Load _Demo", TextLocation.CENTER);
+                "Load _Demo", TextLocation.MiddleMiddle);
             loadDemoButton.Clicked += new GUIControlButton.EventHandler(this.LoadDemoButton_Clicked);
 
             uiTestButton = new GUIControlButton(new Rectangle(BaseGame.GameWindowWidth / 3, (BaseGame.GameWindowHeight / 5) * 4, BaseGame.GameWindowWidth / 3, 64),
-                "Editor UI Controls Test", TextLocation.CENTER);
+                "Editor UI Controls Test", TextLocation.MiddleMiddle);
             uiTestButton.Clicked += new GUIControlButton.EventHandler(this.UITestButton_Clicked);
         }
 

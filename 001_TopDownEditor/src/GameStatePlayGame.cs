@@ -14,7 +14,7 @@ using MonoProtoFramework.Debug;
 
 namespace TopDownEditor
 {
-    public class GameStatePlayGame : GameStateBase
+    public partial class GameStatePlayGame : GameStateBase
     {
         private int DaysInDemo = 7;
         public List<IDraw> DrawObjects = new List<IDraw>();

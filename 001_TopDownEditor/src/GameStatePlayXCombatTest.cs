@@ -1,4 +1,4 @@
-using System;using System.Linq;using System.Collections.Generic;using Microsoft.Xna.Framework;using Microsoft.Xna.Framework.Audio;using Microsoft.Xna.Framework.Input;using Newtonsoft.Json;using Newtonsoft.Json.Serialization;using DecisionTree;using System.Collections;using TinyText;using MonoProtoFramework;using MonoProtoFramework.GUI;using MonoProtoFramework.GUIComponents;using MonoProtoFramework.Renderer;
+using System;using System.Linq;using System.Collections.Generic;using Microsoft.Xna.Framework;using Microsoft.Xna.Framework.Audio;using Microsoft.Xna.Framework.Input;using Newtonsoft.Json;using Newtonsoft.Json.Serialization;using System.Collections;using MonoProtoFramework;using MonoProtoFramework.GUI;
 using System.Diagnostics;namespace TopDownEditor{
     /// <summary>
     /// A play state for the combat test. An F2 wave sequence spawns waves of temporary enemies, and

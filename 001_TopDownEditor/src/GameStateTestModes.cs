@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using LibGamer;
-using LibGamer.Attributes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -12,19 +10,12 @@ using MonoProtoFramework.Audio;
 using MonoProtoFramework.GUI;
 using MonoProtoFramework.NewUI;
 using Newtonsoft.Json;
-using NogginBase;
 using TopDownEditor.Combat.UI;
-using TopDownEditor.Combat.UI.Abilities;
 using TopDownEditor.NewUI;
 using TopDownEditor.NewUI.Apothecary;
 using TopDownEditor.NewUI.Blacksmith;
-using TopDownEditor.NewUI.Blacksmith.DirectorCommands;
 using TopDownEditor.NewUI.Cooking;
-using TopDownEditor.NewUI.Lemonade;
 using TopDownEditor.NewUI.Screens;
-using TopDownEditor.NewUI.Wedding;
-using TopDownEditor.SaveOptions;
-using TopDownEditor.TD_Overworld;
 using WindowsSpecific;
 
 namespace TopDownEditor

@@ -2,12 +2,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
-using Project_Apocalypse;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TopDownEditor.ItemDesign;
 
 namespace TopDownEditor
 {

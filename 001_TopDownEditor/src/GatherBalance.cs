@@ -1,4 +1,3 @@
-using LibGamer;
 using System.Collections.Generic;
 
 namespace TopDownEditor

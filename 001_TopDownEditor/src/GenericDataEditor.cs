@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MonoProtoFramework;
 using Microsoft.Xna.Framework;
-using PrototypeMono;
 
 namespace TopDownEditor;
 

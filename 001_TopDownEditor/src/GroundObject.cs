@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using Project_Apocalypse;
 using System.Diagnostics;
 using System.Linq;
 using TopDownEditor;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.input;
 
 namespace TopDownEditor
 {

@@ -1,8 +1,5 @@
-using MonoProtoFramework.Physics;
-using MonoProtoFramework.UI;
 using Steamworks;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using System.Xml.Serialization;
 
 namespace TopDownEditor

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Pellatia.Common;
 
 namespace TopDownEditor
 {

@@ -281,7 +281,7 @@ namespace TopDownEditor
                 // The fragment's palette is tinted to match the chosen ore.
                 sprite.PaletteSwap.Set(0, Blacksmith.PaletteSwapIdForOre((int)ore));
                 sprite.SetAnimation(SPRITEGROUP, "star_fragment", true, false, 5);
-                sprite.SetOrigin(NewSprite.Origins.Middle);
+                sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 
                 NewPathfind();
 
@@ -372,7 +372,7 @@ namespace TopDownEditor
                 {
                     SpriteIDraw sparkle = new SpriteIDraw("Particles", "sparkle_ore_0", 2) { layer = DrawLayer.PLAYER, height = (int)height };
                     sparkle.sprite.SetAnimation("Particles", "sparkle_ore", false, false, 10 + BaseGame.randgenerator.Next(10));
-                    sparkle.sprite.SetOrigin(NewSprite.Origins.Middle);
+                    sparkle.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                     sparkle.sprite.Update(sprite.drawPosition + new Vector2(-escapeOffsetRandomiser + BaseGame.randgenerator.Next(escapeOffsetRandomiser * 2), -escapeOffsetRandomiser + BaseGame.randgenerator.Next(escapeOffsetRandomiser * 2)));
                     // Sparkles share the fragment's palette swap, so the trail matches the ore
                     // colour.

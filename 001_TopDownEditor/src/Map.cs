@@ -9,7 +9,7 @@ namespace TopDownEditor
 	/// One node on the overview map, tracking which 2x2-tile sectors of its map have been seen, hit
 	/// walls or held water.
 	/// </summary>
-	public class MapNode
+	public partial class MapNode
 	{
 		public Rectangle position;
 		public string Name;

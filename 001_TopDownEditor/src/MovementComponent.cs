@@ -14,7 +14,7 @@ namespace TopDownEditor
     /// footprint centred horizontally and bottom-aligned inside it, Position the float top-left
     /// with the sub-pixel part kept in remainder.
     /// </summary>
-    public class MovementComponent
+    public partial class MovementComponent
     {
         public Rectangle Location;
         public Vector2 Position;

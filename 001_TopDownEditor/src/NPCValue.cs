@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using SharedLibraries;
 using System;
-using SharedLibraries.Graphics;
 
 namespace TopDownEditor
 {

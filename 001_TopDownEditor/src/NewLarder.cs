@@ -1,10 +1,7 @@
 using MonoProtoFramework;
-using MonoProtoFramework.Physics;
-using MonoProtoFramework.UI;
 using Steamworks;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using System.Xml.Serialization;
 
 namespace TopDownEditor

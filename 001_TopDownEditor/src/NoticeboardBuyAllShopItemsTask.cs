@@ -1,7 +1,6 @@
 using MonoProtoFramework;
 
 using Microsoft.Xna.Framework;
-using MonoProtoFramework.ContainerControls;
 using System.Xml.Serialization;
 using TopDownEditor.Combat;
 

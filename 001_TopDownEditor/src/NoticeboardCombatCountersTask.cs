@@ -3,7 +3,6 @@ using System;
 using MonoProtoFramework;
 
 using Microsoft.Xna.Framework;
-using MonoProtoFramework.ContainerControls;
 using System.Xml.Serialization;
 using TopDownEditor.Combat;
 

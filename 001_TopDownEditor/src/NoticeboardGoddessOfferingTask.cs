@@ -1,5 +1,4 @@
 using System;
-using Pellatia.Common;
 using System.Xml.Serialization;
 using MonoProtoFramework;
 using Microsoft.Xna.Framework;

@@ -4,7 +4,6 @@ using System.Linq;
 using MonoProtoFramework;
 
 using Microsoft.Xna.Framework;
-using MonoProtoFramework.ContainerControls;
 using System.Xml.Serialization;
 
 namespace TopDownEditor

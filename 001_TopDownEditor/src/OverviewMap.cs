@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.IO;
 using System.Collections.Generic;
-using MonoProtoFramework.Animation;
-using MonoProtoFramework.GUI.PanelControls;
 using MonoProtoFramework.GUI;
 using MonoProtoFramework;
 using System.Xml.Serialization;

@@ -52,7 +52,7 @@ namespace TopDownEditor
         public OverviewMapSelector()
         {
             SaveButton = new GUIControlButton(new Rectangle(BaseGame.GameWindowWidth - 170, 20, 100, 30), "Save"
-                , TextLocation.Center);
+                , TextLocation.MiddleMiddle);
             SaveButton.Clicked += new GUIControlButton.EventHandler(SaveButton_Clicked);
             BackgroundImageIndex = BaseGame.GetBackgroundTextureIndex("Chapter1Overview");
 

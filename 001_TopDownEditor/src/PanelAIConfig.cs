@@ -34,7 +34,7 @@ namespace TopDownEditor
 
         public PanelAIConfig(int x, int y) : base(x, y, "AI")
         {
-            AddSimButton = new GUIControlButton(new Rectangle(x + 10, y, 100, 30), "Add New Sim", TextLocation.Center);
+            AddSimButton = new GUIControlButton(new Rectangle(x + 10, y, 100, 30), "Add New Sim", TextLocation.MiddleMiddle);
             AddSimButton.Clicked += AddSim_Clicked;
 
             SimTypeDropdown = new GUIControlDropdown(new Rectangle(x + 10, y + 30, 180, 30), "Sim", new string[] { "Animal", "Creature", "NPC" }, 0);
@@ -311,7 +311,7 @@ namespace TopDownEditor
                 GUIControlButton button = new GUIControlButton(new Rectangle(HeaderButton.Location.X + 10,
                                                                             HeaderButton.Location.Y + HeaderButton.Location.Height + (i * PanelAIConfig.CONTROL_OBJECT_HEIGHT),
                                                                             150,
-                                                                            PanelAIConfig.CONTROL_OBJECT_HEIGHT), FilteredSims[i].Name, TextLocation.Center);
+                                                                            PanelAIConfig.CONTROL_OBJECT_HEIGHT), FilteredSims[i].Name, TextLocation.MiddleMiddle);
                 button.AssociatedObject = FilteredSims[i];
                 button.Clicked += FocusSimButton_Clicked;
                 UIControls.Add(button);

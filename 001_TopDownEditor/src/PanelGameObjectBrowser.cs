@@ -344,7 +344,7 @@ namespace TopDownEditor {
       // FilteredObjectOffsetIdx + i + Count.
       for (int index = 0; index < FilteredGameObjects.Count; index++) {
         ScriptableGameObject gameObject = PrefabManager.PrefabsForDrawing[FilteredGameObjects[index].PrefabID].fabbedObject;
-        GUIControlButton button = new GUIControlButton(new Rectangle(HeaderButton.Location.X + 10, HeaderButton.Location.Y + HeaderButton.Location.Height + index * CONTROL_OBJECT_HEIGHT, 190, CONTROL_OBJECT_HEIGHT), gameObject.GetObjectInfo(), TextLocation.Left);
+        GUIControlButton button = new GUIControlButton(new Rectangle(HeaderButton.Location.X + 10, HeaderButton.Location.Y + HeaderButton.Location.Height + index * CONTROL_OBJECT_HEIGHT, 190, CONTROL_OBJECT_HEIGHT), gameObject.GetObjectInfo(), TextLocation.MiddleLeftJ);
         button.Clicked += Button_Clicked;
         UIControls.Add(button);
       }

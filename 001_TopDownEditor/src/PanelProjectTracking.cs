@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.TopDownGame;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -213,7 +212,7 @@ namespace TopDownEditor
             {
                 GUIControlButton button = new GUIControlButton(new Rectangle(HeaderButton.Location.X + 20,
                     HeaderButton.Location.Y + HeaderButton.Location.Height + i * CONTROL_OBJECT_HEIGHT, 170, CONTROL_OBJECT_HEIGHT),
-                    FilteredDevNotes[i].GetShortString(), TextLocation.LEFT_ALIGN);
+                    FilteredDevNotes[i].GetShortString(), TextLocation.MiddleLeftJ);
                 button.AssociatedObject = FilteredDevNotes[i];
                 button.Clicked += new GUIControlButton.EventHandler(Button_Clicked);
                 UIControls.Add(button);

@@ -73,10 +73,10 @@ namespace TopDownEditor
             MarkerTypeDropdown.ChangedIndex += ChangedMarkerType;
             MarkerTypeDropdown.ChangedDropDown += ChangedDropDown;
 
-            DeleteButton = new GUIControlButton(new Rectangle(0, 0, 64, CONTROL_HEIGHT), "Delete", TextLocation.Centre);
+            DeleteButton = new GUIControlButton(new Rectangle(0, 0, 64, CONTROL_HEIGHT), "Delete", TextLocation.MiddleMiddle);
             DeleteButton.Clicked += DeleteButton_Clicked;
 
-            ChangePrefabButton = new GUIControlButton(new Rectangle(0, 0, 92, CONTROL_HEIGHT), "Change Prefab", TextLocation.Centre);
+            ChangePrefabButton = new GUIControlButton(new Rectangle(0, 0, 92, CONTROL_HEIGHT), "Change Prefab", TextLocation.MiddleMiddle);
             ChangePrefabButton.Clicked += ChangePrefabButton_Clicked;
             ExpandedSpriteChoiceCheckbox = new GUIControlCheckbox(new Rectangle(0, 0, 140, CONTROL_HEIGHT), "Generated", true, false);
             ExpandedSpriteChoiceCheckbox.EnabledChanged += ExpandedSpriteChoice_EnabledChanged;
@@ -86,13 +86,13 @@ namespace TopDownEditor
             IsFlowerCheckbox.EnabledChanged += IsFlower_EnabledChanged;
 
             //collision
-            addCollisionButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Add Collision", TextLocation.Centre);
+            addCollisionButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Add Collision", TextLocation.MiddleMiddle);
             addCollisionButton.Clicked += AddCollisionButton_Clicked;
-            editCollisionButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Edit Collision", TextLocation.Centre);
+            editCollisionButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Edit Collision", TextLocation.MiddleMiddle);
             editCollisionButton.Clicked += EditCollisionButton_Clicked;
-            editTreeShakeButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Edit Tree Shake", TextLocation.Centre);
+            editTreeShakeButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Edit Tree Shake", TextLocation.MiddleMiddle);
             editTreeShakeButton.Clicked += EditTreeShakeButton_Clicked;
-            removeCollisionButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Remove Collision", TextLocation.Centre);
+            removeCollisionButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Remove Collision", TextLocation.MiddleMiddle);
             removeCollisionButton.Clicked += RemoveCollisionButton_Clicked;
 
             SpriteChoiceButton = new GUIControlButton(0, new Rectangle(0, 0, 64, 64), "Choose Sprite");
@@ -100,7 +100,7 @@ namespace TopDownEditor
             SecondSpriteChoiceButton = new GUIControlButton(0, new Rectangle(0, 0, 64, 64), "Choose Sprite");
             SecondSpriteChoiceButton.Clicked += SecondSpriteChoice_Clicked;
 
-            GoToLevelButton = new GUIControlButton(new Rectangle(0, 0, 64, CONTROL_HEIGHT), "Go to level", TextLocation.Centre);
+            GoToLevelButton = new GUIControlButton(new Rectangle(0, 0, 64, CONTROL_HEIGHT), "Go to level", TextLocation.MiddleMiddle);
             GoToLevelButton.Clicked += GoToLevelButton_Clicked;
 
             NameTextBox = new GUIControlTextBox(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "");
@@ -151,7 +151,7 @@ namespace TopDownEditor
             ComboSpriteCounter = new GUIControlCounter(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "ComboSprite",0, 0, 0);
             ComboSpriteCounter.ChangedIndex += ChangedComboSprite;
 
-            resetToDefaultButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Reset Size", TextLocation.Centre);
+            resetToDefaultButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, CONTROL_HEIGHT), "Reset Size", TextLocation.MiddleMiddle);
             resetToDefaultButton.Clicked += ResetToDefaultButton_Clicked;
 
             // Starts with only the header in the control list.

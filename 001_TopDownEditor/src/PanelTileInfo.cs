@@ -3,7 +3,6 @@ using MonoProtoFramework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TopDownEditor.GUI;
 
 namespace TopDownEditor
 {

@@ -55,7 +55,7 @@ namespace TopDownEditor
 
         internal override int GetMapSprite()
         {
-            return (int)SpriteId.MapIconSale;
+            return (int)SpriteName.MapIconSale;
         }
 
 

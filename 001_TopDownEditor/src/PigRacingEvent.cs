@@ -14,7 +14,6 @@ using TopDownEditor.NewUI;
 
 using MonoProtoFramework;
 
-using Microsoft.Xna.Framework.GamerServices;
 using Steamworks;
 using MonoProtoFramework.NewUI;
 using MonoProtoFramework.Audio;

@@ -5,7 +5,6 @@ using MonoProtoFramework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TopDownEditor.Tool.GameMode;
 
 namespace TopDownEditor
 {

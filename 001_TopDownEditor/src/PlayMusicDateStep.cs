@@ -1,7 +1,5 @@
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.SoundUtility;
-using MonoProtoFramework.UI;
 using Steamworks;
 using System.Xml.Serialization;
 using TopDownEditor.NewUI;
@@ -42,7 +40,7 @@ namespace TopDownEditor
         /// </summary>
         internal override void Update()
         {
-            if(GameStatePlayGame.player.PlayingMusic != MusicEnum.None)
+            if(GameStatePlayGame.player.PlayingMusic != MusicPlayingType.None)
             {
                 count++;
             if (count == 10)

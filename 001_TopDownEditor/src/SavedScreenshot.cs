@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
-using TopDownGame;
-using Kynseed;
 
 namespace TopDownEditor
 {

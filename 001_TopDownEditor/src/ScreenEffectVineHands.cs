@@ -41,7 +41,7 @@ namespace TopDownEditor
       public Vine(string spriteName, float rotateOffset, Sides side, Sides altSide = Sides.None)
       {
         hand = true;
-        sprite = new NewSprite(SpriteGroup, spriteName, 2).SetOrigin(NewSprite.Origins.CENTER);
+        sprite = new NewSprite(SpriteGroup, spriteName, 2).SetOrigin(NewSprite.Origins.MiddleCenter);
         if (side == Sides.Right || altSide == Sides.Right)
         {
           sprite.SpriteEffect = SpriteEffects.FlipHorizontally;
@@ -73,11 +73,11 @@ namespace TopDownEditor
         hand = false;
         if (altSide == Sides.None)
         {
-          sprite = new NewSprite(SpriteGroup, spriteNames[spriteId], 2).SetOrigin(NewSprite.Origins.CENTER);
+          sprite = new NewSprite(SpriteGroup, spriteNames[spriteId], 2).SetOrigin(NewSprite.Origins.MiddleCenter);
         }
         else
         {
-          sprite = new NewSprite(SpriteGroup, spriteCornerNames[spriteId], 2).SetOrigin(NewSprite.Origins.BOTTOM_RIGHT);
+          sprite = new NewSprite(SpriteGroup, spriteCornerNames[spriteId], 2).SetOrigin(NewSprite.Origins.BottomRight);
         }
         this.rotateOffset = rotateOffset;
         this.distance = distance;
@@ -234,7 +234,7 @@ namespace TopDownEditor
     public ScreenEffectVineHands()
     {
       Color = DefaultColor;
-      border = new NewSprite(SpriteGroup, "vine_border", 2) { Color = Color.Black }.SetOrigin(NewSprite.Origins.BOTTOM);
+      border = new NewSprite(SpriteGroup, "vine_border", 2) { Color = Color.Black }.SetOrigin(NewSprite.Origins.BottomCenter);
       black = new NewSprite(SpriteGroup, "pixel", 2) { Color = Color.Black };
       vines = new List<Vine>(128);
       vines.Add(new Vine("hand_a", 0, Vine.Sides.Left));

@@ -4,8 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using System.Xml.Serialization;
 using MonoProtoFramework;
-using TopDownGame;
-using Kynseed;
 using MonoProtoFramework.NewSprites;
 
 namespace TopDownEditor

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using MonoProtoFramework.UILibrary;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using TopDownEditor.NewUI.Overlays;
-using TopDownEditor.NewUI.Screens.Ledger.Rota;
+using static TopDownEditor.NewUI.Screens.Ledger.Rota;
 using TopDownEditor.NewUI.Screens.Storage;
 
 namespace TopDownEditor

@@ -11,7 +11,7 @@ namespace TopDownEditor
     /// <summary>
     /// Holds the simulations and defines how there are handled
     /// </summary>
-    public class SimManager
+    public partial class SimManager
     {
         #region Sims in the world
         /// <summary>

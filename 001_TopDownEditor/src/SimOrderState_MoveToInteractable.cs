@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Nickel;
 using BaseGame = MonoProtoFramework.BaseGame;
 
 namespace TopDownEditor

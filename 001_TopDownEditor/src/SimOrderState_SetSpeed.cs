@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Newtonsoft.Json;
-using symphonyOfTheSea;
 
 namespace TopDownEditor {
 	/// <summary>

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using symphonyOfTheSea;
 
 namespace TopDownEditor {
 	public class SimOrderState_ShowDialogueLine : SimpleSimOrderStateBase {

@@ -1,8 +1,5 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using MonoProtoFramework.Character;
-using MonoProtoFramework.Items;
-using MonoProtoFramework.Level;
 
 namespace TopDownEditor
 {

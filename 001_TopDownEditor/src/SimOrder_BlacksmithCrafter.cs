@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
-using Nickel;
 using Newtonsoft.Json;
 using BaseGame = MonoProtoFramework.BaseGame;
 
@@ -181,8 +180,8 @@ namespace TopDownEditor
                     halfTheSize.Y/2- (int)(GetPercentDone() * halfTheSize.Y/2));
 
                 // Display the item to fill the bar - draw a wider and smaller section
-                Rectangle justSpriteSheetPos = SpriteSheets.GetSource(6183, SpriteTypes.FULL);
-                SpriteSheets.DrawFrame(6183, SpriteTypes.FULL,
+                Rectangle justSpriteSheetPos = SpriteSheets.GetSource(6183, SpriteTypes.Standard);
+                SpriteSheets.DrawFrame(6183, SpriteTypes.Standard,
                     new Rectangle(drawPos - (halfTheSize / new Point(2))
                                           + new Point(0, (int)(GetPercentDone() * halfTheSize.Y)),
                         CutOffRect.Size * new Point(2)),

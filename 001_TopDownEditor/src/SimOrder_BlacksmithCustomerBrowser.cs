@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Nickel;
 using TopDownEditor.NewUI.Overlays;
 using BaseGame = MonoProtoFramework.BaseGame;
 using BaseGameMP = MonoProtoFramework.BaseGame;

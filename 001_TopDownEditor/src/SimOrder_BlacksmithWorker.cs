@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
-using Nickel;
 using Newtonsoft.Json;
 using BaseGame = MonoProtoFramework.BaseGame;
 

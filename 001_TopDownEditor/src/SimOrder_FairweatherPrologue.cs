@@ -3,19 +3,12 @@ using System.Linq;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SkinnedModelPipeline.Keyframing;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
-using SkinnedModelPipeline.ContentProcessors;
 using TopDownEditor.NewUI;
-using Microsoft.Xna.Framework.Storage;
 using MonoProtoFramework.NewUI;
 using TopDownEditor.NewUI.Elements;
-using TopDownEditor.Scripts.UI.CreationMenu;
 using TopDownEditor.NewUI.Screens;
-using MonoProtoFramework.NewUI.Screens;
-using TopDownEditor.Scripts.UI_v2.Post_Process;
-using MonoProtoFramework.NewUI.Elements;
 
 namespace TopDownEditor
 {

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.Entity;
-using TopDownEditor.NewUI.CommonControls;
 
 namespace TopDownEditor
 {

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Nickel;
 using TopDownEditor.NewUI.Overlays;
 using BaseGameUI = MonoProtoFramework.UI_Helpers;
 using PlayerInfo = MonoProtoFramework.PlayerInfo;

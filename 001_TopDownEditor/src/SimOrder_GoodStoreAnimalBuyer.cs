@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
-using MonoProtoFramework.Character;
-using MonoProtoFramework.Items;
 using MonoProtoFramework.GUI;
 
 namespace TopDownEditor

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
-using MonoProtoFramework.Character;
-using MonoProtoFramework.Items;
 
 namespace TopDownEditor
 {

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
-using TopDownEditor.Audio;
 using TopDownEditor.NewUI;
 using TopDownEditor.NewUI.Screens;
 

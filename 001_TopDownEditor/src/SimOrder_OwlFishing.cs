@@ -2,9 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.Entity;
-using MonoProtoFramework.Renderer;
-using MonoProtoFramework.Utilities;
-using NAudio.Gui;
 
 namespace TopDownEditor
 {

@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
+using MonoProtoFramework.Entity;
 using System.Collections.Generic;
 
 namespace TopDownEditor

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.Renderer;
+using static MonoProtoFramework.Renderer;
 using System.Linq;
 
 namespace TopDownEditor
@@ -320,7 +320,7 @@ namespace TopDownEditor
                     // is not cut off.
                     if (GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove) && !UIManagerBase.Instance.HasCurrentRootOrRootToAdd)
                     {
-                        GameStatePlayGame.PrepareToLoadMap("Willowdown Farm", "", new Point(4868, 1614), false, false, Transitions.Circle, -1, false);
+                        GameStatePlayGame.PrepareToLoadMap("Willowdown Farm", "", new Point(4868, 1614), false, false, Transitions.CheckerboardCircle, -1, false);
                         GameStatePlayGame.PlayNewMusic = false;
                         GameStatePlayGame.saveData.ClearNPCRoutineOverride(this.sim.UniqueID, NPCRoutineOverride.PottIntro);
                     }

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using TopDownEditor.Audio;
 using TopDownEditor.NewUI;
 
 namespace TopDownEditor

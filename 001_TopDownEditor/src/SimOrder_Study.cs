@@ -86,9 +86,9 @@ namespace TopDownEditor
                         BaseGame.allSprites.sprites[(int)SpriteName.Prairie_ParticleExpandingDisc].sourcerect.Width,
                         (sexe.Y / 2) - (int)((float)decimalcount * (float)sexe.Y / 2));
 
-                Rectangle sourcerect = SpriteSheets.GetSource((int)SpriteName.Prairie_ParticleExpandingDisc, SpriteTypes.Sprite);
+                Rectangle sourcerect = SpriteSheets.GetSource((int)SpriteName.Prairie_ParticleExpandingDisc, SpriteTypes.Standard);
 
-                SpriteSheets.DrawFrame((int)SpriteName.Prairie_ParticleExpandingDisc, SpriteTypes.Sprite,
+                SpriteSheets.DrawFrame((int)SpriteName.Prairie_ParticleExpandingDisc, SpriteTypes.Standard,
                         new Rectangle((drawcent - (sexe / new Point(2))) + new Point(0, (int)(decimalcount * sexe.Y)), r.Size * new Point(2)),
                         Color.Black, 0, null, SpriteEffects.None, SeasonEnum.Summer, true, new Rectangle(0, (int)((float)decimalcount * (float)sexe.Y / 2), sourcerect.Width, (sexe.Y / 2) - (int)((float)decimalcount * (float)sexe.Y / 2)));
 

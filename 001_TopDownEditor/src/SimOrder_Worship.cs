@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using MonoProtoFramework.src;
-using MonoProtoFramework.Utility;
 
 namespace TopDownEditor
 {

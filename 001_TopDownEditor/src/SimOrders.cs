@@ -191,6 +191,25 @@ namespace TopDownEditor
     public abstract class SimOrder
     {
         protected ScriptSimBase sim;
+        /// <summary>The order's steps, for orders that run as a sequence of states.</summary>
+        public MonoProtoFramework.Entity.SimpleStateMachine StateMachine;
+        private Dictionary<string, string> cachedLines;
+
+        /// <summary>
+        /// The text for tag, picked once per order, so the sim repeats the same line.
+        /// </summary>
+        protected string GetCachedLine(string tag)
+        {
+            if (cachedLines == null)
+                cachedLines = new Dictionary<string, string>();
+            string line;
+            if (!cachedLines.TryGetValue(tag, out line))
+            {
+                line = TextManager.GiveMeText(tag);
+                cachedLines[tag] = line;
+            }
+            return line;
+        }
 
         public abstract void Update();
 

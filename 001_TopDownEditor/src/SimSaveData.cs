@@ -3,14 +3,9 @@ using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
 using System.Collections.Generic;
-using MonoProtoFramework.UndoRedo;
-using TopDownEditor.Historian.Auto;
-using TopDownEditor.NewUI.Screens.GiftTray;
 using TopDownEditor.NewUI;
 using TopDownEditor.NewUI.Screens;
 using Microsoft.Xna.Framework.Input;
-using TopDownEditor.SimAI;
-using TopDownEditor.SimAI.Map;
 using Microsoft.Xna.Framework.Graphics;
 using static TopDownEditor.BehaviourTreeNode;
 using Microsoft.Win32;
@@ -18,7 +13,6 @@ using TopDownEditor.Combat;
 using Newtonsoft.Json;
 using Steamworks;
 using System.Linq;
-using TopDownEditor.AI.Daily;
 
 namespace TopDownEditor
 {

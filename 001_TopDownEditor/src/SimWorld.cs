@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using System.Xml.Serialization;
 using MonoProtoFramework;
-using alvelin;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace TopDownEditor

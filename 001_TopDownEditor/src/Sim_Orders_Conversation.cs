@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using How2Game.States;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
-using MonoProtoFramework.Character;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.Level;
 
 namespace TopDownEditor
 {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
-using MonoProtoFramework.SteamStuff;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -36,7 +36,7 @@ namespace TopDownEditor
 
             drawLayer = DrawLayer.FLYING;
 
-            sprite = new MonoProtoFramework.NewSprites.NewSprite("Slingshot", "bullet", 2f).SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MIDDLE);
+            sprite = new MonoProtoFramework.NewSprites.NewSprite("Slingshot", "bullet", 2f).SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
         }
 
         public override void Draw(BaseGame game)

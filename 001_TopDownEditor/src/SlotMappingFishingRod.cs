@@ -7,16 +7,6 @@ using Microsoft.Xna.Framework.Input;
 
 namespace TopDownEditor
 {
-	internal enum FishingPhase
-	{
-		Neutral,
-		Casting,
-		Waiting,
-		Hooked,
-		Reeling,
-		Recovery
-	}
-
 	class SlotMappingFishingRod : SlotMappingBase
 	{
 		Vector2 projectilePos;

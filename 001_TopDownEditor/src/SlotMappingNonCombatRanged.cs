@@ -1,4 +1,3 @@
-using Protogame;
 using Microsoft.Xna.Framework;
 
 namespace TopDownEditor

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.Audio;
-using MonoProtoFramework.SteamStuff;
 
 namespace TopDownEditor {
 	/// <summary>

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using System;
 using System.Linq;
-using TopDownEditor.GUI;
 
 namespace TopDownEditor
 {

@@ -38,8 +38,8 @@ namespace TopDownEditor
         public SpriteIDraw(ItemLookup item)
         {
             this.pickupableObject = LootManager.FullItemLookup[(int)item];
-            this.sprite = new NewSprite(this.pickupableObject.spriteIdx, SpriteTypes.Object, new float?(2f));
-            this.sprite.SetOrigin(NewSprite.Origins.Centered);
+            this.sprite = new NewSprite(this.pickupableObject.spriteIdx, SpriteTypes.Expanded, new float?(2f));
+            this.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
         }
 
         /// <summary>

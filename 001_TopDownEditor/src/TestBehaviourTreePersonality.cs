@@ -1,6 +1,5 @@
 using MonoProtoFramework;
 using System;
-using System.Runtime.Remoting.Messaging;
 using TopDownEditor.AI;
 
 namespace TopDownEditor

@@ -1,6 +1,5 @@
 using MonoProtoFramework;
 using Microsoft.Xna.Framework;
-using PrototypeMono;
 
 namespace TopDownEditor;
 

@@ -7,7 +7,7 @@ namespace TopDownEditor
     /// <summary>
     /// Keeps at most 100 undo operations, most recent last.
     /// </summary>
-    class TileEditorUndoManager
+    public class TileEditorUndoManager
     {
         static int MAX_UNDO_COUNT = 100;
         List<UndoOperationBase> UndoStack;
@@ -17,6 +17,11 @@ namespace TopDownEditor
                 return UndoStack.Count;
             }
         }
+
+        /// <summary>
+        /// Set by each push and cleared by Reset or by the editor when it saves.
+        /// </summary>
+        public bool UnsavedChanges;
 
         /// <summary>
         /// Throws when empty; call CanUndo first.
@@ -37,6 +42,7 @@ namespace TopDownEditor
         internal void Reset()
         {
             UndoStack.Clear();
+            UnsavedChanges = false;
         }
 
         internal  bool CanUndo()
@@ -60,6 +66,7 @@ namespace TopDownEditor
                 UndoStack.RemoveAt(0);
             }
             UndoStack.Add(newUndoOp);
+            UnsavedChanges = true;
         }
     }
 }

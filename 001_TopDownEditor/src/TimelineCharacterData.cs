@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using TopDownEditor.Editor.Asset_Browser.Animations_Browser;
 
 namespace TopDownEditor
 {

@@ -3,7 +3,6 @@ using MonoProtoFramework;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using TopDownEditor.Editor.Asset_Browser.Animations_Browser;
 
 namespace TopDownEditor
 {

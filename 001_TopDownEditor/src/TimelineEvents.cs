@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Media;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
 using TopDownEditor.NewUI;
-using TopDownEditor.NewUI.Overlays.SummaryInfo;
 
 namespace TopDownEditor
 {

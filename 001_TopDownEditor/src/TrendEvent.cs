@@ -1,7 +1,6 @@
 using System;
 using MonoProtoFramework;
 using Microsoft.Xna.Framework.Graphics;
-using MonoProtoFramework.CollisionDetection;
 using Microsoft.Xna.Framework;
 
 namespace TopDownEditor

@@ -1,5 +1,4 @@
 using MonoProtoFramework;
-using Pellatia.Common;
 
 namespace TopDownEditor
 {

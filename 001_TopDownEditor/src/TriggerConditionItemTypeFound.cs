@@ -2,7 +2,6 @@ using MonoProtoFramework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pellatia.Common;
 
 namespace TopDownEditor
 {

@@ -8,7 +8,7 @@ namespace TopDownEditor
     /// Filters the candidate task givers in place, keeping only those whose age satisfies the
     /// comparison against Age.
     /// </summary>
-    public class TriggerConditionTaskGiverAgeRange : TriggerConditionBase
+    public partial class TriggerConditionTaskGiverAgeRange : TriggerConditionBase
     {
         public ValueComparison AgeComparison;
         [Counter(1, 100)]

@@ -8,7 +8,7 @@ namespace TopDownEditor
     /// Keeps givers whose home does or does not own a farmable area, as HasFarmareas asks, and who
     /// have no watering task already open for that home.
     /// </summary>
-    public class TriggerConditionTaskGiverFarmareas : TriggerConditionBase
+    public partial class TriggerConditionTaskGiverFarmareas : TriggerConditionBase
     {
         public bool HasFarmareas = true;
 

@@ -5,7 +5,7 @@ namespace TopDownEditor
     /// <summary>
     /// Keeps only task givers whose family lives in HomeID.
     /// </summary>
-    public class TriggerConditionTaskGiverHome : TriggerConditionBase
+    public partial class TriggerConditionTaskGiverHome : TriggerConditionBase
     {
         [Home]
         public int HomeID;

@@ -2,13 +2,5 @@ namespace TopDownEditor
 {
     public partial class TriggerConditionTaskGiverHome : TriggerConditionBase
     {
-        /// <summary>
-        /// Only the display text is here; IsConditionMet lives in another part of the partial
-        /// class.
-        /// </summary>
-        internal override string GetDisplayInfo()
-        {
-            return "Requires task giver to be at home";
-        }
     }
 }

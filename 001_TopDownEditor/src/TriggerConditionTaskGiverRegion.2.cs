@@ -5,7 +5,7 @@ namespace TopDownEditor
     /// <summary>
     /// Tests the region passed in, not each character, so the candidate list is left untouched.
     /// </summary>
-    public class TriggerConditionTaskGiverRegion : TriggerConditionBase
+    public partial class TriggerConditionTaskGiverRegion : TriggerConditionBase
     {
         public RegionRep regionRep;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace TopDownEditor
 {
-    public class TriggerConditionTaskGiverShop : TriggerConditionBase
+    public partial class TriggerConditionTaskGiverShop : TriggerConditionBase
     {
         public ShopType shopType;
 

@@ -5,7 +5,7 @@ namespace TopDownEditor
     /// <summary>
     /// Keeps givers whose home is, or is not, in MonumentsVisited, as HasVisited asks.
     /// </summary>
-    public class TriggerConditionTaskGiverVisitedHome : TriggerConditionBase
+    public partial class TriggerConditionTaskGiverVisitedHome : TriggerConditionBase
     {
         public bool HasVisited;
 

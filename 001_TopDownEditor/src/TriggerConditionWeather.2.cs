@@ -4,7 +4,7 @@ using MonoProtoFramework;
 
 namespace TopDownEditor
 {
-    public class TriggerConditionWeather : TriggerConditionBase
+    public partial class TriggerConditionWeather : TriggerConditionBase
     {
         [Counter(1, 14)]
         public int Days = 1;

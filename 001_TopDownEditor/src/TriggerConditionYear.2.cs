@@ -5,7 +5,7 @@ namespace TopDownEditor
     /// <summary>
     /// Compares the configured Year with the current year; characters are not filtered.
     /// </summary>
-    public class TriggerConditionYear : TriggerConditionBase
+    public partial class TriggerConditionYear : TriggerConditionBase
     {
         public ValueComparison YearComparison;
         [Counter(1, 14)]

@@ -96,35 +96,35 @@ namespace TopDownEditor
         /// </summary>
         protected void SetupKeys()
         {
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)KeyBindID.RACING, MappingLookup.DOWN, KeyBindingType.HELD, PressDown, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)KeyBindID.RACING, MappingLookup.UP, KeyBindingType.HELD, PressUp, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)KeyBindID.RACING, MappingLookup.LEFT, KeyBindingType.HELD, PressLeft, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)KeyBindID.RACING, MappingLookup.RIGHT, KeyBindingType.HELD, PressRight, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.DOWN, KeyBindingType.HELD, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.UP, KeyBindingType.HELD, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.LEFT, KeyBindingType.HELD, PressLeft, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.RIGHT, KeyBindingType.HELD, PressRight, 0.2);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, StickDirectionType.DOWN, KeyBindingType.HELD, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, StickDirectionType.UP, KeyBindingType.HELD, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.DOWN, KeyBindingType.HELD, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.UP, KeyBindingType.HELD, 0.2), PressUp);
 
             // Stick diagonals count as their vertical part on the left side.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, StickDirectionType.DOWN_LEFT, KeyBindingType.HELD, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, StickDirectionType.UP_LEFT, KeyBindingType.HELD, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT_DOWN, KeyBindingType.HELD, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT_UP, KeyBindingType.HELD, 0.2), PressUp);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, Buttons.DPadLeft, KeyBindingType.HELD, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, Buttons.DPadRight, KeyBindingType.HELD, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadLeft, KeyBindingType.HELD, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadRight, KeyBindingType.HELD, 0.2), PressRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, Buttons.DPadDown, KeyBindingType.HELD, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, Buttons.DPadUp, KeyBindingType.HELD, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadDown, KeyBindingType.HELD, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadUp, KeyBindingType.HELD, 0.2), PressUp);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, StickDirectionType.LEFT, KeyBindingType.HELD, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, StickDirectionType.RIGHT, KeyBindingType.HELD, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT, KeyBindingType.HELD, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT, KeyBindingType.HELD, 0.2), PressRight);
 
             // Right-side diagonals call PressLeft and PressRight instead of changing the bet like
             // the left-side diagonals.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, StickDirectionType.DOWN_RIGHT, KeyBindingType.HELD, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyBindID.RACING, StickDirectionType.UP_RIGHT, KeyBindingType.HELD, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT_DOWN, KeyBindingType.HELD, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT_UP, KeyBindingType.HELD, 0.2), PressRight);
         }
         private void ClearKeys()
         {
-            BaseGame.inputManager.RemoveAllKeyActionsForID((int)KeyBindID.RACING);
+            BaseGame.inputManager.RemoveAllKeyActionsForID((int)InputManagerID.RACING);
         }
         /// <summary>
         /// pigToBetOn 0 and amountToBet 1 put the choice on the first racer at the minimum bet.

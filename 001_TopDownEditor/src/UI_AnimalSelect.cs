@@ -114,8 +114,8 @@ namespace TopDownEditor
 			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.RIGHT, KeyBindingType.OnceOnDown, PressRight, 0.2);
 			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.ALT_USE, KeyBindingType.OnceOnDown, SetPriceToggle, 0.2);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirectionType.Left, KeyBindingType.OnceOnDown, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirectionType.Right, KeyBindingType.OnceOnDown, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirection.LEFT, KeyBindingType.OnceOnDown, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirection.RIGHT, KeyBindingType.OnceOnDown, 0.2), PressRight);
 		}
 
 		void ClearKeys()

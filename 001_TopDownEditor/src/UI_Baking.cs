@@ -380,7 +380,7 @@ namespace TopDownEditor
             size = BaseGame.allSprites.sprites[7986].sourceSize * new Point(2);
             // GetHeatLevel also advances the gauge, so the heat rises only while this screen is
             // being drawn.
-            SpriteSheets.DrawFrame(7986 + GetHeatLevel(), SpriteTypes.Character, new Rectangle(UIPositionManager.Oven_HeatLevel.OnScreenPosition + new Point(12, 0), size), Color.White);
+            SpriteSheets.DrawFrame(7986 + GetHeatLevel(), SpriteTypes.Standard, new Rectangle(UIPositionManager.Oven_HeatLevel.OnScreenPosition + new Point(12, 0), size), Color.White);
 
             size = BaseGame.allSprites.sprites[3409].sourceSize * new Point(2);
             game.DrawSprite(BaseGame.allSprites.sprites[3409], new Rectangle(UIPositionManager.Oven_HeatLevel.OnScreenPosition, size), Color.White);

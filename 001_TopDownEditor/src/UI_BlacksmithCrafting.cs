@@ -645,7 +645,7 @@ namespace TopDownEditor
                 sound.Volume = Math.Max(0.2f, sound.Volume - 0.01f);
             }
             spriteSize = BaseGame.allSprites.sprites[3139].sourceSize * new Point(2);
-            NewSprites.SpriteSheets.DrawFrame("Black Smith UI", "swords_horizontal", new Rectangle(BaseGame.GameWindowWidth / 2 - (spriteSize.X / 2) + movement.X, hotSwordPosition + movement.Y, spriteSize.X, spriteSize.Y),
+            MonoProtoFramework.NewSprites.SpriteSheets.DrawFrame("Black Smith UI", "swords_horizontal", new Rectangle(BaseGame.GameWindowWidth / 2 - (spriteSize.X / 2) + movement.X, hotSwordPosition + movement.Y, spriteSize.X, spriteSize.Y),
             Color.White, 0, null, (SpriteEffects)0, true, new Rectangle(GetHeatingSwordLocation(new Point(0, 659), easingHot.GetDrawLevel()), new Point(219, 28)));
 
 
@@ -709,7 +709,7 @@ namespace TopDownEditor
             // water line and twist animation are shown.
             progressingSword = vertYPos != 50 + ((spriteSize.Y / 3) * 2);
 
-            NewSprites.SpriteSheets.DrawFrame("Black Smith UI", "swords_vertical", new Rectangle(xpos + 35 + movement.X, vertYPos + movement.Y, spriteSize.X, spriteSize.Y),
+            MonoProtoFramework.NewSprites.SpriteSheets.DrawFrame("Black Smith UI", "swords_vertical", new Rectangle(xpos + 35 + movement.X, vertYPos + movement.Y, spriteSize.X, spriteSize.Y),
            Color.White, 0, null, (SpriteEffects)0, true, new Rectangle(GetCoolingSwordLocation(new Point(34, 0), easingCool.GetDrawLevel()), new Point(28, 219)));
 
 
@@ -1001,7 +1001,7 @@ namespace TopDownEditor
             Point pointToDraw = UIPositionManager.BS_Mould.OnScreenPosition + spriteSize / new Point(2);
             // The result icon is drawn black until FurnaceCount passes 150, then in an orange
             // tint.
-            NewSprites.SpriteSheets.DrawFrame(result.spriteIdx, NewSprites.SpriteTypes.SPRITE, new Rectangle(pointToDraw.X - (iconSize.X / 2) + movement.X, pointToDraw.Y - (iconSize.Y / 2) + movement.Y, sourceSprite.Width * 2, sourceSprite.Height * 2), FurnaceCount > 150 ? new Color(224, 106, 45) : Color.Black, 0.0f, null, 0, MonoProtoFramework.SeasonEnum.MAX, true);
+            MonoProtoFramework.NewSprites.SpriteSheets.DrawFrame(result.spriteIdx, MonoProtoFramework.NewSprites.SpriteTypes.Expanded, new Rectangle(pointToDraw.X - (iconSize.X / 2) + movement.X, pointToDraw.Y - (iconSize.Y / 2) + movement.Y, sourceSprite.Width * 2, sourceSprite.Height * 2), FurnaceCount > 150 ? new Color(224, 106, 45) : Color.Black, 0.0f, null, 0, MonoProtoFramework.SeasonEnum.MAX, true);
 
             if (FurnaceCount == 0)
             {
@@ -2331,10 +2331,10 @@ namespace TopDownEditor
             GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_ACCEPT, KeyBindingType.JUSTPRESSED, PressA, 0.2);
             GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_ACCEPT, KeyBindingType.JUSTDOWN, PressedA, 0.2);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirectionType.DOWN, KeyBindingType.CONTINUOUS, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirectionType.UP, KeyBindingType.CONTINUOUS, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirectionType.LEFT, KeyBindingType.CONTINUOUS, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirectionType.RIGHT, KeyBindingType.CONTINUOUS, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.DOWN, KeyBindingType.CONTINUOUS, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.UP, KeyBindingType.CONTINUOUS, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.LEFT, KeyBindingType.CONTINUOUS, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.RIGHT, KeyBindingType.CONTINUOUS, 0.2), PressRight);
             // Tab is bound only when nothing else is using it already.
             BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.RightShoulder, KeyBindingType.JUSTDOWN, 0.2), SwitchSection);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.LeftShoulder, KeyBindingType.JUSTDOWN, 0.2), SwitchSection);

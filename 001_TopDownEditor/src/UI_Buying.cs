@@ -65,22 +65,22 @@ namespace TopDownEditor
         /// </summary>
         private void InitKeys()
         {
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyListID.UI_GENERIC, Buttons.DPadDown, KeyBindingType.ONPRESSDOWN), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyListID.UI_GENERIC, Buttons.DPadUp, KeyBindingType.ONPRESSDOWN), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyListID.UI_GENERIC, Buttons.DPadLeft, KeyBindingType.ONPRESSDOWN), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyListID.UI_GENERIC, Buttons.DPadRight, KeyBindingType.ONPRESSDOWN), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadDown, KeyBindingType.ONPRESSDOWN), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadUp, KeyBindingType.ONPRESSDOWN), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadLeft, KeyBindingType.ONPRESSDOWN), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadRight, KeyBindingType.ONPRESSDOWN), PressRight);
 
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyListID.UI_GENERIC, StickDirectionType.DOWN, KeyBindingType.ONPRESSDOWN), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyListID.UI_GENERIC, StickDirectionType.UP, KeyBindingType.ONPRESSDOWN), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyListID.UI_GENERIC, StickDirectionType.LEFT, KeyBindingType.ONPRESSDOWN), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)KeyListID.UI_GENERIC, StickDirectionType.RIGHT, KeyBindingType.ONPRESSDOWN), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.DOWN, KeyBindingType.ONPRESSDOWN), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.UP, KeyBindingType.ONPRESSDOWN), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.LEFT, KeyBindingType.ONPRESSDOWN), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.RIGHT, KeyBindingType.ONPRESSDOWN), PressRight);
 
 
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)KeyListID.UI_GENERIC, MappingLookup.DOWN, KeyBindingType.ONPRESSDOWN, PressDown);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)KeyListID.UI_GENERIC, MappingLookup.UP, KeyBindingType.ONPRESSDOWN, PressUp);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)KeyListID.UI_GENERIC, MappingLookup.LEFT, KeyBindingType.ONPRESSDOWN, PressLeft);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)KeyListID.UI_GENERIC, MappingLookup.RIGHT, KeyBindingType.ONPRESSDOWN, PressRight);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.DOWN, KeyBindingType.ONPRESSDOWN, PressDown);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.UP, KeyBindingType.ONPRESSDOWN, PressUp);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.LEFT, KeyBindingType.ONPRESSDOWN, PressLeft);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.RIGHT, KeyBindingType.ONPRESSDOWN, PressRight);
 
 
 
@@ -92,7 +92,7 @@ namespace TopDownEditor
             base.Cleanup();
             // Drops every UI_GENERIC action, including ones other screens may have added under the
             // same ID.
-            BaseGame.inputManager.RemoveAllKeyActionsForID((int)KeyListID.UI_GENERIC);
+            BaseGame.inputManager.RemoveAllKeyActionsForID((int)InputManagerID.UI_GENERIC);
         }
 
         /// <summary>

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.GUI.Settings;
-using TopDownEditor.Simulation;
 
 namespace TopDownEditor
 {

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using TopDownEditor;
 using Steamworks;
-using MonoProtoFramework.Lang;
 using MonoProtoFramework.NewSprites;
 
 namespace TopDownEditor

@@ -83,12 +83,12 @@ namespace TopDownEditor
         {
             BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadDown, KeyBindingType.OnDown, 0.2), new Action(PressDown));
             BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadUp, KeyBindingType.OnDown, 0.2), new Action(PressUp));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirectionType.Down, KeyBindingType.OnDown, 0.2), new Action(PressDown));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirectionType.Up, KeyBindingType.OnDown, 0.2), new Action(PressUp));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.DOWN, KeyBindingType.OnDown, 0.2), new Action(PressDown));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.UP, KeyBindingType.OnDown, 0.2), new Action(PressUp));
             BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadLeft, KeyBindingType.OnDown, 0.2), new Action(PressLeft));
             BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadRight, KeyBindingType.OnDown, 0.2), new Action(PressRight));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirectionType.Left, KeyBindingType.OnDown, 0.2), new Action(PressLeft));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirectionType.Right, KeyBindingType.OnDown, 0.2), new Action(PressRight));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.LEFT, KeyBindingType.OnDown, 0.2), new Action(PressLeft));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.RIGHT, KeyBindingType.OnDown, 0.2), new Action(PressRight));
             BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.A, KeyBindingType.OnDown, 0.2), new Action(PressA));
             // Both the raw bindings above and these mapped actions are registered, so a pad press
             // may reach a handler twice; the dial handlers act on each call, while PressA filters

@@ -88,8 +88,8 @@ namespace TopDownEditor
             BaseGame.inputManager.AddKeyAction(new KeyBinding(9, Buttons.DPadRight, KeyBindingType.HELD, 0.2), PressRight);
             GameStatePlayGame.keybindings.SetInputManagerAction(9, MappingLookup.LEFT, KeyBindingType.HELD, PressLeft, 0.2);
             GameStatePlayGame.keybindings.SetInputManagerAction(9, MappingLookup.RIGHT, KeyBindingType.HELD, PressRight, 0.2);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(9, StickDirectionType.LEFT, KeyBindingType.HELD, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(9, StickDirectionType.RIGHT, KeyBindingType.HELD, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(9, StickDirection.LEFT, KeyBindingType.HELD, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(9, StickDirection.RIGHT, KeyBindingType.HELD, 0.2), PressRight);
             return base.InitForUse();
         }
 

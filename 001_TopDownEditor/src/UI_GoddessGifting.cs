@@ -1,10 +1,8 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using MonoProto.Utility;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.GUI.Controls;
 using System;
 using System.Linq;
 using static MonoProtoFramework.GUI.UIPositionManager;

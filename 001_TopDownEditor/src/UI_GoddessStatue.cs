@@ -2,7 +2,6 @@ using MonoProtoFramework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.GUI.UIPositionManager;
 
 namespace TopDownEditor
 {
@@ -63,8 +62,8 @@ namespace TopDownEditor
 			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.LEFT, KeyBindingType.ON_RELEASE, PressLeft);
 			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.RIGHT, KeyBindingType.ON_RELEASE, PressRight);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirectionType.AXIS_LEFT_STICK_X_NEG, KeyBindingType.ON_RELEASE, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirectionType.AXIS_LEFT_STICK_X_POS, KeyBindingType.ON_RELEASE, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirection.LEFT_LEFT, KeyBindingType.ON_RELEASE, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirection.LEFT_RIGHT, KeyBindingType.ON_RELEASE, 0.2), PressRight);
 		}
 
 		public override void Cleanup()

@@ -102,10 +102,10 @@ namespace TopDownEditor
       BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadUp, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressUp));
       BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadLeft, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressLeft));
       BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadRight, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressRight));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirectionType.DOWN, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressDown));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirectionType.UP, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressUp));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirectionType.LEFT, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressLeft));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirectionType.RIGHT, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressRight));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.DOWN, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressDown));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.UP, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressUp));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.LEFT, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressLeft));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.RIGHT, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressRight));
       BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.Y, KeyBindingType.HIT, 0.2), new Action(PressGather));
       BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.A, KeyBindingType.HIT, 0.2), new Action(PressA));
       GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.INTERACT, KeyBindingType.HIT, new Action(PressA), addedKeyRepeatWait);
@@ -841,7 +841,7 @@ namespace TopDownEditor
         {
           headerSize.X = drawpos + 42;
           headerSize.Y = 18;
-          SpriteSheets.DrawFrame(framei, SpriteTypes.UI, new Rectangle(new Point(drawpos, padding - 54), drawnsize - new Point(0, 14)), Color.White, 0f, null, SpriteEffects.None, SeasonEnum.DEFAULT, true, null, false, new Rectangle(0, 0, 0, 7));
+          SpriteSheets.DrawFrame(framei, SpriteTypes.Standard, new Rectangle(new Point(drawpos, padding - 54), drawnsize - new Point(0, 14)), Color.White, 0f, null, SpriteEffects.None, SeasonEnum.DEFAULT, true, null, false, new Rectangle(0, 0, 0, 7));
         }
         if ((!BaseGame.LastUsedController) && ((BaseGame.mouseInput.MousePosition.Y < padding + 30) && (BaseGame.mouseInput.MousePosition.X > drawpos) && (BaseGame.mouseInput.MousePosition.X < drawpos + drawnsize.X)))
         {

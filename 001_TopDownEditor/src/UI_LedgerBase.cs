@@ -133,10 +133,10 @@ namespace TopDownEditor {
 			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.LEFT, KeyBindingType.ANY, PressLeft, 0.2);
 			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.RIGHT, KeyBindingType.ANY, PressRight, 0.2);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirectionType.DOWN, KeyBindingType.ANY, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirectionType.UP, KeyBindingType.ANY, 0.2), PressUp);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirectionType.LEFT, KeyBindingType.ANY, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirectionType.RIGHT, KeyBindingType.ANY, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.DOWN, KeyBindingType.ANY, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.UP, KeyBindingType.ANY, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.LEFT, KeyBindingType.ANY, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.RIGHT, KeyBindingType.ANY, 0.2), PressRight);
 
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.DISCARD].mappedkey, KeyBindingType.PRESSED, 0.2), MenuSpecificAction );
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey, KeyBindingType.PRESSED, 0.2), SelectShop);
@@ -1518,7 +1518,7 @@ namespace TopDownEditor {
 					headingTab.Y = 18;
 					// The active tab is redrawn raised at y = 16 and cropped, and the heading is
 					// placed over it.
-					NewSprites.SpriteSheets.DrawFrame( spriteIdx, NewSprites.SpriteTypes.STATIC_SPRITES, new Rectangle( new Point( posX, 16 ), size - new Point( 0, 14) ), Color.White, 0, null, SpriteEffects.None, SeasonEnum.SUMMER, allOrNothing:true, cutRect:new Rectangle(0,0,0,7) );
+					NewSprites.SpriteSheets.DrawFrame( spriteIdx, NewSprites.SpriteTypes.Standard, new Rectangle( new Point( posX, 16 ), size - new Point( 0, 14) ), Color.White, 0, null, SpriteEffects.None, SeasonEnum.SUMMER, allOrNothing:true, cutRect:new Rectangle(0,0,0,7) );
 				}
 				if (!BaseGame.LastUsedController) {
 					if (BaseGame.mouseInput.MousePosition.Y < 100 && BaseGame.mouseInput.MousePosition.X > posX && BaseGame.mouseInput.MousePosition.X< posX + size.X) {

@@ -233,28 +233,28 @@ namespace TopDownEditor
 		/// </summary>
 		private void SetupKeys()
 		{
-			GameStatePlayGame.keybindings.SetInputManagerAction(KeyBindingID.UIPREP_BOX, MappingLookup.DOWN, KeyBindingType.PRESS, PressDown, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(KeyBindingID.UIPREP_BOX, MappingLookup.UP, KeyBindingType.PRESS, PressUp, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(KeyBindingID.UIPREP_BOX, MappingLookup.LEFT, KeyBindingType.PRESS, PressLeft, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(KeyBindingID.UIPREP_BOX, MappingLookup.RIGHT, KeyBindingType.PRESS, PressRight, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.DOWN, KeyBindingType.PRESS, PressDown, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.UP, KeyBindingType.PRESS, PressUp, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.LEFT, KeyBindingType.PRESS, PressLeft, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.RIGHT, KeyBindingType.PRESS, PressRight, 0.2);
 			
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, StickDirectionType.L_DOWN, KeyBindingType.PRESS, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, StickDirectionType.L_UP, KeyBindingType.PRESS, 0.2), PressUp);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, StickDirectionType.R_DOWN, KeyBindingType.PRESS, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, StickDirectionType.R_UP, KeyBindingType.PRESS, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_DOWN, KeyBindingType.PRESS, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_UP, KeyBindingType.PRESS, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_DOWN, KeyBindingType.PRESS, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_UP, KeyBindingType.PRESS, 0.2), PressUp);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.PRESS, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.PRESS, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.PRESS, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.PRESS, 0.2), PressRight);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadDown, KeyBindingType.PRESS, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadUp, KeyBindingType.PRESS, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadDown, KeyBindingType.PRESS, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadUp, KeyBindingType.PRESS, 0.2), PressUp);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, StickDirectionType.L_LEFT, KeyBindingType.PRESS, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, StickDirectionType.L_RIGHT, KeyBindingType.PRESS, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_LEFT, KeyBindingType.PRESS, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_RIGHT, KeyBindingType.PRESS, 0.2), PressRight);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, StickDirectionType.R_LEFT, KeyBindingType.PRESS, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(KeyBindingID.UIPREP_BOX, StickDirectionType.R_RIGHT, KeyBindingType.PRESS, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_LEFT, KeyBindingType.PRESS, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_RIGHT, KeyBindingType.PRESS, 0.2), PressRight);
 		}
 
 		/// <summary>
@@ -264,7 +264,7 @@ namespace TopDownEditor
 		{
 			// Removes every action for UIPREP_BOX, covering both the keyboard mappings and the pad
 			// and stick bindings added in SetupKeys.
-			BaseGame.inputManager.RemoveAllKeyActionsForID(KeyBindingID.UIPREP_BOX);
+			BaseGame.inputManager.RemoveAllKeyActionsForID(InputManagerID.UIPREP_BOX);
 		}
 
 		/// <summary>

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 using System.Xml.Serialization;
 using System.IO;
-using MonoProtoFramework.Effects;
 
 namespace TopDownEditor
 {

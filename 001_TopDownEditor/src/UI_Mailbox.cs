@@ -68,7 +68,7 @@ namespace TopDownEditor
             base.Cleanup();
             // This drops every right-stick action registered in InitKeys, so they do not stay live
             // after the screen closes.
-            BaseGame.inputManager.RemoveAllKeyActionsForID((int)ControllerStickID.RIGHT_STICK);
+            BaseGame.inputManager.RemoveAllKeyActionsForID((int)InputManagerID.RIGHT_STICK);
 
             // The tutorial banner is shown on every close once that letter has been opened.
             if (GameStatePlayGame.saveData.PlayerData.MailsOpened.Contains((int)PlayerLetterType.TwigIntroPrologue))
@@ -81,30 +81,30 @@ namespace TopDownEditor
         {
             // Left and right reuse the down and up handlers, so horizontal input changes letters
             // just like vertical input.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, Buttons.DPadDown,  KeyBindingType.HoldBackToRepeatOnce, 0.2),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadDown,  KeyBindingType.HoldBackToRepeatOnce, 0.2),
                                                PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, Buttons.DPadUp,    KeyBindingType.HoldBackToRepeatOnce, 0.2),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadUp,    KeyBindingType.HoldBackToRepeatOnce, 0.2),
                                                PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, Buttons.DPadLeft,  KeyBindingType.HoldBackToRepeatOnce, 0.2),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadLeft,  KeyBindingType.HoldBackToRepeatOnce, 0.2),
                                                PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, Buttons.DPadRight, KeyBindingType.HoldBackToRepeatOnce, 0.2),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadRight, KeyBindingType.HoldBackToRepeatOnce, 0.2),
                                                PressUp);
             // NEW KEYBINDINGS
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)ControllerStickID.RIGHT_STICK, MappingLookup.UI_DOWN, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressDown, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)ControllerStickID.RIGHT_STICK, MappingLookup.UI_UP, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressUp, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)ControllerStickID.RIGHT_STICK, MappingLookup.UI_LEFT, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressDown, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)ControllerStickID.RIGHT_STICK, MappingLookup.UI_RIGHT, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_DOWN, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_UP, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_LEFT, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_RIGHT, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressUp, 0.2);
             // SNAP KEYBINDINGS
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, MonoProtoFramework.StickDirectionType.Up,    MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, MonoProtoFramework.StickDirectionType.Down,  MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, MonoProtoFramework.StickDirectionType.Left,  MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, MonoProtoFramework.StickDirectionType.Right, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.UP,    MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.DOWN,  MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.LEFT,  MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressUp);
             // SCROLL
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, MonoProtoFramework.StickDirectionType.ScrollDown, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.1),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT_DOWN, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.1),
                                                PressDownScrollText);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)ControllerStickID.RIGHT_STICK, MonoProtoFramework.StickDirectionType.ScrollUp, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.1),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT_UP, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.1),
                                                PressUpScrollText);
         }
 

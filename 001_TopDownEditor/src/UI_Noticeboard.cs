@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
 
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
@@ -181,8 +179,8 @@ namespace TopDownEditor
         {
             BaseGame.inputManager.AddKeyAction(new KeyBinding(14, Buttons.DPadLeft, KeyBindingType.JUST_PRESSED, 0.2), PressLeft);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(14, Buttons.DPadRight, KeyBindingType.JUST_PRESSED, 0.2), PressRight);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, StickDirectionType.LEFT, KeyBindingType.JUST_PRESSED, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, StickDirectionType.RIGHT, KeyBindingType.JUST_PRESSED, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, StickDirection.LEFT, KeyBindingType.JUST_PRESSED, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, StickDirection.RIGHT, KeyBindingType.JUST_PRESSED, 0.2), PressRight);
 
             GameStatePlayGame.keybindings.SetInputManagerAction(14, MappingLookup.UI_LEFT, KeyBindingType.JUST_PRESSED, PressLeft, 0.2);
             GameStatePlayGame.keybindings.SetInputManagerAction(14, MappingLookup.UI_RIGHT, KeyBindingType.JUST_PRESSED, PressRight, 0.2);

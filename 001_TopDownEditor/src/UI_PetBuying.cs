@@ -71,11 +71,11 @@ namespace TopDownEditor
             GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.LEFT, KeyBindingType.SINGLE_FRAME, PressLeft);
             GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.RIGHT, KeyBindingType.SINGLE_FRAME, PressRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirectionType.LEFT_LEFT, KeyBindingType.SINGLE_FRAME), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirectionType.LEFT_RIGHT, KeyBindingType.SINGLE_FRAME), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.LEFT_LEFT, KeyBindingType.SINGLE_FRAME), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.LEFT_RIGHT, KeyBindingType.SINGLE_FRAME), PressRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirectionType.RIGHT_LEFT, KeyBindingType.SINGLE_FRAME), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirectionType.RIGHT_RIGHT, KeyBindingType.SINGLE_FRAME), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.RIGHT_LEFT, KeyBindingType.SINGLE_FRAME), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.RIGHT_RIGHT, KeyBindingType.SINGLE_FRAME), PressRight);
         }
 
         private void ClearKeys()

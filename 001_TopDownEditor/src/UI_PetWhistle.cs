@@ -93,10 +93,10 @@ namespace TopDownEditor
 
             BaseGame.inputManager.AddKeyAction(new KeyBinding(15, Buttons.DPadUp, KeyBindingType.STICK_CHECK, 0.2), PressUp);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(15, Buttons.DPadDown, KeyBindingType.STICK_CHECK, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirectionType.LEFT_UP, KeyBindingType.STICK_CHECK, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirectionType.LEFT_DOWN, KeyBindingType.STICK_CHECK, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirectionType.RIGHT_UP, KeyBindingType.STICK_CHECK, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirectionType.RIGHT_DOWN, KeyBindingType.STICK_CHECK, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.LEFT_UP, KeyBindingType.STICK_CHECK, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.LEFT_DOWN, KeyBindingType.STICK_CHECK, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.RIGHT_UP, KeyBindingType.STICK_CHECK, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.RIGHT_DOWN, KeyBindingType.STICK_CHECK, 0.2), PressDown);
         }
 
         private void ClearKeys()

@@ -58,11 +58,11 @@ namespace TopDownEditor
 
             // Right stick directions call PressLeft and left stick directions call PressRight, the
             // reverse of the keyboard and d-pad bindings above.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirectionType.right, KeyBindingType.JustPressed, 0.2), this.PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirectionType.left, KeyBindingType.JustPressed, 0.2), this.PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT, KeyBindingType.JustPressed, 0.2), this.PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT, KeyBindingType.JustPressed, 0.2), this.PressRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirectionType.downright, KeyBindingType.JustPressed, 0.2), this.PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirectionType.upleft, KeyBindingType.JustPressed, 0.2), this.PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT_DOWN, KeyBindingType.JustPressed, 0.2), this.PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT_UP, KeyBindingType.JustPressed, 0.2), this.PressRight);
         }
 
         internal override void DebugAdd()

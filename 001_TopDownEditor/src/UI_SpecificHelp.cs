@@ -3,7 +3,6 @@ using MonoProtoFramework.GUI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using System;
-using MonoProtoFramework.Effects;
 using System.Xml.Serialization;
 
 namespace TopDownEditor

@@ -1,14 +1,11 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using MonoEngineTools;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TDRPG;
-using TDRPG.GUI;
 
 namespace TopDownEditor
 {
@@ -100,10 +97,10 @@ namespace TopDownEditor
             GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.UP, KeyBindingType.DownPress, new Action(PressUp), 0.2);
             GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.LEFT, KeyBindingType.DownPress, new Action(PressLeft), 0.2);
             GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.RIGHT, KeyBindingType.DownPress, new Action(PressRight), 0.2);
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirectionType.StickDown, KeyBindingType.DownPress, 0.2), new Action(PressDown));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirectionType.StickUp, KeyBindingType.DownPress, 0.2), new Action(PressUp));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirectionType.StickLeft, KeyBindingType.DownPress, 0.2), new Action(PressLeft));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirectionType.StickRight, KeyBindingType.DownPress, 0.2), new Action(PressRight));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.DOWN, KeyBindingType.DownPress, 0.2), new Action(PressDown));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.UP, KeyBindingType.DownPress, 0.2), new Action(PressUp));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.LEFT, KeyBindingType.DownPress, 0.2), new Action(PressLeft));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.RIGHT, KeyBindingType.DownPress, 0.2), new Action(PressRight));
             // The host NPC may be absent. Every use of gnome is null-checked.
             gnome = SimManager.TryGettingNPC(82); 
             if (gnome != null)

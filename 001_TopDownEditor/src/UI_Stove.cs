@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.TelegraphSystem;
 using System;
 using System.Linq;
 

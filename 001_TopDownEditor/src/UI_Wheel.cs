@@ -12,18 +12,6 @@ using TopDownEditor.NewUI;
 
 namespace TopDownEditor
 { 
-    public enum WheelResult
-    { 
-        Misfire,
-        Not_Happening,
-        Bad,
-        Average,
-        Good,
-        Amazing,
-        Conception,
-        Twins
-    }
-
     /// <summary>
     /// Wheel of 32 equal 11.25 degree segments. Each segment holds a WheelResult index, and the
     /// per-result counts from GenerateSegmentCount decide the odds.

@@ -80,7 +80,7 @@ namespace TopDownEditor
         {
             // The rectangle is centred on center, so growing or shrinking keeps the sprite in
             // place.
-            NewSprites.SpriteSheets.DrawFrame(sprite, NewSprites.SpriteTypes.Default,
+            MonoProtoFramework.NewSprites.SpriteSheets.DrawFrame(sprite, MonoProtoFramework.NewSprites.SpriteTypes.NoScale,
                 new Rectangle(center.X - size.X / 2, center.Y - size.Y / 2, size.X, size.Y),
                 Color.White * alpha);
         }

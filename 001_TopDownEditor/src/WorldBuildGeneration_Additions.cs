@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using System.Xml.Serialization;
-using alvelin;
 using MonoProtoFramework;
 
 namespace TopDownEditor

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using MonoProtoFramework.GameOptionsSpace;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -61,7 +61,7 @@ namespace TopDownEditor
 
                     Particle particleFloat = new Particle(new Vector2(this.sim.moveComp.Location.Center.X + BaseGame.randgenerator.Next(-8, 8), this.sim.moveComp.Location.Bottom - 12), new Vector2(0f, BaseGame.randgenerator.Next(10, 50)), Color.White, 10f / 600f, BaseGame.randgenerator.Next(30, 50), isTimedParticle: true, -1);
 
-                    particleFloat.SetSprite(BaseGame.randgenerator.Next(6570, 6578), SpriteTypes.NEW);
+                    particleFloat.SetSprite(BaseGame.randgenerator.Next(6570, 6578), SpriteTypes.Standard);
 
                     GameStatePlayGame.pengine.AddParticle(particleFloat);
                 }
@@ -72,7 +72,7 @@ namespace TopDownEditor
                 {
                     Particle particleFloat = new Particle(new Vector2(this.sim.moveComp.Location.Center.X + BaseGame.randgenerator.Next(-8, 8), this.sim.moveComp.Location.Bottom - 12), new Vector2(0f, BaseGame.randgenerator.Next(10, 50)), Color.White, 10f / 600f, BaseGame.randgenerator.Next(30, 50), isTimedParticle: true, -1);
 
-                    particleFloat.SetSprite(BaseGame.randgenerator.Next(6570, 6578), SpriteTypes.NEW);
+                    particleFloat.SetSprite(BaseGame.randgenerator.Next(6570, 6578), SpriteTypes.Standard);
 
                     GameStatePlayGame.pengine.AddParticle(particleFloat);
                 }

@@ -76,7 +76,7 @@ namespace TopDownEditor
             {
                 // Touching the worm reloads the current level with the player placed at a fixed
                 // point.
-                GameStatePlayGame.PrepareToLoadMap(GameStatePlayGame.Overview.MapLookup[GameStatePlayGame.GetCurrentMapID()].LevelName, "", new Point(5793, 5079), true, false, MonoProtoFramework.Renderer.Transitions.WIPE_LEFT);
+                GameStatePlayGame.PrepareToLoadMap(GameStatePlayGame.Overview.MapLookup[GameStatePlayGame.GetCurrentMapID()].LevelName, "", new Point(5793, 5079), true, false, MonoProtoFramework.Renderer.Transitions.WIPE_LEFT_TO_RIGHT);
             }
             if(HasFinishedRun())
             {

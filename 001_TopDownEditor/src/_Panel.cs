@@ -3,7 +3,6 @@ using System.Linq;
 using MonoProtoFramework;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.DataReader;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -23,9 +22,9 @@ namespace TopDownEditor
         {
             // The y given here is provisional; ChangeYStart repositions every control relative to
             // the header.
-            AdjustPositionButton = new GUIControlButton(new Rectangle(x + 10, y, 100, 30), "Adjust Position", TextLocation.Center);
+            AdjustPositionButton = new GUIControlButton(new Rectangle(x + 10, y, 100, 30), "Adjust Position", TextLocation.MiddleMiddle);
             AdjustPositionButton.Clicked += AdjustPositionButton_Clicked;
-            ReturnToSavedVersionButton = new GUIControlButton(new Rectangle(x + 10, y, 100, 30), "Load Saved Map", TextLocation.Center);
+            ReturnToSavedVersionButton = new GUIControlButton(new Rectangle(x + 10, y, 100, 30), "Load Saved Map", TextLocation.MiddleMiddle);
             ReturnToSavedVersionButton.Clicked += ReturnToSavedVersionButton_Clicked;
 
             // Offsets are limited to -200..200 and passed as-is to AdjustMapPosition.
@@ -120,7 +119,7 @@ namespace TopDownEditor
             NameTextBox = new GUIControlTextBox(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 30), "");
             NameTextBox.NameChanged += Name_Changed;
 
-            SetAILocationButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 30), "Set AI Location", TextLocation.Center);
+            SetAILocationButton = new GUIControlButton(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 30), "Set AI Location", TextLocation.MiddleMiddle);
 
             // Starts with no selection so only the header is shown until a sim is picked.
             SetSelectedSim(null);

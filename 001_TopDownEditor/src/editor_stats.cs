@@ -22,7 +22,7 @@ namespace TopDownEditor
             nPCs = new List<ScriptSim_NPC>();
             // Only permanent NPCs are listed, minus those in SpecialSecretCharacter. The list is
             // built once, so sims added later do not appear until the editor is created again.
-            foreach (ScriptSim sim in SimManager.PermanentSims)
+            foreach (ScriptSimBase sim in SimManager.PermanentSims)
             {
                 ScriptSim_NPC nPC = sim as ScriptSim_NPC;
                 if (nPC != null && !UI_NPCOverview.SpecialSecretCharacter.Contains(nPC.UniqueID))

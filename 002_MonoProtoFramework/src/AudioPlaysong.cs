@@ -55,7 +55,7 @@ namespace MonoProtoFramework
 		public static NAudioContainer SetupSound(string filename, float volume)
 		{
 			WaveOutEvent WaveOut = new WaveOutEvent();
-			VorbisWaveReader wavReader = new VorbisWaveReader("Audio\\" + filename + ".ogg");
+			VorbisWaveReader wavReader = new VorbisWaveReader(System.IO.Path.Combine("Audio", filename + ".ogg"));
 			WaveChannel32 VolumeControl = new WaveChannel32(wavReader, volume, 0);
 			WaveOut.Init(VolumeControl);
 
@@ -72,7 +72,7 @@ namespace MonoProtoFramework
 		public static NAudioContainer SetupSoundLooping(string filename, float volume)
 		{
 			WaveOutEvent WaveOut = new WaveOutEvent();
-			VorbisWaveReader wavReader = new VorbisWaveReader("Audio\\" + filename + ".ogg");
+			VorbisWaveReader wavReader = new VorbisWaveReader(System.IO.Path.Combine("Audio", filename + ".ogg"));
 			WaveChannel32 VolumeControl = new WaveChannel32(new LoopStream(wavReader), volume, 0);
 			WaveOut.Init(VolumeControl);
 
@@ -91,7 +91,7 @@ namespace MonoProtoFramework
 		public static List<NAudioContainer> ContainersToDispose = new List<NAudioContainer>();
 	}
 
-	public class NAudioContainer
+	public partial class NAudioContainer
 	{
 		/// <summary>
 		/// Starts signalled, so Dispose does not wait for a sound that was never played; Play

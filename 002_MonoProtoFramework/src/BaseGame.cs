@@ -60,6 +60,7 @@ namespace MonoProtoFramework
         // Resource management and graphics variables
         private static GraphicsDeviceManager graphics;
         protected SpriteBatch spriteBatch;                  //the spritebatch
+        public Renderer renderer;                           //draws with the spritebatch, made in LoadContent
         public static int GameWindowWidth = 960;           //width of the window in pixels
         public static int GameWindowHeight = 540;           // height of the window in pixels
         public static Rectangle GameWindowRect = new Rectangle(0, 0, GameWindowWidth, GameWindowHeight);
@@ -88,7 +89,7 @@ namespace MonoProtoFramework
         // Shaders
         public static Effect effect1;
         private RenderTarget2D lightsTarget;
-        private RenderTarget2D mainTarget;
+        internal RenderTarget2D mainTarget;
         private RenderTarget2D blurTarget1;
         private RenderTarget2D blurTarget2;
         private AlphaTestEffect alphaTestEffect;
@@ -144,6 +145,8 @@ namespace MonoProtoFramework
         public static bool EnableDebug = true;          //whether debugmanager is on or not
         public static bool DebugMenuActive = false;    //whether debug menu is active
         public static bool TimeToShutdown = false;           //whether someone wants to quit
+        public static bool ShuttingDown = false;             //set once the game is exiting, so background readers stop
+        public static bool CameraPlaybackMode = false;       //whether the camera playback tool has the screen
         public static bool ShowMouseCursor = true;
 
         private static bool spriteListEditorMode = false;
@@ -211,7 +214,7 @@ namespace MonoProtoFramework
 
             // CanDebug.txt one directory above the working directory turns the debug tools on.
             // Without it they are off, overriding the field's default of true.
-            if (File.Exists(Directory.GetCurrentDirectory() + "\\..\\CanDebug.txt"))
+            if (File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "..", "CanDebug.txt")))
                 EnableDebug = true;
             else
                 EnableDebug = false;
@@ -354,6 +357,7 @@ namespace MonoProtoFramework
         protected override void LoadContent()
         {
             spriteBatch = new SpriteBatch(GraphicsDevice);
+            renderer = new Renderer(this, spriteBatch);
 
             // Font names come from fields, so subclasses can change them in the constructor or
             // GameSpecificInit before LoadContent runs.
@@ -376,6 +380,8 @@ namespace MonoProtoFramework
             alphaTestEffect = new AlphaTestEffect(GraphicsDevice);
             Viewport vp = GraphicsDevice.Viewport;
             alphaTestEffect.ReferenceAlpha = 128;
+
+            Command.Initialise();
 
             GameSpecificLoadContent();
         }
@@ -535,6 +541,7 @@ namespace MonoProtoFramework
                     timelineEditorMode = !timelineEditorMode;
                 }
 
+                Command.Update(mKeys);
                 if (DebugMenuActive)
                     debugmenu.Update(gameTime);
                 //always update the debug info in case someone wants to change something
@@ -624,6 +631,12 @@ namespace MonoProtoFramework
             }
             SessionLog.SaveInfo();                  //save session info
             Exit();
+        }
+
+        protected override void OnExiting(object sender, ExitingEventArgs args)
+        {
+            ShuttingDown = true;
+            base.OnExiting(sender, args);
         }
 
         // updates whatever temporary text is on-screen
@@ -730,7 +743,7 @@ namespace MonoProtoFramework
             return oldGamePadState.IsButtonDown(button) && currentGamePadState.IsButtonUp(button);
         }
 
-        public static void CheckControllerCameraMove(bool holdTrigger)
+        public static void CheckControllerCameraMove(bool holdTrigger = false)
         {
             //hold the trigger down for controller movement
             if(holdTrigger)
@@ -745,6 +758,19 @@ namespace MonoProtoFramework
             // nothing and 0.5 moves 10 pixels.
             camera.Move(new Vector2((int)(ControllerCameraMovementSpeed * currentGamePadState.ThumbSticks.Right.X), 0));
             camera.Move(new Vector2(0, (int)(ControllerCameraMovementSpeed * -currentGamePadState.ThumbSticks.Right.Y)));
+        }
+
+        public static void CheckRightMouseCameraMove()
+        {
+            // Dragging with the right button held moves the camera against the mouse, so the
+            // world follows the pointer.
+            if (mouseInput.mouseRightPressed)
+                camera.Move(-mouseInput.GetPositionChange() / camera.Zoom);
+        }
+
+        public static void TurnOffCameraPlaybackMode()
+        {
+            CameraPlaybackMode = false;
         }
 
         public static void CheckKeyCameraMove()
@@ -841,6 +867,7 @@ namespace MonoProtoFramework
 
                 spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive);
                 currentGameState.DrawLighting(this);
+                renderer.DrawEmissionSprites();
                 spriteBatch.End();
 
                 // The scene is drawn with the camera transform onto a transparent target. Areas
@@ -930,6 +957,7 @@ namespace MonoProtoFramework
 
             // World-space batch: the camera transform applies, so the editors and the game state
             // draw in world coordinates.
+            Renderer.State = Renderer.States.Game;
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointWrap, null, null, null, camera.GetTransformation(GraphicsDevice));
 
             if (spriteListEditorMode)
@@ -952,6 +980,7 @@ namespace MonoProtoFramework
             // Screen-space batch with no transform, so overlays, debug text, banners, menus and
             // the cursor are placed in window pixels. In Deferred mode sprites are drawn in call
             // order, so the cursor and exit prompt drawn last end up on top.
+            Renderer.State = Renderer.States.UI;
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointWrap, null, null);
             if (!debugmanager.VariableEditMode)
             {
@@ -979,6 +1008,7 @@ namespace MonoProtoFramework
             }
             if (DebugMenuActive)
                 debugmenu.Draw(this);
+            Command.Draw(this);
 
             if (ShowSessionInfo)
                 SessionLog.Draw(this);
@@ -1051,7 +1081,7 @@ namespace MonoProtoFramework
         {
             GraphicsDevice.SetRenderTarget(renderTarget);
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, effect1);
-            spriteBatch.Draw(blurTarget1, new Rectangle(0, 0, renderTarget.Width, renderTarget.Height), Color.White);
+            spriteBatch.Draw(texture, new Rectangle(0, 0, renderTarget.Width, renderTarget.Height), Color.White);
             spriteBatch.End();
         }
 
@@ -1248,6 +1278,10 @@ namespace MonoProtoFramework
         public void DrawBackgroundTexture(int index, Rectangle destrect, Rectangle sourcerect, Color color)
         {
             spriteBatch.Draw(backgroundtextures[index], destrect, sourcerect, color);
+        }
+        public void DrawBackgroundTexture(int index, Rectangle destrect, Rectangle sourcerect, Color color, SpriteEffects effects)
+        {
+            spriteBatch.Draw(backgroundtextures[index], destrect, sourcerect, color, 0, Vector2.Zero, effects, 0);
         }
         public void DrawBackgroundTexture(int index, Vector2 destrect, Rectangle sourcerect, Color color)
         {
@@ -1578,6 +1612,33 @@ namespace MonoProtoFramework
         {
             spriteBatch.DrawString(GlobalFonts.GUIFont, output, position, color);
         }
+        /// <summary>
+        /// The box that DrawStringInBox draws for a text at a position: the text's size with the
+        /// margin on every side.
+        /// </summary>
+        public static Rectangle MakeBoxBasedOnString(string text, Vector2 position, int margin, SpriteFont font = null)
+        {
+            Vector2 size = (font ?? GlobalFonts.GUIFont).MeasureString(text);
+            return new Rectangle((int)position.X - margin, (int)position.Y - margin, (int)size.X + margin * 2, (int)size.Y + margin * 2);
+        }
+
+        /// <summary>
+        /// Draws the text on a filled box and returns whether the mouse is over the box.
+        /// </summary>
+        public bool DrawStringInBox(string text, Vector2 position, Color textColor, Color boxColor, int margin, SpriteFont font = null)
+        {
+            Rectangle box = MakeBoxBasedOnString(text, position, margin, font);
+            DrawColoredRectangle(box, boxColor);
+            DrawString(text, position, textColor, font ?? GlobalFonts.GUIFont);
+            return box.Intersects(mouseInput.MousePosition);
+        }
+
+        public void DrawString(string output, Vector2 position, Color color, SpriteFont font, Vector2 scale, bool centertext)
+        {
+            Vector2 origin = centertext ? font.MeasureString(output) / 2 : Vector2.Zero;
+            spriteBatch.DrawString(font, output, position, color, 0, origin, scale, SpriteEffects.None, 0);
+        }
+
         public void DrawTooltip(string name, Vector2 location)
         {
             // Adds 2 pixels of padding on each side of the text, on 80% black.
@@ -1969,9 +2030,9 @@ namespace MonoProtoFramework
         {
             for(int i = 0; i < backgroundtextures.Count; i++)
             {
-                // Matches a backslash, the name and a dot, so "tree" finds "Data\tree.png" but not
-                // "Data\bigtree.png". With no match the result is 0, the first texture, not -1.
-                if (backgroundtextures[i].FilePath.Contains("\\" + filename + "."))
+                // Matches a path separator, the name and a dot, so "tree" finds "Data/tree.png" but not
+                // "Data/bigtree.png". With no match the result is 0, the first texture, not -1.
+                if (backgroundtextures[i].FilePath.Contains(Path.DirectorySeparatorChar + filename + "."))
                     return i;
             }
             return 0;
@@ -2025,9 +2086,9 @@ namespace MonoProtoFramework
             debugmenu.AddMenuItem("Toggle Basegame->", new MenuCallbackToggle("Base Debug", ToggleDebug, true, EnableDebug));
             debugmenu.AddMenuItem("Toggle Basegame->", new MenuCallbackToggle("Sound Editor", ToggleSoundEditor, true, soundEditorMode));
             debugmenu.AddMenuItem("Toggle Basegame->", new MenuCallbackToggle("Session Time", ToggleSessionTime, true, DrawTimeFromStart));
-            debugmenu.AddMenuItem("Config ->", new MenuCallback("Save Current Config", SaveConfigSettings));
-            debugmenu.AddMenuItem("Config ->", new MenuCallback("Save to All Configs", SaveToAllConfigs));
-            debugmenu.AddMenuItem("Config ->", new MenuCallback("Add New Config", AddNewConfig));
+            debugmenu.AddMenuItem("Config ->", new MenuCallback("Save Current Config", SaveConfigSettings, false));
+            debugmenu.AddMenuItem("Config ->", new MenuCallback("Save to All Configs", SaveToAllConfigs, false));
+            debugmenu.AddMenuItem("Config ->", new MenuCallback("Add New Config", AddNewConfig, false));
             debugmenu.AddMenuItem("Config ->", new MenuVariable("Current Config", configIdx));
             configChanged += callbackevent;
             callbackevent();

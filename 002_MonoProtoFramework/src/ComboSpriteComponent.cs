@@ -8,6 +8,7 @@ namespace MonoProtoFramework
     /// <summary>
     /// A single component of a combo sprite drawing
     /// </summary>
+    [XmlInclude(typeof(AnimComboSpriteComponent))]
     public class ComboSpriteComponent
     {        
         /// <summary>
@@ -48,7 +49,7 @@ namespace MonoProtoFramework
             AdjustSizeToSprite();
         }
 
-        internal void Draw(BaseGame game)
+        internal virtual void Draw(BaseGame game)
         {
             game.DrawSprite(BaseGame.allSprites.sprites[SpriteIdx], ActualLocation, Color.White);
         }
@@ -64,7 +65,7 @@ namespace MonoProtoFramework
             ActualLocation.Y = startPoint.Y + RelativeLocation.Y;
         }
 
-        internal void AdjustSizeToSprite()
+        internal virtual void AdjustSizeToSprite()
         {
             // Parts are drawn at twice the sprite size; e.g. 16x8 becomes 32x16.
             ActualLocation.Size = (BaseGame.allSprites.sprites[SpriteIdx].GetSize() * new Point(2));

@@ -57,7 +57,7 @@ namespace MonoProtoFramework
 		private static bool
 			s_active = false;
 		private static Microsoft.Xna.Framework.Input.Keys
-			s_activateKey = Microsoft.Xna.Framework.Input.Keys.Oem8;
+			s_activateKey = Microsoft.Xna.Framework.Input.Keys.OemTilde;
 		private static Microsoft.Xna.Framework.Input.KeyboardState
 			s_lastKeyboard = new Microsoft.Xna.Framework.Input.KeyboardState();
 

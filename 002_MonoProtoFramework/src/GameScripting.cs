@@ -14,7 +14,7 @@ namespace MonoProtoFramework
 	/// Runs a cutscene as a queue of commands; only the head command is updated, and it is removed
 	/// once its Update returns false.
 	/// </summary>
-	public class GameScript
+	public class CutsceneScript
 	{
 		public List<GameScriptCommandBase> Commands = new List<GameScriptCommandBase>();
 
@@ -28,9 +28,9 @@ namespace MonoProtoFramework
 		/// Reads one command per line from "&lt;name&gt;.script" under the data path; lines not
 		/// starting with WAIT, FADE or TEXT are ignored. A missing file yields an empty script.
 		/// </summary>
-		internal static GameScript Load(string name)
+		internal static CutsceneScript Load(string name)
 		{
-			GameScript retval = new GameScript();
+			CutsceneScript retval = new CutsceneScript();
 
 			string filepath = Path.Combine(BaseGame.DataPath, name + ".script");
 			if (File.Exists(filepath))
@@ -66,8 +66,17 @@ namespace MonoProtoFramework
 			return retval;
 		}
 
+		/// <summary>
+		/// The background texture shown full screen under the fill, or -1 for none.
+		/// </summary>
+		public int currentImage = -1;
+
 		internal void DrawOverlay(BaseGame game)
 		{
+			if (this.currentImage != -1)
+			{
+				game.DrawBackgroundTexture(this.currentImage, BaseGame.GameWindowRect, Color.White);
+			}
 			game.DrawColoredRectangle(BaseGame.GameWindowRect, this.currentFillColor);
 		}
 
@@ -94,10 +103,10 @@ namespace MonoProtoFramework
 
 	public abstract class GameScriptCommandBase
 	{
-		internal abstract void Init();
+		public abstract void Init();
 
 		// returns false if command is completed
-		internal abstract bool Update(GameScript script);
+		public abstract bool Update(CutsceneScript script);
 	}
 
 
@@ -115,12 +124,12 @@ namespace MonoProtoFramework
 			this.Duration = Double.Parse(line.Substring(5), BaseGame.parsingCulture);
 		}
 
-		internal override void Init()
+		public override void Init()
 		{
 			this.StartTime = BaseGame.gametime.TotalGameTime.TotalSeconds;
 		}
 
-		internal override bool Update(GameScript script)
+		public override bool Update(CutsceneScript script)
 		{
 			// Completes on the first update strictly after StartTime + Duration, so a zero
 			// duration still lasts until game time advances.
@@ -151,12 +160,12 @@ namespace MonoProtoFramework
 			this.Duration = Double.Parse(split[3], BaseGame.parsingCulture);
 		}
 
-		internal override void Init()
+		public override void Init()
 		{
 			this.StartTime = BaseGame.gametime.TotalGameTime.TotalSeconds;
 		}
 
-		internal override bool Update(GameScript script)
+		public override bool Update(CutsceneScript script)
 		{
 			if (this.StartTime + this.Duration < BaseGame.gametime.TotalGameTime.TotalSeconds)
 			{
@@ -207,11 +216,11 @@ namespace MonoProtoFramework
 			this.Duration = Double.Parse(split[4], BaseGame.parsingCulture);
 		}
 
-		internal override void Init()
+		public override void Init()
 		{
 		}
 
-		internal override bool Update(GameScript script)
+		public override bool Update(CutsceneScript script)
 		{
 			BaseGame.AddTempText(new MovingText(this.textToDisplay, this.Position.ToVector2(), this.Font == "Large" ? new Vector2(1, 1) : new Vector2(0.2f, 0.2f), this.Duration, true, this.Font == "Large" ? Color.Red : Color.White, this.Font == "Large" ? GlobalFonts.HeadingsFont : null, this.Font == "Large"));
 

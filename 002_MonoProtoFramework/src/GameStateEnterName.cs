@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Input;
 
 namespace MonoProtoFramework {
     public class GameStateEnterName {
+        public static WindowsSpecific.ClipboardWorkContainer clipboardThing = new WindowsSpecific.ClipboardWorkContainer();    //the system clipboard
         public string currentName="";
         public string introString = "Name is:";
         private int HeightPerLine = 50;

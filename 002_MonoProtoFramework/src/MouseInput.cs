@@ -24,6 +24,8 @@ namespace MonoProtoFramework
 
         public bool MouseRightButtonJustPressed { get { return mouseRightPressed && !mouseRightPressedLastFrame; } }
 
+        public bool MouseMiddleButtonJustPressed { get { return mouseMiddlePressed && !mouseMiddlePressedLastFrame; } }
+
         public MouseInput(Texture2D texture, bool starttextureatcentre = false)
         {
             mouseTexture = texture;
@@ -56,6 +58,7 @@ namespace MonoProtoFramework
 
         public bool mouseLeftPressedLastFrame;
         public bool mouseRightPressedLastFrame;
+        public bool mouseMiddlePressedLastFrame;
 
         int previousframe_scrollwheelvalue;
 
@@ -87,6 +90,7 @@ namespace MonoProtoFramework
             mouseLeftPressedLastFrame = mouseLeftPressed;
 
             mouseRightPressedLastFrame = mouseRightPressed;
+            mouseMiddlePressedLastFrame = mouseMiddlePressed;
 
             previousframe_scrollwheelvalue =  mouseState.ScrollWheelValue;
             mouseState = Mouse.GetState();

@@ -4,7 +4,7 @@ namespace MonoProtoFramework
 {
     public class ScriptManager
     {
-        GameScript currentScript;
+        public CutsceneScript currentScript;
 
         public bool NoScriptRunning
         {
@@ -17,7 +17,7 @@ namespace MonoProtoFramework
         public void LoadScriptToCurrent(string name)
         {
             // Loading replaces any script still running.
-            currentScript = GameScript.Load(name);
+            currentScript = CutsceneScript.Load(name);
         }
 
         public void Update()

@@ -175,7 +175,7 @@ namespace MonoProtoFramework
             // Only tagged sprites may be passed here; both dictionary lookups need an entry for
             // the index. The white parameter is not applied, and the sprite is always drawn with
             // Color.White.
-            game.DrawBackgroundTexture(SeasonToTextureFileIndex[SpritesToSeasonTexture[spriteIdx] ].GetSeasonTextureIdx(), destination, BaseGame.allSprites.sprites[spriteIdx].sourcerect, Color.White, horizontalFlip);
+            game.DrawBackgroundTexture(SeasonToTextureFileIndex[SpritesToSeasonTexture[spriteIdx] ].GetSeasonTextureIdx(), destination, BaseGame.allSprites.sprites[spriteIdx].sourcerect, Color.White, horizontalFlip ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
         }
 
         /// <summary>
@@ -183,8 +183,8 @@ namespace MonoProtoFramework
         /// </summary>
         public static void DrawSprite(BaseGame game, int spriteIdx, Rectangle destination, Color white, byte flip)
         {
-            // Same lookup as the bool overload; the flip byte is passed straight to the draw call.
-            game.DrawBackgroundTexture(SeasonToTextureFileIndex[SpritesToSeasonTexture[spriteIdx]].GetSeasonTextureIdx(), destination, BaseGame.allSprites.sprites[spriteIdx].sourcerect, Color.White, flip);
+            // Same lookup as the bool overload; the flip byte is the draw call's SpriteEffects bits.
+            game.DrawBackgroundTexture(SeasonToTextureFileIndex[SpritesToSeasonTexture[spriteIdx]].GetSeasonTextureIdx(), destination, BaseGame.allSprites.sprites[spriteIdx].sourcerect, Color.White, (SpriteEffects)flip);
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace MonoProtoFramework
 	}
 
 
-	public static class SoundManager
+	public static partial class SoundManager
 	{
 		static string SoundFileName = "AllSounds.txt";
 
@@ -210,6 +210,7 @@ namespace MonoProtoFramework
 					ControlledSounds.RemoveAt(i);
 				}
 			}
+			TrackedSound.UpdateAll();
 		}
 
 		/// <summary>
@@ -330,7 +331,7 @@ namespace MonoProtoFramework
 
 			for (int i = 0; i < BaseGame.soundeffects.Count; i++)
 			{
-				if (BaseGame.soundeffects[i].FilePath.Contains("\\" + wavName + "."))
+				if (BaseGame.soundeffects[i].FilePath.Contains(System.IO.Path.DirectorySeparatorChar + wavName + "."))
 				{
 					this.SoundID = i;
 					return;

@@ -48,7 +48,7 @@ namespace MonoProtoFramework
             string[] gamemodes = new string[] { "Game Mode A", "Game Mode B", "Game Mode C" };
             newGameChoice = new GUIControlMultiChoice(new Rectangle((BaseGame.GameWindowWidth / 3), (BaseGame.GameWindowHeight / 5) * 2, BaseGame.GameWindowWidth / 3, 64), "Game Choice", gamemodes, 0);
 
-            musicCheckbox = new GUIControlCheckbox(new Rectangle((BaseGame.GameWindowWidth / 3), (int)((BaseGame.GameWindowHeight / 5) * 2.5), BaseGame.GameWindowWidth / 3, 64), "Music", true);
+            musicCheckbox = new GUIControlCheckbox(new Rectangle((BaseGame.GameWindowWidth / 3), (int)((BaseGame.GameWindowHeight / 5) * 2.5), BaseGame.GameWindowWidth / 3, 64), "Music", true, false);
 
             // Counter starts at 50 and is bounded to 0..100.
             musiclevelCounter = new GUIControlCounter(new Rectangle((BaseGame.GameWindowWidth / 3), (BaseGame.GameWindowHeight / 5) * 3, BaseGame.GameWindowWidth / 3, 64), "Music Level", 50, 0, 100);

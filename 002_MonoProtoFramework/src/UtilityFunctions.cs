@@ -9,17 +9,17 @@ namespace MonoProtoFramework
 		public static string GetFilenamePath(string filename, string datadirectory, string devdirectory)
 		{
 			//Test Release Directory
-			if (File.Exists(datadirectory + @"\" + filename))
+			if (File.Exists(Path.Combine(datadirectory, filename)))
 			{
-				return datadirectory + @"\" + filename;
+				return Path.Combine(datadirectory, filename);
 			}
 			else //Test Development Directory
 			{
-				if (File.Exists(devdirectory + @"\" + filename))
+				if (File.Exists(Path.Combine(devdirectory, filename)))
 				{
-					return devdirectory + @"\" + filename;
+					return Path.Combine(devdirectory, filename);
 				}
-				else throw new Exception("File not found: " + filename + "\nShould probably be in " + Directory.GetCurrentDirectory() + @"\" + datadirectory);
+				else throw new Exception("File not found: " + filename + "\nShould probably be in " + Path.Combine(Directory.GetCurrentDirectory(), datadirectory));
 			}
 		}
 

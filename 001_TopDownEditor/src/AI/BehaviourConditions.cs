@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Microsoft.Xna.Framework;
-using TinyMMO;
 using TopDownEditor.Editor;
 
 namespace TopDownEditor.AI

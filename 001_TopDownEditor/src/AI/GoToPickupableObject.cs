@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using TopDownEditor.Editor;
 using Microsoft.Xna.Framework;
-using TopDownEditor.AI.LightEngine;
 
 namespace TopDownEditor.AI
 {

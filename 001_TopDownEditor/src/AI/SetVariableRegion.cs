@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using System.Linq;
 using TopDownEditor.Editor;
-using TopDownEditor.Scenemap;
 
 namespace TopDownEditor.AI
 {

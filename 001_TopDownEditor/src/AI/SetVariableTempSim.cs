@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using TopDownEditor.Editor;
-using TopDownEditor.Scenemap;
 
 namespace TopDownEditor.AI
 {

@@ -1,5 +1,5 @@
 using Microsoft.Xna.Framework;
-using MonoProtoFramework.Renderer;
+using static MonoProtoFramework.Renderer;
 using TopDownEditor.Editor;
 namespace TopDownEditor.AI
 {
@@ -68,7 +68,7 @@ namespace TopDownEditor.AI
 			}
 			// If the type matches none of the cases, point stays at Point.Zero. The map load uses
 			// a fade transition.
-			GameStatePlayGame.PrepareToLoadMap(GameStatePlayGame.Overview.MapLookup[Data.LevelID].LevelName, "", point, true, false, Transitions.FADE, -1, false);
+			GameStatePlayGame.PrepareToLoadMap(GameStatePlayGame.Overview.MapLookup[Data.LevelID].LevelName, "", point, true, false, Transitions.SimpleFadeOut, -1, false);
 			return BehaviourStatus.Success;
 		}
 

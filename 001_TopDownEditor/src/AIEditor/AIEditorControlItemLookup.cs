@@ -2,7 +2,6 @@ using MonoProtoFramework;
 using MonoProtoFramework.GUI;
 
 using Microsoft.Xna.Framework;
-using System.Windows.Forms;
 using Point = Microsoft.Xna.Framework.Point;
 using TopDownEditor.Editor;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using TopDownEditor.Combat;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
+using MonoProtoFramework.NewSprites;
 
 namespace TopDownEditor.Combat
 {
@@ -29,7 +30,7 @@ namespace TopDownEditor.Combat
             // targeted.
             characters.AddRange(Combat.Instance.opponents);
             lightning = new SpriteIDraw("Combat/UI/Effigy", "lightning_a", 2f) { layer = DrawLayer.PLAYER };
-            lightning.sprite.SetOrigin(NewSprite.Origins.DownMid);
+            lightning.sprite.SetOrigin(NewSprite.Origins.BottomCenter);
             lightning.Visible = false;
             lightning.additive = true;
         }
@@ -47,7 +48,7 @@ namespace TopDownEditor.Combat
                 if (lightningFrames == 4)
                 {
                     BaseGame.camera.Shake(4f);
-                    Effect.StartEffect("bomb_ground_explosion", target.Node.BasePosition, NewSprite.Origins.DownMid);
+                    Effect.StartEffect("bomb_ground_explosion", target.Node.BasePosition, NewSprite.Origins.BottomCenter);
                 }
 
                 if (lightningFrames >= 3 && !ConfigSetup.Accessibility_ReduceFlashing)

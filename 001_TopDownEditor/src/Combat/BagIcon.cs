@@ -142,7 +142,7 @@ namespace TopDownEditor.Combat
 			combat.Player.SelectItem(Items.Item.CombatItems.PickupableObject, item);
 
 			var itemRoot = Manager.AddNewRoot(false, false, true);
-			itemRoot.BlurGameWorld = MonoProtoFramework.Blurer.Modes.Disabled;
+			itemRoot.BlurGameWorld = MonoProtoFramework.Blurer.Modes.None;
 			itemRoot.CloseOnCancel = UIRoot.CloseStyles.RequestClose;
 			itemRoot.SetCloseAnimation(AnimationTypes.Opacity, 2);
 
@@ -220,7 +220,7 @@ namespace TopDownEditor.Combat
 
 		protected override void Update()
 		{
-			Root.BlurGameWorld = Root.IsCurrentRootOrOverlay && Combat.Instance.Tutorial == null ? MonoProtoFramework.Blurer.Modes.Limited : MonoProtoFramework.Blurer.Modes.Disabled;
+			Root.BlurGameWorld = Root.IsCurrentRootOrOverlay && Combat.Instance.Tutorial == null ? MonoProtoFramework.Blurer.Modes.Subtle : MonoProtoFramework.Blurer.Modes.None;
 			
 			if (button != null)
 			{

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TopDownEditor.Combat.Items;
-using TopDownEditor.ExploreHelpers;
 using static MonoProtoFramework.NewSprites.NewSprite;
 
 namespace TopDownEditor.Combat

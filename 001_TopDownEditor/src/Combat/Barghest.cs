@@ -4,7 +4,6 @@ using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using System;
 using TopDownEditor.Combat.Items;
-using TopDownEditor.Combat.Moves.CombinedMoves;
 using static MonoProtoFramework.NewSprites.NewSprite;
 
 namespace TopDownEditor.Combat

@@ -114,7 +114,7 @@ namespace TopDownEditor.Combat
             {
                 UIRoot root = UIManagerBase.Instance.AddNewRoot(false, true, true, UIRoot.SoundSets.Back, null);
                 root.OffsetChildren = new Point(0, 96);
-                root.BlurGameWorld = Blurer.Modes.Off;
+                root.BlurGameWorld = Blurer.Modes.None;
                 // Time keeps running behind the prompt, so the idle animation and sounds continue.
                 root.IsPausingTime = false;
 

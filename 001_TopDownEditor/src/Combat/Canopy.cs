@@ -93,20 +93,20 @@ namespace TopDownEditor.Combat
                 case Location.Left:
                     sprite = new NewSprite("Combat/Background",
                             sideSprites[BaseGame.randgenerator.Next(sideSprites.Length)], 2)
-                        .SetOrigin(NewSprite.Origins.Center);
+                        .SetOrigin(NewSprite.Origins.MiddleCenter);
                     break;
                 // The right side reuses the left-side art, always mirrored, so both edges face
                 // inward.
                 case Location.Right:
                     sprite = new NewSprite("Combat/Background",
                             sideSprites[BaseGame.randgenerator.Next(sideSprites.Length)], 2)
-                        .SetOrigin(NewSprite.Origins.Center);
+                        .SetOrigin(NewSprite.Origins.MiddleCenter);
                     sprite.SpriteEffect = SpriteEffects.FlipHorizontally;
                     break;
                 case Location.Top:
                     sprite = new NewSprite("Combat/Background",
                             topSprites[BaseGame.randgenerator.Next(topSprites.Length)], 2)
-                        .SetOrigin(NewSprite.Origins.Center);
+                        .SetOrigin(NewSprite.Origins.MiddleCenter);
                     // Top and back foliage is mirrored half the time to give more variety from the
                     // same sprites.
                     if (BaseGame.randgenerator.Next(2) == 1)
@@ -118,7 +118,7 @@ namespace TopDownEditor.Combat
                 case Location.Back:
                     sprite = new NewSprite("Combat/Background",
                             backSprites[BaseGame.randgenerator.Next(backSprites.Length)], 2)
-                        .SetOrigin(NewSprite.Origins.Center);
+                        .SetOrigin(NewSprite.Origins.MiddleCenter);
 
                     if (BaseGame.randgenerator.Next(2) == 1)
                     {

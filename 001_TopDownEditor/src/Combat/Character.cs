@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
 using TopDownEditor.Combat.Items;
+using Arrow = TopDownEditor.Combat.Items.Arrow;
 using TopDownEditor;
 using TopDownEditor.NewUI;
 using TopDownEditor.Combat.UI;
@@ -247,7 +248,7 @@ namespace TopDownEditor.Combat
             if (shadow != null)
             {
                 Sprite_Shadow = new SpriteIDraw("Combat/Characters/Shadows", shadow, 2) { layer = DrawLayer.GROUND };
-                Sprite_Shadow.sprite.SetOrigin(NewSprite.Origins.Center);
+                Sprite_Shadow.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                 Sprite_Shadow.sprite.Address = 0;
             }
         }
@@ -259,7 +260,7 @@ namespace TopDownEditor.Combat
         int deadCounter;
         protected int hitFreezeCounter;
         protected int flashCounter;
-        protected CombatData.EntityStatsData StatsData => CombatData.EntityStatsData[EntityType];
+        protected CombatEntityData StatsData => CombatData.EntityStatsData[EntityType];
         internal CharacterConfig config;
         bool nextMeleeCostStamina;
         protected bool PassedObstacle;
@@ -275,7 +276,7 @@ namespace TopDownEditor.Combat
             {
                 FakeSprite = new NewSprite(2);
                 FakeSprite.SetAnimation("Combat/FakeSprites", data.fakeSprite, true, false);
-                FakeSprite.SetOrigin(NewSprite.Origins.Bottom);
+                FakeSprite.SetOrigin(NewSprite.Origins.BottomCenter);
             }
         }
 
@@ -464,7 +465,7 @@ namespace TopDownEditor.Combat
                 UpdateSpritesAndPositions();
                 if (status_stickyBlob <= 0)
                 {
-                    var effect = Effect.StartEffect("blob_pop_idle", Sprite.drawPosition, NewSprite.Origins.Center);
+                    var effect = Effect.StartEffect("blob_pop_idle", Sprite.drawPosition, NewSprite.Origins.MiddleCenter);
                     effect.Sprite.Origin = Sprite.Origin;
                     ClearOverlaySprite();
                 }
@@ -493,7 +494,7 @@ namespace TopDownEditor.Combat
             if (status_croakerSlime > 0 || forceEffect)
             {
                 status_croakerSlime = 0;
-                var effect = Effect.StartEffect("blob_pop_idle", Sprite.drawPosition, NewSprite.Origins.Center);
+                var effect = Effect.StartEffect("blob_pop_idle", Sprite.drawPosition, NewSprite.Origins.MiddleCenter);
                 effect.Sprite.Origin = Sprite.Origin;
                 ClearOverlaySprite();
             }
@@ -514,17 +515,17 @@ namespace TopDownEditor.Combat
                     if (introCounter == 50)
                     {
                         SoundManager.Play("Combat_Hit_Magic", 1f, 0f, 0);
-                        Effect.StartEffect("bomb_ground_explosion", position + new Vector2(0,-48), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, true, false, null, 10);
+                        Effect.StartEffect("bomb_ground_explosion", position + new Vector2(0,-48), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true, false, null, 10);
                         BaseGame.camera.Shake(6f);
                     }
                     if (introCounter == 52)
                     {
-                        Effect.StartEffect("bomb_explosion", position + new Vector2(-24, -72), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, true, false, null, 12);
-                        Effect.StartEffect("bomb_explosion", position + new Vector2(24, -72), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, true, false, null, 12);
+                        Effect.StartEffect("bomb_explosion", position + new Vector2(-24, -72), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true, false, null, 12);
+                        Effect.StartEffect("bomb_explosion", position + new Vector2(24, -72), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true, false, null, 12);
                     }
                     if (introCounter == 54)
                     {
-                        Effect.StartEffect("bomb_explosion", position + new Vector2(0, -96), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, true, false, null, 14);
+                        Effect.StartEffect("bomb_explosion", position + new Vector2(0, -96), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true, false, null, 14);
                     }
                     // The constant is used only for its value of 60 frames.
                     if (introCounter == Character.ParryStunFrames) FakeSprite = null;
@@ -564,7 +565,7 @@ namespace TopDownEditor.Combat
             UIRoot r = UIManagerBase.Instance.AddNewRoot(false, true, true);
             // Only defeat dialogue pauses the whole combat. Intro dialogue runs over live time.
             r.IsPausingTime = freezeEntireCombat;
-            r.BlurGameWorld = Blurer.Modes.Off;
+            r.BlurGameWorld = Blurer.Modes.None;
             DialogueBox b = new DialogueBox(r, character, null, TextManager.GiveMeTextFromSingleLineGroup(key), 2, Sprite.PaletteSwap);
             b.OverridePitch = 0;
         }
@@ -802,7 +803,7 @@ namespace TopDownEditor.Combat
 
             // Sleep creates the effect before OverrideHit is checked, so it can appear even when
             // OverrideHit returns a miss.
-            if (stunnedEffect == null) stunnedEffect = Effect.StartEffect("sleep", new Vector2(-64), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, false, true);
+            if (stunnedEffect == null) stunnedEffect = Effect.StartEffect("sleep", new Vector2(-64), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, false, true);
             if (OverrideHit(EmptyMove, EmptyResult, CombatWeaponTypes.None) == CombatHitTypes.Miss) return;
 
             // Math.Max keeps the longer duration, so a shorter status applied later never cuts an
@@ -835,7 +836,7 @@ namespace TopDownEditor.Combat
         {
             if (Dead) return;
             if (Player && State== States.Melee) return; // I don't think we should stun the player
-            if (stunnedEffect == null) stunnedEffect = Effect.StartEffect("stunned_stars", new Vector2(-64), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, false, true);
+            if (stunnedEffect == null) stunnedEffect = Effect.StartEffect("stunned_stars", new Vector2(-64), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, false, true);
             status_stunFrames = Math.Max(status_stunFrames, frames);
         }
 
@@ -1258,7 +1259,7 @@ namespace TopDownEditor.Combat
                     // each use, or one character's icons would carry over to the next.
                     buffEffects_temp.Clear();
 
-                    sprite_status.SetOrigin(NewSprite.Origins.Center);
+                    sprite_status.SetOrigin(NewSprite.Origins.MiddleCenter);
                     sprite_status.SetPosition(drawPos + new Vector2(0, -Height * 2 - 8));
                 }
             }
@@ -1651,7 +1652,7 @@ namespace TopDownEditor.Combat
             {
                 var playerSyphon = byChar?.Player == true && GameStatePlayGame.player.HasSkill(SkillID.Syphon);
                 var playerHeadshot = (byItem?.Owner?.Player == true && byItem is Arrow && GameStatePlayGame.player.HasSkill(SkillID.Headshot));
-                var critEffect = Effect.StartEffect(playerSyphon ? "crit_syphon" : (playerHeadshot ? "crit_headshot" : "crit_slash"), HitBoxSprite.Center.ToVector2() + new Vector2(0, playerHeadshot ? -8 : 0), NewSprite.Origins.Center);
+                var critEffect = Effect.StartEffect(playerSyphon ? "crit_syphon" : (playerHeadshot ? "crit_headshot" : "crit_slash"), HitBoxSprite.Center.ToVector2() + new Vector2(0, playerHeadshot ? -8 : 0), NewSprite.Origins.MiddleCenter);
 
                 if (playerHeadshot) critEffect.Sprite.Rotation = byItem.Sprite.Rotation;
 

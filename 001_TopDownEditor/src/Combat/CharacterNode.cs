@@ -162,16 +162,16 @@ namespace TopDownEditor.Combat
             {
                 case Locations.PetBottom:
                 case Locations.PetTop:
-                    this.sprite = new NewSprite("Pixel", "Pixel", 2).SetOrigin(NewSprite.Origins.Center);
+                    this.sprite = new NewSprite("Pixel", "Pixel", 2).SetOrigin(NewSprite.Origins.MiddleCenter);
                     break;
                 case Locations.ObstacleBottom:
                 case Locations.ObstacleMiddle:
                 case Locations.ObstacleTop:
-                    this.sprite = new NewSprite("Pixel", "Pixel", 2).SetOrigin(NewSprite.Origins.Center);
+                    this.sprite = new NewSprite("Pixel", "Pixel", 2).SetOrigin(NewSprite.Origins.MiddleCenter);
                     break;
 
                 default:
-                    this.sprite = new NewSprite("Pixel", "Pixel", 2).SetOrigin(NewSprite.Origins.Center);
+                    this.sprite = new NewSprite("Pixel", "Pixel", 2).SetOrigin(NewSprite.Origins.MiddleCenter);
                     break;
             }
             ResetBasePosition(Vector2.Zero);
@@ -301,7 +301,7 @@ namespace TopDownEditor.Combat
                     }
                     break;
             }
-            this.sprite.SetOrigin(NewSprite.Origins.Center);
+            this.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
         }
 
         public CharacterNode GetObstacleNode()

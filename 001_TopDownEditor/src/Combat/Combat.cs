@@ -3,7 +3,6 @@ namespace TopDownEditor.Combat;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Helpers;
 using Items;
 using MonoProtoFramework;
 using MonoProtoFramework.Audio;
@@ -11,15 +10,10 @@ using MonoProtoFramework.NewUI;
 using Microsoft.Xna.Framework;
 using NewUI;
 using NewUI.Overlays;
-using Scripting;
 using Weather;
 using AI;
 using Pets;
-using Effects;
 using UI;
-using ProgressionTasks;
-using Level;
-using State;
 using Microsoft.Xna.Framework.Input;
 
 class Combat

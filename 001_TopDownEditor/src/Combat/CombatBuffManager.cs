@@ -3,13 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using TopDownEditor;
-using TopDownEditor.Archipelago;
 using TopDownEditor.Combat;
-using TopDownEditor.Combat.Abilities;
-using TopDownEditor.Dialogue;
-using TopDownEditor.Dialogue.Nodes;
-using TopDownEditor.Quests;
-using TopDownEditor.Sound;
 namespace TopDownEditor.Combat
 {
 	internal static class CombatBuffManager

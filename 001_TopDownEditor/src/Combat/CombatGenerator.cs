@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using TopDownEditor.Hex;
 using TopDownEditor.Weather;
 
 namespace TopDownEditor.Combat

@@ -3,8 +3,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
+using static TopDownEditor.Combat.Input;
 using TopDownEditor.Combat.UI;
-using TopDownEditor.Input;
 using TopDownEditor.NewUI;
 
 namespace TopDownEditor.Combat
@@ -149,7 +149,7 @@ namespace TopDownEditor.Combat
             bagRoot.CloseOnCancel = UIRoot.CloseStyles.OutAnimateClose;
             // The world is blurred only outside tutorials, so tutorial hints behind the bag stay
             // readable.
-            bagRoot.BlurGameWorld = combat.Tutorial == null ? Blurer.Modes.On : Blurer.Modes.Off;
+            bagRoot.BlurGameWorld = combat.Tutorial == null ? Blurer.Modes.Standard : Blurer.Modes.None;
             bagRoot.AnimateIn(UIElementBase.AnimationTypes.Default, 2);
             // Clicks outside the bag are swallowed rather than closing it. Only Cancel closes it,
             // with an out-animation.
@@ -167,7 +167,7 @@ namespace TopDownEditor.Combat
             SoundManager.Play("Combat_Bag_Open");
             UIRoot bagRoot = (UIRoot)BaseGame.uiManager.AddNewRoot(false, true, true, UIRoot.SoundSets.Default, null);
             bagRoot.CloseOnCancel = UIRoot.CloseStyles.OutAnimateClose;
-            bagRoot.BlurGameWorld = combat.Tutorial == null ? Blurer.Modes.On : Blurer.Modes.Off;
+            bagRoot.BlurGameWorld = combat.Tutorial == null ? Blurer.Modes.Standard : Blurer.Modes.None;
             bagRoot.AnimateIn(UIElementBase.AnimationTypes.Default, 2);
             bagRoot.ClickOutsideAction = UIRoot.ClickOutsideActions.StopProcessing;
 
@@ -179,7 +179,7 @@ namespace TopDownEditor.Combat
             // The help root is inserted below the current one, the scrolling popup. Closing the
             // current root at the end then removes the popup and leaves the help screen showing.
             UIRoot tutorialRoot = overlayRoot.Manager.InsertNewRootBelowCurrent(true);
-            tutorialRoot.BlurGameWorld = Blurer.Modes.Off;
+            tutorialRoot.BlurGameWorld = Blurer.Modes.None;
             TutorialOverlay tutorial = new TutorialOverlay(tutorialRoot);
             // Node and player positions are halved to place labels in overlay coordinates. The
             // same scaling is used for every label in this method.

@@ -3,9 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TopDownEditor.Combat.Items;
-using TopDownEditor.Levels.Weather;
 using MonoProtoFramework;
-using TopDownEditor.Combat.Moves;
 using MonoProtoFramework.NewSprites;
 
 namespace TopDownEditor.Combat
@@ -64,7 +62,7 @@ namespace TopDownEditor.Combat
                 sprite.SetAnimation(owner.SpriteGroup, "croaker_tongue_end", true, false);
                 spriteMiddle.SetAnimation(owner.SpriteGroup, "croaker_tongue_middle", true, false);
                 sprite.SetOrigin(owner.Sprite.Origin);
-                spriteMiddle.SetOrigin(NewSprite.Origins.Center_Left);
+                spriteMiddle.SetOrigin(NewSprite.Origins.MiddleLeft);
                 // Hold length in frames at 60 per tick, growing by half a second per combat level
                 // from 2 s at level 1 to 6 s at level 9, then 8 s at level 10. Any other level
                 // leaves it at 0, so a hold ends at once.
@@ -570,7 +568,7 @@ namespace TopDownEditor.Combat
                     SetAnimation(Animations.Idle, false);
                     if (StateCounter == 10)
                     {
-                        Effect.StartEffect("player_forward", Position + new Vector2(0, -56), NewSprite.Origins.Center);
+                        Effect.StartEffect("player_forward", Position + new Vector2(0, -56), NewSprite.Origins.MiddleCenter);
                     }
                     // The frog walks home after a 10-frame pause. The effect is spawned only on
                     // the first frame of that pause.

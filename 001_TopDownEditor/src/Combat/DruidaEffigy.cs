@@ -159,14 +159,14 @@ namespace TopDownEditor.Combat
                 {
                     layer = DrawLayer.PLAYER
                 };
-                sprite.sprite.SetOrigin(NewSprite.Origins.BOTTOM_LEFT);
+                sprite.sprite.SetOrigin(NewSprite.Origins.BottomLeft);
 
                 sprite2 = new SpriteIDraw("UI_Cooking/AngledIngredients", fruitType, 2)
                 {
                     layer = DrawLayer.PLAYER,
                     Visible = false
                 };
-                sprite2.sprite.SetOrigin(NewSprite.Origins.BOTTOM_LEFT);
+                sprite2.sprite.SetOrigin(NewSprite.Origins.BottomLeft);
 
                 shadow = new SpriteIDraw("Combat/Characters/Shadows", "shadow_fruit", 2)
                 {
@@ -174,7 +174,7 @@ namespace TopDownEditor.Combat
                 };
                 // Shadows start transparent and fade in through shadowFade during the fall.
                 shadow.sprite.Color = Color.Black * 0;
-                shadow.sprite.SetOrigin(NewSprite.Origins.BOTTOM);
+                shadow.sprite.SetOrigin(NewSprite.Origins.BottomCenter);
                 shadow.sprite.Address = 0;
                 shadow2 = new SpriteIDraw("Combat/Characters/Shadows", "shadow_fruit", 2)
                 {
@@ -182,7 +182,7 @@ namespace TopDownEditor.Combat
                     Visible = false
                 };
                 shadow2.sprite.Color = Color.Black * 0;
-                shadow2.sprite.SetOrigin(NewSprite.Origins.BOTTOM);
+                shadow2.sprite.SetOrigin(NewSprite.Origins.BottomCenter);
                 shadow2.sprite.Address = 0;
 
                 this.node = node;
@@ -221,11 +221,11 @@ namespace TopDownEditor.Combat
                         {
                             // Not every ingredient has a "_landed" frame, so the frame is swapped
                             // only when the sheet has one.
-                            if (NewSprites.SpriteSheets.GetSpriteFrame("UI_Cooking/AngledIngredients", sprite.sprite.SpriteFrame.Name + "_landed") != null)
+                            if (MonoProtoFramework.NewSprites.SpriteSheets.GetSpriteFrame("UI_Cooking/AngledIngredients", sprite.sprite.SpriteFrame.Name + "_landed") != null)
                             {
                                 sprite.sprite.SetSprite("UI_Cooking/AngledIngredients", sprite.sprite.SpriteFrame.Name + "_landed");
                             }
-                            if (NewSprites.SpriteSheets.GetSpriteFrame("UI_Cooking/AngledIngredients", sprite2.sprite.SpriteFrame.Name + "_landed") != null)
+                            if (MonoProtoFramework.NewSprites.SpriteSheets.GetSpriteFrame("UI_Cooking/AngledIngredients", sprite2.sprite.SpriteFrame.Name + "_landed") != null)
                             {
                                 sprite2.sprite.SetSprite("UI_Cooking/AngledIngredients", sprite2.sprite.SpriteFrame.Name + "_landed");
                             }

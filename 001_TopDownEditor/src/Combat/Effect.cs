@@ -162,7 +162,7 @@ namespace TopDownEditor.Combat
         }
 
 		// Start a Combat ParticleEffect that has been pooled
-		internal static Effect StartEffect(string animation, Vector2 position, NewSprite.Origins origin = NewSprite.Origins.bottomCenter,
+		internal static Effect StartEffect(string animation, Vector2 position, NewSprite.Origins origin = NewSprite.Origins.BottomCenter,
 		SpriteEffects spriteEffect = SpriteEffects.None, int frameDelay = 0, DrawLayer layer = DrawLayer.FLYING, bool killOnAnimationEnd = true,
 		bool loop = false, Color? color = null, int? frameLength = null)
 		{

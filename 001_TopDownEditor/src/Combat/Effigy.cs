@@ -73,7 +73,7 @@ namespace TopDownEditor.Combat
                     spriteGoddess.sprite.SetSprite(SpriteGroup, "goddess_naida");
                     break;
             }
-            this.spriteGoddess.sprite.SetOrigin(NewSprite.Origins.CENTER);
+            this.spriteGoddess.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 
             this.choral = SoundManager.Play("Combat_Effigy_Choral");
 

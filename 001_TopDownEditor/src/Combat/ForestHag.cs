@@ -209,7 +209,7 @@ namespace TopDownEditor.Combat
                     if (this.Sprite.AnimationHitFrame(4))
                     {
                         SoundManager.PlaySound("Combat_ForestHag_ThornyPrep", 1f, 0, false);
-                        this.thornySmash = Effect.StartEffect("foresthag_thornysmash_plant_prep", this.TargetNode.Position(this) + new Vector2(0, -32f), NewSprite.Origins.Middle);
+                        this.thornySmash = Effect.StartEffect("foresthag_thornysmash_plant_prep", this.TargetNode.Position(this) + new Vector2(0, -32f), NewSprite.Origins.MiddleCenter);
                     }
                     // Post needs the prep effect created at frame 4. Without that check, Post
                     // would Kill a null effect.
@@ -227,14 +227,14 @@ namespace TopDownEditor.Combat
                     if (this.StateCounter == tellAttackDuration)
                     {
                         this.thornySmash.Kill();
-                        this.thornySmash = Effect.StartEffect("foresthag_thornysmash_plant_tell", this.TargetNode.Position(this) + new Vector2(0, -32f), NewSprite.Origins.Middle);
+                        this.thornySmash = Effect.StartEffect("foresthag_thornysmash_plant_tell", this.TargetNode.Position(this) + new Vector2(0, -32f), NewSprite.Origins.MiddleCenter);
                     }
                     //Start attack
                     if (this.StateCounter == tellAttackDuration + 10)
                     {
                         SoundManager.PlaySound("Combat_ForestHag_ThornyAttack", 1f, 0, false);
                         this.thornySmash.Kill();
-                        this.thornySmash = Effect.StartEffect("foresthag_thornysmash_plant_attack", this.TargetNode.Position(this) + new Vector2(0, -32f), NewSprite.Origins.Middle, SpriteEffects.None, 0, TopDownEditor.DrawLayer.FLYING, true);
+                        this.thornySmash = Effect.StartEffect("foresthag_thornysmash_plant_attack", this.TargetNode.Position(this) + new Vector2(0, -32f), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, TopDownEditor.DrawLayer.FLYING, true);
                     }
                     //Update attack
                     if (this.StateCounter > tellAttackDuration + 10)

@@ -58,7 +58,7 @@ namespace TopDownEditor.Combat
                 {
                     layer = DrawLayer.PLAYER
                 };
-                sprite.sprite.SetOrigin(NewSprite.Origins.CENTER);
+                sprite.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                 sprite.sprite.SetAnimation("Combat/UI/Effigy", "freyl_vines_front", false);
                 sprite.height = 20;
 
@@ -66,7 +66,7 @@ namespace TopDownEditor.Combat
                 {
                     layer = DrawLayer.PLAYER
                 };
-                spriteBack.sprite.SetOrigin(NewSprite.Origins.CENTER);
+                spriteBack.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                 spriteBack.sprite.SetAnimation("Combat/UI/Effigy", "freyl_vines_back", false);
                 spriteBack.height = -20;
             }

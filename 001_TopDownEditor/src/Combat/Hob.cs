@@ -91,7 +91,7 @@ namespace TopDownEditor.Combat
                             break;
                         case SubStates.GoToTarget:
                             // Counter 0 fires this once, on the first frame of the approach.
-                            if (this.StateCounter == 0) Effect.StartEffect("player_forward", this.Position + new Vector2(0f, -56f), NewSprite.Origins.Middle, SpriteEffects.FlipHorizontally);
+                            if (this.StateCounter == 0) Effect.StartEffect("player_forward", this.Position + new Vector2(0f, -56f), NewSprite.Origins.MiddleCenter, SpriteEffects.FlipHorizontally);
                             break;
                         case SubStates.Action:
                             if (this.StateCounter == 0) SoundManager.PlaySound("Combat_Knife_Swing", 1f);
@@ -179,7 +179,7 @@ namespace TopDownEditor.Combat
                     this.SetState(States.Idle);
                     this.HP = 0;
                     this.DeadAction();
-                    Effect.StartEffect("bomb_explosion", this.Position + new Vector2(0f, -24f), NewSprite.Origins.Middle, SpriteEffects.None);
+                    Effect.StartEffect("bomb_explosion", this.Position + new Vector2(0f, -24f), NewSprite.Origins.MiddleCenter, SpriteEffects.None);
                     break;
             }
         }
@@ -196,7 +196,7 @@ namespace TopDownEditor.Combat
                     SoundManager.PlaySound("Combat_Knife_Hit", 1f);
                     // Critical hits shake twice as hard (4 vs 2).
                     BaseGame.camera.Shake((ht == CombatHitTypes.Critical) ? 4f : 2f);
-                    this.effectSlash = Effect.StartEffect("hob_hit", this.Position + new Vector2(-80f, -19f), NewSprite.Origins.Middle, SpriteEffects.None);
+                    this.effectSlash = Effect.StartEffect("hob_hit", this.Position + new Vector2(-80f, -19f), NewSprite.Origins.MiddleCenter, SpriteEffects.None);
                 }
             }
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using MonoProtoFramework.DamageMeters;
 using MonoProtoFramework.NewSprites;
 
 namespace TopDownEditor.Combat

@@ -1,12 +1,10 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
-using MonoProtoFramework.StateManagement;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using TopDownEditor;
-using TopDownEditor.Campfires;
 
 namespace TopDownEditor.Combat
 {

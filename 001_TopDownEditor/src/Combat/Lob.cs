@@ -135,7 +135,7 @@ namespace TopDownEditor.Combat
                                         // 8-frame step.
                                         if (results.BuffApplied.HasValue)
                                         {
-                                            Effect.StartEffect("lob_stamina", this.targetNodes[i].GetCharacterAtNode(true).PositionAboveHead + new Vector2(0f, -64), NewSprite.Origins.Middle, SpriteEffects.None);
+                                            Effect.StartEffect("lob_stamina", this.targetNodes[i].GetCharacterAtNode(true).PositionAboveHead + new Vector2(0f, -64), NewSprite.Origins.MiddleCenter, SpriteEffects.None);
                                             SoundManager.PlaySound("Combat_Potion_StaminaEffect", 1f);
                                             break;
                                         }

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
-using MonoProtoFramework.Particles;
 using MonoProtoFramework.NewSprites;
 
 namespace TopDownEditor.Combat

@@ -155,7 +155,7 @@ namespace TopDownEditor.Combat
                         case SubStates.GoToTarget:
                             if (StateCounter == 0)
                             {
-                                Effect.StartEffect("player_forward", Position + new Vector2(0, -56), NewSprite.Origins.Middle, SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING, true);
+                                Effect.StartEffect("player_forward", Position + new Vector2(0, -56), NewSprite.Origins.MiddleCenter, SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING, true);
                             }
                             break;
 

@@ -144,7 +144,7 @@ namespace TopDownEditor.Combat
                         case SubStates.GoToTarget:
                             if (StateCounter == 0)
                             {
-                                Effect.StartEffect("player_forward", Position + new Vector2(0, -56), NewSprite.Origins.Middle, SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING, true);
+                                Effect.StartEffect("player_forward", Position + new Vector2(0, -56), NewSprite.Origins.MiddleCenter, SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING, true);
                             }
                             break;
 
@@ -167,7 +167,7 @@ namespace TopDownEditor.Combat
                                     // A clean hit shakes harder (4) than a blocked or parried one
                                     // (2).
                                     BaseGame.camera.Shake(result == CombatHitTypes.None ? 4 : 2f);
-                                    effectSlash = Effect.StartEffect("hob_hit", Position + new Vector2(-80, -19), NewSprite.Origins.Middle, SpriteEffects.None, 0, DrawLayer.FLYING, true);
+                                    effectSlash = Effect.StartEffect("hob_hit", Position + new Vector2(-80, -19), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true);
                                 }
                             }
                             break;

@@ -96,7 +96,7 @@ namespace TopDownEditor.Combat
             this.position = position;
             this.velocity = velocity;
             
-            sprite.SetOrigin(NewSprite.Origins.Center);
+            sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
             sprite.SetPosition(position);
             sprite.Rotation = 0f;
             sprite.SetScale(new Vector2(2f, 2f));

@@ -30,13 +30,13 @@ namespace TopDownEditor.Combat
 
 			//Shockwave
 			spriteShockwave = new SpriteIDraw(SpriteGroup, "smash_shockwave_0", 2f);
-			spriteShockwave.sprite.SetOrigin(NewSprite.Origins.Centre);
+			spriteShockwave.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			spriteShockwave.layer = DrawLayer.PLAYER;
 			spriteShockwave.height = 100000; //Make above ground decorations
 
 			spriteShadow = new SpriteIDraw("Combat/Characters/Shadows", "shadow_jogon_0", 2f);
 			spriteShadow.layer = DrawLayer.GROUND;
-			spriteShadow.sprite.SetOrigin(NewSprite.Origins.Centre);
+			spriteShadow.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 
 		}
 
@@ -183,7 +183,7 @@ namespace TopDownEditor.Combat
 
 			spriteShadow = new SpriteIDraw("Combat/Characters/Shadows", "shadow_jogon_0", 2f);
 			spriteShadow.layer = DrawLayer.GROUND;
-			spriteShadow.sprite.SetOrigin(NewSprite.Origins.Centre);
+			spriteShadow.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 
 		}
 
@@ -298,7 +298,7 @@ namespace TopDownEditor.Combat
 			: base(Modes.Naida)
 		{
 			orb = new SpriteIDraw("Combat/UI/Effigy", "spirit_ball_idle_0", 2f);
-			orb.sprite.SetOrigin(NewSprite.Origins.Centre);
+			orb.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			orb.layer = DrawLayer.FLYING;
 			orb.sprite.SetAnimation("Combat/UI/Effigy", "spirit_ball_idle");
 
@@ -351,7 +351,7 @@ namespace TopDownEditor.Combat
 						Combat.Instance.opponents.Remove(opponent);
 						dummy = new NaidaDummy(Combat.Instance, opponent.Node.Location, false, opponent);
 						Combat.Instance.opponents.Add(dummy);
-						Effect.StartEffect("bomb_ground_explosion", dummy.Node.BasePosition, NewSprite.Origins.BottomCentre);
+						Effect.StartEffect("bomb_ground_explosion", dummy.Node.BasePosition, NewSprite.Origins.BottomCenter);
 						swappedOut = true;
 						orb.Visible = false;
 						SoundManager.Play("Combat_Naida_Transform");
@@ -374,7 +374,7 @@ namespace TopDownEditor.Combat
 					}
 					if(frames == TIME)
 					{
-						Effect.StartEffect("bomb_ground_explosion", dummy.Node.BasePosition, NewSprite.Origins.BottomCentre);
+						Effect.StartEffect("bomb_ground_explosion", dummy.Node.BasePosition, NewSprite.Origins.BottomCenter);
 						Combat.Instance.opponents.Remove(dummy);
 						Combat.Instance.opponents.Add(opponent);
 						PauseMonsters = false;

@@ -9,6 +9,7 @@ namespace TopDownEditor.Combat {
     using MonoProtoFramework.NewSprites;
     using MonoProtoFramework.NewUI;
     using TopDownEditor.Combat.Items;
+    using Arrow = TopDownEditor.Combat.Items.Arrow;
     using TopDownEditor.Combat.UI;
     using TopDownEditor.NewUI;
     internal class Player : Character {
@@ -156,7 +157,7 @@ namespace TopDownEditor.Combat {
         public Player(Combat combat)
             : base(Categories.Character, CombatEntityType.Player, combat, CharacterNode.Locations.PlayerMiddle, 39, "shadow_player_0") {
             Player = true;
-            SpriteGroup = GameStatePlayGame.player.PlayerGender == Actor.GenderTypes.Male ? "Combat/Characters/Player/Male" : "Combat/Characters/Player/Female";
+            SpriteGroup = GameStatePlayGame.player.PlayerGender == Gender.Male ? "Combat/Characters/Player/Male" : "Combat/Characters/Player/Female";
             Sprite = new NewSprite(2f).SetOrigin(new Vector2(80f, 133f));
             Sprite_Hit = new NewSprite(SpriteGroup, "player_hit_0", 2f).SetOrigin(Sprite.Origin);
             this.head = new NewSprite(2f).SetOrigin(Sprite.Origin);
@@ -179,9 +180,9 @@ namespace TopDownEditor.Combat {
             trailSpritesCache = new List<SpriteIDraw>();
             trailHeadSprites = new List<SpriteIDraw>();
             trailHeadSpritesCache = new List<SpriteIDraw>();
-            reclaimArrowIcon = new NewSprite("Combat/UI", "arrow_icon", 2).SetOrigin(NewSprite.Origins.Center);
+            reclaimArrowIcon = new NewSprite("Combat/UI", "arrow_icon", 2).SetOrigin(NewSprite.Origins.MiddleCenter);
             syphonEffect = new NewSprite("Combat/Effects", "effect_syphon_0", 2);
-            syphonEffect.SetOrigin(NewSprite.Origins.Center);
+            syphonEffect.SetOrigin(NewSprite.Origins.MiddleCenter);
             IsEnemy = false;
         }
         public void SetBow() {
@@ -375,7 +376,7 @@ namespace TopDownEditor.Combat {
                     bool again = HP >= Stats.Health * 0.25f;
                     if (!again) {
                         if (revive == null)
-                            revive = Effect.StartEffect("effect_revive", Node.BasePosition + new Vector2(0, -112), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.OPPONENTS, true, true);
+                            revive = Effect.StartEffect("effect_revive", Node.BasePosition + new Vector2(0, -112), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.OPPONENTS, true, true);
                         if (secondWindOffset < 1.0f)
                             secondWindOffset += 0.01f;
                         else if (BaseGame.UpdateFrames % 8 == 0)
@@ -484,7 +485,7 @@ namespace TopDownEditor.Combat {
                                         // Shake strength is 4 for a normal hit and 2 for other hit
                                         // types, and both double on a critical.
                                         BaseGame.camera.Shake((hit == CombatHitTypes.Normal ? 4 : 2) * (ably.WasCriticalHit ? 2 : 1));
-                                        Effect.StartEffect("slash_small", Position + new Vector2(80, -48), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.OPPONENTS);
+                                        Effect.StartEffect("slash_small", Position + new Vector2(80, -48), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.OPPONENTS);
                                         // Syphon takes all of the target's stamina and adds twice
                                         // that amount to the player's. For example, 1.5 taken
                                         // gives +3. Nothing happens when the target has no stamina
@@ -874,10 +875,10 @@ namespace TopDownEditor.Combat {
                             // lightning spawn one every 15 frames with up to 15 px of random
                             // offset.
                             if (StateCounter % 8 == 0)
-                                Effect.StartEffect("arrow_ice", Position + new Vector2(46, -48) + VectorMath.Move((float)StateCounter * 0.1f, 8), NewSprite.Origins.Center, StateCounter % 30 == 0 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING);
+                                Effect.StartEffect("arrow_ice", Position + new Vector2(46, -48) + VectorMath.Move((float)StateCounter * 0.1f, 8), NewSprite.Origins.MiddleCenter, StateCounter % 30 == 0 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING);
                         } else {
                             if (StateCounter % 15 == 0)
-                                Effect.StartEffect(arrowType == Arrow.ArrowType.Fire ? "arrow_fire" : "arrow_lightning", Position + new Vector2(32, -56) + new Vector2(BaseGame.randgenerator.Next(16), BaseGame.randgenerator.Next(16)), NewSprite.Origins.Center, StateCounter % 30 == 0 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING);
+                                Effect.StartEffect(arrowType == Arrow.ArrowType.Fire ? "arrow_fire" : "arrow_lightning", Position + new Vector2(32, -56) + new Vector2(BaseGame.randgenerator.Next(16), BaseGame.randgenerator.Next(16)), NewSprite.Origins.MiddleCenter, StateCounter % 30 == 0 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING);
                         }
                     }
                     // The looping prep sound restarts on frames 80, 170 and so on.

@@ -39,7 +39,7 @@ namespace TopDownEditor.Combat
             Loot.AddRange(CombatGenerator.GetCurrentRoomLootDrops(combat, type));
             if (Loot.Count > 0)
             {
-                lootSprite = new NewSprite(LootManager.FullItemLookup[(int)Loot[0].ItemType.Value].spriteIdx, SpriteTypes.Items, 2);
+                lootSprite = new NewSprite(LootManager.FullItemLookup[(int)Loot[0].ItemType.Value].spriteIdx, SpriteTypes.Expanded, 2);
                 lootSprite.SetOrigin(NewSprite.Origins.BottomCenter);
             }
         }

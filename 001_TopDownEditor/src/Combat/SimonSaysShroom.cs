@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using MonoGame.Framework.WindowsUniversal;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using System;

@@ -144,7 +144,7 @@ namespace TopDownEditor.Critters
 			basePosition = position;
 
 			SpriteShadow = new NewSprite(spriteGroup, "shadow", 2f);
-			SpriteShadow.SetOrigin(NewSprite.Origins.CENTRE);
+			SpriteShadow.SetOrigin(NewSprite.Origins.MiddleCenter);
 		}
 
 		protected override bool ActiveAtHour(int hour, int season)

@@ -44,10 +44,10 @@ namespace TopDownEditor.Critters
             originalPosition = zone.Bounds.Center.ToVector2(); 
             Sprite = new NewSprite(2f);
             Sprite.SetAnimation(SPRITEGROUP, "deer_idle");
-            Sprite.SetOrigin(NewSprite.Origins.Bottom);
+            Sprite.SetOrigin(NewSprite.Origins.BottomCenter);
          
             SpriteShadow = new NewSprite(SPRITEGROUP, "shadow", 2f);
-            SpriteShadow.SetOrigin(NewSprite.Origins.Centre);
+            SpriteShadow.SetOrigin(NewSprite.Origins.MiddleCenter);
         }
       
 

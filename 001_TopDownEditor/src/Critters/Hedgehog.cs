@@ -43,10 +43,10 @@ namespace TopDownEditor.Critters
             bounds = new Rectangle((int)pos.X - LIMIT, (int)pos.Y - LIMIT, LIMIT * 2, LIMIT * 2);
             Sprite = new NewSprite(2f);
             Sprite.SetAnimation(SPRITEGROUP, "hedgehog_idle_side");
-            Sprite.SetOrigin(NewSprite.Origins.Bottom);
+            Sprite.SetOrigin(NewSprite.Origins.BottomCenter);
 
             SpriteShadow = new NewSprite(SPRITEGROUP, "shadow", 2f);
-            SpriteShadow.SetOrigin(NewSprite.Origins.Centre);
+            SpriteShadow.SetOrigin(NewSprite.Origins.MiddleCenter);
         }
 
 

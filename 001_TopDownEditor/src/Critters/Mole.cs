@@ -30,7 +30,7 @@ namespace TopDownEditor.Critters
         {
             Sprite = new NewSprite(2f);
             Sprite.SetAnimation(SPRITEGROUP, "mole_idle1");
-            Sprite.SetOrigin(NewSprite.Origins.Bottom);
+            Sprite.SetOrigin(NewSprite.Origins.BottomCenter);
             // It starts invisible in the Disappear state until it pops up.
             Visible = false;
         }

@@ -29,12 +29,12 @@ namespace TopDownEditor.Critters
 			bounds = new Rectangle((int)pos.X - LIMIT, (int)pos.Y - LIMIT, LIMIT * 2, LIMIT * 2);
 			Sprite = new NewSprite(2);
 			Sprite.SetAnimation(SPRITEGROUP, "squirrel_idle");
-			Sprite.SetOrigin(NewSprite.Origins.BottomCentre);
+			Sprite.SetOrigin(NewSprite.Origins.BottomCenter);
 
 			idle = "squirrel_idle";
 
 			SpriteShadow = new NewSprite(SPRITEGROUP, "shadow", 2);
-			SpriteShadow.SetOrigin(NewSprite.Origins.Centre);
+			SpriteShadow.SetOrigin(NewSprite.Origins.MiddleCenter);
 		}
 
 		protected override bool ActiveAtHour(int hour, int season)

@@ -5,13 +5,10 @@ namespace TopDownEditor.Editor
 	/// <summary>
 	/// Tooltip text shown on a field's label and control in the AI editor.
 	/// </summary>
-	public class EditorTooltipAttribute : Attribute
+	public class EditorTooltipAttribute : MonoProtoFramework.TooltipAttribute
 	{
-		public string Text;
-
-		public EditorTooltipAttribute(string text)
+		public EditorTooltipAttribute(string text) : base(text)
 		{
-			Text = text;
 		}
 	}
 	

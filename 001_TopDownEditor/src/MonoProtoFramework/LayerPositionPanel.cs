@@ -19,8 +19,8 @@ namespace MonoProtoFramework
         int newPosition = -1;
         int CurrentPosition = -1;
 
-        GUIControlButton acceptBtn = new GUIControlButton(new Rectangle(480, 550, 50, 30),"Accept", TextLocation.CENTRE);
-        GUIControlButton cancelBtn = new GUIControlButton(new Rectangle(550, 550, 50, 30), "Cancel", TextLocation.CENTRE);
+        GUIControlButton acceptBtn = new GUIControlButton(new Rectangle(480, 550, 50, 30),"Accept", TextLocation.MiddleMiddle);
+        GUIControlButton cancelBtn = new GUIControlButton(new Rectangle(550, 550, 50, 30), "Cancel", TextLocation.MiddleMiddle);
 
         public LayerPositionPanel()
         {

@@ -25,9 +25,9 @@ namespace MonoProtoFramework
 
         int mouseHoverIdx = -1;
 
-        GUIControlButton nameeditButton = new GUIControlButton(new Rectangle(350, 100, 40, 50), "Edit", TextLocation.CENTRE);
-        GUIControlButton descriptioneditButton = new GUIControlButton(new Rectangle(350, 200, 40, 50), "Edit", TextLocation.CENTRE);
-        GUIControlButton spriteeditButton = new GUIControlButton(new Rectangle(350, 400, 40, 50), "Edit", TextLocation.CENTRE);
+        GUIControlButton nameeditButton = new GUIControlButton(new Rectangle(350, 100, 40, 50), "Edit", TextLocation.MiddleMiddle);
+        GUIControlButton descriptioneditButton = new GUIControlButton(new Rectangle(350, 200, 40, 50), "Edit", TextLocation.MiddleMiddle);
+        GUIControlButton spriteeditButton = new GUIControlButton(new Rectangle(350, 400, 40, 50), "Edit", TextLocation.MiddleMiddle);
         GUIControlDropdown pickupTypeDropdown = new GUIControlDropdown(new Rectangle(350, 500, 200, 50), "Type", TopDownEditor.PickupableObject.GetTypes());
         GUIControlDropdown itemTraitTypeDropdown = new GUIControlDropdown(new Rectangle(580,500,200,50),"Trait", TopDownEditor.PickupableObject.GetItemTraitTypes());
 
@@ -38,11 +38,11 @@ namespace MonoProtoFramework
 
         GameStateEnterName enterName = new GameStateEnterName();
 
-        GUIControlButton returntoeditorButton = new GUIControlButton(new Rectangle(100, 20, 100, 50), "Exit", TextLocation.CENTRE);
-        GUIControlButton createnewButton = new GUIControlButton(new Rectangle(360, 20, 100, 50), "Create New", TextLocation.CENTRE);
-        GUIControlButton copyIntoNewButton = new GUIControlButton(new Rectangle(480, 20, 100, 50), "Copy into New", TextLocation.CENTRE);
-        GUIControlButton saveButton = new GUIControlButton(new Rectangle(600, 20, 100, 50), "Save", TextLocation.CENTRE);
-        GUIControlButton goToOrCreateMixEffectButton = new GUIControlButton(new Rectangle(900, 20, 80, 50), "Go To Mix Effect", TextLocation.CENTRE);
+        GUIControlButton returntoeditorButton = new GUIControlButton(new Rectangle(100, 20, 100, 50), "Exit", TextLocation.MiddleMiddle);
+        GUIControlButton createnewButton = new GUIControlButton(new Rectangle(360, 20, 100, 50), "Create New", TextLocation.MiddleMiddle);
+        GUIControlButton copyIntoNewButton = new GUIControlButton(new Rectangle(480, 20, 100, 50), "Copy into New", TextLocation.MiddleMiddle);
+        GUIControlButton saveButton = new GUIControlButton(new Rectangle(600, 20, 100, 50), "Save", TextLocation.MiddleMiddle);
+        GUIControlButton goToOrCreateMixEffectButton = new GUIControlButton(new Rectangle(900, 20, 80, 50), "Go To Mix Effect", TextLocation.MiddleMiddle);
         List<GUIControlBase> controls = new List<GUIControlBase>();
 
         int ITEM_WIDTH = 250;

@@ -30,10 +30,10 @@ namespace MonoProtoFramework
 
         private EditMode editMode;
 
-        private GUIControlButton returntoeditorButton = new GUIControlButton(new Rectangle(100, 20, 100, 50), "Exit", TextLocation.Centre);
-        private GUIControlButton createnewButton = new GUIControlButton(new Rectangle(400, 20, 100, 50), "Create New", TextLocation.Centre);
-        private GUIControlButton saveButton = new GUIControlButton(new Rectangle(700, 20, 100, 50), "Save", TextLocation.Centre);
-        private GUIControlButton nameeditButton = new GUIControlButton(new Rectangle(350, 115, 40, 25), "Edit", TextLocation.Centre);
+        private GUIControlButton returntoeditorButton = new GUIControlButton(new Rectangle(100, 20, 100, 50), "Exit", TextLocation.MiddleMiddle);
+        private GUIControlButton createnewButton = new GUIControlButton(new Rectangle(400, 20, 100, 50), "Create New", TextLocation.MiddleMiddle);
+        private GUIControlButton saveButton = new GUIControlButton(new Rectangle(700, 20, 100, 50), "Save", TextLocation.MiddleMiddle);
+        private GUIControlButton nameeditButton = new GUIControlButton(new Rectangle(350, 115, 40, 25), "Edit", TextLocation.MiddleMiddle);
 
         private GameStateEnterName enterName = new GameStateEnterName();
 

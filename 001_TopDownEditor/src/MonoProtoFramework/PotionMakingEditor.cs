@@ -42,9 +42,9 @@ namespace MonoProtoFramework
 
         private GUIControlDropdown effectdropdown = new GUIControlDropdown(new Rectangle(600, 100, 400, 50), "Effect type", TopDownEditor.IngredientEffect.GetTypes(),0);
 
-        private GUIControlButton returntoeditorButton = new GUIControlButton(new Rectangle(100, 20, 40, 50), "Exit", TextLocation.Centre);
-        private GUIControlButton createnewButton = new GUIControlButton(new Rectangle(400, 20, 40, 50), "Create New", TextLocation.Centre);
-        private GUIControlButton saveButton = new GUIControlButton(new Rectangle(700, 20, 40, 50), "Save", TextLocation.Centre);
+        private GUIControlButton returntoeditorButton = new GUIControlButton(new Rectangle(100, 20, 40, 50), "Exit", TextLocation.MiddleMiddle);
+        private GUIControlButton createnewButton = new GUIControlButton(new Rectangle(400, 20, 40, 50), "Create New", TextLocation.MiddleMiddle);
+        private GUIControlButton saveButton = new GUIControlButton(new Rectangle(700, 20, 40, 50), "Save", TextLocation.MiddleMiddle);
 
         public PotionMakingEditor()
         {

@@ -20,10 +20,10 @@ namespace MonoProtoFramework
 
         private List<TopDownEditor.Prefab> PrefabsList = new List<TopDownEditor.Prefab>();
 
-        private MonoProtoFramework.GUI.GUIControlButton ApplyToAllInLevelBtn = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(740, 10, 60, 35), "Apply To All", TextLocation.Center);
-        private MonoProtoFramework.GUI.GUIControlButton AcceptBtn = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(500, 10, 60, 35), "Accept", TextLocation.Center);
-        private MonoProtoFramework.GUI.GUIControlButton CancelBtn = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(580, 10, 60, 35), "Cancel", TextLocation.Center);
-        private MonoProtoFramework.GUI.GUIControlButton NewBtn = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(660, 10, 60, 35), "New", TextLocation.Center);
+        private MonoProtoFramework.GUI.GUIControlButton ApplyToAllInLevelBtn = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(740, 10, 60, 35), "Apply To All", TextLocation.MiddleMiddle);
+        private MonoProtoFramework.GUI.GUIControlButton AcceptBtn = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(500, 10, 60, 35), "Accept", TextLocation.MiddleMiddle);
+        private MonoProtoFramework.GUI.GUIControlButton CancelBtn = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(580, 10, 60, 35), "Cancel", TextLocation.MiddleMiddle);
+        private MonoProtoFramework.GUI.GUIControlButton NewBtn = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(660, 10, 60, 35), "New", TextLocation.MiddleMiddle);
         private MonoProtoFramework.GUI.GUIControlScrollBar ScrollBar = new MonoProtoFramework.GUI.GUIControlScrollBar(new Microsoft.Xna.Framework.Rectangle(1240, 50, 20, 900), 600);
         private MonoProtoFramework.GUI.GUIControlMultiChoiceLarge objectTypeFilter;
         private int onscreenIDStart;

@@ -28,9 +28,9 @@ namespace MonoProtoFramework
 
         private int mouseHoverIdx = -1;
 
-        private MonoProtoFramework.GUI.GUIControlButton returntoeditorButton = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(100, 20, 100, 50), "Exit", TextLocation.Center);
-        private MonoProtoFramework.GUI.GUIControlButton createnewButton = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(400, 20, 100, 50), "Create New", TextLocation.Center);
-        private MonoProtoFramework.GUI.GUIControlButton saveButton = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(700, 20, 100, 50), "Save", TextLocation.Center);
+        private MonoProtoFramework.GUI.GUIControlButton returntoeditorButton = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(100, 20, 100, 50), "Exit", TextLocation.MiddleMiddle);
+        private MonoProtoFramework.GUI.GUIControlButton createnewButton = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(400, 20, 100, 50), "Create New", TextLocation.MiddleMiddle);
+        private MonoProtoFramework.GUI.GUIControlButton saveButton = new MonoProtoFramework.GUI.GUIControlButton(new Microsoft.Xna.Framework.Rectangle(700, 20, 100, 50), "Save", TextLocation.MiddleMiddle);
         private MonoProtoFramework.GUI.GUIControlCounter resultEditCounter;
         private List<MonoProtoFramework.GUI.GUIControlBase> uiControls = new List<MonoProtoFramework.GUI.GUIControlBase>();
 

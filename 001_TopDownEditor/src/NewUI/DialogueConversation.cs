@@ -8,7 +8,6 @@ using MonoProtoFramework;
 using TopDownEditor.NewUI.Screens;
 using TopDownEditor.NewUI.Overlays;
 using MonoProtoFramework.NewSprites;
-using MonoProtoFramework.NewUI.Art;
 
 namespace TopDownEditor.NewUI
 {

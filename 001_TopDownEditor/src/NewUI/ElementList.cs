@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
-using MonoProtoFramework.Networking;
 using MonoProtoFramework.NewUI;
 using System;
 using System.Collections.Generic;

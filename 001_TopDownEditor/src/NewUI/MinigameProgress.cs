@@ -1,9 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using MonoProtoFramework.Game;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.Sprites;
-using MonoProtoFramework.Translation;
 using System;
 using System.Linq;
 using TopDownEditor;

@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using PixelText;
 using System.Collections.Generic;
-using TopDownEditor.Entities;
 
 namespace TopDownEditor.NewUI
 {

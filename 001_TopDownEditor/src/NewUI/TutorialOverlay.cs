@@ -4,8 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using TopDownEditor.Combat.Input;
-using TopDownEditor.Sim;
+using static TopDownEditor.Combat.Input;
 
 namespace TopDownEditor.NewUI
 {

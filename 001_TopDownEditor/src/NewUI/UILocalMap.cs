@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
 using MonoProtoFramework.NewSprites;
-using TopDownEngine;
 using Steamworks;
 using WindowsSpecific;
 
@@ -49,7 +48,7 @@ namespace TopDownEditor.NewUI
 		/// </summary>
 		public UILocalMap(UIElementBase parent, MapNode mapNode, TopDownMap map) : base(parent, new Rectangle(0, 0, 640, 360))
 		{
-			Root.BlurGameWorld = Blurer.Modes.Off;
+			Root.BlurGameWorld = Blurer.Modes.None;
 			Root.SetCloseAnimation(AnimationTypes.Fade);
 			Root.CloseOnCancel = UIRoot.CloseStyles.AllowGameInput;
 			Root.HideMainOverlay = true;
@@ -362,7 +361,7 @@ namespace TopDownEditor.NewUI
 			UIRoot newRoot = Manager.AddNewRoot(false, true, true, UIRoot.SoundSets.Minimap);
 			newRoot.DimLowerRoots = false;
 			newRoot.HideMainOverlay = true;
-			newRoot.BlurGameWorld = Blurer.Modes.Off;
+			newRoot.BlurGameWorld = Blurer.Modes.None;
 			Root.Visible = false;
 
 			new UIWorldMap(newRoot, UIWorldMap.Types.View);

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.Sprites;
-using MonoProtoFramework.Translation;
 using TopDownEditor;
 
 namespace TopDownEditor.NewUI

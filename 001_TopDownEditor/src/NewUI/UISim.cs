@@ -60,7 +60,7 @@ namespace TopDownEditor.NewUI {
             this.type = type;
             this.outlined = outlined;
 
-            SetSim(idOrZero, Specials.None, NewSprite.Origins.Center, bigSpriteBackgroundColor);
+            SetSim(idOrZero, Specials.None, NewSprite.Origins.MiddleCenter, bigSpriteBackgroundColor);
         }
         public UISim(UIElementBase parent, PersonInfo person, Microsoft.Xna.Framework.Point offset, Types type
         ) : base(parent, new Microsoft.Xna.Framework.Rectangle(offset, Microsoft.Xna.Framework.Point.Zero), false) {
@@ -77,7 +77,7 @@ namespace TopDownEditor.NewUI {
             this.greyOutIfUnknown = greyOutIfUnknown;
             this.type = type;
             this.outlined = outlined;
-            SetSim(villagerName, NewSprite.Origins.Center, bigSpriteBackgroundColor);
+            SetSim(villagerName, NewSprite.Origins.MiddleCenter, bigSpriteBackgroundColor);
         }
         /// <summary>
         /// Takes aging-setup ids, traders and named villager NPCs from the sim itself; a null sim
@@ -92,7 +92,7 @@ namespace TopDownEditor.NewUI {
             this.displayQuestionMarkIfNull = displayQuestionMarkIfNull;
             this.type = type;
             this.outlined = outlined;
-            SetSim(sim, NewSprite.Origins.Center, bigSpriteBackgroundColor);
+            SetSim(sim, NewSprite.Origins.MiddleCenter, bigSpriteBackgroundColor);
         }
         /// <summary>
         /// Save-slot previews; greying out is off because no known-info check applies. Any other
@@ -163,7 +163,7 @@ namespace TopDownEditor.NewUI {
         /// SetFullSprite checks for this case. Outlines and position are not refreshed here, unlike
         /// the id overload.
         /// </summary>
-        public void SetSim(PersonInfo person, NewSprite.Origins fullSpriteOrigin = NewSprite.Origins.Center) {
+        public void SetSim(PersonInfo person, NewSprite.Origins fullSpriteOrigin = NewSprite.Origins.MiddleCenter) {
             special = Specials.PersonInfo;
             idOrZero = 0;
             this.person = person;
@@ -188,7 +188,7 @@ namespace TopDownEditor.NewUI {
         /// idOrZero keeps the SIBLING_YOUNG value, so the avatar code can still show the younger
         /// sibling.
         /// </summary>
-        public void SetSim(int idOrZero, Specials special = Specials.None, NewSprite.Origins fullSpriteOrigin = NewSprite.Origins.Center, Microsoft.Xna.Framework.Color? bigSpriteBackgroundColor = null) {
+        public void SetSim(int idOrZero, Specials special = Specials.None, NewSprite.Origins fullSpriteOrigin = NewSprite.Origins.MiddleCenter, Microsoft.Xna.Framework.Color? bigSpriteBackgroundColor = null) {
             //If id is 0 or -1, will display the player
             this.idOrZero = idOrZero;
             this.special = special;
@@ -241,7 +241,7 @@ namespace TopDownEditor.NewUI {
         /// Only Avatar is supported for villagers; other types throw before CurrentSim and person
         /// are cleared, so the element keeps its previous sim on failure.
         /// </summary>
-        public void SetSim(string villagerName, NewSprite.Origins fullSpriteOrigin = NewSprite.Origins.Center, Microsoft.Xna.Framework.Color? bigSpriteBackgroundColor = null) {
+        public void SetSim(string villagerName, NewSprite.Origins fullSpriteOrigin = NewSprite.Origins.MiddleCenter, Microsoft.Xna.Framework.Color? bigSpriteBackgroundColor = null) {
             idOrZero = 0;
             special = Specials.Villager;
 
@@ -264,7 +264,7 @@ namespace TopDownEditor.NewUI {
                 SetOutlines();
             }
         }
-        public void SetSim(ScriptSimBase sim, NewSprite.Origins fullSpriteOrigin = NewSprite.Origins.Center, Microsoft.Xna.Framework.Color? bigSpriteBackgroundColor = null) {
+        public void SetSim(ScriptSimBase sim, NewSprite.Origins fullSpriteOrigin = NewSprite.Origins.MiddleCenter, Microsoft.Xna.Framework.Color? bigSpriteBackgroundColor = null) {
             //Handles sims with aging setup ids
             if(sim is ScriptSim_NPC npc && npc.GetAgingSetup() != null) {
                 idOrZero = npc.GetAgingSetup().GetGen1SimUniqueId();
@@ -337,7 +337,7 @@ namespace TopDownEditor.NewUI {
             UISprite.Visible = true;
 
             if (idOrZero == 0 || person != null) {
-                UISprite.SetSprite(GameStatePlayGame.player.GetDefaultSprite(), SpriteTypes.LUT);
+                UISprite.SetSprite(GameStatePlayGame.player.GetDefaultSprite(), SpriteTypes.Expanded);
                 //This is a full sprite (including head)
                 Component_Animation animComp;
                 if (person == null) {
@@ -354,14 +354,14 @@ namespace TopDownEditor.NewUI {
                 // checks ContainsKey first.
                 HeadPositionSetup hps = CharacterManager.HeadPositionFrames[bodyStart];
                 int headStart = animComp.activeAnim.GetHeadStart();
-                UISprite2.SetSprite(headStart + hps.headFrame, SpriteTypes.LUT);
+                UISprite2.SetSprite(headStart + hps.headFrame, SpriteTypes.Expanded);
                 // Head offsets are halved before use, e.g. (10, -30) becomes (5, -15).
                 UISprite2.Offset.Location = (hps.headoffset.ToVector2() / 2).ToPoint();
             }
             else if (idOrZero == 43) {
                 //Used for Sibling Young
                 ScriptSimBase player = SimManager.PermanentSimLookup[idOrZero];
-                UISprite.SetSprite(player.GetDefaultSprite(), SpriteTypes.LUT);
+                UISprite.SetSprite(player.GetDefaultSprite(), SpriteTypes.Expanded);
                 //This is a full sprite (including head)
                 //Sibling head is saved (From save data) as its new character
                 //You will never edit sibling characteristics
@@ -369,13 +369,13 @@ namespace TopDownEditor.NewUI {
                 int bodyStart = player.AnimComp.GetFirstFrame(AnimationState.DOWN_IDLE);
                 HeadPositionSetup hps = CharacterManager.HeadPositionFrames[bodyStart];
                 int headStart = player.AnimComp.activeAnim.GetHeadStart();
-                UISprite2.SetSprite(headStart + hps.headFrame, SpriteTypes.LUT);
+                UISprite2.SetSprite(headStart + hps.headFrame, SpriteTypes.Expanded);
                 UISprite2.Offset.Location = (hps.headoffset.ToVector2() / 2).ToPoint();
             }
             else {
                 if((CurrentSim is ScriptSim_NPC npc && npc.child != null)) {
                     //Youre a child of your own accord
-                    UISprite.SetSprite(CurrentSim.GetDefaultSprite(), SpriteTypes.LUT);
+                    UISprite.SetSprite(CurrentSim.GetDefaultSprite(), SpriteTypes.Expanded);
                     //This is a full sprite (including head)
                     Component_Animation animComp;
                     if (person == null) {
@@ -392,7 +392,7 @@ namespace TopDownEditor.NewUI {
                         int bodyStart = animComp.GetFirstFrame(AnimationState.DOWN_IDLE);
                         HeadPositionSetup hps = CharacterManager.HeadPositionFrames[bodyStart];
                         int headStart = animComp.activeAnim.GetHeadStart();
-                        UISprite2.SetSprite(headStart + hps.headFrame, SpriteTypes.LUT);
+                        UISprite2.SetSprite(headStart + hps.headFrame, SpriteTypes.Expanded);
                         UISprite2.Offset.Location = (hps.headoffset.ToVector2() / 2).ToPoint();
                     }
                 }
@@ -400,7 +400,7 @@ namespace TopDownEditor.NewUI {
                     // Without CurrentSim the id must be in PermanentSimLookup or this throws.
                     ScriptSimBase currentSim = CurrentSim ?? SimManager.PermanentSimLookup[idOrZero];
                     currentSim.HandleCharacterSprite();
-                    UISprite.SetSprite(currentSim.GetDefaultSprite(), SpriteTypes.LUT);
+                    UISprite.SetSprite(currentSim.GetDefaultSprite(), SpriteTypes.Expanded);
                     UISprite2.SetSprite(null);
                 }
             }
@@ -448,12 +448,12 @@ namespace TopDownEditor.NewUI {
             }
             GameStatePlayGame.player.animComponent.activeAnim.SetHeadType(headType);
 
-            UISprite.SetSprite(GameStatePlayGame.player.GetDefaultSprite(), SpriteTypes.LUT);
+            UISprite.SetSprite(GameStatePlayGame.player.GetDefaultSprite(), SpriteTypes.Expanded);
 
             int bodyStart = GameStatePlayGame.player.animComponent.GetFirstFrame(AnimationState.DOWN_IDLE);
             HeadPositionSetup hps = CharacterManager.HeadPositionFrames[bodyStart];
             int headStart = GameStatePlayGame.player.animComponent.activeAnim.GetHeadStart();
-            UISprite2.SetSprite(headStart + hps.headFrame, SpriteTypes.LUT);
+            UISprite2.SetSprite(headStart + hps.headFrame, SpriteTypes.Expanded);
 
             // Fixed -32 offset centres a 64 by 64 frame; the head offset is halved as in
             // SetFullSprite, e.g. a head offset of (6, -20) puts the head at (-29, -42).

@@ -2,11 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.Networks;
 using System;
-using TopDownEditor.Entities;
-using TopDownEditor.NewUI.Controls;
-using TopDownEditor.NewUI.Options;
 
 namespace TopDownEditor.NewUI
 {

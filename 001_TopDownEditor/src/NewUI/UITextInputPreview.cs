@@ -1,13 +1,10 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.NewUI.Elements;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TopDownEditor.Entities;
-using TopDownEditor.FileManagers;
 
 namespace TopDownEditor.NewUI
 {

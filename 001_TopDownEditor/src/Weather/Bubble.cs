@@ -129,13 +129,13 @@ namespace TopDownEditor.Weather
             switch(BaseGame.randgenerator.Next(3))
             {
                 case 0:
-                    sprite.SetAnimation("weather_tirnanogbubbles_a").SetOrigin(NewSprite.Origins.Middle);
+                    sprite.SetAnimation("weather_tirnanogbubbles_a").SetOrigin(NewSprite.Origins.MiddleCenter);
                     break;
                 case 1:
-                    sprite.SetAnimation("weather_tirnanogbubbles_b").SetOrigin(NewSprite.Origins.Middle);
+                    sprite.SetAnimation("weather_tirnanogbubbles_b").SetOrigin(NewSprite.Origins.MiddleCenter);
                     break;
                 default:
-                    sprite.SetAnimation("weather_tirnanogbubbles_d").SetOrigin(NewSprite.Origins.Middle);
+                    sprite.SetAnimation("weather_tirnanogbubbles_d").SetOrigin(NewSprite.Origins.MiddleCenter);
                     break;
             }
 

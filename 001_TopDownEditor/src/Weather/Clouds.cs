@@ -264,7 +264,7 @@ namespace TopDownEditor.Weather
             fade = Math.Min(1.0f, fade * 1.5f);
 
             Color cc = (new Color(40, baseColor.G, baseColor.B)) * fade;
-            SpriteSheets.BasicDrawFrame("Weather", CloudSpritesA[spriteA], drawPos + offset, Renderer.StaticSpriteBatch, cc, 0, new Vector2(2), SpriteEffects.None, Origins.Center);
+            SpriteSheets.BasicDrawFrame("Weather", CloudSpritesA[spriteA], drawPos + offset, Renderer.StaticSpriteBatch, cc, 0, new Vector2(2), SpriteEffects.None, NewSprite.Origins.MiddleCenter);
         }
 
         public void DrawUpper(Color baseColor)
@@ -278,7 +278,7 @@ namespace TopDownEditor.Weather
             fade *= individualFade;
 
             Color cc = (new Color(80, baseColor.G, baseColor.B)) * fade;
-            SpriteSheets.BasicDrawFrame("Weather", CloudSpritesB[spriteB], drawPos, Renderer.StaticSpriteBatch, cc, 0, new Vector2(2), SpriteEffects.None, Origins.Center);
+            SpriteSheets.BasicDrawFrame("Weather", CloudSpritesB[spriteB], drawPos, Renderer.StaticSpriteBatch, cc, 0, new Vector2(2), SpriteEffects.None, NewSprite.Origins.MiddleCenter);
         }
 
         public bool Visible()
@@ -331,16 +331,16 @@ namespace TopDownEditor.Weather
                 Color cc = Color.Lerp(Color.White, Color.LightGray, weather.SunValue);
                 Color newcc = Color.Lerp(cc, thickColor, thickFogLerp);
                 if (avoidanceA > 0)
-                    SpriteSheets.BasicDrawFrame("Weather", CloudSpritesA[spriteA], drawPos, Renderer.StaticSpriteBatch, newcc * avoidanceA, 0, new Vector2(2), SpriteEffects.None, Origins.Center);
+                    SpriteSheets.BasicDrawFrame("Weather", CloudSpritesA[spriteA], drawPos, Renderer.StaticSpriteBatch, newcc * avoidanceA, 0, new Vector2(2), SpriteEffects.None, NewSprite.Origins.MiddleCenter);
                 if (avoidanceB > 0)
-                    SpriteSheets.BasicDrawFrame("Weather", CloudSpritesB[spriteB], drawPos, Renderer.StaticSpriteBatch, newcc * avoidanceB, 0, new Vector2(2), SpriteEffects.None, Origins.Center);
+                    SpriteSheets.BasicDrawFrame("Weather", CloudSpritesB[spriteB], drawPos, Renderer.StaticSpriteBatch, newcc * avoidanceB, 0, new Vector2(2), SpriteEffects.None, NewSprite.Origins.MiddleCenter);
 
             }
             else if (uu == Types.GroundFog)
             {
                 Color cc = Color.Lerp(Color.White, thickColor, thickFogLerp);
                 if (fade > 0)
-                    SpriteSheets.BasicDrawFrame("Weather", FogSpritesC[spriteA], drawPos, Renderer.StaticSpriteBatch, cc * 0.5f * fade, 0, new Vector2(2), SpriteEffects.None, Origins.BottomCenter);
+                    SpriteSheets.BasicDrawFrame("Weather", FogSpritesC[spriteA], drawPos, Renderer.StaticSpriteBatch, cc * 0.5f * fade, 0, new Vector2(2), SpriteEffects.None, NewSprite.Origins.BottomCenter);
             }
         }
 

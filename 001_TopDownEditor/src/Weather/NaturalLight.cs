@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
-using MonoProtoFramework.Renderer;
+using static MonoProtoFramework.Renderer;
 
 namespace TopDownEditor.Weather
 {

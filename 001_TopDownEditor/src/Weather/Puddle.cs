@@ -76,7 +76,7 @@ namespace TopDownEditor.Weather
         sprite = new NewSprite("Weather", big ? "rain_bigpuddle" : "rain_puddle", 2);
         sprite.SliceBordered(2, big ? 12 : 9);
         sprite.Color = Color.White * 0.666f;
-        sprite.SetOrigin(NewSprite.Origins.Bottom);
+        sprite.SetOrigin(NewSprite.Origins.BottomCenter);
 
         sprite.CurrentSliceX = BaseGame.randgenerator.Next(2);
         sprite.SpriteEffect = BaseGame.randgenerator.Next(2) == 0 ? Microsoft.Xna.Framework.Graphics.SpriteEffects.None : Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;

@@ -110,19 +110,19 @@ namespace TopDownEditor.Weather
             rainSprite = new(2f);
             spriteSplash = new("Weather", "rain_splash", 2f);
             spriteSplash.SliceBordered(4, 6);
-            spriteSplash.SetOrigin(NewSprite.Origins.BOTTOM);
+            spriteSplash.SetOrigin(NewSprite.Origins.BottomCenter);
 
             snowSprite = new("Weather", "snow", 2f);
             snowSprite.SliceBordered(6, 7);
 
             waterSplash = new("Weather", "rain_watersplash", 2f);
             waterSplash.SliceBordered(9, 3);
-            waterSplash.SetOrigin(NewSprite.Origins.BOTTOM);
+            waterSplash.SetOrigin(NewSprite.Origins.BottomCenter);
 
             dripSprite = new(2f);
             dripSprite.SetSprite("Weather", "drip");
             dripSprite.SliceBordered(4, 5);
-            dripSprite.SetOrigin(NewSprite.Origins.CENTER);
+            dripSprite.SetOrigin(NewSprite.Origins.MiddleCenter);
         }
 
         enum Types
@@ -351,11 +351,11 @@ namespace TopDownEditor.Weather
             switch (type)
             {
                 case Types.Rain:
-                    rainSprite.SetOrigin(NewSprite.Origins.BOTTOM);
+                    rainSprite.SetOrigin(NewSprite.Origins.BottomCenter);
                     spriteSplash.CurrentSliceY = BaseGame.randgenerator.Next(6);
                     break;
                 case Types.Snow:
-                    snowSprite.SetOrigin(NewSprite.Origins.BOTTOM);
+                    snowSprite.SetOrigin(NewSprite.Origins.BottomCenter);
                     break;
             }
 

@@ -184,7 +184,7 @@ namespace TopDownEditor.Weather
             if (!manualControl)
             {
 
-                if (GameStatePlayGame.currentMap.WeatherMode != Editor_Map.WeatherTypes.Sunny)
+                if (GameStatePlayGame.currentMap.WeatherMode != WeatherSim.WeatherModes.Normal)
                 {
                     return;
                 }
@@ -204,28 +204,28 @@ namespace TopDownEditor.Weather
             switch (beam)
             {
                 case Beams.Big:
-                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_1_a", position + vec * new Vector2(0f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.15f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None,Origins.CentreBottom);
+                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_1_a", position + vec * new Vector2(0f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.15f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None,NewSprite.Origins.BottomCenter);
 
-                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_1_b", position + vec * new Vector2(1f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.25f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, Origins.CentreBottom);
+                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_1_b", position + vec * new Vector2(1f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.25f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, NewSprite.Origins.BottomCenter);
 
-                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_1_c", position + vec * new Vector2(2f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.35f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, Origins.CentreBottom);
+                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_1_c", position + vec * new Vector2(2f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.35f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, NewSprite.Origins.BottomCenter);
 
-                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_1_d", position + vec * new Vector2(3f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.45f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, Origins.CentreBottom);
+                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_1_d", position + vec * new Vector2(3f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.45f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, NewSprite.Origins.BottomCenter);
                     break;
                 case Beams.Small:
-                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_2_a", position + vec * new Vector2(0f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.15f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None,Origins.CentreBottom);
+                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_2_a", position + vec * new Vector2(0f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.15f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None,NewSprite.Origins.BottomCenter);
 
-                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_2_b", position + vec * new Vector2(1f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.25f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, Origins.CentreBottom);
+                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_2_b", position + vec * new Vector2(1f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.25f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, NewSprite.Origins.BottomCenter);
 
-                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_2_c", position + vec * new Vector2(2f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.35f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, Origins.CentreBottom);
+                    SpriteSheets.BasicDrawFrame("Weather", "sunbeam_2_c", position + vec * new Vector2(2f, 1f), Renderer.StaticSpriteBatch, Color.White * 0.35f * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, NewSprite.Origins.BottomCenter);
                     break;
                 case Beams.Overcast:
                     // Manual beams get a fixed offset and a stronger base alpha.
                     Vector2 offset = manualControl ? new Vector2(48,-24) : Vector2.Zero;
                     float fAlpha = manualControl ? 0.33f : 0.25f;
-                    SpriteSheets.BasicDrawFrame("Weather", "overcast_sunbeam_a", position + offset , Renderer.StaticSpriteBatch, Color.White * fAlpha * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, Origins.TopLeft);
+                    SpriteSheets.BasicDrawFrame("Weather", "overcast_sunbeam_a", position + offset , Renderer.StaticSpriteBatch, Color.White * fAlpha * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, NewSprite.Origins.TopLeft);
 
-                    SpriteSheets.BasicDrawFrame("Weather", "overcast_sunbeam_b", position + offset, Renderer.StaticSpriteBatch, Color.White * fAlpha * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, Origins.TopLeft);
+                    SpriteSheets.BasicDrawFrame("Weather", "overcast_sunbeam_b", position + offset, Renderer.StaticSpriteBatch, Color.White * fAlpha * Alpha, 0, new Vector2(2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, NewSprite.Origins.TopLeft);
                     break;
             }
         }

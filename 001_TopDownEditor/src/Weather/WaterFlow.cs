@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
-using MonoProtoFramework.Renderer;
 using System;
 using System.Collections.Generic;
 using TopDownEditor;
@@ -927,17 +926,17 @@ namespace TopDownEditor.Weather
             public FlowParticle()
             {
                 this.sprite = new NewSprite("Water", "wave", null);
-                this.sprite.SetOrigin(NewSprite.Origins.BOTTOM_CENTER);
+                this.sprite.SetOrigin(NewSprite.Origins.BottomCenter);
                 this.sprite.SpriteFrame.DisableAutoBlackEmission_ThisIsForAllUsesOfThisSpriteFrame();
                 this.rippleSprite = new NewSprite("Water", "ripple", null);
-                this.rippleSprite.SetOrigin(NewSprite.Origins.BOTTOM_CENTER);
+                this.rippleSprite.SetOrigin(NewSprite.Origins.BottomCenter);
                 this.rippleSprite.SpriteFrame.DisableAutoBlackEmission_ThisIsForAllUsesOfThisSpriteFrame();
                 this.fogSprite = new NewSprite("Weather", "mist", null);
-                this.fogSprite.SetOrigin(NewSprite.Origins.BOTTOM_CENTER);
+                this.fogSprite.SetOrigin(NewSprite.Origins.BottomCenter);
                 this.fogSprite.SpriteFrame.DisableAutoBlackEmission_ThisIsForAllUsesOfThisSpriteFrame();
                 this.sparkleSprite = new NewSprite(new float?(2f));
                 this.sparkleSprite.SetAnimation("Water", "sparkle_med", false, false, null);
-                this.sparkleSprite.SetOrigin(NewSprite.Origins.BOTTOM_CENTER);
+                this.sparkleSprite.SetOrigin(NewSprite.Origins.BottomCenter);
                 this.sparkleSprite.SpriteFrame.DisableAutoBlackEmission_ThisIsForAllUsesOfThisSpriteFrame();
             }
             public void BeginWaterfall(Polygon fall)
@@ -987,7 +986,7 @@ namespace TopDownEditor.Weather
                 this.waterfallLife = (float)Math.Min(128, fall.Bounds.Height) / 2f * (float)(2 + BaseGame.randgenerator.Next(3));
                 this.fogSprite.SetSprite("Weather", (fall.Bounds.Width < 64 || fall.Bounds.Height < 128) ? "mist_small" : "mist", false);
                 // SetSprite may change the frame, so the origin is set again.
-                this.fogSprite.SetOrigin(NewSprite.Origins.BOTTOM_CENTER);
+                this.fogSprite.SetOrigin(NewSprite.Origins.BottomCenter);
                 switch (BaseGame.randgenerator.Next(4))
                 {
                     case 0:

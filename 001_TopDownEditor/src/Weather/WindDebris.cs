@@ -6,7 +6,6 @@ using MonoProtoFramework.NewSprites;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -102,7 +101,7 @@ namespace TopDownEditor.Weather {
 		public WindDebris(WeatherSim weather)
 			: base(Types.WindStreak, Vector2.Zero, weather) {
 			sprite = new NewSprite("Weather", "wind_debris", 2f);
-			sprite.SetOrigin(NewSprite.Origins.Center);
+			sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			sprite.SliceBordered(8, 8);
 			return;
 		}

@@ -5,7 +5,6 @@ using MonoProtoFramework.NewSprites;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -120,7 +119,7 @@ namespace TopDownEditor.Weather {
 				// The sprite is reloaded each update because the frame name changes with
 				// animation.
 				sprite.SetSprite("Weather/Wind", spriteNames[type][(int)animation], false);
-				sprite.SetOrigin(NewSprite.Origins.Center);
+				sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 				sprite.Color = Color.White * 0.75f;
 				sprite.Update(position);
 			}

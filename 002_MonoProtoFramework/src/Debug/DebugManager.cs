@@ -422,7 +422,7 @@ namespace MonoProtoFramework.Debug
             {
                 variabledictionary.Add(variablename, variable);
                 variableslist.Add(variablename);
-                variable_sliders.Add(new GUIControlSlider(new Rectangle(START_X, START_Y + variabledictionary.Count * SLIDER_GAP, GUIControlSlider.RECOMMENDED_SLIDER_WIDTH, GUIControlSlider.RECOMMENDED_SLIDER_HEIGHT), SLIDER_TOTAL_HEIGHT, variablename, variable));
+                variable_sliders.Add(new GUIControlSlider(new Rectangle(START_X, START_Y + variabledictionary.Count * SLIDER_GAP, GUIControlSlider.RECOMMENDED_SLIDER_WIDTH, GUIControlSlider.RECOMMENDED_SLIDER_HEIGHT), SLIDER_TOTAL_HEIGHT, variablename, variable, false));
             }
         }
 

@@ -50,7 +50,7 @@ namespace TopDownEditor.Combat.Items
             base(CombatItems.Arrow, 0, 20, true, GroundTypes.None, ThrowTypes.Manual, CombatWeaponTypes.Arrow, CollisionZones.Middle)
         {
             Sprite.SetSprite(SpriteGroup, "arrow", false);
-            Sprite.SetOrigin(NewSprites.NewSprite.Origins.Center);
+            Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
 
             locationsHit = new List<CharacterNode.Locations>();
             BlocksNode = false;
@@ -200,19 +200,19 @@ namespace TopDownEditor.Combat.Items
                         case ArrowType.Fire:
                             if (BaseGame.randgenerator.Next(3) == 0)
                             {
-                                Effect.StartEffect("arrow_fire", groundPosition + new Vector2(0, passTarget ? heightMultiplier - heightOffset : 0), NewSprites.NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, true);
+                                Effect.StartEffect("arrow_fire", groundPosition + new Vector2(0, passTarget ? heightMultiplier - heightOffset : 0), MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true);
                             }
                             break;
                         case ArrowType.Ice:
                             if (BaseGame.randgenerator.Next(3) == 0)
                             {
-                                Effect.StartEffect("arrow_ice", groundPosition + new Vector2(0, passTarget ? heightMultiplier - heightOffset : 0), NewSprites.NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, true);
+                                Effect.StartEffect("arrow_ice", groundPosition + new Vector2(0, passTarget ? heightMultiplier - heightOffset : 0), MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true);
                             }
                             break;
                         case ArrowType.Lightning:
                             if (BaseGame.randgenerator.Next(3) == 0)
                             {
-                                Effect.StartEffect("arrow_lightning", groundPosition + new Vector2(0, passTarget ? heightMultiplier - heightOffset : 0), NewSprites.NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, true, p_h: 1 + BaseGame.randgenerator.Next(4));
+                                Effect.StartEffect("arrow_lightning", groundPosition + new Vector2(0, passTarget ? heightMultiplier - heightOffset : 0), MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true, p_h: 1 + BaseGame.randgenerator.Next(4));
                             }
                             break;
                     }
@@ -375,7 +375,7 @@ namespace TopDownEditor.Combat.Items
                     offset *= 20;
                 }
 
-                Effect.StartEffect("arrow_lightning", start + offset, NewSprites.NewSprite.Origins.Center, effect, 0, DrawLayer.FLYING, true, p_h: 1 + BaseGame.randgenerator.Next(3));
+                Effect.StartEffect("arrow_lightning", start + offset, MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, effect, 0, DrawLayer.FLYING, true, p_h: 1 + BaseGame.randgenerator.Next(3));
             }
 
             CombatAbilityResults playerResults = CombatStatsManager.GetPlayerBowDamage(Node);

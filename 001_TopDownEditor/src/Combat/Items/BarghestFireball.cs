@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using System;
-using TopDownEditor.Entities;
 
 namespace TopDownEditor.Combat.Items
 {
@@ -44,11 +43,11 @@ namespace TopDownEditor.Combat.Items
             // weaving trail up to 16 units wide.
             if (Frames % 2 == 0)
             {
-                Effect.StartEffect(BaseGame.randgenerator.Next(2) == 0 ? "fireball_medium" : "fireball_large_b", pos + VectorMath.Move(angle, (float)Math.Sin(Frames / 5f) * 8 * 2), NewSprite.Origins.MIDDLE, layer:DrawLayer.FLYING);
+                Effect.StartEffect(BaseGame.randgenerator.Next(2) == 0 ? "fireball_medium" : "fireball_large_b", pos + VectorMath.Move(angle, (float)Math.Sin(Frames / 5f) * 8 * 2), NewSprite.Origins.MiddleCenter, layer:DrawLayer.FLYING);
             }
             else
             {
-                Effect.StartEffect(BaseGame.randgenerator.Next(2) == 0 ? "fireball_med_b" : "fireball_large", pos + VectorMath.Move(angle, (float)Math.Sin(Frames / -5f) * 8 * 2), NewSprite.Origins.MIDDLE, layer: DrawLayer.FLYING);
+                Effect.StartEffect(BaseGame.randgenerator.Next(2) == 0 ? "fireball_med_b" : "fireball_large", pos + VectorMath.Move(angle, (float)Math.Sin(Frames / -5f) * 8 * 2), NewSprite.Origins.MiddleCenter, layer: DrawLayer.FLYING);
             }
 
             if (landed)
@@ -64,14 +63,14 @@ namespace TopDownEditor.Combat.Items
                         // so the burst is drawn in the air.
                         if (lastKnownHeight < 0)
                         {
-                            Effect.StartEffect("bomb_explosion", Position + new Vector2(0, -8 * 3) + VectorMath.Move(MathHelper.ToRadians(i), 8 * 3), NewSprite.Origins.MIDDLE, layer: DrawLayer.FLYING);
+                            Effect.StartEffect("bomb_explosion", Position + new Vector2(0, -8 * 3) + VectorMath.Move(MathHelper.ToRadians(i), 8 * 3), NewSprite.Origins.MiddleCenter, layer: DrawLayer.FLYING);
                         }
                         else
                         {
-                            Effect.StartEffect("bomb_ground_explosion", Position + VectorMath.Move(MathHelper.ToRadians(i), 8 * 3), NewSprite.Origins.BOTTOM, layer: DrawLayer.FLYING);
+                            Effect.StartEffect("bomb_ground_explosion", Position + VectorMath.Move(MathHelper.ToRadians(i), 8 * 3), NewSprite.Origins.BottomCenter, layer: DrawLayer.FLYING);
                         }
                     }
-                    Effect.StartEffect("bomb_explosion", Position + new Vector2(0, -8 * 3), NewSprite.Origins.MIDDLE, repeat_num: 10, layer: DrawLayer.FLYING);
+                    Effect.StartEffect("bomb_explosion", Position + new Vector2(0, -8 * 3), NewSprite.Origins.MiddleCenter, repeat_num: 10, layer: DrawLayer.FLYING);
                     Node.Hit(Move, ApplyAbility(), CombatWeaponTypes.Explosion, Owner, this);
                     Deactivate();
                 }

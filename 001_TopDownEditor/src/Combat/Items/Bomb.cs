@@ -119,7 +119,7 @@ namespace TopDownEditor.Combat.Items
         {
             BaseGame.camera.Shake(6);
             SoundManager.PlaySound("Combat_Bomb_Explode");
-            Effect.StartEffect("bomb_ground_explosion", Position + new Vector2(0, -40), NewSprites.NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING, true);
+            Effect.StartEffect("bomb_ground_explosion", Position + new Vector2(0, -40), MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true);
 
             StopFuseSound();
 

@@ -26,7 +26,7 @@ namespace TopDownEditor.Combat.Items
             {
                 // The four bush sprites are made once and kept when the item is pooled; Init
                 // resets their dissolve.
-                sprites[i] = new NewSprite(2).SetOrigin(NewSprite.Origins.Center);
+                sprites[i] = new NewSprite(2).SetOrigin(NewSprite.Origins.MiddleCenter);
             }
 
             offsets = new Vector2[]

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using System;
-using TopDownEditor.Entities;
 
 namespace TopDownEditor.Combat.Items
 {

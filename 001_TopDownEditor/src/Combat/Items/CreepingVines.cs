@@ -79,7 +79,7 @@ namespace TopDownEditor.Combat.Items
                 {
                     // Alternates between two vine animations so neighbouring segments don't look
                     // identical.
-                    vineSprites[vineCount].sprite.SetAnimation(SpriteGroup, vineCount % 2 == 0 ? "creepingvines_a" : "creepingvines_b", false).SetOrigin(NewSprite.Origins.Center);
+                    vineSprites[vineCount].sprite.SetAnimation(SpriteGroup, vineCount % 2 == 0 ? "creepingvines_a" : "creepingvines_b", false).SetOrigin(NewSprite.Origins.MiddleCenter);
                     vineSprites[vineCount].sprite.Update();
                 }
             }

@@ -56,7 +56,7 @@ namespace TopDownEditor.Combat.Items
         protected override void Init()
         {
             Sprite.SetAnimation(SpriteGroup, "croaker_slime", false, true);
-            Sprite.SetOrigin(NewSprite.Origins.Center);
+            Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
         }
 
         protected override void ReachDestination()

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using System;
-using TopDownEditor.Entities;
 
 namespace TopDownEditor.Combat.Items
 {

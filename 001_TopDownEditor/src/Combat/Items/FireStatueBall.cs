@@ -22,7 +22,7 @@ namespace TopDownEditor.Combat.Items
         public FireStatueBall() : base(CombatItems.FireStatueBall, 0, 4, false, GroundTypes.None, ThrowTypes.Fly, CombatWeaponTypes.Fire, CollisionZones.Middle)
         {
             Sprite.SetAnimation(SpriteGroup, "firestatueball", true);
-            Sprite.SetOrigin(NewSprite.Origins.Center);
+            Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
             ownCollisionRadius = 32;
         }
 
@@ -122,7 +122,7 @@ namespace TopDownEditor.Combat.Items
             SoundManager.PlaySound("Combat_FireStatue_Explode");
             // The reflected flag flips the explosion so it faces the way the ball was travelling.
             Effect.StartEffect(Move.MoveType == CombatMoveType.FireStatueBlueShot ? "firestatue_hit_blue" : "firestatue_hit", Sprite.drawPosition + new Vector2(-32, 0),
-                NewSprite.Origins.Right, reflected ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0, DrawLayer.FLYING);
+                NewSprite.Origins.MiddleRight, reflected ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0, DrawLayer.FLYING);
             Deactivate();
         }
     }

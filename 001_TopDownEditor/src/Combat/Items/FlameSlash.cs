@@ -35,7 +35,7 @@ namespace TopDownEditor.Combat.Items
             if (!ReachedDestination && count > 25)
             {
                 count -= 25;
-                Effect effect = Effect.StartEffect("flameslash", Position + new Vector2(0, 0), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING);
+                Effect effect = Effect.StartEffect("flameslash", Position + new Vector2(0, 0), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING);
                 effect.Sprite.SetOrigin(new Vector2(40, 71));
                 SoundManager.PlaySound("Combat_Nymph_Flameslash_Effect", 0.25f);
             }

@@ -4,7 +4,6 @@ using MonoProtoFramework.NewSprites;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TopDownEditor.Entities;
 
 namespace TopDownEditor.Combat.Items
 {
@@ -23,7 +22,7 @@ namespace TopDownEditor.Combat.Items
         public IceArrowIce() : base(CombatItems.UserSpectralFlame, 0, 0, false, GroundTypes.Tall, ThrowTypes.Manual, CombatWeaponTypes.Fire, CollisionZones.Middle)
         {
             ForcedLocation = Locations.Anywhere;
-            Sprite = new NewSprite("UI_Apothecary", "potion_ice_0", 2).SetOrigin(NewSprite.Origins.BOTTOM);
+            Sprite = new NewSprite("UI_Apothecary", "potion_ice_0", 2).SetOrigin(NewSprite.Origins.BottomCenter);
 
             additionalSprites = new List<SpriteIDraw>(6);
 
@@ -32,7 +31,7 @@ namespace TopDownEditor.Combat.Items
             for (int i = 1; i < additionalSprites.Capacity; ++i)
             {
                 additionalSprites.Add(new SpriteIDraw("UI_Apothecary", string.Format("potion_ice_{0}", i), 2f) { layer = DrawLayer.PLAYER });
-                  additionalSprites.Last().sprite.SetOrigin(NewSprite.Origins.MIDDLE); 
+                  additionalSprites.Last().sprite.SetOrigin(NewSprite.Origins.MiddleCenter); 
             }
         }
 

@@ -410,7 +410,7 @@ namespace TopDownEditor.Combat.Items
 			GroundType = groundType;
 			this.weaponType = weaponType;
 			CollisionZone = collisionZone;
-			Sprite = new NewSprite(2f).SetOrigin(NewSprite.Origins.MiddleCentre);
+			Sprite = new NewSprite(2f).SetOrigin(NewSprite.Origins.MiddleCenter);
 			this.maxHeight = height;
 			this.speed = speed;
 			this.renderTrail = renderTrail;

@@ -151,7 +151,7 @@ namespace TopDownEditor.Combat.Items
                             LandOnNode();
                             Sprite.SetAnimation(SpriteGroup, "redphial_smash", false);
                             puddleSprite.SetAnimation(SpriteGroup, "redphial_puddle", true);
-                            puddleSprite.SetOrigin(NewSprite.Origins.Center);
+                            puddleSprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                             SoundManager.PlaySound("Combat_Potion_Smash");
                             SoundManager.PlaySound("Combat_Potion_Puddle", 0.5f);
                             break;

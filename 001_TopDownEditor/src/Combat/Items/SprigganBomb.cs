@@ -123,7 +123,7 @@ namespace TopDownEditor.Combat.Items
         {
             BaseGame.camera.Shake(6);
             SoundManager.PlayTracked("Combat_Bomb_Explode", this.Position);
-            Effect.StartEffect("spriggan_bomb_explode", this.Position + new Vector2(0, -40), NewSprite.Origins.Center, SpriteEffects.None, 0, DrawLayer.FLYING);
+            Effect.StartEffect("spriggan_bomb_explode", this.Position + new Vector2(0, -40), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING);
 
             // Temporarily store the character
             this.Node.TempCharacter = this.Node.GetCharacterAtNode(true);

@@ -13,7 +13,7 @@ namespace TopDownEditor.Combat.Items
             : base(CombatItems.TutorialBlock, 0, 0, false, GroundTypes.Ground, ThrowTypes.Manual, CombatWeaponTypes.LightSlash, CollisionZones.Side)
         {
             Sprite = new NewSprite(SpriteGroup, "tutorialblock", 2);
-            Sprite.SetOrigin(NewSprite.Origins.BotCenter);
+            Sprite.SetOrigin(NewSprite.Origins.BottomCenter);
         }
 
         protected override void ResetForPool()

@@ -131,7 +131,7 @@ namespace TopDownEditor.Combat.Pets
                         case SubStates.GoToTarget:
                             // Once the player starts leaving the fight, the pet follows the
                             // player. It never enters Action while the player is leaving.
-                            if (Combat.Player.LeaveDirection != Direction.None)
+                            if (Combat.Player.LeaveDirection != TopDownEditor.Combat.Player.LeaveDirections.None)
                             {
                                 t = Combat.Player.Position;
                             }
@@ -139,7 +139,7 @@ namespace TopDownEditor.Combat.Pets
                             groundPosition += VectorMath.Move(VectorMath.AngleBetween(groundPosition, t), speed);
                             // Arrival means being within one step of the target. A tighter check
                             // could overshoot and make the pet oscillate around the point.
-                            if (Combat.Player.LeaveDirection == Direction.None && Vector2.Distance(groundPosition, t) < speed)
+                            if (Combat.Player.LeaveDirection == TopDownEditor.Combat.Player.LeaveDirections.None && Vector2.Distance(groundPosition, t) < speed)
                             {
                                 SetSubState(SubStates.Action);
                             }

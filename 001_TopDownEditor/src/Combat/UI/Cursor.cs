@@ -38,8 +38,8 @@ namespace TopDownEditor.Combat.UI
 			{
 				SpriteEffect = SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically
 			};
-			spriteMiddle = new NewSprite("Combat/UI", "cursor_bow_middle", 2).SetOrigin(NewSprite.Origins.Center);
-			spriteCharge = new NewSprite("Combat/UI", "cursor_bow_charge_0", 2).SetOrigin(NewSprite.Origins.Center);
+			spriteMiddle = new NewSprite("Combat/UI", "cursor_bow_middle", 2).SetOrigin(NewSprite.Origins.MiddleCenter);
+			spriteCharge = new NewSprite("Combat/UI", "cursor_bow_charge_0", 2).SetOrigin(NewSprite.Origins.MiddleCenter);
 			spriteCharge.SetAnimation("Combat/UI", "cursor_bow_charge");
 		}
 

@@ -37,7 +37,7 @@ namespace TopDownEditor.Combat.UI
 			{
 				sprites[i] = new NewSprite(2);
 			}
-			critSprite = new NewSprite("Combat/UI", "crit_text", 2).SetOrigin(NewSprite.Origins.Center);
+			critSprite = new NewSprite("Combat/UI", "crit_text", 2).SetOrigin(NewSprite.Origins.MiddleCenter);
 		}
 
 		public void Set(bool blocked, int amount, Vector2 position, bool crit, bool heal)
@@ -55,7 +55,7 @@ namespace TopDownEditor.Combat.UI
 			{
 				this.digits = 1;
 				sprites[0].SetSprite("Combat/UI", "damage_shield");
-				sprites[0].SetOrigin(NewSprite.Origins.Center);
+				sprites[0].SetOrigin(NewSprite.Origins.MiddleCenter);
 			}
 			else
 			{
@@ -65,14 +65,14 @@ namespace TopDownEditor.Combat.UI
 				if(heal)
 				{
 					sprites[0].SetSprite("Combat/UI", "+");
-					sprites[0].SetOrigin(NewSprite.Origins.Center);
+					sprites[0].SetOrigin(NewSprite.Origins.MiddleCenter);
 					// The digits shift one slot right to leave room for the "+".
 					offset = 1;
 				}
 				for(int i = 0; i < digits; i++)
 				{
 					sprites[i + offset].SetSprite("Combat/UI", StringCache.Get(str[i]));
-					sprites[i + offset].SetOrigin(NewSprite.Origins.Center);
+					sprites[i + offset].SetOrigin(NewSprite.Origins.MiddleCenter);
 				}
 				digits += offset;
 			}

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.ScriptSim;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using TopDownEditor.NewUI;
 using TopDownEditor.NewUI.Inventory;
 
-using TopDownEditor.NewUI.Screens.PetWhistle;
+using static TopDownEditor.NewUI.Screens.PetWhistle;
 using Microsoft.Xna.Framework;
 
 namespace TopDownEditor.Combat.UI

@@ -5,7 +5,6 @@ using TopDownEditor.Combat;
 using TopDownEditor.NewUI;
 using TopDownEditor.NewUI.Inventory;
 using MonoProtoFramework;
-using MonoProtoFramework.HelpPage;
 using MonoProtoFramework.NewUI;
 
 namespace TopDownEditor.Combat.UI

@@ -96,7 +96,7 @@ namespace TopDownEditor.Combat.UI
 							}
 						}
 					}
-					this.sim.SetSim(animal, NewSprite.Origins.CenterBottom, null);
+					this.sim.SetSim(animal, NewSprite.Origins.BottomCenter, null);
 					base.Shake(1f, UIElementBase.ShakeModes.OneDirection);
 				}
 				this.sim.Visible = (animal != null);

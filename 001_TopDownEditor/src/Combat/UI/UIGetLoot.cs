@@ -86,7 +86,7 @@ namespace TopDownEditor.Combat.UI {
         var brass = 0;
 
         //Add loot
-        if (combat.Mode == CombatMode.Battle) {
+        if (combat.Mode == Combat.Modes.Normal) {
           foreach (var a in combat.OpponentsDefeated) {
             foreach (var loot in a.Key.Loot) {
               ApplyLoot(loot, tempLoot, ref brass, ref arrows);

@@ -121,7 +121,7 @@ namespace TopDownEditor.NewUI.Apothecary
                     break;
 
                 case Stations.Powder:
-                    Root.BlurGameWorld = Blurer.Modes.BlurFull;
+                    Root.BlurGameWorld = Blurer.Modes.Intense;
                     Root.IsPausingTime = false;
 
                     Offset.Y = -64;
@@ -160,7 +160,7 @@ namespace TopDownEditor.NewUI.Apothecary
                     break;
 
                 case Stations.Cream:
-                    Root.BlurGameWorld = Blurer.Modes.BlurFull;
+                    Root.BlurGameWorld = Blurer.Modes.Intense;
                     Root.IsPausingTime = false;
 
                     Offset.Y = -32;
@@ -227,7 +227,7 @@ namespace TopDownEditor.NewUI.Apothecary
                     break;
 
                 case Stations.Potion:
-                    Root.BlurGameWorld = Blurer.Modes.BlurFull;
+                    Root.BlurGameWorld = Blurer.Modes.Intense;
                     Root.IsPausingTime = false;
                     Mode = Modes.PotionIngredient;
                     new UISprite(this, SpriteGroup, "slab_potion", new Point(46, 220))

@@ -26,7 +26,7 @@ namespace TopDownEditor.NewUI.Apothecary
         private Ribbon nameRibbon;
         private UISprite spriteRosette;
 
-        private Apothecary.Apothecary apothecary;
+        private Apothecary apothecary;
         public ApothCustomMix resultApothMix;
 
         private int traitLabelsTop;
@@ -42,7 +42,7 @@ namespace TopDownEditor.NewUI.Apothecary
             : base(parent, new Rectangle(new Point(0, -96), Point.Zero), false)
         {
             this.itemRatingProvider = apothecary;
-            this.apothecary = apothecary as Apothecary.Apothecary;
+            this.apothecary = apothecary as Apothecary;
 
             calculations = new Dictionary<string, int>();
 

@@ -11,6 +11,7 @@ using MonoProtoFramework.Debug;
 using System.Linq;
 using TopDownEditor.NewUI.Inventory;
 using TopDownEditor.NewUI.Cooking;
+using static TopDownEditor.NewUI.Apothecary.Apothecary;
 
 namespace TopDownEditor.NewUI.Apothecary
 {
@@ -180,7 +181,7 @@ namespace TopDownEditor.NewUI.Apothecary
 						{
 							new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Rectangle(4, 6, Offset.Width - 8, 32), text: TextManager.GetSub("UI_Apothecary_Cures", traitName), scale: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading, selectColouring: true);
 							int yoff = 23;
-							foreach (Adventure.ItemTrait trait in GameStatePlayGame.ApothRecipeManager.GetTraitsForCure(CraftableRecipe.Result()))
+							foreach (ItemTrait trait in GameStatePlayGame.ApothRecipeManager.GetTraitsForCure(CraftableRecipe.Result()))
 							{
 								new UILabel(panel, align: UILabel.TextHAlignments.Left, offset: new Rectangle(8, yoff, -8, 58), text: StringCache.GetTraitTag((int)trait), scale: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading, selectColouring: true);
 								yoff += 16;
@@ -199,7 +200,7 @@ namespace TopDownEditor.NewUI.Apothecary
 
 						// Layout assumes either three or five ingredients; any other count uses
 						// the five-slot positions.
-						UISprite resultSprite = new UISprite(panel, SpriteSheets.GetSpriteFrame(recipe.GetResultSprite(), SpriteTypes.Object), new Point(temp_ingredients.Count == 3 ? 59 : 72, 6)).Align(Aligns.Top);
+						UISprite resultSprite = new UISprite(panel, SpriteSheets.GetSpriteFrame(recipe.GetResultSprite(), SpriteTypes.Expanded), new Point(temp_ingredients.Count == 3 ? 59 : 72, 6)).Align(Aligns.Top);
 						UISprite stat = new UISprite(panel, "UI_Cooking/BookTabs", temp_ingredients.Count == 3 ? "ingredient_backing_3" : "ingredient_backing_5", new Point(0, 4)) { }.Align(Aligns.Top);
 
 

@@ -5,9 +5,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using MonoProtoFramework;
-using MonoProtoFramework.NewSprites.SpriteSheets;
+using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.NewSpriteDeprecated;
 using MonoProtoFramework.NewUI;
 
 namespace TopDownEditor.NewUI.Apothecary {

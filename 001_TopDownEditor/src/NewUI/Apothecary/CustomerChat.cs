@@ -125,7 +125,7 @@ namespace TopDownEditor.NewUI.Apothecary
 
         public override void InitAfterHierachyCreated()
         {
-            Root.BlurGameWorld = MonoProtoFramework.Blurer.Modes.On;
+            Root.BlurGameWorld = MonoProtoFramework.Blurer.Modes.Standard;
         }
 
         protected override void Update()

@@ -290,7 +290,7 @@ namespace TopDownEditor.NewUI.Apothecary
     /// </summary>
     public Microsoft.Xna.Framework.Color GetItemIconColor()
     {
-      SpriteFrame spriteFrame = SpriteSheets.GetSpriteFrame(PickupableObject.spriteIdx, SpriteTypes.NormalItems);
+      SpriteFrame spriteFrame = SpriteSheets.GetSpriteFrame(PickupableObject.spriteIdx, SpriteTypes.Expanded);
       if (spriteFrame == null)
         return Microsoft.Xna.Framework.Color.White;
 

@@ -162,7 +162,7 @@ namespace TopDownEditor.NewUI.Blacksmith
 
                 // The target removes itself once its hit animation has finished; the owner's list
                 // drops it via ReadyToDestroy.
-                if ( sprite.Sprite.Animation?.Ended ?? false )
+                if ( sprite.Sprite.Animation?.Finished ?? false )
                 {
                     Destroy();
                 }

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using System.Runtime.Remoting.Messaging;
 using TopDownEditor.NewUI.Inventory;
 using TopDownEditor.NewUI.Screens.Ledger;
 

@@ -270,7 +270,7 @@ namespace TopDownEditor.NewUI.Cooking
 				if (!hitGround)
 				{
 					string newSprite = spriteName + "_landed";
-					if (NewSprites.SpriteSheets.GetSpriteFrame(SpriteGroup, newSprite) != null)
+					if (MonoProtoFramework.NewSprites.SpriteSheets.GetSpriteFrame(SpriteGroup, newSprite) != null)
 						sprite.SetSprite(SpriteGroup, spriteName + "_landed");
 					if(sprite.Sprite.Slices.X > 1)
 					    sprite.Sprite.Slice(sprite.Sprite.Slices.X, 1);

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using MonoProtoFramework;
-using MonoProtoFramework.GameRenderingSystem;
 using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
 using System;

@@ -39,10 +39,10 @@ namespace TopDownEditor.NewUI.Cooking
             {
                 sprite = new NewSprite(2);
                 sprite.SetAnimation(SpriteGroup, "straight");
-                sprite.SetOrigin(NewSprite.Origins.Centre);
+                sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                 spriteShadow = new NewSprite(2);
                 spriteShadow.SetAnimation(SpriteGroup, "straight");
-                spriteShadow.SetOrigin(NewSprite.Origins.Centre);
+                spriteShadow.SetOrigin(NewSprite.Origins.MiddleCenter);
             }
 
             public void SetAngle(float angle)
@@ -284,7 +284,7 @@ namespace TopDownEditor.NewUI.Cooking
                 }
 
                 inverseSprite = new NewSprite(SpriteGroup, "inverse", default);
-                inverseSprite.SetOrigin(NewSprite.Origins.BottomCentre);
+                inverseSprite.SetOrigin(NewSprite.Origins.BottomCenter);
                 // Every lobe starts slightly stretched. With usage 0, this adds 3 to its length
                 // and 0.5 to each lobe on either side, plus 3/16 to the lobes two away.
                 Stretch(3, 0);

@@ -60,7 +60,7 @@ namespace TopDownEditor.NewUI.Cooking
         public FilletKnife(ChoppingBoard parent) : base(parent)
         {
             sprite = new NewSprite(SpriteGroup, "knife_vertical_chop_0", 2);
-            sprite.SetOrigin(NewSprite.Origins.Center);
+            sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
             sprite.SetAnimation(SpriteGroup, "knife_vertical_chop");
             Board = parent;
             // The scrape loop starts when the knife is created and is audible only through the

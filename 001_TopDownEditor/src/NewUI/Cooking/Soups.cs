@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.SpriteSystem;
 using System;
 using System.Collections.Generic;
 

@@ -330,7 +330,7 @@ namespace TopDownEditor.NewUI.Inventory {
               // The bottle line is centered, while other items keep it left-aligned from the reset
               // above.
               if (item.bottle != null) {
-                if (item.bottle.contents == MagicLiquid.CONTENT.CREATURE && item.bottle.creatureContent != null) {
+                if (item.bottle.contents == BottleContent.CREATURE && item.bottle.creatureContent != null) {
                   basicDescription2.SetText(TextManager.GiveMeRandomTextFromGroupWithSubstitution("UI_Inventory_BottleContains", item.bottle.creatureContent.DisplayName, null), false);
                 } else {
                   basicDescription2.SetText(TextManager.GiveMeTextFromSingleLineGroup("BottleContentContains" + item.bottle.contents.ToString(), null, true, ""), false);

@@ -213,7 +213,7 @@ namespace TopDownEditor.NewUI.Inventory
 
                     // The trait filter hint is created only for ingredients, so filterButton is
                     // null in every other configuration.
-                    filterButton = new UI_ControlHint(Root, Corners.TopLeft, "UI_Inventory_FilterTraits", InputCallerManager.Actions.UIAltAction, null);
+                    filterButton = new UI_ControlHint(Root, Corners.TopLeft, "UI_Inventory_FilterTraits", UIManagerBase.Actions.UIAltAction, null);
                     filterButton.Activated += FilterRecipeTraits;
 
                     break;
@@ -267,8 +267,8 @@ namespace TopDownEditor.NewUI.Inventory
                     ObjectGrid.CanAssignHotbar = true;
                     // Gamepad hints start hidden; Update shows them only while a controller is in
                     // use and an item is hovered.
-                    gamepadMain = new UI_ControlHint(Root, Corners.BottomRight, "UI_Equip", InputCallerManager.Actions.UITrigger, null) { Visible = false };
-                    gamepadAlt = new UI_ControlHint(Root, Corners.BottomRight, "UI_Equip", InputCallerManager.Actions.UIAltAction, null) { Visible = false };
+                    gamepadMain = new UI_ControlHint(Root, Corners.BottomRight, "UI_Equip", UIManagerBase.Actions.Select, null) { Visible = false };
+                    gamepadAlt = new UI_ControlHint(Root, Corners.BottomRight, "UI_Equip", UIManagerBase.Actions.UIAltAction, null) { Visible = false };
                     // The alt action acts on whatever is hovered when it fires, not on the item
                     // hovered when the lambda was created.
                     gamepadAlt.Activated += () => { AltPressed(ObjectGrid.Hovered); };
@@ -302,7 +302,7 @@ namespace TopDownEditor.NewUI.Inventory
                     // The NPC sheet stays empty until SetGiftNPC fills it.
                     npcGiftSheet = infoSheets.AddSheet(InfoSheets.Modes.NPC);
 
-                    UI_ControlHint toggle = (new UI_ControlHint(infoSheets.ToggleSheets, new Point(0, 12), "UI_NPCInfo", InputCallerManager.Actions.UIAltAction, null, false, false, false,
+                    UI_ControlHint toggle = (new UI_ControlHint(infoSheets.ToggleSheets, new Point(0, 12), "UI_NPCInfo", UIManagerBase.Actions.UIAltAction, null, false, false, false,
                         UIControlHintBase.Modes.Full, UIControlHintBase.ButtonPosition.Left)).Align(Aligns.BottomRight) as UI_ControlHint;
                     // The toggle hint follows the sheet it sits on instead of a screen corner.
                     toggle.IgnoreParentPosition = false;
@@ -405,7 +405,7 @@ namespace TopDownEditor.NewUI.Inventory
                         SelectableItemList.items[i].SetPickupableObject(activeCompetition.CurrentPlayerEntries[i]);
                     }
                     miniCentralItemInfo = new MiniCentralItemInfo(this, new Point(0, -12), false).Align(Aligns.BottomRight) as MiniCentralItemInfo;
-                    UI_ControlHint Close = new UI_ControlHint(Root, Corners.BottomLeft, "UI_Exit", InputCallerManager.Actions.UICancel, null);
+                    UI_ControlHint Close = new UI_ControlHint(Root, Corners.BottomLeft, "UI_Exit", UIManagerBase.Actions.Cancel, null);
                     Close.Activated += Root.Manager.RequestCloseAllRoots;
                     break;
             }
@@ -954,7 +954,7 @@ namespace TopDownEditor.NewUI.Inventory
 
         public override void InitAfterHierachyCreated()
         {
-            Root.BlurGameWorld = Blurer.Modes.Overworld;
+            Root.BlurGameWorld = Blurer.Modes.Standard;
         }
 
         /// <summary>
@@ -1150,11 +1150,11 @@ namespace TopDownEditor.NewUI.Inventory
             PopUpBoxPrefab popup = new PopUpBoxPrefab(Manager.AddNewRoot(), "UI_Var", ClickOutsideActions.Close, true, UINineSlice.Types.Message_Generic, 320, obj.PickupableObject.DisplayName);
             if (canHold)
             {
-                UI_ControlHint Hold = popup.AddButton("UI_Hold", () => { HoldObject(obj); Manager.RequestCloseAllRoots(); }, InputCallerManager.Actions.UITrigger);
+                UI_ControlHint Hold = popup.AddButton("UI_Hold", () => { HoldObject(obj); Manager.RequestCloseAllRoots(); }, UIManagerBase.Actions.Select);
             }
             if (canUse)
             {
-                UI_ControlHint Use = popup.AddButton(useVerb, () => { UseAndRemove(obj.PickupableObject); Manager.RequestCloseAllRoots(); }, InputCallerManager.Actions.UIAltAction);
+                UI_ControlHint Use = popup.AddButton(useVerb, () => { UseAndRemove(obj.PickupableObject); Manager.RequestCloseAllRoots(); }, UIManagerBase.Actions.UIAltAction);
             }
             popup.AddCancelButton();
         }
@@ -1209,7 +1209,7 @@ namespace TopDownEditor.NewUI.Inventory
 
             if (Configuration == Configurations.ApothecaryIngredients)
             {
-                openRecipeBook = new UI_ControlHint(Root, Corners.TopLeft, "UI_Inventory_Recipes", InputCallerManager.Actions.RecipeList, null);
+                openRecipeBook = new UI_ControlHint(Root, Corners.TopLeft, "UI_Inventory_Recipes", UIManagerBase.Actions.Journal, null);
                 openRecipeBook.Activated += () =>
                 {
                     OpenRecipeBook(ApothecaryRecipes.Types.Apothecary);
@@ -1274,9 +1274,9 @@ namespace TopDownEditor.NewUI.Inventory
                 {
                     case ApothecaryRecipes.Types.Cooking:
                         yOffset = 80;
-                        UI_ControlHint Close2 = new UI_ControlHint(recipeBookRoot, Corners.BottomLeft, "UI_Exit", InputCallerManager.Actions.UICancel, null);
+                        UI_ControlHint Close2 = new UI_ControlHint(recipeBookRoot, Corners.BottomLeft, "UI_Exit", UIManagerBase.Actions.Cancel, null);
                         Close2.Activated += Root.Manager.RequestCloseAllRoots;
-                        UI_ControlHint ShowRules = new UI_ControlHint(recipeBookRoot, Corners.BottomLeft, "UI_Help", InputCallerManager.Actions.ShowTutorial, null);
+                        UI_ControlHint ShowRules = new UI_ControlHint(recipeBookRoot, Corners.BottomLeft, "UI_Help", UIManagerBase.Actions.Help, null);
                         ShowRules.Activated += () =>
                         {
                             PopUpBoxPrefab.PopUpScrollingText(BookManager.Books[86].GetWholeText());
@@ -1285,7 +1285,7 @@ namespace TopDownEditor.NewUI.Inventory
                         break;
                     default:
                         yOffset = 0;
-                        UI_ControlHint Close = new UI_ControlHint(recipeBookRoot, Corners.BottomLeft, "UI_Exit", InputCallerManager.Actions.UICancel, null);
+                        UI_ControlHint Close = new UI_ControlHint(recipeBookRoot, Corners.BottomLeft, "UI_Exit", UIManagerBase.Actions.Cancel, null);
                         Close.Activated += Root.Manager.RequestCloseAllRoots;
                         // With a note card the top of the scroll box is raised 24 so the shifted
                         // card does not cover it.

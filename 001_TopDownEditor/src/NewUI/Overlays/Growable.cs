@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
 using TopDownEditor.NewUI.Elements;
-using TopDownEditor.NewUI.Pillars;
 
 namespace TopDownEditor.NewUI.Overlays
 {

@@ -245,7 +245,7 @@ namespace TopDownEditor.NewUI.Overlays
             {
                 int width = 128;
                 slice = new ThreeSlice(this, "UI/ThreeSlice", "item_collect_name", new Point(0, 13), width);
-				objSprite = new UISprite(this, 0, new Point(6, 0), SpriteTypes.Object);
+				objSprite = new UISprite(this, 0, new Point(6, 0), SpriteTypes.Expanded);
 				nameLabel = new UILabel(slice, "", new Point(27, -5), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Center, int.MaxValue, UILabel.WriteStyles.FlatSmallUIComicFont);
                 
                 stars = new UISprite[5];
@@ -263,7 +263,7 @@ namespace TopDownEditor.NewUI.Overlays
                 Special = Specials.None;
                 basicNotificationSoundForItem = basicNotificationSound;
                 nameLabel.SetText(customMessage == null ? (count == 1 ? obj.DisplayName : string.Format("{0} x{1}", obj.DisplayName, count)) : customMessage);
-                objSprite.SetSprite(obj.spriteIdx, SpriteTypes.Object);
+                objSprite.SetSprite(obj.spriteIdx, SpriteTypes.Expanded);
                 for (int i = 0; i < 5; i++)
                 {
                     stars[i].Visible = i < obj.StarRating;
@@ -286,7 +286,7 @@ namespace TopDownEditor.NewUI.Overlays
             public void Init(Book book, int index, string customMessage = null)
             {
                 nameLabel.SetText(customMessage == null ? TextManager.Get("UI_Collection_BookCollected") : customMessage);
-                objSprite.SetSprite(44281, SpriteTypes.Object);
+                objSprite.SetSprite(44281, SpriteTypes.Expanded);
                 for (int i = 0; i < 5; i++)
                 {
                     stars[i].Visible = false;
@@ -334,7 +334,7 @@ namespace TopDownEditor.NewUI.Overlays
                         break;
                     case Specials.ItemInfo:
                         nameLabel.SetText(customMessage);
-                        objSprite.SetSprite(LootManager.FullItemLookup[relatedId].spriteIdx, SpriteTypes.Object);
+                        objSprite.SetSprite(LootManager.FullItemLookup[relatedId].spriteIdx, SpriteTypes.Expanded);
                         break;
                     case Specials.NewTask:
 						nameLabel.SetText(customMessage);
@@ -385,7 +385,7 @@ namespace TopDownEditor.NewUI.Overlays
                 type = Types.Item;
                 basicNotificationSoundForItem = basicNotificationSound;
                 nameLabel.SetText(customMessage == null ? TextManager.GiveMeTextFromSingleLineGroup("BottleContent" + container.contents.ToString()) : customMessage);
-                objSprite.SetSprite(container.GetInventorySprite().UID, SpriteTypes.Object);
+                objSprite.SetSprite(container.GetInventorySprite().UID, SpriteTypes.Expanded);
                 for (int i = 0; i < 5; i++)
                 {
                     stars[i].Visible = false;

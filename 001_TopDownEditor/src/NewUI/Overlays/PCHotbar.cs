@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
 using System;
-using System.Windows.Forms;
 
 namespace TopDownEditor.NewUI.Overlays
 {

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
-using MonoProtoFramework.GalaxyWrapper;
 using MonoProtoFramework.NewUI;
 
 namespace TopDownEditor.NewUI.Overlays

@@ -284,7 +284,7 @@ namespace TopDownEditor.NewUI.Overlays
                 label.Visible = false;
                 icon.Visible = true;
                 life = 0;
-                icon.SetSprite(sprite, SpriteTypes.SingleSprite);
+                icon.SetSprite(sprite, SpriteTypes.Standard);
                 icon.OverridenPosition = position;
                 Position = position;
                 this.maxLife = maxLife;
@@ -632,7 +632,7 @@ namespace TopDownEditor.NewUI.Overlays
             }
 
             sprite.Align(Aligns.center);
-            sprite.Sprite.SetOrigin(NewSprite.Origins.center);
+            sprite.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 
             // A zero position means no target, which hides the arrow and restarts its drop-in. A
             // target at the world origin would also read as none.

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.Optimisation;
 using TopDownEditor.Combat;
 using TopDownEditor.NewUI.Screens;
 using static MonoProtoFramework.BaseGame;
@@ -85,20 +84,20 @@ namespace TopDownEditor.NewUI.Overlays
       {
         OverrideDrawPosition = true
       };
-      this.icon.Sprite.SetOrigin(NewSprite.Origins.Bottom);
-      this.icon2.Sprite.SetOrigin(NewSprite.Origins.Bottom);
-      this.icon3.Sprite.SetOrigin(NewSprite.Origins.Bottom);
+      this.icon.Sprite.SetOrigin(NewSprite.Origins.BottomCenter);
+      this.icon2.Sprite.SetOrigin(NewSprite.Origins.BottomCenter);
+      this.icon3.Sprite.SetOrigin(NewSprite.Origins.BottomCenter);
       this.itemDisplaySpriteBack = new UISprite((UIElementBase) this, SG, "itemholder_progress_back_0")
       {
         OverrideDrawPosition = true
       };
-      this.itemDisplaySpriteBack.Sprite.SetOrigin(NewSprite.Origins.Center);
+      this.itemDisplaySpriteBack.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
       this.itemDisplaySpriteBack.SetAnimation(SG, "itemholder_progress_back", false, new int?(int.MaxValue), false);
       this.itemDisplaySprite = new UISprite((UIElementBase) this, SG, "itemholder")
       {
         OverrideDrawPosition = true
       };
-      this.itemDisplaySprite.Sprite.SetOrigin(NewSprite.Origins.Center);
+      this.itemDisplaySprite.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
       this.itemDisplayObject = new List<UISprite>();
       this.number = new UILabel((UIElementBase) this, "", Point.Zero, UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.DontRecalculate, TextStyleEnum.LABEL_DARK, false, new int?(), true);
       this.number.DrawAtWorldPosition = true;
@@ -110,11 +109,11 @@ namespace TopDownEditor.NewUI.Overlays
 
     private void AddDisplayObject()
     {
-      this.itemDisplayObject.Add(new UISprite((UIElementBase) this.itemDisplaySprite, LootManager.FullItemLookup[1].inGameSpriteIdx, Point.Zero, SpriteTypes.FromManager)
+      this.itemDisplayObject.Add(new UISprite((UIElementBase) this.itemDisplaySprite, LootManager.FullItemLookup[1].inGameSpriteIdx, Point.Zero, SpriteTypes.Expanded)
       {
         OverrideDrawPosition = true
       }.Align(UIElementBase.Aligns.Completion) as UISprite);
-      this.itemDisplayObject.Last<UISprite>().Sprite.SetOrigin(NewSprite.Origins.Center);
+      this.itemDisplayObject.Last<UISprite>().Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
     }
 
     protected override void Update()
@@ -417,7 +416,7 @@ namespace TopDownEditor.NewUI.Overlays
           this.itemDisplayObject[0].SetSprite(SimManager.PermanentSimLookup[itemId].AnimComp.GetEditorDrawSprite(0).UID);
           if (!this.itemDisplaySprite.Visible || previousPetFrame != this.itemDisplayObject[0].Sprite.SpriteFrame)
             this.itemDisplaySprite.Shake(1f, UISprite.ShakeModes.Random);
-          this.itemDisplayObject[0].Sprite.SetOrigin(NewSprite.Origins.Top);
+          this.itemDisplayObject[0].Sprite.SetOrigin(NewSprite.Origins.TopCenter);
           this.itemDisplayObject[0].Visible = true;
           this.number.Visible = false;
           break;

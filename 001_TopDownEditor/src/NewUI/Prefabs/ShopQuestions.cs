@@ -63,7 +63,7 @@ namespace TopDownEditor.NewUI.Prefabs
             UIRoot r = UIManagerBase.Instance.AddNewRoot(true, true);
             // This chooser leaves the world unblurred and time running. Only a hint prompt is
             // shown over live gameplay.
-            r.BlurGameWorld = Blurer.Modes.Off;
+            r.BlurGameWorld = Blurer.Modes.None;
             r.IsPausingTime = false;
             r.CentralBottomControlHintOffset = -40;
             UI_ControlHint t = new UI_ControlHint(r, UIRoot.Corners.CentreBottom, "UI_Choose", UIManagerBase.Actions.Start);
@@ -88,7 +88,7 @@ namespace TopDownEditor.NewUI.Prefabs
 
             // Without blur the box is pushed 96 pixels down the screen, which leaves the centre of
             // the world view visible.
-            r.BlurGameWorld = blurBack? Blurer.Modes.Faint: Blurer.Modes.Off;
+            r.BlurGameWorld = blurBack? Blurer.Modes.Subtle: Blurer.Modes.None;
 
             UIElementBase overlay = new UINineSlice(r, UINineSlice.Types.Paper_Decorated, new ww.Rectangle(0, blurBack ? 0 : 96, 300, 200), UINineSlice.Modes.AutoTile, true, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Center);
             overlay.AddShadow(false);
@@ -108,7 +108,7 @@ namespace TopDownEditor.NewUI.Prefabs
         public static void DisplayChooser(Action action)
         {
             UIRoot r = UIManagerBase.Instance.AddNewRoot(true, true);
-            r.BlurGameWorld = Blurer.Modes.Off;
+            r.BlurGameWorld = Blurer.Modes.None;
             r.IsPausingTime = false;
             r.CentralBottomControlHintOffset = -40;
             UI_ControlHint t = new UI_ControlHint(r, UIRoot.Corners.CentreBottom, "UI_Choose", UIManagerBase.Actions.Start);

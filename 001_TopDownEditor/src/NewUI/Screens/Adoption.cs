@@ -34,7 +34,7 @@ namespace TopDownEditor.NewUI.Screens
         public static void BeginDialogue(ScriptSimBase sim)
         {
 			UIRoot root = UIManagerBase.Instance.AddNewRoot();
-            root.BlurGameWorld = Blurer.Modes.GameWorld;
+            root.BlurGameWorld = Blurer.Modes.Standard;
 
 			// Checks run in order: brass gate first, then the kid cap, so a player who meets
 			// neither only hears the locked line.

@@ -136,7 +136,7 @@ namespace TopDownEditor.NewUI.Screens
 		public static void Open()
 		{
 			UIRoot root = UIManagerBase.Instance.AddNewRoot(false, false, true);
-			root.BlurGameWorld = Blurer.Modes.FullStatic;
+			root.BlurGameWorld = Blurer.Modes.Constant;
 			root.MainLayer = UIRoot.MainLayers.Lower;
 			root.CloseOnCancel = UIRoot.CloseStyles.PlaySoundOnAttempt;
 			root.ClickOutsideAction = UIRoot.ClickOutsideActions.Close;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Pathfinding;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using TopDownEditor.Audio;
 
 namespace TopDownEditor.NewUI.Screens
 {
@@ -64,7 +62,7 @@ namespace TopDownEditor.NewUI.Screens
         public static Chat Open(ScriptSimBase sim, Modes mode)
         {
             UIRoot root = UIManagerBase.Instance.AddNewRoot();
-            root.BlurGameWorld = Blurer.Modes.Out;
+            root.BlurGameWorld = Blurer.Modes.Standard;
             root.HideMainOverlay = true;
             return new Chat(root, sim, mode) ;
         }

@@ -33,7 +33,7 @@ namespace TopDownEditor.NewUI.Screens
 					if (result.Entries.Count > 0)
 					{
 						int spriteIdx = result.Entries[i].spriteIdx;
-						new UISprite(holder, spriteIdx, Point.Zero, SpriteTypes.Characters).Align(Aligns.Center);
+						new UISprite(holder, spriteIdx, Point.Zero, SpriteTypes.Expanded).Align(Aligns.Center);
 						new StarArc(holder, result.Entries[i].StarRating, Point.Zero, StarArc.Layout.Arc, 20f).Align(Aligns.Center);
 					}
 				}

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Win32;
 using MonoProtoFramework;
-using MonoProtoFramework.Extensions;
 using MonoProtoFramework.NewUI;
 using MonoProtoFramework.NewSprites;
 using System;
@@ -82,7 +81,7 @@ namespace TopDownEditor.NewUI.Screens
         private void Stamp()
         {
           stamp = new UISprite(nineSlice, "UI/Misc", "stamp", acceptStamp.Offset.Location + new Point(16)).Align(UIElementBase.Aligns.TopLeft) as UISprite;
-          stamp.Sprite.SetOrigin(NewSprite.Origins.Center);
+          stamp.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
           stamp.AnimateIn(UIElementBase.AnimationTypes.Scale, 1.5f, 1, 0, false, null);
         }
 
@@ -95,7 +94,7 @@ namespace TopDownEditor.NewUI.Screens
             declined = true;
 
             stamp = new UISprite(nineSlice, "UI/Misc", "stamp", declineStamp.Offset.Location + new Point(16)).Align(UIElementBase.Aligns.TopLeft) as UISprite;
-            stamp.Sprite.SetOrigin(NewSprite.Origins.Center);
+            stamp.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
             stamp.AnimateIn(UIElementBase.AnimationTypes.Scale, 0.8f, 1, 0, false, null);
         }
 

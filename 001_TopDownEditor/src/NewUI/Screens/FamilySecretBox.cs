@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using TopDownEditor.NewUI.Themes.Marcini;
 
 namespace TopDownEditor.NewUI.Screens
 {

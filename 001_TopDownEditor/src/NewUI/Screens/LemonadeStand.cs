@@ -71,7 +71,7 @@ namespace TopDownEditor.NewUI.Screens
             Root.AllowInWorldDialogue = true;
             Root.HideMainOverlay = false;
             this.stall = stall;
-            Root.BlurGameWorld = MonoProtoFramework.Blurer.Modes.Disabled;
+            Root.BlurGameWorld = MonoProtoFramework.Blurer.Modes.None;
             Root.IsPausingTime = false;
             GameStatePlayGame.player.stall = stall;
             GameStatePlayGame.player.PositionAtStall();

@@ -190,7 +190,7 @@ namespace TopDownEditor.NewUI.Screens {
             }
 
             if (SimManager.PermanentSimLookup.ContainsKey(mail.NPCID)) {
-                sim.SetSim(mail.NPCID, UISim.Specials.None, NewSprite.Origins.MidCenter);
+                sim.SetSim(mail.NPCID, UISim.Specials.None, NewSprite.Origins.MiddleCenter);
                 sim.Visible = true;
             } else {
                 sim.Visible = false;

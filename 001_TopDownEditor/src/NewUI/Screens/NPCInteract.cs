@@ -486,7 +486,7 @@ namespace TopDownEditor.NewUI.Screens
 				// Option, and root is kept for reuse, so the count stays at four.
 				NPCInteract.root.AfterClose += delegate
 				{
-					this.avatar?.SetSim(null, MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleBottom, null);
+					this.avatar?.SetSim(null, MonoProtoFramework.NewSprites.NewSprite.Origins.BottomCenter, null);
 				};
 			}
 
@@ -703,7 +703,7 @@ namespace TopDownEditor.NewUI.Screens
 					}
 					else
 					{
-						this.avatar.SetSim(this.npcInteract.sim, MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleBottom, null);
+						this.avatar.SetSim(this.npcInteract.sim, MonoProtoFramework.NewSprites.NewSprite.Origins.BottomCenter, null);
 					}
 					this.avatar.Visible = true;
 					// Unknown or special secret characters show "Unknown" and the option is

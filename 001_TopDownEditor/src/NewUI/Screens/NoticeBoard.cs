@@ -20,7 +20,7 @@ namespace TopDownEditor.NewUI.Screens
         public static void OpenWitchHunter(ScriptSimBase hunter)
         {
             UIRoot root = UIManagerBase.Instance.AddNewRoot(false, true, true);
-            root.BlurGameWorld = Blurer.Modes.Blur;
+            root.BlurGameWorld = Blurer.Modes.Standard;
             // A hunter whose name the player does not yet know gets the intro conversation first;
             // either way the noticeboard opens after the dialogue.
             if (!GameStatePlayGame.player.KnowsInfo(InfoType.NAME, hunter.UniqueID))

@@ -41,22 +41,22 @@ namespace TopDownEditor.NewUI.Screens
 			if (inventory.ContainsItemOfID(834))
 			{
 				briar = new UISprite(lantern, "UI/Obscura", "briar", briarPos);
-				briar.Sprite.SetOrigin(NewSprite.Origins.Center);
+				briar.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			}
 			if (inventory.ContainsItemOfID(835))
 			{
 				nog = new UISprite(lantern, "UI/Obscura", "nog", nogPos);
-				nog.Sprite.SetOrigin(NewSprite.Origins.Center);
+				nog.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			}
 			if (inventory.ContainsItemOfID(836))
 			{
 				evergreen = new UISprite(lantern, "UI/Obscura", "evergreen", evergreenPos);
-				evergreen.Sprite.SetOrigin(NewSprite.Origins.Center);
+				evergreen.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			}
 			if (inventory.ContainsItemOfID(998))
 			{
 				voide = new UISprite(lantern, "UI/Obscura", "voide", voidePos);
-				voide.Sprite.SetOrigin(NewSprite.Origins.Center);
+				voide.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			}
 			// Only lenses created above can be slotted; for another ID, or a lens not in the
 			// inventory, lensToSlot stays null and the next line throws.

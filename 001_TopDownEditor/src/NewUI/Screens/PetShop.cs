@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
 using System.Collections.Generic;
 using static MonoProtoFramework.NewUI.UIManagerBase;

@@ -3,7 +3,6 @@ using System.Text;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.UIElements;
 using Newtonsoft.Json.Linq;
 using TopDownEditor.Combat.UI;
 using TopDownEditor.NewUI.Inventory;

@@ -66,7 +66,7 @@ namespace TopDownEditor.NewUI.Screens {
       // and Cancel restores it.
       colour1.SetDefault(GameStatePlayGame.saveData.PlayerData.clothingColor1);
       colour2 = new PaletteSelector(center, new Point(0, 104), "Player", 
-        (int)GameStatePlayGame.player.PlayerGender == (int)GenderEnum.Male ? "ClothingSubM" : "ClothingSubF").
+        (int)GameStatePlayGame.player.PlayerGender == (int)Gender.Male ? "ClothingSubM" : "ClothingSubF").
         Align(Aligns.TopCenter) as PaletteSelector;
       colour2.SetDefault(GameStatePlayGame.saveData.PlayerData.clothingColor2);
 

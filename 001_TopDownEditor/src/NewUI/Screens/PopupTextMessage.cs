@@ -3,10 +3,8 @@ using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.NewUI.Screens;
 using System;
 using TopDownEditor.NewUI.Overlays;
-using TopDownEditor.NewUI.Screens.PreviousGames;
 
 namespace TopDownEditor.NewUI.Screens
 {

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using SDV.Data;
-using SDV.Shared.ValueTypes;
 using System;
 using System.Collections.Generic;
 

@@ -124,7 +124,7 @@ namespace TopDownEditor.NewUI.Screens
             bet = entry;
             state = States.Race;
 
-            Root.BlurGameWorld = Blurer.Modes.Enabled;
+            Root.BlurGameWorld = Blurer.Modes.Standard;
             Root.HideMainOverlay = true;
 
             // Captured before reparenting to Root, while the location is still relative to the

@@ -48,7 +48,7 @@ namespace TopDownEditor.NewUI.Screens {
 			lockSprite = new UISprite(this, "UI/Ledger", "rep_lock", sim.Offset.Location + new Point(10, 20))
 				.Align(Aligns.BottomCenter) as UISprite;
 			// Centre origin, so the lock sits centred on its offset from the avatar.
-			lockSprite.Sprite.SetOrigin(NewSprite.Origins.Center);
+			lockSprite.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			lockSprite.Visible = false;
 			lockSprite.SetColor(Color.Black * 0.25f);
 		}

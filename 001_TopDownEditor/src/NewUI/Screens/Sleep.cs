@@ -2,7 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using TopDownEditor.NewUI.Overlays.Clocks;
+using static TopDownEditor.NewUI.Overlays.Clocks;
 
 namespace TopDownEditor.NewUI.Screens;
 

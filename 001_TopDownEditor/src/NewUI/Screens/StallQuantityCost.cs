@@ -74,10 +74,10 @@ namespace TopDownEditor.NewUI.Screens
 				cost.Set(stall.stall.setPrice);
 			}
 
-			var btnSet = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Set", ActionRequestTypes.Report_Positive);
+			var btnSet = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Set", UIManagerBase.Actions.Accept);
 			btnSet.Activated += Set;
 
-			var btnCancel = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Cancel", ActionRequestTypes.Report_Negative);
+			var btnCancel = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Cancel", UIManagerBase.Actions.Cancel);
 			btnCancel.Activated += Manager.RequestCloseRoot;
 						
 			Root.CentralBottomControlHintOffset = -32 - 26 - 58;

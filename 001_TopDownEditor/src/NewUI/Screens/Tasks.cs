@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.TranslatableStrings;
-using TopDownEditor.NewUI.Console;
 
 namespace TopDownEditor.NewUI.Screens
 {

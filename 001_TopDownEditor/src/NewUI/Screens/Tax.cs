@@ -111,7 +111,7 @@ namespace TopDownEditor.NewUI.Screens
 			titleTax.Offset.Width = width - 24;
 			titlePayment.Offset.Width = width - 24;
 			
-			accept = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Accept", ActionRequestTypes.Report_Positive);
+			accept = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Accept", UIManagerBase.Actions.Accept);
 			accept.Activated += Accept;
 			accept.Visible = false;
 			Root.CentralBottomControlHintOffset = -32;

@@ -59,12 +59,12 @@ namespace TopDownEditor.NewUI.Screens
 			}
 			
 			// The replay hint shows 5 as extra text next to its label.
-			var btnPlay = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_ThrowingGame_Play", ActionRequestTypes.Report_Positive, null, false, false, false, UIControlHintBase.Modes.Normal, null, StringCache.Get(5));
+			var btnPlay = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_ThrowingGame_Play", UIManagerBase.Actions.Accept, null, false, false, false, UIControlHintBase.Modes.Normal, null, StringCache.Get(5));
 			// Each button closes this root before replaying or ending the minigame, so the root's
 			// AfterClose actions run either way.
 			btnPlay.Activated += () => { Manager.RequestCloseRoot(); GameStatePlayGame.player.ReplayMinigame(); };
 
-			var btnEnd = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Leave", ActionRequestTypes.Report_Negative);
+			var btnEnd = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Leave", UIManagerBase.Actions.Cancel);
 			btnEnd.Activated += () => { Manager.RequestCloseRoot(); GameStatePlayGame.player.EndMinigame(); };
 			
 			BrassDisplay.CreateNormalPosition(Root);

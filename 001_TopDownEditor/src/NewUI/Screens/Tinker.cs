@@ -2,10 +2,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.Blurer;
-using TopDownEditor.SaveLoad;
+using static MonoProtoFramework.Blurer;
 using TopDownEditor.NewUI.Inventory;
-using MonoProtoFramework.NewUI.Inventory;
 
 namespace TopDownEditor.NewUI.Screens
 {
@@ -159,7 +157,7 @@ namespace TopDownEditor.NewUI.Screens
             // Assign is only offered once at least one specialisation has been bought.
             bool assigned = GameStatePlayGame.saveData.PlayerData.UnlockedSpecialisations.Count > 0;
             var root = UIManagerBase.Instance.AddNewRoot();
-            root.BlurGameWorld = Modes.Quick;
+            root.BlurGameWorld = Blurer.Modes.Quick;
 
             string intro = "UI_Tinker_Ask";
             if (!GameStatePlayGame.player.KnowsInfo(InfoType.NAME, sim.UniqueID))

@@ -4,7 +4,6 @@ using System;
 using TopDownEditor.NewUI.Inventory;
 using System.Collections.Generic;
 using System.Linq;
-using MonoProtoFramework.NewUI.Events;
 
 namespace TopDownEditor.NewUI.Screens
 {

@@ -5,7 +5,6 @@ using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using TopDownEditor.ScreenElements;
 
 namespace TopDownEditor.NewUI.Screens
 {

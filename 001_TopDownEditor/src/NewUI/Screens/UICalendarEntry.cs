@@ -1,10 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using MonoProtoFramework.TranslatableStrings;
 using MonoProtoFramework.NewUI;
 using Microsoft.Xna.Framework.Input;
-using TopDownEditor.NewUI.Console;
 
 namespace TopDownEditor.NewUI.Screens
 {

@@ -73,7 +73,7 @@ namespace TopDownEditor.NewUI.Screens
 			npc = theLuckySim;
 			GameStatePlayGame.player.ui_Wheel.Setup(theLuckySim);
 			wheel = new UISprite(this, "UI/WheelOfDelight", "wheel_back", new Point(150, 150));
-			wheel.Sprite.SetOrigin(NewSprites.NewSprite.Origins.Center);
+			wheel.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
 			segments = new List<WheelOfDelight.Segment>(32);
 			for (int i = 0; i < 32; i++)
 			{
@@ -118,9 +118,9 @@ namespace TopDownEditor.NewUI.Screens
 			ticker = new UISprite(this, "UI/WheelOfDelight", "ticker", new Point(150, 8));
 			ticker.Sprite.SetOrigin(6f, 6f);
 			UISprite uisprite = new UISprite(this, "UI/WheelOfDelight", "outer", new Point(150, 150));
-			uisprite.Sprite.SetOrigin(NewSprites.NewSprite.Origins.Center);
+			uisprite.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
 			UISprite uisprite2 = new UISprite(this, "UI/WheelOfDelight", "inner", new Point(152, 149));
-			uisprite2.Sprite.SetOrigin(NewSprites.NewSprite.Origins.Center);
+			uisprite2.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
 			uiSim = new UISim(uisprite2, theLuckySim, new Point(-12, -12), true, UISim.Types.Avatar, UISim.Outlines.None, null, false);
 			notches = new List<UISprite>(32);
 			for (int num3 = 0; num3 < 32; num3++)
@@ -610,7 +610,7 @@ namespace TopDownEditor.NewUI.Screens
 			{
 				this.number = number;
 				this.Sprite = new UISprite(this, "UI/WheelOfDelight", string.Format("wheel_{0}", number), new Point(150, 150));
-				this.Sprite.Sprite.SetOrigin(NewSprites.NewSprite.Origins.Center);
+				this.Sprite.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
 			}
 			
 			public void SetColor(Color color, WheelResult result)
@@ -693,7 +693,7 @@ namespace TopDownEditor.NewUI.Screens
 				this.rotator = rotator;
 				this.icon = new UISprite(this, "UI/WheelOfDelight/Icons", WheelOfDelight.ICONS[(int)result], Point.Zero);
 				this.icon.OverrideDrawPosition = true;
-				this.icon.Sprite.SetOrigin(NewSprites.NewSprite.Origins.Center);
+				this.icon.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
 				this.angleOffset = angleOffset;
 			}
 			

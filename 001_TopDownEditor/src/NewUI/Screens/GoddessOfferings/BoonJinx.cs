@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
-using TopDownEditor.Resources;
 
 namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 {

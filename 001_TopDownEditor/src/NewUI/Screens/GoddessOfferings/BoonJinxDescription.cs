@@ -1,6 +1,5 @@
 using MonoProtoFramework;
 using Microsoft.Xna.Framework;
-using TopDownEditor.Resources;
 using MonoProtoFramework.NewUI;
 
 namespace TopDownEditor.NewUI.Screens.GoddessOfferings

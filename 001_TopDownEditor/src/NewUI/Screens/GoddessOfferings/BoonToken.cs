@@ -3,7 +3,6 @@ using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
 using System;
 using System.Linq;
-using TopDownEditor.Resources;
 
 namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 {

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using MonoProtoFramework.NewUI;
-using MonoProtoFramework.FunctionalData;
 
 namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 {

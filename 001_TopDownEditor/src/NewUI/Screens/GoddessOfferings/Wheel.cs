@@ -18,7 +18,7 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 		{
 			this.goddessOfferings = goddessOfferings;
 			this.sprite = new NewSprite("UI/GoddessOffering", "wheel", null);
-			this.sprite.SetOrigin(NewSprite.Origins.Centre);
+			this.sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
 			this.goddesses = new UISprite[6];
 			this.goddesses[0] = (new UISprite(this, "UI/GoddessOffering", "goddess_a").Align(UIElementBase.Aligns.Centre) as UISprite);
 			this.goddesses[1] = (new UISprite(this, "UI/GoddessOffering", "goddess_b").Align(UIElementBase.Aligns.Centre) as UISprite);

@@ -6,7 +6,6 @@ using MonoProtoFramework.NewUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TopDownEditor.NewUI.Screens.Inventory;
 
 namespace TopDownEditor.NewUI.Screens.Ledger
 {
@@ -345,7 +344,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 				baseSprite.Sprite.PaletteSwap = instance;
 
 				// Perks without an icon frame show the "missing" frame instead of failing.
-				if(NewSprites.SpriteSheets.HasSpriteFrame(SpriteGroup, Sprites[perk]))
+				if(MonoProtoFramework.NewSprites.SpriteSheets.HasSpriteFrame(SpriteGroup, Sprites[perk]))
 				{
 					iconSprite = new UISprite(this, SpriteGroup, Sprites[perk]);
 				}

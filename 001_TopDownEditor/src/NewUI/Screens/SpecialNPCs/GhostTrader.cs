@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
-using MonoProtoFramework.FunctionalData;
 using MonoProtoFramework.NewUI;
 
 namespace TopDownEditor.NewUI.Screens.SpecialNPCs

@@ -58,8 +58,8 @@ namespace TopDownEditor.NewUI.Screens.Title
 			shineRight.SetAnimation("UI/Title/Stumps", "light", false, null, false);
 
 			//characters
-			characterLeft = new UISprite(stumpLeft, BOY_SPRITE, new Point(-2, -38), SpriteTypes.AdventurePly4Dir).Align(Aligns.Middle) as UISprite;
-			characterRight = new UISprite(stumpRight, GIRL_SPRITE, new Point(-1, -38), SpriteTypes.AdventurePly4Dir).Align(Aligns.Middle) as UISprite;
+			characterLeft = new UISprite(stumpLeft, BOY_SPRITE, new Point(-2, -38), SpriteTypes.Expanded).Align(Aligns.Middle) as UISprite;
+			characterRight = new UISprite(stumpRight, GIRL_SPRITE, new Point(-1, -38), SpriteTypes.Expanded).Align(Aligns.Middle) as UISprite;
 
 			//palette
 			PaletteSwapInstance = new PaletteSwapInstance("Player");
@@ -108,8 +108,8 @@ namespace TopDownEditor.NewUI.Screens.Title
 			animFrames++;
 
 			//characters
-			characterLeft.SetSprite(Option != Options.Left ? BOY_SPRITE : BOY_SPRITE + ((int)(animFrames / 10f)) % 4, SpriteTypes.AdventurePly4Dir);
-			characterRight.SetSprite(Option != Options.Right ? GIRL_SPRITE : GIRL_SPRITE + ((int)(animFrames / 10f)) % 4, SpriteTypes.AdventurePly4Dir);
+			characterLeft.SetSprite(Option != Options.Left ? BOY_SPRITE : BOY_SPRITE + ((int)(animFrames / 10f)) % 4, SpriteTypes.Expanded);
+			characterRight.SetSprite(Option != Options.Right ? GIRL_SPRITE : GIRL_SPRITE + ((int)(animFrames / 10f)) % 4, SpriteTypes.Expanded);
 			// Unselected characters draw as a flat silhouette, darker brown when hovered; the
 			// selected one draws in full colour.
 			characterLeft.Sprite.SolidColor = Option != Options.Left;

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The effects the programs load, read by MonoGame's ContentManager from the .xnb files the
+    /// stand-in effect compiler writes, with the techniques and parameters the code sets.
+    /// </summary>
+    [Collection("Games")]
+    public class EffectTests
+    {
+        private class DeviceGame : Game
+        {
+            public DeviceGame() { new GraphicsDeviceManager(this); }
+        }
+
+        [Fact]
+        public void EffectsLoadWithTheTechniquesAndParametersTheCodeUses()
+        {
+            using (DeviceGame game = new DeviceGame())
+            {
+                game.RunOneFrame();
+                ContentManager content = new ContentManager(game.Services, Path.Combine(AppContext.BaseDirectory, "Content"));
+
+                Effect light = content.Load<Effect>("lighteffect");
+                Assert.Equal(2, light.Techniques["Technique1"].Passes.Count);
+                light.Parameters["lightMask"].SetValue(new Texture2D(game.GraphicsDevice, 1, 1));
+                int samples = light.Parameters["SampleWeights"].Elements.Count;
+                Assert.Equal(15, samples);
+                light.Parameters["SampleWeights"].SetValue(new float[samples]);
+                light.Parameters["SampleOffsets"].SetValue(new Vector2[samples]);
+
+                content.Unload();
+            }
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System;
+using Microsoft.Xna.Framework.Input;
+using MonoProtoFramework;
+using MonoProtoFramework.GUI;
+using Xunit;
+using static Tests.GameDriver;
+
+namespace Tests.Framework
+{
+    /// <summary>
+    /// The framework's own program, TestGame, driven as a player drives it.
+    /// </summary>
+    [Collection("Games")]
+    public class TestGameTests
+    {
+        private static GameDriver Start(bool debug)
+        {
+            GameDriver driver = new GameDriver(ProjectFolder("002_MonoProtoFramework"), debug, () => new TestGame());
+            driver.Frames(3);
+            return driver;
+        }
+
+        private static GameStateBase CurrentState(GameDriver driver)
+        {
+            return Field<GameStateBase>(driver.Game, "currentGameState");
+        }
+
+        [Theory]
+        [InlineData(0, typeof(TestGameStateGameMode))]
+        [InlineData(1, typeof(GameStateGameModeDungeonGen))]
+        [InlineData(2, typeof(GameStateGameModeParticleTest))]
+        public void StartGameOpensTheChosenGameMode(int choice, Type expected)
+        {
+            using (GameDriver driver = Start(false))
+            {
+                GameStateBase menu = CurrentState(driver);
+                Assert.IsType<TestGameStateMenu>(menu);
+
+                GUIControlMultiChoice modes = Field<GUIControlMultiChoice>(menu, "newGameChoice");
+                for (int i = 0; i < choice; i++)
+                    driver.Click(Field<GUIControlButton>(modes, "rightbutton").Location.Center);
+                driver.Click(Field<GUIControlButton>(menu, "newGameButton").Location.Center);
+                driver.Frames(3);
+
+                Assert.IsType(expected, CurrentState(driver));
+            }
+        }
+
+        [Fact]
+        public void DebugKeysOpenTheDebugTools()
+        {
+            using (GameDriver driver = Start(true))
+            {
+                driver.Press(Keys.F12);
+                Assert.True(BaseGame.DebugMenuActive);
+                driver.Press(Keys.F12);
+                Assert.False(BaseGame.DebugMenuActive);
+
+                driver.Press(Keys.P);
+                Assert.True(Field<bool>(driver.Game, "paused"));
+                driver.Press(Keys.P);
+
+                driver.Press(Keys.F11);
+                Assert.True(BaseGame.IsInSpriteEditorMode());
+                driver.Press(Keys.F11);
+                Assert.False(BaseGame.IsInSpriteEditorMode());
+
+                driver.Press(Keys.LeftShift, Keys.F11);
+                Assert.True(StaticField<bool>(typeof(BaseGame), "comboSpriteEditorMode"));
+                driver.Press(Keys.LeftShift, Keys.F11);
+                Assert.False(StaticField<bool>(typeof(BaseGame), "comboSpriteEditorMode"));
+
+                driver.Press(Keys.F10);
+                Assert.True(Field<bool>(driver.Game, "timelineEditorMode"));
+            }
+        }
+
+        [Fact]
+        public void DebugToolsStayShutWithoutCanDebug()
+        {
+            using (GameDriver driver = Start(false))
+            {
+                driver.Press(Keys.F12);
+                driver.Press(Keys.OemTilde);
+                Assert.False(BaseGame.DebugMenuActive);
+                Assert.False(Command.Active);
+            }
+        }
+
+        [Fact]
+        public void ConsoleRunsTypedCommands()
+        {
+            using (GameDriver driver = Start(true))
+            {
+                driver.Press(Keys.OemTilde);
+                Assert.True(Command.Active);
+                driver.Type("help");
+                driver.Press(Keys.Enter);
+
+                string output = string.Join("\n", StaticField<System.Collections.Generic.List<string>>(typeof(Command), "s_output"));
+                Assert.Contains("collectGarbage", output);
+
+                driver.Press(Keys.Escape);
+                Assert.False(Command.Active);
+            }
+        }
+
+        [Fact]
+        public void ShiftEscapeAsksBeforeExiting()
+        {
+            using (GameDriver driver = Start(false))
+            {
+                BaseGame.CheckBeforeExit = true;
+                driver.Press(Keys.LeftShift, Keys.Escape);
+                Assert.True(Field<bool>(driver.Game, "AwaitingExitConfirmation"));
+                driver.Press(Keys.N);
+                Assert.False(Field<bool>(driver.Game, "AwaitingExitConfirmation"));
+                BaseGame.CheckBeforeExit = false;
+            }
+        }
+    }
+}
