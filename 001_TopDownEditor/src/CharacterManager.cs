@@ -169,6 +169,8 @@ namespace TopDownEditor
 		public int TotalFrameCount;
 		public int AnimationSpeed;
 		public bool HorizontalFlip;
+		public Dictionary<int, List<Point>> AnchorPoints; // points on a frame things attach to, by frame; null until one is added
+		public Point DrawOffset; // added to where the frames are drawn
 
 		/// <summary>
 		/// Left null until the first keyframe is added; WriteToFile never saves it.

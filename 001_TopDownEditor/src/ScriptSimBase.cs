@@ -261,7 +261,7 @@ namespace TopDownEditor
             if (GameStatePlayGame.player.TargettedSim == this && GameStatePlayGame.player.ChoosingOrInInteractOption)
             {
                 moveComp.TurnToFaceObject(GameStatePlayGame.player.MovementComp.Centre);
-                activeAnim.Update(this);
+                activeAnim.Update(HandleKeyFrame);
                 DetermineActiveAnim();
                 return;
             }
@@ -331,7 +331,7 @@ namespace TopDownEditor
                     floating = false;
                 }
 
-                activeAnim.Update(this);
+                activeAnim.Update(HandleKeyFrame);
                 DetermineActiveAnim();
                 return;
             }
@@ -357,7 +357,7 @@ namespace TopDownEditor
                 UpdateFullness();
             }
 
-            activeAnim.Update(this);
+            activeAnim.Update(HandleKeyFrame);
             DetermineActiveAnim();
 
             if (FramesToShowHit > 0)

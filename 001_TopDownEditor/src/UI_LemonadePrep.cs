@@ -857,7 +857,7 @@ namespace TopDownEditor
 					BaseGame.allSprites.sprites[(int)SpriteName.ARROW].sourceSize.X * 2,
 					BaseGame.allSprites.sprites[(int)SpriteName.ARROW].sourceSize.Y * 2);
 
-				game.DrawSprite(BaseGame.allSprites.sprites[(int)SpriteName.ARROW], upArrowTop, Color.White, (byte)SpriteEffects.FlipVertically);
+				game.DrawSprite(BaseGame.allSprites.sprites[(int)SpriteName.ARROW], upArrowTop, Color.White, (byte)Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipVertically);
 				game.DrawSprite(BaseGame.allSprites.sprites[(int)SpriteName.ARROW], downArrowBottom, Color.White);
 
 				Point itemDrawPosition = recipeframe.Location.Location + itemDrawOffset;

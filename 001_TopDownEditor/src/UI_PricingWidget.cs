@@ -191,14 +191,14 @@ namespace TopDownEditor
                         // The arrow is drawn 4 pixels higher while pushed, as press feedback. Its
                         // hover result feeds the next Update, so it is a frame behind the input.
                         if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP) || BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || (mouseOverUp && GameStatePlayGame.IsPrimaryMouseButtonClicked()))                       
-                            mouseOverUp = UI_Helpers.DrawSpriteIsMouseOver(game, GameSprites.BigUpArrow, new Point(location.X - 10, location.Y - 24));                        
+                            mouseOverUp = UI_Helpers.DrawSpriteIsMouseOver(game, (int)SpriteName.UI_ARROW, new Point(location.X - 10, location.Y - 24));                        
                         else
-                            mouseOverUp = UI_Helpers.DrawSpriteIsMouseOver(game, GameSprites.BigUpArrow, new Point(location.X - 10, location.Y - 20));
+                            mouseOverUp = UI_Helpers.DrawSpriteIsMouseOver(game, (int)SpriteName.UI_ARROW, new Point(location.X - 10, location.Y - 20));
 
                         if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN) || BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || (mouseOverDown && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
-                            mouseOverDown = UI_Helpers.DrawSpriteIsMouseOver(game, GameSprites.BigDownArrow, new Point(location.X - 10, location.Y + 32));                        
+                            mouseOverDown = UI_Helpers.DrawSpriteIsMouseOver(game, (int)SpriteName.UI_ARROW_DOWN, new Point(location.X - 10, location.Y + 32));                        
                         else
-                            mouseOverDown = UI_Helpers.DrawSpriteIsMouseOver(game, GameSprites.BigDownArrow, new Point(location.X - 10, location.Y + 28));
+                            mouseOverDown = UI_Helpers.DrawSpriteIsMouseOver(game, (int)SpriteName.UI_ARROW_DOWN, new Point(location.X - 10, location.Y + 28));
                     }                    
                                        
                 }
@@ -208,7 +208,7 @@ namespace TopDownEditor
                 location.X += 18;
             }
 
-            UI_Helpers.DrawExpandedSpriteAndGetDrawnSize(game, GameSprites.Price_Stickertag, location - new Point(0, 26));
+            UI_Helpers.DrawExpandedSpriteAndGetDrawnSize(game, (int)SpriteName.Price_Stickertag, location - new Point(0, 26));
             
         }
     }

@@ -288,8 +288,8 @@ namespace MonoProtoFramework
 			// Several new keys are appended in this array's order.
 			foreach(var key in keyboard.GetPressedKeys())
 			{
-				//Only process stuff that just went down.
-				if(!s_lastKeyboard.IsKeyDown(key))
+				//Only process stuff that just went down; the activation key only toggles the console.
+				if(!s_lastKeyboard.IsKeyDown(key) && key != s_activateKey)
 				{
 					if(IsSpecialKey(key))
 					{

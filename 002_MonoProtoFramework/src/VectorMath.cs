@@ -112,5 +112,16 @@ namespace MonoProtoFramework
         {
             return new Point((int)Math.Round(vector.X), (int)Math.Round(vector.Y));
         }
+
+        /// <summary>
+        /// The 3D step of the given length along an angle in degrees turning about the up (Y)
+        /// axis, 0 pointing along X (the angle of GetVectorForAngleInDegreesAndLength, on the
+        /// ground plane X, Z).
+        /// </summary>
+        public static Vector3 GetVector3ForAngleInDegreesAndLength(float length, float degrees)
+        {
+            Vector2 flat = GetVectorForAngleInDegreesAndLength(length, degrees);
+            return new Vector3(flat.X, 0, flat.Y);
+        }
     }
 }

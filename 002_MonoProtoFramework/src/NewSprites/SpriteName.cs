@@ -7,7 +7,7 @@ namespace MonoProtoFramework
     {
         /// <summary>Standard list: the arrow pointing down (drawn flipped for up).</summary>
         ARROW = 4150,
-        /// <summary>Standard list: the up arrow button.</summary>
+        /// <summary>Standard list: the up arrow button (number entries).</summary>
         UI_ARROW = 6205,
         /// <summary>Standard list: the down arrow button.</summary>
         UI_ARROW_DOWN = 6206,
@@ -18,6 +18,9 @@ namespace MonoProtoFramework
         Prairie_ParticleConfusion = -1,
         /// <summary>Expanded list: the map icon of a market sale.</summary>
         MapIconSale = 23098,
+        /// <summary>Expanded list: the price tag beside a price being set; its index is not given
+        /// anywhere in the code, so it is left out of the lists (nothing is drawn).</summary>
+        Price_Stickertag = -2,
     }
 }
 

@@ -34,8 +34,18 @@ namespace MonoProtoFramework.NewSprites
         public const string JSON_EXTENSION = ".json";
         private const int PLACEHOLDER_SIZE = 16;
 
-        /// <summary>Every loaded group's frames by name.</summary>
-        public static Dictionary<string, Dictionary<string, SpriteFrame>> SpritesByName = new Dictionary<string, Dictionary<string, SpriteFrame>>();
+        /// <summary>
+        /// Every group's frames by name; asking for a group loads it.
+        /// </summary>
+        public class SpriteGroups : Dictionary<string, Dictionary<string, SpriteFrame>>
+        {
+            public new Dictionary<string, SpriteFrame> this[string group]
+            {
+                get { return GetGroup(group); }
+            }
+        }
+
+        public static SpriteGroups SpritesByName = new SpriteGroups();
 
         private static Dictionary<string, Texture2D> sheetTextures = new Dictionary<string, Texture2D>();
         private static Dictionary<string, SpriteFrame> placeholderFrames = new Dictionary<string, SpriteFrame>();
@@ -75,7 +85,10 @@ namespace MonoProtoFramework.NewSprites
                 return frames;
 
             frames = new Dictionary<string, SpriteFrame>();
-            SpritesByName[group] = frames;
+            // Before the graphics device exists nothing can load; the group is tried again later.
+            if (Renderer.StaticGraphicsDevice == null)
+                return frames;
+            SpritesByName.Add(group, frames);
 
             string path = GetSheetPath(group);
             Texture2D texture = LoadTexture(path + ".png");
@@ -145,7 +158,7 @@ namespace MonoProtoFramework.NewSprites
             SpriteFrame frame;
             if (GetGroup(group).TryGetValue(name, out frame))
                 return frame;
-            if (nullIfMissing || !missingSheets.Contains(group))
+            if (nullIfMissing || !(missingSheets.Contains(group) || Renderer.StaticGraphicsDevice == null))
                 return null;
             string key = group + "/" + name;
             if (!placeholderFrames.TryGetValue(key, out frame))

@@ -534,7 +534,11 @@ namespace MonoProtoFramework.NewUI
         }
 
         /// <summary>Draws the element on its own (no parent passes a colour).</summary>
-        public void Draw(BaseGame game) { Draw(game, null, Color.White); }
+        public void Draw(BaseGame game)
+        {
+            Draw(game, null, Color.White);
+            UILabel.RenderQueuedText(game, UILabel.TextLayer.Normal);
+        }
 
         /// <summary>Screen rectangle children are clipped to.</summary>
         public Rectangle ScissorRectangle

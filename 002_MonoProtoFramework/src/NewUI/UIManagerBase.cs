@@ -280,7 +280,7 @@ namespace MonoProtoFramework.NewUI
         {
             if (root == null || root.Closing) return;
             root.RaiseCloseRequested();
-            if (root.ReadyToCloseTree() == CloseStates.CannotClose) return;
+            if (root.ReadyToCloseTree() == UIElementBase.CloseStates.CannotClose) return;
             root.Closing = true;
             root.StartCloseAnimations();
             if (!closing.Contains(root)) closing.Add(root);
@@ -347,9 +347,9 @@ namespace MonoProtoFramework.NewUI
             foreach (UIRoot root in closing.ToArray())
             {
                 root.Update(Game);
-                CloseStates state = root.ReadyToCloseTree();
-                if (state == CloseStates.Ready) FinishClose(root);
-                else if (state == CloseStates.CannotClose) { root.Closing = false; closing.Remove(root); }
+                UIElementBase.CloseStates state = root.ReadyToCloseTree();
+                if (state == UIElementBase.CloseStates.Ready) FinishClose(root);
+                else if (state == UIElementBase.CloseStates.CannotClose) { root.Closing = false; closing.Remove(root); }
             }
 
             UIRoot current = CurrentRoot;

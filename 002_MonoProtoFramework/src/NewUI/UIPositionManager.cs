@@ -361,6 +361,17 @@ namespace MonoProtoFramework.GUI
         public static UIElementSetting BS_Bellows { get; } = Setting("BS_Bellows");
         public static UIElementSetting BS_Mould { get; } = Setting("BS_Mould");
 
+        public static UIElementSetting Goddess_BoonPos1 { get; } = Setting("Goddess_BoonPos1");
+        public static UIElementSetting Goddess_BoonPos2 { get; } = Setting("Goddess_BoonPos2");
+        public static UIElementSetting Goddess_BoonPos3 { get; } = Setting("Goddess_BoonPos3");
+        public static UIElementSetting Goddess_JinxPos1 { get; } = Setting("Goddess_JinxPos1");
+        public static UIElementSetting Goddess_JinxPos2 { get; } = Setting("Goddess_JinxPos2");
+        public static UIElementSetting Goddess_JinxPos3 { get; } = Setting("Goddess_JinxPos3");
+        public static UIElementSetting GoddessStatue_OfferingText { get; } = Setting("GoddessStatue_OfferingText");
+        public static UIElementSetting GoddessStatue_OfferingReason { get; } = Setting("GoddessStatue_OfferingReason");
+        public static UIElementSetting GoddessStatue_TravelText { get; } = Setting("GoddessStatue_TravelText");
+        public static UIElementSetting GoddessStatue_TravelCost { get; } = Setting("GoddessStatue_TravelCost");
+
         // Rectangles
         public static UIElementRectangleSetting BS_GrindBox { get; } = RectangleSetting("BS_GrindBox");
         public static UIElementRectangleSetting KeybindingApply { get; } = RectangleSetting("KeybindingApply");

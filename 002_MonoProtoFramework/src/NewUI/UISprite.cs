@@ -134,7 +134,7 @@ namespace MonoProtoFramework.NewUI
             get
             {
                 SpriteFrame frame = Sprite != null ? Sprite.SpriteFrame : null;
-                return frame == null ? Point.Zero : frame.SourceSize;
+                return frame == null ? Point.Zero : Sprite.SliceSize;
             }
         }
 

@@ -107,7 +107,7 @@ namespace TopDownEditor.NewUI.Blacksmith
 			Offset.Height = bar.Offset.Height;
 			
 			arrow = new UISprite(bar, SPRITEGROUP, "arrow", new Point(1, 0));
-			arrow.Sprite.SetOrigin(Sprites.NewSprites.NewSprite.Origins.BottomLeft);
+			arrow.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.BottomLeft);
 			
 			// Starts 21 pixels in, the same margin that the end checks in Update use.
 			position = 21;

@@ -231,7 +231,7 @@ namespace MonoProtoFramework.NewUI
         static bool BlocksInput(UIElementBase element)
         {
             for (UIElementBase e = element; e != null; e = e.Parent)
-                if (e.Disabled != DisabledValues.None) return true;
+                if (e.Disabled != UIElementBase.DisabledValues.None) return true;
             return false;
         }
 
