@@ -71,7 +71,7 @@ namespace TopDownEditor
 
             // Load may run again, so the list is rebuilt instead of appended to.
             Options.Clear();
-            var treeSource = Editor.Mode == AIEditorMode.BehaviourTrees ? BehaviourTreeBuilder.BehaviourTrees : ScriptedEventManager.ScriptedEventTreeData;
+            var treeSource = Editor.Mode == AIEditorMode.AI ? BehaviourTreeBuilder.BehaviourTrees : ScriptedEventManager.ScriptedEventTreeData;
             foreach (KeyValuePair<string, BehaviourTreeData> kvp in treeSource)
             {
                 AddTreeOption(kvp);
@@ -142,7 +142,7 @@ namespace TopDownEditor
                 Name = AddTreeTextBox.Name,
             };
 
-            if (Editor.Mode == AIEditorMode.BehaviourTrees)
+            if (Editor.Mode == AIEditorMode.AI)
             {
                 // Dictionary.Add throws if a tree with this name already exists.
                 BehaviourTreeBuilder.BehaviourTrees.Add(newTree.Name, newTree);

@@ -326,7 +326,7 @@ namespace TopDownEditor
             // deleted only after the user confirms.
             Parent.Editor.SetConfirmState(EditorMode.ConfirmState.ACTIVE_USE, 
                                           "Confirm deleting behaviour tree?", () => {
-                                              if (Parent.Editor.Mode == AIEditorMode.AITrees)
+                                              if (Parent.Editor.Mode == AIEditorMode.AI)
                                               {
                                                   BehaviourTreeBuilder.BehaviourTrees.Remove(EditingTreeData.Name);
                                               }
@@ -362,7 +362,7 @@ namespace TopDownEditor
             EditingTreeData.GUID = OldGUID;
 
             // load newly saved data from file to edit it
-            if (Parent.Editor.Mode == AIEditorMode.AITrees)
+            if (Parent.Editor.Mode == AIEditorMode.AI)
             {
                 // Load rereads every tree from disk; the copy is looked up by its new name, so an
                 // existing "_COPY" name would be overwritten on save.

@@ -20,7 +20,7 @@ namespace TopDownEditor
         public ChosenOption chosen = ChosenOption.NONE;
 
         int HeldCount = 0;
-        StickDirection currentDir = StickDirection.CENTRE;
+        StickDirection currentDir = StickDirection.NONE;
 
         int BackgroundSpriteIdx;
 
@@ -119,7 +119,7 @@ namespace TopDownEditor
 
                 // Down and centre always reset the count, so the default DISMISS branch can only
                 // be reached through a steady direction the switch does not list.
-                if (newDir != StickDirection.DOWN && newDir != StickDirection.CENTRE && currentDir == newDir)
+                if (newDir != StickDirection.DOWN && newDir != StickDirection.NONE && currentDir == newDir)
                 {
                     HeldCount += 3;
                 }

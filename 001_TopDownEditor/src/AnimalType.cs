@@ -10,6 +10,7 @@ namespace TopDownEditor
         Pig,
         Cow,
         Sheep,
-        MAX
+        MAX,
+        Bumpa, Chicken, Owl
     };
 }

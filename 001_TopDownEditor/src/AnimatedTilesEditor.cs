@@ -140,7 +140,7 @@ namespace TopDownEditor {
 					selectedSetIdx = setid;
 					selectedTileSequenceID = selectedTile;
 					BaseGame.ToggleSpriteListEditorMode();
-					BaseGame.spriteListEditor.Setup(SpriteSelectionMode.SelectOne, true, spriteIdx, "Selected animated tile");
+					BaseGame.spriteListEditor.Setup(SpriteSelectionMode.GENERATED, true, spriteIdx, "Selected animated tile");
 					// A handler is added on every click, so earlier editors' handlers stay
 					// attached and also run on return.
 					GameStateGameModeEditor.returnFromSpriteEditorAction += (HandleReturnFromSpriteEditor);
@@ -155,7 +155,7 @@ namespace TopDownEditor {
 					selectedSetIdx = setid;
 					selectedTileSequenceID = sets[setid].animatedTileSequence.Count - 1;
 					BaseGame.ToggleSpriteListEditorMode();
-					BaseGame.spriteListEditor.Setup(SpriteSelectionMode.SelectOne, true, sets[setid].animatedTileSequence[sets[setid].animatedTileSequence.Count - 1], "Selected animated tile");
+					BaseGame.spriteListEditor.Setup(SpriteSelectionMode.GENERATED, true, sets[setid].animatedTileSequence[sets[setid].animatedTileSequence.Count - 1], "Selected animated tile");
 					GameStateGameModeEditor.returnFromSpriteEditorAction += (HandleReturnFromSpriteEditor);
 				}
 			}

@@ -8,6 +8,7 @@ namespace TopDownEditor
         ConciseError,
         ConciseNeutral,
         Large,
-        TaskComplete
+        TaskComplete,
+        BarterResult, Monument, SeasonChange, ToolLevelup, Tutorial
     };
 }

@@ -13,6 +13,7 @@ namespace TopDownEditor
         FERTILISER,
         POOP,
         EMPTY,
-        MAX
+        MAX,
+        BLESSED_WATER, BUMPA_MILK, CLEANSING_WATER, PIGPOOP, SHEEPPOOP, YUM
     }
 }

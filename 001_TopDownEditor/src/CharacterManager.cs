@@ -58,7 +58,7 @@ namespace TopDownEditor
 		{
 			foreach (CharacterInfo info in Characters)
 			{
-				if (info.CharacterName == name)
+				if (info.Name == name)
 					return info;
 			}
 			// Callers get an exception, never null, for an unknown name.
@@ -68,11 +68,144 @@ namespace TopDownEditor
 	public class CharacterInfo
 	{
 		public Dictionary<AnimationState, AnimationInfo> animationStates;
-		public string CharacterName;
+		public string Name;
+		public BodyVariant body;
+		public Point Offset; // where this layer is drawn from the sim's location
 		public CharacterInfo(string name)
 		{
-			CharacterName = name;
+			Name = name;
 			animationStates = new Dictionary<AnimationState, AnimationInfo>();
+		}
+
+		/// <summary>
+		/// A copy of another character under a new name, each state with its own AnimationInfo.
+		/// </summary>
+		public CharacterInfo(string name, CharacterInfo copyFrom) : this(name)
+		{
+			body = copyFrom.body;
+			foreach (KeyValuePair<AnimationState, AnimationInfo> kvp in copyFrom.animationStates)
+				animationStates.Add(kvp.Key, new AnimationInfo(kvp.Value.StartFrame, kvp.Value.TotalFrameCount, kvp.Value.AnimationSpeed, kvp.Value.HorizontalFlip));
+		}
+
+		/// <summary>
+		/// Sprite size of the state's first frame, unscaled (sims draw it at twice this).
+		/// </summary>
+		internal Point GetSizeForState(AnimationState state)
+		{
+			if (animationStates.Count == 0)
+				return new Point(32);
+			Sprite sprite = BaseGame.allSprites.GetExpandedSprite(TryGettingState(state).StartFrame);
+			return sprite != null ? sprite.sourcerect.Size : new Point(32);
+		}
+
+		internal Point GetSize()
+		{
+			return GetSizeForState(AnimationState.DOWN_IDLE);
+		}
+
+		/// <summary>
+		/// Collision is the bottom half of the drawn (doubled) frame, half its width, centred.
+		/// </summary>
+		public Rectangle CollisionRectangle
+		{
+			get { Point s = GetSize() * new Point(2); return new Rectangle(s.X / 4, s.Y / 2, s.X / 2, s.Y / 2); }
+		}
+
+		/// <summary>
+		/// The shadow sits under the middle of the drawn frame, 40 wide.
+		/// </summary>
+		public Rectangle ShadowRect
+		{
+			get { Point s = GetSize() * new Point(2); return new Rectangle(s.X / 2 - 20, 5, 40, s.Y); }
+		}
+
+		internal void Draw(BaseGame game, Rectangle location)
+		{
+			if (animationStates.Count > 0)
+				new ActiveAnimation(TryGettingState(AnimationState.DOWN_IDLE)).Draw(game, location, Color.White);
+		}
+
+		/// <summary>
+		/// Draws the idle frame with mistHeight pixels cut from its bottom.
+		/// </summary>
+		internal void DrawPartial(BaseGame game, Point location, int mistHeight)
+		{
+			if (animationStates.Count > 0)
+				new ActiveAnimation(TryGettingState(AnimationState.DOWN_IDLE)).DrawPartial(game, new Rectangle(location, GetSize() * new Point(2)), Color.White, mistHeight);
+		}
+
+		/// <summary>
+		/// Moves every state whose first frame comes from image oldImageIndex by shift frames.
+		/// </summary>
+		internal void ConvertAllStartFramesForImageByOffset(int oldImageIndex, int shift)
+		{
+			foreach (AnimationInfo info in animationStates.Values)
+			{
+				Sprite sprite = BaseGame.allSprites.GetExpandedSprite(info.StartFrame);
+				if (sprite != null && sprite.OverallImageIndex == oldImageIndex)
+					info.StartFrame += shift;
+			}
+		}
+
+		private static readonly AnimationState[] WalkStates = { AnimationState.UP_WALK, AnimationState.DOWN_WALK, AnimationState.LEFT_WALK, AnimationState.RIGHT_WALK };
+		private static readonly AnimationState[] RunStates = { AnimationState.UP_RUN, AnimationState.DOWN_RUN, AnimationState.LEFT_RUN, AnimationState.RIGHT_RUN };
+
+		internal bool HasWalkButNoRunAnims()
+		{
+			for (int i = 0; i < WalkStates.Length; i++)
+				if (animationStates.ContainsKey(WalkStates[i]) && !animationStates.ContainsKey(RunStates[i]))
+					return true;
+			return false;
+		}
+
+		/// <summary>
+		/// A missing run state becomes a copy of its walk state.
+		/// </summary>
+		internal void FixNoRunAnims()
+		{
+			for (int i = 0; i < WalkStates.Length; i++)
+			{
+				if (animationStates.TryGetValue(WalkStates[i], out AnimationInfo walk) && !animationStates.ContainsKey(RunStates[i]))
+				{
+					AnimationInfo run = new AnimationInfo(walk.StartFrame, walk.TotalFrameCount, walk.AnimationSpeed, walk.HorizontalFlip);
+					if (walk.AudioKeyFrames != null)
+						foreach (KeyValuePair<int, string> key in walk.AudioKeyFrames)
+							run.AddKeyframe(key.Key, key.Value);
+					animationStates.Add(RunStates[i], run);
+				}
+			}
+		}
+
+		internal bool DoesAnimHaveNoFootsteps(AnimationState state)
+		{
+			return animationStates.ContainsKey(state) && (animationStates[state].AudioKeyFrames == null || !animationStates[state].AudioKeyFrames.ContainsValue("Footstep"));
+		}
+
+		internal bool HasAnimWithNoFootsteps()
+		{
+			for (int i = 0; i < WalkStates.Length; i++)
+				if (DoesAnimHaveNoFootsteps(WalkStates[i]) || DoesAnimHaveNoFootsteps(RunStates[i]))
+					return true;
+			return false;
+		}
+
+		internal bool HasDeadSpritesInAnimation()
+		{
+			foreach (AnimationInfo info in animationStates.Values)
+				if (info.HasDeadSprites())
+					return true;
+			return false;
+		}
+
+		/// <summary>
+		/// Frame 0 is where new states start until art is chosen for them.
+		/// </summary>
+		internal bool HasPlaceholderSpritesInAnimation()
+		{
+			foreach (AnimationInfo info in animationStates.Values)
+				if (info.StartFrame == 0)
+					return true;
+			return false;
 		}
 
 		internal void AddAnimationState(string line)
@@ -140,7 +273,7 @@ namespace TopDownEditor
 
 		internal void WriteToFile(StreamWriter file)
 		{
-			file.WriteLine("Title:" + CharacterName);
+			file.WriteLine("Title:" + Name);
 			foreach (KeyValuePair < AnimationState, AnimationInfo > kvp in animationStates)
 			{
 				file.WriteLine(	((int)kvp.Key)+","+

@@ -44,10 +44,10 @@ namespace TopDownEditor
 					SetCollisionTile(-1);
 			}
 			// Every Setup call registers these keys again, so each one needs a matching Cleanup.
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Up, KeyBindingType.Repeated, 0.2), TryMoveUp);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Down, KeyBindingType.Repeated, 0.2), TryMoveDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemComma, KeyBindingType.Repeated, 0.2), TryMoveDownDictionary);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemPeriod, KeyBindingType.Repeated, 0.2), TryMoveUpDictionary);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Up, KeyBindingType.DOWN, 0.2), TryMoveUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Down, KeyBindingType.DOWN, 0.2), TryMoveDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemComma, KeyBindingType.DOWN, 0.2), TryMoveDownDictionary);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemPeriod, KeyBindingType.DOWN, 0.2), TryMoveUpDictionary);
 		}
 
 		internal void Cleanup()
@@ -247,13 +247,13 @@ namespace TopDownEditor
 
 				// Holding the button keeps the mode locked, so a drag started as a move does not
 				// turn into a resize when the cursor leaves the shape.
-				if (rec.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.WIDTH || mouseMode == LockMouseMode.POSITION)
+				if (rec.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.RESIZE || mouseMode == LockMouseMode.MOVE)
 				{
-					BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.DRAG);
+					BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
 					
 					if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
 					{
-						mouseMode = LockMouseMode.POSITION;
+						mouseMode = LockMouseMode.MOVE;
 						Vector2 change = BaseGame.mouseInput.GetPositionChange();
 
 						// Mouse movement in pixels is added straight to tile units, so a drag
@@ -266,13 +266,13 @@ namespace TopDownEditor
 						mouseMode = LockMouseMode.NONE;
 					}
 				}
-				else if (mouseMode != LockMouseMode.POSITION)
+				else if (mouseMode != LockMouseMode.MOVE)
 				{
-					BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.SIZE);
+					BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
 
 					if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
 					{
-						mouseMode = LockMouseMode.WIDTH;
+						mouseMode = LockMouseMode.RESIZE;
 						Vector2 change = BaseGame.mouseInput.GetPositionChange();
 
 						currentTilePositionForEditing.Width = Math.Max(Math.Min(currentTilePositionForEditing.Width + (int)change.X, 32), 1);

@@ -169,7 +169,7 @@ namespace TopDownEditor
             // opposite to facing, the sim is being ridden, or the sim is already at its
             // destination. This keeps the sprite from turning to face backwards or toward a target
             // it has reached.
-            if (directionFromVector == StickDirection.NEUTRAL || BaseGame.IsOpposite(directionFromVector, direction) || sim.IsBeingRidden || (sim.Destination - sim.moveComp.ActualCollision.Location == Point.Zero))
+            if (directionFromVector == StickDirection.NONE || BaseGame.IsOpposite(directionFromVector, direction) || sim.IsBeingRidden || (sim.Destination - sim.moveComp.ActualCollision.Location == Point.Zero))
             {
                 directionFromVector = direction;
             }

@@ -71,13 +71,13 @@ namespace TopDownEditor {
                 case SeasonEnum.SUMMER:
                     return new Color(45, 169, 161);
 
-                case SeasonEnum.FALL:
+                case SeasonEnum.AUTUMN:
                     return new Color(45, 169, 161);
 
                 case SeasonEnum.WINTER:
                     return new Color(0, 133, 126);
 
-                case SeasonEnum.RISING:
+                case SeasonEnum.NONE:
                     return new Color(45, 169, 161);
 
                 default:

@@ -54,7 +54,7 @@ internal class EditPrefabDripPanel: EditorMode
         GameStateGameModeEditor.ShowDebugGameInfoStuff = lastgameinfomode;
         objectToEdit = null;
         dripComp = null;
-        BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.SystemDefault);
+        BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Point);
     }
 
     void TryMoveSelectedUp()

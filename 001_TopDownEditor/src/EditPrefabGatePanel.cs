@@ -16,7 +16,7 @@ namespace TopDownEditor
     {
         ScriptableGameObject objectToEdit;
         Component_Gate gate;
-        LockMouseMode mouseMode = LockMouseMode.None;
+        LockMouseMode mouseMode = LockMouseMode.NONE;
         bool lastgameinfomode;
         GUIControlButton setOpenSprite = new GUIControlButton(new Rectangle(10,10,150,30),"Set Open Sprite",TextAlignment.Center);
         GUIControlButton setClosedSprite = new GUIControlButton(new Rectangle(200,10, 150, 30), "Set Closed Sprite", TextAlignment.Center);
@@ -61,7 +61,7 @@ namespace TopDownEditor
             BaseGame.ToggleSpriteListEditorMode();
             if(gate.ClosedSprite != -1)
             {
-                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.Single);
+                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex(gate.ClosedSprite);
             }
 
@@ -81,7 +81,7 @@ namespace TopDownEditor
             BaseGame.ToggleSpriteListEditorMode();
             if (gate.OpenSprite != -1)
             {
-                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.Single);
+                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex(gate.OpenSprite);
             }
             GameStateGameModeEditor.returnFromSpriteEditorAction = ChosenSpriteForOpen;
@@ -141,12 +141,12 @@ namespace TopDownEditor
             setOpenSprite.Update();
             setClosedSprite.Update();
 
-            if (objectToEdit.Location.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.Resize || mouseMode == LockMouseMode.Move)
+            if (objectToEdit.Location.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.RESIZE || mouseMode == LockMouseMode.MOVE)
             {
                 BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                 {
-                    mouseMode = LockMouseMode.Move;
+                    mouseMode = LockMouseMode.MOVE;
                     Vector2 mouseMove = BaseGame.mouseInput.GetPositionChange();
                     // Drag is clamped like the stall offset; the next frame's rounding makes it
                     // even again.
@@ -156,7 +156,7 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.None;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
         }

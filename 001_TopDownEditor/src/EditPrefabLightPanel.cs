@@ -60,7 +60,7 @@ namespace TopDownEditor
             Finished = false;
             GameStateGameModeEditor.ShowDebugGameInfoStuff = lastgameinfomode;
             objectToEdit = null;
-            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.TopDownEditor);
+            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Point);
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace TopDownEditor
                 BaseGame.ToggleSpriteListEditorMode();
                 if(objectToEdit.light.spriteWhenLightIsOn != -1)
                 {
-                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.ShowOnlyOne, true);
+                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED, true);
                     BaseGame.spriteListEditor.SetSelectedSpriteIndex(objectToEdit.light.spriteWhenLightIsOn);
                 }
                     
@@ -195,13 +195,13 @@ namespace TopDownEditor
             // it continues even after the cursor leaves the light square. A radius drag started
             // outside the square is not turned into a move when the cursor passes over it. Either
             // lock ends when the button and gamepad A are released.
-            if((BaseGame.mouseInput.MousePosition.Intersects(new Rectangle(ObjectLocation.X + objectToEdit.light.lightCentre.X - objectToEdit.light.startRadius / 2, ObjectLocation.Y + objectToEdit.light.lightCentre.Y - objectToEdit.light.startRadius / 2, objectToEdit.light.startRadius, objectToEdit.light.startRadius)) && mouseMode != LockMouseMode.Radius)
-                || mouseMode == LockMouseMode.Position)
+            if((BaseGame.mouseInput.MousePosition.Intersects(new Rectangle(ObjectLocation.X + objectToEdit.light.lightCentre.X - objectToEdit.light.startRadius / 2, ObjectLocation.Y + objectToEdit.light.lightCentre.Y - objectToEdit.light.startRadius / 2, objectToEdit.light.startRadius, objectToEdit.light.startRadius)) && mouseMode != LockMouseMode.RESIZE)
+                || mouseMode == LockMouseMode.MOVE)
             {
-                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Hand);
+                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                 if(BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Microsoft.Xna.Framework.Input.Buttons.A))
                 {
-                    mouseMode = LockMouseMode.Position;
+                    mouseMode = LockMouseMode.MOVE;
                     Vector2 change = BaseGame.mouseInput.GetPositionChange();
                     // The offset is clamped only from below, at minus the object's width or
                     // height. There is no upper bound.
@@ -210,17 +210,17 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.None;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
             else
             {
-                if(mouseMode != LockMouseMode.Position)
+                if(mouseMode != LockMouseMode.MOVE)
                 {
-                    BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Waves);
+                    BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
                     if(BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Microsoft.Xna.Framework.Input.Buttons.A))
                     {
-                        mouseMode = LockMouseMode.Radius;
+                        mouseMode = LockMouseMode.RESIZE;
                         Vector2 change = BaseGame.mouseInput.GetPositionChange();
                         // Horizontal drag changes the diameter at twice the mouse speed, so the
                         // edge roughly follows the cursor. The radius never drops below 1.
@@ -228,14 +228,14 @@ namespace TopDownEditor
                     }
                     else
                     {
-                        mouseMode = LockMouseMode.None;
+                        mouseMode = LockMouseMode.NONE;
                     }
                 }
             }
 
         }
 
-        LockMouseMode mouseMode = LockMouseMode.None;
+        LockMouseMode mouseMode = LockMouseMode.NONE;
         bool lastgameinfomode;
 
         private void ChosenSpriteForLight(int spriteIdx)

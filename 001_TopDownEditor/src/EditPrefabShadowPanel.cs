@@ -13,7 +13,7 @@ namespace TopDownEditor
     class EditPrefabShadowPanel : EditorMode
     {
         ScriptableGameObject objectToEdit;
-        LockMouseMode mouseMode = LockMouseMode.None;
+        LockMouseMode mouseMode = LockMouseMode.NONE;
         bool lastgameinfomode;
 
         /// <summary>
@@ -35,25 +35,25 @@ namespace TopDownEditor
 
             // Repeat bindings fire while held, every 0.1 seconds, so holding a key moves the
             // shadow about ten pixels a second.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.Up, KeyBindingType.Repeat,0.1), TryMoveSelectedUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.Down, KeyBindingType.Repeat, 0.1), TryMoveSelectedDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.Up, KeyBindingType.DOWN,0.1), TryMoveSelectedUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.Down, KeyBindingType.DOWN, 0.1), TryMoveSelectedDown);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.Left, KeyBindingType.Repeat, 0.1), TryMoveSelectedLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.Right, KeyBindingType.Repeat, 0.1), TryMoveSelectedRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.Left, KeyBindingType.DOWN, 0.1), TryMoveSelectedLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.Right, KeyBindingType.DOWN, 0.1), TryMoveSelectedRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.W, KeyBindingType.Repeat, 0.1), TryMoveSelectedUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.S, KeyBindingType.Repeat, 0.1), TryMoveSelectedDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.W, KeyBindingType.DOWN, 0.1), TryMoveSelectedUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.S, KeyBindingType.DOWN, 0.1), TryMoveSelectedDown);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.A, KeyBindingType.Repeat, 0.1), TryMoveSelectedLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.D, KeyBindingType.Repeat, 0.1), TryMoveSelectedRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.A, KeyBindingType.DOWN, 0.1), TryMoveSelectedLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.D, KeyBindingType.DOWN, 0.1), TryMoveSelectedRight);
 
             // Numpad 8 and 2 shrink and grow the height, and 4 and 6 do the same for the width; 8
             // and 4 shrink.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.NumPad8, KeyBindingType.Repeat, 0.1), TryResizeSelectedUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.NumPad2, KeyBindingType.Repeat, 0.1), TryResizeSelectedDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.NumPad8, KeyBindingType.DOWN, 0.1), TryResizeSelectedUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.NumPad2, KeyBindingType.DOWN, 0.1), TryResizeSelectedDown);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.NumPad4, KeyBindingType.Repeat, 0.1), TryResizeSelectedLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.NumPad6, KeyBindingType.Repeat, 0.1), TryResizeSelectedRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.NumPad4, KeyBindingType.DOWN, 0.1), TryResizeSelectedLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)EditorControllerActions.StartOnlyButton, Keys.NumPad6, KeyBindingType.DOWN, 0.1), TryResizeSelectedRight);
 
         }
 
@@ -86,7 +86,7 @@ namespace TopDownEditor
             Finished = false;
             GameStateGameModeEditor.ShowDebugGameInfoStuff = lastgameinfomode;
             objectToEdit = null;
-            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Arrow);
+            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Point);
         }
 
         private void TryResizeSelectedRight()
@@ -165,12 +165,12 @@ namespace TopDownEditor
 
             // && binds tighter than ||, so this reads (over shadow and not resizing) or already
             // moving; a drag that has begun stays a move even after the pointer leaves the shadow.
-            if (objectToEdit.shadowComponent.shadow.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.Resize || mouseMode == LockMouseMode.Move)
+            if (objectToEdit.shadowComponent.shadow.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.RESIZE || mouseMode == LockMouseMode.MOVE)
             {
                 BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                 {
-                    mouseMode = LockMouseMode.Move;
+                    mouseMode = LockMouseMode.MOVE;
                     Vector2 mouseMove = BaseGame.mouseInput.GetPositionChange();
                     // The offset is clamped at minus the object's size, so the shadow cannot go
                     // further left or up than one object-width or object-height. Example: a
@@ -180,16 +180,16 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.None;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
-            else if (mouseMode != LockMouseMode.Move)
+            else if (mouseMode != LockMouseMode.MOVE)
             {
-                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.ResizeTile);
+                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
 
                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                 {
-                    mouseMode = LockMouseMode.Resize;
+                    mouseMode = LockMouseMode.RESIZE;
                     Vector2 mouseMove = BaseGame.mouseInput.GetPositionChange();
                     // Width and height grow by twice the mouse delta, and the corner moves back by
                     // one delta, so the shadow grows evenly about its centre. Example: a move of 3
@@ -203,7 +203,7 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.None;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
         }

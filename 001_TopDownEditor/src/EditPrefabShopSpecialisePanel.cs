@@ -58,7 +58,7 @@ internal class EditPrefabShopSpecialisePanel: EditorMode
             if (BaseGame.mouseInput.mouseLeftClickedOnScreen)
             {
                 BaseGame.ToggleSpriteListEditorMode();
-                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.Editing);
+                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex(shop.sprites[mouseover].Sprite);
                 BaseGame.spriteListEditor.SetPurpose("Choose sprite for " + (ShopSpecialisation)shop.sprites[mouseover].ShopSpecialisationType);
                 GameStateGameModeEditor.returnFromSpriteEditorAction = ChosenSpriteForShop;

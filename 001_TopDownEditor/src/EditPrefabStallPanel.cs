@@ -15,7 +15,7 @@ namespace TopDownEditor
     {
         ScriptableGameObject objectToEdit;
         Component_Stall stall;
-        LockMouseMode mouseMode = LockMouseMode.None;
+        LockMouseMode mouseMode = LockMouseMode.NONE;
         bool lastgameinfomode;
 
         internal void Setup(ScriptableGameObject prefabGameObject)
@@ -71,12 +71,12 @@ namespace TopDownEditor
 
             // Same grouping as the shadow panel: over the object and not resizing, or already
             // moving. There is no resize branch here.
-            if (objectToEdit.Location.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.Resize || mouseMode == LockMouseMode.Move)
+            if (objectToEdit.Location.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.RESIZE || mouseMode == LockMouseMode.MOVE)
             {
                 BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                 {
-                    mouseMode = LockMouseMode.Move;
+                    mouseMode = LockMouseMode.MOVE;
                     Vector2 mouseMove = BaseGame.mouseInput.GetPositionChange();
                     // Clamped so the items cannot sit further left or up than the object's own
                     // width or height.
@@ -86,7 +86,7 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.None;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
         }

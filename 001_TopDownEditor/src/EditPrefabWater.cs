@@ -56,7 +56,7 @@ namespace TopDownEditor
 
             waterComp.polygon.EndEdit();
             waterComp = null;
-            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.ARROW);
+            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Point);
         }
 
         private void TryMoveSelectedUp()

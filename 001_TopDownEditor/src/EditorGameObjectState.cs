@@ -183,7 +183,7 @@ namespace TopDownEditor
          }
          else
          {
-            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Default);
+            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Point);
          }
 
          ResizeUpdate();

@@ -625,7 +625,7 @@ namespace TopDownEditor
                         }
                         else if (x > startX && x < endX)
                         {
-                            tileToPlace = GetTileToPlace(TilePosition.TopMiddle, x, y);
+                            tileToPlace = GetTileToPlace(TilePosition.Top, x, y);
                         }
                         else
                         {
@@ -640,7 +640,7 @@ namespace TopDownEditor
                             }
                             else if (x > startX && x < endX)
                             {
-                                tileToPlace = GetTileToPlace(TilePosition.MiddleMiddle, x, y);
+                                tileToPlace = GetTileToPlace(TilePosition.Middle, x, y);
                             }
                             else
                             {
@@ -656,7 +656,7 @@ namespace TopDownEditor
                             }
                             else if (x > startX && x < endX)
                             {
-                                tileToPlace = GetTileToPlace(TilePosition.BottomMiddle, x, y);
+                                tileToPlace = GetTileToPlace(TilePosition.Bottom, x, y);
                             }
                             else
                             {
@@ -895,7 +895,7 @@ namespace TopDownEditor
             // pieces for the cells around it.
             if ((1 + currentMouseTileY) >= 0 && (1 + currentMouseTileY) < this.previewgrid.GetLength(0) && (1 + currentMouseTileX) >= 0 && (1 + currentMouseTileX) < this.previewgrid.GetLength(1))
             {
-                this.previewgrid[1 + currentMouseTileY, 1 + currentMouseTileX] = this.GetTileToPlace(TilePosition.MiddleMiddle, 1 + currentMouseTileX, 1 + currentMouseTileY);
+                this.previewgrid[1 + currentMouseTileY, 1 + currentMouseTileX] = this.GetTileToPlace(TilePosition.Middle, 1 + currentMouseTileX, 1 + currentMouseTileY);
             }
 
             for (int i = 0; i < this.currentBrush.GetLength(0); i++)
@@ -947,7 +947,7 @@ namespace TopDownEditor
         {
             if (this.IsMiddleTile(x, y))
             {
-                return TilePosition.MiddleMiddle;
+                return TilePosition.Middle;
             }
 
             List<TilePosition> tmpPossiblePositions = new List<TilePosition>();
@@ -958,7 +958,7 @@ namespace TopDownEditor
 
             if (this.IsMiddleTile(x, y - 1))
             {
-                tmpPossiblePositions.Add(TilePosition.TopMiddle);
+                tmpPossiblePositions.Add(TilePosition.Top);
             }
 
             if (this.IsMiddleTile(x + 1, y - 1))
@@ -983,7 +983,7 @@ namespace TopDownEditor
 
             if (this.IsMiddleTile(x, y + 1))
             {
-                tmpPossiblePositions.Add(TilePosition.BottomMiddle);
+                tmpPossiblePositions.Add(TilePosition.Bottom);
             }
 
             if (this.IsMiddleTile(x + 1, y + 1))
@@ -1005,9 +1005,9 @@ namespace TopDownEditor
                             return TilePosition.BottomRight;
                         }
 
-                    case TilePosition.TopMiddle:
+                    case TilePosition.Top:
                         {
-                            return TilePosition.BottomMiddle;
+                            return TilePosition.Bottom;
                         }
 
                     case TilePosition.TopRight:
@@ -1020,9 +1020,9 @@ namespace TopDownEditor
                             return TilePosition.MiddleRight;
                         }
 
-                    case TilePosition.MiddleMiddle:
+                    case TilePosition.Middle:
                         {
-                            return TilePosition.MiddleMiddle;
+                            return TilePosition.Middle;
                         }
 
                     case TilePosition.MiddleRight:
@@ -1035,9 +1035,9 @@ namespace TopDownEditor
                             return TilePosition.TopRight;
                         }
 
-                    case TilePosition.BottomMiddle:
+                    case TilePosition.Bottom:
                         {
-                            return TilePosition.TopMiddle;
+                            return TilePosition.Top;
                         }
 
                     case TilePosition.BottomRight:
@@ -1052,9 +1052,9 @@ namespace TopDownEditor
             List<TilePosition> tmpPossiblePositions2 = new List<TilePosition>();
             for (int i = 0; i < tmpPossiblePositions.Count; i++)
             {
-                if (tmpPossiblePositions[i] == TilePosition.BottomMiddle)
+                if (tmpPossiblePositions[i] == TilePosition.Bottom)
                 {
-                    tmpPossiblePositions2.Add(TilePosition.BottomMiddle);
+                    tmpPossiblePositions2.Add(TilePosition.Bottom);
                 }
 
                 if (tmpPossiblePositions[i] == TilePosition.MiddleLeft)
@@ -1067,9 +1067,9 @@ namespace TopDownEditor
                     tmpPossiblePositions2.Add(TilePosition.MiddleRight);
                 }
 
-                if (tmpPossiblePositions[i] == TilePosition.TopMiddle)
+                if (tmpPossiblePositions[i] == TilePosition.Top)
                 {
-                    tmpPossiblePositions2.Add(TilePosition.TopMiddle);
+                    tmpPossiblePositions2.Add(TilePosition.Top);
                 }
             }
 
@@ -1077,9 +1077,9 @@ namespace TopDownEditor
             {
                 switch (tmpPossiblePositions2[0])
                 {
-                    case TilePosition.TopMiddle:
+                    case TilePosition.Top:
                         {
-                            return TilePosition.BottomMiddle;
+                            return TilePosition.Bottom;
                         }
 
                     case TilePosition.MiddleLeft:
@@ -1092,9 +1092,9 @@ namespace TopDownEditor
                             return TilePosition.MiddleLeft;
                         }
 
-                    case TilePosition.BottomMiddle:
+                    case TilePosition.Bottom:
                         {
-                            return TilePosition.TopMiddle;
+                            return TilePosition.Top;
                         }
                 }
             }
@@ -1103,28 +1103,28 @@ namespace TopDownEditor
             {
                 // For example, a middle tile below and one to the left means this cell sits in a
                 // corner of the mass, so it gets InnerTopRight.
-                if (tmpPossiblePositions2.Contains(TilePosition.BottomMiddle) && tmpPossiblePositions2.Contains(TilePosition.MiddleLeft))
+                if (tmpPossiblePositions2.Contains(TilePosition.Bottom) && tmpPossiblePositions2.Contains(TilePosition.MiddleLeft))
                 {
-                    return TilePosition.InnerTopRight;
+                    return TilePosition.CornerTopRight;
                 }
 
-                if (tmpPossiblePositions2.Contains(TilePosition.BottomMiddle) && tmpPossiblePositions2.Contains(TilePosition.MiddleRight))
+                if (tmpPossiblePositions2.Contains(TilePosition.Bottom) && tmpPossiblePositions2.Contains(TilePosition.MiddleRight))
                 {
-                    return TilePosition.InnerTopLeft;
+                    return TilePosition.CornerTopLeft;
                 }
 
-                if (tmpPossiblePositions2.Contains(TilePosition.TopMiddle) && tmpPossiblePositions2.Contains(TilePosition.MiddleLeft))
+                if (tmpPossiblePositions2.Contains(TilePosition.Top) && tmpPossiblePositions2.Contains(TilePosition.MiddleLeft))
                 {
-                    return TilePosition.InnerBottomRight;
+                    return TilePosition.CornerBottomRight;
                 }
 
-                if (tmpPossiblePositions2.Contains(TilePosition.TopMiddle) && tmpPossiblePositions2.Contains(TilePosition.MiddleRight))
+                if (tmpPossiblePositions2.Contains(TilePosition.Top) && tmpPossiblePositions2.Contains(TilePosition.MiddleRight))
                 {
-                    return TilePosition.InnerBottomLeft;
+                    return TilePosition.CornerBottomLeft;
                 }
             }
 
-            return TilePosition.MiddleMiddle;
+            return TilePosition.Middle;
         }
 
         /// <summary>
@@ -1138,7 +1138,7 @@ namespace TopDownEditor
                 return false;
             }
 
-            return this.previewgrid[y, x] == this.GetTileToPlace(TilePosition.MiddleMiddle, x, y);
+            return this.previewgrid[y, x] == this.GetTileToPlace(TilePosition.Middle, x, y);
         }
 
         /// <summary>

@@ -226,7 +226,7 @@ namespace TopDownEditor
                 foreach (FieldInfo info in balancingClass.GetFields())
                 {
                     // The first field maps to CustomData1, the second to CustomData2, and so on.
-                    columns.Add(new Column(info.Name) { type = (ColumnType)((int)ColumnType.CustomData1 + sliderIndex) });
+                    columns.Add(new Column(info.Name) { type = (ColumnType)((int)ColumnType.Stat1 + sliderIndex) });
                     sliderIndex++;
 
                     TooltipAttribute tooltipAttrib = info.TryGetAttribute<TooltipAttribute>(true);

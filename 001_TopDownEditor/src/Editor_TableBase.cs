@@ -611,7 +611,7 @@ namespace TopDownEditor {
 				foreach (System.Reflection.FieldInfo field in inType.GetFields()) {
 					// Stat columns are assigned in field declaration order; for example, the third
 					// field maps to Stat0+2.
-					columns.Add(new Column(field.Name) { type = ColumnType.Stat0 + idx });
+					columns.Add(new Column(field.Name) { type = ColumnType.Stat1 + idx });
 					idx++;
 
 					TooltipAttribute tooltip = UtilityFunctions.TryGetAttribute<TooltipAttribute>(field, true);

@@ -552,7 +552,7 @@ namespace TopDownEditor
             GameSaveData.SaveName = filename.Replace(".xml", "").Replace(BaseGame.SavePath + "\\", "");
             if (!File.Exists(filename))
             {
-                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.Right, 2.0, FadeSetting.None, TextStyleEnum.Outlined, null));
+                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.RIGHT, 2.0, FadeSetting.None, TextStyleEnum.Outlined, null));
                 gameSaveData = new GameSaveData();
             }
             else
@@ -599,7 +599,7 @@ namespace TopDownEditor
 
             if (!File.Exists(filename))
             {
-                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.Right, 2.0, FadeSetting.None, TextStyleEnum.Outlined, null));
+                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.RIGHT, 2.0, FadeSetting.None, TextStyleEnum.Outlined, null));
                 // A missing file yields a new default save rather than null.
                 gameSaveData = new GameSaveData();
             }

@@ -646,7 +646,7 @@ namespace TopDownEditor
                     currentMap.Lights.Add(new PlaceableLight());
                     PanelLight.SetSelectedLight(currentMap.Lights[currentMap.Lights.Count - 1]);
                 }
-                else if (mouseMode == LockMouseMode.None || mouseStartPoint == BaseGame.mouseInput.MousePosition.Location)
+                else if (mouseMode == LockMouseMode.NONE || mouseStartPoint == BaseGame.mouseInput.MousePosition.Location)
                 {
                     bool flag = false;
                     for (int i = 0; i < currentMap.Lights.Count; i++)
@@ -733,18 +733,18 @@ namespace TopDownEditor
                 // An active scale lock keeps scaling even after the mouse leaves the light, and a
                 // movement lock blocks scaling. Without these, the lock could flip between modes
                 // mid-drag.
-                if ((PanelLight.selectedLight != null && PanelLight.selectedLight.lightSize.Intersects(BaseGame.MouseRelativePosition) && mouseMode != LockMouseMode.Movement) || mouseMode == LockMouseMode.Scaling)
+                if ((PanelLight.selectedLight != null && PanelLight.selectedLight.lightSize.Intersects(BaseGame.MouseRelativePosition) && mouseMode != LockMouseMode.MOVE) || mouseMode == LockMouseMode.RESIZE)
                 {
-                    BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Scale);
+                    BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
                     if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                     {
-                        if (mouseMode == LockMouseMode.None)
+                        if (mouseMode == LockMouseMode.NONE)
                         {
                             // The start point is only recorded when a drag begins, not on each
                             // frame it continues. The click test above compares against it.
                             mouseStartPoint = BaseGame.mouseInput.MousePosition.Location;
                         }
-                        mouseMode = LockMouseMode.Scaling;
+                        mouseMode = LockMouseMode.RESIZE;
                         Vector2 positionChange = BaseGame.mouseInput.GetPositionChange();
                         // Both offsets are kept at 0 or above while scaling.
                         PanelLight.selectedLight.lightSize.X = Math.Max(0, PanelLight.selectedLight.lightSize.X + (int)positionChange.X);
@@ -753,19 +753,19 @@ namespace TopDownEditor
                     }
                     // Releasing the button ends the lock, so the next press records a new start
                     // point.
-                    mouseMode = LockMouseMode.None;
+                    mouseMode = LockMouseMode.NONE;
                     return;
                 }
-                else if (mouseMode != LockMouseMode.Scaling && !editingPanel.MouseInUse)
+                else if (mouseMode != LockMouseMode.RESIZE && !editingPanel.MouseInUse)
                 {
-                    BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Drag);
+                    BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                     if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                     {
-                        if (mouseMode == LockMouseMode.None)
+                        if (mouseMode == LockMouseMode.NONE)
                         {
                             mouseStartPoint = BaseGame.mouseInput.MousePosition.Location;
                         }
-                        mouseMode = LockMouseMode.Movement;
+                        mouseMode = LockMouseMode.MOVE;
                         Vector2 positionChange2 = BaseGame.mouseInput.GetPositionChange();
                         if (PanelLight.selectedLight != null)
                         {
@@ -782,7 +782,7 @@ namespace TopDownEditor
                     }
                     else
                     {
-                        mouseMode = LockMouseMode.None;
+                        mouseMode = LockMouseMode.NONE;
                         return;
                     }
                 }

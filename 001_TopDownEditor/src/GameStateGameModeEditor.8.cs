@@ -37,7 +37,7 @@ namespace TopDownEditor
 
 		public static PrefabManager EditorPrefabManager = new PrefabManager();
 
-		static LockMouseMode mouseMode = LockMouseMode.PlayerOnlyMode;
+		static LockMouseMode mouseMode = LockMouseMode.NONE;
 
 		private static int GAME_START_TIME = 12;
 

@@ -1349,14 +1349,14 @@ namespace TopDownEditor
                             GameStatePlayGame.DrawCollision = !GameStatePlayGame.DrawCollision;
                         }
 
-                        if (BaseGame.WasKeyPressed(Keys.OemQuestion, false) && player != null && player.TargettedSim != null)
+                        if (BaseGame.WasKeyPressed(Keys.OemQuestion, false) && player != null && player.TargetedSim != null)
                         {
-                            selectedSim = player.TargettedSim;
+                            selectedSim = player.TargetedSim;
                         }
 
-                        if (BaseGame.WasKeyPressed(Keys.OemTilde, false) && player != null && player.TargettedSim != null)
+                        if (BaseGame.WasKeyPressed(Keys.OemTilde, false) && player != null && player.TargetedSim != null)
                         {
-                            player.TargettedSim.GiveIllness();
+                            player.TargetedSim.GiveIllness();
                         }
 
                         if (BaseGame.WasKeyPressed(Keys.OemQuotes, false))

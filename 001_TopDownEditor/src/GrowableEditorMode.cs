@@ -157,7 +157,7 @@ namespace TopDownEditor
                     BaseGame.ToggleSpriteListEditorMode();
                     if (IsValidPreset(SelectedPreset))
                     {
-                        BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.highlight);
+                        BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                         // With no highlight sprite yet, the sprite list opens at a fixed default
                         // index.
                         BaseGame.spriteListEditor.SetSelectedSpriteIndex(GrowablePresetManager.presets[SelectedPreset].HighlightSprite != -1 ? GrowablePresetManager.presets[SelectedPreset].HighlightSprite : 14632);
@@ -580,13 +580,13 @@ namespace TopDownEditor
         private void DrawSeasonFlags(BaseGame game, int xpos, int ypos)
         {
             Rectangle drawHere = new Rectangle(xpos, ypos, 20, 20);
-            drawHere = this.DrawSeasonFlag(game, drawHere, SeasonValidity.GROWING, Color.Green);
+            drawHere = this.DrawSeasonFlag(game, drawHere, SeasonValidity.SPRING, Color.Green);
             drawHere.X += 110;
-            drawHere = this.DrawSeasonFlag(game, drawHere, SeasonValidity.RIPE, Color.Yellow);
+            drawHere = this.DrawSeasonFlag(game, drawHere, SeasonValidity.SUMMER, Color.Yellow);
             drawHere.X += 110;
-            drawHere = this.DrawSeasonFlag(game, drawHere, SeasonValidity.DYING, Color.RosyBrown);
+            drawHere = this.DrawSeasonFlag(game, drawHere, SeasonValidity.AUTUMN, Color.RosyBrown);
             drawHere.X += 110;
-            drawHere = this.DrawSeasonFlag(game, drawHere, SeasonValidity.DEAD, Color.PowderBlue);
+            drawHere = this.DrawSeasonFlag(game, drawHere, SeasonValidity.WINTER, Color.PowderBlue);
         }
 
         private Rectangle DrawSeasonFlag(BaseGame game, Rectangle drawhere, SeasonValidity inSeason, Color seasonColor)

@@ -21,16 +21,16 @@ namespace TopDownEditor
                 case ColumnType.Spring:
                     // Invalid seasons are drawn in the highlight style so they stand out from
                     // valid ones.
-                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.Spring) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.Spring) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.SPRING) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.SPRING) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
                     break;
                 case ColumnType.Summer:
-                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.Summer) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.Summer)?TextStyleEnum.Title1: TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.SUMMER) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.SUMMER)?TextStyleEnum.Title1: TextStyleEnum.SimHighlight, TextAlignment.Left, null);
                     break;
                 case ColumnType.Autumn:
-                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.Autumn) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.Autumn) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.AUTUMN) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.AUTUMN) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
                     break;
                 case ColumnType.Winter:
-                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.Winter) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.Winter) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.WINTER) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.WINTER) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
                     break;
             }
         }
@@ -43,16 +43,16 @@ namespace TopDownEditor
             if(currentColumn == ColumnType.Spring)
             {
                 // seasonUse is passed by ref so the mask change is written back into the preset.
-                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.Spring, preset.ValidForSeason(SeasonEnum.Spring));
+                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.SPRING, preset.ValidForSeason(SeasonEnum.SPRING));
             } else if(currentColumn == ColumnType.Summer)
             {
-                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.Summer, preset.ValidForSeason(SeasonEnum.Summer));
+                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.SUMMER, preset.ValidForSeason(SeasonEnum.SUMMER));
             } else if(currentColumn == ColumnType.Autumn)
             {
-                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.Autumn, preset.ValidForSeason(SeasonEnum.Autumn));
+                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.AUTUMN, preset.ValidForSeason(SeasonEnum.AUTUMN));
             } else if(currentColumn == ColumnType.Winter)
             {
-                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.Winter, preset.ValidForSeason(SeasonEnum.Winter));
+                SeasonSpriteManager.AdjustSeasonMask(ref preset.seasonUse, SeasonValidity.WINTER, preset.ValidForSeason(SeasonEnum.WINTER));
             }
         }
     }

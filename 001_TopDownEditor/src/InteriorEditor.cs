@@ -289,7 +289,7 @@ namespace TopDownEditor
 				(CheckValidElementAndComponent() && currentlyWorkingOn.DrawableElements[activeElementIDX].components[activeComponentIDX].ActualLocation.Intersects(BaseGame.mouseInput.MousePosition))
 				)))
 			{
-				BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.GRABBY_HAND);
+				BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
 			}
 			else
 			{

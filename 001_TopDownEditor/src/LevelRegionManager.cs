@@ -181,7 +181,7 @@ namespace TopDownEditor
 						{
 							continue;
 						}
-						if (task.ItemThrownInWaterCheckItemType == CheckItemType.ItemName && item.UniqueID != task.ItemThrownInWaterID)
+						if (task.ItemThrownInWaterCheckItemType == CheckItemType.ItemID && item.UniqueID != task.ItemThrownInWaterID)
 						{
 							continue;
 						}

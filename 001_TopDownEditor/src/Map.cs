@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
+using MonoProtoFramework.GUI;
 
 namespace TopDownEditor
 {
@@ -193,7 +194,150 @@ namespace TopDownEditor
 			BaseGame.EnableBlur = false;
 			Finished = false;
 			buttonDownOnUI = false;
+			confirmState = ConfirmState.INACTIVE;
 		}
+
+		/// <summary>
+		/// Prepares the screen each time it opens; false means there is nothing to show, and
+		/// ErrorTitle and ErrorMessage say why.
+		/// </summary>
+		public virtual bool InitForUse()
+		{
+			helpTextKey = InitHelp();
+			showingHelp = false;
+			return true;
+		}
+
+		public virtual string ErrorTitle
+		{
+			get { return "Unavailable"; }
+		}
+
+		public virtual string ErrorMessage
+		{
+			get { return "There is nothing here to use"; }
+		}
+
+		/// <summary>
+		/// The mode the player goes back to when the screen closes.
+		/// </summary>
+		public virtual PlayerMode GetModeToReturnTo()
+		{
+			return PlayerMode.FreeMove;
+		}
+
+		/// <summary>
+		/// Whether the player keeps animating while the screen is open.
+		/// </summary>
+		public virtual bool ShouldPlayerAnimate()
+		{
+			return false;
+		}
+
+		internal virtual void DebugAdd()
+		{
+		}
+
+		internal virtual void DebugSub()
+		{
+		}
+
+		#region Help
+		/// <summary>Text group shown as the screen's help; null for a screen without help.</summary>
+		protected string helpTextKey;
+		private bool showingHelp;
+
+		/// <summary>
+		/// The help text group for the screen, read by InitForUse.
+		/// </summary>
+		protected virtual string InitHelp()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// The help key toggles the help text; while it is shown the screen skips its own input.
+		/// </summary>
+		protected bool IsOnHelpScreen()
+		{
+			if (helpTextKey != null && GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_HELP))
+			{
+				showingHelp = !showingHelp;
+			}
+			return showingHelp;
+		}
+
+		protected void DrawHelp(BaseGame game)
+		{
+			if (showingHelp && helpTextKey != null)
+			{
+				UI_Helpers.DrawWordsInBox(game, TextManager.GiveMeTextFromSingleLineGroup(helpTextKey), UIPositionManager.Ledger_TipRect.OnScreenRect, TextStyleEnum.MEDIUM_LINE_WRAP, GameStatePlayGame.SimpleTileBoxSource);
+			}
+		}
+		#endregion
+
+		#region Confirm Use / Discard
+		internal enum ConfirmState
+		{
+			INACTIVE,
+			ACTIVE_USE,
+			ACTIVE_DISCARD,
+		}
+		protected ConfirmState confirmState = ConfirmState.INACTIVE;
+		protected bool inYesBox, inNoBox;
+
+		/// <summary>
+		/// Returns true for the whole frame while a prompt is open, including the frame it closes,
+		/// so callers can skip their own input handling that frame.
+		/// </summary>
+		protected bool ConfirmUpdate()
+		{
+			if (confirmState != ConfirmState.INACTIVE)
+			{
+				if (BaseGame.WasButtonPressed(Buttons.Back) || BaseGame.WasKeyPressed(Keys.Escape, false) ||
+					BaseGame.WasButtonPressed(Buttons.B) || BaseGame.WasKeyPressed(Keys.N, false) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && inNoBox))
+				{
+					SoundManager.PlaySound("UITick");
+					confirmState = ConfirmState.INACTIVE;
+				}
+
+				if (BaseGame.WasButtonPressed(Buttons.A) || BaseGame.WasKeyPressed(Keys.Y, false) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && inYesBox))
+				{
+					SoundManager.PlaySound("UITick");
+					ConfirmAccept();
+					confirmState = ConfirmState.INACTIVE;
+				}
+				return true;
+			}
+			return false;
+		}
+
+		protected virtual void ConfirmAccept()
+		{
+		}
+
+		/// <summary>
+		/// Any active state other than discard is shown as "Use".
+		/// </summary>
+		protected virtual string GetTextForConfirm()
+		{
+			return (confirmState == ConfirmState.ACTIVE_DISCARD ? "Discard" : "Use") + " the item?";
+		}
+
+		protected void DrawConfirm(BaseGame game)
+		{
+			if (confirmState != ConfirmState.INACTIVE)
+			{
+				Rectangle confirmBoxRect = new Rectangle(BaseGame.GameWindowWidth / 6 - 20, BaseGame.GameWindowHeight / 3 + 50, BaseGame.GameWindowWidth / 3 * 2 + 40, BaseGame.GameWindowHeight / 4);
+				game.DrawColoredRectangle(confirmBoxRect, Color.Black * 0.8f);
+				game.DrawStyledString(GetTextForConfirm(), new Vector2(BaseGame.GameWindowWidth / 2, BaseGame.GameWindowHeight / 2), TextStyleEnum.EMPHASIS | TextStyleEnum.ORANGE_TEXT, TextAlignment.CENTRE_MIDDLE, GlobalFonts.HeadingsFont);
+
+				// Hover flags are refreshed only while the prompt is drawn.
+				inYesBox = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Screen_ConfirmYes, "Y", Buttons.A);
+				inNoBox = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Screen_ConfirmNo, "N", Buttons.B);
+			}
+		}
+		#endregion
 
 		/// <summary>
 		/// Records that a close key or button was pressed after the screen opened, so a press that

@@ -585,7 +585,7 @@ namespace TopDownEditor
                 if (obj != null)
                 {
                     ChoosingSecond = true;
-                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.Sprites);
+                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.HAND_CREATED);
                     BaseGame.spriteListEditor.SetSelectedSpriteIndex(obj.DestroyedSpriteIdx);
                 }
             }
@@ -610,11 +610,11 @@ namespace TopDownEditor
                 {
                     if (obj.ExpandedSprite)
                     {
-                        BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.ExpandedSprites);
+                        BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                     }
                     else
                     {
-                        BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.Sprites);
+                        BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.HAND_CREATED);
                     }
                     if (obj.ObjectSprites.Count > 0)
                     {
@@ -628,21 +628,21 @@ namespace TopDownEditor
                 if (destructObj != null)
                 {
                     ChoosingSecond = false;
-                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.Sprites);
+                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.HAND_CREATED);
                     BaseGame.spriteListEditor.SetSelectedSpriteIndex(destructObj.SpriteIdx);
                 }
 
                 PlaceableObject placeObj = prefabGameObject as PlaceableObject;
                 if (placeObj != null)
                 {
-                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.Sprites);
+                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.HAND_CREATED);
                     BaseGame.spriteListEditor.SetSelectedSpriteIndex(placeObj.SpriteIdx);
                 }
 
                 PlaceableAnimatedObject placeAnim = prefabGameObject as PlaceableAnimatedObject;
                 if (placeAnim != null)
                 {
-                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.ExpandedSprites);
+                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                     BaseGame.spriteListEditor.SetSelectedSpriteIndex(placeAnim.SpriteIdx);
                 }
             }

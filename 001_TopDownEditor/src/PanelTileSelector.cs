@@ -269,23 +269,23 @@ namespace TopDownEditor
                 // around a placed area. EAST picks one of two at random.
                 switch (tilePos)
                 {
-                    case MonoProtoFramework.TilePosition.SOUTH_EAST:
+                    case MonoProtoFramework.TilePosition.BottomRight:
                         return 0;
-                    case MonoProtoFramework.TilePosition.SOUTH_WEST:
+                    case MonoProtoFramework.TilePosition.BottomLeft:
                         return 1;
-                    case MonoProtoFramework.TilePosition.NORTH_EAST:
+                    case MonoProtoFramework.TilePosition.TopRight:
                         return 2;
-                    case MonoProtoFramework.TilePosition.NORTH_WEST:
+                    case MonoProtoFramework.TilePosition.TopLeft:
                         return 6;
-                    case MonoProtoFramework.TilePosition.EAST:
+                    case MonoProtoFramework.TilePosition.MiddleRight:
                         return  BaseGame.randgenerator.Next(2)==1?3:7;
-                    case MonoProtoFramework.TilePosition.WEST:
+                    case MonoProtoFramework.TilePosition.MiddleLeft:
                         return 4;
-                    case MonoProtoFramework.TilePosition.SOUTH:
+                    case MonoProtoFramework.TilePosition.Bottom:
                         return 4;
-                    case MonoProtoFramework.TilePosition.NORTH:
+                    case MonoProtoFramework.TilePosition.Top:
                         return 5;
-                    case MonoProtoFramework.TilePosition.CENTER:
+                    case MonoProtoFramework.TilePosition.Middle:
                         return 6;
                 }
             }

@@ -128,7 +128,8 @@ namespace TopDownEditor
         private int GatherMud = 0;
         private int MUD_CAP = 30;
 
-        static int FOLLOW_MIN_DISTANCE = 64;
+        internal static int FOLLOW_MIN_DISTANCE = 64;
+
 
         Color dpadColor = Color.Black * 0.7f;
         public List<ItemTraitType> KnownTraits = new List<ItemTraitType>();
@@ -173,7 +174,7 @@ namespace TopDownEditor
             get { return objToPickup;}
         }
 
-        public ScriptSimBase TargettedSim
+        public ScriptSimBase TargetedSim
         {
             get {return targettedsim; }
         }
@@ -1201,7 +1202,7 @@ namespace TopDownEditor
                     counter_pos.X = MovementComp.CameraOffset.X + BaseGame.GameWindowWidth / 2;
                     counter_pos.Y = MovementComp.CameraOffset.Y + BaseGame.GameWindowHeight / 2 - MovementComp.Location.Height;
                 }
-                BaseGame.AddTempText(new MovingText((BrassCount - LastBrassCount).ToString(), counter_pos, TextDirection.Up, 2, true, BrassCount - LastBrassCount > 0 ?  Color.Gold : Color.Red));
+                BaseGame.AddTempText(new MovingText((BrassCount - LastBrassCount).ToString(), counter_pos, TextDirection.UP, 2, true, BrassCount - LastBrassCount > 0 ?  Color.Gold : Color.Red));
                 GameStatePlayGame.pengine.AddOverlayParticle(new Particle(counter_coin_pos, new Vector2(0, -20), Color.White, 0.01666667f, 100, false, 25087));
                 LastBrassCount = BrassCount;
             }

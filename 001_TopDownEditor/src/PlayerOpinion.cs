@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
+using System;
 using System.Collections.Generic;
 
 namespace TopDownEditor
@@ -14,14 +15,106 @@ namespace TopDownEditor
         /// Opinions are shown until their countdown runs out, and Update drops them again, so this
         /// list only holds bubbles still on screen.
         /// </summary>
-        List<Opinion> ActiveOpinions = new List<Opinion>();
+        List<OpinionReaction> ActiveOpinions = new List<OpinionReaction>();
 
         /// <summary>
         /// AwarenessCumulative and OpinionCanChange are read or written nowhere else in this class.
         /// </summary>
         private double AwarenessCumulative;
-        private int HappinessCumulative;
+        private int happinessCumulative;
         public bool OpinionCanChange = true;
+
+        /// <summary>
+        /// The sim holding this opinion; its save data keeps the score.
+        /// </summary>
+        internal ScriptSimBase Owner;
+
+        /// <summary>
+        /// Each rating spans RATING_WIDTH points; Neutral is centred on 0, from -50 to 49.
+        /// </summary>
+        private const int RATING_WIDTH = 100;
+
+        private int HappinessCumulative
+        {
+            get { return Owner != null ? Owner.saveData.HappinessCumulative : happinessCumulative; }
+            set { if (Owner != null) Owner.saveData.HappinessCumulative = value; else happinessCumulative = value; }
+        }
+
+        public FriendshipRating CurrentRating
+        {
+            get { return RatingFromCumulative(HappinessCumulative); }
+        }
+
+        /// <summary>
+        /// For example -50 to 49 is Neutral, 50 to 149 Friendly, and 250 or more Love.
+        /// </summary>
+        public static FriendshipRating RatingFromCumulative(int cumulative)
+        {
+            int rating = (int)FriendshipRating.Neutral + (int)Math.Floor((cumulative + RATING_WIDTH / 2) / (double)RATING_WIDTH);
+            return (FriendshipRating)MathHelper.Clamp(rating, (int)FriendshipRating.Hatred, (int)FriendshipRating.Love);
+        }
+
+        /// <summary>
+        /// How far through its rating the score is, 0 to 1; past the ends it stays at 0 or 1.
+        /// </summary>
+        public float GetRatingProgress(int cumulative)
+        {
+            float progress = (cumulative + RATING_WIDTH / 2) / (float)RATING_WIDTH - (int)RatingFromCumulative(cumulative) + (int)FriendshipRating.Neutral;
+            return MathHelper.Clamp(progress, 0f, 1f);
+        }
+
+        public float GetRatingProgress()
+        {
+            return GetRatingProgress(HappinessCumulative);
+        }
+
+        /// <summary>
+        /// Puts the score in the middle of the rating.
+        /// </summary>
+        internal void SetCurrentRating(FriendshipRating rating)
+        {
+            HappinessCumulative = ((int)rating - (int)FriendshipRating.Neutral) * RATING_WIDTH;
+        }
+
+        /// <summary>
+        /// Raises the score to the start of the next rating, up to Love.
+        /// </summary>
+        internal void AddRating()
+        {
+            if (CurrentRating < FriendshipRating.Love)
+                HappinessCumulative = ((int)CurrentRating + 1 - (int)FriendshipRating.Neutral) * RATING_WIDTH - RATING_WIDTH / 2;
+        }
+
+        internal List<OpinionReaction> GetOpinions()
+
+        {
+            return ActiveOpinions;
+        }
+
+        internal string GetFriendshipRatingContext()
+        {
+            string text = TextManager.GiveMeText("FriendshipRating_" + CurrentRating, false);
+            return text != "" ? text : CurrentRating.ToString();
+        }
+
+        /// <summary>
+        /// "GOOD" while happy with the player, else "BAD"; a dialogue key suffix.
+        /// </summary>
+        internal string GetSimpleContext()
+        {
+            return IsHappyWithPlayer() ? "GOOD" : "BAD";
+        }
+
+        /// <summary>
+        /// "HIGH" from Like up, "LOW" below Neutral, else "MID"; a dialogue key suffix.
+        /// </summary>
+        internal string GetSimpleRatingContext()
+        {
+            if (CurrentRating >= FriendshipRating.Like)
+                return "HIGH";
+            return CurrentRating < FriendshipRating.Neutral ? "LOW" : "MID";
+        }
+
 
         // Keep track of last time receiving food and petting for happiness to limit the number of times this can
         // be abused.
@@ -80,7 +173,7 @@ namespace TopDownEditor
             }
 
             // FOLLOW shows a bubble but changes neither the score nor the events.
-            ActiveOpinions.Add(new Opinion(intype));
+            ActiveOpinions.Add(new OpinionReaction(intype));
             if (intype == OpinionType.HAPPY)
             {
                 // Each happy reaction adds 20 and each sad or angry one takes 20, so a single

@@ -55,7 +55,7 @@ namespace TopDownEditor
 
         private static void PopulateSection(TopDownMap map, int x, int y, int sectionsize)
         {
-            int grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Center);
+            int grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Middle);
 
             for (int i = 0; i < sectionsize; i++)
             {
@@ -65,25 +65,25 @@ namespace TopDownEditor
                     // not the top or bottom ones.
                     if (i == 0)
                     {
-                        grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Middle_Left);
+                        grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.MiddleLeft);
                     }
                     else if (i == sectionsize - 1)
                     {
-                        grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Middle_Right);
+                        grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.MiddleRight);
                     }
                     else
                     {
                         if (k == 0)
                         {
-                            grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Top_Center);
+                            grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Top);
                         }
                         else if (k == sectionsize - 1)
                         {
-                            grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Bottom_Center);
+                            grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Bottom);
                         }
                         else
                         {
-                            grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Center);
+                            grasstile = BaseGame.allSprites.tileRects[0].GetTile(TilePosition.Middle);
                         }
                     }
 

@@ -304,18 +304,18 @@ namespace TopDownEditor
                             // character location plus the shadow location.
                             if (BaseGame.MouseRelativePosition.Intersects(new Rectangle(CharactersToDraw[selectedCharacter].Location.Location + CharactersToDraw[selectedCharacter].Shadow.Location, CharactersToDraw[selectedCharacter].Shadow.Size)))
                             {
-                                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.MOVE);
+                                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                                 {
 
-                                    mouseMode = LockMouseMode.MouseOnThing;
+                                    mouseMode = LockMouseMode.MOVE;
                                     Vector2 positionChange = BaseGame.mouseInput.GetPositionChange();
                                     CharactersToDraw[selectedCharacter].Shadow.Location += positionChange.ToPoint();
 
                                 }
                                 else
                                 {
-                                    mouseMode = LockMouseMode.None;
+                                    mouseMode = LockMouseMode.NONE;
                                 }
 
                             }
@@ -324,13 +324,13 @@ namespace TopDownEditor
                                 // Resize starts only when a move drag is not already in progress,
                                 // so a fast drag that leaves the shadow box keeps moving instead
                                 // of switching to resize.
-                                if (mouseMode != LockMouseMode.MouseOnThing) { 
+                                if (mouseMode != LockMouseMode.MOVE) { 
 
-                                    BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.RESIZE_X_AND_Y);
+                                    BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
                                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                                 {
 
-                                    mouseMode = LockMouseMode.MouseOnResize;
+                                    mouseMode = LockMouseMode.RESIZE;
                                     Vector2 positionChange = BaseGame.mouseInput.GetPositionChange();
                                     // Resizing is symmetric about the shadow centre. It moves the
                                     // origin back by the delta and grows the size by twice that. A
@@ -342,7 +342,7 @@ namespace TopDownEditor
                                     }
                                     else
                                     {
-                                        mouseMode = LockMouseMode.None;
+                                        mouseMode = LockMouseMode.NONE;
                                     }
                                 }
                             }
@@ -356,25 +356,25 @@ namespace TopDownEditor
                                     characterAnimPicker = new CharacterAnimPicker("", PickedCharacter);
                                     selectNextCharacter = false;
                                 }
-                                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.MOVE);
+                                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                                 if (BaseGame.mouseInput.mouseLeftPressed|| BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                                 {
                                     
-                                    mouseMode = LockMouseMode.MouseOnThing;
+                                    mouseMode = LockMouseMode.MOVE;
                                     Vector2 positionChange = BaseGame.mouseInput.GetPositionChange();
                                     CharactersToDraw[selectedCharacter].Location.Location += positionChange.ToPoint();
 
                                 }
                                 else
                                 {
-                                    mouseMode = LockMouseMode.None;
+                                    mouseMode = LockMouseMode.NONE;
                                 }
 
                             }
                             else
                             {
                                 BaseGame.mouseInput.ResetMouseCursorState();
-                                mouseMode = LockMouseMode.None;
+                                mouseMode = LockMouseMode.NONE;
                             }
                         }
                         if (!CutsceneMode)
@@ -437,7 +437,7 @@ namespace TopDownEditor
                     {
                         if (mouseOnCharacter != -1)
                         {
-                            if (BaseGame.mouseInput.mouseLeftClickedOnScreen && mouseMode == LockMouseMode.None && !BaseGame.IsCtrlDown(true) )
+                            if (BaseGame.mouseInput.mouseLeftClickedOnScreen && mouseMode == LockMouseMode.NONE && !BaseGame.IsCtrlDown(true) )
                             {
                                 // In cutscene mode a plain click is left to the timeline. Shift is
                                 // required to select a character.

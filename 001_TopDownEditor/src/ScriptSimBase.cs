@@ -11,19 +11,56 @@ namespace TopDownEditor
     {
         public int HomeLevel = -1;
         public Point Position;
+        public int UID;
+        public string Name;
+        public bool HasMonument;
+        public bool FoundMonument;
+        public bool HasSecretBox;
 
         public SimHome()
         {
             HomeLevel = GameStatePlayGame.GetCurrentMapID();
             Position = new Point(200, 200);
         }
+
+        /// <summary>
+        /// The "HomeName_UID" text, or Name while that text is missing.
+        /// </summary>
+        public string DisplayName
+        {
+            get
+            {
+                string text = TextManager.GiveMeText("HomeName_" + UID, false);
+                return text != "" ? text : Name;
+            }
+        }
+
+        internal List<ScriptSimBase> GetSims()
+        {
+            return SimManager.PermanentSims.FindAll(sim => sim.AssociatedHome == UID);
+        }
+
+        internal string GetSimsForHome()
+        {
+            return string.Join(", ", GetSims().Select(sim => sim.Name));
+        }
+
+        /// <summary>
+        /// Sims of one home stand side by side, 40 pixels apart, from the home position.
+        /// </summary>
+        internal Point GetSimPosition(int simID)
+        {
+            int index = GetSims().FindIndex(sim => sim.UniqueID == simID);
+            return Position + new Point(Math.Max(0, index) * 40, 0);
+        }
     }
+
 
     /// <summary>
     /// Shared base for every sim: movement, animation, hunger, food traits, hits, death and
     /// floating.
     /// </summary>
-    public abstract class ScriptSimBase : IDraw
+    public abstract class ScriptSimBase : IDraw, ISpatialHashObject
     {
         private static double FLOAT_DURATION = 4.0;
         private static int MIN_FLOAT = 57;
@@ -155,6 +192,7 @@ namespace TopDownEditor
             // The idle pose is the starting animation, so Draw has a state before the first
             // Update.
             activeAnim = new ActiveAnimation(animInfo.TryGettingState(AnimationState.DOWN_IDLE));
+            InitComponents(inAnimInfo);
         }
 
         internal abstract bool IsType(string simType);
@@ -258,19 +296,19 @@ namespace TopDownEditor
 
             // While the player is choosing an interaction, the sim only turns to face the player
             // and animates.
-            if (GameStatePlayGame.player.TargettedSim == this && GameStatePlayGame.player.ChoosingOrInInteractOption)
+            if (GameStatePlayGame.player.TargetedSim == this && GameStatePlayGame.player.ChoosingOrInInteractOption)
             {
                 moveComp.TurnToFaceObject(GameStatePlayGame.player.MovementComp.Centre);
                 activeAnim.Update(HandleKeyFrame);
                 DetermineActiveAnim();
                 return;
             }
-            else if (GameStatePlayGame.player.TargettedSim == this && NormalSpeed == -1)
+            else if (GameStatePlayGame.player.TargetedSim == this && StopByPlayerTarget && NormalSpeed == -1)
             {
                 NormalSpeed = moveComp.NormalSpeed;
                 moveComp.NormalSpeed = 0;
             }
-            else if (GameStatePlayGame.player.TargettedSim != this && NormalSpeed != -1)
+            else if (GameStatePlayGame.player.TargetedSim != this && NormalSpeed != -1)
             {
                 moveComp.NormalSpeed = NormalSpeed;
                 NormalSpeed = -1;
@@ -645,7 +683,8 @@ namespace TopDownEditor
             return String.Format("{0} {1} {2} {3} {4} {5} {6}", this.Name, moveComp.Location.Location, Home.HomeLevel, Home.Position, this.BrainOrders.GetTopOrder(), Personality.ToldToFollow, Ill);
         }
 
-        protected virtual void UpdateScript()
+        protected internal virtual void UpdateScript()
+
         {
 
         }
@@ -760,6 +799,10 @@ namespace TopDownEditor
         public virtual void DrawUI(BaseGame game)
         {
             Opinion.DrawUI(game, moveComp.Centre);
+
+            // The overhead keeps an item only while it is set every frame.
+            if (requestedItem >= 0)
+                UIOverhead.SetItem(requestedItem, NewUI.Overlays.UIOverhead.ItemDisplay.Normal);
             
             if (Sleeping)
             {
@@ -1136,5 +1179,593 @@ namespace TopDownEditor
         }
 
         private static int PigCount=0;
+
+        public enum LifeStages { Baby, Child, Adult, Elder }
+
+        public int UniqueID;
+        public int AssociatedLevel;
+        public int AssociatedHome = -1;
+        public int CurrentLevel;
+        /// <summary>
+        /// Age in years as set by the editor and spawners; GetCurrentAge prefers the birth date.
+        /// </summary>
+        public int Age;
+        public Gender SimGender;
+        public int NPCInfoPreset = -1;
+        public string CharacterTextModifier = "";
+        public bool CanConverse = true;
+        public bool CanTalk = true;
+        public bool DisableAI;
+        public bool EnableMove = true;
+        /// <summary>
+        /// Makes the orders update on the next frame even while the sim is still moving.
+        /// </summary>
+        public bool ForceUpdate;
+        public bool HasRequirements = true;
+        public bool HideOverheadIcons;
+        public bool IsGhost;
+        private bool ghostVisible;
+        public bool SleepingInBed;
+        /// <summary>
+        /// When true the sim stands still while the player targets it.
+        /// </summary>
+        public bool StopByPlayerTarget = true;
+        public int RiseTime = 7;
+        public int SleepTime = 22;
+        /// <summary>
+        /// Hour the next toilet visit is due, -1 for none.
+        /// </summary>
+        public int expectedToiletHour = -1;
+        /// <summary>
+        /// Frames left of the shake drawn after a hit.
+        /// </summary>
+        public int shakeHit;
+        public ScriptedBehaviours CurrentScriptedBehaviour = ScriptedBehaviours.None;
+        public SimOrder ScriptedBehaviour;
+        public SimRoutine routine;
+        public SimRoutine OverrideRoutine;
+        public SimSaveData saveData = new SimSaveData();
+        public SimStateMachine SimStateMachine;
+        public NearPointController nearbyController;
+        public SpatialWorldEntity SpatialWorldEntity;
+        public Component_Animation AnimComp;
+        public CustomerOrder myOrder;
+        public Shop visitingShop;
+        private NewUI.Overlays.UIOverhead uiOverhead;
+        private int requestedItem = -1;
+
+        /// <summary>
+        /// Made on first use, as it builds UI elements.
+        /// </summary>
+        public NewUI.Overlays.UIOverhead UIOverhead
+        {
+            get { return uiOverhead ?? (uiOverhead = new NewUI.Overlays.UIOverhead(this)); }
+        }
+
+        public Rectangle SpatialHashRect
+        {
+            get { return moveComp.Location; }
+        }
+
+        /// <summary>
+        /// The setter writes Destination, the point movement heads for.
+        /// </summary>
+        internal Point _destination
+        {
+            get { return Destination; }
+            set { Destination = value; }
+        }
+
+        /// <summary>
+        /// A sim that is not a ghost is always visible; a ghost only while made visible.
+        /// </summary>
+        public bool IsGhostVisible
+        {
+            get { return !IsGhost || ghostVisible; }
+            set { ghostVisible = value; }
+        }
+
+        public bool GiftReceivedForDay
+        {
+            get { return saveData.giftedThatDay; }
+            set { saveData.giftedThatDay = value; }
+        }
+
+        public bool Hungry
+        {
+            get { return FullnessLevel <= FULLNESS_MINIMUM; }
+        }
+
+        public string DisplayName
+        {
+            get { return Name; }
+        }
+
+        public LifeStages LifeStage
+        {
+            get
+            {
+                int age = GetCurrentAge();
+                if (age < ScriptSim_NPC.KidChange)
+                    return LifeStages.Baby;
+                if (age < ScriptSim_NPC.AdultChange)
+                    return LifeStages.Child;
+                return age < ScriptSim_NPC.ElderChange ? LifeStages.Adult : LifeStages.Elder;
+            }
+        }
+
+        /// <summary>
+        /// The parts every sim needs beside what Init makes: layered animation, state machine and
+        /// save data. Called at the end of Init.
+        /// </summary>
+        private void InitComponents(CharacterInfo inAnimInfo)
+        {
+            Opinion.Owner = this;
+            AnimComp = new Component_Animation(inAnimInfo);
+
+            SimStateMachine = new SimStateMachine(this);
+            if (routine == null)
+                routine = new SimRoutine();
+            routine.Sim = this;
+        }
+
+        internal virtual string GetTypeName()
+        {
+            return "Sim";
+        }
+
+        internal virtual string GetDialogueBoxName()
+        {
+            string name = TextManager.GiveMeText("Name_" + GetTypeName(), false);
+            return name != "" ? name : DisplayName;
+        }
+
+        public int GetCurrentAge()
+        {
+            return saveData.DOB != null ? saveData.DOB.GetCurrentAgeAsOfToday() : Age;
+        }
+
+        /// <summary>
+        /// The age reached on this year's birthday.
+        /// </summary>
+        internal int GetAgeWillTurnThisYear()
+        {
+            return saveData.DOB != null ? GameStatePlayGame.CURRENT_YEAR - saveData.DOB.year + 1 : Age;
+        }
+
+        internal bool IsBaby() { return LifeStage == LifeStages.Baby; }
+        internal bool IsAdult() { return LifeStage >= LifeStages.Adult; }
+        internal bool IsDead() { return Dead; }
+
+        internal bool IsNPC(NPCLookup npc)
+        {
+            return UniqueID == (int)npc;
+        }
+
+        internal bool IsAssociatedLevel(LevelLookup level)
+        {
+            return AssociatedLevel == (int)level;
+        }
+
+        internal bool IsPartner()
+        {
+            return GameStatePlayGame.saveData.PlayerData.IsPartner(this);
+        }
+
+        internal bool IsPlayerChild()
+        {
+            return GameStatePlayGame.saveData.PlayerData.IsChild(this);
+        }
+
+        internal bool IsPlayerFamily()
+        {
+            return IsPartner() || IsPlayerChild();
+        }
+
+        internal bool PlayerKnows(InfoType info)
+        {
+            return GameStatePlayGame.player.KnowsInfo(info, UniqueID);
+        }
+
+        internal bool IsFavouredType(PickupType type)
+        {
+            return type == FavouredFoodType;
+        }
+
+        /// <summary>
+        /// Animal haters dislike every animal; everyone else likes them.
+        /// </summary>
+        internal bool LikesAnimal(AnimalType type)
+        {
+            return !saveData.HasItemTraitActive(ItemTrait.AnimalHater);
+        }
+
+        internal virtual void ReactToFollow()
+        {
+            Opinion.AddReaction(OpinionType.FOLLOW);
+        }
+
+        /// <summary>
+        /// The saved likes, or the preset's while none are saved.
+        /// </summary>
+        internal List<int> GetLikes()
+        {
+            if (saveData.Likes.Count == 0 && NPCInfoPreset >= 0 && NPCInfoPreset < NPCInfoManager.InfoPresets.Count)
+                return NPCInfoManager.InfoPresets[NPCInfoPreset].Likes;
+            return saveData.Likes;
+        }
+
+        internal List<int> GetHates()
+        {
+            if (saveData.Hates.Count == 0 && NPCInfoPreset >= 0 && NPCInfoPreset < NPCInfoManager.InfoPresets.Count)
+                return NPCInfoManager.InfoPresets[NPCInfoPreset].Hates;
+            return saveData.Hates;
+        }
+
+        internal NPCReaction GetReactionToItem(int itemID)
+        {
+            if (GetLikes().Contains(itemID))
+                return NPCReaction.LIKE;
+            if (GetHates().Contains(itemID))
+                return NPCReaction.DISLIKE;
+            return NPCReaction.UNKNOWN;
+        }
+
+        /// <summary>
+        /// The first loot table holding something the sim likes, else a random table.
+        /// </summary>
+        internal int GetFirstChoiceLootTable()
+        {
+            foreach (int like in GetLikes())
+                for (int i = 0; i < LootManager.LootTables.Count; i++)
+                    if (LootManager.LootTables[i].ContainsItemID(like))
+                        return i;
+            return BaseGame.randgenerator.Next(LootManager.LootTables.Count);
+        }
+
+        internal RegionRep GetAssociatedRegionRep()
+        {
+            if (GameStatePlayGame.Overview != null)
+                return GameStatePlayGame.Overview.GetRegionForLevel(AssociatedLevel);
+            return GameStateGameModeEditor.currentOverview.GetRegionForLevel(AssociatedLevel);
+        }
+
+        internal int GetAssociatedRegion()
+        {
+            return (int)GetAssociatedRegionRep();
+        }
+
+        internal SimHome GetHome(OverviewMapSelector overview)
+        {
+            SimHome home;
+            return overview != null && overview.HomeLookup.TryGetValue(AssociatedHome, out home) ? home : null;
+        }
+
+        /// <summary>
+        /// Where a sim in a home starts: its spot in the home, or the home's position.
+        /// </summary>
+        internal Point GetHomeStartPosition()
+        {
+            SimHome home = GetHome(GameStatePlayGame.Overview);
+            return home != null ? home.GetSimPosition(UniqueID) : StartPosition;
+        }
+
+        internal void SetCurrentScriptedBehaviour(ScriptedBehaviours behaviour, bool clearOrders = true)
+        {
+            CurrentScriptedBehaviour = behaviour;
+            if (clearOrders)
+                BrainOrders.ClearAndCleanup();
+        }
+
+        /// <summary>
+        /// The order becomes the sim's whole brain until ClearScript.
+        /// </summary>
+        internal void SetScriptedBehaviour(SimOrder order)
+        {
+            ScriptedBehaviour = order;
+            BrainOrders.ClearAndAddOrder(order);
+        }
+
+        /// <summary>
+        /// Drops any script or scripted behaviour, so the routine and personality drive the sim
+        /// again.
+        /// </summary>
+        internal void ClearScript()
+        {
+            ScriptedBehaviour?.Cleanup();
+            ScriptedBehaviour = null;
+            CurrentScriptedBehaviour = ScriptedBehaviours.None;
+            Script = "None";
+            BrainOrders.ClearAndCleanup();
+        }
+
+        internal void SetStopByPlayerTarget(bool stop)
+        {
+            StopByPlayerTarget = stop;
+        }
+
+        internal bool CanAIUpdate()
+        {
+            return Active && !Dead && !DisableAI && !IsBeingRidden;
+        }
+
+        internal bool CanAIMove()
+        {
+            return CanAIUpdate() && EnableMove;
+        }
+
+        internal bool CanRide()
+        {
+            return IsRideable && !Dead && !IsBeingRidden;
+        }
+
+        /// <summary>
+        /// General lines are for sims who have a name; a nameless one gets the generic lines.
+        /// </summary>
+        internal bool CanSayGeneralText()
+        {
+            return UniqueID != 0 && CanTalk;
+        }
+
+        /// <summary>
+        /// Destination is the collision's top left; arriving within 2 pixels counts.
+        /// </summary>
+        internal bool HasReachedDestination()
+        {
+            return Math.Abs(moveComp.Collision.X - Destination.X) <= 2 && Math.Abs(moveComp.Collision.Y - Destination.Y) <= 2;
+        }
+
+        internal Point GetDestinationAim()
+        {
+            return Destination;
+        }
+
+        internal void JumpToDestination()
+        {
+            moveComp.SetPosition(Destination.X - (moveComp.Collision.X - moveComp.Location.X), Destination.Y - (moveComp.Collision.Y - moveComp.Location.Y));
+            Destination = moveComp.Collision.Location;
+        }
+
+        internal void GoToLocation(int x, int y)
+        {
+            SimStateMachine.MoveToPoint(new Point(x, y));
+        }
+
+        internal void GoToLocation(Point point)
+        {
+            GoToLocation(point.X, point.Y);
+        }
+
+        internal void SetCurrentLocation(Point point)
+        {
+            moveComp.SetPosition(point.X, point.Y);
+        }
+
+        internal void SetCurrentLocationAndDestination(Point point)
+        {
+            SetCurrentLocation(point);
+            Destination = moveComp.Collision.Location;
+        }
+
+        /// <summary>
+        /// Moves the sim and makes the point its start and home return point.
+        /// </summary>
+        internal void SetAndUseStartLocation(int x, int y)
+        {
+            SetLocation(x, y);
+            UseStartPosition();
+        }
+
+        internal void SetAndUseStartLocation(Point point)
+        {
+            SetAndUseStartLocation(point.X, point.Y);
+        }
+
+        /// <summary>
+        /// A bought animal lives on the player's farm, home 0 of level 0, starting at the home.
+        /// </summary>
+        internal void SetupPlayerFarmStartLocation()
+        {
+            AssociatedLevel = 0;
+            AssociatedHome = 0;
+            SimHome home = GetHome(GameStatePlayGame.Overview);
+            if (home != null)
+                SetLocation(home.Position.X, home.Position.Y);
+        }
+
+        internal void SetupAndUsePlayerFarmStartLocation()
+        {
+            SetupPlayerFarmStartLocation();
+            CurrentLevel = AssociatedLevel;
+            UseStartPosition();
+        }
+
+        internal void SetExpectedToiletHour(int hoursFromNow)
+        {
+            expectedToiletHour = (GameStatePlayGame.TimeOfDay + hoursFromNow) % 24;
+        }
+
+        internal void SetMoveSpeed(float speed)
+        {
+            moveComp.NormalSpeed = speed;
+        }
+
+        /// <summary>
+        /// Puts back the speed stored while the player targeted the sim.
+        /// </summary>
+        internal void ResetNormalSpeed()
+        {
+            if (NormalSpeed != -1)
+            {
+                moveComp.NormalSpeed = NormalSpeed;
+                NormalSpeed = -1;
+            }
+        }
+
+        internal void FullSpeedReset()
+        {
+            ResetNormalSpeed();
+            moveComp.SpeedBoost = 0;
+        }
+
+        internal void SetupNearbyController()
+        {
+            if (nearbyController == null)
+                nearbyController = new NearPointController(moveComp, NearPointController.FollowPointSetup.Follow, PlayerEntity.FOLLOW_MIN_DISTANCE);
+        }
+
+        internal void SetCustomerOrder(CustomerOrder order)
+        {
+            myOrder = order;
+        }
+
+        /// <summary>
+        /// Shows the item over the sim until CancelItemRequest; the overhead has no star display,
+        /// so stars are not shown.
+        /// </summary>
+        internal void RequestItem(int itemID, int? stars)
+        {
+            requestedItem = itemID;
+        }
+
+        internal void CancelItemRequest()
+        {
+            requestedItem = -1;
+        }
+
+        internal bool IsPointCloseEnough(Vector2 point, float distance)
+        {
+            return Vector2.Distance(moveComp.Position, point) < distance;
+        }
+
+        internal bool IsMoveCompCloseEnough(ScriptSimBase other, float distance)
+        {
+            return Vector2.Distance(moveComp.Centre, other.moveComp.Centre) < distance;
+        }
+
+        /// <summary>
+        /// A cheap square check, no square root.
+        /// </summary>
+        internal bool IsPlayerApproxRange(int range)
+        {
+            Vector2 diff = GameStatePlayGame.player.MovementComp.Centre - moveComp.Centre;
+            return Math.Abs(diff.X) < range && Math.Abs(diff.Y) < range;
+        }
+
+        /// <summary>
+        /// True when no collision lies on the straight line from the sim's centre to the point,
+        /// checked every half tile.
+        /// </summary>
+        internal bool InLineOfSight(Point point)
+        {
+            Vector2 start = moveComp.Centre;
+            float length = Vector2.Distance(start, point.ToVector2());
+            float step = GameStatePlayGame.currentMap.actualTileSize / 2f;
+            for (float d = step; d < length; d += step)
+            {
+                Vector2 at = Vector2.Lerp(start, point.ToVector2(), d / length);
+                if (GameStatePlayGame.currentMap.DoesPositionHaveCollision(at.ToPoint(), moveComp.playerLayerDepth))
+                    return false;
+            }
+            return true;
+        }
+
+        internal string FocusInfo()
+        {
+            return Name + " " + BrainOrders.GetTopOrder();
+        }
+
+        internal Color GetColorBasedOnState()
+        {
+            if (Dead)
+                return Color.Gray;
+            if (Ill)
+                return Color.LightGreen;
+            return Dehydrated ? Color.LightBlue : Color.White;
+        }
+
+        /// <summary>
+        /// Plays the sound named on an animation key frame when the sim is on screen.
+        /// </summary>
+        internal void HandleKeyFrame(int frame, string sound)
+        {
+            if (!string.IsNullOrEmpty(sound) && IsOnScreen())
+                SoundManager.PlaySound(sound);
+        }
+
+        /// <summary>
+        /// Picks the character for the sim's age from its aging setup.
+        /// </summary>
+        internal void HandleCharacterSprite()
+        {
+            CharacterInfo current = AnimComp.GetFirstCharacterInfo();
+            AgingSetup aging = current != null ? CharacterManager.GetAgingCharacter(current) : null;
+            if (aging == null)
+                return;
+            int id = -1;
+            switch (LifeStage)
+            {
+                case LifeStages.Baby: id = aging.BabyID; break;
+                case LifeStages.Child: id = aging.ChildID; break;
+                case LifeStages.Adult: id = aging.AdultID; break;
+                case LifeStages.Elder: id = aging.ElderID != -1 ? aging.ElderID : aging.AdultID; break;
+            }
+            if (id >= 0 && CharacterManager.Characters[id] != current)
+                AnimComp.SetAnimInfo(CharacterManager.Characters[id]);
+        }
+
+        /// <summary>
+        /// Sizes the sim, its shadow and its talk position from its character.
+        /// </summary>
+        internal void SetupBasedOnCharacterInfo()
+        {
+            CharacterInfo info = AnimComp.GetFirstCharacterInfo();
+            animInfo = info;
+            Point size = info.GetSize() * new Point(2);
+            Rectangle collision = info.CollisionRectangle;
+            moveComp.ChangeSize(size.X, size.Y, collision.Width, collision.Height);
+            ShadowSize = new Point(Math.Min(size.X, 40), size.Y);
+            ShadowOffset = new Point(size.X / 2 - ShadowSize.X / 2, 5);
+            talkComponent.relativePosition = new Point(size.X - 4, size.Y / 2);
+        }
+
+        internal void DrawShadow(BaseGame game)
+        {
+            DrawShadow(game, moveComp.Location.Location);
+        }
+
+        internal void DrawShadow(BaseGame game, Point location)
+        {
+            if (ShowShadow && !floating && (!Sleeping || ShowShadowAsleep))
+                game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(Sleeping ? SLEEP_SHADOW_IDX : SHADOW_IDX),
+                    new Rectangle(location + ShadowOffset, ShadowSize), Color.White);
+        }
+
+        /// <summary>
+        /// Every sim with a home needs a bed and a toilet of that home; each takes the first one
+        /// found in the pool, or null when there is none.
+        /// </summary>
+        internal Dictionary<MarkerType, PrefabObject> GetRequiredMarkers(Dictionary<PrefabObject, ScriptableGameObject> pool)
+        {
+            Dictionary<MarkerType, PrefabObject> markers = new Dictionary<MarkerType, PrefabObject>();
+            foreach (MarkerType type in new[] { MarkerType.BED, MarkerType.TOILET })
+            {
+                markers[type] = null;
+                foreach (KeyValuePair<PrefabObject, ScriptableGameObject> kvp in pool)
+                {
+                    InteractableObject interact = kvp.Value as InteractableObject;
+                    ScriptObject_LevelMarker marker = kvp.Value as ScriptObject_LevelMarker;
+                    bool matches = (marker != null && marker.typeOfMarker == type)
+                        || (interact != null && interact.type == (type == MarkerType.BED ? InteractType.Bed : InteractType.Outhouse));
+                    if (matches && kvp.Key.HomeID == AssociatedHome)
+                    {
+                        markers[type] = kvp.Key;
+                        break;
+                    }
+                }
+            }
+            return markers;
+        }
     }
 }
+

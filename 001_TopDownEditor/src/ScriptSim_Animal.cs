@@ -94,7 +94,7 @@ namespace TopDownEditor
 			Init(0, 0, inAnimInfo);
 		}
 
-		protected override void UpdateScript()
+		protected internal override void UpdateScript()
 		{
 			switch (animalType)
 			{
@@ -192,8 +192,9 @@ namespace TopDownEditor
 			}
 		}
 
-		void ReactToFollow()
+		internal override void ReactToFollow()
 		{
+
 			Opinion.AddReaction(OpinionType.FOLLOW);
 		}
 

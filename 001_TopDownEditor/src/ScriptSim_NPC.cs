@@ -72,7 +72,8 @@ namespace TopDownEditor
             game.DrawColoredRectangle(HookableAbsolutePosition, Color.Pink);
         }
 
-        protected override void UpdateScript() 
+        protected internal override void UpdateScript() 
+
         {     
             if (this.Script == "ScriptedTrader") 
             {

@@ -142,7 +142,7 @@ namespace TopDownEditor
                     changethis = changing;
                     tiletypeToChange = toChange;
                     BaseGame.ToggleSpriteListEditorMode();
-                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.NONE);
+                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                     BaseGame.spriteListEditor.SetSelectedSpriteIndex(tileid);
                     BaseGame.spriteListEditor.SetPurpose("Set sprite for " + purpose);
                     GameStateGameModeEditor.returnFromSpriteEditorAction += ChosenSprite;

@@ -167,17 +167,17 @@ namespace TopDownEditor
             if (!seasonTileLinks.ContainsKey(tileID)) return tileID;
             switch (season)
             {
-                case SeasonEnum.Spring:
+                case SeasonEnum.SPRING:
                     return seasonTileLinks[tileID].SpringTile;
-                case SeasonEnum.Summer:
+                case SeasonEnum.SUMMER:
                     return seasonTileLinks[tileID].SummerTile;
-                case SeasonEnum.Autumn:
+                case SeasonEnum.AUTUMN:
                     return seasonTileLinks[tileID].AutumnTile;
-                case SeasonEnum.Winter:
+                case SeasonEnum.WINTER:
                     return seasonTileLinks[tileID].WinterTile;
                 // None maps back to the base (current) tile. This lets a seasonal tile be reverted
                 // to its original ID.
-                case SeasonEnum.None:
+                case SeasonEnum.NONE:
                     return seasonTileLinks[tileID].CurrentTile;
                 default:
                     return tileID;

@@ -189,7 +189,7 @@ namespace TopDownEditor
                     0,
                     null,
                     SpriteEffects.None,
-                    SeasonEnum.S_END,
+                    SeasonEnum.NONE,
                     true,
                     new Rectangle(0, (int)(GetPercentDone() * halfTheSize.Y/2),
                         justSpriteSheetPos.Width,

@@ -46,7 +46,7 @@ namespace TopDownEditor
 			return SimActivity.NONE;
 		}
 
-		internal override void HandleFollowingLevelChange()
+		internal override void HandleLevelChange()
 		{
 			// A dig point belongs to the old level, so it is dropped; the next Update searches
 			// again.
@@ -177,7 +177,7 @@ namespace TopDownEditor
 				{
 					var vec = sim.moveComp.FacingDirection;
 					StickDirection d = BaseGame.GetDirectionFromVector(vec);
-					if (d == StickDirection.Left)
+					if (d == StickDirection.LEFT)
 					{
 						sim.AnimComp.TrySettingTempState(AnimationState.LEFT_EXCITED);
 					}

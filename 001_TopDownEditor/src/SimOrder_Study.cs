@@ -90,7 +90,7 @@ namespace TopDownEditor
 
                 SpriteSheets.DrawFrame((int)SpriteName.Prairie_ParticleExpandingDisc, SpriteTypes.Standard,
                         new Rectangle((drawcent - (sexe / new Point(2))) + new Point(0, (int)(decimalcount * sexe.Y)), r.Size * new Point(2)),
-                        Color.Black, 0, null, SpriteEffects.None, SeasonEnum.Summer, true, new Rectangle(0, (int)((float)decimalcount * (float)sexe.Y / 2), sourcerect.Width, (sexe.Y / 2) - (int)((float)decimalcount * (float)sexe.Y / 2)));
+                        Color.Black, 0, null, SpriteEffects.None, SeasonEnum.SUMMER, true, new Rectangle(0, (int)((float)decimalcount * (float)sexe.Y / 2), sourcerect.Width, (sexe.Y / 2) - (int)((float)decimalcount * (float)sexe.Y / 2)));
 
                 UI_Helpers.DrawCenteredExpandedSpriteAndGetDrawnSize(game, (int)SpriteName.Prairie_ParticleConfusion, drawcent + new Point(0, -6));
             }

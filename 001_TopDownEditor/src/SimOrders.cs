@@ -8,13 +8,13 @@ namespace TopDownEditor
 {
     /// <summary>
     /// A stack of behaviour orders for one sim. Index 0 is the running order and is never removed
-    /// by PushToTop, so the list always has at least the initial Idle order unless Remove takes it
-    /// out.
+    /// by PushToTop; the list starts with an Idle order and is empty only after a remove or a
+    /// clear.
     /// </summary>
     public class SimOrders
     {
         ScriptSimBase associatedSim;
-        private List<SimOrder> orders = new List<SimOrder>();
+        internal List<SimOrder> orders = new List<SimOrder>();
 
         /// <summary>
         /// The x and y arguments are not used. Every sim starts with a single Idle order.
@@ -31,12 +31,19 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Only the top order runs, and orders further down are paused. An empty list would throw
-        /// here.
+        /// Only the top order runs, and orders further down are paused. A top order that cancels
+        /// on a failed route is cancelled instead of updated.
         /// </summary>
         internal void Update()
         {
-            orders[0].Update();
+            SimOrder top = GetTop();
+            if (top == null)
+                return;
+
+            if (top.CancelOnRouteFailed && associatedSim.moveComp.FailedRoute)
+                top.Cancel();
+            else
+                top.Update();
         }
 
         /// <summary>
@@ -52,6 +59,17 @@ namespace TopDownEditor
                     orders.RemoveAt(i);
                     break;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Removes and cleans up this very order, wherever it is on the stack.
+        /// </summary>
+        internal void RemoveAndCleanup<T>(T order) where T : SimOrder
+        {
+            if (orders.Remove(order))
+            {
+                order.Cleanup();
             }
         }
 
@@ -99,30 +117,125 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    orders[0].Cleanup();
+                    GetTop()?.Cleanup();
                     orders.Insert(0, new T());
                     orders[0].Init(associatedSim, inObject);
                 }
             }
         }
 
+        /// <summary>
+        /// Puts order on top and initialises it. As in PushToTop, the displaced order is cleaned
+        /// up but kept below it.
+        /// </summary>
+        internal void PushTopOrder(SimOrder order)
+        {
+            GetTop()?.Cleanup();
+            orders.Insert(0, order);
+            order.Init(associatedSim, null);
+        }
+
+        /// <summary>
+        /// Replaces the running order with order; the old top is cleaned up and dropped, and the
+        /// orders below it stay.
+        /// </summary>
+        internal void SetTopOrder(SimOrder order)
+        {
+            if (orders.Count > 0)
+            {
+                orders[0].Cleanup();
+                orders.RemoveAt(0);
+            }
+            orders.Insert(0, order);
+            order.Init(associatedSim, null);
+        }
+
+        /// <summary>
+        /// Cleans up and drops every order, leaving the stack empty.
+        /// </summary>
+        internal void ClearAndCleanup()
+        {
+            foreach (SimOrder order in orders)
+            {
+                order.Cleanup();
+            }
+            orders.Clear();
+        }
+
+        internal void ClearAndAddOrder(SimOrder order)
+        {
+            ClearAndCleanup();
+            orders.Add(order);
+            order.Init(associatedSim, null);
+        }
+
+        internal void ClearAndAddOrder<T>() where T : SimOrder, new()
+        {
+            ClearAndAddOrder(new T());
+        }
+
+        /// <summary>
+        /// The running order, or null when the stack is empty.
+        /// </summary>
+        internal SimOrder GetTop()
+        {
+            return orders.Count > 0 ? orders[0] : null;
+        }
+
+        internal bool TryGetTop<T>(out T order) where T : SimOrder
+        {
+            order = GetTop() as T;
+            return order != null;
+        }
+
+        internal int GetOrderCount()
+        {
+            return orders.Count;
+        }
+
+        internal bool IsTopOrder(SimActivity activity)
+        {
+            return orders.Count > 0 && orders[0].GetActivity() == activity;
+        }
+
+        /// <summary>
+        /// An empty stack can always be given a new order.
+        /// </summary>
+        internal bool CanInterruptTop()
+        {
+            return orders.Count == 0 || orders[0].CanInterrupt;
+        }
+
+        /// <summary>
+        /// The level the running order takes place on; with no order, the sim's own level.
+        /// </summary>
+        internal int GetLevelAssociatedWithOrder()
+        {
+            return orders.Count > 0 ? orders[0].GetLevelForOrder() : associatedSim.AssociatedLevel;
+        }
+
+        internal string GetTopOrderInfo()
+        {
+            return orders.Count > 0 ? orders[0].ToString() : "No orders";
+        }
+
         internal void Draw(BaseGame game, ScriptSimBase sim)
         {
-            orders[0].Draw(game);
+            GetTop()?.Draw(game);
         }
 
         public string GetTopOrder()
         {
-            return orders[0].ToString();
+            return GetTopOrderInfo();
         }
 
         internal void DrawDebug(BaseGame game, ScriptSimBase sim)
         {
-            game.DrawString(orders[0].ToString(), new Vector2(sim.moveComp.Location.X, sim.moveComp.Location.Y + sim.moveComp.Location.Height), Color.White);
+            game.DrawString(GetTopOrderInfo(), new Vector2(sim.moveComp.Location.X, sim.moveComp.Location.Y + sim.moveComp.Location.Height), Color.White);
             game.DrawString(orders.Count + " Orders", new Vector2(sim.moveComp.Location.X, sim.moveComp.Location.Y + sim.moveComp.Location.Height + 15), Color.White);
             game.DrawString("Script:" + sim.Script, new Vector2(sim.moveComp.Location.X, sim.moveComp.Location.Y + sim.moveComp.Location.Height + 28), Color.White);
             game.DrawString("Speed:" + sim.moveComp.NormalSpeed.ToString(), new Vector2(sim.moveComp.Location.X, sim.moveComp.Location.Y + sim.moveComp.Location.Height + 45), Color.White);
-            orders[0].DrawDebug(game);
+            GetTop()?.DrawDebug(game);
         }
 
         internal T Get<T>() where T : SimOrder
@@ -160,7 +273,7 @@ namespace TopDownEditor
 
         internal bool IsTop<T>() where T : SimOrder
         {
-            return (orders[0] is T);
+            return (GetTop() is T);
         }
 
         /// <summary>
@@ -184,7 +297,7 @@ namespace TopDownEditor
 
         internal void HandleLevelChange()
         {
-            orders[0].HandleLevelChange();
+            GetTop()?.HandleLevelChange();
         }
     }
 
@@ -211,6 +324,13 @@ namespace TopDownEditor
             return line;
         }
 
+        /// <summary>False keeps the routine from replacing this order while it is on top.</summary>
+        public bool CanInterrupt = true;
+        /// <summary>When set, a failed route cancels the order (see SimOrders.Update).</summary>
+        internal bool CancelOnRouteFailed;
+        /// <summary>A marker this order holds; Cleanup frees it.</summary>
+        protected ScriptObject_LevelMarker occupiedMarker;
+
         public abstract void Update();
 
         public virtual void Init(ScriptSimBase sim, object inObject)
@@ -218,9 +338,118 @@ namespace TopDownEditor
             this.sim = sim;
         }
 
+        /// <summary>
+        /// Frees the held marker, then runs the order's own cleanup.
+        /// </summary>
         public virtual void Cleanup()
         {
+            if (occupiedMarker != null)
+            {
+                occupiedMarker.Occupy(null);
+                occupiedMarker = null;
+            }
+            InternalCleanup();
+        }
 
+        protected virtual void InternalCleanup()
+        {
+        }
+
+        /// <summary>
+        /// Ends the order: it is taken off the sim's stack and cleaned up.
+        /// </summary>
+        internal virtual void Cancel()
+        {
+            sim.BrainOrders.RemoveAndCleanup(this);
+        }
+
+        /// <summary>
+        /// Ends this order and puts order back on top. An order still on the stack is moved up as
+        /// it is; one that is not is initialised again.
+        /// </summary>
+        internal void CancelAndInsertOrder(SimOrder order)
+        {
+            sim.BrainOrders.RemoveAndCleanup(this);
+            if (order == null)
+                return;
+
+            if (!sim.BrainOrders.orders.Remove(order))
+                order.Init(sim, null);
+            sim.BrainOrders.orders.Insert(0, order);
+        }
+
+        protected void OccupyMarker()
+        {
+            occupiedMarker?.Occupy(sim);
+        }
+
+        protected void ResetStopByPlayerTarget()
+        {
+            sim.SetStopByPlayerTarget(true);
+        }
+
+        public virtual SimActivity GetActivity()
+        {
+            return SimActivity.NONE;
+        }
+
+        public virtual SimActivity GetActivityToTalkAbout()
+        {
+            return GetActivity();
+        }
+
+        /// <summary>
+        /// The level the order takes place on; by default the sim's own level.
+        /// </summary>
+        internal virtual int GetLevelForOrder()
+        {
+            return sim.AssociatedLevel;
+        }
+
+        /// <summary>
+        /// The order's name with its current state, for orders run by a StateMachine.
+        /// </summary>
+        protected string StateBasedToString()
+        {
+            return GetType().Name + " " + (StateMachine?.CurrentState?.ToString() ?? "no state");
+        }
+
+        /// <summary>Runs while the sim is moving; by default the order waits for it to arrive.</summary>
+        internal virtual void UpdateWhileMoving()
+        {
+        }
+
+        internal virtual void AdjustToLevelLoad()
+        {
+        }
+
+        /// <summary>Hourly step for a sim that is off the current level.</summary>
+        internal virtual void HandleNewHourOutOfLevelOrder()
+        {
+        }
+
+        /// <summary>The family order reward, given every 3 hours; none by default.</summary>
+        internal virtual void FamilyOrderCompleteAwards()
+        {
+        }
+
+        public virtual bool PetAICanInterrupt()
+        {
+            return false;
+        }
+
+        internal virtual bool HasDialogue()
+        {
+            return false;
+        }
+
+        internal virtual string GetDialogue()
+        {
+            return null;
+        }
+
+        internal virtual void DrawShopDebug(BaseGame game)
+        {
         }
 
         internal virtual void Draw(BaseGame game)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml.Serialization;
 using MonoProtoFramework;
 
@@ -34,6 +35,33 @@ namespace TopDownEditor
         public void Init(ScriptSimBase sim)
         {
             this.sim = sim;
+            Setup();
+        }
+
+        /// <summary>
+        /// Runs once the sim is bound, for personalities that prepare something for it.
+        /// </summary>
+        internal virtual void Setup()
+        {
+        }
+
+        /// <summary>The animal types this pet chases; none by default.</summary>
+        public virtual List<AnimalType> GetPetChaseAnimalTypes()
+        {
+            return NoAnimalTypes;
+        }
+
+        /// <summary>The animal types this pet scares; none by default.</summary>
+        public virtual List<AnimalType> GetPetScareAnimalTypes()
+        {
+            return NoAnimalTypes;
+        }
+
+        private static readonly List<AnimalType> NoAnimalTypes = new List<AnimalType>();
+
+        public virtual bool IsPickupableObjectInteresting(PickupableObject pickupableObject)
+        {
+            return false;
         }
 
         /// <summary>
@@ -371,7 +399,7 @@ namespace TopDownEditor
         /// Turning follow off removes both follow variants, because a dog may have been given the
         /// dig-spot one.
         /// </summary>
-        internal void ToggleFollowOverride()
+        internal virtual void ToggleFollowOverride()
         {
             toldToFollow = !toldToFollow;
             if (toldToFollow)
@@ -387,6 +415,17 @@ namespace TopDownEditor
                 sim.BrainOrders.RemoveAndCleanup<SimOrder_FollowPlayer>();
                 sim.BrainOrders.PushToTop<SimOrder_ReturnHome>();
             }
+        }
+
+        /// <summary>
+        /// Stops following and makes the pet stay on the level the player is on.
+        /// </summary>
+        internal virtual void ToggleFollowToStay()
+        {
+            toldToFollow = false;
+            sim.BrainOrders.RemoveAndCleanup<SimOrder_FollowPlayerAndFindDigSpots>();
+            sim.BrainOrders.RemoveAndCleanup<SimOrder_FollowPlayer>();
+            sim.BrainOrders.PushToTop<SimOrder_StayWhilePlayerIsInLevel>();
         }
 
         /// <summary>

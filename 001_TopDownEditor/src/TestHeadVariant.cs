@@ -99,7 +99,7 @@ namespace TopDownEditor
                 // the choice becomes the body sheet or the head start.
                 MonoProtoFramework.BaseGame.spriteListEditor.SetPurpose("Choose sheet with bodies to match to head variants");
                 MonoProtoFramework.BaseGame.spriteListEditor.ChangeSelectMode(
-                    MonoProtoFramework.SpriteSelectionMode.OverallList, true);
+                    MonoProtoFramework.SpriteSelectionMode.HAND_CREATED, true);
                 GameStateGameModeEditor.returnFromSpriteEditorAction = ChosenBodySprite;
             }
             if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.F2))
@@ -107,7 +107,7 @@ namespace TopDownEditor
                 MonoProtoFramework.BaseGame.ToggleSpriteListEditorMode();
                 MonoProtoFramework.BaseGame.spriteListEditor.SetPurpose("Choose sheet with bodies to match to head variants");
                 MonoProtoFramework.BaseGame.spriteListEditor.ChangeSelectMode(
-                    MonoProtoFramework.SpriteSelectionMode.OverallList, true);
+                    MonoProtoFramework.SpriteSelectionMode.HAND_CREATED, true);
                 GameStateGameModeEditor.returnFromSpriteEditorAction = ChosenHeadSprite;
             }
             if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.N))

@@ -54,7 +54,7 @@ namespace TopDownEditor
 
         SoundPicker soundPicker;
 
-        LockMouseMode mouseMode = LockMouseMode.FREE;
+        LockMouseMode mouseMode = LockMouseMode.NONE;
         bool convertAll;
 
         bool HitboxEditMode = false;
@@ -92,14 +92,14 @@ namespace TopDownEditor
             // Clears every binding first, so calling this again does not stack duplicate actions;
             // CleanupKeys removes only this class's keys.
             BaseGame.inputManager.ClearAllKeys();
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.I, KeyBindingType.HOLD, .2f), AnimTimerUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.U, KeyBindingType.HOLD, .2f), AnimTimerDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Up, KeyBindingType.HOLD, .2f), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Down, KeyBindingType.HOLD, .2f), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Left, KeyBindingType.HOLD, .2f), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Right, KeyBindingType.HOLD, .2f), PressRight);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.OemPeriod, KeyBindingType.HOLD, .2f), AnimFrameCountUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.OemComma, KeyBindingType.HOLD, .2f), AnimFrameCountDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.I, KeyBindingType.DOWN, .2f), AnimTimerUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.U, KeyBindingType.DOWN, .2f), AnimTimerDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Up, KeyBindingType.DOWN, .2f), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Down, KeyBindingType.DOWN, .2f), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Left, KeyBindingType.DOWN, .2f), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Right, KeyBindingType.DOWN, .2f), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.OemPeriod, KeyBindingType.DOWN, .2f), AnimFrameCountUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.OemComma, KeyBindingType.DOWN, .2f), AnimFrameCountDown);
         }
 
         private void PressRight()
@@ -625,13 +625,13 @@ namespace TopDownEditor
 
             // Once a drag begins, mouseMode locks it to move or resize until the button is
             // released, so the cursor leaving the rectangle does not switch the action mid-drag.
-            if ((characterRectangle.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.SCALE) || mouseMode == LockMouseMode.OFFSET)
+            if ((characterRectangle.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.RESIZE) || mouseMode == LockMouseMode.MOVE)
             {
-                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.MOVE);
+                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
 
                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                 {
-                    mouseMode = LockMouseMode.OFFSET;
+                    mouseMode = LockMouseMode.MOVE;
                     Vector2 posChange = BaseGame.mouseInput.GetPositionChange();
                     // Clamps the shadow so its left edge stays at least half a character width to
                     // the left and its right edge stays inside four times the character size; e.g.
@@ -642,16 +642,16 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.FREE;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
-            else if(mouseMode != LockMouseMode.OFFSET)
+            else if(mouseMode != LockMouseMode.MOVE)
             {
-                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.RESIZE);
+                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
 
                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                 {
-                    mouseMode = LockMouseMode.SCALE;
+                    mouseMode = LockMouseMode.RESIZE;
                     Vector2 posChange = BaseGame.mouseInput.GetPositionChange();
                     // Width and height are kept at least 1 and never grow past the scaled
                     // character bound measured from the current X/Y.
@@ -660,7 +660,7 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.FREE;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
 
@@ -705,13 +705,13 @@ namespace TopDownEditor
 
             Rectangle characterRectangle = new Rectangle(characterAnimPosition - currentCharacter.GetSize() + currentCharacter.CollisionRectangle.Location, currentCharacter.CollisionRectangle.Size);
 
-            if ((characterRectangle.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.SCALE) || mouseMode == LockMouseMode.OFFSET)
+            if ((characterRectangle.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.RESIZE) || mouseMode == LockMouseMode.MOVE)
             {
-                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.MOVE);
+                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
 
                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                 {
-                    mouseMode = LockMouseMode.OFFSET;
+                    mouseMode = LockMouseMode.MOVE;
                     Vector2 posChange = BaseGame.mouseInput.GetPositionChange();
                     // Collision rectangle stays within the doubled character bounds; X and Y never
                     // go below 0, unlike the shadow, which may reach past the left or top edge.
@@ -721,23 +721,23 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.FREE;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
-            else if(mouseMode != LockMouseMode.OFFSET)
+            else if(mouseMode != LockMouseMode.MOVE)
             {
-                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.RESIZE);
+                BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
 
                 if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                 {
-                    mouseMode = LockMouseMode.SCALE;
+                    mouseMode = LockMouseMode.RESIZE;
                     Vector2 posChange = BaseGame.mouseInput.GetPositionChange();
                     currentCharacter.CollisionRectangle.Width = Math.Max(Math.Min(currentCharacter.CollisionRectangle.Width + (int)posChange.X, characterSize.X - currentCharacter.CollisionRectangle.X),1);
                     currentCharacter.CollisionRectangle.Height = Math.Max(Math.Min(currentCharacter.CollisionRectangle.Height + (int)posChange.Y, characterSize.Y - currentCharacter.CollisionRectangle.Y),1);
                 }
                 else
                 {
-                    mouseMode = LockMouseMode.FREE;
+                    mouseMode = LockMouseMode.NONE;
                 }
             }
 
@@ -1119,7 +1119,7 @@ namespace TopDownEditor
             }
             if (currentAnim != null)
             {
-                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.ALL);
+                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex(currentAnim.StartFrame);
             }
             // Shift held when opening means the pick shifts every start frame on the old image by

@@ -306,16 +306,16 @@ namespace TopDownEditor
                     // once.
                     switch(exit.Direction)
                     {
-                        case StickDirection.NORTH:
+                        case StickDirection.UP:
                             angle = (float)Math.PI / 2;
                             break;
-                        case StickDirection.EAST:
+                        case StickDirection.RIGHT:
                             angle = (float)((Math.PI / 2)*3);
                             break;
-                        case StickDirection.SOUTH:
+                        case StickDirection.DOWN:
                             angle = (float)Math.PI;
                             break;
-                        case StickDirection.WEST:
+                        case StickDirection.LEFT:
                             Reset();
                             return;
                     }

@@ -181,7 +181,7 @@ namespace TopDownEditor
             BaseGame.ToggleSpriteListEditorMode();
             spriteSelectPurpose = purpose;
             BaseGame.spriteListEditor.SetPurpose(GetPurpose());
-            BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.CompleteSelect, true);
+            BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED, true);
             if (tileToGoTo != -1)
             {
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex(tileToGoTo);

@@ -1380,7 +1380,7 @@ namespace TopDownEditor
             if (selectedEvent is SpriteAnimKeyEvent sp)
             {
                 BaseGame.ToggleSpriteListEditorMode();
-                BaseGame.spriteListEditor.Setup(sp.Expanded ? SpriteSelectionMode.Expanded : SpriteSelectionMode.normal, true, sp.StartSpriteID, "Set Sprite for key event");
+                BaseGame.spriteListEditor.Setup(sp.Expanded ? SpriteSelectionMode.GENERATED : SpriteSelectionMode.HAND_CREATED, true, sp.StartSpriteID, "Set Sprite for key event");
                 // This handler is added each time the button is used.
                 GameStateGameModeEditor.returnFromSpriteEditorAction += HandleReturnFromSpriteEditor;
             }

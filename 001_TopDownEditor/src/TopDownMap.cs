@@ -8,6 +8,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using TopDownEditor;
+using TopDownEditor.Weather;
 
 namespace TopDownEditor
 {
@@ -26,14 +27,15 @@ namespace TopDownEditor
         /// disagrees; a mismatch only raises a red banner. Collision is generated after the tiles
         /// load, then prefabs and dev notes are read from their own files.
         /// </summary>
-        public static TopDownMap LoadMap(string name, int width, int height)
+        public static TopDownMap LoadMap(string name, int width, int height, bool hidden = false, bool tilesOnly = false)
         {
             TopDownMap toReturn = new TopDownMap();
             toReturn.LayerCount = LAYER_COUNT;
+            toReturn.Hidden = hidden;
 
-            if (DoesMapExist(name))
+            if (DoesMapExist(name, hidden))
             {
-                using (StreamReader stream = new StreamReader(GetFile(name)))
+                using (StreamReader stream = new StreamReader(GetFile(name, hidden)))
                 {
                     int loadingLayer = 0;
                     int loadingY = 0;
@@ -164,9 +166,17 @@ namespace TopDownEditor
                 // Loaded from CSV, now let us also figure out the collision
                 toReturn.GenerateCollision();
 
+                // Only the tiles are wanted, e.g. for tile usage statistics
+                if (tilesOnly)
+                {
+                    return toReturn;
+                }
+
                 toReturn.LoadPrefabs();
 
                 toReturn.LoadDevNotes();
+
+                toReturn.LoadMapExtras();
             }
             else
             {
@@ -180,6 +190,7 @@ namespace TopDownEditor
 
                 // We must create collisions manually as well
                 toReturn.GenerateCollision();
+                toReturn.LoadMapExtras();
                 toReturn.SaveMap();
             }
 
@@ -188,14 +199,14 @@ namespace TopDownEditor
         #endregion
 
         #region Collisions
-        public int actualTileSize = 64;
+        public int actualTileSize = ACTUAL_TILE_SIZE;
 
         /// <summary>
         /// if you checking at an x value LOWER than this, or at a X value HIGHER than this, it's guaranteed collision
         /// </summary>
         public static Rectangle levelExtentToStayFullscreen = new Rectangle();
 
-        private static Point maxResolution = new Point(1920, 1080);
+        internal static Point maxResolution = new Point(1920, 1080);
 
         /// <summary>
         /// Can't stand on water, walking through it is possible though
@@ -300,7 +311,7 @@ namespace TopDownEditor
         /// The outside check uses &gt; rather than &gt;=, so a point exactly on the far map edge
         /// goes on to the array lookup.
         /// </summary>
-        internal bool AccurateDoesPositionHaveCollision(Point point, int layerDepth)
+        internal bool AccurateDoesPositionHaveCollision(Point point, int layerDepth = 0)
         {
             if (point.X < 0 || point.X > MapWidth * actualTileSize || point.Y < 0 || point.Y > MapHeight * actualTileSize)
             {
@@ -336,13 +347,14 @@ namespace TopDownEditor
         {
             GameObjects.Clear();
             DynamicGameObjects.Clear();
+            RefreshCachedInteractableObjects();
         }
 
         /// <summary>
         /// Coarse test: any collision value other than -1 blocks the whole tile, including partial
         /// shapes that AccurateDoesPositionHaveCollision would let through.
         /// </summary>
-        internal bool DoesPositionHaveCollision(Point point, int layerDepth)
+        internal bool DoesPositionHaveCollision(Point point, int layerDepth = 0)
         {
             if (point.X < 0 || point.X > MapWidth * actualTileSize || point.Y < 0 || point.Y > MapHeight * actualTileSize)
             {
@@ -401,7 +413,7 @@ namespace TopDownEditor
             return LayerDepthInfo.Length;
         }
 
-        internal void AddLoot(int startX, int startY, int loottable, bool drop, int height)
+        internal void AddLoot(int startX, int startY, int loottable, bool drop, int height = 0)
         {
             DynamicGameObjects.AddRange(LootManager.GetLoot(startX, startY, loottable, drop, height));
         }
@@ -682,7 +694,7 @@ namespace TopDownEditor
         {
             PrefabObjects.Clear();
 
-            string inFileName = GetPrefabsFilePath(MapName);
+            string inFileName = GetPrefabsFilePath(MapName, Hidden);
             if (File.Exists(inFileName))
             {
                 using (StreamReader stream = new StreamReader(inFileName))
@@ -717,9 +729,13 @@ namespace TopDownEditor
                     ScriptableGameObject foundOldObj = GameStatePlayGame.FindExistingObject(newObj, GameStatePlayGame.Overview.LevelIndexOf(MapName));
 
                     // Don't add back pickups
-                    if (!PickedUpThings.Contains(i) && foundOldObj == null)
+                    if ((PickedUpThings == null || !PickedUpThings.Contains(i)) && foundOldObj == null)
                     {
                         GameObjects.Add(newObj);
+                        if (EnableNavCollision)
+                        {
+                            BlockNavUnderObject(newObj);
+                        }
 
                         if (newObj is ScriptObject_LevelMarker)
                         {
@@ -750,11 +766,13 @@ namespace TopDownEditor
                     BaseGame.AddBanner("PrefabID not found in list" + PrefabObjects[i].PrefabID + ".  Suggests data is out of sync", Color.Red);
                 }
             }
+
+            RefreshCachedInteractableObjects();
         }
 
         public void SavePrefabs()
         {
-            using (StreamWriter stream = new StreamWriter(GetPrefabsFilePath(MapName)))
+            using (StreamWriter stream = new StreamWriter(GetPrefabsFilePath(MapName, Hidden)))
             {
                 for (int i = 0; i < PrefabObjects.Count; i++)
                 {
@@ -981,7 +999,7 @@ namespace TopDownEditor
             return gridPosition.tileID == WATER_TILE || gridPosition.tileID == WATER_TILE_2;
         }
 
-        public bool IsMudTile(Point position, int layer)
+        public bool IsMudTile(Point position, int layer = 0)
         {
             GridPosition gridPosition = grid[position.Y / actualTileSize, position.X / actualTileSize, layer];
             return gridPosition.tileID == MUD_TILE || gridPosition.tileID == MUD_TILE_2;
@@ -1082,12 +1100,15 @@ namespace TopDownEditor
         /// Each file is copied and then deleted. File.Copy throws if the target name already
         /// exists, which leaves the old file in place.
         /// </summary>
-        internal static void RenameMap(string levelName, string newName)
+        internal static void RenameMap(string levelName, string newName, bool hidden = false)
         {
             Dictionary<string, string> oldToNew = new Dictionary<string, string>();
-            oldToNew.Add(GetFile(levelName), GetFile(newName));
-            oldToNew.Add(GetDevNotesFilePath(levelName), GetDevNotesFilePath(newName));
-            oldToNew.Add(GetPrefabsFilePath(levelName), GetPrefabsFilePath(newName));
+            List<string> oldFiles = GetAllFilePaths(levelName, hidden);
+            List<string> newFiles = GetAllFilePaths(newName, hidden);
+            for (int i = 0; i < oldFiles.Count; i++)
+            {
+                oldToNew.Add(oldFiles[i], newFiles[i]);
+            }
 
             foreach (KeyValuePair<string, string> pair in oldToNew)
             {
@@ -1102,6 +1123,7 @@ namespace TopDownEditor
         internal void AddGameObject(ScriptableGameObject newGameObject)
         {
             GameObjects.Add(newGameObject);
+            RefreshCachedInteractableObjects();
         }
 
         internal void AddPrefabObject(int id, Point location, bool hori)
@@ -1192,7 +1214,9 @@ namespace TopDownEditor
 
         internal bool RemoveFixedGameObject(ScriptableGameObject objToRemove)
         {
-            return GameObjects.Remove(objToRemove);
+            bool removed = GameObjects.Remove(objToRemove);
+            RefreshCachedInteractableObjects();
+            return removed;
         }
         #endregion
 
@@ -1204,7 +1228,7 @@ namespace TopDownEditor
         {
             XmlReaderSettings readerSettings = new XmlReaderSettings();
 
-            string inFileName = GetDevNotesFilePath(MapName);
+            string inFileName = GetDevNotesFilePath(MapName, Hidden);
             if (!File.Exists(inFileName))
             {
                 DevNotes = new List<DevelopmentNote>();
@@ -1223,7 +1247,7 @@ namespace TopDownEditor
 
             writerSettings.Indent = true;
 
-            using (XmlWriter reader = XmlWriter.Create(GetDevNotesFilePath(MapName), writerSettings))
+            using (XmlWriter reader = XmlWriter.Create(GetDevNotesFilePath(MapName, Hidden), writerSettings))
             {
                 devNoteDeserializer.Serialize(reader, DevNotes);
             }
@@ -1236,7 +1260,8 @@ namespace TopDownEditor
         /// </summary>
         public void SaveMap()
         {
-            using (StreamWriter stream = new StreamWriter(GetFile(MapName)))
+            Directory.CreateDirectory(GetMapPath());
+            using (StreamWriter stream = new StreamWriter(GetFile(MapName, Hidden)))
             {
                 stream.WriteLine(string.Format("Details,{0},{1},{2},{3}", MapName, MapWidth, MapHeight, MapDepthInfo()));
                 for (int layer = 0; layer < LayerCount; layer++)
@@ -1264,6 +1289,8 @@ namespace TopDownEditor
             SavePrefabs();
 
             SaveDevNotes();
+
+            SaveMapExtras();
         }
 
         /// <summary>
@@ -1412,19 +1439,19 @@ namespace TopDownEditor
             }
         }
 
-        internal static bool DoesMapExist(string levelName)
+        internal static bool DoesMapExist(string levelName, bool hidden = false)
         {
-            return File.Exists(GetFile(levelName));
+            return File.Exists(GetFile(levelName, hidden));
         }
 
-        internal static string GetFile(string levelName)
+        internal static string GetFile(string levelName, bool hidden = false)
         {
-            return (Path.Combine(OverviewMapSelector.MapPath, levelName + ".txt"));
+            return (Path.Combine(GetMapFolder(hidden), levelName + ".txt"));
         }
 
-        private static string GetPrefabsFilePath(string MapName) { return (Path.Combine(OverviewMapSelector.MapPath,  MapName + "_Prefabs.txt")); }
+        private static string GetPrefabsFilePath(string MapName, bool hidden = false) { return (Path.Combine(GetMapFolder(hidden),  MapName + "_Prefabs.txt")); }
 
-        private static string GetDevNotesFilePath(string MapName) { return (Path.Combine(OverviewMapSelector.MapPath,  MapName + "_DN.xml")); }
+        private static string GetDevNotesFilePath(string MapName, bool hidden = false) { return (Path.Combine(GetMapFolder(hidden),  MapName + "_DN.xml")); }
 
         internal int GetTileCount(int layerIdx)
         {

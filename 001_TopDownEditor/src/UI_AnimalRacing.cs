@@ -96,31 +96,31 @@ namespace TopDownEditor
         /// </summary>
         protected void SetupKeys()
         {
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.DOWN, KeyBindingType.HELD, PressDown, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.UP, KeyBindingType.HELD, PressUp, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.LEFT, KeyBindingType.HELD, PressLeft, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.RIGHT, KeyBindingType.HELD, PressRight, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.DOWN, KeyBindingType.DOWN, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.UP, KeyBindingType.DOWN, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.DOWN, KeyBindingType.HELD, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.UP, KeyBindingType.HELD, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.DOWN, KeyBindingType.DOWN, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.UP, KeyBindingType.DOWN, 0.2), PressUp);
 
             // Stick diagonals count as their vertical part on the left side.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT_DOWN, KeyBindingType.HELD, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT_UP, KeyBindingType.HELD, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT_DOWN, KeyBindingType.DOWN, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT_UP, KeyBindingType.DOWN, 0.2), PressUp);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadLeft, KeyBindingType.HELD, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadRight, KeyBindingType.HELD, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadLeft, KeyBindingType.DOWN, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadRight, KeyBindingType.DOWN, 0.2), PressRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadDown, KeyBindingType.HELD, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadUp, KeyBindingType.HELD, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadDown, KeyBindingType.DOWN, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, Buttons.DPadUp, KeyBindingType.DOWN, 0.2), PressUp);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT, KeyBindingType.HELD, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT, KeyBindingType.HELD, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.LEFT, KeyBindingType.DOWN, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT, KeyBindingType.DOWN, 0.2), PressRight);
 
             // Right-side diagonals call PressLeft and PressRight instead of changing the bet like
             // the left-side diagonals.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT_DOWN, KeyBindingType.HELD, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT_UP, KeyBindingType.HELD, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT_DOWN, KeyBindingType.DOWN, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.RIGHT_UP, KeyBindingType.DOWN, 0.2), PressRight);
         }
         private void ClearKeys()
         {

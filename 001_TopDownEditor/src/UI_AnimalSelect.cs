@@ -107,15 +107,15 @@ namespace TopDownEditor
 		{
 			// 0.2 is the repeat interval for held directions; dpad, stick and keybound left and
 			// right all share the same handlers.
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, Buttons.DPadLeft, KeyBindingType.OnceOnDown, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, Buttons.DPadRight, KeyBindingType.OnceOnDown, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), PressRight);
 
-			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.LEFT, KeyBindingType.OnceOnDown, PressLeft, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.RIGHT, KeyBindingType.OnceOnDown, PressRight, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.ALT_USE, KeyBindingType.OnceOnDown, SetPriceToggle, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, PressLeft, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, PressRight, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.ALT_USE, KeyBindingType.JUST_DOWN, SetPriceToggle, 0.2);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirection.LEFT, KeyBindingType.OnceOnDown, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirection.RIGHT, KeyBindingType.OnceOnDown, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirection.RIGHT, KeyBindingType.JUST_DOWN, 0.2), PressRight);
 		}
 
 		void ClearKeys()

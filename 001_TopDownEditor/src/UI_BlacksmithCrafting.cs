@@ -1001,7 +1001,7 @@ namespace TopDownEditor
             Point pointToDraw = UIPositionManager.BS_Mould.OnScreenPosition + spriteSize / new Point(2);
             // The result icon is drawn black until FurnaceCount passes 150, then in an orange
             // tint.
-            MonoProtoFramework.NewSprites.SpriteSheets.DrawFrame(result.spriteIdx, MonoProtoFramework.NewSprites.SpriteTypes.Expanded, new Rectangle(pointToDraw.X - (iconSize.X / 2) + movement.X, pointToDraw.Y - (iconSize.Y / 2) + movement.Y, sourceSprite.Width * 2, sourceSprite.Height * 2), FurnaceCount > 150 ? new Color(224, 106, 45) : Color.Black, 0.0f, null, 0, MonoProtoFramework.SeasonEnum.MAX, true);
+            MonoProtoFramework.NewSprites.SpriteSheets.DrawFrame(result.spriteIdx, MonoProtoFramework.NewSprites.SpriteTypes.Expanded, new Rectangle(pointToDraw.X - (iconSize.X / 2) + movement.X, pointToDraw.Y - (iconSize.Y / 2) + movement.Y, sourceSprite.Width * 2, sourceSprite.Height * 2), FurnaceCount > 150 ? new Color(224, 106, 45) : Color.Black, 0.0f, null, 0, MonoProtoFramework.SeasonEnum.NONE, true);
 
             if (FurnaceCount == 0)
             {
@@ -2324,27 +2324,27 @@ namespace TopDownEditor
 
         private void BindKeys()
         {
-            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_DOWN, KeyBindingType.CONTINUOUS, PressDown, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_UP, KeyBindingType.CONTINUOUS, PressUp, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_LEFT, KeyBindingType.CONTINUOUS, PressLeft, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_RIGHT, KeyBindingType.CONTINUOUS, PressRight, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_ACCEPT, KeyBindingType.JUSTPRESSED, PressA, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_ACCEPT, KeyBindingType.JUSTDOWN, PressedA, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_DOWN, KeyBindingType.DOWN, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_UP, KeyBindingType.DOWN, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_ACCEPT, KeyBindingType.JUST_DOWN, PressA, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(3, MappingLookup.UI_ACCEPT, KeyBindingType.JUST_DOWN, PressedA, 0.2);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.DOWN, KeyBindingType.CONTINUOUS, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.UP, KeyBindingType.CONTINUOUS, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.LEFT, KeyBindingType.CONTINUOUS, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.RIGHT, KeyBindingType.CONTINUOUS, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.DOWN, KeyBindingType.DOWN, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.UP, KeyBindingType.DOWN, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.LEFT, KeyBindingType.DOWN, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, StickDirection.RIGHT, KeyBindingType.DOWN, 0.2), PressRight);
             // Tab is bound only when nothing else is using it already.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.RightShoulder, KeyBindingType.JUSTDOWN, 0.2), SwitchSection);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.LeftShoulder, KeyBindingType.JUSTDOWN, 0.2), SwitchSection);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.RightShoulder, KeyBindingType.JUST_DOWN, 0.2), SwitchSection);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.LeftShoulder, KeyBindingType.JUST_DOWN, 0.2), SwitchSection);
             if (BaseGame.inputManager.IsKeyUsed(Keys.Tab) == false)
             {
-                BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Keys.Tab, KeyBindingType.JUSTDOWN, 0.2), SwitchSection);
+                BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Keys.Tab, KeyBindingType.JUST_DOWN, 0.2), SwitchSection);
             }
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.A, KeyBindingType.JUSTPRESSED, 0.2), PressA);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.A, KeyBindingType.JUSTDOWN, 0.2), PressedA);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.A, KeyBindingType.JUST_DOWN, 0.2), PressA);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(3, Buttons.A, KeyBindingType.JUST_DOWN, 0.2), PressedA);
 
 
         }

@@ -65,22 +65,22 @@ namespace TopDownEditor
         /// </summary>
         private void InitKeys()
         {
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadDown, KeyBindingType.ONPRESSDOWN), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadUp, KeyBindingType.ONPRESSDOWN), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadLeft, KeyBindingType.ONPRESSDOWN), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadRight, KeyBindingType.ONPRESSDOWN), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadDown, KeyBindingType.JUST_DOWN), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadUp, KeyBindingType.JUST_DOWN), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadLeft, KeyBindingType.JUST_DOWN), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, Buttons.DPadRight, KeyBindingType.JUST_DOWN), PressRight);
 
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.DOWN, KeyBindingType.ONPRESSDOWN), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.UP, KeyBindingType.ONPRESSDOWN), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.LEFT, KeyBindingType.ONPRESSDOWN), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.RIGHT, KeyBindingType.ONPRESSDOWN), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.DOWN, KeyBindingType.JUST_DOWN), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.UP, KeyBindingType.JUST_DOWN), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.LEFT, KeyBindingType.JUST_DOWN), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.RIGHT, KeyBindingType.JUST_DOWN), PressRight);
 
 
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.DOWN, KeyBindingType.ONPRESSDOWN, PressDown);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.UP, KeyBindingType.ONPRESSDOWN, PressUp);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.LEFT, KeyBindingType.ONPRESSDOWN, PressLeft);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.RIGHT, KeyBindingType.ONPRESSDOWN, PressRight);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.DOWN, KeyBindingType.JUST_DOWN, PressDown);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.UP, KeyBindingType.JUST_DOWN, PressUp);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, PressLeft);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, PressRight);
 
 
 

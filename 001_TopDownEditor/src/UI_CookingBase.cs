@@ -775,7 +775,7 @@ namespace TopDownEditor
                 if (bannerwidth < size.X)
                 {
                     Rectangle sheetsrc = SpriteSheets.GetSource(scrolltopright, SpriteTypes.Standard);
-                    SpriteSheets.DrawFrame(scrolltopright, SpriteTypes.Standard, new Rectangle(new Point(left, y), new Point(bannerwidth, size.Y)), Color.White, 0, null, SpriteEffects.None, SeasonEnum.ALL_SPRING, true,
+                    SpriteSheets.DrawFrame(scrolltopright, SpriteTypes.Standard, new Rectangle(new Point(left, y), new Point(bannerwidth, size.Y)), Color.White, 0, null, SpriteEffects.None, SeasonEnum.SPRING, true,
                         new Rectangle(0, 0, bannerwidth / 2, sheetsrc.Height));
                     left += bannerwidth;
                 }

@@ -214,25 +214,25 @@ namespace TopDownEditor
         StickDirection dir = BaseGame.GetLeftStickAsDirection();
         switch (dir)
         {
-          case StickDirection.West:
+          case StickDirection.LEFT:
             if (mouseOverPoint.X > 0)
               mouseOverPoint.X--;
             break;
-          case StickDirection.East:
+          case StickDirection.RIGHT:
             if (mouseOverPoint.X < DiggingGrid.GetLength(0) - 1)
               mouseOverPoint.X++;
             break;
-          case StickDirection.North:
+          case StickDirection.UP:
             if (mouseOverPoint.Y > 0)
               mouseOverPoint.Y--;
             break;
-          case StickDirection.South:
+          case StickDirection.DOWN:
             if (mouseOverPoint.Y < DiggingGrid.GetLength(1) - 1)
               mouseOverPoint.Y++;
             break;
         }
 
-        if (dir != StickDirection.None)
+        if (dir != StickDirection.NONE)
         {
           SoundManager.PlaySound("UITick", 1);
           heldDelay = BaseGame.gametime.TotalGameTime.TotalSeconds + INVENTORY_HELD_TIME_TILL_MOVE;

@@ -81,23 +81,23 @@ namespace TopDownEditor
         /// </summary>
         internal void InitKeys()
         {
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadDown, KeyBindingType.OnDown, 0.2), new Action(PressDown));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadUp, KeyBindingType.OnDown, 0.2), new Action(PressUp));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.DOWN, KeyBindingType.OnDown, 0.2), new Action(PressDown));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.UP, KeyBindingType.OnDown, 0.2), new Action(PressUp));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadLeft, KeyBindingType.OnDown, 0.2), new Action(PressLeft));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadRight, KeyBindingType.OnDown, 0.2), new Action(PressRight));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.LEFT, KeyBindingType.OnDown, 0.2), new Action(PressLeft));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.RIGHT, KeyBindingType.OnDown, 0.2), new Action(PressRight));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.A, KeyBindingType.OnDown, 0.2), new Action(PressA));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadDown, KeyBindingType.JUST_DOWN, 0.2), new Action(PressDown));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadUp, KeyBindingType.JUST_DOWN, 0.2), new Action(PressUp));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.DOWN, KeyBindingType.JUST_DOWN, 0.2), new Action(PressDown));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.UP, KeyBindingType.JUST_DOWN, 0.2), new Action(PressUp));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), new Action(PressLeft));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), new Action(PressRight));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), new Action(PressLeft));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, StickDirection.RIGHT, KeyBindingType.JUST_DOWN, 0.2), new Action(PressRight));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(17, Buttons.A, KeyBindingType.JUST_DOWN, 0.2), new Action(PressA));
             // Both the raw bindings above and these mapped actions are registered, so a pad press
             // may reach a handler twice; the dial handlers act on each call, while PressA filters
             // with IsMappingJustDown.
-            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_DOWN, KeyBindingType.OnDown, new Action(PressDown), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_UP, KeyBindingType.OnDown, new Action(PressUp), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_LEFT, KeyBindingType.OnDown, new Action(PressLeft), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_RIGHT, KeyBindingType.OnDown, new Action(PressRight), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_ACCEPT, KeyBindingType.OnPress, new Action(PressA), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_DOWN, KeyBindingType.JUST_DOWN, new Action(PressDown), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_UP, KeyBindingType.JUST_DOWN, new Action(PressUp), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, new Action(PressLeft), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, new Action(PressRight), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(17, MappingLookup.UI_ACCEPT, KeyBindingType.JUST_DOWN, new Action(PressA), 0.2);
         }
 
         public override void Cleanup()

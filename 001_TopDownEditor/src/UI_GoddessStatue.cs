@@ -56,14 +56,14 @@ namespace TopDownEditor
 			hasStuffToOffer = GameStatePlayGame.player.ui_GoddessGiftingSecondEdition.InitForUse();
 			ui_GoddessStatus.Init();
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, Buttons.DPadLeft, KeyBindingType.ON_RELEASE, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, Buttons.DPadRight, KeyBindingType.ON_RELEASE, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, Buttons.DPadLeft, KeyBindingType.PRESSED, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, Buttons.DPadRight, KeyBindingType.PRESSED, 0.2), PressRight);
 
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.LEFT, KeyBindingType.ON_RELEASE, PressLeft);
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.RIGHT, KeyBindingType.ON_RELEASE, PressRight);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.LEFT, KeyBindingType.PRESSED, PressLeft);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.RIGHT, KeyBindingType.PRESSED, PressRight);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirection.LEFT_LEFT, KeyBindingType.ON_RELEASE, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirection.LEFT_RIGHT, KeyBindingType.ON_RELEASE, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirection.LEFT_LEFT, KeyBindingType.PRESSED, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirection.LEFT_RIGHT, KeyBindingType.PRESSED, 0.2), PressRight);
 		}
 
 		public override void Cleanup()

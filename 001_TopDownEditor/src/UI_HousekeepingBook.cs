@@ -98,22 +98,22 @@ namespace TopDownEditor
       // All bindings use input ID 12, and Cleanup removes them by that same ID. Any new binding
       // added here has to use 12 as well, or it will stay active after the screen closes.
       double addedKeyRepeatWait = 0.17;
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadDown, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressDown));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadUp, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressUp));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadLeft, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressLeft));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadRight, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressRight));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.DOWN, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressDown));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.UP, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressUp));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.LEFT, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressLeft));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.RIGHT, KeyBindingType.HIT, addedKeyRepeatWait), new Action(PressRight));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.Y, KeyBindingType.HIT, 0.2), new Action(PressGather));
-      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.A, KeyBindingType.HIT, 0.2), new Action(PressA));
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.INTERACT, KeyBindingType.HIT, new Action(PressA), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.ALT_USE, KeyBindingType.HIT, new Action(PressGather), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.DOWN, KeyBindingType.HIT, new Action(PressDown), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.UP, KeyBindingType.HIT, new Action(PressUp), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.LEFT, KeyBindingType.HIT, new Action(PressLeft), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.RIGHT, KeyBindingType.HIT, new Action(PressRight), addedKeyRepeatWait);
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadDown, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressDown));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadUp, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressUp));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadLeft, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressLeft));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.DPadRight, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressRight));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.DOWN, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressDown));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.UP, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressUp));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.LEFT, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressLeft));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.RIGHT, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressRight));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.Y, KeyBindingType.JUST_DOWN, 0.2), new Action(PressGather));
+      BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.A, KeyBindingType.JUST_DOWN, 0.2), new Action(PressA));
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.INTERACT, KeyBindingType.JUST_DOWN, new Action(PressA), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.ALT_USE, KeyBindingType.JUST_DOWN, new Action(PressGather), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.DOWN, KeyBindingType.JUST_DOWN, new Action(PressDown), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.UP, KeyBindingType.JUST_DOWN, new Action(PressUp), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, new Action(PressLeft), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, new Action(PressRight), addedKeyRepeatWait);
     }
 
     public override void Cleanup()
@@ -841,7 +841,7 @@ namespace TopDownEditor
         {
           headerSize.X = drawpos + 42;
           headerSize.Y = 18;
-          SpriteSheets.DrawFrame(framei, SpriteTypes.Standard, new Rectangle(new Point(drawpos, padding - 54), drawnsize - new Point(0, 14)), Color.White, 0f, null, SpriteEffects.None, SeasonEnum.DEFAULT, true, null, false, new Rectangle(0, 0, 0, 7));
+          SpriteSheets.DrawFrame(framei, SpriteTypes.Standard, new Rectangle(new Point(drawpos, padding - 54), drawnsize - new Point(0, 14)), Color.White, 0f, null, SpriteEffects.None, SeasonEnum.NONE, true, null, false, new Rectangle(0, 0, 0, 7));
         }
         if ((!BaseGame.LastUsedController) && ((BaseGame.mouseInput.MousePosition.Y < padding + 30) && (BaseGame.mouseInput.MousePosition.X > drawpos) && (BaseGame.mouseInput.MousePosition.X < drawpos + drawnsize.X)))
         {

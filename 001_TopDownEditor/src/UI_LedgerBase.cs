@@ -123,33 +123,33 @@ namespace TopDownEditor {
 			// Every binding uses owner ID 1 so that Cleanup can drop them all with
 			// RemoveAllKeyActionsForID(1). A new binding must use the same ID or it will outlive
 			// the screen.
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadDown, KeyBindingType.ANY, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadUp, KeyBindingType.ANY, 0.2), PressUp);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadLeft, KeyBindingType.ANY, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadRight, KeyBindingType.ANY, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadDown, KeyBindingType.DOWN, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadUp, KeyBindingType.DOWN, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadLeft, KeyBindingType.DOWN, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadRight, KeyBindingType.DOWN, 0.2), PressRight);
 
-			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.DOWN, KeyBindingType.ANY, PressDown, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.UP, KeyBindingType.ANY, PressUp, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.LEFT, KeyBindingType.ANY, PressLeft, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.RIGHT, KeyBindingType.ANY, PressRight, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.DOWN, KeyBindingType.DOWN, PressDown, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.UP, KeyBindingType.DOWN, PressUp, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.DOWN, KeyBindingType.ANY, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.UP, KeyBindingType.ANY, 0.2), PressUp);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.LEFT, KeyBindingType.ANY, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.RIGHT, KeyBindingType.ANY, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.DOWN, KeyBindingType.DOWN, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.UP, KeyBindingType.DOWN, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.LEFT, KeyBindingType.DOWN, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.RIGHT, KeyBindingType.DOWN, 0.2), PressRight);
 
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.DISCARD].mappedkey, KeyBindingType.PRESSED, 0.2), MenuSpecificAction );
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey, KeyBindingType.PRESSED, 0.2), SelectShop);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.RightShoulder, KeyBindingType.ANY, 0.2), MenuChangeRight);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.LeftShoulder, KeyBindingType.ANY, 0.2), MenuChangeLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.RightShoulder, KeyBindingType.DOWN, 0.2), MenuChangeRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.LeftShoulder, KeyBindingType.DOWN, 0.2), MenuChangeLeft);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.X, KeyBindingType.PRESSED, 0.2), MenuSpecificAction);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.Y, KeyBindingType.PRESSED, 0.2), SelectShop);
 
 			// Tab is bound only when nothing else already uses it, so an existing Tab action is
 			// not shadowed while the ledger is open.
 			if (!BaseGame.inputManager.IsKeyUsed(Keys.Tab)) {
-				BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Keys.Tab, KeyBindingType.ANY, 0.2), MenuChange);
+				BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Keys.Tab, KeyBindingType.DOWN, 0.2), MenuChange);
 			}
 
 			// Re-selects the remembered shop, clamped in case a shop was sold since the last

@@ -233,28 +233,28 @@ namespace TopDownEditor
 		/// </summary>
 		private void SetupKeys()
 		{
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.DOWN, KeyBindingType.PRESS, PressDown, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.UP, KeyBindingType.PRESS, PressUp, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.LEFT, KeyBindingType.PRESS, PressLeft, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.RIGHT, KeyBindingType.PRESS, PressRight, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.DOWN, KeyBindingType.JUST_DOWN, PressDown, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.UP, KeyBindingType.JUST_DOWN, PressUp, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, PressLeft, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, PressRight, 0.2);
 			
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_DOWN, KeyBindingType.PRESS, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_UP, KeyBindingType.PRESS, 0.2), PressUp);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_DOWN, KeyBindingType.PRESS, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_UP, KeyBindingType.PRESS, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_DOWN, KeyBindingType.JUST_DOWN, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_UP, KeyBindingType.JUST_DOWN, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_DOWN, KeyBindingType.JUST_DOWN, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_UP, KeyBindingType.JUST_DOWN, 0.2), PressUp);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.PRESS, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.PRESS, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), PressRight);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadDown, KeyBindingType.PRESS, 0.2), PressDown);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadUp, KeyBindingType.PRESS, 0.2), PressUp);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadDown, KeyBindingType.JUST_DOWN, 0.2), PressDown);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, Microsoft.Xna.Framework.Input.Buttons.DPadUp, KeyBindingType.JUST_DOWN, 0.2), PressUp);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_LEFT, KeyBindingType.PRESS, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_RIGHT, KeyBindingType.PRESS, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_LEFT, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_RIGHT, KeyBindingType.JUST_DOWN, 0.2), PressRight);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_LEFT, KeyBindingType.PRESS, 0.2), PressLeft);
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_RIGHT, KeyBindingType.PRESS, 0.2), PressRight);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_LEFT, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.RIGHT_RIGHT, KeyBindingType.JUST_DOWN, 0.2), PressRight);
 		}
 
 		/// <summary>

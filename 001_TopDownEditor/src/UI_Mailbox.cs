@@ -81,30 +81,30 @@ namespace TopDownEditor
         {
             // Left and right reuse the down and up handlers, so horizontal input changes letters
             // just like vertical input.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadDown,  KeyBindingType.HoldBackToRepeatOnce, 0.2),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadDown,  KeyBindingType.DOWN, 0.2),
                                                PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadUp,    KeyBindingType.HoldBackToRepeatOnce, 0.2),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadUp,    KeyBindingType.DOWN, 0.2),
                                                PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadLeft,  KeyBindingType.HoldBackToRepeatOnce, 0.2),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadLeft,  KeyBindingType.DOWN, 0.2),
                                                PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadRight, KeyBindingType.HoldBackToRepeatOnce, 0.2),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, Buttons.DPadRight, KeyBindingType.DOWN, 0.2),
                                                PressUp);
             // NEW KEYBINDINGS
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_DOWN, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressDown, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_UP, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressUp, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_LEFT, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressDown, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_RIGHT, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_DOWN, MonoProtoFramework.KeyBindingType.DOWN, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_UP, MonoProtoFramework.KeyBindingType.DOWN, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_LEFT, MonoProtoFramework.KeyBindingType.DOWN, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RIGHT_STICK, MappingLookup.UI_RIGHT, MonoProtoFramework.KeyBindingType.DOWN, PressUp, 0.2);
             // SNAP KEYBINDINGS
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.UP,    MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.DOWN,  MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.LEFT,  MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.UP,    MonoProtoFramework.KeyBindingType.DOWN, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.DOWN,  MonoProtoFramework.KeyBindingType.DOWN, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.LEFT,  MonoProtoFramework.KeyBindingType.DOWN, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT, MonoProtoFramework.KeyBindingType.DOWN, 0.2), PressUp);
             // SCROLL
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT_DOWN, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.1),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT_DOWN, MonoProtoFramework.KeyBindingType.DOWN, 0.1),
                                                PressDownScrollText);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT_UP, MonoProtoFramework.KeyBindingType.HoldBackToRepeatOnce, 0.1),
+            BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RIGHT_STICK, MonoProtoFramework.StickDirection.RIGHT_UP, MonoProtoFramework.KeyBindingType.DOWN, 0.1),
                                                PressUpScrollText);
         }
 

@@ -103,12 +103,12 @@ namespace TopDownEditor
                 Point pos = topLeft;
                 Rectangle sheetDest = SpriteSheets.GetSource(spriteID);
                 // left
-                SpriteSheets.DrawFrame(spriteID, SpriteTypes.Standard, new Rectangle(pos, new Point(26,position.Size.Y)), Color.White, 0, null, SpriteEffects.None, SeasonEnum.AllSpring, true, new Rectangle(0,0,13,sheetDest.Height));
+                SpriteSheets.DrawFrame(spriteID, SpriteTypes.Standard, new Rectangle(pos, new Point(26,position.Size.Y)), Color.White, 0, null, SpriteEffects.None, SeasonEnum.SPRING, true, new Rectangle(0,0,13,sheetDest.Height));
                 //middle(s)
                 int middleWidth = size-22;
-                SpriteSheets.DrawFrame(spriteID, SpriteTypes.Standard, new Rectangle(new Point(pos.X+26, pos.Y), new Point(middleWidth, position.Size.Y)), Color.White, 0, null, SpriteEffects.None, SeasonEnum.AllSpring, true, new Rectangle(13,0,30,sheetDest.Height));
+                SpriteSheets.DrawFrame(spriteID, SpriteTypes.Standard, new Rectangle(new Point(pos.X+26, pos.Y), new Point(middleWidth, position.Size.Y)), Color.White, 0, null, SpriteEffects.None, SeasonEnum.SPRING, true, new Rectangle(13,0,30,sheetDest.Height));
                 // right
-                SpriteSheets.DrawFrame(spriteID, SpriteTypes.Standard, new Rectangle(new Point(pos.X + 26+middleWidth, pos.Y), new Point(26, position.Size.Y)), Color.White, 0, null, SpriteEffects.None, SeasonEnum.AllSpring, true, new Rectangle(sheetDest.Width-13, 0, 13, sheetDest.Height));
+                SpriteSheets.DrawFrame(spriteID, SpriteTypes.Standard, new Rectangle(new Point(pos.X + 26+middleWidth, pos.Y), new Point(26, position.Size.Y)), Color.White, 0, null, SpriteEffects.None, SeasonEnum.SPRING, true, new Rectangle(sheetDest.Width-13, 0, 13, sheetDest.Height));
 
                 // Total width is middle plus both 26 px caps, so the text centre below lines up
                 // with the stretched box.

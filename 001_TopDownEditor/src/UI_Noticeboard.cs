@@ -177,13 +177,13 @@ namespace TopDownEditor
         /// </summary>
         void SetupKeys()
         {
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, Buttons.DPadLeft, KeyBindingType.JUST_PRESSED, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, Buttons.DPadRight, KeyBindingType.JUST_PRESSED, 0.2), PressRight);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, StickDirection.LEFT, KeyBindingType.JUST_PRESSED, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, StickDirection.RIGHT, KeyBindingType.JUST_PRESSED, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(14, StickDirection.RIGHT, KeyBindingType.JUST_DOWN, 0.2), PressRight);
 
-            GameStatePlayGame.keybindings.SetInputManagerAction(14, MappingLookup.UI_LEFT, KeyBindingType.JUST_PRESSED, PressLeft, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(14, MappingLookup.UI_RIGHT, KeyBindingType.JUST_PRESSED, PressRight, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(14, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, PressLeft, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(14, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, PressRight, 0.2);
         }
 
         void ClearKeys()

@@ -65,17 +65,17 @@ namespace TopDownEditor
 
         private void SetupKeys()
         {
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.SINGLE_FRAME), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.SINGLE_FRAME), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.JUST_DOWN), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.JUST_DOWN), PressRight);
 
-            GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.LEFT, KeyBindingType.SINGLE_FRAME, PressLeft);
-            GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.RIGHT, KeyBindingType.SINGLE_FRAME, PressRight);
+            GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, PressLeft);
+            GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, PressRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.LEFT_LEFT, KeyBindingType.SINGLE_FRAME), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.LEFT_RIGHT, KeyBindingType.SINGLE_FRAME), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.LEFT_LEFT, KeyBindingType.JUST_DOWN), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.LEFT_RIGHT, KeyBindingType.JUST_DOWN), PressRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.RIGHT_LEFT, KeyBindingType.SINGLE_FRAME), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.RIGHT_RIGHT, KeyBindingType.SINGLE_FRAME), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.RIGHT_LEFT, KeyBindingType.JUST_DOWN), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.RIGHT_RIGHT, KeyBindingType.JUST_DOWN), PressRight);
         }
 
         private void ClearKeys()

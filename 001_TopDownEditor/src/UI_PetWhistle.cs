@@ -88,15 +88,15 @@ namespace TopDownEditor
         {
             // All bindings use ID 15, so ClearKeys can remove them in one call; both sticks and
             // the d-pad repeat every 0.2.
-            GameStatePlayGame.keybindings.SetInputManagerAction(15, MappingLookup.UP, KeyBindingType.STICK_CHECK, PressUp, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(15, MappingLookup.DOWN, KeyBindingType.STICK_CHECK, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(15, MappingLookup.UP, KeyBindingType.DOWN, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(15, MappingLookup.DOWN, KeyBindingType.DOWN, PressDown, 0.2);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, Buttons.DPadUp, KeyBindingType.STICK_CHECK, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, Buttons.DPadDown, KeyBindingType.STICK_CHECK, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.LEFT_UP, KeyBindingType.STICK_CHECK, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.LEFT_DOWN, KeyBindingType.STICK_CHECK, 0.2), PressDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.RIGHT_UP, KeyBindingType.STICK_CHECK, 0.2), PressUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.RIGHT_DOWN, KeyBindingType.STICK_CHECK, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, Buttons.DPadUp, KeyBindingType.DOWN, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, Buttons.DPadDown, KeyBindingType.DOWN, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.LEFT_UP, KeyBindingType.DOWN, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.LEFT_DOWN, KeyBindingType.DOWN, 0.2), PressDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.RIGHT_UP, KeyBindingType.DOWN, 0.2), PressUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(15, StickDirection.RIGHT_DOWN, KeyBindingType.DOWN, 0.2), PressDown);
         }
 
         private void ClearKeys()

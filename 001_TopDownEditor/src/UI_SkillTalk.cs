@@ -49,20 +49,20 @@ namespace TopDownEditor
 
         void SetupKeys()
         {
-            GameStatePlayGame.keybindings.SetInputManagerAction(6, MappingLookup.LEFT, KeyBindingType.JustPressed, this.PressLeft, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(6, MappingLookup.RIGHT, KeyBindingType.JustPressed, this.PressRight, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(6, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, this.PressLeft, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(6, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, this.PressRight, 0.2);
 
             //Duplicate these keybindings into the inputmanager for the dpad, this is called outside of the game
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.JustPressed, 0.2), this.PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.JustPressed, 0.2), this.PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), this.PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), this.PressRight);
 
             // Right stick directions call PressLeft and left stick directions call PressRight, the
             // reverse of the keyboard and d-pad bindings above.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT, KeyBindingType.JustPressed, 0.2), this.PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT, KeyBindingType.JustPressed, 0.2), this.PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT, KeyBindingType.JUST_DOWN, 0.2), this.PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), this.PressRight);
 
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT_DOWN, KeyBindingType.JustPressed, 0.2), this.PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT_UP, KeyBindingType.JustPressed, 0.2), this.PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT_DOWN, KeyBindingType.JUST_DOWN, 0.2), this.PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT_UP, KeyBindingType.JUST_DOWN, 0.2), this.PressRight);
         }
 
         internal override void DebugAdd()

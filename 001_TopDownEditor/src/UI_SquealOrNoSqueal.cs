@@ -89,18 +89,18 @@ namespace TopDownEditor
             MonoProtoFramework.BaseGame.camera.SetNewMidPoint(1627, 1260 + inGameOffset);
             // D-pad, mapped keys and left stick all route to the same four handlers, repeating
             // every 0.2 s while held.
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadDown, KeyBindingType.DownPress, 0.2), new Action(PressDown));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadUp, KeyBindingType.DownPress, 0.2), new Action(PressUp));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadLeft, KeyBindingType.DownPress, 0.2), new Action(PressLeft));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadRight, KeyBindingType.DownPress, 0.2), new Action(PressRight));
-            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.DOWN, KeyBindingType.DownPress, new Action(PressDown), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.UP, KeyBindingType.DownPress, new Action(PressUp), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.LEFT, KeyBindingType.DownPress, new Action(PressLeft), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.RIGHT, KeyBindingType.DownPress, new Action(PressRight), 0.2);
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.DOWN, KeyBindingType.DownPress, 0.2), new Action(PressDown));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.UP, KeyBindingType.DownPress, 0.2), new Action(PressUp));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.LEFT, KeyBindingType.DownPress, 0.2), new Action(PressLeft));
-            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.RIGHT, KeyBindingType.DownPress, 0.2), new Action(PressRight));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadDown, KeyBindingType.JUST_DOWN, 0.2), new Action(PressDown));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadUp, KeyBindingType.JUST_DOWN, 0.2), new Action(PressUp));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), new Action(PressLeft));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), new Action(PressRight));
+            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.DOWN, KeyBindingType.JUST_DOWN, new Action(PressDown), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.UP, KeyBindingType.JUST_DOWN, new Action(PressUp), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, new Action(PressLeft), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, new Action(PressRight), 0.2);
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.DOWN, KeyBindingType.JUST_DOWN, 0.2), new Action(PressDown));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.UP, KeyBindingType.JUST_DOWN, 0.2), new Action(PressUp));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), new Action(PressLeft));
+            MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.RIGHT, KeyBindingType.JUST_DOWN, 0.2), new Action(PressRight));
             // The host NPC may be absent. Every use of gnome is null-checked.
             gnome = SimManager.TryGettingNPC(82); 
             if (gnome != null)

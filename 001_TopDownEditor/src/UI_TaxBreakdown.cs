@@ -229,8 +229,8 @@ namespace TopDownEditor
                             GameStatePlayGame.SetSkinColor(0, GameStatePlayGame.saveData.PlayerData.skinColor,
                                 CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.FEMALE ? 118 : 117]);
                         }
-                        currentAnim.body = GameStatePlayGame.player.PlayerGender == Gender.FEMALE ? BodyVariant.FEMALE_BODY :
-                            BodyVariant.MALE_BODY;
+                        currentAnim.body = GameStatePlayGame.player.PlayerGender == Gender.FEMALE ? BodyVariant.AF :
+                            BodyVariant.AM;
                         currentAnim.SetHeadType(GameStatePlayGame.player.animComponent.activeAnim.head, false);
                     }
                     

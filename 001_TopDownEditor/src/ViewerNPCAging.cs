@@ -97,8 +97,8 @@ namespace TopDownEditor
 
             // These bindings must be removed in Cleanup, or the handlers stay bound after this
             // mode is left.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Left, KeyBindingType.PressDuration, 0.2), PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Right, KeyBindingType.PressDuration, 0.2), PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Left, KeyBindingType.DOWN, 0.2), PressLeft);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(0, Keys.Right, KeyBindingType.DOWN, 0.2), PressRight);
         }
 
         bool regionOrder = false;

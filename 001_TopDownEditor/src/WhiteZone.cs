@@ -181,7 +181,7 @@ namespace TopDownEditor
 
                 if (currentAnim != null)
                 {
-                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.SELECT);
+                    BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                     BaseGame.spriteListEditor.SetSelectedSpriteIndex(currentAnim.StartFrame);
                 }
 
@@ -382,7 +382,7 @@ namespace TopDownEditor
             if (currentCharacterCounter.CounterValue >= 0
                 && CharacterManager.Characters.Count > currentCharacterCounter.CounterValue)
             {
-                game.DrawString(CharacterManager.Characters[currentCharacterCounter.CounterValue].CharacterName, new Vector2(BaseGame.GameWindowWidth - 200, 60), Color.Black);
+                game.DrawString(CharacterManager.Characters[currentCharacterCounter.CounterValue].Name, new Vector2(BaseGame.GameWindowWidth - 200, 60), Color.Black);
 
                 AnimationState targetState = AnimationState.MAX;
                 // animIdx is checked here but currentAnim is not. This relies on currentAnim being

@@ -876,6 +876,7 @@ namespace MonoProtoFramework
                 GraphicsDevice.SetRenderTarget(mainTarget);
                 GraphicsDevice.Clear(Color.Transparent);
 
+                Renderer.State = Renderer.States.Game;
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointWrap, null, null, null, camera.GetTransformation(GraphicsDevice));
                 currentGameState.DrawSceneToLight(gameTime, this);
 

@@ -37,6 +37,10 @@ namespace MonoProtoFramework
 
     public enum MouseCursorState
     {
-        Point, Move, Resize, Busy
+        Point, Move, Resize, Busy,
+        /// <summary>
+        /// Editor cursors: copying a held object, picking an object on the map, and using one.
+        /// </summary>
+        Clone, FindObject, Use
     }
 }

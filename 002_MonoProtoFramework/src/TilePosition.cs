@@ -14,6 +14,10 @@ namespace MonoProtoFramework
 		/// TileMax equals the number of positions, 13, so it can size an array holding one entry
 		/// per tile.
 		/// </summary>
-		TileMax
+		TileMax,
+		/// <summary>
+		/// No position could be worked out (e.g. no middle tile next to the cell).
+		/// </summary>
+		None
  	}
 }

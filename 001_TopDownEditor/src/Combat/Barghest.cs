@@ -100,7 +100,7 @@ namespace TopDownEditor.Combat
                                 CombatHitTypes hitType = TargetNode.Hit(Move, ApplyAbility(),  Move.MoveType == CombatMoveType.BarghestSnap ? CombatWeaponTypes.Sharp : CombatWeaponTypes.Bite, this);
                                 // Camera shakes only for Normal hits; other non-miss results such
                                 // as blocks do not shake.
-                                if (hitType != CombatHitTypes.Miss && hitType == CombatHitTypes.Normal)
+                                if (hitType != CombatHitTypes.Miss && hitType == CombatHitTypes.Hit)
                                 {
                                     BaseGame.camera.Shake(4);
                                 }

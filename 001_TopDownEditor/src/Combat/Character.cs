@@ -451,12 +451,12 @@ namespace TopDownEditor.Combat
                     knockPosition += new Vector2(16, 0);
                     status_stickyBlob--;
                 }
-                else if (Input.JustDown(StickDirection.Up))
+                else if (Input.JustDown(StickDirection.UP))
                 {
                     knockPosition += new Vector2(0, -16);
                     status_stickyBlob--;
                 }
-                else if (Input.JustDown(StickDirection.Down))
+                else if (Input.JustDown(StickDirection.DOWN))
                 {
                     knockPosition += new Vector2(0, 16);
                     status_stickyBlob--;
@@ -969,7 +969,7 @@ namespace TopDownEditor.Combat
 
                     // A ranged opponent stays back while a physical opponent holds the other flank
                     // node.
-                    if (blocker != null && blocker.EntityCategory == CombatEntityCategory.Physical) return;
+                    if (blocker != null && blocker.EntityCategory == CombatEntityCategory.Melee) return;
                     break;
                 case CombatEntityCategory.Support:
                     // A support opponent advances only when every other opponent slot is empty.

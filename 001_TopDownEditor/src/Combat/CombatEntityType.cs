@@ -41,6 +41,7 @@ namespace TopDownEditor.Combat
         EliteNightHag,
         EliteFachen,
         EliteOgyr,
-        EliteBanshee
+        EliteBanshee,
+        NobElite
     }
 }

@@ -26,6 +26,7 @@ namespace TopDownEditor.Combat
         /// <summary>
         /// An implementation of IHittable that returns this value is not using the Hit codebase specific to this project
         /// </summary>
-        NotOverridden
+        NotOverridden,
+        None, Critical, Supereffective
     }
 }

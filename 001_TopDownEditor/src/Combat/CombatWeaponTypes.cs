@@ -16,5 +16,6 @@ namespace TopDownEditor.Combat
         Glass,
         Explosion,
         Magic,
+        Bio, Bite, Sharp
     }
 }

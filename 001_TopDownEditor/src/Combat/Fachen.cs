@@ -217,7 +217,7 @@ namespace TopDownEditor.Combat
 
         public Fachen(Combat combat, CharacterNode.Locations location, bool elite)
             : base(Categories.Character, 
-                  elite ? CombatEntityType.CombatBoss_EliteFachen_Right : CombatEntityType.CombatBoss_Fachen_Right, 
+                  elite ? CombatEntityType.EliteFachen : CombatEntityType.Fachen, 
                   combat, 
                   location, 
                   54, 

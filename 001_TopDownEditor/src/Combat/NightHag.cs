@@ -165,7 +165,7 @@ namespace TopDownEditor.Combat
                                 if (spinCounter < 5)
                                 {
                                     CombatHitTypes hitType = TargetNode.Hit(Move, ApplyAbility(), CombatWeaponTypes.LightSlash, this, null, HitKnockbacks.Normal, 0f, 1f, false, true);
-                                    if (hitType != CombatHitTypes.Miss && hitType == CombatHitTypes.Normal)
+                                    if (hitType != CombatHitTypes.Miss && hitType == CombatHitTypes.Hit)
                                     {
                                         SoundManager.Play("Combat_NightHag_Impact");
                                         BaseGame.camera.Shake(4);

@@ -484,7 +484,7 @@ namespace TopDownEditor.Combat {
                                             SoundManager.PlaySound("Combat_Sword_Hit", 1, meleeAttacks * 0.5f);
                                         // Shake strength is 4 for a normal hit and 2 for other hit
                                         // types, and both double on a critical.
-                                        BaseGame.camera.Shake((hit == CombatHitTypes.Normal ? 4 : 2) * (ably.WasCriticalHit ? 2 : 1));
+                                        BaseGame.camera.Shake((hit == CombatHitTypes.Hit ? 4 : 2) * (ably.WasCriticalHit ? 2 : 1));
                                         Effect.StartEffect("slash_small", Position + new Vector2(80, -48), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.OPPONENTS);
                                         // Syphon takes all of the target's stamina and adds twice
                                         // that amount to the player's. For example, 1.5 taken
@@ -1006,7 +1006,7 @@ namespace TopDownEditor.Combat {
                     if (selectedNode.Location == CharacterNode.Locations.PlayerBottom && Node.Location == CharacterNode.Locations.PlayerTop)
                         return false;
                 } else {
-                    if (Input.JustDown(StickDirection.Up)) {
+                    if (Input.JustDown(StickDirection.UP)) {
                         switch (Node.Location) {
                             case CharacterNode.Locations.PlayerTop:
                                 return false;
@@ -1017,7 +1017,7 @@ namespace TopDownEditor.Combat {
                                 toLocaction = CharacterNode.Locations.PlayerMiddle;
                                 break;
                         }
-                    } else if (Input.JustDown(StickDirection.Down)) {
+                    } else if (Input.JustDown(StickDirection.DOWN)) {
                         switch (Node.Location) {
                             case CharacterNode.Locations.PlayerTop:
                                 toLocaction = CharacterNode.Locations.PlayerMiddle;

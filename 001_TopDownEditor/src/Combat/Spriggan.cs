@@ -386,7 +386,7 @@ namespace TopDownEditor.Combat
                         {
                             // A big roll hits as Blunt with a 5 passed as the last argument; a
                             // small roll hits as Slice with a 3.
-                            CombatHitTypes hit = this.TargetNode.Hit(this.Move, this.ApplyAbility(), this.BigMode ? CombatWeaponTypes.Blunt : CombatWeaponTypes.Slice, this, null, HitKnockbacks.Normal, 0, this.BigMode ? 5 : 3);
+                            CombatHitTypes hit = this.TargetNode.Hit(this.Move, this.ApplyAbility(), this.BigMode ? CombatWeaponTypes.Blunt : CombatWeaponTypes.Slash, this, null, HitKnockbacks.Normal, 0, this.BigMode ? 5 : 3);
 
                             if (hit != CombatHitTypes.Miss)
                             {

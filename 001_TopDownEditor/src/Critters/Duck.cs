@@ -179,19 +179,19 @@ namespace TopDownEditor.Critters
             // matches and the previous facing is kept.
             if (velocity.X < -Math.Abs(velocity.Y))
             {
-                direction = StickDirection.Left;
+                direction = StickDirection.LEFT;
             }
             else if (velocity.X > Math.Abs(velocity.Y))
             {
-                direction = StickDirection.Right;
+                direction = StickDirection.RIGHT;
             }
             else if (velocity.Y > Math.Abs(velocity.X))
             {
-                direction = StickDirection.Down;
+                direction = StickDirection.DOWN;
             }
             else if (velocity.Y < -Math.Abs(velocity.X))
             {
-                direction = StickDirection.Up;
+                direction = StickDirection.UP;
             }
         }
 
@@ -258,17 +258,17 @@ namespace TopDownEditor.Critters
                     Sprite.SpriteEffect = SpriteEffects.None;
                     switch (direction)
                     {
-                        case StickDirection.Up:
+                        case StickDirection.UP:
                             Sprite.SetAnimation(SpriteGroup, "duck_idle_up", true);
                             break;
-                        case StickDirection.Down:
+                        case StickDirection.DOWN:
                             Sprite.SetAnimation(SpriteGroup, "duck_idle_down", true);
                             break;
-                        case StickDirection.Left:
+                        case StickDirection.LEFT:
                             Sprite.SetAnimation(SpriteGroup, "duck_idle_side", true);
                             Sprite.SpriteEffect = SpriteEffects.FlipHorizontally;
                             break;
-                        case StickDirection.Right:
+                        case StickDirection.RIGHT:
                             Sprite.SetAnimation(SpriteGroup, "duck_idle_side", true);
                             break;
                     }
@@ -360,17 +360,17 @@ namespace TopDownEditor.Critters
             Sprite.SpriteEffect = SpriteEffects.None;
             switch (direction)
             {
-                case StickDirection.Up:
+                case StickDirection.UP:
                     Sprite.SetAnimation(SpriteGroup, "duck_up", true);
                     break;
-                case StickDirection.Down:
+                case StickDirection.DOWN:
                     Sprite.SetAnimation(SpriteGroup, "duck_down", true);
                     break;
-                case StickDirection.Left:
+                case StickDirection.LEFT:
                     Sprite.SetAnimation(SpriteGroup, "duck_side", true);
                     Sprite.SpriteEffect = SpriteEffects.FlipHorizontally;
                     break;
-                case StickDirection.Right:
+                case StickDirection.RIGHT:
                     Sprite.SetAnimation(SpriteGroup, "duck_side", true);
                     break;
             }
@@ -381,16 +381,16 @@ namespace TopDownEditor.Critters
             state = States.Dip;
             switch (direction)
             {
-                case StickDirection.Up:
+                case StickDirection.UP:
                     Sprite.SetAnimation(SpriteGroup, "duck_dip_up_a");
                     break;
-                case StickDirection.Down:
+                case StickDirection.DOWN:
                     Sprite.SetAnimation(SpriteGroup, "duck_dip_down_a");
                     break;
-                case StickDirection.Left:
+                case StickDirection.LEFT:
                     Sprite.SetAnimation(SpriteGroup, "duck_dip_side_a");
                     break;
-                case StickDirection.Right:
+                case StickDirection.RIGHT:
                     Sprite.SetAnimation(SpriteGroup, "duck_dip_side_a");
                     break;
             }
@@ -401,16 +401,16 @@ namespace TopDownEditor.Critters
             state = States.Undip;
             switch (direction)
             {
-                case StickDirection.Up:
+                case StickDirection.UP:
                     Sprite.SetAnimation(SpriteGroup, "duck_dip_up_b");
                     break;
-                case StickDirection.Down:
+                case StickDirection.DOWN:
                     Sprite.SetAnimation(SpriteGroup, "duck_dip_down_b");
                     break;
-                case StickDirection.Left:
+                case StickDirection.LEFT:
                     Sprite.SetAnimation(SpriteGroup, "duck_dip_side_b");
                     break;
-                case StickDirection.Right:
+                case StickDirection.RIGHT:
                     Sprite.SetAnimation(SpriteGroup, "duck_dip_side_b");
                     break;
             }

@@ -15,7 +15,7 @@ namespace MonoProtoFramework
 
         private ScriptableGameObject objectToEdit;
         private InteractableObject interactableObjectToEdit;
-        private LockMouseMode mouseMode = LockMouseMode.None;
+        private LockMouseMode mouseMode = LockMouseMode.NONE;
         PlaceableObject objectToPlace;
 
         bool editTreeShake;
@@ -60,12 +60,12 @@ namespace MonoProtoFramework
                 // Once a move has started it continues even if the cursor leaves the area, and a
                 // resize in progress never switches to move; this keeps a fast drag from changing
                 // mode mid-gesture.
-                if ((absoluteTreeShakeArea.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.Resize) || mouseMode == LockMouseMode.Move)
+                if ((absoluteTreeShakeArea.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.RESIZE) || mouseMode == LockMouseMode.MOVE)
                 {
                     BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                     if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                     {
-                        mouseMode = LockMouseMode.Move;
+                        mouseMode = LockMouseMode.MOVE;
 
                         Vector2 changeAmount = BaseGame.mouseInput.GetPositionChange();
                         // Movement applies the per-frame mouse delta, so the area follows the
@@ -77,17 +77,17 @@ namespace MonoProtoFramework
                     {
                         // Releasing the button ends the gesture, letting the next press choose
                         // move or resize again.
-                        mouseMode = LockMouseMode.None;
+                        mouseMode = LockMouseMode.NONE;
                     }
                 }
-                else if (mouseMode != LockMouseMode.Move)
+                else if (mouseMode != LockMouseMode.MOVE)
                 {
                     // Any press outside the area resizes it, growing width and height by the mouse
                     // delta.
                     BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
                     if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                     {
-                        mouseMode = LockMouseMode.Resize;
+                        mouseMode = LockMouseMode.RESIZE;
 
                         Vector2 changeAmount = BaseGame.mouseInput.GetPositionChange();
                         interactableObjectToEdit.treeShakeArea.Width += (int)changeAmount.X;
@@ -105,7 +105,7 @@ namespace MonoProtoFramework
                     }
                     else
                     {
-                        mouseMode = LockMouseMode.None;
+                        mouseMode = LockMouseMode.NONE;
                     }
                 }
             }
@@ -118,12 +118,12 @@ namespace MonoProtoFramework
                     objectToEdit.collisionComp.relativeCollision.Y = 0;
                 }
 
-                if ((objectToEdit.collisionComp.collision.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.Resize) || mouseMode == LockMouseMode.Move)
+                if ((objectToEdit.collisionComp.collision.Intersects(BaseGame.mouseInput.MousePosition) && mouseMode != LockMouseMode.RESIZE) || mouseMode == LockMouseMode.MOVE)
                 {
                     BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Move);
                     if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                     {
-                        mouseMode = LockMouseMode.Move;
+                        mouseMode = LockMouseMode.MOVE;
 
                         Vector2 changeAmount = BaseGame.mouseInput.GetPositionChange();
                         objectToEdit.collisionComp.relativeCollision.X += (int)changeAmount.X;
@@ -131,15 +131,15 @@ namespace MonoProtoFramework
                     }
                     else
                     {
-                        mouseMode = LockMouseMode.None;
+                        mouseMode = LockMouseMode.NONE;
                     }
                 }
-                else if (mouseMode != LockMouseMode.Move)
+                else if (mouseMode != LockMouseMode.MOVE)
                 {
                     BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Resize);
                     if (BaseGame.mouseInput.mouseLeftPressed || BaseGame.currentGamePadState.IsButtonDown(Buttons.A))
                     {
-                        mouseMode = LockMouseMode.Resize;
+                        mouseMode = LockMouseMode.RESIZE;
 
                         Vector2 changeAmount = BaseGame.mouseInput.GetPositionChange();
                         objectToEdit.collisionComp.relativeCollision.Width += (int)changeAmount.X;
@@ -158,7 +158,7 @@ namespace MonoProtoFramework
                     }
                     else
                     {
-                        mouseMode = LockMouseMode.None;
+                        mouseMode = LockMouseMode.NONE;
                     }
                 }
             }
@@ -172,7 +172,7 @@ namespace MonoProtoFramework
         {
             Finished = false;
             objectToEdit = null;
-            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Default);
+            BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Point);
         }
 
         internal void DrawOverlay(BaseGame game)

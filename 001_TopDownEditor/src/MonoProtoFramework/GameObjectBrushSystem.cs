@@ -39,7 +39,7 @@ namespace MonoProtoFramework
         /// Painting repeats while the left button is held, every 0.4 s at first. The placement
         /// speed slider changes this interval.
         /// </summary>
-        KeyBinding mouseLeftDown = new KeyBinding(MouseButton.LEFT, KeyBindingType.Active, 0.4f);
+        KeyBinding mouseLeftDown = new KeyBinding(MouseButton.LEFT, KeyBindingType.DOWN, 0.4f);
         public GameObjectBrushSystem()
         {
             brushSettingsPanel.placementSpeedSlider.ValueChanged += () => PlacementSpeedChanged();
@@ -78,12 +78,12 @@ namespace MonoProtoFramework
 
         public void SetupKeys()
         {
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemOpenBrackets, KeyBindingType.Active, .1f), DecreaseRadius);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemCloseBrackets, KeyBindingType.Active, .1f), IncreaseRadius);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemComma, KeyBindingType.Active, 0.2f), SpriteDown);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemPeriod, KeyBindingType.Active, 0.2f), SpriteUp);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.X, KeyBindingType.Press, 0.2f), ToggleMode);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Space, KeyBindingType.Press, 0.2f), GenerateNewPosition);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemOpenBrackets, KeyBindingType.DOWN, .1f), DecreaseRadius);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemCloseBrackets, KeyBindingType.DOWN, .1f), IncreaseRadius);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemComma, KeyBindingType.DOWN, 0.2f), SpriteDown);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemPeriod, KeyBindingType.DOWN, 0.2f), SpriteUp);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.X, KeyBindingType.JUST_DOWN, 0.2f), ToggleMode);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Space, KeyBindingType.JUST_DOWN, 0.2f), GenerateNewPosition);
             BaseGame.inputManager.AddKeyAction(mouseLeftDown, PaintPlaceable);
         }
         public void Cleanup()

@@ -189,7 +189,7 @@ namespace MonoProtoFramework
             var item = TopDownEditor.LootManager.FullItemList[lootIdx];
             if (item != null)
             {
-                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.EXPANDED);
+                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED);
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex(item.spriteIdx);
             }
             // The hook is subscribed on each click and cleared in ChosenSprite after one use, so

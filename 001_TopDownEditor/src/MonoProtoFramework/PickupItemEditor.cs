@@ -422,7 +422,7 @@ namespace MonoProtoFramework
             PickupableObject masterItemEntryFromUID = LootManager.GetMasterItemEntryFromUID(lootIdx);
             if (masterItemEntryFromUID != null)
             {
-                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.SINGLE, true);
+                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED, true);
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex(masterItemEntryFromUID.spriteIdx);
                 BaseGame.spriteListEditor.SetPurpose("Set sprite for " + masterItemEntryFromUID.DisplayName);
             }
@@ -438,7 +438,7 @@ namespace MonoProtoFramework
             PickupableObject masterItemEntryFromUID = LootManager.GetMasterItemEntryFromUID(lootIdx);
             if (masterItemEntryFromUID != null)
             {
-                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.SINGLE, true);
+                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED, true);
                 // With no in-game sprite set, the picker opens at the icon index shifted by a
                 // fixed offset, clamped so it never goes below zero.
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex((masterItemEntryFromUID.inGameSpriteIdx != -1 ? masterItemEntryFromUID.inGameSpriteIdx : MathHelper.Clamp(masterItemEntryFromUID.spriteIdx - 42680, 0, int.MaxValue)));
@@ -453,7 +453,7 @@ namespace MonoProtoFramework
             PickupableObject masterItemEntryFromUID = LootManager.GetMasterItemEntryFromUID(lootIdx);
             if (masterItemEntryFromUID != null)
             {
-                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.SINGLE, true);
+                BaseGame.spriteListEditor.ChangeSelectMode(SpriteSelectionMode.GENERATED, true);
                 BaseGame.spriteListEditor.SetSelectedSpriteIndex((masterItemEntryFromUID.ProverbSprite != -1 ? masterItemEntryFromUID.ProverbSprite : masterItemEntryFromUID.spriteIdx));
                 BaseGame.spriteListEditor.SetPurpose("Set proverb sprite for " + masterItemEntryFromUID.DisplayName);
             }

@@ -158,9 +158,9 @@ namespace MonoProtoFramework
 
         private void SetupKeys()
         {
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Escape, KeyBindingType.ReleasedThisFrame, 0.2), new Action(this.ExitScreen));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemComma, KeyBindingType.DownThisFrame, 0.2), new Action(this.MoveUpList));
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemPeriod, KeyBindingType.DownThisFrame, 0.2), new Action(this.MoveDownList));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Escape, KeyBindingType.PRESSED, 0.2), new Action(this.ExitScreen));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemComma, KeyBindingType.JUST_DOWN, 0.2), new Action(this.MoveUpList));
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemPeriod, KeyBindingType.JUST_DOWN, 0.2), new Action(this.MoveDownList));
         }
 
         private void ExitScreen()

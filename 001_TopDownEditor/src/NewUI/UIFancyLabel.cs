@@ -14,7 +14,7 @@ namespace TopDownEditor.NewUI
 
         private int extraWidth = 0;
 
-        public UIFancyLabel(UIElementBase parent, Point position, string text, UILabel.TextHAlignments alignment = UILabel.TextHAlignments.Center, TextStyleEnum textStyle = TextStyleEnum.WithBackgroundWrap, StickDirection direction = StickDirection.Up)
+        public UIFancyLabel(UIElementBase parent, Point position, string text, UILabel.TextHAlignments alignment = UILabel.TextHAlignments.Center, TextStyleEnum textStyle = TextStyleEnum.WithBackgroundWrap, StickDirection direction = StickDirection.UP)
             : base(parent, new Rectangle(position, Point.Zero))
         {
             this.Label = new UILabel(this, text, Point.Zero, alignment, UILabel.TextVAlignments.Left, int.MaxValue, UILabel.WriteStyles.Left, textStyle);

@@ -144,7 +144,7 @@ namespace TopDownEditor.NewUI
 							string hintTag = "DateSpot_" + dp.HintTag;
 							// A date spot hint key that has no text shows as "MISSING" plus the
 							// tag instead of throwing.
-							dates.Add(AddLabel(dp.Location.Center, TextManager.IsKeyValid(hintTag) ? TextManager.Get(hintTag) : "MISSING " + dp.HintTag, StickDirection.Down));
+							dates.Add(AddLabel(dp.Location.Center, TextManager.IsKeyValid(hintTag) ? TextManager.Get(hintTag) : "MISSING " + dp.HintTag, StickDirection.DOWN));
 						}
 					}
 				}
@@ -295,7 +295,7 @@ namespace TopDownEditor.NewUI
 			{
 				switch (pointer.Value)
 				{
-					case StickDirection.Up:
+					case StickDirection.UP:
 						{
 							// ElementName records the pointer side so Update can move the label 16
 							// pixels away from the point it marks.
@@ -303,19 +303,19 @@ namespace TopDownEditor.NewUI
 							new UISprite(background, "UI/ThreeSlice", "maplabel_up", new Point(0, -13)).Align(Aligns.TopCenter);
 							break;
 						}
-					case StickDirection.Down:
+					case StickDirection.DOWN:
 						{
 							background.ElementName = "down";
 							new UISprite(background, "UI/ThreeSlice", "maplabel_down", new Point(0, 13)).Align(Aligns.BottomCenter);
 							break;
 						}
-					case StickDirection.Left:
+					case StickDirection.LEFT:
 						{
 							background.ElementName = "left";
 							new UISprite(background, "UI/ThreeSlice", "maplabel_left", new Point(-15, 0)).Align(Aligns.MidLeft);
 							break;
 						}
-					case StickDirection.Right:
+					case StickDirection.RIGHT:
 						{
 							background.ElementName = "right";
 							new UISprite(background, "UI/ThreeSlice", "maplabel_right", new Point(15, 0)).Align(Aligns.MidRight);

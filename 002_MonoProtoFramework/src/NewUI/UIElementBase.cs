@@ -225,12 +225,6 @@ namespace MonoProtoFramework.NewUI
 
         protected virtual void OnDestroy() { }
 
-        internal void RaiseClose()
-        {
-            OnClose?.Invoke();
-            foreach (UIElementBase child in children.ToArray()) child.RaiseClose();
-        }
-
         /// <summary>Adds a feature; first puts it ahead of the others, so it runs first.</summary>
         public UIFeatureBase AddFeature(UIFeatureBase feature, bool first = false)
         {

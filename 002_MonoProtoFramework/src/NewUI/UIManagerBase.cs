@@ -20,7 +20,7 @@ namespace MonoProtoFramework.NewUI
         /// <summary>Size of the UI canvas in UI pixels.</summary>
         public Point ScreenSize = new Point(640, 360);
         /// <summary>Sound for the cursor moving between elements.</summary>
-        public string CursorMoveSound = "UI-CursorMove";
+        public string CursorMoveSound = "UI-Move";
 
         readonly List<UIRoot> roots = new List<UIRoot>();
         readonly List<UIRoot> overlays = new List<UIRoot>();
@@ -312,7 +312,6 @@ namespace MonoProtoFramework.NewUI
             closing.Remove(root);
             root.Closing = true;
             PlaySound(root.CloseSound ?? CloseSound(root.SoundSet));
-            root.RaiseClose();
             root.Destroy();
             root.RaiseAfterClose();
             if (wasCurrent && CurrentRoot != null) CurrentRoot.ReturnTree();
@@ -444,12 +443,12 @@ namespace MonoProtoFramework.NewUI
 
         protected virtual string OpenSound(SoundSets set)
         {
-            return set == SoundSets.None ? null : "UI-Open";
+            return set == SoundSets.None ? null : "UI_Paper_Open";
         }
 
         protected virtual string CloseSound(SoundSets set)
         {
-            return set == SoundSets.None ? null : "UI-Close";
+            return set == SoundSets.None ? null : "UI_Paper_Slide";
         }
 
         #endregion

@@ -187,7 +187,7 @@ namespace TopDownEditor.Combat.UI {
       // nothing else.
       if (loot.SpecialDropType != null) {
         switch (loot.SpecialDropType) {
-          case CombatSpecialDropType.Arrows:
+          case CombatSpecialDropType.Arrow:
             arrows += loot.Quantity;
             return;
         }

@@ -35,6 +35,7 @@ namespace MonoProtoFramework.NewUI
         public bool DelayFire;
         /// <summary>While held, fires again every this many frames (0: once).</summary>
         public int HeldFrequency;
+        /// <summary>A set other than Default or None plays the accept sound on a click.</summary>
         public SoundSets SoundSet;
         /// <summary>The mouse moving onto the element selects it.</summary>
         public bool AutoSelectOnMove;
@@ -88,7 +89,7 @@ namespace MonoProtoFramework.NewUI
         void PlaySound()
         {
             if (SoundSet != SoundSets.Default && SoundSet != SoundSets.None && Element.Manager != null)
-                Element.Manager.PlaySound("UI-" + SoundSet);
+                Element.Manager.PlaySound("UI_Accept");
         }
 
         void SetState(States state)
