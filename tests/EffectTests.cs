@@ -35,6 +35,17 @@ namespace Tests
                 light.Parameters["SampleWeights"].SetValue(new float[samples]);
                 light.Parameters["SampleOffsets"].SetValue(new Vector2[samples]);
 
+                // The Renderer's sprite effects (Effects/NAME) and the parameters the game sets on them.
+                string[][] spriteEffects = { new[] { "Water", "colourMode" }, new[] { "Portal", "value", "bottomLeft", "bottomRight", "time", "bigPortal", "OtherTexture" },
+                    new[] { "Rainbow", "RainbowTexture", "Resolution", "Time", "ScrollOffset" }, new[] { "SmokeWave", "time", "textureSize", "source" },
+                    new[] { "Voide", "time", "scrollOffset" }, new[] { "WaveTail", "time" }, new[] { "Grayscale" } };
+                foreach (string[] names in spriteEffects)
+                {
+                    Effect effect = content.Load<Effect>("Effects/" + names[0]);
+                    for (int i = 1; i < names.Length; i++)
+                        Assert.NotNull(effect.Parameters[names[i]]);
+                }
+
                 content.Unload();
             }
         }

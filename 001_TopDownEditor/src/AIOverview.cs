@@ -215,7 +215,7 @@ namespace TopDownEditor
                             {
                                 GameStatePlayGame.SetCameraFollow(sims[i]);
                             }
-                            if (DrawAndReturnIfClicked(game, location4, GUIControlBase.INVISIBLE))
+                            if (DrawAndReturnIfClicked(game, location4, GUIControlBase.NOT_VISIBLE))
                             {
                                 excludedList.Add(sims[i]);
                             }

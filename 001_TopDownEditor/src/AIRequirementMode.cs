@@ -204,7 +204,7 @@ namespace TopDownEditor
             gameobj = null;
             if (markerType == MarkerType.TOILET)
                 gameobj = new InteractableObject(GameStateGameModeEditor.EditorPrefabManager.GetToilet(), size.Location);
-            else if (markerType == MarkerType.BED)
+            else if (markerType == MarkerType.SLEEPING)
                 gameobj = new InteractableObject(GameStateGameModeEditor.EditorPrefabManager.GetBed(), size.Location);
             else
             {

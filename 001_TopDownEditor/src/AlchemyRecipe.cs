@@ -8,6 +8,7 @@ namespace TopDownEditor
         Powder,
         Cream,
         Potion,
+        Pill
     }
 
     public enum CurseLevel

@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
+using MonoProtoFramework.GUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;

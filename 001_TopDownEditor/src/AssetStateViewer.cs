@@ -184,7 +184,7 @@ namespace TopDownEditor
             }
             // Selection is frozen while a confirm prompt is open, so the entry being confirmed
             // cannot change under it.
-            if(NewSelectedState != null && confirmState == ConfirmState.NONE)
+            if(NewSelectedState != null && confirmState == ConfirmState.INACTIVE)
             {
                 selectedState = NewSelectedState;
             }

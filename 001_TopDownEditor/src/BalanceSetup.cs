@@ -272,7 +272,7 @@ namespace TopDownEditor
         {
             switch (type)
             {
-                case RepUpgradeType.UNLOCK_REGION_PERK:
+                case RepUpgradeType.REGION_UNLOCK:
                     return "Next region unlocked";
             }
 

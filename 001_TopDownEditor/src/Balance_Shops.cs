@@ -573,7 +573,7 @@ namespace TopDownEditor
                 myOrder.AilmentID = availableItems[0].AilmentID;
                 // Throws if AilmentLookup has no entry for the chosen ID, so every ID in
                 // ailmentBalance must exist there.
-                myOrder.patientType = GameStatePlayGame.ApothAilmentManager.AilmentLookup[myOrder.AilmentID].IsMalady ? PatientType.Injured : PatientType.Sick;
+                myOrder.patientType = GameStatePlayGame.ApothAilmentManager.AilmentLookup[myOrder.AilmentID].IsMalady ? PatientType.MALADY : PatientType.SYMPTOM;
             }
         }
 

@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 
 using MonoProtoFramework;
+using MonoProtoFramework.GUI;
 using System.Reflection;
 
 namespace TopDownEditor

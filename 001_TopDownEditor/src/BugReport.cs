@@ -111,10 +111,10 @@ namespace TopDownEditor
         /// </summary>
         private static void BeginSubmit()
         {
-            popUp = new PopUpBoxPrefab(BaseGame.uiManager.AddNewRoot(false, true, true), "Submitting bug report...", closeClickOutsideMode: UIRoot.ClickOutsideActions.Close, true, width:320);
+            popUp = new PopUpBoxPrefab(BaseGame.uiManager.AddNewRoot(false, true, true), "Submitting bug report...", clickOutside: UIRoot.ClickOutsideActions.Close, true, width:320);
             popUp.OnClose += () =>
             {
-                new PopUpBoxPrefab(BaseGame.uiManager.AddNewRoot(false, true, true), "Bug report submitted, thank you!", closeClickOutsideMode: UIRoot.ClickOutsideActions.Close, true, width:320).AddCancelButton("Close");
+                new PopUpBoxPrefab(BaseGame.uiManager.AddNewRoot(false, true, true), "Bug report submitted, thank you!", clickOutside: UIRoot.ClickOutsideActions.Close, true, width:320).AddCancelButton("Close");
                 ReportCancelled();
             };
             submittingBug = true;

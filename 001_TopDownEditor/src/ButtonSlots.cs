@@ -42,9 +42,9 @@ namespace TopDownEditor
         SlotMappingBase Combat_Y_Mapping;
 
         SlotMappingBase A_Mapping;
-        SlotMappingBase B_Mapping;
-        SlotMappingBase X_Mapping;
-        SlotMappingBase Y_Mapping;
+        internal SlotMappingBase B_Mapping;
+        internal SlotMappingBase X_Mapping;
+        internal SlotMappingBase Y_Mapping;
 
         public SlotMappingBase ActiveNonCombatMapping = null;
         public SlotMappingBase ActiveCombatMapping = null;
@@ -72,7 +72,7 @@ namespace TopDownEditor
         
         double holdingMoveStart = -1;
         double HOLD_TICK = 0.2;
-        float MINIMUM_THUMBSTICK_SENSITIVITY = 0.2f;
+        internal const float MINIMUM_THUMBSTICK_SENSITIVITY = 0.2f;
         Color textColor = Color.Black;
         int ChooseSlotRadius = ButtonSlots.DEFAULT_RADIUS;
 

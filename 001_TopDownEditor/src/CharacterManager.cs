@@ -9,11 +9,27 @@ namespace TopDownEditor
 	public class CharacterManager
 	{
 		public static List<CharacterInfo> Characters = new List<CharacterInfo>();
+		/// <summary>
+		/// The characters by name; UpdateLookup rebuilds it after the list changes.
+		/// </summary>
+		public static Dictionary<string, CharacterInfo> CharacterLookup = new Dictionary<string, CharacterInfo>();
+		/// <summary>
+		/// The baby, child, adult and elder characters of each aging line, from the "Aging:" lines
+		/// of AllCharacters.txt.
+		/// </summary>
+		public static List<AgingSetup> AgingCharacters = new List<AgingSetup>();
+		/// <summary>
+		/// Where the head goes on each body frame, by the frame's sprite index.
+		/// </summary>
+		public static Dictionary<int, HeadPositionSetup> HeadPositionFrames = new Dictionary<int, HeadPositionSetup>();
+
 		internal static void LoadCharacterAnims()
 		{
 			// Cleared first so a reload replaces the list instead of appending duplicate
 			// characters.
 			Characters.Clear();
+			AgingCharacters.Clear();
+			List<string> agingLines = new List<string>();
 			
 			string path = Path.Combine(BaseGame.DataPath, "AllCharacters.txt");
 			if (File.Exists(path))
@@ -27,6 +43,11 @@ namespace TopDownEditor
 						{
 							Characters.Add(new CharacterInfo(line.Replace("Title:", "")));
 						}
+						else if (line.StartsWith("Aging:"))
+						{
+							// Aging lines name characters by index, so they are read once all are loaded.
+							agingLines.Add(line);
+						}
 						else
 						{
 							// A state line before any Title line has no character to attach to and
@@ -37,6 +58,12 @@ namespace TopDownEditor
 				}
 
 			}
+			foreach (string line in agingLines)
+			{
+				AgingCharacters.Add(new AgingSetup(line));
+			}
+			UpdateLookup();
+			LoadHeadPositionSetup();
 		}
 
 		/// <summary>
@@ -50,6 +77,10 @@ namespace TopDownEditor
 				{
 					chara.WriteToFile(file);
                 }
+				foreach (AgingSetup aging in AgingCharacters)
+				{
+					aging.WriteToFile(file);
+				}
 			}
 
 		}
@@ -63,6 +94,139 @@ namespace TopDownEditor
 			}
 			// Callers get an exception, never null, for an unknown name.
 			throw new Exception("Not found character "+name);
+		}
+
+		internal static void UpdateLookup()
+		{
+			CharacterLookup.Clear();
+			foreach (CharacterInfo info in Characters)
+			{
+				CharacterLookup[info.Name] = info;
+			}
+		}
+
+		internal static void AddNewCharacter(CharacterInfo info)
+		{
+			Characters.Add(info);
+			UpdateLookup();
+		}
+
+		/// <summary>
+		/// The character's index in Characters, or -1.
+		/// </summary>
+		internal static int GetCharacterID(string name)
+		{
+			return Characters.FindIndex(info => info.Name == name);
+		}
+
+		/// <summary>
+		/// The names in alphabetical order, after an empty choice when withNone is set.
+		/// </summary>
+		internal static string[] GetSortedCharacterNameArray(bool withNone)
+		{
+			List<string> names = new List<string>();
+			foreach (CharacterInfo info in Characters)
+			{
+				names.Add(info.Name);
+			}
+			names.Sort(StringComparer.Ordinal);
+			if (withNone)
+			{
+				names.Insert(0, "");
+			}
+			return names.ToArray();
+		}
+
+		/// <summary>
+		/// The names of the animation states.
+		/// </summary>
+		internal static string[] GetTypes()
+		{
+			return Enum.GetNames(typeof(AnimationState));
+		}
+
+		/// <summary>
+		/// The aging line the character is a stage of, or null.
+		/// </summary>
+		internal static AgingSetup GetAgingCharacter(CharacterInfo info)
+		{
+			return AgingCharacters.Find(aging => aging.Contains(info));
+		}
+
+		internal static AgingSetup GetAgingSetupByAdultID(int adultID)
+		{
+			return AgingCharacters.Find(aging => aging.AdultID == adultID);
+		}
+
+		internal static List<AgingSetup> GetAgingSetupsByGender(Gender gender)
+		{
+			return AgingCharacters.FindAll(aging => aging.Gender == (int)gender);
+		}
+
+		/// <summary>
+		/// The player's own aging line, whose adult is PlayerAdultM or PlayerAdultF.
+		/// </summary>
+		internal static AgingSetup GetPlayerCharacter(Gender gender)
+		{
+			return GetAgingSetupByAdultID(GetCharacterID(gender == Gender.Female ? "PlayerAdultF" : "PlayerAdultM"));
+		}
+
+		/// <summary>
+		/// The body of the first character an animation of which shows sprites of the image.
+		/// </summary>
+		internal static BodyVariant FindBodyForCharacterUsingImage(int imageIndex)
+		{
+			foreach (CharacterInfo info in Characters)
+			{
+				foreach (AnimationInfo anim in info.animationStates.Values)
+				{
+					for (int frame = anim.StartFrame; frame < anim.StartFrame + anim.TotalFrameCount && frame < BaseGame.allSprites.expandedSprites.Count; frame++)
+					{
+						if (frame >= 0 && BaseGame.allSprites.expandedSprites[frame].OverallImageIndex == imageIndex)
+						{
+							return info.body;
+						}
+					}
+				}
+			}
+			return BodyVariant.AM;
+		}
+
+		private static string GetHeadPositionFilename()
+		{
+			return Path.Combine(BaseGame.DataPath, "HeadPositions.txt");
+		}
+
+		/// <summary>
+		/// One line a body frame: frame|head frame|flip|x|y|draw last.
+		/// </summary>
+		internal static void SaveHeadPositionSetup()
+		{
+			using (StreamWriter file = new StreamWriter(GetHeadPositionFilename()))
+			{
+				foreach (KeyValuePair<int, HeadPositionSetup> pair in HeadPositionFrames)
+				{
+					HeadPositionSetup head = pair.Value;
+					file.WriteLine(string.Join("|", pair.Key, head.headFrame, head.HorizontalFlip, head.headoffset.X, head.headoffset.Y, head.DrawLast));
+				}
+			}
+		}
+
+		private static void LoadHeadPositionSetup()
+		{
+			HeadPositionFrames.Clear();
+			if (!File.Exists(GetHeadPositionFilename()))
+			{
+				return;
+			}
+			foreach (string line in File.ReadAllLines(GetHeadPositionFilename()))
+			{
+				string[] split = line.Split('|');
+				if (split.Length == 6)
+				{
+					HeadPositionFrames[int.Parse(split[0])] = new HeadPositionSetup() { headFrame = int.Parse(split[1]), HorizontalFlip = bool.Parse(split[2]), headoffset = new Point(int.Parse(split[3]), int.Parse(split[4])), DrawLast = bool.Parse(split[5]) };
+				}
+			}
 		}
 	}
 	public class CharacterInfo
@@ -80,9 +244,18 @@ namespace TopDownEditor
 		/// <summary>
 		/// A copy of another character under a new name, each state with its own AnimationInfo.
 		/// </summary>
+		private static Rectangle ParseRectangle(string text)
+		{
+			string[] parts = text.Split(',');
+			return new Rectangle(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3]));
+		}
+
 		public CharacterInfo(string name, CharacterInfo copyFrom) : this(name)
 		{
 			body = copyFrom.body;
+			CollisionRectangle = copyFrom.CollisionRectangle;
+			ShadowRect = copyFrom.ShadowRect;
+
 			foreach (KeyValuePair<AnimationState, AnimationInfo> kvp in copyFrom.animationStates)
 				animationStates.Add(kvp.Key, new AnimationInfo(kvp.Value.StartFrame, kvp.Value.TotalFrameCount, kvp.Value.AnimationSpeed, kvp.Value.HorizontalFlip));
 		}
@@ -104,20 +277,11 @@ namespace TopDownEditor
 		}
 
 		/// <summary>
-		/// Collision is the bottom half of the drawn (doubled) frame, half its width, centred.
+		/// Collision footprint and shadow relative to the drawn frame's top left, set in the
+		/// character editor; the defaults suit a 64 by 64 character.
 		/// </summary>
-		public Rectangle CollisionRectangle
-		{
-			get { Point s = GetSize() * new Point(2); return new Rectangle(s.X / 4, s.Y / 2, s.X / 2, s.Y / 2); }
-		}
-
-		/// <summary>
-		/// The shadow sits under the middle of the drawn frame, 40 wide.
-		/// </summary>
-		public Rectangle ShadowRect
-		{
-			get { Point s = GetSize() * new Point(2); return new Rectangle(s.X / 2 - 20, 5, 40, s.Y); }
-		}
+		public Rectangle CollisionRectangle = new Rectangle(16, 32, 32, 32);
+		public Rectangle ShadowRect = new Rectangle(12, 5, 40, 64);
 
 		internal void Draw(BaseGame game, Rectangle location)
 		{
@@ -210,6 +374,17 @@ namespace TopDownEditor
 
 		internal void AddAnimationState(string line)
 		{
+			// Collision and shadow lines hold a rectangle as "x,y,width,height".
+			if (line.StartsWith("Collision:"))
+			{
+				CollisionRectangle = ParseRectangle(line.Substring("Collision:".Length));
+				return;
+			}
+			if (line.StartsWith("Shadow:"))
+			{
+				ShadowRect = ParseRectangle(line.Substring("Shadow:".Length));
+				return;
+			}
 			string[] split = line.Split(',');
 			// Animation, startframe, framecount, speed, flip
 			animationStates.Add((AnimationState)int.Parse(split[0]), new AnimationInfo(int.Parse(split[1]), int.Parse(split[2]), int.Parse(split[3]), split[4] == "H"));
@@ -274,6 +449,8 @@ namespace TopDownEditor
 		internal void WriteToFile(StreamWriter file)
 		{
 			file.WriteLine("Title:" + Name);
+			file.WriteLine("Collision:" + CollisionRectangle.X + "," + CollisionRectangle.Y + "," + CollisionRectangle.Width + "," + CollisionRectangle.Height);
+			file.WriteLine("Shadow:" + ShadowRect.X + "," + ShadowRect.Y + "," + ShadowRect.Width + "," + ShadowRect.Height);
 			foreach (KeyValuePair < AnimationState, AnimationInfo > kvp in animationStates)
 			{
 				file.WriteLine(	((int)kvp.Key)+","+

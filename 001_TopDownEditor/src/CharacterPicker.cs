@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using MonoProtoFramework;
+using MonoProtoFramework.GUI;
 using Microsoft.Xna.Framework.Input;
 
 namespace TopDownEditor {

@@ -144,7 +144,7 @@ namespace TopDownEditor
 
             // Accept and cancel hover states are stored so Update can test mouse clicks against
             // them on the next frame.
-            mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Choice_Accept, MappingLookup.INTERACT);
+            mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Choice_Accept, MappingLookup.UI_ACCEPT);
             if (choice == PlayerChoice.AcceptOrder)
             {
                 // The cancel label is shared and changed on each draw, so it must be set in both
@@ -156,7 +156,7 @@ namespace TopDownEditor
             {
                 UIPositionManager.Choice_Cancel.Text = "Cancel";
             }
-            mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Choice_Cancel, MappingLookup.CANCEL);
+            mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Choice_Cancel, MappingLookup.UI_CANCEL);
 
             if (ShowBrassCount)
             {
@@ -256,7 +256,7 @@ namespace TopDownEditor
         {
             // Accept applies the choice first, then drops back to free movement only if the choice
             // left the mode unchanged, so modes a choice sets (such as minigames) are kept.
-            if (BaseGame.IsButtonJustDown(Buttons.A) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked() || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.INTERACT)))
+            if (BaseGame.IsButtonJustDown(Buttons.A) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked() || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT)))
             {
                 AgreedToChoice();
                 if (GameStatePlayGame.player.playerMode == PlayerMode.ChoicePrompt)
@@ -371,7 +371,7 @@ namespace TopDownEditor
                         GameStatePlayGame.player.OwnedShops.Add(mainToBuy);                       
                         GameStatePlayGame.player.ChangeBrass(-ShopCost);
 
-                        GameStatePlayGame.saveData.PlayerData.PickedUpBooks.Add(PlayerEntity.GetBookToShow(mainToBuy));
+                        GameStatePlayGame.saveData.PlayerData.PickedUpBooks.Add(PlayerEntity.GetShopBookToShow(mainToBuy));
 
                         if(mainToBuy.typeOfShop == ShopType.Apothecary)
                         {

@@ -384,7 +384,7 @@ namespace TopDownEditor
 				}
 				else
 				{
-					int spriteIndex = GameStateGameModeEditor.GetCollisionSpriteIndex(tileCollision);
+					int spriteIndex = EditorTileState.GetCollisionSpriteIndex(tileCollision);
 					game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(spriteIndex), location, Color.Red * 0.4f);
 				}
 			}

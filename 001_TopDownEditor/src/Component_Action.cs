@@ -36,6 +36,20 @@ namespace TopDownEditor
         {
             parent = player;
         }
+
+        public SlotMappingThrowable PickupThrowable
+        {
+            get { return pickupThrowable; }
+        }
+
+        /// <summary>
+        /// The held object can be eaten or has a use.
+        /// </summary>
+        internal bool CanUseHeldItem()
+        {
+            return objInHands != null && (objInHands.IsFood() || objInHands.HasUseProverb());
+        }
+
         internal void Update()
         {
             OverridePlayerDraw = false;

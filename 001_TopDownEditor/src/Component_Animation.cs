@@ -620,7 +620,7 @@ namespace TopDownEditor
             return timings;
         }
 
-        internal bool TrySettingTempState(AnimationState newTempState, bool loopanim)
+        internal bool TrySettingTempState(AnimationState newTempState, bool loopanim = false)
         {
             if (charInfos[0].HasState(newTempState))
             {
@@ -704,7 +704,7 @@ namespace TopDownEditor
             GameSaveData saveData = GameStatePlayGame.saveData;
             // The sibling is drawn with the player palette but the opposite gender, using the
             // saved sibling hair and skin colours. The player's current age is also used.
-            PlayerEntity.SetCustomPaletteSwap(this.PaletteSwap, saveData.PlayerData.playerGender == Gender.MALE ? Gender.FEMALE : Gender.MALE, GameStatePlayGame.player.Age, saveData.PlayerData.siblingHairColor, saveData.PlayerData.siblingSkinColor);
+            PlayerEntity.SetCustomPaletteSwap(this.PaletteSwap, saveData.PlayerData.playerGender == Gender.Male ? Gender.Female : Gender.Male, GameStatePlayGame.player.Age, saveData.PlayerData.siblingHairColor, saveData.PlayerData.siblingSkinColor);
         }
 
         internal int GetDefaultSprite()

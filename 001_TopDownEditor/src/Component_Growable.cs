@@ -27,13 +27,13 @@ namespace TopDownEditor
         int dryingCount;
 
         public bool Ripe { get { return growingStage >= maxGrowingStage; } }
-        int maxGrowingStage = 3;
-        int requiredWaterToGrow = 50;
+        internal int maxGrowingStage = 3;
+        internal int requiredWaterToGrow = 50;
         /// <summary>
         /// 0 to MaxGrowingStage;
         /// </summary>
         public int growingStage;
-        bool wateredCurrentDay;
+        internal bool wateredCurrentDay;
         bool Fertilised = false;
         int ResultLootID;
 

@@ -315,6 +315,16 @@ namespace TopDownEditor
         }
 
 
+        internal bool ContainsItemOfID(ItemLookup item)
+        {
+            return ContainsItemOfID((int)item);
+        }
+
+        internal int GetItemIDCount(ItemLookup item)
+        {
+            return GetItemIDCount((int)item);
+        }
+
         internal int GetItemIDCount(int uniqueID)
         {
             int count = 0;

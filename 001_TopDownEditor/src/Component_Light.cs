@@ -7,9 +7,9 @@ namespace TopDownEditor
 { 
     public class Component_Light
     {
-        Color lightColor;
-        Point lightCentre;
-        int startRadius;
+        internal Color lightColor;
+        internal Point lightCentre;
+        internal int startRadius;
 
         public int duration = DURATION;
         static int DURATION = 60;

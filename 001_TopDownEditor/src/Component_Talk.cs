@@ -45,7 +45,7 @@ namespace TopDownEditor
                 QueuedDialogue.Add(new Subtitle(parent.GetSuitableDialogue(), 2 ,Color.Gold,Color.Black));
             }
 
-            if(QueuedDialogue.Count > 0 && QueuedDialogue[0].HasDialogueFinished())
+            if(QueuedDialogue.Count > 0 && QueuedDialogue[0].HasDialogueFinished(movecomp))
             {
                 // The next line's StartTime was set when it was queued, so StartTalking resets it
                 // here; otherwise time spent waiting would count against its duration.
@@ -90,6 +90,21 @@ namespace TopDownEditor
             QueuedDialogue.Clear();
         }
 
+        /// <summary>
+        /// Drops the lines waiting their turn; the one being shown stays.
+        /// </summary>
+        internal void ClearDialogueQueue()
+        {
+            if (QueuedDialogue.Count > 1)
+                QueuedDialogue.RemoveRange(1, QueuedDialogue.Count - 1);
+        }
+
+        internal List<Subtitle> GetQueue()
+        {
+            return QueuedDialogue;
+        }
+
+
         private bool WithinTalkRange()
         {
             return parent.IsPlayerVisible(300);
@@ -122,11 +137,26 @@ namespace TopDownEditor
             StartTime = BaseGame.gametime.TotalGameTime.TotalSeconds;
         }
 
+        /// <summary>
+        /// A line of the given style, drawn in the usual subtitle colours.
+        /// </summary>
+        public Subtitle(string t, double d, TextStyleEnum style) : this(t, d, Color.Gold, Color.Black)
+        {
+        }
+
         public bool HasDialogueFinished()
         {
             // Strictly greater, so a line with duration 0 still lasts until the clock moves past
             // its start.
             return (BaseGame.gametime.TotalGameTime.TotalSeconds > StartTime + Duration);
+        }
+
+        /// <summary>
+        /// Whether the line is done, given the speaker's movement; by default when its time is up.
+        /// </summary>
+        public virtual bool HasDialogueFinished(MovementComponent movecomp)
+        {
+            return HasDialogueFinished();
         }
 
         internal void StartTalking()

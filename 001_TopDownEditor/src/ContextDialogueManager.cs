@@ -543,7 +543,7 @@ namespace TopDownEditor
             if (SimManager.PermanentSimLookup.ContainsKey(GameStatePlayGame.saveData.PlayerData.Partner))
             {
                 var partner = SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Partner];
-                return partner.Opinion.CurrentRating < FriendshipRating.ROMANTIC ? "BAD" : "GOOD";
+                return partner.Opinion.CurrentRating < FriendshipRating.Love ? "BAD" : "GOOD";
             }
 
             return null;

@@ -14,6 +14,7 @@ namespace TopDownEditor
         Moth,
         Bee,
         Butterfly,
-        MAX
+        MAX,
+        Blob
     }
 }

@@ -14,7 +14,8 @@ namespace TopDownEditor
         PLAYER,
         PICKUP,
         FLYING,
-        MAX
+        MAX,
+        BELOWGROUND, NONE, OPPONENTS, SPECIAL_IN_WATER
     }
 
     /// <summary>

@@ -68,6 +68,12 @@ namespace TopDownEditor
         {
             game.DrawSprite(BaseGame.allSprites.sprites[currentsprite], Location, Color.White);
         }
+
+        /// <summary>The draw layer; scenery sits on the ground layer.</summary>
+        public virtual int GetLayer()
+        {
+            return 0;
+        }
     }
 
     public class RippleScenery : DynamicScenery

@@ -72,7 +72,7 @@ internal class EditPrefabDripPanel: EditorMode
 
         // Flipped objects are not edited; DrawOverlay shows a message asking for the unflipped
         // one.
-        if (objectToEdit.Flip != WalkingModelFlip.Unflipped) // we live in the land of flip bad 
+        if (objectToEdit.Flip != (byte)ScriptableGameObject.SpriteFlip.NONE) // we live in the land of flip bad 
             return;
 
         // Keeps the selection inside the list after a delete; with no drips this makes it -1,
@@ -184,7 +184,7 @@ internal class EditPrefabDripPanel: EditorMode
         // Moves the real object to the edit position every frame; Cleanup puts it back.
         objectToEdit.UpdateLocation(ObjectLocation);
         objectToEdit.Draw(game);
-        if (objectToEdit.Flip != WalkingModelFlip.Unflipped) // we live in the land of flip bad 
+        if (objectToEdit.Flip != (byte)ScriptableGameObject.SpriteFlip.NONE) // we live in the land of flip bad 
         {
             game.DrawString("Please edit non-flipped object instead.", new Vector2(10, 10), Color.Black);
             return;

@@ -76,7 +76,7 @@ namespace TopDownEditor
 
             // When the sprite is flipped, the mouse offset is not refreshed and keeps its last
             // value.
-            if (this.objectToEdit.Flip != ScriptableGameObject.SpriteFlip.NONE)
+            if (this.objectToEdit.Flip != (byte)ScriptableGameObject.SpriteFlip.NONE)
             {
                 return;
             }

@@ -280,7 +280,7 @@ namespace TopDownEditor
                     // with the pipette only changes the selection.
                     if (startingmousetileX == currentMouseTileX && startingmousetileY == currentMouseTileY)
                     {
-                        if (GameStateGameModeEditor.editMode == EditingMode.PaintTiles)
+                        if (GameStateGameModeEditor.editMode == EditingMode.EditTiles)
                         {
                             int tileToSelect = GameStateGameModeEditor.currentMap.grid[startingmousetileY, startingmousetileX, CurrentLayer].tileID;
 
@@ -1218,7 +1218,7 @@ namespace TopDownEditor
         /// </summary>
         private void WriteToGrid(int layer)
         {
-            if (GameStateGameModeEditor.editMode == EditingMode.PaintTiles || GameStateGameModeEditor.editMode == EditingMode.RemoveTiles)
+            if (GameStateGameModeEditor.editMode == EditingMode.EditTiles || GameStateGameModeEditor.editMode == EditingMode.RemoveTiles)
             {
                 GameStateGameModeEditor.CreateUndoState(layer);
             }
@@ -1240,7 +1240,7 @@ namespace TopDownEditor
                     {
                         // Values of zero or more are tile IDs and are only written in PaintTiles
                         // mode.
-                        if (GameStateGameModeEditor.editMode == EditingMode.PaintTiles)
+                        if (GameStateGameModeEditor.editMode == EditingMode.EditTiles)
                         {
                             if (GameStateGameModeEditor.currentMap.grid[i, j, layer].tileID != previewgrid[i, j])
                             {
@@ -1442,7 +1442,7 @@ namespace TopDownEditor
         {
             if (previewgrid[y, x] != INVALID_TILE && layer == GameStateGameModeEditor.editingPanel.layerPanel.SelectedLayer)
             {
-                if (GameStateGameModeEditor.editMode == EditingMode.PaintTiles)
+                if (GameStateGameModeEditor.editMode == EditingMode.EditTiles)
                 {
                     game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(previewgrid[y, x]), new Rectangle(x * GameStateGameModeEditor.currentMap.actualTileSize, y * GameStateGameModeEditor.currentMap.actualTileSize, GameStateGameModeEditor.currentMap.actualTileSize, GameStateGameModeEditor.currentMap.actualTileSize), Color.White * 0.5f);
                 }
@@ -1597,7 +1597,7 @@ namespace TopDownEditor
                 }
             }
 
-            if (GameStateGameModeEditor.editMode != EditingMode.PaintTiles)
+            if (GameStateGameModeEditor.editMode != EditingMode.EditTiles)
             {
                 if (ChoosePlaceableMode)
                 {
@@ -1891,7 +1891,7 @@ namespace TopDownEditor
         {
 
             var color = GetMouseTileColor();
-            if (GameStateGameModeEditor.editMode == EditingMode.PaintTiles && GameStateGameModeEditor.IsUsingPipette() && IsWithinMapLimits())
+            if (GameStateGameModeEditor.editMode == EditingMode.EditTiles && GameStateGameModeEditor.IsUsingPipette() && IsWithinMapLimits())
             {
                 if (GameStateGameModeEditor.currentMap.grid[currentMouseTileY, currentMouseTileX, this.CurrentLayer].tileID != -1)
                 {
@@ -1904,7 +1904,7 @@ namespace TopDownEditor
             }
 
             // The brush box covers the whole brush footprint, whose top-left is at the mouse tile.
-            if ((GameStateGameModeEditor.editMode != EditingMode.PaintTiles || startingmousetileX == -1))
+            if ((GameStateGameModeEditor.editMode != EditingMode.EditTiles || startingmousetileX == -1))
             {
                 if (GameStateGameModeEditor.paintDrawingType == PaintDrawingType.Brush)
                 {
@@ -1926,7 +1926,7 @@ namespace TopDownEditor
                 }
             }
 
-            if (GameStateGameModeEditor.editMode == EditingMode.PaintTiles && GameStateGameModeEditor.paintDrawingType == PaintDrawingType.Fill && GameStateGameModeEditor.currentMap.IsTileValid(new Point(currentMouseTileX, currentMouseTileY)))
+            if (GameStateGameModeEditor.editMode == EditingMode.EditTiles && GameStateGameModeEditor.paintDrawingType == PaintDrawingType.Fill && GameStateGameModeEditor.currentMap.IsTileValid(new Point(currentMouseTileX, currentMouseTileY)))
             {
                 var tileID = GameStateGameModeEditor.currentMap.grid[currentMouseTileY, currentMouseTileX, CurrentLayer].tileID;
                 int totalCount = 0;

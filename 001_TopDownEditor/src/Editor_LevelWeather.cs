@@ -23,14 +23,14 @@ namespace TopDownEditor
             if (BaseGame.IsKeyJustDown_Old(Keys.M))
             {
                 map.WeatherMode++;
-                if (map.WeatherMode == WeatherSim.WeatherModes.Max)
+                if (map.WeatherMode == Weather.WeatherSim.WeatherModes.Max)
                 {
-                    map.WeatherMode = WeatherSim.WeatherModes.Normal;
+                    map.WeatherMode = Weather.WeatherSim.WeatherModes.Normal;
                 }
             }
 
             // Lock and value keys only work in Normal mode; other modes ignore them.
-            if (map.WeatherMode == WeatherSim.WeatherModes.Normal)
+            if (map.WeatherMode == Weather.WeatherSim.WeatherModes.Normal)
             {
                 if (BaseGame.IsKeyJustDown_Old(Keys.L))
                 {
@@ -170,7 +170,7 @@ namespace TopDownEditor
             bool saveFile = true;
             // Normal and unlocked is the default, so no file is kept; a stale one is deleted so
             // loading does not lock the weather again.
-            if (map.WeatherMode == WeatherSim.WeatherModes.Normal && !map.LockedWeather)
+            if (map.WeatherMode == Weather.WeatherSim.WeatherModes.Normal && !map.LockedWeather)
             {
                 saveFile = false; 
                 if (File.Exists(filePath))
@@ -214,7 +214,7 @@ namespace TopDownEditor
                         // short file leaves the remaining values unchanged.
                         switch (lineNumber)
                         {
-                            case 0: map.WeatherMode = (WeatherSim.WeatherModes)UtilityFunctions.ParseInt(line); break;
+                            case 0: map.WeatherMode = (Weather.WeatherSim.WeatherModes)UtilityFunctions.ParseInt(line); break;
                             // Anything other than exactly "0" counts as snapped.
                             case 1: map.SnapLockedWeather = line != "0"; break;
                             case 2: map.LockedRain = UtilityFunctions.ParseFloat(line); break;
@@ -242,23 +242,23 @@ namespace TopDownEditor
             // row.
             int y = 64;
 
-            if (map.WeatherMode == WeatherSim.WeatherModes.TirNaNog)
+            if (map.WeatherMode == Weather.WeatherSim.WeatherModes.TirNaNog)
             {
                 Draw(game, "[M] Tir Na Nog Weather", false, ref y); y += 32;
             }
-            else if (map.WeatherMode == WeatherSim.WeatherModes.Evergreen)
+            else if (map.WeatherMode == Weather.WeatherSim.WeatherModes.Evergreen)
             {
                 Draw(game, "[M] Evergreen Weather", false, ref y); y += 32;
             }
-            else if (map.WeatherMode == WeatherSim.WeatherModes.Voide)
+            else if (map.WeatherMode == Weather.WeatherSim.WeatherModes.Voide)
             {
                 Draw(game, "[M] Voide Weather", false, ref y); y += 32;
             }
-            else if (map.WeatherMode == WeatherSim.WeatherModes.Briar)
+            else if (map.WeatherMode == Weather.WeatherSim.WeatherModes.Briar)
             {
                 Draw(game, "[M] Briar Weather not implemented", false, ref y); y += 32;
             }
-            else if (map.WeatherMode == WeatherSim.WeatherModes.Normal)
+            else if (map.WeatherMode == Weather.WeatherSim.WeatherModes.Normal)
             {
                 Draw(game, "[M] Normal Weather", false, ref y); y += 32;
 

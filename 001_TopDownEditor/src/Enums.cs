@@ -196,7 +196,8 @@ namespace TopDownEditor
         The_Shoe,
         Cabaret_Du_Fae,
         Minigames,
-        NavTestMap
+        NavTestMap,
+        Worshipshire
     }
 
     public enum LocalMapFilter
@@ -475,6 +476,7 @@ namespace TopDownEditor
         COMBAT_EFFIGY,
         COMBAT_BLOCK,
         COMBAT_TOGGLE_WEAPON,
+        GAME_ZOOM_IN, GAME_ZOOM_OUT, MENU_ZOOMIN, MENU_ZOOMOUT
     }
 
     public enum MenuActionType
@@ -695,7 +697,8 @@ namespace TopDownEditor
         Mrs_Foster,
         Dandy_Leon,
         Witch_Hunter,
-        Ghost_Trader
+        Ghost_Trader,
+        MonsterShadow
     }
 
     public enum NPCReaction
@@ -966,6 +969,7 @@ namespace TopDownEditor
         VOIDE = 9,
         NONE,
         HUB,
+        BurningWood, Quill, Rivermoor
     }
 
     public enum RegionThrowItemInWaterSpecialCondition
@@ -995,7 +999,8 @@ namespace TopDownEditor
     {
         REGION_UNLOCK,
         PERK_UNLOCKED,
-        NONE
+        NONE,
+        ACCEPT_ANYTHING, ANIMAL_BUYER, BARTER_CHANCE, HIGHER_RATED_PREF, HOURLY_CUSTOMER, ORDER_RATING, PATIENCE_MODIFIER, PREFERRED_TYPE, PRICE_SATISFACTION_AMOUNT, PRICE_SATISFACTION_REP, SHELF_BROWSER, TRADEIN, WINDOW_SHOPPER
     }
 
     public enum ResourceType
@@ -1106,7 +1111,8 @@ namespace TopDownEditor
         /// <summary>
         /// Count sentinel, not an action.
         /// </summary>
-        MAX
+        MAX,
+        REMOVE_TASK, START_SEQUENCE, STOP_SEQUENCE
     }
 
     /// <summary>
@@ -1184,7 +1190,8 @@ namespace TopDownEditor
         /// <summary>
         /// Count sentinel, not a condition.
         /// </summary>
-        MAX
+        MAX,
+        SEQUENCE_COMPLETED, TASK_COMPLETED
     }
 
     public enum ScriptedEventType

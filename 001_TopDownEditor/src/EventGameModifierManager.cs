@@ -51,7 +51,7 @@ namespace TopDownEditor
 			// when no shop-specific discount matched.
 			foreach (var m in GameStatePlayGame.saveData.EventGameModifiers)
 			{
-				if (m.ModifierType == EventGameModifierType.ShopDiscount)
+				if (m.ModifierType == EventGameModifierType.SimShopDiscount)
 				{
 					ScriptSimBase shopCharacter = SimManager.GetSimFromPermOrTempLists(m.SimID);
 					if (shopCharacter.AssociatedHome == shop.HomeID)
@@ -84,7 +84,7 @@ namespace TopDownEditor
 				if (mod.ItemType == item)
 				{
 					// set by event to be how much we pay for it.
-					GenericReward.Create().AddItem((int)ItemLookup.GOLD, 0, (int)mod.FloatValue);
+					GenericReward.Create().AddItem((int)ItemLookup.Brass, 0, (int)mod.FloatValue);
 				}
 			}
 

@@ -15,7 +15,7 @@ namespace TopDownEditor
         public List<GameEvent> events = new List<GameEvent>();
         public Dictionary< Tuple<EventType, int>, int> eventCount = new Dictionary<Tuple<EventType, int>, int>();
 
-        internal void Add(EventType eventType, int uniqueID)
+        internal void Add(EventType eventType, int uniqueID = -1)
         {
             events.Add(new GameEvent(eventType, uniqueID));
 

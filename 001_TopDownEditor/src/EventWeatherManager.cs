@@ -54,7 +54,7 @@ namespace TopDownEditor
         {
             // Fog is changed only where fog exists. With DoesNotExist both Start and Stop do
             // nothing.
-            if (GameStatePlayGame.Weather.CurrentFogType == Weather.FogType.DoesNotExist)
+            if (GameStatePlayGame.Weather.CurrentFogType == Weather.FogType.None)
             {
                 return;
             }
@@ -64,7 +64,7 @@ namespace TopDownEditor
 
         public void Stop()
         {
-            if (GameStatePlayGame.Weather.CurrentFogType == Weather.FogType.DoesNotExist)
+            if (GameStatePlayGame.Weather.CurrentFogType == Weather.FogType.None)
             {
                 return;
             }

@@ -23,6 +23,7 @@ namespace TopDownEditor
         Spade,              // Growing plants 
         Pickaxe,            // Ore, rocks, pots 
         Sword,              // Monsters 
-        Bow                 // Ranged attacks 
+        Bow,                 // Ranged attacks 
+        CaveSpelunking, LandSpelunking
     }
 }

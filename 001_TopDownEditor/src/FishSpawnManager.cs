@@ -100,9 +100,9 @@ namespace TopDownEditor
         {
             // These enum ranges depend on the declared order of SimpleConditionType, so reordering
             // the enum changes what counts as a season.
-            if((condition >= SimpleConditionType.IsSpring_NorthCounty && condition <= SimpleConditionType.IsFall_SouthCounty) ||
-                (condition >= SimpleConditionType.WarmSeason && condition <= SimpleConditionType.IsEndOfSummer_SouthCounty) ||
-                (condition >= SimpleConditionType.MONTHTYPE_JanMarch && condition <= SimpleConditionType.MONTHTYPE_OctDec))
+            if((condition >= SimpleConditionType.Spring && condition <= SimpleConditionType.Winter) ||
+                (condition >= SimpleConditionType.Week1Spring && condition <= SimpleConditionType.Week2Winter) ||
+                (condition >= SimpleConditionType.NotSpring && condition <= SimpleConditionType.NotWinter))
             {
                 return true;
             }

@@ -76,7 +76,7 @@ namespace TopDownEditor
             // Update.
             overrideLayerVisible = false;
             //Control our layer name changing
-            if (GameStateGameModeEditor.SuitableModeForMouse() && GameStateGameModeEditor.IsInLayerMode())
+            if (EditorTileState.SuitableModeForMouse() && GameStateGameModeEditor.IsInLayerMode())
             {
                 if (MonoProtoFramework.BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.OemOpenBrackets) || MonoProtoFramework.BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.DPadDown))
                 {

@@ -114,7 +114,7 @@ namespace TopDownEditor
 
             foreach (var idx in UnusedPlaceholderTileImages)
             {
-                Console.WriteLine("Placeholder image not used for map tiles " + BaseGame.GetAutoReloadedTexture(idx).FileName);
+                Console.WriteLine("Placeholder image not used for map tiles " + BaseGame.GetTexture(idx).FileName);
             }
             BaseGame.AddBanner($"{UnusedPlaceholderTileImages.Count} unused images found");
             // The view is opened only after TileAnalysis and UnusedPlaceholderTileImages are
@@ -283,8 +283,8 @@ namespace TopDownEditor
             List<int> foundSprites = new List<int>();
             for (int i = 0; i < BaseGame.allSprites.sprites.Count; i++)
             {
-                if (BaseGame.GetAutoReloadedTexture(BaseGame.allSprites.sprites[i].OverallImageIndex).FilePath.Contains("Gameobjects") 
-                    || BaseGame.GetAutoReloadedTexture(BaseGame.allSprites.sprites[i].OverallImageIndex).FilePath.Contains("Upcoming")
+                if (BaseGame.GetTexture(BaseGame.allSprites.sprites[i].OverallImageIndex).FilePath.Contains("Gameobjects") 
+                    || BaseGame.GetTexture(BaseGame.allSprites.sprites[i].OverallImageIndex).FilePath.Contains("Upcoming")
                     )
                 {
                     if(BaseGame.allSprites.GetAnimatedFrameCount(i) == 1 && BaseGame.allSprites.sprites[i].Tags.Count > 0)
@@ -674,7 +674,7 @@ namespace TopDownEditor
 
         void OnOverviewReturn()
         {
-            BaseGame.ShowMouseCursor_MaybeRedundant = true;
+            BaseGame.ShowMouseCursor = true;
             BaseGame.mouseInput.ResetMouseCursorState();
             ResetZoomButton_Clicked(null);
             // The map name is read before currentMap is set to null.

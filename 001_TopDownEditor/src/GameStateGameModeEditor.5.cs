@@ -125,16 +125,16 @@ namespace TopDownEditor
                             // The cursor is hidden while placing objects with Ctrl held, or while
                             // the brush is not busy with the mouse. It only comes back when one of
                             // those conditions stops, which keeps it from flickering each frame.
-                            if (BaseGame.ShowMouseCursor_MaybeRedundant)
+                            if (BaseGame.ShowMouseCursor)
                             {
                                 if (((!GameObjectBrushMode && PrefabToPlaceID != -1 && BaseGame.IsCtrlDown(false)) || (GameObjectBrushMode && !gameObjectBrushSystem.MouseInUse)) && editMode == EditingMode.GameObjects && !editingPanel.MouseInUse)
                                 {
-                                    BaseGame.ShowMouseCursor_MaybeRedundant = false;
+                                    BaseGame.ShowMouseCursor = false;
                                 }
                             }
                             else if ((!GameObjectBrushMode && !BaseGame.IsCtrlDown(false)) || (GameObjectBrushMode && gameObjectBrushSystem.MouseInUse) || editMode != EditingMode.GameObjects || editingPanel.MouseInUse)
                             {
-                                BaseGame.ShowMouseCursor_MaybeRedundant = true;
+                                BaseGame.ShowMouseCursor = true;
                             }
                         }
                         else
@@ -458,7 +458,7 @@ namespace TopDownEditor
                             }
                             // Comma and period, or the D-pad, step through brushes only for the
                             // brush and rectangle draw types.
-                            if (editMode == EditingMode.Tiles && (paintDrawingType == PaintDrawingType.Brush || paintDrawingType == PaintDrawingType.Rectangle))
+                            if (editMode == EditingMode.EditTiles && (paintDrawingType == PaintDrawingType.Brush || paintDrawingType == PaintDrawingType.Rectangle))
                             {
                                 if (BaseGame.WasButtonPressed_Old(Buttons.DPadLeft) || BaseGame.WasKeyPressed_Old(Keys.OemComma))
                                 {
@@ -577,7 +577,7 @@ namespace TopDownEditor
                 }
                 if (PreviewingPlayerMovement)
                 {
-                    BaseGame.ShowMouseCursor_MaybeRedundant = false;
+                    BaseGame.ShowMouseCursor = false;
                 }
                 editingPanel.tileBrushPanel.UpdateHeaderText();
                 return;

@@ -71,7 +71,7 @@ namespace TopDownEditor
 				GameStatePlayGame.DebugAdjustGameToTime(GAME_START_TIME);
 			}
 
-			BaseGame.ShowMouseCursor_MaybeRedundant = false;
+			BaseGame.ShowMouseCursor = false;
 
 			BaseGame.CanAccessSpriteListEditor = false;
 			MainOverlay.NewGame();
@@ -134,7 +134,7 @@ namespace TopDownEditor
 				GameStatePlayGame.DebugAdjustGameToTime(GAME_START_TIME);
 			}
 
-			BaseGame.ShowMouseCursor_MaybeRedundant = false;
+			BaseGame.ShowMouseCursor = false;
 
 			BaseGame.CanAccessSpriteListEditor = false;
 			MainOverlay.NewGame();
@@ -171,7 +171,7 @@ namespace TopDownEditor
 			currentMap.LoadNav();
 			currentMap.ThreadedGenerateCollision();
 
-			BaseGame.ShowMouseCursor_MaybeRedundant = true;
+			BaseGame.ShowMouseCursor = true;
 			BaseGame.CanAccessSpriteListEditor = true;
 			BaseGame.mouseInput.ResetFakeMouse();
 			// Brush key bindings are set up again only if the brush was active in GameObjects mode
@@ -393,7 +393,7 @@ namespace TopDownEditor
 				BaseGame.AddBanner("Loaded Map: " + currentMap.MapName + " Last Edited: " + File.GetLastWriteTime(TopDownMap.GetFile(currentMap.MapName, currentMap.Hidden)));
 				CalculatePlaceholderTiles();
 				CalculateResizedObjects();
-				BaseGame.UpdateCameraWindow();
+				BaseGame.UpdatePixelWindow();
 				GetOnscreenPrefabs();
 
                 editingPanel.AIPanel.CheckSimRequirements();
@@ -427,7 +427,7 @@ namespace TopDownEditor
 			{
 				// Tile ID -1 is skipped. A tile counts as a placeholder when its texture path
 				// contains "Placeholder".
-				if (pos.tileID != -1 && BaseGame.GetAutoReloadedTexture(BaseGame.allSprites.GetExpandedSprite(pos.tileID).OverallImageIndex).FilePath.Contains("Placeholder"))
+				if (pos.tileID != -1 && BaseGame.GetTexture(BaseGame.allSprites.GetExpandedSprite(pos.tileID).OverallImageIndex).FilePath.Contains("Placeholder"))
 				{
 					editingPanel.miscPanel.PlaceholderTilesTotal++;
 				}

@@ -294,7 +294,7 @@ namespace TopDownEditor
                 {
                     // Tiles are restored only in the tile and tile-removal modes, unless the
                     // record sets Force; otherwise the loop runs but leaves every cell unchanged.
-                    if (undoOperationGrid.Force || editMode == EditingMode.Tiles || editMode == EditingMode.RemoveTiles)
+                    if (undoOperationGrid.Force || editMode == EditingMode.EditTiles || editMode == EditingMode.RemoveTiles)
                     {
                         // Only the tileID is written; any other field of the tile is left
                         // unchanged.
@@ -603,7 +603,7 @@ namespace TopDownEditor
             {
                 if (editorTileState.IsModeSuitableForMousePreview())
                 {
-                    if (editMode == EditingMode.Tiles)
+                    if (editMode == EditingMode.EditTiles)
                     {
                         // The tile brush preview is hidden while the mouse button or the gamepad A
                         // button is down, so it does not cover tiles being painted.
@@ -613,7 +613,7 @@ namespace TopDownEditor
                         }
                     }
 
-                    if (editMode == EditingMode.Tiles)
+                    if (editMode == EditingMode.EditTiles)
                     {
                         editorTileState.DrawSelectedTileOutline(game);
                     }

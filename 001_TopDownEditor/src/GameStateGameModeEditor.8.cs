@@ -397,7 +397,7 @@ namespace TopDownEditor
 
 			// AI is drawn after the layer depth of the player preview layer; the index is
 			// playerPreviewLayer - 1, so that value must be at least 1.
-			if (layerDepth == currentMap.LayerDepthInfo[playerPreviewLayer - 1] && editMode != EditingMode.TileSelect)
+			if (layerDepth == currentMap.LayerDepthInfo[playerPreviewLayer - 1] && editMode != EditingMode.EditTiles)
 			{
 				editorAIState.DrawAI(game);
 			}
@@ -407,7 +407,7 @@ namespace TopDownEditor
 		{
 			// Objects show when not hidden, or in the modes that edit or preview them; in
 			// TileSelect holding Shift and Alt shows them as well.
-			return !HideGameObjects || IsEditingNav() || editMode == EditingMode.AI || editMode == EditingMode.GameObjects ||editMode ==EditingMode.Preview ||editMode ==EditingMode.Notes||(editMode == EditingMode.TileSelect && BaseGame.IsShiftDown() && BaseGame.IsAltDown());
+			return !HideGameObjects || IsEditingNav() || editMode == EditingMode.AI || editMode == EditingMode.GameObjects ||editMode ==EditingMode.Preview ||editMode ==EditingMode.Notes||(editMode == EditingMode.EditTiles && BaseGame.IsShiftDown() && BaseGame.IsAltDown());
 		}
 
 		public void DrawAfterRow(BaseGame game, int layer, int y, int x)
@@ -433,7 +433,7 @@ namespace TopDownEditor
 				Rectangle pos = new Rectangle(x * currentMap.actualTileSize, y * currentMap.actualTileSize, currentMap.actualTileSize, currentMap.actualTileSize);
 				// A tile counts as a placeholder when its texture file path contains
 				// "Placeholder".
-				if (((AutoReloadedAsset)BaseGame.GetAutoReloadedTexture(BaseGame.allSprites.GetExpandedSprite(currentMap.grid[y, x, layer].tileID).OverallImageIndex)).FilePath.Contains("Placeholder"))
+				if (((AutoReloadedAsset)BaseGame.GetTexture(BaseGame.allSprites.GetExpandedSprite(currentMap.grid[y, x, layer].tileID).OverallImageIndex)).FilePath.Contains("Placeholder"))
 				{
 					game.DrawColoredRectangle(pos, Color.Pink * 0.5f);
 					game.DrawRectOutline(Color.Pink, pos, 1);
@@ -459,7 +459,7 @@ namespace TopDownEditor
 
 			if (layer == editorTileState.CurrentLayer)
 			{
-				if (editMode == EditingMode.TileSelect || editMode == EditingMode.RemoveTiles)
+				if (editMode == EditingMode.EditTiles || editMode == EditingMode.RemoveTiles)
 				{
 					// On the current layer, tiles under a pending select or remove preview are not
 					// drawn, so the preview shows in their place.

@@ -239,7 +239,7 @@ namespace TopDownEditor
             // key with the same name.
             foreach (PlayerLetterType letterType in Enum.GetValues(typeof(PlayerLetterType)))
             {
-                if (letterType != PlayerLetterType.NONE && !File.Exists(Path.Combine(BaseGame.TextPath, ConfigSetup.DefaultLanguage, "Letter_" + letterType.ToString() + ".txt")))
+                if (letterType != PlayerLetterType.None && !File.Exists(Path.Combine(BaseGame.TextPath, ConfigSetup.DefaultLanguage, "Letter_" + letterType.ToString() + ".txt")))
                 {
                     AddBanner("Missing letter Letter_" + letterType.ToString() + ".txt", Color.Red);
                 }
@@ -247,7 +247,7 @@ namespace TopDownEditor
 
             foreach (PlayerLetterType letterType in Enum.GetValues(typeof(PlayerLetterType)))
             {
-                if (letterType != PlayerLetterType.NONE && !TextManager.DoesTextExist("Letter_" + letterType.ToString()))
+                if (letterType != PlayerLetterType.None && !TextManager.DoesTextExist("Letter_" + letterType.ToString()))
                 {
                     AddBanner("Letter_" + letterType.ToString() + " |= ", Color.Red);
                 }
@@ -692,7 +692,7 @@ namespace TopDownEditor
 
         public static bool IsEditingTiles()
         {
-            return editMode == EditingMode.Tiles || editMode == EditingMode.RemoveTiles;
+            return editMode == EditingMode.EditTiles || editMode == EditingMode.RemoveTiles;
         }
 
         public static bool IsEditingNav()
@@ -700,9 +700,33 @@ namespace TopDownEditor
             return editMode == EditingMode.EditNavigation;
         }
 
+        /// <summary>
+        /// Collision is made from the tiles and edited with the navigation.
+        /// </summary>
+        public static bool IsEditingCollision()
+        {
+            return IsEditingNav();
+        }
+
+        /// <summary>
+        /// The modes that work on one tile layer at a time.
+        /// </summary>
+        public static bool IsInLayerMode()
+        {
+            return IsEditingTiles();
+        }
+
+        /// <summary>
+        /// Remakes the map's collision after the automatic tile collision has changed.
+        /// </summary>
+        public static void ApplyAutoCollision()
+        {
+            currentMap.GenerateCollision();
+        }
+
         static public bool IsInTileEditingMode()
         {
-            return editMode == EditingMode.Tiles || editMode == EditingMode.EditNavigation || editMode == EditingMode.RemoveTiles;
+            return editMode == EditingMode.EditTiles || editMode == EditingMode.EditNavigation || editMode == EditingMode.RemoveTiles;
         }
         /// <summary>
         /// The mouse cursor state is reset and the command console closed when entering a mode, so

@@ -277,8 +277,8 @@ public class GameStateGraphicTDETest : GameStateBase
 		case GameStateGraphicTDETest.GraphicTest.TextDrawer:
 			labels = new List<UILabel>();
 			labels.Add(new UILabel(null, "Testing some pretty text.", new Point(32, 100), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, int.MaxValue, UILabel.WriteStyles.Default, TextStyleEnum.PLAYER_DIALOG_FORE, false, null, true));
-			labels.Add(new UILabel(null, "Juggling her [color.special]religion[/color] and education, while also using rap as a vessel to heal and be heard, has allowed the emerging lyricist to stay true to her core beliefs while inspiring more young people to use rap to express their feelings. This text is just here to test the full stop!", new Rectangle(400, 100, 320, 0), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, int.MaxValue, UILabel.WriteStyles.LetterByLetter, TextStyleEnum.PLAYER_DIALOG_FORE, allowColorCalls: false, scaleToToPerfectWidth: true));
-			labels.Add(new UILabel(null, "Juggling her religion and education, while also using rap as a vessel to heal and be heard, has allowed the emerging lyricist to stay true to her core beliefs while inspiring more young people to use rap to express their feelings.", new Rectangle(800, 100, 256, 0), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, 5, UILabel.WriteStyles.Default, TextStyleEnum.PLAYER_DIALOG_FORE, allowColorCalls: false, scaleToToPerfectWidth: true));
+			labels.Add(new UILabel(null, "Juggling her [color.special]religion[/color] and education, while also using rap as a vessel to heal and be heard, has allowed the emerging lyricist to stay true to her core beliefs while inspiring more young people to use rap to express their feelings. This text is just here to test the full stop!", new Rectangle(400, 100, 320, 0), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, int.MaxValue, UILabel.WriteStyles.LetterByLetter, TextStyleEnum.PLAYER_DIALOG_FORE, scaleToToPerfectWidth: true));
+			labels.Add(new UILabel(null, "Juggling her religion and education, while also using rap as a vessel to heal and be heard, has allowed the emerging lyricist to stay true to her core beliefs while inspiring more young people to use rap to express their feelings.", new Rectangle(800, 100, 256, 0), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, 5, UILabel.WriteStyles.Default, TextStyleEnum.PLAYER_DIALOG_FORE, scaleToToPerfectWidth: true));
 			break;
 		case GameStateGraphicTDETest.GraphicTest.Easing:
 			easingCool.Debug();
@@ -348,7 +348,7 @@ public class GameStateGraphicTDETest : GameStateBase
 	{
 		base.Update(gameTime, game);
 		GameStatePlayGame.GameTime = gameTime;
-		BaseGame.ShowMouseCursor_MaybeRedundant = !BaseGame.LastUsedController;
+		BaseGame.ShowMouseCursor = !BaseGame.LastUsedController;
 
 		//For moving between modes during testing.
 		if (BaseGame.WasKeyPressed_Old(Keys.F3, false))
@@ -594,7 +594,7 @@ public class GameStateGraphicTDETest : GameStateBase
 	/// </summary>
 	private static void ExitGraphicTest(BaseGame game)
 	{
-		BaseGame.ShowMouseCursor_MaybeRedundant = true;
+		BaseGame.ShowMouseCursor = true;
 		GameStatePlayGame.DrawDebug = false;
 		GameStatePlayGame.currentMap = null;
 		game.ReturnToMenu();
@@ -733,7 +733,7 @@ public class GameStateGraphicTDETest : GameStateBase
 				// and gender appears. Because these are shared globals, they are left at the last
 				// rider's values.
 				GameStatePlayGame.CURRENT_YEAR = ((i < 16) ? 1 : 20);
-				GameStatePlayGame.saveData.PlayerData.playerGender = ((i >= 8 && (i <= 15 || i >= 24)) ? Gender.MALE : Gender.FEMALE);
+				GameStatePlayGame.saveData.PlayerData.playerGender = ((i >= 8 && (i <= 15 || i >= 24)) ? Gender.Male : Gender.Female);
 				players[i].UpdateRidingPosition();
 				players[i].RidingThis.Draw(game);
 				players[i].Draw(game);

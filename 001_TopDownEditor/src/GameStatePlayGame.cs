@@ -22,15 +22,15 @@ namespace TopDownEditor
 
         public static OverviewMapSelector Overview;
 
-        private double transitionStart = -1;
-        private List<Rectangle> levelTransitionRects = new List<Rectangle>();
-        private bool levelTransitioning;
+        private static double transitionStart = -1;
+        private static List<Rectangle> levelTransitionRects = new List<Rectangle>();
+        internal static bool levelTransitioning;
 
         public static TopDownMap currentMap;
 
         public static PlayerEntity player;
         public static ScriptObject_Interior CurrentInterior;
-        OptionsScreen optionsScreen = new OptionsScreen();
+        internal static OptionsScreen optionsScreen = new OptionsScreen();
 
         public static bool DisableAI = false;
         public static bool DrawCollision = false;
@@ -91,7 +91,7 @@ namespace TopDownEditor
         private static bool MadeDadIll = false;
         private static int FATHER_ILL_DAY = 4;
 
-        private static bool GameRestart = false;
+        internal static bool GameRestart = false;
 
         public static int SLEEP_TEXTURE = 0;
         private static int LIGHT_SOURCE_TEXTURE = 37;
@@ -124,14 +124,14 @@ namespace TopDownEditor
         public static SoundEffectInstance ambient = null;
         public static SoundEffectInstance nightAmbient = null;
 
-        private ScriptManager scriptManager = new ScriptManager();
+        internal static ScriptManager scriptManager = new ScriptManager();
 
         public int AnimateCount = FRAMES_BETWEEN_TILE_ANIMATE;
         public static int FRAMES_BETWEEN_TILE_ANIMATE = 36;
         private Dictionary<int, int> AnimatedTiles = new Dictionary<int, int>();
 
         public bool GoingUp = true;
-        private double PlayGameUpdateTime = 0f;
+        protected double PlayGameUpdateTime = 0f;
 
         private static int ChanceOfRain = 40;
         private static int[] RAIN_CHANCE_PER_DAY = new int[] { 0, 0, 10, 0, 40, 10, 0 };
@@ -162,11 +162,11 @@ namespace TopDownEditor
 
         #region TickerTapeEndStats
         private static int TickerTapePosition = 800;
-        private static Rectangle restartBtn = new Rectangle(100, 420, 100, 20);
-        private static Rectangle quitBtn = new Rectangle(300, 420, 100, 20);
-        private static Rectangle twitter = new Rectangle(100, 320, 100, 20);
+        protected static Rectangle restartBtn = new Rectangle(100, 420, 100, 20);
+        protected static Rectangle quitBtn = new Rectangle(300, 420, 100, 20);
+        protected static Rectangle twitter = new Rectangle(100, 320, 100, 20);
         private static Rectangle website = new Rectangle(100, 350, 100, 20);
-        private static Rectangle email = new Rectangle(100, 380, 100, 20);
+        protected static Rectangle email = new Rectangle(100, 380, 100, 20);
         #endregion
 
         #region dimensions
@@ -189,7 +189,14 @@ namespace TopDownEditor
         {
             base.Initialise(game);
             InitConfig(game);
+            AfterImagesLoaded();
+        }
 
+        /// <summary>
+        /// Looks up the textures the play state draws once the images are loaded.
+        /// </summary>
+        internal void AfterImagesLoaded()
+        {
             LIGHT_SOURCE_TEXTURE = BaseGame.GetBackgroundTextureIndex("LightTest");
             LANTERN_SOURCE_TEXTURE = BaseGame.GetBackgroundTextureIndex("LanternFocusedLight");
             LOGO_TEXTURE = BaseGame.GetBackgroundTextureIndex("KynseedLogo");
@@ -234,7 +241,7 @@ namespace TopDownEditor
             BaseGame.debugmenu.AddMenuItem("Skips ->", new MenuCallback("Play Alchemist", StartAlchemist, true));
 
             BaseGame.debugmenu.AddMenuItem("Cheats ->", new MenuCallback("Test Player Notes/Events", TestPlayerUI, false));
-            BaseGame.debugmenu.AddMenuItem("Cheats ->", new MenuCallback("Give all loot", TestGivePlayerAllLoot, false));
+            BaseGame.debugmenu.AddMenuItem("Cheats ->", new MenuCallback("Give all loot", () => TestGiveAllLootToPlayer(true), false));
             BaseGame.debugmenu.AddMenuItem("Cheats ->", new MenuCallback("Take all loot", TestTakeAllPlayerLoot, false));
             BaseGame.debugmenu.AddMenuItem("Cheats ->", new MenuCallback("Give all tasks", TestGivePlayerAllTasks, false));
             BaseGame.debugmenu.AddMenuItem("Cheats ->", new MenuCallback("Complete all tasks", CompletePlayerAllTasks, false));
@@ -436,15 +443,15 @@ namespace TopDownEditor
 
         internal string GetDateString()
         {
-            return string.Format("Day {0} of {1} - Year {2}", CURRENT_DAY, ConvertSeasonToName(), CURRENT_YEAR);
+            return string.Format("Day {0} of {1} - Year {2}", CURRENT_DAY, ConvertSeasonToName(CURRENT_SEASON), CURRENT_YEAR);
         }
 
         /// <summary>
         /// Seasons are numbered 1 to 4. Any other value shows "UNKNOWN".
         /// </summary>
-        private string ConvertSeasonToName()
+        internal static string ConvertSeasonToName(int season)
         {
-            switch (CURRENT_SEASON)
+            switch (season)
             {
                 case 1:
                     return "Spring";
@@ -659,12 +666,13 @@ namespace TopDownEditor
         internal void Setup(Rectangle playerPosition, TopDownMap map, OverviewMapSelector currentOverview)
         {
             BaseGame.SessionLog.SetCurrentActivity("PlayerMode:FreeMove");
-            LoadData();
+            LoadData(GamePrefabManager, currentOverview, this);
 
             Overview = currentOverview;
             currentMap = map;
 
             player = new PlayerEntity(this);
+            Weather = new TopDownEditor.Weather.WeatherSim(this);
 
             LoadMapStuff();
             if (DemoMode)
@@ -683,7 +691,7 @@ namespace TopDownEditor
             System.Diagnostics.Trace.WriteLine(player.MovementComp.Location);
             if (!DemoMode)
             {
-                TestGivePlayerAllLoot();
+                TestGiveAllLootToPlayer(true);
 
                 if (GameStateGameModeEditor.PreviewingPlayerMovement)
                 {
@@ -718,8 +726,13 @@ namespace TopDownEditor
             SetupRotatedLightSources();
         }
 
-        public static void LoadData()
+        /// <summary>
+        /// Loads the shared data files, the prefabs into prefabManager (none when null), and makes
+        /// overview the map overview. loadingState is the state asking for the data.
+        /// </summary>
+        public static void LoadData(PrefabManager prefabManager, OverviewMapSelector overview, GameStateBase loadingState)
         {
+            Overview = overview;
             BaseGame.allSprites = SpriteList.LoadList(BaseGame.DataPath + "\\AllSpritesList");
             BaseGame.allSprites.Setup();
             BaseGame.comboSpriteData = ComboSpriteData.Load(BaseGame.DataPath + "\\ComboSpriteData");
@@ -731,11 +744,17 @@ namespace TopDownEditor
             CalendarEventManager.LoadEvents();
             BookManager.LoadBooks();
             SpawnPresetManager.LoadPresets();
-            PrefabManager.LoadPrefabs();
+            if (prefabManager != null)
+            {
+                // Placements are made from the manager just loaded.
+                prefabManager.LoadPrefabs();
+                PrefabObject.ManagerToLinkTo = prefabManager;
+            }
             RecipeManager.LoadRecipeCombos();
             PotionManager.LoadMixerEffects();
             CharacterManager.LoadCharacterAnims();            
             AutoCollisionList.LoadAutoCollisionList();
+            LoadGameManagers();
         }
 
         private void SetupRotatedLightSources()
@@ -774,7 +793,8 @@ namespace TopDownEditor
         private void LoadMapStuff()
         {
             currentMap.GenerateCollision();
-            currentMap.LoadPrefabsIntoObjects(player.GetPickedUpThingsDictionary(GetCurrentMapID()));
+            currentMap.LoadNav();
+            currentMap.LoadPrefabsIntoObjects(player.GetPickedUpThingsDictionary(GetCurrentMapID()), GamePrefabManager);
 
             PopulateRememberedGameObjects();
 
@@ -968,13 +988,16 @@ namespace TopDownEditor
             return null;
         }
 
-        private void TestGivePlayerAllLoot()
+        /// <summary>
+        /// Gives the player every item; withProverbs also teaches the traits the proverbs carry.
+        /// </summary>
+        internal static void TestGiveAllLootToPlayer(bool withProverbs)
         {
             for (int i = 0; i < LootManager.FullItemList.Count; ++i)
             {
                 player.StoreObject(LootManager.GetNewPickupableBasedOnID(i), false);
 
-                if (player.Inventory.pickups.Last().trait != ItemTraitType.NONE && player.Inventory.pickups.Last().pickupType == PickupType.PROVERB)
+                if (withProverbs && player.Inventory.pickups.Last().trait != ItemTraitType.NONE && player.Inventory.pickups.Last().pickupType == PickupType.PROVERB)
                 {
                     player.AddKnownTrait(player.Inventory.pickups.Last().trait);
                 }
@@ -1101,6 +1124,10 @@ namespace TopDownEditor
             // Converts real seconds since the hour began into game minutes. With
             // SECONDS_IN_HOUR_GAMETIME at 0.1, 0.05 s gives 0.05 / 0.1 * 60 = 30 minutes. The
             // result can pass 60 if the hour has not been advanced yet.
+            if (FixedTimeOfDay)
+            {
+                return FixedMinute;
+            }
             return (double)(BaseGame.gametime.TotalGameTime.TotalSeconds - StartHourTime) / GameStatePlayGame.SECONDS_IN_HOUR_GAMETIME * 60;
         }
         #endregion
@@ -1175,6 +1202,7 @@ namespace TopDownEditor
         /// </summary>
         public override void Update(GameTime gameTime, BaseGame game)
         {
+            UpdateSharedState(gameTime);
             ScreenBanner.Update();
             
             scriptManager.Update();
@@ -1480,7 +1508,7 @@ namespace TopDownEditor
         /// <summary>
         /// Counts either a left click or the A button, as long as the mouse is over the rectangle.
         /// </summary>
-        private static bool HasClickedInRectangle(Rectangle location)
+        protected static bool HasClickedInRectangle(Rectangle location)
         {
             return (BaseGame.mouseInput.mouseLeftClicked || BaseGame.WasButtonPressed(Buttons.A, 0)) && location.Intersects(BaseGame.mouseInput.MousePosition);
         }
@@ -1583,7 +1611,7 @@ namespace TopDownEditor
         /// Projectile and scenery lists are walked backwards so that removing an entry does not
         /// skip the next one.
         /// </summary>
-        private void UpdateGameObjects()
+        protected void UpdateGameObjects()
         {
             for (int p = Projectiles.Count - 1; p >= 0; p--)
             {
@@ -1639,7 +1667,7 @@ namespace TopDownEditor
         /// Swaps animated tile IDs every FRAMES_BETWEEN_TILE_ANIMATE updates (36 by default) across
         /// layers 0 to 3.
         /// </summary>
-        private void AnimateTiles()
+        protected void AnimateTiles()
         {
             AnimateCount--;
             if (AnimateCount <= 0)
@@ -1700,6 +1728,8 @@ namespace TopDownEditor
                 }
             }
 
+            DrawObjects.AddRange(extraDrawObjects);
+            extraDrawObjects.Clear();
             DrawObjects.Add(player);
             // Sorts by layer, then by GetMaxHeight so lower objects draw over higher ones.
             // GetAddress breaks ties so that equal objects keep a stable order between frames
@@ -1765,7 +1795,7 @@ namespace TopDownEditor
         /// new-day setup, bedtime checks, ambient swap, then the midnight wrap. It does nothing
         /// when the time is fixed, or in demo mode until the house blockage has been lifted.
         /// </summary>
-        static void AddHour()
+        internal static void AddHour()
         {    
             if (FixedTimeOfDay)
             {
@@ -1778,6 +1808,7 @@ namespace TopDownEditor
             }
             TimeOfDay++;
             StartHourTime = BaseGame.gametime.TotalGameTime.TotalSeconds;
+            OnNewHour?.Invoke();
 
             // Rolls the day's rain chance once per hour. Once rain starts, the chance drops to
             // zero, so it cannot start again until PlayerNewDay sets a fresh chance.
@@ -1916,9 +1947,9 @@ namespace TopDownEditor
             ScreenBanner.SetupTextToDisplay(BannerType.Large, "Day " + CURRENT_DAY, "Weather is expected to mostly be sunny with a " + ChanceOfRain + "% chance of rain\n\n" + player.ptm.GetNewDayString());
         }
 
-        private void HandlePlayerLevelExit(ScriptObject_LevelExit exit)
+        internal static void HandlePlayerLevelExit(ScriptObject_LevelExit exit)
         {
-            if (exit != null)
+            if (exit != null && exit.Open)
             {
                 PrepareToLoadMap(exit.DestinationLevel, exit.DestinationMarker);
             }
@@ -2132,7 +2163,7 @@ namespace TopDownEditor
         /// Starts a two-phase level transition toward the named level and marker. Nothing happens
         /// if the level cannot be found.
         /// </summary>
-        private void PrepareToLoadMap(string destinationLevel, string destinationMarker)
+        internal static void PrepareToLoadMap(string destinationLevel, string destinationMarker)
         {
             newmap = Overview.GetMap(destinationLevel);
 
@@ -2164,14 +2195,14 @@ namespace TopDownEditor
             }
         }
 
-        private TopDownMap newmap;
-        private Point gamemarker;
+        internal static TopDownMap newmap;
+        internal static Point gamemarker;
         /// <summary>
         /// Drives the level transition by time since transitionStart. For the first
         /// TIME_TO_COVER_LEVEL seconds the rectangles grow to cover the screen. After that the map
         /// is swapped once and the rectangles slide away for TIME_TO_REVEAL_LEVEL seconds.
         /// </summary>
-        private void LoadMapUpdate()
+        protected void LoadMapUpdate()
         {
             if (BaseGame.gametime.TotalGameTime.TotalSeconds > transitionStart + TIME_TO_COVER_LEVEL + TIME_TO_REVEAL_LEVEL)
             {
@@ -2257,7 +2288,7 @@ namespace TopDownEditor
         /// tile on the right and bottom edges. With 32 px tiles and a view from x 0 to 800, X spans
         /// tiles 0 to 26.
         /// </summary>
-        private void GetOnscreenExtents()
+        protected void GetOnscreenExtents()
         {
             Rectangle onScreen = BaseGame.camera.GetVisibleArea();
             topleftOnscreenTileX = onScreen.X / currentMap.actualTileSize;
@@ -2289,6 +2320,7 @@ namespace TopDownEditor
                 DrawSceneToLight(gameTime, game);
             }
             SimManager.DrawUIAndDebug(game);
+            DrawFakeParticleScenery(game);
             for (int i = 0; i < currentMap.GameObjects.Count; ++i)
             {
                 if (DisplaySummaryInfo && IsObjectCloseToPlayer(currentMap.GameObjects[i], 250))
@@ -2321,7 +2353,7 @@ namespace TopDownEditor
         /// Darkens the screen with the time-of-day tint, then adds each collected light on top.
         /// Interiors use a fixed 90% black, and fae areas use the 20:00 tint.
         /// </summary>
-        public override void DrawLighting(BaseGame game)
+        public override void DrawLighting(BaseGame game, int lightGroup)
         {
             if (currentMap.InteriorMap)
             {
@@ -2345,6 +2377,7 @@ namespace TopDownEditor
             {
                 game.DrawBackgroundTexture(LANTERN_SOURCE_TEXTURE, rotatedLightSources[i].CollisionRectangle, rotatedLightColors[i], rotatedLightSources[i].Rotation, new Vector2(BaseGame.backgroundtextures[LANTERN_SOURCE_TEXTURE].Texture.Width / 2, 0));
             }
+            DrawNewLightSources();
         }
         #endregion
 
@@ -2380,7 +2413,7 @@ namespace TopDownEditor
                     for (int x = Math.Max(0, topleftOnscreenTileX); x < currentMap.MapWidth; x++)
                     {
                         if (x > bottomrightOnscreenTileX) break;
-                        if (currentMap.grid[y, x, layer].tileID > GameStateGameModeEditor.INVALID_TILE)
+                        if (currentMap.grid[y, x, layer].tileID > EditorTileState.INVALID_TILE)
                         {
                             game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(currentMap.grid[y, x, layer].tileID), new Rectangle(x * currentMap.actualTileSize, y * currentMap.actualTileSize, currentMap.actualTileSize, currentMap.actualTileSize));
                         }
@@ -2608,6 +2641,7 @@ namespace TopDownEditor
             }
 
             scriptManager.DrawOverlay(game);
+            DrawSharedOverlay(game);
 
             if (DemoScreenEntry)
             {

@@ -148,7 +148,7 @@ namespace TopDownEditor
                 return;
             }
             base.Update(gameTime, game);
-            BaseGame.ShowMouseCursor_MaybeRedundant = !BaseGame.LastUsedController;
+            BaseGame.ShowMouseCursor = !BaseGame.LastUsedController;
 
             if (GameStatePlayGame.EditUIPositions)
             {
@@ -317,7 +317,7 @@ namespace TopDownEditor
             BaseGame.uiManager.RequestCloseRoot();
             BaseGame.camera.ResetToScreenSize();
 
-            BaseGame.ShowMouseCursor_MaybeRedundant = true;
+            BaseGame.ShowMouseCursor = true;
             game.ReturnToMenu();
         }
 

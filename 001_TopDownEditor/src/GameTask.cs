@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using TopDownEditor.AI;
 
 namespace TopDownEditor
 {
@@ -30,7 +31,7 @@ namespace TopDownEditor
         public static int TASK_COUNT = 11; //used for generating random tasks, must update when new tasks are added
 
 
-        public int taskType;  //set at construction
+        public TaskType taskType;  //set at construction
 
         public bool Special; //special tasks are only one time won't reset
         public bool Weekly; //weekly tasks reset every 7 days
@@ -49,7 +50,7 @@ namespace TopDownEditor
         private int flashCount; //this is just for flashing the completed tasks, so player has time to see each one complete before the next one is generated.
 
         private string DisplayText = "Collect {0} apples";
-        public bool IsCompleted { get { return CurrentCount >= Count; } }
+        public bool IsCompleted { get { return noticeboardTask != null ? noticeboardTask.Completed : CurrentCount >= Count; } }
 
         /// <summary>
         /// Sim indices already counted for the pig task, so feeding the same pig twice adds only
@@ -60,7 +61,7 @@ namespace TopDownEditor
         {
             // Every task except feeding pigs needs exactly one event to complete.
             Count = 1;
-            taskType = intype;
+            taskType = (TaskType)intype;
             switch (intype)
             {
                 case 0: //feed pigs
@@ -235,6 +236,290 @@ namespace TopDownEditor
             CurrentCount = Count;
         }
 
+        #region Story, sequence, noticeboard, date and marriage tasks
+        public enum TaskCategories { Story, Noticeboard, NPC, Event, Misc }
+
+        public NoticeboardTask noticeboardTask;
+        public DateTask dateTask;
+        public MarriageTask marriageTask;
+        /// <summary>
+        /// The step the task is on; 0 before the first step.
+        /// </summary>
+        public int CurrentTaskStep;
+        /// <summary>
+        /// Sequence tasks: the ID of the tree that made them. Other tasks: any ID their owner gives.
+        /// </summary>
+        public int UniqueID = -1;
+        /// <summary>
+        /// Text keys of the name, description and current step text, when the task has them.
+        /// </summary>
+        public string Name;
+        public string DescriptionKey;
+        public string TaskStepKey;
+        /// <summary>
+        /// The map the task leads to, -1 when it is not set.
+        /// </summary>
+        public int LevelID = -1;
+        /// <summary>
+        /// The item or character the task is about and the NPC involved, for tasks made from those.
+        /// </summary>
+        public int TargetID = -1;
+        public int NPCID = -1;
+        public int NPCFavourToAffect = -1;
+        public int GenerationsNPCID = -1;
+        public bool IsGenerationsStory;
+        public bool IsNPCStoryCompleted;
+        public bool IsStoryTask;
+        public bool Repeat;
+        public NPCLookup? TargetNPC;
+        public PlayerSequenceTaskThatterwayType PlayerSequenceTaskThatterwayType;
+
+        public GameTask()
+        {
+            Count = 1;
+        }
+
+        public GameTask(TaskType type, int count = 1) : this((int)type, count)
+        {
+        }
+
+        /// <summary>
+        /// A task about an item or character (targetID), done count times, for an NPC.
+        /// </summary>
+        public GameTask(TaskType type, int targetID, int count, int npcID) : this((int)type, count)
+        {
+            TargetID = targetID;
+                        Count = Math.Max(1, count);
+            NPCID = npcID;
+        }
+
+        /// <summary>
+        /// A sequence task whose name and description keys both come from taskKey.
+        /// </summary>
+        public GameTask(string taskKey, int sequenceID) : this(taskKey, taskKey + "_DESC", sequenceID)
+        {
+            TaskStepKey = taskKey;
+        }
+
+        public GameTask(string nameKey, string descriptionKey, int sequenceID) : this((int)TaskType.SEQUENCE, 1)
+        {
+            Name = nameKey;
+            DescriptionKey = descriptionKey;
+            UniqueID = sequenceID;
+        }
+
+        public GameTask(NoticeboardTask task) : this((int)TaskType.NOTICEBOARD, 1)
+        {
+            noticeboardTask = task;
+        }
+
+        internal static GameTask CreateBabyTask(PlayerChild child)
+        {
+            return new GameTask(TaskType.BABY) { Name = "Task_BABY", DescriptionKey = "Task_BABY_Desc", LevelID = 0 };
+        }
+
+        internal bool IsNPCStory
+        {
+            get { return IsGenerationsStory || (noticeboardTask != null && noticeboardTask.StoryTaskTextNPCID != -1); }
+        }
+
+        internal void SetComplete()
+        {
+            DebugSetComplete();
+            if (noticeboardTask != null)
+            {
+                noticeboardTask.Completed = true;
+            }
+        }
+
+        internal void SetTaskStepKey(string key)
+        {
+            TaskStepKey = key;
+        }
+
+        internal bool TryGetNoticeboardTask<T>(out T task) where T : NoticeboardTask
+        {
+            task = noticeboardTask as T;
+            return task != null;
+        }
+
+        internal TaskCategories GetTaskCategory()
+        {
+            if (noticeboardTask != null)
+            {
+                return IsNPCStory ? TaskCategories.NPC : TaskCategories.Noticeboard;
+            }
+            if (dateTask != null || marriageTask != null || NPCFavourToAffect != -1 || taskType == TaskType.BABY)
+            {
+                return TaskCategories.NPC;
+            }
+            if (IsStoryTask || taskType == TaskType.SEQUENCE || taskType == TaskType.STORY)
+            {
+                return TaskCategories.Story;
+            }
+            return taskType == TaskType.UNCLE_BIRTHDAY || taskType == TaskType.DRUIDA_FESTIVE ? TaskCategories.Event : TaskCategories.Misc;
+        }
+
+        /// <summary>
+        /// Story tasks stay until they are done; others can be dropped.
+        /// </summary>
+        internal bool CanDelete()
+        {
+            return GetTaskCategory() != TaskCategories.Story;
+        }
+
+        private static string GetTextOrEmpty(string key)
+        {
+            return !string.IsNullOrEmpty(key) && TextManager.DoesTextExist(key) ? TextManager.Get(key) : "";
+        }
+
+        internal string GetFormattedDisplayText()
+        {
+            if (noticeboardTask != null)
+            {
+                return noticeboardTask.GetTaskDisplayText();
+            }
+            if (dateTask != null)
+            {
+                return dateTask.GetDisplayText();
+            }
+            if (marriageTask != null)
+            {
+                return marriageTask.GetDisplayText();
+            }
+            if (!string.IsNullOrEmpty(Name))
+            {
+                return GetTextOrEmpty(Name);
+            }
+            // Tasks of the first eleven types have their own text
+            string key = "Task_" + taskType;
+            return string.Format(TextManager.DoesTextExist(key) ? TextManager.Get(key) : (taskType <= TaskType.CURE_ILLNESS ? DisplayText : taskType.ToString()), Math.Max(0, Count - CurrentCount));
+        }
+
+        internal string GetDescription()
+        {
+            if (noticeboardTask != null)
+            {
+                return noticeboardTask.GetDisplayDescription();
+            }
+            if (dateTask != null)
+            {
+                return dateTask.GetDisplayDescription();
+            }
+            if (marriageTask != null)
+            {
+                return marriageTask.GetDisplayDescription();
+            }
+            return GetTextOrEmpty(!string.IsNullOrEmpty(DescriptionKey) ? DescriptionKey : "Task_" + taskType + "_Desc");
+        }
+
+        /// <summary>
+        /// The text of a step, from the step key set last or the task's own keys.
+        /// </summary>
+        internal string GetStepDescription(int step)
+        {
+            if (marriageTask != null)
+            {
+                return marriageTask.GetTaskStepDescription(step);
+            }
+            if (step == CurrentTaskStep && !string.IsNullOrEmpty(TaskStepKey) && TextManager.DoesTextExist(TaskStepKey))
+            {
+                return TextManager.Get(TaskStepKey);
+            }
+            return GetTextOrEmpty((!string.IsNullOrEmpty(Name) ? Name : "Task_" + taskType) + "_Step" + step);
+        }
+
+        internal string GetCurrentStepDescription()
+        {
+            return marriageTask != null ? marriageTask.GetCurrentStepDescription() : GetStepDescription(CurrentTaskStep);
+        }
+
+        /// <summary>
+        /// The map the task leads to, -1 when there is none.
+        /// </summary>
+        internal int GetMapID()
+        {
+            if (LevelID != -1)
+            {
+                return LevelID;
+            }
+            if (noticeboardTask != null)
+            {
+                return noticeboardTask.GetMapID();
+            }
+            if (dateTask != null)
+            {
+                return dateTask.GetMapID();
+            }
+            if (marriageTask != null)
+            {
+                return marriageTask.GetMapID();
+            }
+            if (TargetNPC.HasValue && SimManager.PermanentSimLookup.ContainsKey((int)TargetNPC.Value))
+            {
+                return SimManager.PermanentSimLookup[(int)TargetNPC.Value].CurrentLevel;
+            }
+            return -1;
+        }
+
+        internal bool ShouldOnlyLeadToRegion()
+        {
+            if (noticeboardTask != null)
+            {
+                return noticeboardTask.ShouldOnlyLeadToRegion();
+            }
+            if (marriageTask != null)
+            {
+                return marriageTask.ShouldOnlyLeadToRegion();
+            }
+            return dateTask == null;
+        }
+
+        /// <summary>
+        /// The exact spot the task leads to, zero when it only leads to its map.
+        /// </summary>
+        internal Vector2 GetExactThatterwayTarget()
+        {
+            if (noticeboardTask != null)
+            {
+                return noticeboardTask.GetExactThatterwayTarget();
+            }
+            if (marriageTask != null)
+            {
+                return marriageTask.GetExactThatterwayTarget();
+            }
+            if (dateTask != null)
+            {
+                return dateTask.Location.ToVector2();
+            }
+            return Vector2.Zero;
+        }
+
+        /// <summary>
+        /// True when the task leads to an exact spot, so a route to it is needed.
+        /// </summary>
+        internal bool RequiresSpecificRoute()
+        {
+            return !ShouldOnlyLeadToRegion() && GetExactThatterwayTarget() != Vector2.Zero;
+        }
+
+        /// <summary>
+        /// A gift given through the task screen: the noticeboard task takes it, and item tasks count
+        /// it when it is their item.
+        /// </summary>
+        internal void OnGiftRecievedFromUI(ItemLookup item, int starRating)
+        {
+            if (noticeboardTask != null)
+            {
+                noticeboardTask.OnGiftRecievedFromUI(item, starRating, 1);
+            }
+            else if (TargetID == (int)item && (taskType == TaskType.COLLECT_ITEM || taskType == TaskType.DELIVERY || taskType == TaskType.GIFT_ITEMS))
+            {
+                AchievedOne();
+            }
+        }
+        #endregion
+
         internal void TogglePinned()
         {
             Pinned = !Pinned;
@@ -242,6 +527,10 @@ namespace TopDownEditor
 
         internal void Update(EventList eventsInCurrentFrame)
         {
+            noticeboardTask?.Update();
+            dateTask?.Update();
+            marriageTask?.Update(this);
+
             // Completion handling runs before event matching, so an event that completes the task
             // this frame is announced on the next frame.
             if (CurrentCount >= Count)
@@ -270,7 +559,7 @@ namespace TopDownEditor
             // none.
             int sim;
 
-            switch (taskType)
+            switch ((int)taskType)
             {
                 case 0: //Feed pig
                     sim = eventsInCurrentFrame.ContainsEvent(EventType.FED);

@@ -158,11 +158,11 @@ namespace TopDownEditor
                                     {
                                         new TriggerDetailMatchesItemFilter()
                                         {
-                                            FilterForItems = AnnualCompetitionManager.FilterForItems.WEAPONS
+                                            FilterForItems = FilterForItems.WEAPONS
                                         },
                                         new TriggerDetailMatchesItemFilter()
                                         {
-                                            FilterForItems = AnnualCompetitionManager.FilterForItems.CHARMS
+                                            FilterForItems = FilterForItems.CHARMS
                                         },
                                     },
                                     rewards = new List<TriggerRewardBase>()
@@ -348,7 +348,7 @@ namespace TopDownEditor
                     },
                 }
             },
-            { SimRoleType.Blacksmith, new Dictionary<SimPersonalities, List<GenerationsStoryTaskData>>()
+            { SimRoleType.BlacksmithGeneral, new Dictionary<SimPersonalities, List<GenerationsStoryTaskData>>()
                 {
                     {
                         SimPersonalities.Miser, new List<GenerationsStoryTaskData>()
@@ -454,7 +454,7 @@ namespace TopDownEditor
                                     {
                                         new TriggerDetailMatchesItemFilter()
                                         {
-                                            FilterForItems = AnnualCompetitionManager.FilterForItems.FISH
+                                            FilterForItems = FilterForItems.FISH
                                         },
                                         new TriggerDetailItemStarRating()
                                         {
@@ -482,7 +482,7 @@ namespace TopDownEditor
                                     {
                                         new TriggerDetailMatchesItemFilter()
                                         {
-                                            FilterForItems = AnnualCompetitionManager.FilterForItems.COOKED
+                                            FilterForItems = FilterForItems.COOKED
                                         },
                                         new TriggerDetailItemStarRating()
                                         {
@@ -591,7 +591,7 @@ namespace TopDownEditor
                     },
                 }
             },
-            { SimRoleType.Witch, new Dictionary<SimPersonalities, List<GenerationsStoryTaskData>>()
+            { SimRoleType.ChemistGeneral, new Dictionary<SimPersonalities, List<GenerationsStoryTaskData>>()
                 {
                     {
                         SimPersonalities.Miser, new List<GenerationsStoryTaskData>()
@@ -707,7 +707,7 @@ namespace TopDownEditor
                                     {
                                         new TriggerDetailMatchesItemFilter()
                                         {
-                                            FilterForItems = AnnualCompetitionManager.FilterForItems.MONSTER
+                                            FilterForItems = FilterForItems.MONSTER
                                         },
                                         new TriggerDetailItemStarRating()
                                         {
@@ -865,7 +865,7 @@ namespace TopDownEditor
                                     {
                                         new TriggerDetailMatchesItemFilter()
                                         {
-                                            FilterForItems = AnnualCompetitionManager.FilterForItems.SHOVELS
+                                            FilterForItems = FilterForItems.SHOVELS
                                         },
                                         new TriggerDetailItemQuantity()
                                         {

@@ -7,7 +7,7 @@ namespace TopDownEditor
         public GridPosition()
         {
             // The default position points at no tile; IsDefault checks for exactly this.
-            tileID = GameStateGameModeEditor.INVALID_TILE;
+            tileID = EditorTileState.INVALID_TILE;
             trackingID = 0;
         }
         public GridPosition(string input)
@@ -33,12 +33,12 @@ namespace TopDownEditor
 
         internal bool IsDefault()
         {
-            return tileID == GameStateGameModeEditor.INVALID_TILE;
+            return tileID == EditorTileState.INVALID_TILE;
         }
 
         internal void SetDefault()
         {
-            tileID = GameStateGameModeEditor.INVALID_TILE;
+            tileID = EditorTileState.INVALID_TILE;
             trackingID = 0;
         }
     }

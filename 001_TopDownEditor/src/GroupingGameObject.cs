@@ -84,7 +84,7 @@ namespace TopDownEditor
 			}
 		}
 
-		internal override void HandleNewDay(int level)
+		internal override void ReactToDayChange()
 		{
 			for (int i = 0; i < groupedObjects.Count; ++i)
 			{
@@ -92,16 +92,16 @@ namespace TopDownEditor
 				// all members.
 				if (groupedObjects[i].Updateable)
 				{
-					groupedObjects[i].HandleNewDay(level);
+					groupedObjects[i].ReactToDayChange();
 				}
 			}
 		}
 
-		internal override void HandleNewHour(int levelID)
+		internal override void ReactToTimeChange()
 		{
 			for (int i = 0; i < groupedObjects.Count; ++i)
 			{
-				groupedObjects[i].HandleNewHour(levelID);
+				groupedObjects[i].ReactToTimeChange();
 			}
 		}
 		internal override string GetObjectInfo()

@@ -279,17 +279,17 @@ namespace TopDownEditor
                     SetAttacking(mouseover);
                 }
 
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.ALT_USE))
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ALT_USE))
                 {
                     SetAttacking(CombatButtonPosition.YPos);
                 }
 
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD))
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED))
                 {
                     SetAttacking(CombatButtonPosition.XPos);
                 }
 
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT))
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_INTERACT))
                 {
                     SetAttacking(CombatButtonPosition.APos);
                 }
@@ -493,7 +493,7 @@ namespace TopDownEditor
         {
             CombatPosition tocombatposition = null;
 
-            MappingLookup mappinglookup = MappingLookup.None;
+            MappingLookup mappinglookup = MappingLookup.NONE;
             switch (toattack)
             {
                 case CombatButtonPosition.APos:
@@ -505,7 +505,7 @@ namespace TopDownEditor
                     }
 
                     tocombatposition = ACombatPosition;
-                    mappinglookup = MappingLookup.INTERACT;
+                    mappinglookup = MappingLookup.GAME_INTERACT;
                     break;
                 case CombatButtonPosition.XPos:
                     if (XCombatPosition.creature == null)
@@ -514,7 +514,7 @@ namespace TopDownEditor
                     }
 
                     tocombatposition = XCombatPosition;
-                    mappinglookup = MappingLookup.DISCARD;
+                    mappinglookup = MappingLookup.GAME_DISCARD_NOT_USED;
                     break;
                 case CombatButtonPosition.YPos:
                     if (YCombatPosition.creature == null || playerLane == 2)
@@ -523,7 +523,7 @@ namespace TopDownEditor
                     }
 
                     tocombatposition = YCombatPosition;
-                    mappinglookup = MappingLookup.ALT_USE;
+                    mappinglookup = MappingLookup.GAME_ALT_USE;
                     break;
 
                 default:
@@ -607,13 +607,13 @@ namespace TopDownEditor
         {
             // Each lane change costs one stamina and is limited to lanes 0 to 2. UP and DOWN
             // pressed together cancel out.
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UP) && playerLane > 0 && HasEnoughStamina())
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_UP) && playerLane > 0 && HasEnoughStamina())
             {
                 playerLane--;
                 playerStamina--;
             }
 
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DOWN) && playerLane < 2 && HasEnoughStamina())
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DOWN) && playerLane < 2 && HasEnoughStamina())
             {
                 playerLane++;
                 playerStamina--;

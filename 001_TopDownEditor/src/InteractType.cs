@@ -31,6 +31,7 @@ namespace TopDownEditor
         Teleporter,
         Scoreboard,
         OfferingPlinth,
-        MAX
+        MAX,
+        ApothCabinet, ApothecaryDistill, ApothecaryGrind, ApothecaryInfusion, ApothecaryLedger, ApothMatStorage, BiddingPlatform, BlacksmithCrafting, BlacksmithLedger, BlacksmithStock, FamilySecretBox, Gate, GluttonTrough, GoodStoreLedger, HengeStone, InnKeg, InspectingGadget, LemonadeStand, LuckyStarFragment, MailBox, MapStone, Mealbreak, MiningPoint, MonumentStone, OwlPost, PetPlinth, PLANT, Rootway, Scheduler, SellingBox, ShopInteract, ShopLode, Sign, Stall
     }
 }

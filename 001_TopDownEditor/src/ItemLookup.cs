@@ -1197,9 +1197,15 @@ namespace TopDownEditor
     Professer_Bugpass = 1206,
     Waste_Not = 1207,
     /// <summary>
-    /// Illustrated_Book at 1208 is the highest id declared. The enum's underlying type is int, so
+    /// The ids after Illustrated_Book (1208) run on from it; Uncommon_Specialty at 1214 is the highest id declared. The enum's underlying type is int, so
     /// values are not limited to a byte range.
     /// </summary>
     Illustrated_Book = 1208,
+    Advanced_Tool_Mould = 1209,
+    Imperial_Weapon_Mould = 1210,
+    ArchaNote = 1211,
+    NewSkillTree = 1212,
+    headphones = 1213,
+    Uncommon_Specialty = 1214,
     }
 }

@@ -170,7 +170,7 @@ namespace TopDownEditor
                     {
                         for (int i = 0; i < SimManager.PermanentSims.Count; i++)
                         {
-                            if (SimManager.PermanentSims[i].Opinion.CurrentRating == FriendshipRating.Hate)
+                            if (SimManager.PermanentSims[i].Opinion.CurrentRating == FriendshipRating.Hatred)
                             {
                                 return true;
                             }

@@ -26,7 +26,7 @@ namespace TopDownEditor {
         int drawnHair = 0, drawnHairAdult = 0, drawnSkin = 0, drawnSkinAdult = 0;
 
         internal void Init() {
-            BaseGame.ShowMouseCursor_MaybeRedundant = true;
+            BaseGame.ShowMouseCursor = true;
             if (Directory.Exists(BaseGame.SavePath))
             {
                 PickedSave = "";
@@ -55,7 +55,7 @@ namespace TopDownEditor {
                 if (BaseGame.mouseInput.mouseLeftClickedOnScreen || BaseGame.WasButtonPressed(Buttons.A))
                 {
                     //Start a new game
-                    BaseGame.ShowMouseCursor_MaybeRedundant = false;
+                    BaseGame.ShowMouseCursor = false;
                     GameStatePlayGame.SetIntroTextScreen(drawnHair);
                     GameSaveData.SetSaveName(GetUnusedSaveName());
                     SoundManager.PlaySound("IntroSelect");
@@ -95,9 +95,9 @@ namespace TopDownEditor {
             // inside the list.
             if (SavedInfo.Count > OnscreenSaveCount)
             {
-                if (BaseGame.mouseInput.GetScrollWheelDifference() < 0 || BaseGame.WasButtonPressed(Buttons.DPadDown) || GameStatePlayGame.keybindings.WasMappingPressedExcludingThumbstick(MappingLookup.DOWN))
+                if (BaseGame.mouseInput.GetScrollWheelDifference() < 0 || BaseGame.WasButtonPressed(Buttons.DPadDown) || GameStatePlayGame.keybindings.WasMappingPressedExcludingThumbstick(MappingLookup.UI_DOWN))
                     SaveOffset = Math.Min(SavedInfo.Count - OnscreenSaveCount, SaveOffset + 1);
-                if (BaseGame.mouseInput.GetScrollWheelDifference() > 0 || BaseGame.WasButtonPressed(Buttons.DPadUp) || GameStatePlayGame.keybindings.WasMappingPressedExcludingThumbstick(MappingLookup.UP))
+                if (BaseGame.mouseInput.GetScrollWheelDifference() > 0 || BaseGame.WasButtonPressed(Buttons.DPadUp) || GameStatePlayGame.keybindings.WasMappingPressedExcludingThumbstick(MappingLookup.UI_UP))
                     SaveOffset = Math.Max(0, SaveOffset - 1);
             }
 
@@ -155,7 +155,7 @@ namespace TopDownEditor {
             // With no saves left there is nothing to pick, so the screen moves straight to the new
             // game intro.
             if (SavedInfo.Count == 0) {
-                BaseGame.ShowMouseCursor_MaybeRedundant = false;
+                BaseGame.ShowMouseCursor = false;
                 GameStatePlayGame.SetIntroTextScreen(drawnHair);
             }
             else {

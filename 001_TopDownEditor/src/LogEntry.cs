@@ -271,7 +271,7 @@ namespace TopDownEditor
                     {
                         return $"Shop {GetShopName(param2)} perk triggered People Person for {GetName(param3)} with {param4} bonus rep";
                     }
-                    else if (param1 == (int)ShopPerk.ChuckMcNugget)
+                    else if (param1 == (int)ShopPerk.BS_LodeOfStuff03)
                     {
                         return $"Shop {GetShopName(param2)} perk triggered Shop Lode 3 to upgrade to {param3} rating";
                     }
@@ -279,11 +279,11 @@ namespace TopDownEditor
                     {
                         return $"Shop {GetShopName(param2)} tip specialisation perk triggered for {param3} brass";
                     }
-                    else if ((ShopPerk)param1 == ShopPerk.Hunt1)
+                    else if ((ShopPerk)param1 == ShopPerk.AP_Exotic_EveningHunt01)
                     {
                         return $"Evening hunt 1 triggered for item {(ItemLookup)param1}";
                     }
-                    else if ((ShopPerk)param1 == ShopPerk.Hunt2)
+                    else if ((ShopPerk)param1 == ShopPerk.AP_Exotic_EveningHunt02)
                     {
                         return $"Evening hunt 2 triggered for item {(ItemLookup)param1}";
                     }

@@ -223,6 +223,26 @@ namespace TopDownEditor
             return new PickupableObject(FullItemList[resultLootID]);
         }
 
+        internal static PickupableObject GetNewPickupableBasedOnID(ItemLookup item)
+        {
+            return GetNewPickupableBasedOnID((int)item);
+        }
+
+        /// <summary>
+        /// A new item of that ID with the given star rating.
+        /// </summary>
+        internal static PickupableObject GetNewPickupableBasedOnID(int resultLootID, int starRating)
+        {
+            PickupableObject item = GetNewPickupableBasedOnID(resultLootID);
+            item.StarRating = starRating;
+            return item;
+        }
+
+        internal static PickupableObject GetNewPickupableBasedOnID(ItemLookup item, int starRating)
+        {
+            return GetNewPickupableBasedOnID((int)item, starRating);
+        }
+
         internal static PickupableObject GetNewPickupableBasedOnName(string inName)
         {
             for(int i = 0; i < FullItemList.Count; ++i)
@@ -296,7 +316,7 @@ namespace TopDownEditor
     public class LootTable
     {
         public string Name = "";
-        private List<int> LootPositions = new List<int>();
+        internal List<int> LootPositions = new List<int>();
         private List<int> LootQuantityChances = new List<int>();
         private List<int> LootDropChances = new List<int>();
         private int LootChanceTotal;
@@ -512,7 +532,7 @@ namespace TopDownEditor
         /// Weighted pick. For example, with weights {3,1} a roll of 0 to 2 gives the first item and
         /// a roll of 3 gives the second.
         /// </summary>
-        private int GetLootPosition()
+        internal int GetLootPosition()
         {
             int chance = BaseGame.randgenerator.Next(LootDropChanceTotal);
             int incrementingChance = 0;

@@ -176,6 +176,8 @@ namespace TopDownEditor
 		protected PlayerEntity _parent;
 		public bool Finished;
 		protected bool buttonDownOnUI = false;
+		/// <summary>Whether the player's action slots stay in use while the screen is open.</summary>
+		public bool UsesButtonSlots = true;
 
 		internal abstract void Update();
 
@@ -277,7 +279,7 @@ namespace TopDownEditor
 		#endregion
 
 		#region Confirm Use / Discard
-		internal enum ConfirmState
+		public enum ConfirmState
 		{
 			INACTIVE,
 			ACTIVE_USE,
@@ -338,6 +340,15 @@ namespace TopDownEditor
 			}
 		}
 		#endregion
+
+		/// <summary>
+		/// The cancel mapping (the key or button the screens show as their close hint) or the
+		/// pad's Back button went down this frame.
+		/// </summary>
+		protected bool IsExitKeyPressed()
+		{
+			return GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_CANCEL) || BaseGame.WasButtonPressed(Buttons.Back);
+		}
 
 		/// <summary>
 		/// Records that a close key or button was pressed after the screen opened, so a press that

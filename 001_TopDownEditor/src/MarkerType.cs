@@ -14,6 +14,7 @@ namespace TopDownEditor
         DEMO_START,
         INTEREST_POINT,
         PRIZE,
-        MAX
+        MAX,
+        COOKING, GROTTO_TWIG, POTT, STUDY, TRADER, TRADERBOAR
     }
 }

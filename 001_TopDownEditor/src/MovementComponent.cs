@@ -43,7 +43,194 @@ namespace TopDownEditor
         private PlayerEntity parent;
         List<Point> routeAsListForDebug = new List<Point>();
 
-        public MovementComponent(float x, float y, int width, int height, int collisionWidth, int collisionHeight, PlayerEntity inParent)
+        /// <summary>
+        /// The sim this component moves, null for the player and for objects.
+        /// </summary>
+        internal ScriptSimBase simParent;
+        public bool FailedRoute;
+        public bool WaitingOnRoute;
+        public bool MoveFailedBannerShown;
+        /// <summary>
+        /// Ground collision was switched off only until walkable tiles are around again.
+        /// </summary>
+        public bool TempIgnoreGroundCollision;
+        /// <summary>
+        /// Moves at the base speed whatever the ground.
+        /// </summary>
+        public bool IgnoreSpeedAdjustment;
+        /// <summary>
+        /// A speed used instead of the normal one while above 0.
+        /// </summary>
+        public float FixedMoveSpeed;
+        /// <summary>
+        /// How far the position moved over the last frame.
+        /// </summary>
+        public Vector2 CalculatedVelocity;
+        private Vector2 lastPosition;
+        /// <summary>
+        /// The shadow's place and size relative to Location.
+        /// </summary>
+        public Rectangle Shadow = new Rectangle(12, 5, 40, 64);
+
+        /// <summary>
+        /// The collision footprint in the world.
+        /// </summary>
+        public Rectangle ActualCollision
+        {
+            get { return Collision; }
+        }
+
+        /// <summary>
+        /// The collision footprint relative to Location's top left.
+        /// </summary>
+        public Rectangle RelativeCollision
+        {
+            get { return new Rectangle(Collision.X - Location.X, Collision.Y - Location.Y, Collision.Width, Collision.Height); }
+        }
+
+        /// <summary>
+        /// The middle of the footprint, from its top left.
+        /// </summary>
+        public Point CollisionCenter
+        {
+            get { return new Point(Collision.Width / 2, Collision.Height / 2); }
+        }
+
+        public bool HasRouteToDestination
+        {
+            get { return currentRouteToDestination != null && currentRouteToDestination.Count > 0; }
+        }
+
+        internal void ClearMovedThisFrame()
+        {
+            MovedThisFrame = false;
+        }
+
+        /// <summary>
+        /// Forgets the route, so the next move works one out again.
+        /// </summary>
+        internal void ClearRoute()
+        {
+            currentRouteToDestination = null;
+            currentDestination = new Point(-1, -1);
+            WaitingOnRoute = false;
+        }
+
+        /// <summary>
+        /// A sim whose route failed or who has not moved with a route to follow.
+        /// </summary>
+        internal bool IsStuck()
+        {
+            return FailedRoute || (HasRouteToDestination && !MovedThisFrame && !WaitingOnRoute);
+        }
+
+        internal float GetNPCActualMoveSpeed()
+        {
+            return GetActualMoveSpeed();
+        }
+
+        internal void SetFacing(Vector2 direction)
+        {
+            if (direction != Vector2.Zero)
+            {
+                FacingDirection = direction;
+                FacingDirection.Normalize();
+            }
+        }
+
+        /// <summary>
+        /// Sends the sim so that its footprint's middle ends on the point.
+        /// </summary>
+        internal void SetCenteredDestination(Point centre)
+        {
+            if (simParent != null)
+                simParent.Destination = centre - CollisionCenter;
+        }
+
+        internal Point GetCameraTargetPosition()
+        {
+            return new Point(Location.Center.X + CameraOffset.X, Location.Center.Y + CameraOffset.Y);
+        }
+
+        internal void UpdateCameraPosition()
+        {
+            Point target = GetCameraTargetPosition();
+            BaseGame.camera.SetNewMidPoint(target.X, target.Y);
+        }
+
+        /// <summary>
+        /// Places the entity without it counting as a move this frame.
+        /// </summary>
+        internal void PositionSetWithoutMoving(float x, float y, bool ignorecamera)
+        {
+            SetPosition(x, y, ignorecamera);
+            MovedThisFrame = false;
+        }
+
+        /// <summary>
+        /// Moves a sim by the change, stopping at collision like the player.
+        /// </summary>
+        internal void ProcessMoveSim(ref float xChange, ref float yChange)
+        {
+            ProcessMove(ref xChange, ref yChange);
+        }
+
+        internal int CountAllCollisionRectanglesInMovementPath(Rectangle movement)
+        {
+            return GetAllCollisionRectanglesInMovementPath(movement).Count;
+        }
+
+        private Point GetCollisionTile()
+        {
+            return new Point(Collision.Center.X / GameStatePlayGame.currentMap.actualTileSize, Collision.Center.Y / GameStatePlayGame.currentMap.actualTileSize);
+        }
+
+        /// <summary>
+        /// The walkable tiles around the one under the footprint's middle.
+        /// </summary>
+        internal List<Point> GetValidSurroundingTiles()
+        {
+            List<Point> tiles = new List<Point>();
+            Point centre = GetCollisionTile();
+            for (int y = -1; y <= 1; y++)
+                for (int x = -1; x <= 1; x++)
+                    if ((x != 0 || y != 0) && TopDownMap.IsValidNavPosition(centre.Y + y, centre.X + x, playerLayerDepth))
+                        tiles.Add(new Point(centre.X + x, centre.Y + y));
+            return tiles;
+        }
+
+        /// <summary>
+        /// The walkable neighbouring tiles nearer the destination tile than the current one,
+        /// nearest first.
+        /// </summary>
+        internal List<SteeringResult> GetSteeringTowardsPoint(Point destinationTile)
+        {
+            Point current = GetCollisionTile();
+            float currentDistance = Vector2.DistanceSquared(current.ToVector2(), destinationTile.ToVector2());
+            List<SteeringResult> results = new List<SteeringResult>();
+            foreach (Point tile in GetValidSurroundingTiles())
+                if (Vector2.DistanceSquared(tile.ToVector2(), destinationTile.ToVector2()) < currentDistance)
+                    results.Add(new SteeringResult { Tile = tile });
+            results.Sort((a, b) => Vector2.DistanceSquared(a.Tile.ToVector2(), destinationTile.ToVector2()).CompareTo(Vector2.DistanceSquared(b.Tile.ToVector2(), destinationTile.ToVector2())));
+            return results;
+        }
+
+        /// <summary>
+        /// Starts a conversation between this component's sim, which leads it, and the partner.
+        /// </summary>
+        internal void SetupConversation(ScriptSimBase partner, List<NPCConversationSubject> subjects)
+        {
+            SimOrder_Conversation lead = new SimOrder_Conversation(simParent, true, subjects);
+            SimOrder_Conversation follow = new SimOrder_Conversation(partner, false, subjects);
+            lead.Partner = follow;
+            lead.PartnerSim = partner;
+            follow.Partner = lead;
+            follow.PartnerSim = simParent;
+            simParent.BrainOrders.PushTopOrder(lead);
+            partner.BrainOrders.PushTopOrder(follow);
+        }
+
+        public MovementComponent(float x, float y, int width, int height, int collisionWidth, int collisionHeight, PlayerEntity inParent = null)
         {
             parent = inParent;
 
@@ -84,6 +271,8 @@ namespace TopDownEditor
         /// </summary>
         public void Update()
         {
+            CalculatedVelocity = Position - lastPosition;
+            lastPosition = Position;
             MovedThisFrame = false;
             TravellingDirection = Vector2.Zero;
             CalculateCentre();
@@ -319,7 +508,10 @@ namespace TopDownEditor
         {
             // The terrain factor comes from the tile under Location. Entities that ignore ground
             // collision always move at the base speed plus the boost.
-            return ((NormalSpeed + SpeedBoost) * (IgnoreGroundCollision ? 1 : GameStatePlayGame.GetSpeedFactorForLocation(Location)));
+            if (FixedMoveSpeed > 0)
+                return FixedMoveSpeed;
+            return ((NormalSpeed + SpeedBoost) * (IgnoreGroundCollision || IgnoreSpeedAdjustment ? 1 : GameStatePlayGame.GetSpeedFactorForLocation(Location)));
+
         }
 
         /// <summary>
@@ -1174,9 +1366,9 @@ namespace TopDownEditor
         }
 
 
-        private Point currentDestination;
+        internal Point currentDestination;
 
-        private Stack<Point> currentRouteToDestination;
+        internal Stack<Point> currentRouteToDestination;
 
         public static bool USING_RIGHT_SHOULDER = true;
 

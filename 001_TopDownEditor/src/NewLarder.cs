@@ -523,7 +523,7 @@ namespace TopDownEditor
                 {
                     if (stack.TotalCount == 0)
                     {
-                        stack.UniqueID = (int)ItemLookup.JAR_OF_WATER;
+                        stack.UniqueID = (int)ItemLookup.Water;
                         stack.Add(1);
                     }
                 }

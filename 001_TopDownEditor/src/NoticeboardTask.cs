@@ -408,7 +408,7 @@ namespace TopDownEditor
                 var reward = rewards[i];
                 if (!reward.IsUpfront)
                 {
-                    if (reward.rewardType == RewardType.MoneyScaledByRating || 
+                    if (reward.rewardType == RewardType.MoneyPerStarRating || 
                         reward.rewardType == RewardType.FaeMoney)
                     {
                         return reward.amount;

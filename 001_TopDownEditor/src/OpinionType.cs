@@ -8,6 +8,7 @@ namespace TopDownEditor
         HAPPY,
         SAD,
         ANGRY,
-        FOLLOW
+        FOLLOW,
+        ADORING, AMUSED, ANNOYED, DISGUSTED, OK, PLAY_BABY, SCARED, UNHAPPY_BABY
     };
 }

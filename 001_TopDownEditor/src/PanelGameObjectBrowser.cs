@@ -319,8 +319,8 @@ namespace TopDownEditor {
     void RefreshFilteredList() {
       this.FilteredGameObjects.Clear();
       for (int index = 0; index < GameObjects.Count; index++) {
-        if (PrefabManager.PrefabsForDrawing.ContainsKey(GameObjects[index].PrefabID)) {
-          ScriptableGameObject gameObject = PrefabManager.PrefabsForDrawing[GameObjects[index].PrefabID].fabbedObject;
+        if (GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing.ContainsKey(GameObjects[index].PrefabID)) {
+          ScriptableGameObject gameObject = GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[GameObjects[index].PrefabID].fabbedObject;
           if (IsIncludedType(gameObject)) {
             // A blank or whitespace NameFilter matches everything; otherwise the match is a
             // case-sensitive substring of the prefab's Name.
@@ -343,13 +343,13 @@ namespace TopDownEditor {
       // buttons follow as a second block of the same size, so row i's remove button sits at
       // FilteredObjectOffsetIdx + i + Count.
       for (int index = 0; index < FilteredGameObjects.Count; index++) {
-        ScriptableGameObject gameObject = PrefabManager.PrefabsForDrawing[FilteredGameObjects[index].PrefabID].fabbedObject;
+        ScriptableGameObject gameObject = GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[FilteredGameObjects[index].PrefabID].fabbedObject;
         GUIControlButton button = new GUIControlButton(new Rectangle(HeaderButton.Location.X + 10, HeaderButton.Location.Y + HeaderButton.Location.Height + index * CONTROL_OBJECT_HEIGHT, 190, CONTROL_OBJECT_HEIGHT), gameObject.GetObjectInfo(), TextLocation.MiddleLeftJ);
         button.Clicked += Button_Clicked;
         UIControls.Add(button);
       }
       for (int index = 0; index < FilteredGameObjects.Count; index++) {
-        ScriptableGameObject gameObject = PrefabManager.PrefabsForDrawing[FilteredGameObjects[index].PrefabID].fabbedObject;
+        ScriptableGameObject gameObject = GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[FilteredGameObjects[index].PrefabID].fabbedObject;
         GUIControlButton button = new GUIControlButton(GUIControlButton.REMOVE,
             new Rectangle(HeaderButton.Location.X + REMOVE_OFFSET, HeaderButton.Location.Y + HeaderButton.Location.Height + index * CONTROL_OBJECT_HEIGHT,
             CONTROL_OBJECT_HEIGHT, CONTROL_OBJECT_HEIGHT), gameObject.Name);

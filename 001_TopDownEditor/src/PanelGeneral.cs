@@ -18,7 +18,7 @@ namespace TopDownEditor
         /// <summary>
         /// Size of a square icon control; the same value is used for both width and height.
         /// </summary>
-        private static int CONTROL_HEIGHT = 24;
+        internal static int CONTROL_HEIGHT = 24;
         /// <summary>
         /// Vertical step between rows: a 24 pixel control plus a 6 pixel gap.
         /// </summary>

@@ -199,8 +199,8 @@ namespace TopDownEditor
                     ScriptObject_LevelExit exit = SelectedPrefabGameObjectNoLocation as ScriptObject_LevelExit;
                     // The start point goes half an object size to the right of the exit and four
                     // sizes above it. With a size of 32, that is X + 16 and Y - 128.
-                    exit.StartPoint = new Point(exit.Location.X + GameStateGameModeEditor.GAME_OBJECT_SIZE / 2,
-                    exit.Location.Y - GameStateGameModeEditor.GAME_OBJECT_SIZE * 4);
+                    exit.StartPoint = new Point(exit.Location.X + EditorGameObjectState.GAME_OBJECT_SIZE / 2,
+                    exit.Location.Y - EditorGameObjectState.GAME_OBJECT_SIZE * 4);
                 }
                 
             }
@@ -269,10 +269,10 @@ namespace TopDownEditor
             {
                 ComboSpriteGameObject obj = new ComboSpriteGameObject();
                 obj.ComboSpriteIdx = ComboSpriteCounter.CounterValue;
-                SelectedPrefab.PrefabID = PrefabManager.CreateOrGetPrefabID(obj);
+                SelectedPrefab.PrefabID = GameStateGameModeEditor.EditorPrefabManager.CreateOrGetPrefabID(obj);
                 // The placement now belongs to a different prefab, so the use counts are rebuilt
                 // from the map to keep the "uses in level" text correct.
-                PrefabManager.GenerateUseCountFromMap(GameStateGameModeEditor.currentMap.PrefabObjects);
+                GameStateGameModeEditor.EditorPrefabManager.GenerateUseCountFromMap(GameStateGameModeEditor.currentMap.PrefabObjects);
             }
         }
 
@@ -839,7 +839,7 @@ namespace TopDownEditor
             SelectedPrefab = objectToSelect;
             if (SelectedPrefab != null)
             {
-                SetSelectedGameObject(PrefabManager.PrefabsForDrawing[SelectedPrefab.PrefabID].fabbedObject);
+                SetSelectedGameObject(GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[SelectedPrefab.PrefabID].fabbedObject);
             }
             else
             {
@@ -1112,7 +1112,7 @@ namespace TopDownEditor
             base.Draw(game);
             if (SelectedPrefab != null)
             {
-                game.DrawSmallString(PrefabManager.PrefabUseCount[SelectedPrefab.PrefabID] + " uses in level", new Vector2(ChangePrefabButton.Location.Right + 5, ChangePrefabButton.Location.Y + 5), Color.White);
+                game.DrawSmallString(GameStateGameModeEditor.EditorPrefabManager.PrefabUseCount[SelectedPrefab.PrefabID] + " uses in level", new Vector2(ChangePrefabButton.Location.Right + 5, ChangePrefabButton.Location.Y + 5), Color.White);
             }
         }
     }

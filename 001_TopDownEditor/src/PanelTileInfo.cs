@@ -27,15 +27,15 @@ namespace TopDownEditor
         {
             base.Update(startY);
 
-            if (GameStateGameModeEditor.currentMouseTileX >= 0 && GameStateGameModeEditor.currentMouseTileX < GameStateGameModeEditor.currentMap.MapWidth &&
-                GameStateGameModeEditor.currentMouseTileY >= 0 && GameStateGameModeEditor.currentMouseTileY < GameStateGameModeEditor.currentMap.MapHeight)
+            if (EditorTileState.currentMouseTileX >= 0 && EditorTileState.currentMouseTileX < GameStateGameModeEditor.currentMap.MapWidth &&
+                EditorTileState.currentMouseTileY >= 0 && EditorTileState.currentMouseTileY < GameStateGameModeEditor.currentMap.MapHeight)
             {
                 // Layer flags are only refreshed when the cell object under the mouse changes, so
                 // an edit made to the same cell leaves the flags stale until the mouse moves away.
-                if (GameStateGameModeEditor.currentMap.grid[GameStateGameModeEditor.currentMouseTileY, GameStateGameModeEditor.currentMouseTileX, 
+                if (GameStateGameModeEditor.currentMap.grid[EditorTileState.currentMouseTileY, EditorTileState.currentMouseTileX, 
                     GameStateGameModeEditor.editingPanel.layerPanel.SelectedLayer] != currentPosition)
                 {
-                    currentPosition = GameStateGameModeEditor.currentMap.grid[GameStateGameModeEditor.currentMouseTileY, GameStateGameModeEditor.currentMouseTileX,
+                    currentPosition = GameStateGameModeEditor.currentMap.grid[EditorTileState.currentMouseTileY, EditorTileState.currentMouseTileX,
                         GameStateGameModeEditor.editingPanel.layerPanel.SelectedLayer];
 
                     UpdateLayerInfo();
@@ -60,11 +60,11 @@ namespace TopDownEditor
                 // layer's depth; in any other mode the flags are left as they were.
                 if (GameStateGameModeEditor.IsEditingTiles())
                 {
-                    Layers[i] = GameStateGameModeEditor.currentMap.grid[GameStateGameModeEditor.currentMouseTileY, GameStateGameModeEditor.currentMouseTileX, i].tileID == -1 ? 0 : 1;
+                    Layers[i] = GameStateGameModeEditor.currentMap.grid[EditorTileState.currentMouseTileY, EditorTileState.currentMouseTileX, i].tileID == -1 ? 0 : 1;
                 }
                 else if (GameStateGameModeEditor.IsEditingCollision())
                 {
-                    Layers[i] = GameStateGameModeEditor.currentMap.layerDepthCollision[GameStateGameModeEditor.currentMouseTileY, GameStateGameModeEditor.currentMouseTileX, GameStateGameModeEditor.currentMap.GetLayerDepth(i)] == -1 ? 0 : 1;
+                    Layers[i] = GameStateGameModeEditor.currentMap.layerDepthCollision[EditorTileState.currentMouseTileY, EditorTileState.currentMouseTileX, GameStateGameModeEditor.currentMap.GetLayerDepth(i)] == -1 ? 0 : 1;
                 }
             }
         }
@@ -74,8 +74,8 @@ namespace TopDownEditor
             base.Draw(game);
             if (currentPosition != null && IsExpanded)
             {
-                game.DrawString("X:" + GameStateGameModeEditor.currentMouseTileX, new Vector2(HeaderButton.Location.X + 40, HeaderButton.Location.Bottom + 5), Color.White);
-                game.DrawString("Y:" + GameStateGameModeEditor.currentMouseTileY, new Vector2(HeaderButton.Location.X + 90, HeaderButton.Location.Bottom + 5), Color.White);
+                game.DrawString("X:" + EditorTileState.currentMouseTileX, new Vector2(HeaderButton.Location.X + 40, HeaderButton.Location.Bottom + 5), Color.White);
+                game.DrawString("Y:" + EditorTileState.currentMouseTileY, new Vector2(HeaderButton.Location.X + 90, HeaderButton.Location.Bottom + 5), Color.White);
 
                 game.DrawSmallString("Sprite:" + currentPosition.tileID, new Vector2(HeaderButton.Location.X + 120, HeaderButton.Location.Bottom + 45), Color.White);
                 game.DrawSmallString("Tracking:" + currentPosition.trackingID, new Vector2(HeaderButton.Location.X + 120, HeaderButton.Location.Bottom + 75), Color.White);

@@ -29,7 +29,7 @@ namespace TopDownEditor
         {
             return 0;
         }
-        public override void Draw(BaseGame game)
+        internal override void Draw(BaseGame game)
         {
             particle.Draw(game);
         }

@@ -89,6 +89,13 @@ namespace TopDownEditor
             Updateable = true;
         }
 
+        /// <summary>
+        /// A new item of that ID, as LootManager.GetNewPickupableBasedOnID gives.
+        /// </summary>
+        public PickupableObject(ItemLookup item) : this(LootManager.FullItemList[(int)item])
+        {
+        }
+
         public PickupableObject(int sprite)
         {
             spriteIdx = sprite;
@@ -145,6 +152,15 @@ namespace TopDownEditor
                 {
                     TraitProbability = int.Parse(split[7]);
                 }
+
+                // Cost, in-game sprite, proverb sprite and rarity follow in newer lines
+                if (split.Length > 11)
+                {
+                    Cost = int.Parse(split[8]);
+                    inGameSpriteIdx = int.Parse(split[9]);
+                    proverbSprite = int.Parse(split[10]);
+                    Rarity = (PickupRarity)int.Parse(split[11]);
+                }
             }
             else
             {
@@ -154,14 +170,14 @@ namespace TopDownEditor
 
         public override string ToString()
         {
-            // Mirrors the line constructor's field order. Cost is not written, so it comes back
-            // from the name rule.
-            return Name + "|" + Description + "|" + spriteIdx + "|" + (IsCarryable ? "Carry" : "NoCarry") + "|" + GrowablePresetIdx + "|" + (int)pickupType + "|" + (int)trait + "|" + TraitProbability;
+            // Mirrors the line constructor's field order.
+            return Name + "|" + Description + "|" + spriteIdx + "|" + (IsCarryable ? "Carry" : "NoCarry") + "|" + GrowablePresetIdx + "|" + (int)pickupType + "|" + (int)trait + "|" + TraitProbability
+                + "|" + Cost + "|" + inGameSpriteIdx + "|" + proverbSprite + "|" + (int)Rarity;
         }
 
         /// <summary>
-        /// Copies the fields EquivalentTo compares plus Cost and ThrowResistance, but not Count,
-        /// DaysTillOff, trait or TraitProbability.
+        /// Copies the fields EquivalentTo compares plus Cost, ThrowResistance, the in-game and
+        /// proverb sprites and the rarity, but not Count, DaysTillOff, trait or TraitProbability.
         /// </summary>
         public PickupableObject(PickupableObject existing)
         {
@@ -173,6 +189,9 @@ namespace TopDownEditor
             GrowablePresetIdx = existing.GrowablePresetIdx;
             pickupType = existing.pickupType;
             ThrowResistance = existing.ThrowResistance;
+            inGameSpriteIdx = existing.inGameSpriteIdx;
+            proverbSprite = existing.proverbSprite;
+            Rarity = existing.Rarity;
             Location.Width = (int)(BaseGame.allSprites.GetExpandedSprite(spriteIdx).sourcerect.Width * SimplePickupableObject.OBJECT_SCALE);
             Location.Height = (int)(BaseGame.allSprites.GetExpandedSprite(spriteIdx).sourcerect.Height * SimplePickupableObject.OBJECT_SCALE);
         }
@@ -217,7 +236,7 @@ namespace TopDownEditor
         public override void Update()
         {
             // Reports this item to the player every frame while they overlap it.
-            playerInPickupRange = GameStatePlayGame.player.MovementComp.Intersects(Location);
+            playerInPickupRange = CanInteract && GameStatePlayGame.player.MovementComp.Intersects(Location);
             if (playerInPickupRange)
             {
                 GameStatePlayGame.player.PickupAvailable(this);
@@ -258,5 +277,361 @@ namespace TopDownEditor
             }
             return ItemTraitType.NONE;
         }
+
+        #region Item details
+        /// <summary>
+        /// The instance's star rating, 1 to 5.
+        /// </summary>
+        public int StarRating = 1;
+        public int inGameSpriteIdx = -1;
+        public int proverbSprite = -1;
+        public PickupRarity Rarity = PickupRarity.Common;
+
+        [XmlIgnore]
+        public bool CanInteract = true;
+        [XmlIgnore]
+        public bool FlaggedForUse;
+        [XmlIgnore]
+        public bool Sparkle;
+        [XmlIgnore]
+        public int Heating;
+        [XmlIgnore]
+        public Pulse pulse;
+        [XmlIgnore]
+        public Shop ParentShop;
+        [XmlIgnore]
+        public ScriptSimBase ReservedBySim;
+        [XmlIgnore]
+        public string OverrideDisplayName;
+        [XmlIgnore]
+        public string OverrideDisplayDescription;
+
+        /// <summary>
+        /// Each star above one adds a quarter of the cost to the item's value.
+        /// </summary>
+        private const float VALUE_PER_STAR = 0.25f;
+
+        [XmlIgnore]
+        public PickupType typeOfPickup { get { return pickupType; } set { pickupType = value; } }
+        [XmlIgnore]
+        public PickupType instancePickupType { get { return pickupType; } set { pickupType = value; } }
+        [XmlIgnore]
+        public int ProverbSprite { get { return proverbSprite; } set { proverbSprite = value; } }
+
+        public string DisplayNameKey()
+        {
+            return "Item_" + UniqueID + "_Name";
+        }
+
+        public string DisplayDescriptionKey()
+        {
+            return "Item_" + UniqueID + "_Desc";
+        }
+
+        [XmlIgnore]
+        public virtual string DisplayName
+        {
+            get { return OverrideDisplayName ?? (TextManager.DoesTextExist(DisplayNameKey()) ? TextManager.Get(DisplayNameKey()) : Name); }
+        }
+
+        [XmlIgnore]
+        public string DisplayDescription
+        {
+            get { return OverrideDisplayDescription ?? (TextManager.DoesTextExist(DisplayDescriptionKey()) ? TextManager.Get(DisplayDescriptionKey()) : (Description ?? "")); }
+        }
+
+        /// <summary>
+        /// The combat text of the item when it has one, else its description.
+        /// </summary>
+        public string GetCombatItemDescription()
+        {
+            string key = "Item_" + UniqueID + "_CombatDesc";
+            return TextManager.DoesTextExist(key) ? TextManager.Get(key) : DisplayDescription;
+        }
+
+        public ItemLookup GetItemLookup()
+        {
+            return (ItemLookup)UniqueID;
+        }
+
+        public bool IsItemID(ItemLookup item)
+        {
+            return UniqueID == (int)item;
+        }
+
+        public static PickupRarity GetRarity(ItemLookup item)
+        {
+            return (int)item >= 0 && (int)item < LootManager.FullItemList.Count ? LootManager.FullItemList[(int)item].Rarity : PickupRarity.Unknown;
+        }
+
+        internal static string[] GetTypesIncludingMax()
+        {
+            string[] types = new string[(int)PickupType.MAX + 1];
+            for (int i = 0; i < types.Length; i++)
+            {
+                types[i] = ((PickupType)i).ToString();
+            }
+            return types;
+        }
+
+        [XmlIgnore]
+        public bool IsMadeFood
+        {
+            get { return typeOfPickup.ToString().StartsWith("MADE_"); }
+        }
+
+        /// <summary>
+        /// Tools, weapons, books and other one-off items have no star rating.
+        /// </summary>
+        public bool HasStarRating()
+        {
+            switch (typeOfPickup)
+            {
+                case PickupType.TOOLS:
+                case PickupType.WEAPON:
+                case PickupType.WEAPON_MELEE:
+                case PickupType.WEAPON_RANGED:
+                case PickupType.CLOTHING:
+                case PickupType.RECIPE:
+                case PickupType.PROVERB:
+                case PickupType.KEY_ITEM:
+                case PickupType.CONTAINER:
+                case PickupType.MOULD:
+                case PickupType.BOOK_LORE_FOR_NEWUI_INVENTORY:
+                case PickupType.BOOK_NONSENSE_FOR_NEWUI_INVENTORY:
+                case PickupType.BOOK_USEFUL_FOR_NEWUI_INVENTORY:
+                case PickupType.INSECT_FOR_NEWUI_INVENTORY:
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Items the player only ever holds one of show no quantity.
+        /// </summary>
+        public bool HideQuantity()
+        {
+            switch (typeOfPickup)
+            {
+                case PickupType.TOOLS:
+                case PickupType.WEAPON:
+                case PickupType.WEAPON_MELEE:
+                case PickupType.WEAPON_RANGED:
+                case PickupType.RECIPE:
+                case PickupType.PROVERB:
+                case PickupType.KEY_ITEM:
+                case PickupType.BOOK_LORE_FOR_NEWUI_INVENTORY:
+                case PickupType.BOOK_NONSENSE_FOR_NEWUI_INVENTORY:
+                case PickupType.BOOK_USEFUL_FOR_NEWUI_INVENTORY:
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// True when the player holds the proverb that tells this item's use.
+        /// </summary>
+        public bool HasUseProverb()
+        {
+            return LootManager.ItemProverbs.TryGetValue(UniqueID, out ProverbSet proverbs) && proverbs.UseProverb != -1
+                && GameStatePlayGame.player.Inventory.ContainsItemOfID(proverbs.UseProverb);
+        }
+
+        public int GetProverbSprite()
+        {
+            return proverbSprite != -1 ? proverbSprite : spriteIdx;
+        }
+
+        public override int GetSprite()
+        {
+            return spriteIdx;
+        }
+
+        public override bool IsSpriteExpanded()
+        {
+            return true;
+        }
+
+        public int GetInGameSprite()
+        {
+            return inGameSpriteIdx != -1 ? inGameSpriteIdx : spriteIdx;
+        }
+
+        public Microsoft.Xna.Framework.Graphics.Texture2D GetIconTexture()
+        {
+            Sprite sprite = BaseGame.allSprites.GetExpandedSprite(spriteIdx);
+            return BaseGame.GetBackgroundTexture(sprite.OverallImageIndex == -1 ? sprite.SourceImageIndex : sprite.OverallImageIndex);
+        }
+
+        /// <summary>
+        /// The in-game sprite at its world scale, centred on the point.
+        /// </summary>
+        public void DrawIngameSprite(BaseGame game, Point centre, Color color)
+        {
+            Sprite sprite = BaseGame.allSprites.GetExpandedSprite(GetInGameSprite());
+            Point size = new Point((int)(sprite.sourcerect.Width * SimplePickupableObject.OBJECT_SCALE), (int)(sprite.sourcerect.Height * SimplePickupableObject.OBJECT_SCALE));
+            game.DrawSprite(sprite, new Rectangle(centre - new Point(size.X / 2, size.Y / 2), size), color);
+        }
+
+        /// <summary>
+        /// The inventory icon at its world scale, with its top left at the position.
+        /// </summary>
+        public void DrawInventorySprite(BaseGame game, Point position)
+        {
+            Sprite sprite = BaseGame.allSprites.GetExpandedSprite(spriteIdx);
+            game.DrawSprite(sprite, new Rectangle(position, new Point((int)(sprite.sourcerect.Width * SimplePickupableObject.OBJECT_SCALE), (int)(sprite.sourcerect.Height * SimplePickupableObject.OBJECT_SCALE))), Color.White);
+        }
+
+        public int GetRewardPriceBasedOnRating(int rating)
+        {
+            return (int)(Cost * (1 + (rating - 1) * VALUE_PER_STAR));
+        }
+
+        /// <summary>
+        /// What the item sells for, at its own rating unless one is given; never under 1.
+        /// </summary>
+        public int GetMoneyToSell(int? rating = null)
+        {
+            return Math.Max(1, GetRewardPriceBasedOnRating(rating ?? StarRating));
+        }
+
+        /// <summary>
+        /// What the item costs to buy, with the markup of the shop selling it (the given one, else
+        /// the item's own shop).
+        /// </summary>
+        public int GetCost(Shop shop = null)
+        {
+            Shop seller = shop ?? ParentShop;
+            return Math.Max(1, (int)Math.Ceiling(GetRewardPriceBasedOnRating(StarRating) * (seller != null ? seller.SaleMarkup : 1f)));
+        }
+
+        public bool IdAndStarRatingEqual(PickupableObject other)
+        {
+            return other != null && IdAndStarRatingEqual(other.UniqueID, other.StarRating);
+        }
+
+        public bool IdAndStarRatingEqual(int id, int starRating)
+        {
+            return UniqueID == id && StarRating == starRating;
+        }
+
+        /// <summary>
+        /// Same item, and for bottles the same contents.
+        /// </summary>
+        public bool IdOrBottleContentsEqual(PickupableObject other)
+        {
+            if (other == null || UniqueID != other.UniqueID)
+            {
+                return false;
+            }
+            return bottle == null || other.bottle == null || bottle.contents == other.bottle.contents;
+        }
+
+        public static bool Match(PickupableObject a, PickupableObject b)
+        {
+            return a != null && b != null && a.IdOrBottleContentsEqual(b) && a.StarRating == b.StarRating;
+        }
+
+        public bool IsOccupied()
+        {
+            return ReservedBySim != null;
+        }
+
+        /// <summary>
+        /// Makes this object a copy of an existing one, its rating and count included.
+        /// </summary>
+        public void CreateFromExisting(PickupableObject existing)
+        {
+            Copy(existing);
+            Cost = existing.Cost;
+            Description = existing.Description;
+            spriteIdx = existing.spriteIdx;
+            inGameSpriteIdx = existing.inGameSpriteIdx;
+            proverbSprite = existing.proverbSprite;
+            Rarity = existing.Rarity;
+            IsCarryable = existing.IsCarryable;
+            GrowablePresetIdx = existing.GrowablePresetIdx;
+            pickupType = existing.pickupType;
+            ThrowResistance = existing.ThrowResistance;
+            StarRating = existing.StarRating;
+            Count = existing.Count;
+            DaysTillOff = existing.DaysTillOff;
+            bottle = existing.bottle;
+            Location.Size = existing.Location.Size;
+        }
+        #endregion
+
+        #region Tool levels
+        /// <summary>
+        /// Which tool levelling the item takes part in, from what the item is.
+        /// </summary>
+        public ToolLevellingType GetToolLevellingType()
+        {
+            string lookupName = GetItemLookup().ToString();
+            if (lookupName.EndsWith("_Mould"))
+            {
+                return ToolLevellingType.None;
+            }
+            if (lookupName == "Sickle" || lookupName.EndsWith("_Sickle"))
+            {
+                return ToolLevellingType.Sickle;
+            }
+            if (lookupName.Contains("Sword"))
+            {
+                return ToolLevellingType.Sword;
+            }
+            switch (GetItemLookup())
+            {
+                case ItemLookup.Slingshot: return ToolLevellingType.Slingshot;
+                case ItemLookup.Fishing_Rod: return ToolLevellingType.FishingRod;
+                case ItemLookup.Spade: return ToolLevellingType.Spade;
+                case ItemLookup.Pickaxe: return ToolLevellingType.Pickaxe;
+                case ItemLookup.Bow: return ToolLevellingType.Bow;
+            }
+            return ToolLevellingType.None;
+        }
+
+        [XmlIgnore]
+        public bool CanGainXP
+        {
+            get { return GetToolLevellingType() != ToolLevellingType.None; }
+        }
+
+        /// <summary>
+        /// The player's level record for this tool, null when the item does not level.
+        /// </summary>
+        public ToolLevel GetToolLevel()
+        {
+            return CanGainXP ? GameStatePlayGame.saveData.PlayerData.GetToolLevel(GetToolLevellingType()) : null;
+        }
+
+        public void GainToolXP(int amount)
+        {
+            GetToolLevel()?.GainToolXP(this, amount);
+        }
+
+        public int GetItemLevel()
+        {
+            ToolLevel level = GetToolLevel();
+            return level != null ? level.Level : 1;
+        }
+
+        public string GetNameForItemLevel()
+        {
+            return ToolLevel.GetItemLevelName(GetItemLevel());
+        }
+
+        public float GetPercentToLevel()
+        {
+            ToolLevel level = GetToolLevel();
+            return level != null ? level.GetPercentToLevel() : 0;
+        }
+
+        public string GetLevelBonus()
+        {
+            ToolLevel level = GetToolLevel();
+            return level != null ? level.GetLevelBonus() : "";
+        }
+        #endregion
     }
 }

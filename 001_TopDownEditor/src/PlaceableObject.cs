@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using MonoProtoFramework;
 
 namespace TopDownEditor
 {
@@ -61,6 +62,11 @@ namespace TopDownEditor
         public override void Update()
         {
            
+        }
+
+        public override int GetSprite()
+        {
+            return SpriteIdx;
         }
 
         internal override string GetObjectInfo()

@@ -286,7 +286,7 @@ namespace TopDownEditor
                         {
                             // With F6 on, only rows whose replacement still comes from a texture
                             // whose path contains "Placeholder" pass.
-                            if (!viewConvertedToPlaceholder || (pair.Value >= 0 && BaseGame.GetAutoReloadedTexture(BaseGame.allSprites.GetExpandedSprite(pair.Value).OverallImageIndex).FilePath.Contains("Placeholder")))
+                            if (!viewConvertedToPlaceholder || (pair.Value >= 0 && BaseGame.GetTexture(BaseGame.allSprites.GetExpandedSprite(pair.Value).OverallImageIndex).FilePath.Contains("Placeholder")))
                             {
                                 if (viewUnused || GameStateGameModeEditor.TileAnalysis.ContainsKey(pair.Key))
                                 {

@@ -56,7 +56,7 @@ namespace TopDownEditor
             HashSet<int> TilesetPlaceholder = new HashSet<int>();
             for (int i = 0; i < BaseGame.BackgroundTextureCount; i++)
             {
-                string n = BaseGame.GetAutoReloadedTexture(i).FilePath;
+                string n = BaseGame.GetTexture(i).FilePath;
                 if (n.Contains("Placeholder") && n.Contains("Tileset"))
                 {
                     TilesetPlaceholder.Add(i);

@@ -6,6 +6,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Graphics;
+using MonoProtoFramework.NewSprites;
+using MonoProtoFramework.NewUI;
+
 
 namespace TopDownEditor
 {
@@ -20,14 +23,14 @@ namespace TopDownEditor
         public Component_Talk talkComponent;
         public Component_Action ActionComponent;
 
-        private bool SomethingToPickup = false;
+        internal bool SomethingToPickup = false;
 
         public List<ClaimedLoot> PickedUpThings = new List<ClaimedLoot>();
 
         public int BrassCount = 0;
         private int LastBrassCount = 0;
 
-        private bool sleeping = false;
+        internal bool sleeping = false;
 
         double TeleportBegin = 0;
         Point CentreToTeleportTo;
@@ -41,15 +44,15 @@ namespace TopDownEditor
         PickupableObject objToPickup = null;
         private SimplePickupableObject simpleobjToPickup = null;
         ScriptSimBase targettedsim = null;
-        private bool SomethingToInteract = false;
+        internal bool SomethingToInteract = false;
         public bool PlayingMusic = false;
         InteractableObject objToInteract;
-        InteractableObject sleepingObj = null;
+        internal InteractableObject sleepingObj = null;
         public SkillData skillData = new SkillData();
         public EventList eventsController = new EventList();
 
         UI_GiftGiving ui_GiftGiving;
-        UI_Controls ui_Controls;
+        internal UI_Controls ui_Controls;
         UI_Calendar ui_calendar;
         UI_Inventory ui_inventory;
         UI_Map ui_map;
@@ -95,7 +98,7 @@ namespace TopDownEditor
         static int SPRINT_ANIMATION_FRAMES = 6;
         private static int WALK_FRAME_COUNT = 5;
         private string LastAButtonText = "";
-        private string CurrentAButtonText = "";
+        internal string CurrentAButtonText = "";
         private float AButtonIntensity = BUTTON_INTENSITY;
 
         private double MinigameEndScreenStartTime = -1;
@@ -139,11 +142,11 @@ namespace TopDownEditor
         private float FlashingAlpha = 0f;
         private double TIME_TO_FADE = 1.6;
         private int dpadBoxIdx;
-        private int dpadCalendarIdx;
+        internal static int dpadCalendarIdx;
         private int dpadControlIdx;
         private int dpadIconIdx;
         public static int dpadBagIdx;
-        private int dpadMapIdx;
+        internal static int dpadMapIdx;
 
         private double InventoryBlinkStart = -1;
         private double INVENTORY_BLINK_TIME = 0.5;
@@ -164,10 +167,934 @@ namespace TopDownEditor
         private bool prizeParticles = false;
 
 
+        /// <summary>
+        /// Mounts the sim: the player sits on it, facing its way, from now.
+        /// </summary>
+        internal void SetupRiding(ScriptSimBase animal)
+        {
+            animal.IsBeingRidden = true;
+            ridingThis = animal;
+            MovementComp.FacingDirection = ridingThis.moveComp.FacingDirection;
+            // A walking mount's collision replaces the player's. A floating mount
+            // keeps the player's collision; ClearRidingState restores it to 20x20.
+            if (!animal.Floating)
+            {
+                MovementComp.Collision.Size = animal.moveComp.Collision.Size;
+            }
+            MovementComp.SetPosition(ridingThis.moveComp.Location.X, ridingThis.moveComp.Location.Y - 10);
+            RidingStart = BaseGame.gametime.TotalGameTime.TotalSeconds;
+        }
+
+        public ScriptSimBase RidingThis
+        {
+            get { return ridingThis; }
+        }
+
+        internal bool IsRidingFloating()
+        {
+            return ridingThis != null && ridingThis.Floating;
+        }
+
+        /// <summary>
+        /// Puts the mount under the player again.
+        /// </summary>
+        internal void UpdateRidingPosition()
+        {
+            if (ridingThis != null)
+                UpdateRidden();
+        }
+
+        public static bool DefaultToRun = false;
+        /// <summary>
+        /// The player's walking speed, which followers match.
+        /// </summary>
+        public static float MovementSpeed = 2;
+        public static int dpadStatusInfoIdx = -1;
+        public static MonoProtoFramework.NewSprites.NewSprite HUD_RADIAL_SELECTED;
+        public static MonoProtoFramework.NewSprites.NewSprite HUD_RADIAL_UNSELECTED;
+
+        public Component_Animation animComponent;
+        public NearPointController followPointController;
+        public CameraAdjust cameraAdjust = new CameraAdjust();
+        /// <summary>
+        /// Where the camera looks instead of the player, while set.
+        /// </summary>
+        public Point? CameraFocusOverride;
+        public BuffEffect activeBuff;
+        public BuffVariables buffVariables = new BuffVariables();
+        public NewUI.Overlays.PCHotbar hotbar;
+        public HighlightingDpad HighlightForDpad = HighlightingDpad.None;
+        public MinigameMode minigameMode = MinigameMode.NONE;
+
+        public InteractableObject stall;
+        public List<Shop> OwnedShops = new List<Shop>();
+        /// <summary>
+        /// The home ID of a shop just bought, whose book is shown next; -1 for none.
+        /// </summary>
+        public int ShopBought = -1;
+        public int HomeID = 0;
+        public Gender PlayerGender = Gender.Male;
+        public bool automoving;
+        public bool IsShrunk;
+        public bool InteriorMaskAbove;
+        public bool charmEffectActive;
+        public bool virilityEffectActive;
+        public bool inventoryUnlocked = true;
+        public bool journalUnlocked = true;
+        public bool mapUnlocked = true;
+        public bool skillsUnlocked = true;
+        public bool statusUnlocked = true;
+        public int MAX_HEALTH = 5;
+        public int MAX_STAMINA = 5;
+        public int health = 5;
+        public int stamina = 5;
+        /// <summary>
+        /// Pixels the camera may jump either way while ScreenshakeDuration counts down.
+        /// </summary>
+        public int Shake;
+        public int ScreenshakeDuration;
+        private NewUI.Overlays.UIOverhead uiOverhead;
+
+        /// <summary>
+        /// Made on first use, as it builds UI elements; a null sim marks the player's.
+        /// </summary>
+        public NewUI.Overlays.UIOverhead UIOverhead
+        {
+            get { return uiOverhead ?? (uiOverhead = new NewUI.Overlays.UIOverhead(null)); }
+        }
+
+        public InteractableObject ObjToInteract
+        {
+            get { return objToInteract; }
+        }
+
+        public KynseedPersonInfo KynseedTree
+        {
+            get { return GameStatePlayGame.saveData.PlayerData.KynseedInfo; }
+        }
+
+        public HashSet<int> InsectCollection
+        {
+            get { return GameStatePlayGame.saveData.PlayerData.AcquiredInsects; }
+        }
+
+        /// <summary>
+        /// Items the player has ever had.
+        /// </summary>
+        public HashSet<int> ItemsFound = new HashSet<int>();
+
+        public double ButtonXDownStart { get { return buttonXDownStart; } }
+        public double ButtonYDownStart { get { return buttonYDownStart; } }
+        public double ButtonBDownStart { get { return buttonBDownStart; } }
+
+        /// <summary>
+        /// Seconds the A button has been held, 0 when it is up.
+        /// </summary>
+        internal float FaceDownButtonHoldTime()
+        {
+            return StartHoldATime < 0 ? 0f : (float)(BaseGame.gametime.TotalGameTime.TotalSeconds - StartHoldATime);
+        }
+
+        /// <summary>
+        /// Plays a player footstep sound on an animation key frame.
+        /// </summary>
+        internal void FootstepTime(int frame, string sound)
+        {
+            if (!string.IsNullOrEmpty(sound))
+                SoundManager.PlaySound(sound);
+        }
+
+        internal static bool IsUsingSprintAnim()
+        {
+            return GameStatePlayGame.player != null && GameStatePlayGame.player.MovementComp.IsSprinting();
+        }
+
+        internal float GetMoveSpeed()
+        {
+            return MovementComp.IsSprinting() ? MovementSpeed * 2 : MovementSpeed;
+        }
+
+        internal void ClearMovement()
+        {
+            MovementComp.ClearDestination();
+            automoving = false;
+        }
+
+        /// <summary>
+        /// Moves the player to the top or bottom of a climb.
+        /// </summary>
+        internal void Climb(int x, int y)
+        {
+            ClearMovement();
+            MovementComp.SetPosition(x, y);
+        }
+
+        internal void Screenshake(int duration, int shake)
+        {
+            ScreenshakeDuration = duration;
+            Shake = shake;
+        }
+
+        internal void ResetHealth()
+        {
+            health = MAX_HEALTH;
+            stamina = MAX_STAMINA;
+        }
+
+        /// <summary>
+        /// Draws count orbs of max in a row from location, full ones first.
+        /// </summary>
+        internal void DrawOrbs(BaseGame game, int count, int max, int emptyTexture, int fullTexture, Point location)
+        {
+            for (int i = 0; i < max; i++)
+                game.DrawBackgroundTexture(i < count ? fullTexture : emptyTexture, new Vector2(location.X + i * 40, location.Y), Color.White);
+        }
+
+        internal bool TrySetActiveBuff(BuffEffect buff)
+        {
+            if (activeBuff != null && !activeBuff.CanReplace)
+                return false;
+            activeBuff?.DisablePlayerEffect();
+            activeBuff = buff;
+            activeBuff.EnablePlayerEffect();
+            return true;
+        }
+
+        internal bool HasActiveTrait(ItemTrait trait)
+        {
+            return activeBuff != null && activeBuff.HasTrait(trait);
+        }
+
+        /// <summary>
+        /// Whether the player's buff carries Virility, the trait the status screen marks.
+        /// </summary>
+        internal bool HasTrait
+        {
+            get { return HasActiveTrait(ItemTrait.Virility); }
+        }
+
+        /// <summary>
+        /// The PC hotbar shows while the player moves freely, not in a screen.
+        /// </summary>
+        internal bool ShouldHotbarDraw()
+        {
+            return playerMode == PlayerMode.FreeMove && !IsInUIScreen();
+        }
+
+
+        /// <summary>
+        /// The active buff's star rating when it carries the trait, else 0.
+        /// </summary>
+        internal int GetTraitIntensity(ItemTrait trait)
+        {
+            return HasActiveTrait(trait) ? activeBuff.GetStarRating() : 0;
+        }
+
+        internal bool HasSkill(SkillID skill)
+        {
+            return GameStatePlayGame.saveData.PlayerData.HasSkill(skill);
+        }
+
+        internal void SkillAcquired(int skillID)
+        {
+            GameStatePlayGame.saveData.PlayerData.AcquiredSkills.Add(skillID);
+        }
+
+        internal bool HasRecipe(int recipeID)
+        {
+            return GameStatePlayGame.saveData.PlayerData.KnownRecipes.Contains(recipeID);
+        }
+
+        internal bool KnowsInfo(InfoType info, int simID)
+        {
+            KnownNPCInfo known;
+            return GameStatePlayGame.saveData.PlayerData.KnownInfo.TryGetValue(simID, out known) && known.Contains(info);
+        }
+
+        internal void AddKnownInfo(ScriptSim_NPC sim, InfoType info)
+        {
+            if (sim == null)
+                return;
+            if (!GameStatePlayGame.saveData.PlayerData.KnownInfo.ContainsKey(sim.UniqueID))
+                GameStatePlayGame.saveData.PlayerData.KnownInfo.Add(sim.UniqueID, new KnownNPCInfo());
+            GameStatePlayGame.saveData.PlayerData.KnownInfo[sim.UniqueID].Add(info);
+        }
+
+        /// <summary>
+        /// Fills birthdays with the sims born on the day; with onlyKnown, only those whose birthday
+        /// the player knows.
+        /// </summary>
+        internal void GetKnownBirthdatesForDate(int day, int season, List<ScriptSimBase> birthdays, bool onlyKnown = false)
+        {
+            birthdays.Clear();
+            foreach (ScriptSimBase sim in SimManager.PermanentSims)
+            {
+                if (!(sim is ScriptSim_NPC) || sim.Dead || (onlyKnown && !KnowsInfo(InfoType.BIRTHDAY, sim.UniqueID)))
+                    continue;
+                bool match = sim.saveData.DOB != null ? sim.saveData.DOB.day == day && sim.saveData.DOB.season == season
+                    : sim.NPCInfoPreset >= 0 && sim.NPCInfoPreset < NPCInfoManager.InfoPresets.Count && NPCInfoManager.IsBirthdateMatch(sim.NPCInfoPreset, day, season);
+                if (match)
+                    birthdays.Add(sim);
+            }
+        }
+
+        internal List<ScriptSimBase> GetKnownBirthdatesForDate(int day, int season)
+        {
+            List<ScriptSimBase> birthdays = new List<ScriptSimBase>();
+            GetKnownBirthdatesForDate(day, season, birthdays, true);
+            return birthdays;
+        }
+
+        internal bool HasKnownEvent(CalendarEventType type, int day)
+
+        {
+            return KnownEvents.Exists(e => e.calendarEventType == type && e.Day == day);
+        }
+
+        /// <summary>
+        /// Adds the event unless an equal one is known; flash makes the calendar icon flash and
+        /// announce shows a banner.
+        /// </summary>
+        internal void AddEventIfUnknown(CalendarEvent calendarEvent, bool flash, bool announce)
+        {
+            if (KnownEvents.Exists(e => e.Matches(calendarEvent)))
+                return;
+            KnownEvents.Add(calendarEvent);
+            if (flash)
+                FlashCalendarIcon();
+            if (announce)
+                ScreenBannerManager.SetupTextToDisplay(BannerType.Large, TextManager.Get("NewCalendarEvent"), TextManager.Get(calendarEvent.Description), -1d);
+        }
+
+        /// <summary>
+        /// Goods Market runs on days 3 and 10 of season 2 in level 14.
+        /// </summary>
+        internal void AddGoodsMarketEvent(bool announce)
+        {
+            AddEventIfUnknown(new CalendarEvent(3, 2, "GoodsMarketDesc", (LevelLookup)14, CalendarEventType.GOODS_MARKET), false, announce);
+            AddEventIfUnknown(new CalendarEvent(10, 2, "GoodsMarketDesc", (LevelLookup)14, CalendarEventType.GOODS_MARKET), false, false);
+        }
+
+        /// <summary>
+        /// Druida Day falls on days 7 and 14 of season 2 in level 14.
+        /// </summary>
+        internal void AddDruidaEvent(bool announce)
+        {
+            AddEventIfUnknown(new CalendarEvent(7, 2, "DruidaDayDesc", (LevelLookup)14, CalendarEventType.DRUIDA_DAY), false, announce);
+            AddEventIfUnknown(new CalendarEvent(14, 2, "DruidaDayDesc", (LevelLookup)14, CalendarEventType.DRUIDA_DAY), false, false);
+        }
+
+        /// <summary>
+        /// Debug: knows every calendar event.
+        /// </summary>
+        internal void FakeEventKnowledge()
+        {
+            AddGoodsMarketEvent(false);
+            AddDruidaEvent(false);
+            foreach (CalendarEvent calendarEvent in CalendarEventManager.events)
+                AddEventIfUnknown(calendarEvent, false, false);
+        }
+
+        /// <summary>
+        /// Debug: owns every shop.
+        /// </summary>
+        internal void FakeShopOwnership()
+        {
+            foreach (Shop shop in GameStatePlayGame.saveData.SavedShops)
+            {
+                if (!OwnedShops.Contains(shop))
+                {
+                    OwnedShops.Add(shop);
+                    GameStatePlayGame.saveData.PlayerData.ShopsOwned.Add(shop.HomeID);
+                }
+            }
+        }
+
+        internal bool DoesPlayerOwnShop(int homeID)
+        {
+            return OwnedShops.Exists(shop => shop.HomeID == homeID);
+        }
+
+        /// <summary>
+        /// The book about a shop's trade: the first whose title names the shop type.
+        /// </summary>
+        internal static int GetShopBookToShow(Shop shop)
+        {
+            int index = BookManager.Books.FindIndex(book => book.Title.Contains(shop.typeOfShop.ToString()));
+            return Math.Max(0, index);
+        }
+
+        /// <summary>
+        /// Shows the book of the shop just bought.
+        /// </summary>
+        internal void ShowShopBook()
+        {
+            Shop shop = GameStatePlayGame.saveData.GetShopForHomeID(ShopBought);
+            ShopBought = -1;
+            if (shop != null)
+                NewUI.Screens.Books.Read(GetShopBookToShow(shop));
+        }
+
+        internal bool HasAnimal(AnimalType type)
+        {
+            foreach (SavedAnimalInfo animal in GameStatePlayGame.saveData.PlayerData.Animals)
+                if (SimManager.PermanentSimLookup.TryGetValue(animal.UniqueID, out ScriptSimBase sim) && sim is ScriptSim_Animal pet && pet.animalType == type)
+                    return true;
+            return false;
+        }
+
+        internal bool IsAnimalTypeFollowing(AnimalType type)
+        {
+            foreach (ScriptSimBase follower in followPointController.GetFollowers())
+                if (follower is ScriptSim_Animal animal && animal.animalType == type)
+                    return true;
+            return false;
+        }
+
+        internal bool IsFishing()
+        {
+            return buttonSlots.ActiveNonCombatMapping is SlotMappingFishingRod;
+        }
+
+        internal bool HasLanternOn()
+        {
+            return buttonSlots.globalLantern != null && buttonSlots.globalLantern.lightOn;
+        }
+
+        /// <summary>
+        /// The lantern shines LANTERN_RANGE pixels ahead of the player within LANTERN_ANGLE
+        /// degrees of facing; narrow halves the angle.
+        /// </summary>
+        internal bool IsLanternFocusedAtPoint(Vector2 point, bool narrow = false)
+        {
+            Vector2 toPoint = point - MovementComp.Centre;
+            if (toPoint.Length() > LANTERN_RANGE)
+                return false;
+            if (toPoint == Vector2.Zero)
+                return true;
+            float angle = MathHelper.ToDegrees((float)Math.Acos(MathHelper.Clamp(Vector2.Dot(Vector2.Normalize(toPoint), Vector2.Normalize(MovementComp.FacingDirection)), -1f, 1f)));
+            return angle <= (narrow ? LANTERN_ANGLE / 2 : LANTERN_ANGLE);
+        }
+
+        internal bool IsLanternIntersecting(ScriptableGameObject obj)
+        {
+            return IsLanternFocusedAtPoint(obj.Location.Center.ToVector2());
+        }
+
+        private const float LANTERN_RANGE = 300;
+        private const float LANTERN_ANGLE = 30;
+
+        /// <summary>
+        /// The player's tool level for a type, or of the held tool without one.
+        /// </summary>
+        internal int GetToolLevel(ToolLevellingType? type = null)
+        {
+            if (type.HasValue)
+            {
+                ToolLevel level = GameStatePlayGame.saveData.PlayerData.GetToolLevel(type.Value);
+                return level != null ? level.Level : 1;
+            }
+            return ActionComponent.objInHands != null ? ActionComponent.objInHands.GetItemLevel() : 1;
+        }
+
+        /// <summary>
+        /// Tool experience per use: 1 at intelligence 10, half a point more or less per 10.
+        /// </summary>
+        internal double GetXPRate()
+        {
+            return 1d + (GameStatePlayGame.saveData.PlayerData.characterStats.GetPlayerStat(StatType.INTELLIGENCE) - 10) / 20d;
+        }
+
+        internal void GainToolXP()
+        {
+            ActionComponent.objInHands?.GainToolXP(1);
+        }
+
+        /// <summary>
+        /// Gives the player the tool at the level, holding it.
+        /// </summary>
+        internal void PickupTool(int itemID, int level)
+        {
+            PickupableObject tool = LootManager.GetNewPickupableBasedOnID(itemID);
+            tool.StarRating = level;
+            StoreObject(tool, true);
+        }
+
+        /// <summary>
+        /// Puts an item in the inventory without a pickup sound or banner.
+        /// </summary>
+        internal void SilentPickup(PickupableObject item)
+        {
+            StoreObject(item, false);
+        }
+
+        internal bool HasNewMailsToRead()
+        {
+            return ui_Mailbox.HasNewMailsToRead();
+        }
+
+        internal bool IsSleepingInBed()
+        {
+            return sleeping && sleepingObj != null;
+        }
+
+        internal void SetSleepingObject(InteractableObject obj)
+        {
+            sleepingObj = obj;
+        }
+
+        /// <summary>
+        /// Only an adult player with a partner can have babies.
+        /// </summary>
+        /// <summary>
+        /// The old-style screen showing, run by Update and drawn by DrawOverlay; null for none.
+        /// </summary>
+        private UI_ScreenBase currentScreen;
+        private UI_Mailbox mailbox;
+        private UI_Noticeboard noticeboard;
+        private UI_TeleportMap teleportMap;
+        private UI_Wheel wheel;
+        private UI_GoddessGiftingSecondEdition goddessGifting;
+        private UI_BlacksmithCrafting blacksmithCrafting;
+        /// <summary>
+        /// The order whose notecard shows over the player until ResetNotecard.
+        /// </summary>
+        private CustomerOrder notecardOrder;
+        /// <summary>
+        /// The question being asked in the intro, 0 for none.
+        /// </summary>
+        internal int CurrentQuestion;
+
+        internal UI_Mailbox ui_Mailbox { get { return mailbox ?? (mailbox = new UI_Mailbox(this)); } }
+        internal UI_Noticeboard ui_Noticeboard { get { return noticeboard ?? (noticeboard = new UI_Noticeboard(this)); } }
+        internal UI_TeleportMap ui_TeleportMap { get { return teleportMap ?? (teleportMap = new UI_TeleportMap(this, GameStatePlayGame.Overview)); } }
+        internal UI_Wheel ui_Wheel { get { return wheel ?? (wheel = new UI_Wheel(this)); } }
+        internal UI_GoddessGiftingSecondEdition ui_GoddessGiftingSecondEdition { get { return goddessGifting ?? (goddessGifting = new UI_GoddessGiftingSecondEdition(this)); } }
+        internal UI_BlacksmithCrafting ui_BlacksmithCrafting { get { return blacksmithCrafting ?? (blacksmithCrafting = new UI_BlacksmithCrafting(this)); } }
+
+        internal bool IsInUIScreen()
+        {
+            return currentScreen != null;
+        }
+
+        /// <summary>
+        /// Shows an old-style screen, unless it has nothing to show, when a banner says why.
+        /// </summary>
+        internal bool OpenScreen(UI_ScreenBase screen)
+        {
+            if (!screen.InitForUse())
+            {
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, screen.ErrorTitle, screen.ErrorMessage, 2);
+                return false;
+            }
+            currentScreen = screen;
+            SetTempPlayerMode(PlayerMode.InScreen);
+            return true;
+        }
+
+        /// <summary>
+        /// Runs the open screen; once it is finished it is cleaned up and the mode goes back.
+        /// </summary>
+        private void UpdateScreen()
+        {
+            currentScreen.Update();
+            if (currentScreen != null && currentScreen.Finished)
+            {
+                SpecialClearScreen();
+                ReturnToPreviousMode();
+            }
+        }
+
+        /// <summary>
+        /// Closes the open screen at once, without going back to the previous mode.
+        /// </summary>
+        internal void SpecialClearScreen()
+        {
+            currentScreen?.Cleanup();
+            currentScreen = null;
+        }
+
+        internal void DrawUI(BaseGame game)
+        {
+            DrawOverlay(game);
+        }
+
+        /// <summary>
+        /// Debug keys in a screen: plus and minus change the brass by 100.
+        /// </summary>
+        internal void DebugAddInContext()
+        {
+            ChangeBrass(100);
+        }
+
+        internal void DebugSubInContext()
+        {
+            ChangeBrass(-100);
+        }
+
+        internal void DrawMouseCursor(BaseGame game)
+        {
+            if (!BaseGame.LastUsedController || GameStatePlayGame.MouseOverride)
+                BaseGame.mouseInput.Draw(Renderer.StaticSpriteBatch);
+        }
+
+        internal static void StaticReactToMap()
+        {
+            NewUI.UIWorldMap.Open(NewUI.UIWorldMap.Types.View);
+        }
+
+        internal static void StaticReactToSkills()
+        {
+            NewUI.Screens.Skills.Open(-1);
+        }
+
+        internal void UnlockSkillsDpad()
+        {
+            skillsUnlocked = true;
+        }
+
+        internal void ReactToCalendar()
+        {
+            PrepForCalendar();
+        }
+
+        internal void PrepForCalendar() { NewUI.Screens.Tasks.Open(); }
+        internal void PrepForInventory() { NewUI.Screens.MainInventory.Open(); }
+        internal void PrepForStatus() { NewUI.Screens.CharacterStatus.Open(); }
+        internal void PrepForScheduler() { NewUI.Screens.FamilyOrders.Open(); }
+        internal void PrepForFlourMill() { NewUI.Screens.Windmill.Open(); }
+        internal void PrepForTaxBreakdown() { NewUI.Screens.Tax.Open(); }
+        internal void PrepForMonument(int homeID) { NewUI.Screens.FamilyMonument.Open(homeID); }
+        internal void PrepForFamilySecretBox(int homeID, int boxID) { NewUI.Screens.FamilySecretBox.Open(homeID, boxID); }
+        internal void PrepForWeddingDate(IngameTime date) { NewUI.Screens.MarriageDatePicker.Open(date); }
+        internal void PrepForWheel(ScriptSim_NPC sim) { NewUI.Screens.WheelOfDelight.Open(sim); }
+        internal void PrepForBuying(ScriptSim_NPC sim) { NewUI.Screens.Trader.Open(sim); }
+        internal void PrepForSelling(Shop shop) { NewUI.Screens.SellToShop.Open(shop); }
+        internal void PrepForAnimalRacing(bool playerRacing) { NewUI.Screens.RaceBet.Open(playerRacing); }
+        internal void PrepForSuccessorChoice() { NewUI.Screens.Adoption.OpenSelector(NewUI.Screens.Adoption.Modes.Successor); }
+        internal void EnterChoiceMode(PlayerChoice choice) { NewUI.Screens.Choice.Open(choice); }
+        internal void PrepForMinigame() { PlayMinigame(); }
+        internal void ReplayMinigame() { PlayMinigame(); }
+
+        internal void PrepForBlacksmithLedger(int homeID) { NewUI.Screens.Ledger.Ledger.Open(homeID); }
+        internal void PrepForApothecaryLedger(int homeID) { NewUI.Screens.Ledger.Ledger.Open(homeID); }
+        internal void PrepForGoodStoreLedger(int homeID) { NewUI.Screens.Ledger.Ledger.Open(homeID); }
+        internal void PrepForInnkeeperLedger(int homeID) { NewUI.Screens.Ledger.Ledger.Open(homeID); }
+        internal void PrepForBlacksmithStock(int homeID) { NewUI.Screens.OrderStock.Open(homeID); }
+        internal void PrepForBlacksmithCrafting(int homeID) { NewUI.Blacksmith.Blacksmith.Open(); }
+
+        internal void PrepForBlacksmithSell(int homeID)
+        {
+            Shop shop = GameStatePlayGame.saveData.GetShopForHomeID(homeID);
+            if (shop != null)
+                NewUI.Blacksmith.Sell.Open(shop);
+        }
+
+        /// <summary>
+        /// The potion stations of the apothecary with that home ID.
+        /// </summary>
+        internal void PrepForApothecaryPotionMaking(int homeID)
+        {
+            new NewUI.Apothecary.Apothecary(UIManagerBase.Instance.AddNewRoot(false, true, true), NewUI.Apothecary.Stations.Recipes, false,
+                NewUI.Apothecary.Apothecary.SpecialModes.Normal, GameStatePlayGame.saveData.GetShopForHomeID(homeID));
+        }
+
+        internal void PrepForBlacksmithGrindstone() { OpenScreen(new UI_BlacksmithGrindstone(this)); }
+        internal void PrepForSack() { OpenScreen(new UI_Sack(this)); }
+        internal void PrepForSkillTalk(ScriptSimBase master) { OpenScreen(new UI_SkillTalk(this)); }
+
+        internal void PrepForDigging(bool specialDig)
+        {
+            UI_DiggingMinigame digging = new UI_DiggingMinigame(this);
+            digging.Setup(specialDig);
+            OpenScreen(digging);
+        }
+
+        /// <summary>
+        /// The chat screen with the targeted NPC.
+        /// </summary>
+        internal void PrepForChatSystem(bool skipToGift, string initialText)
+        {
+            UI_ChatSystem chat = new UI_ChatSystem(this);
+            chat.Setup(TargetedSim as ScriptSim_NPC, skipToGift, initialText);
+            OpenScreen(chat);
+        }
+
+        internal void PrepForGiftingTest()
+        {
+            ScriptSim_NPC npc = TargetedSim as ScriptSim_NPC ?? SimManager.PermanentSims.Find(sim => sim is ScriptSim_NPC) as ScriptSim_NPC;
+            if (npc != null)
+                NewUI.Screens.Gifting.Open(npc);
+        }
+
+        internal void PrepForLemonadeStand(Component_Stall lemonadeStall)
+        {
+            if (objToInteract != null)
+                NewUI.Screens.LemonadeStand.Open(objToInteract);
+        }
+
+        /// <summary>
+        /// At the player's pet stall: choose a pet to sell.
+        /// </summary>
+        internal void PrepForAnimalSelling(bool hasAnimalToSell)
+        {
+            NewUI.Screens.PetWhistle.Open(objToInteract);
+        }
+
+        /// <summary>
+        /// At the player's own plinth: set the price of what is on it, or pick an item to put on it.
+        /// </summary>
+        internal void PrepForSetShopItem(bool hasItemToSell)
+        {
+            if (hasItemToSell)
+                NewUI.Screens.StallQuantityCost.Open(objToInteract, objToInteract.Stall.ItemToSell, objToInteract.Stall.quality, true, false);
+            else
+                NewUI.Screens.Gifting.Open(objToInteract);
+        }
+
+        internal void PrepForNameChange(SavedAnimalInfo pet, ScriptSimBase sim, bool refundNutIfCancelled)
+        {
+            NewUI.Screens.Rename.Open(pet, sim, refundNutIfCancelled);
+        }
+
+        internal void PrepForNameChange(SavedAnimalInfo pet, bool refundNutIfCancelled)
+        {
+            PrepForNameChange(pet, SimManager.PermanentSimLookup.ContainsKey(pet.UniqueID) ? SimManager.PermanentSimLookup[pet.UniqueID] : null, refundNutIfCancelled);
+        }
+
+        internal void DisplaySingleMail(Mail mail)
+        {
+            ui_Mailbox.SingleMailSetup(mail);
+            OpenScreen(ui_Mailbox);
+        }
+
+        internal void DisplayOrderDetails(CustomerOrder order)
+        {
+            notecardOrder = order;
+        }
+
+        internal void ResetNotecard()
+        {
+            notecardOrder = null;
+        }
+
+        /// <summary>
+        /// Clears what the player's position made available this frame.
+        /// </summary>
+        internal void ResetPositionAffectedInfo()
+        {
+            ResetPickup();
+            targettedsim = null;
+            InteriorMaskAbove = false;
+        }
+
+        internal void ClearViewingStatus()
+        {
+            if (playerMode == PlayerMode.PigRacingWatch)
+                SetPlayerMode(PlayerMode.FreeMove);
+        }
+
+        internal void HandleAInteractMenuChoice(ChosenOption option)
+        {
+            aMenu.chosen = option;
+            HandleAMenuChoice();
+        }
+
+        /// <summary>
+        /// The sim says the key's lines to the player: its whole group, or one line when single.
+        /// whenRootsClosed waits until other screens close.
+        /// </summary>
+        internal void TalkToPlayer(ScriptSimBase sim, string key, bool single = false, bool addHistory = false, bool whenRootsClosed = false,
+            bool delayIfSecondRoot = true, NewUI.DialogueBox.Colors color = NewUI.DialogueBox.Colors.Neutral)
+        {
+            NewUI.DialogueConversation.Modes mode = single ? NewUI.DialogueConversation.Modes.Single : NewUI.DialogueConversation.Modes.WholeGroup;
+            if (whenRootsClosed)
+                NewUI.DialogueConversation.BeginWhenRootsClosed(sim, mode, key, addHistory, color);
+            else
+                NewUI.DialogueConversation.Begin(sim, mode, key, delayIfSecondRoot: delayIfSecondRoot);
+        }
+
+        /// <summary>
+        /// Asks an intro question: the sim says its key. Question 0 ends the questions.
+        /// </summary>
+        internal void SetUpQuestion(int question, string key, ScriptSimBase sim)
+        {
+            CurrentQuestion = question;
+            if (question != 0 && key != null)
+                TalkToPlayer(sim, key);
+        }
+
+        internal bool HasItemsForSale()
+        {
+            return stall != null && stall.Stall != null && stall.Stall.HasItemToSell;
+        }
+
+        internal bool IsPriceAcceptable()
+        {
+            return HasItemsForSale() && stall.Stall.IsPriceAcceptable();
+        }
+
+        /// <summary>
+        /// Shoppers haggle over items priced above their worth.
+        /// </summary>
+        internal bool ShouldBarter()
+        {
+            return HasItemsForSale() && stall.Stall.setPrice > stall.Stall.GetItemCost();
+        }
+
+        internal bool HasStartedBarterGame(ScriptSim_NPC npc)
+        {
+            if (!HasItemsForSale())
+                return false;
+            NewUI.Screens.Barter.Open(npc, LootManager.GetNewPickupableBasedOnID(stall.Stall.ItemToSell, stall.Stall.quality), stall.Stall.setPrice, null, null);
+            return true;
+        }
+
+        /// <summary>
+        /// Sells one item from the stall at its set price.
+        /// </summary>
+        internal void QuickSellItem(ScriptSim_NPC npc)
+        {
+            if (!HasItemsForSale())
+                return;
+            ChangeBrass(stall.Stall.setPrice);
+            stall.Stall.RemoveOneItem();
+            npc?.HandleBarterEnd();
+        }
+
+        /// <summary>
+        /// Stands the player behind the stall, facing down.
+        /// </summary>
+        internal void PositionAtStall()
+        {
+            if (stall == null)
+                return;
+            MovementComp.SetPosition(stall.Location.Center.X - MovementComp.Location.Width / 2, stall.Location.Y - MovementComp.Location.Height);
+            MovementComp.FacingDirection = new Vector2(0, 1);
+            SetPlayerMode(PlayerMode.SellingAtStall);
+        }
+
+        internal void LeavingStall()
+        {
+            stall = null;
+            SetPlayerMode(PlayerMode.FreeMove);
+        }
+
+        /// <summary>
+        /// Game time runs unless the player is asleep or in a screen, or a screen pauses it.
+        /// </summary>
+        internal bool ShouldTimeChange()
+        {
+            if (IsInUIScreen() || playerMode == PlayerMode.Sleeping)
+                return false;
+            foreach (UIRoot root in UIManagerBase.Instance.Roots)
+                if (root.IsPausingTime)
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// The skin palette row tag for a gender and age: "Skin", "Kid" under adult age, then M or F.
+        /// </summary>
+        internal static string PaletteSkinTag(Gender gender, int age)
+        {
+            return "Skin" + (age < ScriptSim_NPC.AdultChange ? "Kid" : "") + (gender == Gender.Female ? "F" : "M");
+        }
+
+        internal static void SetCustomPaletteSwap(PaletteSwapInstance swap, Gender gender, int age, int hair, int skin)
+        {
+            swap.Set("Hair", hair);
+            swap.Set("Skin", 0);
+            swap.Set(PaletteSkinTag(gender, age), skin);
+        }
+
+        internal static void SetPaletteSwap(PaletteSwapInstance swap, Gender gender, int age, int hair, int skin, int clothing1, int clothing2)
+        {
+            SetCustomPaletteSwap(swap, gender, age, hair, skin);
+            swap.Set("ClothingMain", clothing1);
+            swap.Set(gender == Gender.Male ? "ClothingSubM" : "ClothingSubF", clothing2);
+        }
+
+        /// <summary>
+        /// The player's character for gender and age: the child until adult age, then the adult.
+        /// </summary>
+        internal void SetupBasedOnCharacterInfo()
+        {
+            AgingSetup aging = CharacterManager.GetPlayerCharacter(PlayerGender);
+            int id = Age < ScriptSim_NPC.AdultChange && aging.ChildID != -1 ? aging.ChildID : aging.AdultID;
+            if (animComponent == null)
+                animComponent = new Component_Animation(CharacterManager.Characters[id]);
+            else
+                animComponent.SetAnimInfo(CharacterManager.Characters[id]);
+            if (animComponent.PaletteSwap == null)
+                animComponent.AddPaletteSwap("Player");
+        }
+
+        /// <summary>
+        /// Puts the saved colours on the player's palette.
+        /// </summary>
+        internal void UpdateCustomisations()
+        {
+            PlayerSavedData data = GameStatePlayGame.saveData.PlayerData;
+            SetPaletteSwap(animComponent.PaletteSwap, PlayerGender, Age, data.currentHairColor, data.skinColor, data.clothingColor1, data.clothingColor2);
+        }
+
+        /// <summary>
+        /// Shows the player as given, for previews such as save slots.
+        /// </summary>
+        internal void ForceCustomisations(Gender gender, int age, int hairColour = 0, int skinColour = 0)
+        {
+            PlayerGender = gender;
+            Age = age;
+            SetupBasedOnCharacterInfo();
+            SetCustomPaletteSwap(animComponent.PaletteSwap, gender, age, hairColour, skinColour);
+        }
+
+        internal int GetDefaultSprite()
+        {
+            return animComponent != null ? animComponent.GetDefaultSprite() : GetCorrectStartSpriteIdx();
+        }
+
+        /// <summary>
+        /// Glides the camera back to the player over about seconds.
+        /// </summary>
+        internal void ScrollCameraToPlayer(bool jump, bool keepOverride, float seconds)
+        {
+            if (!keepOverride)
+                CameraFocusOverride = null;
+            Point target = CameraFocusOverride ?? MovementComp.GetCameraTargetPosition();
+            if (jump)
+                cameraAdjust.CutToSource(target);
+            else
+                cameraAdjust.SmoothBack(target, seconds);
+        }
+
+        /// <summary>
+        /// Keeps a camera centre far enough inside the map that the view never shows past its
+        /// edge; isLocked tells whether it had to be moved.
+        /// </summary>
+        internal Vector2 LockVectorInLockMask(Vector2 centre, ref bool isLocked)
+        {
+            Rectangle view = BaseGame.camera.GetVisibleArea();
+            float mapWidth = GameStatePlayGame.currentMap.MapWidth * GameStatePlayGame.currentMap.actualTileSize;
+            float mapHeight = GameStatePlayGame.currentMap.MapHeight * GameStatePlayGame.currentMap.actualTileSize;
+            Vector2 locked = new Vector2(MathHelper.Clamp(centre.X, view.Width / 2f, Math.Max(view.Width / 2f, mapWidth - view.Width / 2f)),
+                MathHelper.Clamp(centre.Y, view.Height / 2f, Math.Max(view.Height / 2f, mapHeight - view.Height / 2f)));
+            isLocked = locked != centre;
+            return locked;
+        }
+
+        internal bool CanHaveBabies()
+        {
+
+            return Age >= ScriptSim_NPC.AdultChange && GameStatePlayGame.saveData.PlayerData.HasPartner() && !GameStatePlayGame.saveData.PlayerData.HasMaxKids();
+        }
+
         public int GetAddress()
         {
             return -1;
         }
+
 
         public PickupableObject ObjToPickup
         {
@@ -202,6 +1129,10 @@ namespace TopDownEditor
             ui_Sleeping = new UI_Sleeping(this);
             ui_Intro = new UI_Intro(this);
             MovementComp = new MovementComponent(0, 0, 64, 64, PLAYER_COLLISION_WIDTH, PLAYER_COLLISION_HEIGHT, this);
+            followPointController = new NearPointController(MovementComp, NearPointController.FollowPointSetup.Follow, FOLLOW_MIN_DISTANCE);
+            if (CharacterManager.Characters.Count > 0)
+                SetupBasedOnCharacterInfo();
+
             ActionComponent = new Component_Action(this);
             talkComponent = new Component_Talk(null);
             talkComponent.AllowRandomLines = false;
@@ -415,6 +1346,16 @@ namespace TopDownEditor
             // Slots update before any mode check, so slot state advances even while a modal screen
             // like reading or teleport holds the frame.
             buttonSlots.Update();
+            cameraAdjust.Update();
+            animComponent?.Update(this);
+            if (notecardOrder != null)
+                UIOverhead.SetItem(notecardOrder.ItemID, NewUI.Overlays.UIOverhead.ItemDisplay.Normal);
+            // An open screen takes the whole frame until it finishes.
+            if (currentScreen != null)
+            {
+                UpdateScreen();
+                return;
+            }
             if (playerMode == PlayerMode.Teleport)
             {
                 TeleportUpdate();
@@ -1033,71 +1974,37 @@ namespace TopDownEditor
 
 		private void StopAllFollowing()
 		{
-			foreach (var item in FollowPoints)
+			foreach (var follower in followPointController.GetFollowers().ToList())
 			{
-                if (item.assignedFollower != null)
-				{
-                    item.assignedFollower.Personality.ToggleFollowOverride();
-				}
+                follower.Personality.ToggleFollowOverride();
 			}
 		}
 
         internal void RemoveFollowSpot(ScriptSimBase sim)
         {
-            for (int i = 0; i < FollowPoints.Count; i++)
-            {
-                if (FollowPoints[i].assignedFollower == sim)
-                {
-                    FollowPoints[i].assignedFollower = null;
-                    break;
-                }
-            }
+            followPointController.RemoveFollowerFromSpot(sim);
         }
 
 		internal Point GetFollowSpotOffset(ScriptSimBase sim)
 		{
-            for (int i = 0; i < FollowPoints.Count; i++)
-			{
-                if (FollowPoints[i].assignedFollower == sim)
-				{
-                    return FollowPoints[i].RelativeOffset;
-				}
-			}
-            return Point.Zero;
+            return followPointController.GetFollowSpotOffset(sim);
         }
 
         /// <summary>
-        /// Gives the sim the first free follow spot, in the order of InitFollowPoints (top-left row
-        /// first), whose world position has no collision. Returns Point.Zero if none fits, and a
-        /// Zero result means no spot was claimed.
+        /// Gives the sim the nearest free follow spot whose world position has no collision.
+        /// Returns Point.Zero if none fits, and a Zero result means no spot was claimed.
         /// </summary>
         internal Point AssignFollowSpot(ScriptSimBase sim)
         {
-            for (int i = 0; i < FollowPoints.Count; i++)
-            {
-                if (FollowPoints[i].assignedFollower == null)
-                {
-                    if (!GameStatePlayGame.currentMap.DoesPositionHaveCollision(MovementComp.Centre.ToPoint() + FollowPoints[i].RelativeOffset))
-					{
-                        FollowPoints[i].assignedFollower = sim;
-                        return FollowPoints[i].RelativeOffset;
-					}
-                }
-            }
-            return Point.Zero;
+            FollowPoint spot = followPointController.AssignFollowSpot(sim);
+            return spot != null ? spot.RelativeOffset : Point.Zero;
         }
 
         internal bool IsSimFollowing(ScriptSimBase sim)
         {
-            for (int i = 0; i < FollowPoints.Count; i++)
-            {
-                if (FollowPoints[i].assignedFollower == sim)
-                {
-                    return true;
-                }
-            }
-            return false;
+            return followPointController.IsSimFollowing(sim);
         }
+
 
         /// <summary>
         /// Toggles the minigame. The rules banner shows only the first time. The player is handed
@@ -1129,7 +2036,8 @@ namespace TopDownEditor
             }
         }
 
-        private void EndMinigame()
+        internal void EndMinigame()
+
         {
             SetPlayerMode(PlayerMode.FreeMove);
             minigame.Deactivate();
@@ -1210,15 +2118,20 @@ namespace TopDownEditor
 
         /// <summary>
         /// Records the pickup event, adds the item to the inventory, and maps it to a slot if it
-        /// can go in one. mapToSlot decides whether it also takes a button.
+        /// can go in one. mapToSlot decides whether it also takes a button. With a count above 1
+        /// the further items are copies with the same star rating.
         /// </summary>
-        internal void StoreObject(PickupableObject objInHands, bool mapToSlot)
+        internal void StoreObject(PickupableObject objInHands, bool mapToSlot = false, bool suppressMessage = false, int count = 1)
         {
-            eventsController.Add(EventType.PICKUP, objInHands.UniqueID);
-            Inventory.Add(objInHands, false);
-            if (objInHands.CanGoInSlot)
+            for (int i = 0; i < count; i++)
             {
-                buttonSlots.AddMapping(objInHands, mapToSlot, true);
+                PickupableObject item = i == 0 ? objInHands : new PickupableObject(objInHands) { StarRating = objInHands.StarRating };
+                eventsController.Add(EventType.PICKUP, item.UniqueID);
+                Inventory.Add(item, suppressMessage);
+                if (item.CanGoInSlot)
+                {
+                    buttonSlots.AddMapping(item, mapToSlot, true);
+                }
             }
             BlinkInventory();
         }
@@ -1397,7 +2310,7 @@ namespace TopDownEditor
             {
                 int resultSprite = GetRecipeResultSprite(LootManager.FullItemList[inObjToPickup.StandinForObjectID].UniqueID);
                 SoundManager.PlaySound("PagePickup", 0.1f);
-                ScreenBanner.SetupTextToDisplay(BannerType.Large, "New Recipe Discovered!", LootManager.FullItemList[inObjToPickup.StandinForObjectID].Name , spriteIdx: resultSprite);
+                ScreenBanner.SetupTextToDisplay(BannerType.Large, "New Recipe Discovered!", LootManager.FullItemList[inObjToPickup.StandinForObjectID].Name , optionalsprite: resultSprite);
                 readingItem = inObjToPickup.StandinForObjectID;
                 //Add options when this screen shows.  Store it; read it!
                 SetPlayerMode(PlayerMode.StoreOrReadChoice);
@@ -1476,18 +2389,7 @@ namespace TopDownEditor
                     ScriptSim_Animal animal = targettedsim as ScriptSim_Animal;
                     if (animal.IsRideable && !animal.Sleeping)
                     {
-                        animal.IsBeingRidden = true;
-                        ridingThis = animal;
-                        MovementComp.FacingDirection = ridingThis.moveComp.FacingDirection;
-                        // A walking mount's collision replaces the player's. A floating mount
-                        // keeps the player's collision; ClearRidingState restores it to 20x20.
-                        if (!animal.Floating)
-                        {
-                            MovementComp.Collision.Size = animal.moveComp.Collision.Size;
-                        }
-                        MovementComp.SetPosition(ridingThis.moveComp.Location.X, ridingThis.moveComp.Location.Y - 10);
-                        RidingStart = BaseGame.gametime.TotalGameTime.TotalSeconds;
-                        
+                        SetupRiding(animal);
                     }
                     else
 					{
@@ -2188,6 +3090,13 @@ namespace TopDownEditor
 
             spriteIdxToDraw += FrameInAnimation;
             DrawShadow(game);
+            // With a character set up, the player is drawn with its layered animation.
+            if (animComponent != null)
+            {
+                animComponent.Draw(game, MovementComp.Location, playerColor);
+                return;
+            }
+
             if (playerMode != PlayerMode.InDodge)
             {
                 game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(spriteIdxToDraw), MovementComp.Location,playerColor, flipsprite);
@@ -2265,6 +3174,11 @@ namespace TopDownEditor
         /// </summary>
         internal void DrawOverlay(BaseGame game)
         {
+            if (currentScreen != null)
+            {
+                currentScreen.Draw(game);
+                return;
+            }
             if (playerMode == PlayerMode.MiniGameReplayChoice)
             {
                 // Pins the camera offset during the results screen, then refreshes the position so

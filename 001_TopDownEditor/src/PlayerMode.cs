@@ -29,6 +29,7 @@ namespace TopDownEditor
         ThrowingMiniGame,
         MiniGameReplayChoice,
         MiniGameRules,
-        Teleport
+        Teleport,
+        Bidding, BubbleHelpToContinue, ChoicePrompt, InScreen, NoPlayerControl, PigRacingWatch, SellingAtStall
     }
 }

@@ -673,7 +673,7 @@ namespace TopDownEditor
 			PlayerChild playerChild = new PlayerChild
 			{
 				DOB = new Birthdate(7),
-				gender = ((BaseGame.randgenerator.Next(2) == 0) ? Gender.MALE : Gender.FEMALE),
+				gender = ((BaseGame.randgenerator.Next(2) == 0) ? Gender.Male : Gender.Female),
 				stats = CharacterStats.GenerateRandomChildStats(),
 				headtype = (ActiveAnimation.HeadVariant)BaseGame.randgenerator.Next(ActiveAnimation.MaxHeadVariant + 1),
 				HairColor = BaseGame.randgenerator.Next(8),
@@ -1318,7 +1318,7 @@ namespace TopDownEditor
 					{
 						// From the second baby of the same call onward, num is above zero and the
 						// prompt gets the "another one" line in front.
-						TopDownEditor.NewUI.PopUpBoxPrefab.PopUpTextInput(((num > 0) ? (TextManager.Get("UI_NameBaby_AnotherOne") + "\n") : "") + TextManager.Get((babySim.SimGender == Gender.MALE) ? "UI_NameBaby_NameBoy" : "UI_NameBaby_NameGirl"), babySim.Name, babySim, 192, "UI_Accept",  delegate(string text)
+						TopDownEditor.NewUI.PopUpBoxPrefab.PopUpTextInput(((num > 0) ? (TextManager.Get("UI_NameBaby_AnotherOne") + "\n") : "") + TextManager.Get((babySim.SimGender == Gender.Male) ? "UI_NameBaby_NameBoy" : "UI_NameBaby_NameGirl"), babySim.Name, babySim, 192, "UI_Accept",  delegate(string text)
 						{
 							babySim.Name = text;
 							Children[capturedIndex].Name = text;

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using TopDownEditor.Combat;
 using MonoProtoFramework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -50,6 +52,7 @@ namespace TopDownEditor
             {
                 GameTasks[i].Update(eventsInCurrentFrame);
             }
+            RemoveExpiredTasks();
         }
 
         internal void DebugCompleteTasks()
@@ -91,9 +94,15 @@ namespace TopDownEditor
         }
         internal void AddTask(GameTask gameTask)
         {
+            // Tasks past the daily chores are added as the other tasks are
+            if (gameTask.taskType > TaskType.CURE_ILLNESS)
+            {
+                AddTask(gameTask, false);
+                return;
+            }
             // A task is skipped if one of the same type is already listed or the map gives no way
             // to complete it, so the same type never appears twice through this path.
-            if (!HasTaskTypeAlready(gameTask.taskType) && CanComplete(gameTask.taskType))
+            if (!HasTaskTypeAlready((int)gameTask.taskType) && CanComplete((int)gameTask.taskType))
             {
                 if (gameTask.Weekly)
                     GameTasks.Add(gameTask);
@@ -254,7 +263,7 @@ namespace TopDownEditor
         {
             for (int i = 0; i < GameTasks.Count; i++)
             {
-                if (GameTasks[i].taskType == tasktype)
+                if ((int)GameTasks[i].taskType == tasktype)
                     return true;
             }
             return false;
@@ -283,11 +292,399 @@ namespace TopDownEditor
         {
             for (int i = 0; i < GameTasks.Count; i++)
             {
-                if (GameTasks[i].taskType == 10)
+                if (GameTasks[i].taskType == TaskType.CURE_ILLNESS)
                     return true;
             }
 
             return false;
         }
+
+        #region Active, story, sequence, date and marriage tasks
+        /// <summary>
+        /// Indices of the active and story tasks in GameTasks, kept for saving by PrepForSave.
+        /// </summary>
+        public int ActiveTaskIndex = -1;
+        public int StoryTaskIndex = -1;
+        private GameTask _activeTask;
+        private GameTask _storyTask;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public GameTask activeTask
+        {
+            get { return _activeTask ?? (_activeTask = ActiveTaskIndex >= 0 && ActiveTaskIndex < GameTasks.Count ? GameTasks[ActiveTaskIndex] : null); }
+            set { _activeTask = value; ActiveTaskIndex = GameTasks.IndexOf(value); }
+        }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public GameTask storyTask
+        {
+            get { return _storyTask ?? (_storyTask = StoryTaskIndex >= 0 && StoryTaskIndex < GameTasks.Count ? GameTasks[StoryTaskIndex] : null); }
+            set { _storyTask = value; StoryTaskIndex = GameTasks.IndexOf(value); }
+        }
+
+        internal void SetActiveTask(GameTask task)
+        {
+            activeTask = task;
+        }
+
+        /// <summary>
+        /// Adds a task unless the same one is held already, optionally making it the active or the
+        /// story task and telling the player.
+        /// </summary>
+        internal void AddTask(GameTask gameTask, bool makeActive, bool isStoryTask = false, bool showPopup = false)
+        {
+            foreach (GameTask held in GameTasks)
+            {
+                if (held == gameTask || (gameTask.noticeboardTask != null ? held.noticeboardTask == gameTask.noticeboardTask
+                    : held.noticeboardTask == null && held.taskType == gameTask.taskType && held.UniqueID == gameTask.UniqueID && held.Name == gameTask.Name && !held.IsCompleted))
+                {
+                    return;
+                }
+            }
+
+            gameTask.IsStoryTask = isStoryTask;
+            GameTasks.Add(gameTask);
+            if (isStoryTask)
+            {
+                storyTask = gameTask;
+            }
+            if (makeActive)
+            {
+                activeTask = gameTask;
+            }
+            if (showPopup)
+            {
+                ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "New Task!", gameTask.GetFormattedDisplayText(), 3);
+            }
+        }
+
+        internal void RemoveTask(GameTask task)
+        {
+            GameTasks.Remove(task);
+            if (activeTask == task)
+            {
+                activeTask = null;
+            }
+            if (storyTask == task)
+            {
+                storyTask = null;
+            }
+            // The indices of the others may have moved
+            activeTask = _activeTask;
+            storyTask = _storyTask;
+        }
+
+        internal void RemoveTask(int taskType)
+        {
+            GameTask task = GetTask((TaskType)taskType);
+            if (task != null)
+            {
+                RemoveTask(task);
+            }
+        }
+
+        /// <summary>
+        /// Drops noticeboard, date and marriage tasks whose time has run out, after their cleanup.
+        /// </summary>
+        private void RemoveExpiredTasks()
+        {
+            for (int i = GameTasks.Count - 1; i >= 0; i--)
+            {
+                GameTask task = GameTasks[i];
+                if (task.noticeboardTask != null && !task.IsCompleted && task.noticeboardTask.HasExpired())
+                {
+                    task.noticeboardTask.ExpireCleanup();
+                    RemoveTask(task);
+                }
+                else if (task.dateTask != null && task.dateTask.HasExpired())
+                {
+                    task.dateTask.ExpireCleanup();
+                    RemoveTask(task);
+                }
+                else if (task.marriageTask != null && task.marriageTask.HasExpired())
+                {
+                    task.marriageTask.ExpireCleanup();
+                    RemoveTask(task);
+                }
+            }
+        }
+
+        internal GameTask GetTask(TaskType type)
+        {
+            return GameTasks.Find(task => task.taskType == type);
+        }
+
+        internal int GetActiveTasksOfType(TaskType type)
+        {
+            return GameTasks.Count(task => task.taskType == type && !task.IsCompleted);
+        }
+
+        internal int GetActiveTasksOfType(TriggerTaskType type)
+        {
+            return GameTasks.Count(task => task.noticeboardTask != null && task.noticeboardTask.GetTaskType() == type && !task.IsCompleted);
+        }
+
+        internal void CompleteTask(TaskType type)
+        {
+            GetTask(type)?.SetComplete();
+        }
+
+        internal void CompleteTask(DateTask date)
+        {
+            GameTasks.Find(task => task.dateTask == date)?.SetComplete();
+        }
+
+        internal bool IsTaskPresentAndComplete(int taskType)
+        {
+            GameTask task = GetTask((TaskType)taskType);
+            return task != null && task.IsCompleted;
+        }
+
+        internal void SetTaskStep(TaskType type, int step)
+        {
+            GameTask task = GetTask(type);
+            if (task != null)
+            {
+                task.CurrentTaskStep = step;
+            }
+        }
+
+        internal void SetLevelForTask(TaskType type, int levelID)
+        {
+            GameTask task = GetTask(type);
+            if (task != null)
+            {
+                task.LevelID = levelID;
+            }
+        }
+
+        internal void SetLevelForTask(int sequenceID, int levelID)
+        {
+            GameTask task = GetSequenceTask(sequenceID);
+            if (task != null)
+            {
+                task.LevelID = levelID;
+            }
+        }
+
+        internal GameTask GetSequenceTask(int sequenceID)
+        {
+            return GameTasks.Find(task => task.taskType == TaskType.SEQUENCE && task.UniqueID == sequenceID);
+        }
+
+        internal GameTask GetSequenceTask(string nameKey)
+        {
+            return GameTasks.Find(task => task.taskType == TaskType.SEQUENCE && task.Name == nameKey);
+        }
+
+        internal void CompleteSequenceTask(string nameKey)
+        {
+            GetSequenceTask(nameKey)?.SetComplete();
+        }
+
+        internal void RemoveSequenceTask(string nameKey)
+        {
+            GameTask task = GetSequenceTask(nameKey);
+            if (task != null)
+            {
+                RemoveTask(task);
+            }
+        }
+
+        internal void CompleteBabyTask()
+        {
+            CompleteTask(TaskType.BABY);
+        }
+
+        /// <summary>
+        /// The NPC's story task, from the noticeboard or the generations story; by default only an
+        /// unfinished one.
+        /// </summary>
+        internal GameTask GetNPCStoryTask(NPCLookup npc, bool onlyUnfinished = true)
+        {
+            return GameTasks.Find(task => task.IsNPCStory && (!onlyUnfinished || !task.IsCompleted)
+                && (task.GenerationsNPCID == (int)npc || (task.noticeboardTask != null && task.noticeboardTask.StoryTaskTextNPCID == (int)npc)));
+        }
+
+        /// <summary>
+        /// An unfinished rescue task for the map the player is on.
+        /// </summary>
+        internal NoticeboardRescueTask GetRelevantRescueTask()
+        {
+            foreach (GameTask task in GameTasks)
+            {
+                if (!task.IsCompleted && task.TryGetNoticeboardTask(out NoticeboardRescueTask rescue) && rescue.GetMapID() == GameStatePlayGame.GetCurrentMapID())
+                {
+                    return rescue;
+                }
+            }
+            return null;
+        }
+
+        internal bool HasRescueTaskForCombatLevel()
+        {
+            return GetRelevantRescueTask() != null;
+        }
+
+        internal List<GameTask> GetCombatTasks(CombatDungeonType dungeonType)
+        {
+            return GameTasks.FindAll(task => !task.IsCompleted && task.noticeboardTask != null && task.noticeboardTask.GetDungeonType() == dungeonType);
+        }
+
+        internal List<GameTask> GetCombatEliteTasks(CombatDungeonType dungeonType)
+        {
+            return GetCombatTasks(dungeonType).FindAll(task => task.noticeboardTask is NoticeboardKillEnemiesTask kill && kill.IsWitchHunterEliteTask);
+        }
+
+        internal void OnCombatCounter(CombatDungeonType dungeonType)
+        {
+            GameTasks.ForEach(task => task.noticeboardTask?.OnCombatCounter(dungeonType));
+        }
+
+        internal void OnCombatCombo(CombatDungeonType dungeonType)
+        {
+            GameTasks.ForEach(task => task.noticeboardTask?.OnCombatCombo(dungeonType));
+        }
+
+        internal void OnCompetitionFinished(AnnualCompetitionType type, List<CompetitionResult> results)
+        {
+            GameTasks.ForEach(task => task.noticeboardTask?.OnCompetitionFinished(type, results));
+        }
+
+        internal void OnDateFinished(ScriptSimBase sim)
+        {
+            GameTasks.ForEach(task => task.noticeboardTask?.OnDateFinished(sim));
+        }
+
+        internal void MadeBlacksmithItem(PickupableObject result)
+        {
+            GameTasks.ForEach(task => task.noticeboardTask?.CraftedItem(result));
+        }
+
+        /// <summary>
+        /// The illness quest waits on the cure being mixed while on its third step.
+        /// </summary>
+        internal bool IsIllnessCraftCureRequired()
+        {
+            GameTask task = GetTask(TaskType.CURE_ILLNESS);
+            return task != null && !task.IsCompleted && task.CurrentTaskStep == 3;
+        }
+
+        internal DateTask GetDateTask(int simID)
+        {
+            return GameTasks.Find(task => task.dateTask != null && task.dateTask.NPC_ID == simID)?.dateTask;
+        }
+
+        internal void RemoveDate(DateTask date)
+        {
+            GameTask task = GameTasks.Find(held => held.dateTask == date);
+            if (task != null)
+            {
+                RemoveTask(task);
+            }
+        }
+
+        internal bool HasDateOnDay(IngameTime day)
+        {
+            return GameTasks.Exists(task => task.dateTask != null && task.dateTask.TimeLimit != null && task.dateTask.TimeLimit.MatchesDate(day));
+        }
+
+        /// <summary>
+        /// The calendar line for a day of this season: who the date is with, or empty.
+        /// </summary>
+        internal string GetDateForCalendar(int day)
+        {
+            GameTask task = GameTasks.Find(held => held.dateTask != null && held.dateTask.TimeLimit != null && held.dateTask.TimeLimit.Day == day
+                && held.dateTask.TimeLimit.Season == GameStatePlayGame.CURRENT_SEASON && held.dateTask.TimeLimit.Year == GameStatePlayGame.CURRENT_YEAR);
+            return task != null ? task.dateTask.GetDisplayText() : "";
+        }
+
+        internal MarriageTask GetMarriageTask(int simID)
+        {
+            return GameTasks.Find(task => task.marriageTask != null && task.marriageTask.NPC_ID == simID)?.marriageTask;
+        }
+
+        internal void RemoveMarriage(MarriageTask marriage)
+        {
+            GameTask task = GameTasks.Find(held => held.marriageTask == marriage);
+            if (task != null)
+            {
+                RemoveTask(task);
+            }
+        }
+
+        private MarriageTask GetMarriage()
+        {
+            return GameTasks.Find(task => task.marriageTask != null)?.marriageTask;
+        }
+
+        internal bool CanGiveBindingBand()
+        {
+            return GetMarriage()?.IsReadyToReceiveBindingBand() ?? false;
+        }
+
+        /// <summary>
+        /// Accepting the band moves the marriage task on a step.
+        /// </summary>
+        internal bool ShouldGiveBindingBand()
+        {
+            return GetMarriage()?.IsMarriageOfferingAccepted() ?? false;
+        }
+
+        internal bool IsMarriageTime()
+        {
+            return GetMarriage()?.IsMarriageTime() ?? false;
+        }
+
+        internal int GetMarriagePartnerCharacterID()
+        {
+            return GetMarriage()?.NPC_ID ?? -1;
+        }
+
+        /// <summary>
+        /// True while the player is out on a date at a place with the sim, or on the sim's marriage
+        /// step.
+        /// </summary>
+        internal bool IsMarriageVisitPlaceTime(int simID)
+        {
+            DateTask date = GetDateTask(simID);
+            if (date != null && date.InProgress && date.GetCurrentDateStep() == DateOption.VISIT_PLACE)
+            {
+                return true;
+            }
+            MarriageTask marriage = GetMarriageTask(simID);
+            return marriage != null && marriage.InvolvesNPC(simID);
+        }
+
+        /// <summary>
+        /// True when a task has the sim following the player: a noticeboard task's follower or a
+        /// date in progress.
+        /// </summary>
+        internal bool PlayerTaskNeedsSimToFollow(ScriptSimBase sim)
+        {
+            return GameTasks.Exists(task => !task.IsCompleted && ((task.noticeboardTask != null && task.noticeboardTask.SimFollow && task.noticeboardTask.SimFollowID == sim.UniqueID)
+                || (task.dateTask != null && task.dateTask.InProgress && task.dateTask.NPC_ID == sim.UniqueID)));
+        }
+
+        /// <summary>
+        /// The text key of the gossip the sim has about an unfinished favour done for them, or null.
+        /// </summary>
+        internal string GetKeyForSpecialTaskGossip(ScriptSimBase sim)
+        {
+            GameTask task = GameTasks.Find(held => !held.IsCompleted && held.NPCFavourToAffect == sim.UniqueID);
+            string key = task != null ? "Chat_SpecialTask_" + task.taskType : null;
+            return key != null && TextManager.DoesTextExist(key) ? key : null;
+        }
+
+        /// <summary>
+        /// Records which tasks are active and hands the tasks to the save data.
+        /// </summary>
+        internal void PrepForSave()
+        {
+            ActiveTaskIndex = GameTasks.IndexOf(activeTask);
+            StoryTaskIndex = GameTasks.IndexOf(storyTask);
+            GameStatePlayGame.saveData.PlayerData.PlayerTasks = this;
+        }
+        #endregion
     }
 }

@@ -10,22 +10,22 @@ namespace TopDownEditor
 	using MonoProtoFramework;
 
     /// <summary>
-    /// Keeps the shared prefab list, an ID lookup used while drawing, and per-ID placement counts
-    /// for the current map.
+    /// Keeps a prefab list, an ID lookup used while drawing, and per-ID placement counts for the
+    /// current map. The editor and the game each have one (PrefabObject.ManagerToLinkTo).
     /// </summary>
-    public static class PrefabManager
+    public class PrefabManager
     {
         /// <summary>
         /// One serializer reused for both reading and writing the whole prefab list.
         /// </summary>
         static XmlSerializer deserializer = new XmlSerializer(typeof(List<Prefab>));
 
-        public static Dictionary<int, Prefab> PrefabsForDrawing = new Dictionary<int, Prefab>();
-        public static Dictionary<int, int> PrefabUseCount = new Dictionary<int, int>();
+        public Dictionary<int, Prefab> PrefabsForDrawing = new Dictionary<int, Prefab>();
+        public Dictionary<int, int> PrefabUseCount = new Dictionary<int, int>();
 
-        public static List<Prefab> AllPrefabs;
+        public List<Prefab> AllPrefabs;
 
-        public static void LoadPrefabs()
+        public void LoadPrefabs()
         {
             XmlReaderSettings settings = new XmlReaderSettings();
             string finalfilename = GetPrefabFilename();
@@ -52,7 +52,7 @@ namespace TopDownEditor
             UpdatePrefabDictionary();
         }
 
-        private static void UpdatePrefabDictionary()
+        private void UpdatePrefabDictionary()
         {
             // Rebuilt from scratch so the lookup always mirrors AllPrefabs exactly.
             PrefabsForDrawing.Clear();
@@ -68,7 +68,7 @@ namespace TopDownEditor
             }
         }
 
-        public static void SavePrefabs()
+        public void SavePrefabs()
         {
 
             XmlWriterSettings settings = new XmlWriterSettings();
@@ -86,7 +86,7 @@ namespace TopDownEditor
             return Path.Combine(BaseGame.DataPath, "AllPrefabs.xml");
         }
 
-        internal static ScriptableGameObject CreateNewObjectBasedOnID(PrefabObject prefabData)
+        internal ScriptableGameObject CreateNewObjectBasedOnID(PrefabObject prefabData)
         {
             for (int i = 0; i < AllPrefabs.Count; ++i)
             {
@@ -104,7 +104,7 @@ namespace TopDownEditor
         /// Reuses the first prefab whose template is equivalent, so placing identical objects does
         /// not grow the list.
         /// </summary>
-        public static int CreateOrGetPrefabID(ScriptableGameObject scriptableGameObject)
+        public int CreateOrGetPrefabID(ScriptableGameObject scriptableGameObject)
         {
             for (int i = 0; i < AllPrefabs.Count; ++i)
             {
@@ -119,7 +119,7 @@ namespace TopDownEditor
         /// <summary>
         /// Finds the lowest ID not in use, so gaps left by removed prefabs are filled first.
         /// </summary>
-        private static int GetNewUniquePrefabID()
+        private int GetNewUniquePrefabID()
         {
             int uid = 0;
             for (int i = 0; i < AllPrefabs.Count; ++i)
@@ -135,7 +135,7 @@ namespace TopDownEditor
             }
             return uid;
         }
-        internal static int CreateNewPrefabID(ScriptableGameObject prefabGameObject)
+        internal int CreateNewPrefabID(ScriptableGameObject prefabGameObject)
         {
             // The new template gets an empty name.
             AllPrefabs.Add(new Prefab("", prefabGameObject, GetNewUniquePrefabID()));
@@ -144,7 +144,71 @@ namespace TopDownEditor
             return AllPrefabs[AllPrefabs.Count-1].UniqueID;
         }
 
-        internal static void GenerateUseCountFromMap(List<PrefabObject> prefabObjects)
+        /// <summary>
+        /// How many times the prefab is placed, as last counted.
+        /// </summary>
+        internal int GetAllUsesOfPrefab(int prefabID)
+        {
+            return PrefabUseCount.TryGetValue(prefabID, out int uses) ? uses : 0;
+        }
+
+        /// <summary>
+        /// The first prefab template that is an interactable of the type, or null.
+        /// </summary>
+        private InteractableObject GetInteractableTemplate(InteractType type)
+        {
+            foreach (Prefab prefab in AllPrefabs)
+            {
+                if (prefab.fabbedObject is InteractableObject interactable && interactable.type == type)
+                {
+                    return interactable;
+                }
+            }
+            return null;
+        }
+
+        internal InteractableObject GetBed()
+        {
+            return GetInteractableTemplate(InteractType.Bed);
+        }
+
+        internal InteractableObject GetToilet()
+        {
+            return GetInteractableTemplate(InteractType.Outhouse);
+        }
+
+        /// <summary>
+        /// Adds the prefabs of AllPrefabsToMerge.xml whose IDs are not in the list yet, and saves.
+        /// </summary>
+        internal void MergePrefabList()
+        {
+            string mergeFile = Path.Combine(BaseGame.DataPath, "AllPrefabsToMerge.xml");
+            if (!File.Exists(mergeFile))
+            {
+                BaseGame.AddBanner("No prefabs to merge in " + mergeFile);
+                return;
+            }
+            List<Prefab> toMerge;
+            using (var reader = XmlReader.Create(mergeFile, new XmlReaderSettings()))
+            {
+                toMerge = (List<Prefab>)deserializer.Deserialize(reader);
+            }
+            int added = 0;
+            foreach (Prefab prefab in toMerge)
+            {
+                if (!PrefabsForDrawing.ContainsKey(prefab.UniqueID))
+                {
+                    prefab.fabbedObject.Init();
+                    AllPrefabs.Add(prefab);
+                    added++;
+                }
+            }
+            UpdatePrefabDictionary();
+            SavePrefabs();
+            BaseGame.AddBanner("Merged " + added + " prefabs");
+        }
+
+        internal void GenerateUseCountFromMap(List<PrefabObject> prefabObjects)
         {
             // Counts only the given placements; IDs with no placements get no entry rather than
             // zero.
@@ -250,6 +314,12 @@ namespace TopDownEditor
                 scriptableobjcopy.UpdateLocation(prefabData.Location);
                 scriptableobjcopy.Init();
                 scriptableobjcopy.HorizontalFlip = prefabData.HorizontalFlip;
+                scriptableobjcopy.CustomData = prefabData.CustomData;
+                scriptableobjcopy.drawLayer = (DrawLayer)prefabData.Layer;
+                if (scriptableobjcopy is InteractableObject && prefabData.HomeID != -1)
+                {
+                    (scriptableobjcopy as InteractableObject).HomeID = prefabData.HomeID;
+                }
 
                 // A zero Size means the placement keeps the template's own size.
                 if (fabbedObject is PlaceableObject && prefabData.Size != Point.Zero)
@@ -272,7 +342,7 @@ namespace TopDownEditor
     /// <summary>
     /// One placed use of a prefab in a map, stored as a comma separated line.
     /// </summary>
-    public class PrefabObject
+    public class PrefabObject : IPrefab
     {
         [XmlIgnore]
         public Rectangle LocationRect
@@ -285,15 +355,36 @@ namespace TopDownEditor
 
         public int PrefabID;
         public bool HorizontalFlip;
+        public int Layer { get; set; }
+        public int HomeID = -1;
+        public int CustomData = -1;
+        /// <summary>
+        /// Numbers the placement among the map's saved objects, see UpdateSaveID.
+        /// </summary>
+        public int SaveID = -1;
+
+        /// <summary>
+        /// The manager whose prefabs placements are made from, the editor's or the game's.
+        /// </summary>
+        public static PrefabManager ManagerToLinkTo;
 
         Rectangle locRect;
         private int InternalID;
         private static int AllocatedIDs = 0;
 
+        int IPrefab.PrefabID { get { return PrefabID; } set { PrefabID = value; } }
+        Point IPrefab.Location { get { return Location; } set { Location = value; locRect.Location = value; } }
+        Point IPrefab.Size { get { return Size; } set { Size = value; locRect.Size = value; } }
+
+        public bool IsGridAligned
+        {
+            get { return ManagerToLinkTo.PrefabsForDrawing.ContainsKey(PrefabID) && ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.IsGridAligned; }
+        }
+
         public PrefabObject(string line)
         {
-            // Format "ID,X,Y[,W,H[,H|N]]"; a malformed number throws FormatException and a line
-            // with four fields throws IndexOutOfRange.
+            // Format "ID,X,Y[,W,H[,H|N[,Layer,HomeID,CustomData,SaveID]]]"; a malformed number
+            // throws FormatException and a line with four fields throws IndexOutOfRange.
             string[] args = line.Split(',');
             PrefabID = int.Parse(args[0]);
             Location = new Point(int.Parse(args[1]), int.Parse(args[2]));
@@ -306,67 +397,208 @@ namespace TopDownEditor
                 // Any flag other than "H" means not flipped.
                 HorizontalFlip = (args[5] == "H");
             }
+            Layer = args.Length > 6 ? int.Parse(args[6]) : GetDefaultLayer();
+            if (args.Length > 9)
+            {
+                HomeID = int.Parse(args[7]);
+                CustomData = int.Parse(args[8]);
+                SaveID = int.Parse(args[9]);
+            }
             // InternalID comes from a process-wide counter and is not saved, so it differs between
             // runs.
             InternalID = AllocatedIDs;
             ++AllocatedIDs;
         }
 
-        public PrefabObject(int id, Point location, bool horiFlip)
+        public PrefabObject(int id, Point location, bool horiFlip = false)
         {
             PrefabID = id;
             Location = location;
             HorizontalFlip = horiFlip;
+            Layer = GetDefaultLayer();
             UpdateSize();
             InternalID = AllocatedIDs;
             ++AllocatedIDs;
         }
+
+        public PrefabObject(int id, Point location, byte flip, int layer) : this(id, location, flip != 0)
+        {
+            Layer = layer;
+        }
+
         public override string ToString()
         {
-            // Always writes all six fields, so it reads back through the line constructor.
-            return PrefabID + "," + Location.X + "," + Location.Y + "," + Size.X + "," + Size.Y + "," + (HorizontalFlip ? "H" : "N");
+            // Always writes all ten fields, so it reads back through the line constructor.
+            return PrefabID + "," + Location.X + "," + Location.Y + "," + Size.X + "," + Size.Y + "," + (HorizontalFlip ? "H" : "N") + "," + Layer + "," + HomeID + "," + CustomData + "," + SaveID;
+        }
+
+        /// <summary>
+        /// The draw layer of the prefab's template, or the player layer when the prefab is unknown.
+        /// </summary>
+        private int GetDefaultLayer()
+        {
+            return ManagerToLinkTo.PrefabsForDrawing.ContainsKey(PrefabID) ? ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.GetLayer() : (int)DrawLayer.PLAYER;
+        }
+
+        public IPrefab CreateCopy(bool includeSaveID)
+        {
+            PrefabObject copy = new PrefabObject(ToString());
+            copy.SaveID = includeSaveID ? SaveID : -1;
+            copy.UpdateSize();
+            return copy;
+        }
+
+        public void ChangePrefabID(int prefabID, int uniqueID)
+        {
+            if (PrefabID == prefabID)
+            {
+                PrefabID = uniqueID;
+            }
+        }
+
+        /// <summary>
+        /// A new game object made from this placement, null when the prefab is unknown.
+        /// </summary>
+        public ScriptableGameObject GetGameObject()
+        {
+            return ManagerToLinkTo.CreateNewObjectBasedOnID(this);
+        }
+
+        public void SetHomeID(int newHome)
+        {
+            HomeID = newHome;
+        }
+
+        public int GetHomeID()
+        {
+            return HomeID;
+        }
+
+        public void SetCustomData(int newCustomData)
+        {
+            CustomData = newCustomData;
+        }
+
+        public int GetCustomData()
+        {
+            return CustomData;
+        }
+
+        public byte GetFlip()
+        {
+            return (byte)(HorizontalFlip ? ScriptableGameObject.SpriteFlip.HORIZONTAL : ScriptableGameObject.SpriteFlip.NONE);
+        }
+
+        public void AdjustFlip()
+        {
+            HorizontalFlip = !HorizontalFlip;
+        }
+
+        public void AlignObject(int actualTileSize)
+        {
+            GridAlign(actualTileSize);
+        }
+
+        public bool IsDifferentLayerToDefault()
+        {
+            return Layer != GetDefaultLayer();
+        }
+
+        public int GetSpriteIfPresent()
+        {
+            return ManagerToLinkTo.PrefabsForDrawing.ContainsKey(PrefabID) ? ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.GetSprite() : -1;
+        }
+
+        public void DrawEditor(BaseGame game)
+        {
+            Draw(game);
+        }
+
+        public IEnumerable<PrefabObject> GetPrefabs()
+        {
+            yield return this;
+        }
+
+        public void SaveToFile(StreamWriter file)
+        {
+            file.WriteLine(ToString());
+        }
+
+        public void UpdateSaveID(ref int savedIDCounter)
+        {
+            SaveID = savedIDCounter++;
+        }
+
+        public Component_Light GetLightComponent()
+        {
+            return ManagerToLinkTo.PrefabsForDrawing.ContainsKey(PrefabID) ? ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.light : null;
+        }
+
+        /// <summary>
+        /// Where the template's light falls with this placement's location, empty when it has no
+        /// light.
+        /// </summary>
+        public Rectangle GetLightComponentPosition()
+        {
+            Component_Light light = GetLightComponent();
+            if (light == null)
+            {
+                return Rectangle.Empty;
+            }
+            return new Rectangle(Location.X + light.lightCentre.X - light.startRadius / 2, Location.Y + light.lightCentre.Y - light.startRadius / 2, light.startRadius, light.startRadius);
+        }
+
+        public bool IsLightComponentOnScreen()
+        {
+            return GetLightComponent() != null && GetLightComponentPosition().Intersects(BaseGame.CameraWindowRect);
         }
 
         internal void Draw(BaseGame game)
         {
-            if (PrefabManager.PrefabsForDrawing.ContainsKey(PrefabID) == false)
+            if (ManagerToLinkTo.PrefabsForDrawing.ContainsKey(PrefabID) == false)
 			{
 				return;
 			}
 			// All placements of one prefab share the same template, so its location, size and flip
 			// are overwritten before every draw.
-			PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location.Location = Location;
-            PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size = Size;
-            PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.HorizontalFlip = HorizontalFlip;
-            PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.PlaceSecondThingRelativeToLocation();
-            PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Draw(game);
+			ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location.Location = Location;
+            ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size = Size;
+            ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.HorizontalFlip = HorizontalFlip;
+            ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.PlaceSecondThingRelativeToLocation();
+            ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Draw(game);
         }
 
-        internal void AdjustLocation(Point change)
+        public void AdjustLocation(Point change)
         {
             AdjustLocation(change.X, change.Y);
         }
-        internal void AdjustLocation(int x, int y)
+        public void AdjustLocation(int x, int y, bool alignmentfixrequired = true)
         {
             Location.X += x;
             Location.Y += y;
+            // The fix keeps the coordinates even, as groups do
+            if (alignmentfixrequired)
+            {
+                Location.X -= Location.X % 2;
+                Location.Y -= Location.Y % 2;
+            }
             locRect.Location = Location;
             // Every move re-sorts the map's placements, so the list order can change during an
             // edit.
             GameStateGameModeEditor.currentMap.SortPrefabObjects();
         }
 
-        internal bool IntersectsSecondThing(Rectangle mouseRelativePosition)
+        public bool IntersectsSecondThing(Rectangle mouseRelativePosition)
         {
             // Assumes PrefabID is in the lookup; an unknown ID throws KeyNotFoundException here
             // and in the other unchecked members.
-            PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.PlaceSecondThingRelativeToLocation();
-            return PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.IntersectsSecondThing(mouseRelativePosition);
+            ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.PlaceSecondThingRelativeToLocation();
+            return ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.IntersectsSecondThing(mouseRelativePosition);
         }
 
         internal void GridAlign(int tilesize)
         {
-            if (PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.IsGridAligned == false)
+            if (ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.IsGridAligned == false)
             {
                 return;
             }
@@ -379,9 +611,9 @@ namespace TopDownEditor
         /// <summary>
         /// Size stays zero when the prefab is unknown, since the method returns early.
         /// </summary>
-        internal void UpdateSize()
+        public void UpdateSize()
         {
-            if (PrefabManager.PrefabsForDrawing.ContainsKey(PrefabID) == false)
+            if (ManagerToLinkTo.PrefabsForDrawing.ContainsKey(PrefabID) == false)
             {
                 return;
             }
@@ -390,14 +622,14 @@ namespace TopDownEditor
             // only resize non-scalable objects based on sprite size
 
 
-            if (PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject is PlaceableObject == false
-                 && PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject is CollisionObject == false
-                 && locRect.Size != PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size)
+            if (ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject is PlaceableObject == false
+                 && ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject is CollisionObject == false
+                 && locRect.Size != ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size)
             {
                 // Objects that are neither placeable nor collision always take the template's
                 // size, discarding any stored Size.
                 locRect.Location = Location;
-                locRect.Size = PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size;
+                locRect.Size = ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size;
                 Size = locRect.Size;
             }
             else
@@ -405,23 +637,23 @@ namespace TopDownEditor
                 locRect.Location = Location;
                 if (Size == Point.Zero)
                 {
-                    Size = PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size;
+                    Size = ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size;
                 }
                 locRect.Size = Size;
             }
         }
 
-        internal void AdjustSize(Point delta)
+        public void AdjustSize(Point delta)
         {
             AdjustSize(delta.X, delta.Y);
         }
 
-        internal void AdjustSize(int xDelta, int yDelta)
+        public void AdjustSize(int xDelta, int yDelta)
         {
             // this only makes sense for scalar objects
             if (Size == Point.Zero)
             {
-                Size = PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size;
+                Size = ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size;
             }
             Size.X += xDelta;
             Size.Y += yDelta;
@@ -432,51 +664,51 @@ namespace TopDownEditor
         }
 
 
-        internal void ResetSize()
+        public void ResetSize()
         {
-            if (PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject is PlaceableObject)
+            if (ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject is PlaceableObject)
             {
                 // this only makes sense for scalar objects
-                var placeableObject = (PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject as PlaceableObject);
+                var placeableObject = (ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject as PlaceableObject);
                 // Default size for placeable objects is twice the sprite source size, e.g. a 16x24
                 // sprite gives 32x48.
                 Size = new Point(BaseGame.allSprites.sprites[placeableObject.SpriteIdx].sourcerect.Width * 2, BaseGame.allSprites.sprites[placeableObject.SpriteIdx].sourcerect.Height * 2);
             }
             else
             {
-                Size = PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size;
+                Size = ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location.Size;
             }
             
             locRect.Size = Size;
         }
 
-        internal int GetAddress()
+        public int GetAddress()
         {
             return InternalID;
         }
 
-        internal void DrawCollision(BaseGame game)
+        public void DrawCollision(BaseGame game)
         {
-            if (PrefabManager.PrefabsForDrawing.ContainsKey(PrefabID) == false)
+            if (ManagerToLinkTo.PrefabsForDrawing.ContainsKey(PrefabID) == false)
 			{
 				return;
 			}
 
-            PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location.Location = Location;
-            if (PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.collisionComp != null)
+            ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location.Location = Location;
+            if (ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.collisionComp != null)
             {
-                PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.collisionComp.UpdatePosition(PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.Location);
+                ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.collisionComp.UpdatePosition(ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.Location);
                 
             }
-            PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject.DrawCollision(game);
+            ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject.DrawCollision(game);
         }
 
-        internal bool IsScaled()
+        public bool IsScaled()
         {
-            if (PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject is PlaceableObject)
+            if (ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject is PlaceableObject)
             {
                 // this only makes sense for scalar objects
-                var placeableObject = (PrefabManager.PrefabsForDrawing[PrefabID].fabbedObject as PlaceableObject);
+                var placeableObject = (ManagerToLinkTo.PrefabsForDrawing[PrefabID].fabbedObject as PlaceableObject);
                 // Compared against the same doubled sprite size that ResetSize uses.
                 return (Size.X != BaseGame.allSprites.sprites[placeableObject.SpriteIdx].sourcerect.Width * 2 || Size.Y != BaseGame.allSprites.sprites[placeableObject.SpriteIdx].sourcerect.Height * 2);
                 

@@ -7,6 +7,14 @@ namespace TopDownEditor
 	{
 		public static Game1 ActiveGame;
 
+		/// <summary>
+		/// The build version, as the saves record it.
+		/// </summary>
+		public static string GetGameVersionInfo()
+		{
+			return UI_ScreenBase.VERSION_NUMBER;
+		}
+
 		[STAThread]
 		private static void Main()
 		{

@@ -11,7 +11,11 @@ namespace TopDownEditor
 		/// <summary>
 		/// Recipes are appended, so loading twice keeps duplicates.
 		/// </summary>
-		public static List<IngredientCombos> recipes = new List<IngredientCombos>();
+		public static List<CraftableRecipe> recipes = new List<CraftableRecipe>();
+		/// <summary>
+		/// The recipes GetRecipes last listed, in the same order as its names.
+		/// </summary>
+		public static List<CraftableRecipe> filteredRecipes = new List<CraftableRecipe>();
 		private static string RecipeFileName = "AllRecipes.txt";
 
 		public static void LoadRecipeCombos()
@@ -24,7 +28,7 @@ namespace TopDownEditor
 					string line;
 					while ((line = file.ReadLine()) != null)
 					{
-						recipes.Add(new IngredientCombos(line));
+						recipes.Add(new CraftableRecipe(line));
 					}
 				}
 			}
@@ -34,7 +38,7 @@ namespace TopDownEditor
 				// save.
 				for (int i = 0; i < 10; ++i)
 				{
-					recipes.Add(new IngredientCombos());
+					AddNewRecipe();
 				}
 			}
 		}
@@ -52,16 +56,16 @@ namespace TopDownEditor
 
 		public static PickupableObject CheckForMix(List<PickupableObject> inPot)
 		{
-			IngredientCombos found = GetHighestCombo(inPot);
+			CraftableRecipe found = GetHighestCombo(inPot);
             if (found == null)
             {
                 return null;
             }
-            return LootManager.GetNewPickupableBasedOnID(found.Result);
+            return LootManager.GetNewPickupableBasedOnID(found.result);
 		}
-        private static IngredientCombos GetHighestCombo(List<PickupableObject> inPot)
+        private static CraftableRecipe GetHighestCombo(List<PickupableObject> inPot)
         {
-            IngredientCombos found = null;
+            CraftableRecipe found = null;
 
 
             for (int i = 0; i < recipes.Count; ++i)
@@ -78,5 +82,80 @@ namespace TopDownEditor
             }
 			return found;
         }
+
+		/// <summary>
+		/// A new recipe of two random foods making a random food, added to the end.
+		/// </summary>
+		public static void AddNewRecipe()
+		{
+			CraftableRecipe recipe = new CraftableRecipe();
+			recipe.itemsToCombo.Add(LootManager.GetRandomPickupFood());
+			recipe.itemsToCombo.Add(LootManager.GetRandomPickupFood());
+			recipe.result = LootManager.GetRandomPickupFood();
+			recipes.Add(recipe);
+		}
+
+		/// <summary>
+		/// The names of the recipes whose result is of the type (MAX for all), which become
+		/// filteredRecipes.
+		/// </summary>
+		public static string[] GetRecipes(PickupType resultType = PickupType.MAX)
+		{
+			filteredRecipes = recipes.Where(recipe => resultType == PickupType.MAX || recipe.GetResultType() == resultType).ToList();
+			return filteredRecipes.Select(recipe => recipe.GetResultName()).ToArray();
+		}
+
+		/// <summary>
+		/// The recipe whose result has this name, or null.
+		/// </summary>
+		public static CraftableRecipe FindRecipe(string resultName)
+		{
+			return recipes.FirstOrDefault(recipe => recipe.GetResultName() == resultName);
+		}
+
+		/// <summary>
+		/// The recipe making this item, or null.
+		/// </summary>
+		public static CraftableRecipe FindRecipeResult(int resultItemID)
+		{
+			return recipes.FirstOrDefault(recipe => recipe.result == resultItemID);
+		}
+
+		/// <summary>
+		/// The index in recipes of the recipe making the named item, or -1.
+		/// </summary>
+		public static int FindRecipeResult(string resultName)
+		{
+			return recipes.FindIndex(recipe => recipe.GetResultName() == resultName);
+		}
+
+		/// <summary>
+		/// Whether the recipe making the item uses the ingredient.
+		/// </summary>
+		public static bool DoesRecipeContain(int resultItemID, int ingredientItemID)
+		{
+			CraftableRecipe recipe = FindRecipeResult(resultItemID);
+			return recipe != null && recipe.itemsToCombo.Contains(ingredientItemID);
+		}
+
+		public static bool DoesRecipeContain(int resultItemID, FilterForItems ingredientFilter)
+		{
+			CraftableRecipe recipe = FindRecipeResult(resultItemID);
+			return recipe != null && recipe.itemsToCombo.Any(item => Component_Inventory.MatchesFilter(item, ingredientFilter));
+		}
+
+		public static bool DoesRecipeContain(int resultItemID, PickupType ingredientType)
+		{
+			CraftableRecipe recipe = FindRecipeResult(resultItemID);
+			return recipe != null && recipe.itemsToCombo.Any(item => LootManager.FullItemLookup.TryGetValue(item, out PickupableObject pickup) && pickup.typeOfPickup == ingredientType);
+		}
+
+		/// <summary>
+		/// How many recipes use the item as an ingredient.
+		/// </summary>
+		public static int GetRecipeCountContaining(int itemID)
+		{
+			return recipes.Count(recipe => recipe.itemsToCombo.Contains(itemID));
+		}
     }
 }

@@ -17,7 +17,7 @@ namespace TopDownEditor
         const int LARGE_HEADER_SIZE = 60;
 
 
-        static BannerType currentType = BannerType.Large;
+        internal static BannerType currentType = BannerType.Large;
         static string Heading;
         static string Details;
         /// <summary>
@@ -50,7 +50,7 @@ namespace TopDownEditor
             }
         }
 
-        public static void SetupTextToDisplay(BannerType type, string heading, string details, double duration, int optionalsprite = -1)
+        public static void SetupTextToDisplay(BannerType type, string heading, string details, double duration = 2.0, int optionalsprite = -1)
         {
             currentType = type;
             Heading = heading;

@@ -16,7 +16,7 @@ namespace TopDownEditor
         /// type, or any type with banners off, falls through to the old banner. Callers must handle
         /// null.
         /// </summary>
-        public static ScreenBanner SetupTextToDisplay(BannerType type, string heading, string details, double duration, int optionalsprite = -1, int rating = -1, bool showControls = true, bool SetPlayerMode = false, bool dontRefeshIfDuplicate = false)
+        public static ScreenBanner SetupTextToDisplay(BannerType type, string heading, string details, double duration = 2.0, int optionalsprite = -1, int rating = -1, bool showControls = true, bool SetPlayerMode = false, bool dontRefeshIfDuplicate = false)
         {
             if (NewUI.Settings.Banners)
             {
@@ -38,10 +38,10 @@ namespace TopDownEditor
                         PopupBanner.OpenGeneric(heading, details, duration, PopupBanner.GenericTypes.CurrentSeason, dontRefeshIfDuplicate);
                         return null;
                     case BannerType.Tutorial:
-                        PopupTextMessage.OpenGeneric(heading, details, false, optionalsprite: optionalsprite);
+                        PopupTextMessage.OpenGeneric(heading, details, false, optionalSprite: optionalsprite);
                         return null;
                     case BannerType.Large:
-                        PopupTextMessage.OpenGeneric(heading, details, true, optionalsprite: optionalsprite);
+                        PopupTextMessage.OpenGeneric(heading, details, true, optionalSprite: optionalsprite);
                         return null;
                 }
             }

@@ -819,7 +819,7 @@ namespace TopDownEditor
         private static void SetDebugInfo(bool showDebug)
         {
             ShowDebugInfo = showDebug;
-            BaseGame.ShowMouseCursor_MaybeRedundant = ShowDebugInfo;
+            BaseGame.ShowMouseCursor = ShowDebugInfo;
         }
 
         internal List<ScreenshotFrozenCharacter> GetExtraCharactersToDraw()
@@ -960,7 +960,7 @@ namespace TopDownEditor
                     characterToAdd.Draw(game, TextStyleEnum.CHOOSE_SUBTLE);
                 }
 
-                BaseGame.ShowMouseCursor_MaybeRedundant = true;
+                BaseGame.ShowMouseCursor = true;
 
                
 
@@ -1140,7 +1140,7 @@ namespace TopDownEditor
             {
                 if (!BaseGame.IsInSpriteEditorMode())
                 {
-                    BaseGame.ShowMouseCursor_MaybeRedundant = false;
+                    BaseGame.ShowMouseCursor = false;
                     GameStatePlayGame.ScreenshotDevMode = false;
                     if (GameStateGameModeEditor.PreviewingPlayerMovement)
                     {

@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using System;
+using System.Xml.Serialization;
 
 namespace TopDownEditor
 {   
@@ -20,8 +21,46 @@ namespace TopDownEditor
         }
         
         public string StartLevel{get; set;}
-        public string DestinationLevel {get; set;}
+        /// <summary>
+        /// The unique ID of the level the exit leads to, -1 when it leads nowhere.
+        /// </summary>
+        public int DestinationID = -1;
+        /// <summary>
+        /// The name of the level with DestinationID, from the loaded overview.
+        /// </summary>
+        [XmlIgnore]
+        public string DestinationLevel
+        {
+            get
+            {
+                OverviewMapSelector overview = GameStatePlayGame.Overview ?? GameStateGameModeEditor.currentOverview;
+                return overview != null && overview.MapLookup.ContainsKey(DestinationID) ? overview.MapLookup[DestinationID].LevelName : "";
+            }
+            set
+            {
+                OverviewMapSelector overview = GameStatePlayGame.Overview ?? GameStateGameModeEditor.currentOverview;
+                DestinationID = overview != null ? overview.GetLevelIndexOf(value) : -1;
+            }
+        }
         public string DestinationMarker {get; set;}
+        public LevelExitType exitType = LevelExitType.DEFAULT;
+        /// <summary>
+        /// The side of the level the exit is on.
+        /// </summary>
+        public StickDirection Direction;
+        /// <summary>
+        /// The player arrives on StartPoint rather than on the exit.
+        /// </summary>
+        public bool PlayerStandStill;
+        public bool ValidNPCExit = true;
+        public bool ShouldDrawOnLocalMap = true;
+        /// <summary>
+        /// A closed exit takes nobody anywhere.
+        /// </summary>
+        public bool Open = true;
+        [XmlIgnore]
+        private int portalOpenFrames;
+        private const int PORTAL_OPEN_FRAMES = 120;
 
         public Point StartPoint { get; set; }
 
@@ -59,12 +98,57 @@ namespace TopDownEditor
         }
 
         /// <summary>
+        /// Sets up a level's link; a destination other than -1 replaces the one it has.
+        /// </summary>
+        internal void Init(int destinationID)
+        {
+            Init();
+            if (destinationID != -1)
+            {
+                DestinationID = destinationID;
+            }
+        }
+
+        internal void AdjustLocation(Point change)
+        {
+            AdjustLocation(change.X, change.Y);
+        }
+
+        internal void SetExitState(bool open)
+        {
+            Open = open;
+        }
+
+        /// <summary>
+        /// Opens the exit with a glow that grows and fades over PORTAL_OPEN_FRAMES.
+        /// </summary>
+        internal void StartPortalOpenSequence()
+        {
+            SetExitState(true);
+            portalOpenFrames = PORTAL_OPEN_FRAMES;
+            SoundManager.PlaySound("MineUnlock");
+        }
+
+        public override void Update()
+        {
+            if (portalOpenFrames > 0)
+            {
+                portalOpenFrames--;
+            }
+        }
+
+        /// <summary>
         /// The Location argument is not used here, and StartLevel is not copied by these lines.
         /// </summary>
         public ScriptObject_LevelExit(ScriptObject_LevelExit existing, Point Location) 
         {            
-            DestinationLevel = existing.DestinationLevel;
+            DestinationID = existing.DestinationID;
             DestinationMarker = existing.DestinationMarker;
+            exitType = existing.exitType;
+            Direction = existing.Direction;
+            PlayerStandStill = existing.PlayerStandStill;
+            ValidNPCExit = existing.ValidNPCExit;
+            ShouldDrawOnLocalMap = existing.ShouldDrawOnLocalMap;
             StartPoint = existing.StartPoint;
             Copy(existing);
         }
@@ -76,7 +160,7 @@ namespace TopDownEditor
             // StartLevel is left out of the comparison, so exits that differ only in StartLevel
             // count as equivalent.
             return exitTo != null && base.EquivalentTo(obj) && 
-                DestinationLevel == exitTo.DestinationLevel && DestinationMarker == exitTo.DestinationMarker &&
+                DestinationID == exitTo.DestinationID && DestinationMarker == exitTo.DestinationMarker &&
                 StartPoint == exitTo.StartPoint;
         }
 
@@ -97,13 +181,22 @@ namespace TopDownEditor
 
         public override void Draw(BaseGame game)
         {
+            if (portalOpenFrames > 0)
+            {
+                // The glow grows to three times the exit's size as it fades out
+                float progress = 1f - portalOpenFrames / (float)PORTAL_OPEN_FRAMES;
+                Rectangle glow = Location;
+                glow.Inflate((int)(Location.Width * progress), (int)(Location.Height * progress));
+                GameStatePlayGame.AddLightSource(glow, Color.LightBlue * (1f - progress));
+            }
+
             if (GameStateGameModeEditor.ShowGameObjectDetails || GameStatePlayGame.DrawDebug)
             {
                 game.DrawColoredRectangle(Location, GetDebugColor());
                 // Draws StartPoint as a 10 by 10 square centred on it, for example (100,40) gives
                 // the rectangle from (95,35) to (105,45), yellow while the second thing is being
                 // moved.
-                game.DrawColoredRectangle(new Rectangle(StartPoint.X - 5, StartPoint.Y - 5, 10, 10), GameStateGameModeEditor.moveSecondThing ? Color.Yellow : (Color.Black * .5f));
+                game.DrawColoredRectangle(new Rectangle(StartPoint.X - 5, StartPoint.Y - 5, 10, 10), EditorGameObjectState.MoveSecondThing ? Color.Yellow : (Color.Black * .5f));
             }
         }
         public static Color GetDebugColor()

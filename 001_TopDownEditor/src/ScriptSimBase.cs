@@ -113,12 +113,12 @@ namespace TopDownEditor
         public bool IsKillable = true;
         public bool CanFollow = true;
         public bool CanInteract = true;
-        protected bool CanHitReact = true;
+        internal bool CanHitReact = true;
         protected bool CanFloat = true;
         public bool Dead = false;
         protected bool Ill = false;
         public bool Dehydrated = false;
-        protected bool floating;
+        protected internal bool floating;
         private int FloatingHeight;
         public Rectangle FloatingPosition;
         private double FloatingStart = -1;
@@ -126,7 +126,7 @@ namespace TopDownEditor
         /// <summary>
         /// Holds the normal speed while the player targets this sim; -1 means nothing is stored.
         /// </summary>
-        private float NormalSpeed = -1;
+        internal float NormalSpeed = -1;
 
         public int Fatness;
         public int Gathered;
@@ -136,8 +136,20 @@ namespace TopDownEditor
         /// <summary>
         /// MAX means no override is set.
         /// </summary>
-        public AnimationState PermanentOverrideAnimState = AnimationState.MAX;
-        public AnimationState TemporaryOverrideAnimState = AnimationState.MAX;
+        public AnimationState PermanentOverrideAnimState
+        {
+            get { return AnimComp.PermanentOverrideAnimState; }
+            set { AnimComp.PermanentOverrideAnimState = value; }
+        }
+
+        /// <summary>
+        /// Setting a state the character lacks, or MAX, clears the override.
+        /// </summary>
+        public AnimationState TemporaryOverrideAnimState
+        {
+            get { return AnimComp.TemporaryOverrideAnimState; }
+            set { if (value == AnimationState.MAX || !AnimComp.TrySettingTempState(value, false)) AnimComp.ClearTempAnimState(); }
+        }
 
         public MovementComponent moveComp;
         protected String InteractText = "";
@@ -155,7 +167,7 @@ namespace TopDownEditor
         private ActiveAnimation activeAnim;
         private AnimationState stateToUse;
 
-        private const int SHADOW_IDX = 27973;
+        internal const int SHADOW_IDX = 27973;
 
         private const int SLEEP_SHADOW_IDX = 27974;
 
@@ -299,8 +311,7 @@ namespace TopDownEditor
             if (GameStatePlayGame.player.TargetedSim == this && GameStatePlayGame.player.ChoosingOrInInteractOption)
             {
                 moveComp.TurnToFaceObject(GameStatePlayGame.player.MovementComp.Centre);
-                activeAnim.Update(HandleKeyFrame);
-                DetermineActiveAnim();
+                AnimComp.Update(this);
                 return;
             }
             else if (GameStatePlayGame.player.TargetedSim == this && StopByPlayerTarget && NormalSpeed == -1)
@@ -369,8 +380,7 @@ namespace TopDownEditor
                     floating = false;
                 }
 
-                activeAnim.Update(HandleKeyFrame);
-                DetermineActiveAnim();
+                AnimComp.Update(this);
                 return;
             }
 
@@ -395,8 +405,7 @@ namespace TopDownEditor
                 UpdateFullness();
             }
 
-            activeAnim.Update(HandleKeyFrame);
-            DetermineActiveAnim();
+            AnimComp.Update(this);
 
             if (FramesToShowHit > 0)
                 FramesToShowHit--;
@@ -433,13 +442,13 @@ namespace TopDownEditor
             // Directions are mapped crosswise, e.g. UP gives the LEFT states and DOWN gives the UP
             // states; the art depends on this mapping.
             if (lastMovementDirection == StickDirection.UP)
-                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.LEFT_MOUNT_SPRINT : AnimationState.LEFT_MOVE) : AnimationState.LEFT_IDLE;
+                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.LEFT_RUN : AnimationState.LEFT_WALK) : AnimationState.LEFT_IDLE;
             else if (lastMovementDirection == StickDirection.RIGHT)
-                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.RIGHT_MOUNT_SPRINT : AnimationState.RIGHT_MOVE) : AnimationState.RIGHT_IDLE;
+                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.RIGHT_RUN : AnimationState.RIGHT_WALK) : AnimationState.RIGHT_IDLE;
             else if (lastMovementDirection == StickDirection.DOWN)
-                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.UP_MOUNT_SPRINT : AnimationState.UP_MOVE) : AnimationState.UP_IDLE;
+                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.UP_RUN : AnimationState.UP_WALK) : AnimationState.UP_IDLE;
             else if (lastMovementDirection == StickDirection.LEFT)
-                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.DOWN_MOUNT_SPRINT : AnimationState.DOWN_MOVE) : AnimationState.DOWN_IDLE;
+                stateToUse = moveComp.MovedThisFrame ? (IsBeingRidden && moveComp.IsSprinting() ? AnimationState.DOWN_RUN : AnimationState.DOWN_WALK) : AnimationState.DOWN_IDLE;
 
 
             if (Sleeping && animInfo.animationStates.ContainsKey(AnimationState.SLEEP))
@@ -660,8 +669,8 @@ namespace TopDownEditor
 
         internal int GetDefaultSprite()
         {
-            if (this.activeAnim != null)
-                return activeAnim.StartFrame;
+            if (AnimComp != null)
+                return AnimComp.GetDefaultSprite();
 
             return 0;
         }
@@ -751,21 +760,9 @@ namespace TopDownEditor
                         new Rectangle(moveComp.Location.Location + this.ShadowOffset, this.ShadowSize), Color.White);
                 }
 
-                if (activeAnim != null)
-                {
-                    if (floating)
-                    {
-                        // While floating, a half-transparent black copy stays on the ground as a
-                        // shadow and the sim is drawn raised.
-                        activeAnim.Draw(game, moveComp.Location, Color.Black*0.5f);
-                        activeAnim.Draw(game, FloatingPosition, MixedHealthColours);
-                    }
-                    else
-                    {
-                        activeAnim.Draw(game, moveComp.Location, MixedHealthColours);
-                    }
-                        
-                }
+                // While floating, the animation leaves a half-transparent black copy on the
+                // ground as a shadow and draws the sim raised.
+                AnimComp.Draw(game, this, MixedHealthColours);
             }
             else
             {
@@ -881,10 +878,24 @@ namespace TopDownEditor
             StartPosition.Y += yChange;
         }
 
+        internal void AdjustLocation(Point change)
+        {
+            AdjustLocation(change.X, change.Y);
+        }
+
+
         internal bool IsPlayerVisible(float distance=300)
         {
             return Vector2.Distance(moveComp.Position,
                 GameStatePlayGame.player.MovementComp.Position) < distance;
+        }
+
+        /// <summary>
+        /// As above; with needsLineOfSight nothing may block the view to the player either.
+        /// </summary>
+        internal bool IsPlayerVisible(float distance, bool needsLineOfSight)
+        {
+            return IsPlayerVisible(distance) && (!needsLineOfSight || InLineOfSight(GameStatePlayGame.player.MovementComp.Location.Center));
         }
 
         internal void Move(int x, int y)
@@ -897,6 +908,15 @@ namespace TopDownEditor
         {
             Destination = destination;
         }
+
+        /// <summary>
+        /// Walks to the point the given way: pathfinding, steering or straight there.
+        /// </summary>
+        internal void Move(int x, int y, SimMovementPathingType pathingType)
+        {
+            SimStateMachine.MoveToPoint(new Point(x, y), pathingType);
+        }
+
 
         /// <summary>
         /// Any hit shows a flash for 3 frames and pushes the destination 3 times attackDir away
@@ -1301,6 +1321,7 @@ namespace TopDownEditor
         private void InitComponents(CharacterInfo inAnimInfo)
         {
             Opinion.Owner = this;
+            moveComp.simParent = this;
             AnimComp = new Component_Animation(inAnimInfo);
 
             SimStateMachine = new SimStateMachine(this);
@@ -1342,9 +1363,27 @@ namespace TopDownEditor
             return UniqueID == (int)npc;
         }
 
+        internal bool IsNPC()
+        {
+            return this is ScriptSim_NPC;
+        }
+
         internal bool IsAssociatedLevel(LevelLookup level)
         {
             return AssociatedLevel == (int)level;
+        }
+
+        /// <summary>
+        /// A master is the sim a skill tree belongs to.
+        /// </summary>
+        internal bool IsMaster()
+        {
+            if (SkillTreeManager.SkillTreesLookup == null)
+                return false;
+            foreach (SkillTree tree in SkillTreeManager.SkillTreesLookup.Values)
+                if (tree.CharacterID == UniqueID)
+                    return true;
+            return false;
         }
 
         internal bool IsPartner()
@@ -1703,7 +1742,7 @@ namespace TopDownEditor
             if (aging == null)
                 return;
             int id = -1;
-            switch (LifeStage)
+            switch (GetSpriteLifeStage())
             {
                 case LifeStages.Baby: id = aging.BabyID; break;
                 case LifeStages.Child: id = aging.ChildID; break;
@@ -1715,8 +1754,17 @@ namespace TopDownEditor
         }
 
         /// <summary>
+        /// The life stage whose character the sim is drawn with.
+        /// </summary>
+        internal virtual LifeStages GetSpriteLifeStage()
+        {
+            return LifeStage;
+        }
+
+        /// <summary>
         /// Sizes the sim, its shadow and its talk position from its character.
         /// </summary>
+
         internal void SetupBasedOnCharacterInfo()
         {
             CharacterInfo info = AnimComp.GetFirstCharacterInfo();
@@ -1726,7 +1774,9 @@ namespace TopDownEditor
             moveComp.ChangeSize(size.X, size.Y, collision.Width, collision.Height);
             ShadowSize = new Point(Math.Min(size.X, 40), size.Y);
             ShadowOffset = new Point(size.X / 2 - ShadowSize.X / 2, 5);
+            moveComp.Shadow = new Rectangle(ShadowOffset, ShadowSize);
             talkComponent.relativePosition = new Point(size.X - 4, size.Y / 2);
+
         }
 
         internal void DrawShadow(BaseGame game)
@@ -1748,7 +1798,7 @@ namespace TopDownEditor
         internal Dictionary<MarkerType, PrefabObject> GetRequiredMarkers(Dictionary<PrefabObject, ScriptableGameObject> pool)
         {
             Dictionary<MarkerType, PrefabObject> markers = new Dictionary<MarkerType, PrefabObject>();
-            foreach (MarkerType type in new[] { MarkerType.BED, MarkerType.TOILET })
+            foreach (MarkerType type in new[] { MarkerType.SLEEPING, MarkerType.TOILET })
             {
                 markers[type] = null;
                 foreach (KeyValuePair<PrefabObject, ScriptableGameObject> kvp in pool)
@@ -1756,7 +1806,7 @@ namespace TopDownEditor
                     InteractableObject interact = kvp.Value as InteractableObject;
                     ScriptObject_LevelMarker marker = kvp.Value as ScriptObject_LevelMarker;
                     bool matches = (marker != null && marker.typeOfMarker == type)
-                        || (interact != null && interact.type == (type == MarkerType.BED ? InteractType.Bed : InteractType.Outhouse));
+                        || (interact != null && interact.type == (type == MarkerType.SLEEPING ? InteractType.Bed : InteractType.Outhouse));
                     if (matches && kvp.Key.HomeID == AssociatedHome)
                     {
                         markers[type] = kvp.Key;

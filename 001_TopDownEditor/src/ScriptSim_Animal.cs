@@ -7,7 +7,7 @@ namespace TopDownEditor
 	/// Scripted farm animal; animalType picks size, food likes, dialogue and a one-time brain setup
 	/// run by UpdateScript.
 	/// </summary>
-	class ScriptSim_Animal : ScriptSimBase
+	public class ScriptSim_Animal : ScriptSimBase
 	{
 		/// <summary>
 		/// Per-type step counter for UpdateScript; each branch advances it so its orders are pushed
@@ -377,7 +377,126 @@ namespace TopDownEditor
 			}
 		}
 
+		/// <summary>
+		/// Sets routine and scripted behaviour before Init.
+		/// </summary>
+		public ScriptSim_Animal(int x, int y, AnimalType type, CharacterInfo info, SimRoutine inRoutine, ScriptedBehaviours behaviour) : base()
+		{
+			animalType = type;
+			routine = inRoutine;
+			CurrentScriptedBehaviour = behaviour;
+			Init(x, y, info);
+		}
+
+		public ScriptSim_Animal(CharacterInfo inAnimInfo, SimRoutine inRoutine) : base()
+		{
+			ColorCoding = Color.Yellow;
+			routine = inRoutine;
+			Init(0, 0, inAnimInfo);
+		}
+
+		/// <summary>
+		/// On sale at a stall or auction; it is not the player's pet meanwhile.
+		/// </summary>
+		public bool ForSale;
+		/// <summary>
+		/// Ratings of 1 to 5 stars shown when it is sold.
+		/// </summary>
+		public int QualityRating = 1;
+		public int SpeedRating = 1;
+
+		internal void SetForSale()
+		{
+			ForSale = true;
+			Personality.StopFollowing();
+		}
+
+		internal void UnsetForSale()
+		{
+			ForSale = false;
+		}
+
+		internal override string GetTypeName()
+		{
+			return animalType.ToString();
+		}
+
+		/// <summary>
+		/// Species are character IDs; a young or old animal counts as its adult species.
+		/// </summary>
+		internal AnimalSpecies GetAnimalSpecies()
+		{
+			CharacterInfo info = AnimComp.GetFirstCharacterInfo();
+			AgingSetup aging = info != null ? CharacterManager.GetAgingCharacter(info) : null;
+			return (AnimalSpecies)(aging != null && aging.AdultID != -1 ? aging.AdultID : AnimComp.GetCharacterID());
+		}
+
+		/// <summary>
+		/// Drawn with its young or old character rather than the adult one.
+		/// </summary>
+		internal bool IsOldOrYoung()
+		{
+			return GetSpriteLifeStage() != LifeStages.Adult;
+		}
+
+		/// <summary>
+		/// Animals are young in their first year and old in the last two years of their
+		/// lifespan.
+		/// </summary>
+		internal override LifeStages GetSpriteLifeStage()
+		{
+			int age = GetCurrentAge();
+			SavedAnimalInfo saved = GameStatePlayGame.saveData?.PlayerData.GetAnimal(UniqueID);
+			if (age < 1)
+				return LifeStages.Baby;
+			return saved != null && age >= saved.GetMaxYearsOld() - 2 ? LifeStages.Elder : LifeStages.Adult;
+		}
+
+		internal static AnimalSpecies GetRandomCat()
+		{
+			AnimalSpecies[] cats = { AnimalSpecies.OrangeCat, AnimalSpecies.BlackCat, AnimalSpecies.GreyCat, AnimalSpecies.WhiteCat };
+			return cats[MonoProtoFramework.BaseGame.randgenerator.Next(cats.Length)];
+		}
+
+		internal static AnimalSpecies GetRandomDog()
+		{
+			AnimalSpecies[] dogs = { AnimalSpecies.Dog, AnimalSpecies.Pug };
+			return dogs[MonoProtoFramework.BaseGame.randgenerator.Next(dogs.Length)];
+		}
+
+		internal static AnimalSpecies GetRandomSpeciesFromType(AnimalType type)
+		{
+			AnimalSpecies[] choices;
+			switch (type)
+			{
+				case AnimalType.Cat: return GetRandomCat();
+				case AnimalType.Dog: return GetRandomDog();
+				case AnimalType.Pig: choices = new[] { AnimalSpecies.BrownPig, AnimalSpecies.BluePig, AnimalSpecies.PinkPig, AnimalSpecies.WhitePig }; break;
+				case AnimalType.Sheep: choices = new[] { AnimalSpecies.Ram, AnimalSpecies.Ewe }; break;
+				case AnimalType.Chicken: return (AnimalSpecies)CharacterManager.Characters.IndexOf(CharacterManager.GetCharacter("Chicken"));
+				default: return AnimalSpecies.Unknown;
+			}
+			return choices[MonoProtoFramework.BaseGame.randgenerator.Next(choices.Length)];
+		}
+
+		/// <summary>
+		/// A spot beside the animal for the sim to stand at, for example to pet it; it stays the
+		/// sim's until ClearNearbyPosition.
+		/// </summary>
+		internal Point GetNearbyPosition(ScriptSimBase sim)
+		{
+			SetupNearbyController();
+			FollowPoint spot = nearbyController.GetFollowSpotForSim(sim) ?? nearbyController.AssignFollowSpot(sim);
+			return moveComp.Collision.Location + (spot != null ? spot.RelativeOffset : Point.Zero);
+		}
+
+		internal void ClearNearbyPosition(ScriptSimBase sim)
+		{
+			nearbyController?.RemoveFollowerFromSpot(sim);
+		}
+
 		internal void ReviveAndReturnHome()
+
 		{
 			Dead = false;
 			floating = false;

@@ -10,7 +10,7 @@ namespace TopDownEditor
 	/// Ambient creature: insects and light-giving wisps and blobs that fly, bypass ground collision
 	/// and use custom sprite drawing.
 	/// </summary>
-	class ScriptSim_Creature : ScriptSimBase
+	public class ScriptSim_Creature : ScriptSimBase
 	{
 		public CreatureType typeOfCreature;
 
@@ -52,10 +52,23 @@ namespace TopDownEditor
 			Init(x, y, inAnimInfo);
 		}
 
+		public ScriptSim_Creature(CharacterInfo inAnimInfo, SimRoutine inRoutine) : base()
+		{
+			ColorCoding = Color.Red;
+			routine = inRoutine;
+			Init(0, 0, inAnimInfo);
+		}
+
+		internal override string GetTypeName()
+		{
+			return typeOfCreature.ToString();
+		}
+
 		public override string ToString()
 		{
 			return "C " + typeOfCreature.ToString() + " Name:" + Name + "|" + CommonInternalSavedInfo();
 		}
+
 
 		internal override SpriteFont GetFont()
 		{

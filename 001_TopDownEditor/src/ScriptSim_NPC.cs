@@ -3,10 +3,12 @@ using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TopDownEditor
+
 {
-    class ScriptSim_NPC : ScriptSimBase
+    public class ScriptSim_NPC : ScriptSimBase
     {
         internal override bool IsType(string simType)
         {
@@ -44,6 +46,492 @@ namespace TopDownEditor
             Setup();
             Init(x, y, inAnimInfo);
         }
+
+        public ScriptSim_NPC(CharacterInfo inAnimInfo, SimRoutine inRoutine) : this(0, 0, inAnimInfo, inRoutine)
+        {
+        }
+
+        /// <summary>
+        /// The routine is set before Init, which links it back to this sim.
+        /// </summary>
+        public ScriptSim_NPC(int x, int y, CharacterInfo inAnimInfo, SimRoutine inRoutine) {
+            routine = inRoutine;
+            Setup();
+            Init(x, y, inAnimInfo);
+        }
+
+        /// <summary>
+        /// Ages at which a sim stops being a baby, a child and an adult.
+        /// </summary>
+        public static int KidChange = 5;
+        public static int AdultChange = 18;
+        public static int ElderChange = 60;
+
+        public static int SIBLING_ID = (int)NPCLookup.Sibling;
+        public static int MOTHERHUBBARD_ID = (int)NPCLookup.Mother_Hubbard;
+
+        public enum GatherAbility { Normal, Baby, Frog, Injured }
+
+        /// <summary>
+        /// ForceGift takes a gift even when one was had today; ForceTask takes an item for a task
+        /// and does not count as the day's gift.
+        /// </summary>
+        public enum ReactMode { Normal, ForceGift, ForceTask }
+
+        public CharacterStats stats = new CharacterStats();
+        public ChatSystemDaily chatSystem = new ChatSystemDaily();
+        public PlayerChild child;
+        public InteractableObject usingthis;
+        public int CustomData;
+        public bool CanGift = true;
+        public bool CanSayEventLines = true;
+        /// <summary>
+        /// Set while the NPC is busy with a task of the player's, such as a date.
+        /// </summary>
+        public bool TaskRelated;
+        /// <summary>
+        /// Text key of the line being chatted.
+        /// </summary>
+        public string TextContext = "";
+
+        public SimSaveData.GiftRequestData GiftRequestData
+        {
+            get { return saveData.giftRequestData ?? (saveData.giftRequestData = new SimSaveData.GiftRequestData()); }
+        }
+
+        public bool HadFavourForDay
+        {
+            get { return saveData.HadFavourForDay; }
+            set { saveData.HadFavourForDay = value; }
+        }
+
+        internal override string GetTypeName()
+        {
+            return "NPC";
+        }
+
+        internal bool TryGetNPCInfo(out NPCInfo info)
+        {
+            info = NPCInfoPreset >= 0 && NPCInfoPreset < NPCInfoManager.InfoPresets.Count ? NPCInfoManager.InfoPresets[NPCInfoPreset] : null;
+            return info != null;
+        }
+
+        internal AgingSetup GetAgingSetup()
+        {
+            CharacterInfo info = AnimComp.GetFirstCharacterInfo();
+            return info != null ? CharacterManager.GetAgingCharacter(info) : null;
+        }
+
+        /// <summary>
+        /// Base stats come from the NPC's preset when it has one.
+        /// </summary>
+        internal void SetupStats()
+        {
+            stats = new CharacterStats();
+            NPCInfo info;
+            if (TryGetNPCInfo(out info))
+            {
+                stats.BASE_INTELLIGENCE = info.BASE_INTELLIGENCE;
+                stats.BASE_STRENGTH = info.BASE_STRENGTH;
+                stats.BASE_STAMINA = info.BASE_STAMINA;
+                stats.BASE_BARTER = info.BASE_BARTER;
+                stats.BASE_CHARM = info.BASE_CHARM;
+                stats.BASE_ACCURACY = info.BASE_ACCURACY;
+                stats.BASE_CONSTITUTION = info.BASE_CONSTITUTION;
+                stats.BASE_TOUGHNESS = info.BASE_TOUGHNESS;
+                stats.BASE_SPEED = info.BASE_SPEED;
+                stats.BASE_VIRILITY = info.BASE_VIRILITY;
+            }
+            stats.Init(this);
+        }
+
+        internal void LoadSaveData(SimSaveData data)
+        {
+            saveData = data;
+        }
+
+        internal void SetAsPlayerChild(PlayerChild kid)
+        {
+            child = kid;
+            saveData.Personalities.Clear();
+            saveData.Personalities.Add(SimPersonalities.OwnKid);
+        }
+
+        /// <summary>
+        /// The player's children share the ancient spirit's stat bonus.
+        /// </summary>
+        internal int GetSpiritEffect(StatType stat)
+        {
+            return IsPlayerChild() ? GameStatePlayGame.saveData.PlayerData.GetSpiritEffect(stat) : 0;
+        }
+
+        internal int GetBarterSkill()
+        {
+            return CharacterStats.GetStat(this, StatType.BARTER);
+        }
+
+        internal int GetBarterStat()
+        {
+            return GetBarterSkill();
+        }
+
+        internal IEnumerable<int> GetTraits()
+        {
+            return saveData.PermTraits;
+        }
+
+        internal bool HasItemTrait(ItemTrait trait)
+        {
+            return saveData.HasItemTraitActive(trait);
+        }
+
+        internal void SetActiveTraitEffect(TraitEffect effect)
+        {
+            saveData.CurrentBuff = effect;
+        }
+
+        /// <summary>
+        /// A stat of 15 or more gives its trait, 5 or less the opposite trait.
+        /// </summary>
+        internal static List<ItemTrait> GetTraitsFromStats(int intelligence, int strength, int stamina, int barter, int charm, int accuracy,
+            int constitution, int toughness, int speed, int virility, bool allowvirility)
+        {
+            List<ItemTrait> traits = new List<ItemTrait>();
+            int[] values = { intelligence, strength, stamina, barter, charm, accuracy, constitution, toughness, speed, virility };
+            ItemTrait[] statTraits = { ItemTrait.Intelligence, ItemTrait.Strength, ItemTrait.Stamina, ItemTrait.Barter, ItemTrait.Charm,
+                ItemTrait.Accuracy, ItemTrait.Constitution, ItemTrait.Toughness, ItemTrait.Speed, ItemTrait.Virility };
+            for (int i = 0; i < values.Length; i++)
+            {
+                if (statTraits[i] == ItemTrait.Virility && !allowvirility)
+                    continue;
+                if (values[i] >= 15)
+                    traits.Add(statTraits[i]);
+                else if (values[i] <= 5)
+                {
+                    ItemTrait opposite = ItemTraitManager.GetTraitOpposite(statTraits[i]);
+                    if (!ItemTraitManager.IsSpecialCase(opposite) && opposite != statTraits[i])
+                        traits.Add(opposite);
+                }
+            }
+            return traits;
+        }
+
+        /// <summary>
+        /// Three traits: first picked at random from the candidates, then filled from the
+        /// personality traits (not stats or side effects), without repeats or opposites.
+        /// </summary>
+        internal static List<int> GenerateTraits(List<ItemTrait> candidates)
+        {
+            List<ItemTrait> pool = new List<ItemTrait>(candidates);
+            List<int> traits = new List<int>();
+            while (traits.Count < 3 && pool.Count > 0)
+            {
+                ItemTrait trait = pool[BaseGame.randgenerator.Next(pool.Count)];
+                pool.Remove(trait);
+                if (!traits.Contains((int)trait) && !traits.Contains((int)ItemTraitManager.GetTraitOpposite(trait)))
+                    traits.Add((int)trait);
+            }
+            for (int tries = 0; traits.Count < 3 && tries < 1000; tries++)
+            {
+                ItemTrait trait = (ItemTrait)BaseGame.randgenerator.Next((int)ItemTrait.None);
+                if (ItemTraitManager.IsStatTrait(trait) || ItemTraitManager.IsSideEffect(trait) || ItemTraitManager.IsSpecialCase(trait))
+                    continue;
+                if (!traits.Contains((int)trait) && !traits.Contains((int)ItemTraitManager.GetTraitOpposite(trait)))
+                    traits.Add((int)trait);
+            }
+            return traits;
+        }
+
+        internal GatherAbility GetGatherAbility()
+        {
+            if (IsBaby())
+                return GatherAbility.Baby;
+            CharacterInfo info = AnimComp.GetFirstCharacterInfo();
+            if (info != null && info.Name.Contains("Frog"))
+                return GatherAbility.Frog;
+            return saveData.InjuredState > 0 ? GatherAbility.Injured : GatherAbility.Normal;
+        }
+
+        /// <summary>
+        /// An unmarried adult who is not the player's family, not dead, and not promised to
+        /// anyone in its preset.
+        /// </summary>
+        internal bool IsEligibleToMarry()
+        {
+            NPCInfo info;
+            return IsAdult() && !Dead && !IsPlayerFamily() && (!TryGetNPCInfo(out info) || info.SpouseID == -1);
+        }
+
+        internal int EditorGetAssociatedRegion()
+        {
+            return (int)GameStateGameModeEditor.currentOverview.GetRegionForLevel(AssociatedLevel);
+        }
+
+        /// <summary>
+        /// The name of the NPC's home level.
+        /// </summary>
+        internal string GetLevel()
+        {
+            return GameStatePlayGame.Overview.MapLookup.ContainsKey(AssociatedLevel) ? GameStatePlayGame.Overview.MapLookup[AssociatedLevel].LevelName : "?";
+        }
+
+        /// <summary>
+        /// Someone with a shop talks about that shop's goods.
+        /// </summary>
+        internal FilterForItems GetNPCItemFilter()
+        {
+            Shop shop = GameStatePlayGame.saveData.GetShopForHomeID(AssociatedHome);
+            if (shop == null)
+                return FilterForItems.ANY;
+            switch (shop.typeOfShop)
+            {
+                case ShopType.Blacksmith: return FilterForItems.EQUIPMENT;
+                case ShopType.Apothecary: return FilterForItems.APOTH_RESULTS;
+                case ShopType.Inn: return FilterForItems.COOKED;
+                case ShopType.GoodsStore: return FilterForItems.FOOD;
+            }
+            return FilterForItems.ANY;
+        }
+
+        /// <summary>
+        /// What a known fact says: the liked or hated item's name, the birthday or the age. The
+        /// chat passes inChat; the text is the same either way.
+        /// </summary>
+        internal string GetInfo(InfoType info, bool inChat = false)
+
+        {
+            List<int> items = null;
+            int index = 0;
+            switch (info)
+            {
+                case InfoType.LIKE_1: items = GetLikes(); index = 0; break;
+                case InfoType.LIKE_2: items = GetLikes(); index = 1; break;
+                case InfoType.LIKE_3: items = GetLikes(); index = 2; break;
+                case InfoType.HATE_1: items = GetHates(); index = 0; break;
+                case InfoType.HATE_2: items = GetHates(); index = 1; break;
+                case InfoType.HATE_3: items = GetHates(); index = 2; break;
+                case InfoType.BIRTHDAY:
+                    return saveData.DOB != null ? saveData.DOB.DaySeasonString() : NPCInfoManager.GetBirthdate(NPCInfoPreset);
+                case InfoType.AGE:
+                    return GetCurrentAge().ToString();
+                default:
+                    return DisplayName;
+            }
+            if (index >= items.Count || !LootManager.FullItemLookup.ContainsKey(items[index]))
+                return "?";
+            return LootManager.FullItemLookup[items[index]].DisplayName;
+        }
+
+        /// <summary>
+        /// Items the NPC waits for from the player's tasks and scripted events. With an item,
+        /// only requests for it are given, and only at its star rating unless
+        /// includeAnyRatingFromItem. The optional dictionary gets the requests by task.
+        /// </summary>
+        internal List<ItemRequest> GetItemsWantedList(PickupableObject item = null, bool includeAnyRatingFromItem = false, Dictionary<GameTask, List<ItemRequest>> optionalDictionary = null)
+        {
+            List<ItemRequest> items = new List<ItemRequest>();
+            ScriptedEventManager.GetItemsWantedByCharacter(this, items, optionalDictionary);
+            if (item != null)
+                items.RemoveAll(request => !request.RequiresItem(item.UniqueID) || (!includeAnyRatingFromItem && item.StarRating < request.StarRating));
+            return items;
+        }
+
+        internal void AddItemToDictionary(Dictionary<GameTask, List<ItemRequest>> dictionary, GameTask task, ItemRequest request)
+        {
+            if (dictionary == null)
+                return;
+            if (!dictionary.ContainsKey(task))
+                dictionary.Add(task, new List<ItemRequest>());
+            dictionary[task].Add(request);
+        }
+
+        internal bool WaitingForItem(int itemID)
+        {
+            return GetItemsWantedList().Exists(request => request.RequiresItem(itemID));
+        }
+
+        internal bool IsWaitingForItems()
+        {
+            return GetItemsWantedList().Count > 0;
+        }
+
+        internal string GetShortTextForItemWanted(int itemID)
+        {
+            ItemRequest request = GetItemsWantedList().Find(r => r.RequiresItem(itemID));
+            if (request == null || !LootManager.FullItemLookup.ContainsKey(itemID))
+                return "";
+            return LootManager.FullItemLookup[itemID].DisplayName + " " + request.Given + "/" + request.Count;
+        }
+
+        internal string GetShortTextForAwaitingGiftTask()
+        {
+            List<ItemRequest> requests = GetItemsWantedList();
+            return string.Join(", ", requests.Select(r => (LootManager.FullItemLookup.ContainsKey(r.UID) ? LootManager.FullItemLookup[r.UID].DisplayName : "?") + " " + r.Given + "/" + r.Count));
+        }
+
+        internal bool DoesGiftResolveGiftRequest(int itemID)
+        {
+            return GiftRequestData.trait != ItemTrait.None && ItemTraitManager.HasTraitFromSet(itemID, new HashSet<ItemTrait> { GiftRequestData.trait });
+        }
+
+        internal bool ReactToGift(PickupableObject gift)
+        {
+            bool wanted;
+            return ReactToGift(gift, out wanted, true, ReactMode.Normal);
+        }
+
+        internal bool ReactToGift(PickupableObject gift, bool showReaction)
+        {
+            bool wanted;
+            return ReactToGift(gift, out wanted, showReaction, ReactMode.Normal);
+        }
+
+        /// <summary>
+        /// Takes the gift unless one was had today (wanted items and forced gifts are always
+        /// taken). A liked item makes the NPC happy, a hated one sad; a wanted item counts
+        /// towards its request. Returns whether the gift was taken.
+        /// </summary>
+        internal bool ReactToGift(PickupableObject gift, out bool wasItemWantedOrNeutral, bool showReaction, ReactMode mode)
+        {
+            NPCReaction reaction = GetReactionToItem(gift.UniqueID);
+            ItemRequest request = GetItemsWantedList().Find(r => r.RequiresItem(gift.UniqueID) && !r.IsCompleted());
+            wasItemWantedOrNeutral = request != null || reaction != NPCReaction.DISLIKE;
+
+            if (mode == ReactMode.Normal && GiftReceivedForDay && request == null)
+                return false;
+
+            if (request != null)
+            {
+                request.Given++;
+                request.GiftedItemID = gift.UniqueID;
+                request.GiftedItemStarRating = gift.StarRating;
+            }
+
+            if (mode != ReactMode.ForceTask)
+            {
+                GiftReceivedForDay = true;
+                if (reaction == NPCReaction.LIKE)
+                {
+                    Opinion.AddReaction(OpinionType.HAPPY);
+                    saveData.AddGiftedLike(gift.UniqueID);
+                }
+                else if (reaction == NPCReaction.DISLIKE)
+                    Opinion.AddReaction(OpinionType.SAD);
+            }
+
+            if (showReaction)
+                talkComponent.AddDialogue(TextManager.GiveMeText(reaction == NPCReaction.LIKE ? "GiftLiked" : reaction == NPCReaction.DISLIKE ? "GiftHated" : "GiftNeutral", false), 2);
+            return true;
+        }
+
+        /// <summary>
+        /// A sale agreed by bartering makes the NPC a little happier.
+        /// </summary>
+        internal void HandleBarterEnd()
+        {
+            Opinion.AddReaction(OpinionType.HAPPY);
+        }
+
+        internal void ClearAllQueuedText()
+        {
+            saveData.simChatData.ClearAllLines();
+            talkComponent.ClearDialogue();
+        }
+
+        internal void DisableRandomDialogue()
+        {
+            talkComponent.AllowRandomLines = false;
+        }
+
+        /// <summary>
+        /// The key becomes the next thing the NPC says, ahead of anything queued.
+        /// </summary>
+        internal void OverrideLineToSay(string key)
+        {
+            saveData.simChatData.OverrideImportantLineToSay(key, SimSaveData.TextType.WholeGroup);
+        }
+
+        /// <summary>
+        /// A full chat needs a sim that may converse, is not a baby and is not asleep.
+        /// </summary>
+        internal bool CanInitiateFullChat()
+        {
+            return CanConverse && CanTalk && !IsBaby() && !Sleeping;
+        }
+
+        /// <summary>
+        /// Picks the line to chat: the first queued one, else the repeating one. Returns whether
+        /// its whole group is said.
+        /// </summary>
+        internal bool SetTextAndCheckIsWholeGroup()
+        {
+            SimSaveData.SimChatData.SimChatLine line = saveData.simChatData.lines.Count > 0 ? saveData.simChatData.lines[0] : saveData.simChatData.RepeatLine;
+            TextContext = line != null ? line.TextKey : "";
+            return line != null && line.textType == SimSaveData.TextType.WholeGroup;
+        }
+
+        internal int GetGroupCount()
+        {
+            return TextManager.AllText.ContainsKey(TextContext) ? TextManager.AllText[TextContext].Count : 0;
+        }
+
+        internal string GetInteractDialogue(int line)
+        {
+            if (!TextManager.AllText.ContainsKey(TextContext) || line >= TextManager.AllText[TextContext].Count)
+                return GetInteractDialogue();
+            return TextManager.AllText[TextContext][line];
+        }
+
+        internal void SetupSellingList(int lootTableID)
+        {
+            list.Clear();
+            if (lootTableID < 0 || lootTableID >= LootManager.LootTables.Count)
+                return;
+            foreach (int id in LootManager.LootTables[lootTableID].GetAllItems())
+                list.Add(LootManager.GetNewPickupableBasedOnID(id));
+        }
+
+        internal void SetupExtraSellingList(Shop shop)
+        {
+            list.AddRange(shop.GetBuyShopContents());
+        }
+
+        /// <summary>
+        /// A travelling trader restocks from its loot table and runs the trader behaviour.
+        /// </summary>
+        internal void ResetTrader(LootTableIDLookup lootTable)
+        {
+            SetupSellingList((int)lootTable);
+            SellingStuff = true;
+            SetCurrentScriptedBehaviour(ScriptedBehaviours.ScriptedTrader);
+        }
+
+        /// <summary>
+        /// The NPC goes to the level its top order is for.
+        /// </summary>
+        internal void UpdateLevelBasedOnOrders()
+        {
+            int level = BrainOrders.GetLevelAssociatedWithOrder();
+            if (level >= 0 && level != CurrentLevel)
+                SimManager.SetSimToLevel(this, (LevelLookup)level);
+        }
+
+        /// <summary>
+        /// Debug text of how the NPC takes an item: its reaction and whether it is wanted.
+        /// </summary>
+        internal void DrawItemGiftDebug(BaseGame game, int itemID, int rating, int y)
+        {
+            game.DrawString(Name + ": " + GetReactionToItem(itemID) + (WaitingForItem(itemID) ? " wanted" : "") + " rating " + rating, new Vector2(10, y), Color.White);
+        }
+
+        /// <summary>
+        /// Beds are one per sim; other markers can be shared.
+        /// </summary>
+        internal static bool RequiresExclusiveMarkerOfType(MarkerType type)
+        {
+            return type == MarkerType.SLEEPING;
+        }
+
 
         public override string ToString() 
         {
@@ -199,7 +687,7 @@ namespace TopDownEditor
             }
         }
 
-        private void CreateLootList() {
+        internal void CreateLootList() {
             if (BoughtBucket == false) {
                 list.Add(LootManager.GetNewPickupableBasedOnName("Bucket"));
             }
@@ -415,7 +903,7 @@ namespace TopDownEditor
                     }
                     else 
                     {
-                        return "FatherTask" + GameStatePlayGame.player.ptm.GameTasks[0].taskType;
+                        return "FatherTask" + (int)GameStatePlayGame.player.ptm.GameTasks[0].taskType;
                     }
                 }
                 else 

@@ -19,7 +19,7 @@ namespace TopDownEditor
     [XmlInclude(typeof(CollisionObject))]
     [XmlInclude(typeof(ComboSpriteGameObject))]
     [XmlInclude(typeof(PlaceableAnimatedObject))]
-    public abstract class ScriptableGameObject : MonoProtoFramework.IDraw
+    public abstract class ScriptableGameObject : IDraw
     {
         public int UniqueID;
         public string Name;
@@ -101,6 +101,84 @@ namespace TopDownEditor
             get { return GridAligned; }
         }
 
+        public enum SpriteFlip : byte { NONE = 0, HORIZONTAL = 1 }
+
+        /// <summary>
+        /// HorizontalFlip as a byte, 1 when flipped.
+        /// </summary>
+        [XmlIgnore]
+        public byte Flip
+        {
+            get { return (byte)(HorizontalFlip ? SpriteFlip.HORIZONTAL : SpriteFlip.NONE); }
+            set { HorizontalFlip = value != (byte)SpriteFlip.NONE; }
+        }
+
+        /// <summary>
+        /// Per placement value set from the prefab's custom data; -1 when unset.
+        /// </summary>
+        [XmlIgnore]
+        public int CustomData = -1;
+
+        [XmlIgnore]
+        public Component_Light light;
+        public Component_Audio audioComponent;
+        public Component_Shadow shadowComponent;
+        public Component_RainDrip dripComp;
+        public Component_WaterZone water;
+        public Component_CritterHidePlace critterHidePlaceComp;
+        public Component_ShopSpecialisation shopComp;
+
+        /// <summary>
+        /// True while the object is flying after a throw.
+        /// </summary>
+        [XmlIgnore]
+        public bool Thrown
+        {
+            get { return startThrowTime != -1; }
+        }
+
+        /// <summary>
+        /// A new ID from the process-wide counter.
+        /// </summary>
+        public static int GetNewID()
+        {
+            return AllocatedIDs++;
+        }
+
+        /// <summary>
+        /// The sprite the object draws with, -1 when it has no single sprite.
+        /// </summary>
+        public virtual int GetSprite()
+        {
+            return -1;
+        }
+
+        /// <summary>
+        /// Whether GetSprite indexes the expanded sprite list rather than the plain one.
+        /// </summary>
+        public virtual bool IsSpriteExpanded()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Drawn in the editor's prefab panels, by default as in game.
+        /// </summary>
+        public virtual void DrawEditor(MonoProtoFramework.BaseGame game)
+        {
+            Draw(game);
+        }
+
+        public virtual void HandleNewDay(int levelID)
+        {
+            ReactToDayChange();
+        }
+
+        public virtual void HandleNewHour(int levelID)
+        {
+            ReactToTimeChange();
+        }
+
         public ScriptableGameObject()
         {
             Name = "Name";
@@ -126,6 +204,13 @@ namespace TopDownEditor
             {
                 collisionComp = new MonoProtoFramework.Component_Collision(existing.collisionComp);
             }
+            CustomData = existing.CustomData;
+            audioComponent = existing.audioComponent != null ? new Component_Audio(existing.audioComponent) : null;
+            shadowComponent = existing.shadowComponent != null ? new Component_Shadow(existing.shadowComponent) : null;
+            dripComp = existing.dripComp != null ? new Component_RainDrip(existing.dripComp) : null;
+            water = existing.water != null ? new Component_WaterZone(existing.water) : null;
+            critterHidePlaceComp = existing.critterHidePlaceComp != null ? new Component_CritterHidePlace(existing.critterHidePlaceComp, this) : null;
+            shopComp = existing.shopComp;
         }
 
         public virtual void Init()
@@ -556,10 +641,36 @@ namespace TopDownEditor
         {
         }
 
-        public abstract void Update();
+        /// <summary>
+        /// Whether a placed instance can be given its own size in the editor; most cannot.
+        /// </summary>
+        internal virtual bool IsInstanceResizable()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Draws the object with its lower MistHeight pixels in mist; by default it is drawn whole.
+        /// </summary>
+        public virtual void DrawPartial(MonoProtoFramework.BaseGame game, int MistHeight)
+        {
+            Draw(game);
+        }
+
+        public virtual void Update()
+        {
+        }
+
         public abstract void Draw(MonoProtoFramework.BaseGame game);
         internal abstract string GetObjectInfo();
         internal abstract bool HasSecondThing();
-        internal abstract bool ShouldSave();
+
+        /// <summary>
+        /// Whether the object is remembered with its level when the player leaves; most are not.
+        /// </summary>
+        internal virtual bool ShouldSave()
+        {
+            return false;
+        }
     }
 }

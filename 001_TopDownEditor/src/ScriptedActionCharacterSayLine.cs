@@ -12,7 +12,7 @@ namespace TopDownEditor
         /// The hiding static keeps the action type next to the class, and GetSaveInfo writes it as
         /// the first ':'-separated field.
         /// </summary>
-        public static new ScriptedActionType ID = ScriptedActionType.CHAR_SAY_LINE;
+        public static new ScriptedActionType ID = ScriptedActionType.SAY_LINE;
 
         /// <summary>
         /// LineID as per the text sheet LineID's to get specific responses
@@ -55,7 +55,7 @@ namespace TopDownEditor
             {
                 // The line is queued and not spoken at once. SayWholeGroup picks whether the whole
                 // text group or a single entry is queued.
-                npc.saveData.simChatData.AddLineToSay(LineID, SayWholeGroup ? SimSaveData.TextType.WholeGroup : SimSaveData.TextType.Single, true, -1, TextContextType.General);
+                npc.saveData.simChatData.AddLineToSay(LineID, SayWholeGroup ? SimSaveData.TextType.WholeGroup : SimSaveData.TextType.RandomLine, true, -1, TextContextType.General);
             }
         }
         public override string GetSaveInfo()

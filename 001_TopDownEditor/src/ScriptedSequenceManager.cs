@@ -172,7 +172,7 @@ namespace TopDownEditor
                             // The null-conditional skips the rain when no weather sim exists.
                             // Because this sits inside the loop, the rain request is sent once for
                             // each matching sibling NPC.
-                            GameStatePlayGame.Weather?.SetRain(50, WeatherSim.SetSpeed.Normal);
+                            GameStatePlayGame.Weather?.SetRain(50, Weather.WeatherSim.SetSpeed.Normal);
                         }
                     }
 
@@ -369,6 +369,53 @@ namespace TopDownEditor
                 FakeSetupForTesting();
 
             }
+        }
+
+        /// <summary>
+        /// The name of the file the edited sequence at the index came from, or "" for none.
+        /// </summary>
+        internal static string GetFileOfPotentialSequence(int index)
+        {
+            int fileID = SequencesForEdit[index].FileID;
+            return files != null && fileID >= 0 && fileID < files.Length ? Path.GetFileName(files[fileID]) : "";
+        }
+
+        /// <summary>
+        /// One more than the highest UID in use.
+        /// </summary>
+        internal static int GetNewUID()
+        {
+            int uid = 0;
+            foreach (MiniScriptedSequence sequence in SequencesForEdit)
+            {
+                uid = Math.Max(uid, sequence.UID + 1);
+            }
+            return uid;
+        }
+
+        internal static string GetSequenceName(int uid)
+        {
+            foreach (MiniScriptedSequence sequence in SequencesForEdit)
+            {
+                if (sequence.UID == uid)
+                {
+                    return sequence.Name;
+                }
+            }
+            return "Unknown sequence " + uid;
+        }
+
+        /// <summary>
+        /// The names of the edited sequences, in order.
+        /// </summary>
+        internal static List<string> GetSequences()
+        {
+            List<string> names = new List<string>();
+            foreach (MiniScriptedSequence sequence in SequencesForEdit)
+            {
+                names.Add(sequence.Name);
+            }
+            return names;
         }
 
         /// <summary>

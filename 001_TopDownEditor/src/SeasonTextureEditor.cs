@@ -198,7 +198,7 @@ namespace TopDownEditor
             // appended; a nonzero result means a spring variant exists for it.
             foreach (var item in SeasonSpriteManager.SeasonToTextureFileIndex)
             {
-                int texture = BaseGame.GetBackgroundTextureIndex(((AutoReloadedAsset)BaseGame.GetAutoReloadedTexture(item.Value.Spring)).FileName.Replace(".png", " Sp"), true);
+                int texture = BaseGame.GetBackgroundTextureIndex(((AutoReloadedAsset)BaseGame.GetTexture(item.Value.Spring)).FileName.Replace(".png", " Sp"), true);
 
                 if (texture != 0)
                 {
@@ -214,7 +214,7 @@ namespace TopDownEditor
 
             for (int i = 0; i < BaseGame.BackgroundTextureCount; i++)
             {
-                if (((AutoReloadedAsset)BaseGame.GetAutoReloadedTexture(i)).FileName.EndsWith(" Sp.png"))
+                if (((AutoReloadedAsset)BaseGame.GetTexture(i)).FileName.EndsWith(" Sp.png"))
                 {
                     SpringFiles.Add(i);
                 }
@@ -240,7 +240,7 @@ namespace TopDownEditor
 
             foreach (var f in SpringFiles)
             {
-                Command.Print(((AutoReloadedAsset)BaseGame.GetAutoReloadedTexture(f)).FileName + " unhooked");
+                Command.Print(((AutoReloadedAsset)BaseGame.GetTexture(f)).FileName + " unhooked");
             }
 
 
@@ -420,7 +420,7 @@ namespace TopDownEditor
                     for (int i = 0; i < BaseGame.BackgroundTextureCount; i++)
                     {
                         // Case-insensitive substring match; an empty filter shows every texture.
-                        if (FilterName == "" || ((AutoReloadedAsset)BaseGame.GetAutoReloadedTexture(i)).FileName.IndexOf(FilterName, System.StringComparison.InvariantCultureIgnoreCase) != -1)
+                        if (FilterName == "" || ((AutoReloadedAsset)BaseGame.GetTexture(i)).FileName.IndexOf(FilterName, System.StringComparison.InvariantCultureIgnoreCase) != -1)
                         {
                             game.renderer.SpriteBatch.Draw(BaseGame.GetBackgroundTexture(i), btn, Microsoft.Xna.Framework.Color.White);
                             if (existing_selected_texture == i)

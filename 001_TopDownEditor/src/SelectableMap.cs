@@ -216,9 +216,9 @@ namespace TopDownEditor
             Point MapEntryPoint = new Point((MapWidth / 2) * 64, (MapHeight / 2) * 64);
             // The start point is shifted half an object to the right and four objects up from the
             // exit's own square.
-            LevelLinks[LevelLinks.Count - 1].StartPoint = new Point(MapEntryPoint.X + (GameStateGameModeEditor.GAME_OBJECT_SIZE/2), MapEntryPoint.Y - (GameStateGameModeEditor.GAME_OBJECT_SIZE*4));
+            LevelLinks[LevelLinks.Count - 1].StartPoint = new Point(MapEntryPoint.X + (EditorGameObjectState.GAME_OBJECT_SIZE/2), MapEntryPoint.Y - (EditorGameObjectState.GAME_OBJECT_SIZE*4));
             LevelLinks[LevelLinks.Count - 1].Location = new Rectangle(MapEntryPoint.X, MapEntryPoint.Y, 
-                GameStateGameModeEditor.GAME_OBJECT_SIZE, GameStateGameModeEditor.GAME_OBJECT_SIZE);
+                EditorGameObjectState.GAME_OBJECT_SIZE, EditorGameObjectState.GAME_OBJECT_SIZE);
             return LevelLinks[LevelLinks.Count - 1];//reutn as we may wish to edit and strobe the database
         }
 

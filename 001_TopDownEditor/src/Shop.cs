@@ -2812,7 +2812,7 @@ namespace TopDownEditor
             this.RefreshShopInfo(false);
         }
 
-        internal void AddStock(StockType stocktype, int uid, int starRating)
+        internal void AddStock(StockType stocktype, int uid, int starRating = 1)
         {
             switch (stocktype)
             {
@@ -4359,7 +4359,7 @@ namespace TopDownEditor
         {
             switch (this.GetRegionRep())
             {
-                case RegionRep.VALE_OF_SMILES:
+                case RegionRep.VALE:
                     {
                         if (HasPerk(ShopPerk.BS_Stock01))
                         {

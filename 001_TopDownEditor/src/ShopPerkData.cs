@@ -11,7 +11,7 @@ namespace TopDownEditor
         /// </summary>
         public static List<ShopPerk> GetPossibleShopPerks(Shop shop)
         {
-            bool specialisation = shop.GetSpecialisation() != ShopSpecialisation.NotSpecialised;
+            bool specialisation = shop.GetSpecialisation() != ShopSpecialisation.None;
             return GetPossibleShopPerks(shop, specialisation);
         }
 

@@ -203,7 +203,8 @@ namespace TopDownEditor
         BS_Jewelry_PrecisionWork02,
         BS_Jewelry_CharmMaster,
         BS_Jewelry_CharmExpert,
-        BS_Jewelry_Perk5
+        BS_Jewelry_Perk5,
+        PeoplePerson, TipSpecialisation
     }
 
 }

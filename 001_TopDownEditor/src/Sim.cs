@@ -16,6 +16,7 @@ namespace TopDownEditor
         Spouse,
         OwnKid,
         OwnKidAdult,
+        CheerfulChatterbox, ChickenWit, Kind, Miser, Vulture
     }
 
     public enum SimActivity
@@ -116,7 +117,8 @@ namespace TopDownEditor
         Farmer,
         Gardener,
         Explorer,
-        Layabout
+        Layabout,
+        HeadOfFamily
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace TopDownEditor {
 
 		public override void Begin() {
 			// Clears the current route so the sim stands still while waiting.
-			Sim.moveComp.ResetRoute();
+			Sim.moveComp.ClearRoute();
 		}
 
 		public override void Update(GameTime gameTime) {

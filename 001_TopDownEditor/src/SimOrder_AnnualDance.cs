@@ -123,7 +123,7 @@ namespace TopDownEditor
 					GameStatePlayGame.currentMap.RemoveDynamicGameObject(TargetGift);
 
 					// get dialogue
-					string key = (int)sim.Opinion.CurrentRating >= (int)FriendshipRating.Acquaintance ? "AnnualDance_Gift_LikesPlayer" : "AnnualDance_Gift_DislikesPlayer";
+					string key = (int)sim.Opinion.CurrentRating >= (int)FriendshipRating.Friendly ? "AnnualDance_Gift_LikesPlayer" : "AnnualDance_Gift_DislikesPlayer";
 					Text text = TextManager.GetLinesByKey(key, "", new ReplacementVariablePair[0])[0];
 					double waitTime = sim.talkComponent.AddDialogue(text, 2);
 

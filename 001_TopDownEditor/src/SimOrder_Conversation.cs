@@ -216,7 +216,7 @@ namespace TopDownEditor
         {
             List<NPCConversationSubject> chosenSubjects = new List<NPCConversationSubject>();
 
-            WeatherSim currentWeather = GameStatePlayGame.Weather;
+            Weather.WeatherSim currentWeather = GameStatePlayGame.Weather;
 
             // Nice weather needs sun with no rain and no storm.
             if (currentWeather.Sunny && !GameStatePlayGame.Weather.Rainy && !GameStatePlayGame.Weather.StormOrBlizzard)

@@ -467,7 +467,7 @@ namespace TopDownEditor
 
             // This only raises the grotto flag in debug builds, for a fresh, non-sandbox new
             // player.
-            if (BaseGame.IsDebugEnabled && !GameStatePlayGame.saveData.PlayerData.EnteredSandbox && GameStatePlayGame.fairweatherPurpose == FairweatherState.NEW_PLAYER)
+            if (BaseGame.IsDebugEnabled && !GameStatePlayGame.saveData.PlayerData.EnteredSandbox && GameStatePlayGame.fairweatherPurpose == FairweatherState.NONE)
             {
                 GameStatePlayGame.GrottoSequenceActive = true;
             }

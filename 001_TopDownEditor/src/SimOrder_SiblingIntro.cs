@@ -165,7 +165,7 @@ namespace TopDownEditor
                     } 
                     // A step is treated as done when the highlight goes back to Off while the
                     // player is in free movement.
-                    if (GameStatePlayGame.player.HighlightForDpad == HighlightingDpad.Off && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
+                    if (GameStatePlayGame.player.HighlightForDpad == HighlightingDpad.None && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
                     {
                         state = SiblingState.WaitToPopupMap;
                         GameStatePlayGame.player.TalkToPlayer(sim, "ReadTasks", true, false, true, false, DialogueBox.Colors.Neutral);
@@ -181,7 +181,7 @@ namespace TopDownEditor
                     }
                 break;
                 case SiblingState.WaitingForMapChecked:
-                    if (GameStatePlayGame.player.HighlightForDpad == HighlightingDpad.Off && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
+                    if (GameStatePlayGame.player.HighlightForDpad == HighlightingDpad.None && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
                     {
                         state = SiblingState.WaitToPopupInventory;
                         GameStatePlayGame.player.TalkToPlayer(sim, "AfterMap", true, false, true, false, DialogueBox.Colors.Neutral);
@@ -198,7 +198,7 @@ namespace TopDownEditor
 
                     break;
                 case SiblingState.WaitingForInventoryChecked:
-                    if (GameStatePlayGame.player.HighlightForDpad == HighlightingDpad.Off && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
+                    if (GameStatePlayGame.player.HighlightForDpad == HighlightingDpad.None && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
                     {
                         // Clearing the blockage is the last tutorial effect, and it happens just
                         // before the closing line.

@@ -16,7 +16,7 @@ namespace TopDownEditor
         public bool AttacksPlayer;
         protected int NarcoEffectCount = 0;
         protected bool Narcoleptic = false;
-        protected bool UnderLaxativeEffect = false;
+        internal bool UnderLaxativeEffect = false;
         protected int ToiletUrgency;
         public int lastToiletHour=-1;
         protected int expectedToiletHour = -1;
@@ -28,7 +28,9 @@ namespace TopDownEditor
         public bool ToldToFollow
         {
             get { return toldToFollow; }
+            set { toldToFollow = value; }
         }
+
         protected int ForcedSleepTimeRemaining;
         protected ScriptSimBase sim;
 
@@ -353,7 +355,40 @@ namespace TopDownEditor
                     GameStatePlayGame.player.ActionComponent.objInHands.pickupType == sim.FavouredFoodType);
         }
 
+        /// <summary>
+        /// Food the sim likes, something it finds interesting, or one of its liked items.
+        /// </summary>
+        internal bool IsPlayerCarryingSomethingILike()
+        {
+            PickupableObject held = GameStatePlayGame.player.ActionComponent.objInHands;
+            return IsPlayerCarryingFoodILike() || (held != null && (IsPickupableObjectInteresting(held) || sim.GetLikes().Contains(held.UniqueID)));
+        }
+
+        /// <summary>
+        /// Makes the sim sleep for the hours; 0 wakes it now.
+        /// </summary>
+        internal void ForceSleep(int hours)
+        {
+            ForcedSleepTimeRemaining = hours;
+            if (hours == 0)
+            {
+                sim.BrainOrders.RemoveAndCleanup<SimOrder_Sleep>();
+                sim.Sleeping = false;
+            }
+        }
+
+        /// <summary>
+        /// Stops following the player; the follow slot is left for its owner to clear.
+        /// </summary>
+        internal void StopFollowing()
+        {
+            toldToFollow = false;
+            sim.BrainOrders.RemoveAndCleanup<SimOrder_FollowPlayerAndFindDigSpots>();
+            sim.BrainOrders.RemoveAndCleanup<SimOrder_FollowPlayer>();
+        }
+
         internal virtual void LetOutOfBottle()
+
         {
         }
 

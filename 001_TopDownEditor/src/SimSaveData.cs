@@ -79,7 +79,7 @@ namespace TopDownEditor
                     trait = PossibleTraits[BaseGame.randgenerator.Next(PossibleTraits.Length)];
 
                     //Young sims shouldn't ask for these traits.
-                    if (sim.LifeStage < LifeStageType.Child)
+                    if (sim.LifeStage < ScriptSimBase.LifeStages.Child)
                     {
                         // The trait is not re-rolled here. A sim younger than Child who draws one
                         // of these simply makes no request that day.
@@ -109,7 +109,25 @@ namespace TopDownEditor
             WholeGroup = 0,
             RandomLine = 1,
             SpecificLine = 2,
+            HintCharm = 3,
         }
+
+        /// <summary>
+        /// Key of the repeating line, "" when there is none.
+        /// </summary>
+        internal string RepeatLine
+        {
+            get { return simChatData.RepeatLine != null ? simChatData.RepeatLine.TextKey : ""; }
+        }
+
+        /// <summary>
+        /// Key of the next queued line, "" when none is queued.
+        /// </summary>
+        internal string ThingToSay
+        {
+            get { return simChatData.lines.Count > 0 ? simChatData.lines[0].TextKey : ""; }
+        }
+
 
         public class SimChatData
         {

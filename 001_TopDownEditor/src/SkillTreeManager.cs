@@ -71,6 +71,23 @@ namespace TopDownEditor
         /// <summary>
         /// Compares by reference; if the tree is not found it shows a banner and returns 0.
         /// </summary>
+        /// <summary>
+        /// The tree of the skill; a skill with no tree of its own gets an empty one, kept for it.
+        /// </summary>
+        internal SkillTree GetSkillTree(int skillID)
+        {
+            if (SkillTreesLookup == null)
+            {
+                LoadSkillTrees();
+            }
+            if (!SkillTreesLookup.TryGetValue(skillID, out SkillTree tree))
+            {
+                tree = new SkillTree();
+                SkillTreesLookup.Add(skillID, tree);
+            }
+            return tree;
+        }
+
         internal static int GetSkillID(SkillTree skillTree)
         {
             foreach (KeyValuePair<int, SkillTree> entry in SkillTreesLookup)

@@ -54,7 +54,7 @@ namespace TopDownEditor
         /// </summary>
         private double POUR_STARTUP_TIME = 0.4;
 
-        private ScriptSim_Creature creatureContent;
+        internal ScriptSim_Creature creatureContent;
 
         CollectState collectState = CollectState.HAS_NOTHING;
         /// <summary>

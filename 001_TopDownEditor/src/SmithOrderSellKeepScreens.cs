@@ -100,7 +100,7 @@ namespace TopDownEditor
             if (CanAccept())
             {
                 if((GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept) 
-                    || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) 
+                    || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) 
                     || BaseGame.WasButtonPressed(Buttons.Y))
                 {
                     if (associatedOrder != null)
@@ -165,7 +165,7 @@ namespace TopDownEditor
             // sells.
             if (buttonDownOnUI)
             {
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) && box.IsValidSelection)
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) && box.IsValidSelection)
                 {
                     SetItemToSell();
                 }
@@ -254,7 +254,7 @@ namespace TopDownEditor
             {
                 mouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(
                     game,
-                    (BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString()),
+                    (BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString()),
                     "Sell",
                     new Point(320, BaseGame.GameWindowHeight - 280)
                     );
@@ -487,9 +487,9 @@ namespace TopDownEditor
                     UI_Helpers.DrawMiniBox(game, "RB", UIPositionManager.BlacksmithStock_Orders.OnScreenPosition + new Point(200, 10));
 
                     UIPositionManager.BlacksmithStock_Send.Text = "Send to " + (ShowingShelf ? "Orders" : "Shelf");
-                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.BlacksmithStock_Send, MappingLookup.ALT_USE);
-                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.BlacksmithStock_Recycle, MappingLookup.DISCARD);
-                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.BlacksmithStock_Close, MappingLookup.CANCEL);
+                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.BlacksmithStock_Send, MappingLookup.GAME_ALT_USE);
+                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.BlacksmithStock_Recycle, MappingLookup.GAME_DISCARD_NOT_USED);
+                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.BlacksmithStock_Close, MappingLookup.UI_CANCEL);
                 }
                 else
                 {

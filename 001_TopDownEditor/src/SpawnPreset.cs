@@ -24,12 +24,22 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// The line argument is not read, so every preset loaded from the file keeps default field
-        /// values.
+        /// Reads a line in the form ToString writes: Name|Pond|SpawnCount|MainSpawn|RainSpawn|OtherSpawn.
         /// </summary>
         public SpawnPreset(string line)
         {
+            string[] split = line.Split('|');
+            Name = split[0];
+            Pond = bool.Parse(split[1]);
+            SpawnCount = int.Parse(split[2]);
+            MainSpawn = int.Parse(split[3]);
+            RainSpawn = int.Parse(split[4]);
+            OtherSpawn = int.Parse(split[5]);
+        }
 
+        public override string ToString()
+        {
+            return string.Join("|", Name, Pond, SpawnCount, MainSpawn, RainSpawn, OtherSpawn);
         }
     }
 
@@ -95,6 +105,20 @@ namespace TopDownEditor
                     OtherSpawn = 91,
                     Name = "SmallPond",
                 });
+            }
+        }
+
+        /// <summary>
+        /// Writes the presets, one a line, in the order their indices refer to.
+        /// </summary>
+        public static void SavePresets()
+        {
+            using (System.IO.StreamWriter sw = new System.IO.StreamWriter(System.IO.Path.Combine(BaseGame.DataPath, "SpawnPresets.txt")))
+            {
+                foreach (SpawnPreset preset in Presets)
+                {
+                    sw.WriteLine(preset.ToString());
+                }
             }
         }
 

@@ -24,7 +24,7 @@ namespace TopDownEditor
 
             // Placeholder and dead tiles sort first, then by total uses descending; the sort also
             // fills tilecountlookup, which DrawOverlay reads without checking.
-            sortedData = sortedData.OrderByDescending(i => i.Item1 != -1 && (BaseGame.GetAutoReloadedTexture(BaseGame.allSprites.GetExpandedSprite(i.Item1).OverallImageIndex).FilePath.Contains("Placeholder") || BaseGame.allSprites.GetExpandedSprite(i.Item1).Dead)).ThenByDescending(i => GetTileCount(i.Item1, i.Item2)).ToList();
+            sortedData = sortedData.OrderByDescending(i => i.Item1 != -1 && (BaseGame.GetTexture(BaseGame.allSprites.GetExpandedSprite(i.Item1).OverallImageIndex).FilePath.Contains("Placeholder") || BaseGame.allSprites.GetExpandedSprite(i.Item1).Dead)).ThenByDescending(i => GetTileCount(i.Item1, i.Item2)).ToList();
 
             DrawInWorld = false;
             IsMainViewVisible = false;
@@ -81,7 +81,7 @@ namespace TopDownEditor
 
                     game.DrawSmallString(tilecountlookup[pair.Item1]+"x", new Vector2(rect.Center.X, rect.Bottom + 5), Color.White, true);
 
-                    if (pair.Item1 != -1 && BaseGame.GetAutoReloadedTexture(BaseGame.allSprites.GetExpandedSprite(pair.Item1).OverallImageIndex).FilePath.Contains("Placeholder"))
+                    if (pair.Item1 != -1 && BaseGame.GetTexture(BaseGame.allSprites.GetExpandedSprite(pair.Item1).OverallImageIndex).FilePath.Contains("Placeholder"))
                     {
                         if (GameStateGameModeEditor.editorTileState.placeholderTileList.PlaceholderToCurrentTiles.ContainsKey(pair.Item1))
                         {
@@ -143,7 +143,7 @@ namespace TopDownEditor
                 // Id -1 has no sprite, so no texture path is shown for it.
                 if (hoveredTile >= 0)
                 {
-                    game.DrawString(hoveredTile + " " + BaseGame.GetAutoReloadedTexture(BaseGame.allSprites.GetExpandedSprite(hoveredTile).OverallImageIndex).FilePath, new Vector2( xbase, currentOffset), Color.Black);
+                    game.DrawString(hoveredTile + " " + BaseGame.GetTexture(BaseGame.allSprites.GetExpandedSprite(hoveredTile).OverallImageIndex).FilePath, new Vector2( xbase, currentOffset), Color.Black);
                 }
             }
         }

@@ -31,7 +31,10 @@ namespace TopDownEditor
         public abstract int GetFurtherKeyStart();
 
         public abstract IEnumerable<KeyEvent> GetKeyEvents();
-        internal abstract void DuplicateSelectedEvent(KeyEvent keyEvent);
+        /// <summary>Copies the event within the row; rows without copying ignore it.</summary>
+        internal virtual void DuplicateSelectedEvent(KeyEvent keyEvent)
+        {
+        }
         internal abstract void OrderKeyEventsByTime();
 
         /// <summary>

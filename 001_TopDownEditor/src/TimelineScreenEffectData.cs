@@ -158,9 +158,9 @@ namespace TopDownEditor
                         case CutsceneScreenEffect.SunBeam:
                             return new ScreenEffectSunBeam { Time = keyEvents[i].InterpolationForTime(time) };
                         case CutsceneScreenEffect.InstantStorm:
-                            GameStatePlayGame.Weather.SetRain(2, WeatherSim.SetSpeed.Fast);
-                            GameStatePlayGame.Weather.SetWind(2, WeatherSim.SetSpeed.Fast);
-                            GameStatePlayGame.Weather.SetSun(0, WeatherSim.SetSpeed.Fast);
+                            GameStatePlayGame.Weather.SetRain(2, Weather.WeatherSim.SetSpeed.Fast);
+                            GameStatePlayGame.Weather.SetWind(2, Weather.WeatherSim.SetSpeed.Fast);
+                            GameStatePlayGame.Weather.SetSun(0, Weather.WeatherSim.SetSpeed.Fast);
                             GameStatePlayGame.Weather.SetModifier(0.8f);
                             GameStatePlayGame.Weather.IncreaseScheduleHour(3);
                             break;

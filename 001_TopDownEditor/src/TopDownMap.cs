@@ -8,7 +8,6 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using TopDownEditor;
-using TopDownEditor.Weather;
 
 namespace TopDownEditor
 {
@@ -713,14 +712,14 @@ namespace TopDownEditor
         /// pickup ID, so anything that reorders or removes prefabs changes which saved pickups
         /// match which objects.
         /// </summary>
-        internal void LoadPrefabsIntoObjects(HashSet<int> PickedUpThings)
+        internal void LoadPrefabsIntoObjects(HashSet<int> PickedUpThings, PrefabManager prefabManager)
         {
             GameObjects.Clear();
             MapInterestPoints.Clear();
 
             for (int i = 0; i < PrefabObjects.Count; i++)
             {
-                ScriptableGameObject newObj = PrefabManager.CreateNewObjectBasedOnID(PrefabObjects[i]);
+                ScriptableGameObject newObj = prefabManager.CreateNewObjectBasedOnID(PrefabObjects[i]);
 
                 if (newObj != null)
                 {
@@ -1531,5 +1530,906 @@ namespace TopDownEditor
 
             DynamicGameObjects.Add(newGameObject);
         }
+
+        #region Map extras - nav, shops, lights, weather, boundaries, water, interiors
+        public const int ACTUAL_TILE_SIZE = 64;
+        public static readonly Point TILE_CENTER_OFFSET = new Point(ACTUAL_TILE_SIZE / 2);
+
+        /// <summary>
+        /// How many tiles around a blocked tile TryGetNearestValidTile searches.
+        /// </summary>
+        private const int NEAREST_VALID_TILE_RANGE = 10;
+
+        /// <summary>
+        /// The nav grid of the map whose nav was loaded last, [y, x, depth]. 0 is obstructed, -1 to
+        /// -5 are walkable with a growing weighting (-5 being hazardous).
+        /// </summary>
+        public static int[,,] navDepthCollision;
+
+        /// <summary>
+        /// While set, objects loaded through LoadPrefabsIntoObjects block the nav under their
+        /// collision.
+        /// </summary>
+        public static bool EnableNavCollision;
+
+        /// <summary>
+        /// How often each nav tile has been travelled, same size as the nav grid.
+        /// </summary>
+        public static int[,,] navTravelledBias;
+
+        private static TopDownMap navMap;
+        private bool[,] accessible;
+        private Point accessibleStart = new Point(-1);
+
+        public enum LabelledType { Inside, Wood, Stone, Dirt, Ice, Mine }
+        private static Dictionary<LabelledType, HashSet<int>> labelledTiles;
+
+        public bool Hidden;
+        public Polygon CloudBoundary;
+        public List<Polygon> InteriorMasks = new List<Polygon>();
+        public List<Polygon> Rivers = new List<Polygon>();
+        public List<Polygon> Lakes = new List<Polygon>();
+        public List<Polygon> Waterfalls = new List<Polygon>();
+        public List<PlaceableLight> Lights = new List<PlaceableLight>();
+        private bool lightsLoaded;
+        public List<ShopLevelData> shopsInLevel = new List<ShopLevelData>();
+        public List<InteractableObject> CachedInteractableObjects = new List<InteractableObject>();
+        private static XmlSerializer shopDataSerializer;
+
+        public TopDownEditor.Weather.WeatherSim.WeatherModes WeatherMode = TopDownEditor.Weather.WeatherSim.WeatherModes.Normal;
+        public bool LockedWeather;
+        public bool SnapLockedWeather;
+        public float LockedRain;
+        public float LockedSnow;
+        public float LockedWind;
+        public float LockedFog;
+        public float LockedSun;
+        public float LockedOvercast;
+
+        /// <summary>
+        /// Tile animation cycles: each tile maps to the next frame of its animation.
+        /// </summary>
+        public static Dictionary<int, int> AnimatedTiles
+        {
+            get
+            {
+                if (animatedTiles == null)
+                {
+                    animatedTiles = new Dictionary<int, int>();
+                    string filepath = Path.Combine(BaseGame.DataPath, AnimatedTilesEditor.Filename);
+                    if (File.Exists(filepath))
+                    {
+                        foreach (string line in File.ReadAllLines(filepath))
+                        {
+                            // One cycle per line, the last frame wrapping to the first
+                            string[] frames = line.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                            for (int i = 0; i < frames.Length; i++)
+                            {
+                                animatedTiles[int.Parse(frames[i])] = int.Parse(frames[(i + 1) % frames.Length]);
+                            }
+                        }
+                    }
+                }
+                return animatedTiles;
+            }
+        }
+        private static Dictionary<int, int> animatedTiles;
+
+        public int PixelWidth { get { return MapWidth * actualTileSize; } }
+        public int PixelHeight { get { return MapHeight * actualTileSize; } }
+
+        internal static string GetMapFolder(bool hidden)
+        {
+            return hidden ? Path.Combine(OverviewMapSelector.MapPath, "Hidden") : OverviewMapSelector.MapPath;
+        }
+
+        internal string GetMapPath()
+        {
+            return GetMapFolder(Hidden);
+        }
+
+        internal static string GetBoundaryFilePath(string levelName, bool hidden)
+        {
+            return Path.Combine(GetMapFolder(hidden), levelName + "_Boundary.txt");
+        }
+
+        private static string GetExtraFilePath(string levelName, bool hidden, string ending)
+        {
+            return Path.Combine(GetMapFolder(hidden), levelName + ending);
+        }
+
+        /// <summary>
+        /// Every file a level can have, in a fixed order, whether it exists or not.
+        /// </summary>
+        private static List<string> GetAllFilePaths(string levelName, bool hidden)
+        {
+            return new List<string>()
+            {
+                GetFile(levelName, hidden), GetDevNotesFilePath(levelName, hidden), GetPrefabsFilePath(levelName, hidden), GetBoundaryFilePath(levelName, hidden),
+                GetExtraFilePath(levelName, hidden, "_Nav.txt"), GetExtraFilePath(levelName, hidden, "_ShopData.xml"), GetExtraFilePath(levelName, hidden, "_Lights.txt"),
+                GetExtraFilePath(levelName, hidden, "_Weather.txt"), GetExtraFilePath(levelName, hidden, "_Interiors.txt"), GetExtraFilePath(levelName, hidden, "_Rivers.txt"),
+                GetExtraFilePath(levelName, hidden, "_Lakes.txt"), GetExtraFilePath(levelName, hidden, "_Waterfalls.txt"),
+                GetExtraFilePath(levelName, hidden, PanelTimeOfDay.END_FILENAME), GetExtraFilePath(levelName, hidden, WaterDirectionManager.WATER_END_FILENAME)
+            };
+        }
+
+        /// <summary>
+        /// Moves the level's files into the folder for its new hidden setting.
+        /// </summary>
+        internal static void MoveMapBasedOnNewHiddenSetting(string levelName, bool hidden)
+        {
+            List<string> fromFiles = GetAllFilePaths(levelName, !hidden);
+            List<string> toFiles = GetAllFilePaths(levelName, hidden);
+            Directory.CreateDirectory(GetMapFolder(hidden));
+            for (int i = 0; i < fromFiles.Count; i++)
+            {
+                if (File.Exists(fromFiles[i]))
+                {
+                    File.Move(fromFiles[i], toFiles[i], true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads only the prefabs of a level, without loading the level itself.
+        /// </summary>
+        internal static List<IPrefab> PreviewLoadPrefabs(string levelName)
+        {
+            List<IPrefab> prefabs = new List<IPrefab>();
+            string inFileName = File.Exists(GetPrefabsFilePath(levelName, false)) ? GetPrefabsFilePath(levelName, false) : GetPrefabsFilePath(levelName, true);
+            if (File.Exists(inFileName))
+            {
+                foreach (string line in File.ReadAllLines(inFileName))
+                {
+                    prefabs.Add(new PrefabObject(line));
+                }
+            }
+            return prefabs;
+        }
+
+        internal PrefabObject FindPrefab(int uniqueID)
+        {
+            return PrefabObjects.Find(prefab => prefab.SaveID == uniqueID);
+        }
+
+        /// <summary>
+        /// The level markers placed in the map, which sims can claim as their required markers.
+        /// </summary>
+        internal Dictionary<PrefabObject, ScriptableGameObject> GetPotentialRequirementsAndPrefabs()
+        {
+            Dictionary<PrefabObject, ScriptableGameObject> requirements = new Dictionary<PrefabObject, ScriptableGameObject>();
+            foreach (PrefabObject prefab in PrefabObjects)
+            {
+                ScriptableGameObject obj = prefab.GetGameObject();
+                if (obj is ScriptObject_LevelMarker)
+                {
+                    requirements.Add(prefab, obj);
+                }
+            }
+            return requirements;
+        }
+
+        private void RefreshCachedInteractableObjects()
+        {
+            CachedInteractableObjects.Clear();
+            CachedInteractableObjects.AddRange(GameObjects.OfType<InteractableObject>());
+        }
+
+        /// <summary>
+        /// Sets the width and height and starts an empty grid of that size.
+        /// </summary>
+        internal void SetWidthAndHeight(int width, int height)
+        {
+            if (LayerCount == 0)
+            {
+                LayerCount = LAYER_COUNT;
+            }
+            Initialise(width, height);
+        }
+
+        internal bool IsTileInBounds(int x, int y)
+        {
+            return x >= 0 && y >= 0 && x < MapWidth && y < MapHeight;
+        }
+
+        internal bool IsTileValid(Point tile)
+        {
+            return IsTileInBounds(tile.X, tile.Y);
+        }
+
+        internal bool IsPositionInBounds(Rectangle area)
+        {
+            return area.Left >= 0 && area.Top >= 0 && area.Right < PixelWidth && area.Bottom < PixelHeight;
+        }
+
+        internal int GetTileAtLocation(Point tile, int layer)
+        {
+            return IsTileValid(tile) ? grid[tile.Y, tile.X, layer].tileID : -1;
+        }
+
+        internal void SetTileID(int x, int y, int layer, int tileID)
+        {
+            if (IsTileInBounds(x, y))
+            {
+                grid[y, x, layer].tileID = tileID;
+            }
+        }
+
+        /// <summary>
+        /// The deepest collision depth any layer maps to.
+        /// </summary>
+        internal int GetTileMaxDepth()
+        {
+            int maxDepth = 0;
+            for (int layer = 0; layer < LayerCount; layer++)
+            {
+                maxDepth = Math.Max(maxDepth, GetLayerDepth(layer));
+            }
+            return Math.Min(maxDepth, LayerDepthInfo.Length - 1);
+        }
+
+        /// <summary>
+        /// Works out the collision of one tile on every depth, by the same rules as
+        /// GenerateCollision.
+        /// </summary>
+        internal void UpdateCollision(Point tilePos)
+        {
+            if (!IsTileValid(tilePos))
+            {
+                return;
+            }
+
+            for (int layer = 0; layer < LayerCount; layer++)
+            {
+                layerDepthCollision[tilePos.Y, tilePos.X, GetLayerDepth(layer)] = -1;
+            }
+
+            for (int layer = 0; layer < LayerCount; layer++)
+            {
+                int layerDepth = GetLayerDepth(layer);
+                if (tilePos.X <= levelExtentToStayFullscreen.X / actualTileSize || tilePos.X >= levelExtentToStayFullscreen.Right / actualTileSize
+                    || tilePos.Y <= levelExtentToStayFullscreen.Y / actualTileSize || tilePos.Y >= levelExtentToStayFullscreen.Bottom / actualTileSize)
+                {
+                    layerDepthCollision[tilePos.Y, tilePos.X, layerDepth] = 0;
+                }
+
+                int tileID = grid[tilePos.Y, tilePos.X, layer].tileID;
+                if (AutoCollisionList.TileToCollisionDictionary.ContainsKey(tileID) && AutoCollisionList.TileToCollisionDictionary[tileID] != -1)
+                {
+                    layerDepthCollision[tilePos.Y, tilePos.X, layerDepth] = AutoCollisionList.TileToCollisionDictionary[tileID];
+                }
+            }
+        }
+
+        /// <summary>
+        /// Regenerates the collision away from the calling thread.
+        /// </summary>
+        internal void ThreadedGenerateCollision()
+        {
+            System.Threading.Tasks.Task.Run(() => GenerateCollision());
+        }
+
+        /// <summary>
+        /// Generates the collision when it is missing or does not fit the map's size.
+        /// </summary>
+        internal void CheckCollisionSetup()
+        {
+            if (layerDepthCollision == null || layerDepthCollision.GetLength(0) != MapHeight || layerDepthCollision.GetLength(1) != MapWidth)
+            {
+                GenerateCollision();
+            }
+        }
+
+        /// <summary>
+        /// Every rectangle blocking the area on depth 0: object collision boxes, whole blocked
+        /// tiles and partial tile shapes. The results list is cleared first.
+        /// </summary>
+        internal void GetAllCollisionRectanglesInMovementPath(Rectangle movement, List<Rectangle> results)
+        {
+            results.Clear();
+            foreach (ScriptableGameObject obj in GameObjects)
+            {
+                if (obj.collisionComp != null && obj.collisionComp.collision.Intersects(movement))
+                {
+                    results.Add(obj.collisionComp.collision);
+                }
+            }
+
+            for (int x = Math.Max(0, movement.X / actualTileSize); x <= movement.Right / actualTileSize && x < MapWidth; x++)
+            {
+                for (int y = Math.Max(0, movement.Y / actualTileSize); y <= movement.Bottom / actualTileSize && y < MapHeight; y++)
+                {
+                    int colType = layerDepthCollision[y, x, 0];
+                    Rectangle mapCollision = new Rectangle(x * actualTileSize, y * actualTileSize, actualTileSize, actualTileSize);
+                    if (colType > AutoCollisionList.BASIC_COLLISION_TILE_COUNT)
+                    {
+                        // Partial shapes are stored at half scale
+                        Rectangle collisionArea = AutoCollisionList.GetCollisionRectangle(colType);
+                        mapCollision = new Rectangle(mapCollision.X + collisionArea.X * 2, mapCollision.Y + collisionArea.Y * 2, collisionArea.Width * 2, collisionArea.Height * 2);
+                    }
+                    else if (colType == -1)
+                    {
+                        continue;
+                    }
+
+                    if (mapCollision.Intersects(movement))
+                    {
+                        results.Add(mapCollision);
+                    }
+                }
+            }
+        }
+
+        #region Navigation
+        public static Point ToTilePoint(Point worldPoint)
+        {
+            return new Point(worldPoint.X / ACTUAL_TILE_SIZE, worldPoint.Y / ACTUAL_TILE_SIZE);
+        }
+
+        /// <summary>
+        /// The tile's top left in world pixels, or its centre when centreOfTile is set.
+        /// </summary>
+        public static Point ToWorldPoint(Point tilePoint, bool centreOfTile = false)
+        {
+            return new Point(tilePoint.X * ACTUAL_TILE_SIZE, tilePoint.Y * ACTUAL_TILE_SIZE) + (centreOfTile ? TILE_CENTER_OFFSET : Point.Zero);
+        }
+
+        public static bool IsValidNavPosition(Point tile)
+        {
+            return IsValidNavPosition(tile.Y, tile.X);
+        }
+
+        /// <summary>
+        /// True when the tile is on the nav grid and not obstructed. With includeHazards false, the
+        /// heaviest weighting (-5) counts as invalid too.
+        /// </summary>
+        public static bool IsValidNavPosition(int y, int x, int layerDepth = 0, bool includeHazards = true)
+        {
+            if (navDepthCollision == null || y < 0 || x < 0 || y >= navDepthCollision.GetLength(0) || x >= navDepthCollision.GetLength(1))
+            {
+                return false;
+            }
+
+            int nav = navDepthCollision[y, x, layerDepth];
+            return nav != 0 && (includeHazards || nav > -5);
+        }
+
+        public static bool IsValidNavPosFromWorldPos(Point worldPoint)
+        {
+            return IsValidNavPosition(ToTilePoint(worldPoint));
+        }
+
+        /// <summary>
+        /// Searches rings of growing size around the tile for the nearest valid nav tile that also
+        /// passes the optional condition. The tile itself is tried first.
+        /// </summary>
+        public static bool TryGetNearestValidTile(Point tile, out Point validTile, Func<Point, bool> condition = null)
+        {
+            for (int range = 0; range <= NEAREST_VALID_TILE_RANGE; range++)
+            {
+                for (int y = -range; y <= range; y++)
+                {
+                    for (int x = -range; x <= range; x++)
+                    {
+                        // Only the ring's edge is new at this range
+                        if (Math.Abs(x) != range && Math.Abs(y) != range)
+                        {
+                            continue;
+                        }
+
+                        Point check = tile + new Point(x, y);
+                        if (IsValidNavPosition(check) && (condition == null || condition(check)))
+                        {
+                            validTile = check;
+                            return true;
+                        }
+                    }
+                }
+            }
+
+            validTile = tile;
+            return false;
+        }
+
+        internal static void ResetNavTravelledBias(int height, int width, int depth)
+        {
+            navTravelledBias = new int[height, width, depth];
+        }
+
+        internal bool IsNavigable(Point worldPoint)
+        {
+            return IsValidNavPosFromWorldPos(worldPoint);
+        }
+
+        /// <summary>
+        /// Walkable nav at the point, with no collision shape covering the exact pixel.
+        /// </summary>
+        internal bool AccurateDoesPositionHaveNavigation(Point worldPoint)
+        {
+            return IsNavigable(worldPoint) && !AccurateDoesPositionHaveCollision(worldPoint, 0);
+        }
+
+        /// <summary>
+        /// Loads this map's nav from its file and makes it the current nav grid. A missing file,
+        /// or one of another size, gives nav worked out from the tile collision.
+        /// </summary>
+        internal void LoadNav()
+        {
+            navMap = this;
+            ResetAccessible();
+            string filepath = GetExtraFilePath(MapName, Hidden, "_Nav.txt");
+            if (!File.Exists(filepath))
+            {
+                NavBasedOnCollision();
+                return;
+            }
+
+            string[] lines = File.ReadAllLines(filepath);
+            // First line is Nav,width,height,depths, then a block of height rows for each depth
+            string[] details = lines[0].Split(',');
+            int depths = int.Parse(details[3]);
+            if (int.Parse(details[1]) != MapWidth || int.Parse(details[2]) != MapHeight || lines.Length < 1 + depths * MapHeight)
+            {
+                BaseGame.AddBanner("Nav size does not match " + MapName + ", using collision", Color.Red);
+                NavBasedOnCollision();
+                return;
+            }
+
+            navDepthCollision = new int[MapHeight, MapWidth, depths];
+            ResetNavTravelledBias(MapHeight, MapWidth, depths);
+            for (int depth = 0; depth < depths; depth++)
+            {
+                for (int y = 0; y < MapHeight; y++)
+                {
+                    string[] values = lines[1 + depth * MapHeight + y].Split(',');
+                    for (int x = 0; x < MapWidth; x++)
+                    {
+                        navDepthCollision[y, x, depth] = int.Parse(values[x]);
+                    }
+                }
+            }
+        }
+
+        private void SaveNav()
+        {
+            // Only the map whose nav is loaded owns the grid
+            if (navMap != this || navDepthCollision == null || navDepthCollision.GetLength(0) != MapHeight || navDepthCollision.GetLength(1) != MapWidth)
+            {
+                return;
+            }
+
+            using (StreamWriter stream = new StreamWriter(GetExtraFilePath(MapName, Hidden, "_Nav.txt")))
+            {
+                stream.WriteLine(string.Format("Nav,{0},{1},{2}", MapWidth, MapHeight, navDepthCollision.GetLength(2)));
+                for (int depth = 0; depth < navDepthCollision.GetLength(2); depth++)
+                {
+                    for (int y = 0; y < MapHeight; y++)
+                    {
+                        StringBuilder str = new StringBuilder();
+                        for (int x = 0; x < MapWidth; x++)
+                        {
+                            str.Append(x > 0 ? "," : "").Append(navDepthCollision[y, x, depth]);
+                        }
+                        stream.WriteLine(str.ToString());
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the nav from the tile collision: tiles free of collision are walkable (-1),
+        /// the rest obstructed (0).
+        /// </summary>
+        internal void NavBasedOnCollision()
+        {
+            navMap = this;
+            ResetAccessible();
+            int depths = GetTileMaxDepth() + 1;
+            navDepthCollision = new int[MapHeight, MapWidth, depths];
+            ResetNavTravelledBias(MapHeight, MapWidth, depths);
+            for (int depth = 0; depth < depths; depth++)
+            {
+                for (int y = 0; y < MapHeight; y++)
+                {
+                    for (int x = 0; x < MapWidth; x++)
+                    {
+                        navDepthCollision[y, x, depth] = layerDepthCollision[y, x, depth] == -1 ? -1 : 0;
+                    }
+                }
+            }
+        }
+
+        private void BlockNavUnderObject(ScriptableGameObject obj)
+        {
+            if (obj.collisionComp == null || navDepthCollision == null)
+            {
+                return;
+            }
+
+            Rectangle collision = obj.collisionComp.collision;
+            for (int y = Math.Max(0, collision.Top / actualTileSize); y <= collision.Bottom / actualTileSize && y < navDepthCollision.GetLength(0); y++)
+            {
+                for (int x = Math.Max(0, collision.Left / actualTileSize); x <= collision.Right / actualTileSize && x < navDepthCollision.GetLength(1); x++)
+                {
+                    navDepthCollision[y, x, 0] = 0;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Forgets the accessible areas, so the next FillAccessible works them out again.
+        /// </summary>
+        internal void ResetAccessible()
+        {
+            accessible = null;
+        }
+
+        /// <summary>
+        /// Flood fills the walkable nav reachable from the start tile. The result is kept until
+        /// ResetAccessible or a new start tile.
+        /// </summary>
+        internal void FillAccessible(Point startTile)
+        {
+            if (accessible != null && accessibleStart == startTile)
+            {
+                return;
+            }
+
+            accessibleStart = startTile;
+            accessible = new bool[MapHeight, MapWidth];
+            Queue<Point> toVisit = new Queue<Point>();
+            toVisit.Enqueue(startTile);
+            while (toVisit.Count > 0)
+            {
+                Point tile = toVisit.Dequeue();
+                if (!IsTileValid(tile) || accessible[tile.Y, tile.X] || !IsValidNavPosition(tile))
+                {
+                    continue;
+                }
+
+                accessible[tile.Y, tile.X] = true;
+                toVisit.Enqueue(tile + new Point(1, 0));
+                toVisit.Enqueue(tile + new Point(-1, 0));
+                toVisit.Enqueue(tile + new Point(0, 1));
+                toVisit.Enqueue(tile + new Point(0, -1));
+            }
+        }
+
+        /// <summary>
+        /// Green over walkable tiles reachable from the fill's start, red over walkable tiles that
+        /// cannot be reached.
+        /// </summary>
+        internal void DrawAccessibleAreasOnscreen(BaseGame game, int top, int bottom, int left, int right)
+        {
+            if (accessible == null)
+            {
+                return;
+            }
+
+            for (int y = Math.Max(0, top); y <= bottom && y < MapHeight; y++)
+            {
+                for (int x = Math.Max(0, left); x <= right && x < MapWidth; x++)
+                {
+                    if (IsValidNavPosition(y, x))
+                    {
+                        game.DrawColoredRectangle(new Rectangle(x * actualTileSize, y * actualTileSize, actualTileSize, actualTileSize), accessible[y, x] ? Color.Green * 0.3f : Color.Red * 0.5f);
+                    }
+                }
+            }
+        }
+        #endregion
+
+        #region Labelled tiles
+        private static string LabelledTilesFilePath { get { return Path.Combine(BaseGame.DataPath, "LabelledTiles.txt"); } }
+
+        /// <summary>
+        /// Tile IDs per label, one line per label: Label,id,id,...
+        /// </summary>
+        private static Dictionary<LabelledType, HashSet<int>> LabelledTiles
+        {
+            get
+            {
+                if (labelledTiles == null)
+                {
+                    labelledTiles = new Dictionary<LabelledType, HashSet<int>>();
+                    foreach (LabelledType type in Enum.GetValues(typeof(LabelledType)))
+                    {
+                        labelledTiles.Add(type, new HashSet<int>());
+                    }
+
+                    if (File.Exists(LabelledTilesFilePath))
+                    {
+                        foreach (string line in File.ReadAllLines(LabelledTilesFilePath))
+                        {
+                            string[] chunks = line.Split(',');
+                            if (Enum.TryParse(chunks[0], out LabelledType type))
+                            {
+                                for (int i = 1; i < chunks.Length; i++)
+                                {
+                                    labelledTiles[type].Add(int.Parse(chunks[i]));
+                                }
+                            }
+                        }
+                    }
+                }
+                return labelledTiles;
+            }
+        }
+
+        private static void SaveLabelledTiles()
+        {
+            using (StreamWriter stream = new StreamWriter(LabelledTilesFilePath))
+            {
+                foreach (KeyValuePair<LabelledType, HashSet<int>> pair in LabelledTiles)
+                {
+                    stream.WriteLine(pair.Key + (pair.Value.Count > 0 ? "," + string.Join(",", pair.Value) : ""));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds the tile to the label's list, or takes it out when it is already there, and saves
+        /// the lists.
+        /// </summary>
+        private static void ToggleLabelledTile(int tileID, LabelledType type)
+        {
+            if (tileID < 0)
+            {
+                return;
+            }
+
+            if (LabelledTiles[type].Remove(tileID))
+            {
+                BaseGame.AddBanner("Tile " + tileID + " removed from " + type);
+            }
+            else
+            {
+                LabelledTiles[type].Add(tileID);
+                BaseGame.AddBanner("Tile " + tileID + " added to " + type);
+            }
+            SaveLabelledTiles();
+        }
+
+        /// <summary>
+        /// Toggles the tile selected in the map editor's tile selector in the label's list.
+        /// </summary>
+        internal static void AdjustInsideTileListBasedOnEditorSelected(LabelledType type)
+        {
+            ToggleLabelledTile(GameStateGameModeEditor.editingPanel.tileSelectorPanel.SelectedTile, type);
+        }
+
+        /// <summary>
+        /// Toggles the sprite selected in the sprite list editor in the Inside list.
+        /// </summary>
+        internal static void AdjustInsideTileListBasedOnSpriteEditorSelected()
+        {
+            ToggleLabelledTile(BaseGame.spriteListEditor.GetSelectedSpriteIndex(), LabelledType.Inside);
+        }
+
+        /// <summary>
+        /// True when any layer's tile at the tile position carries the label.
+        /// </summary>
+        internal bool IsLabelledTile(int x, int y, LabelledType type)
+        {
+            if (!IsTileInBounds(x, y))
+            {
+                return false;
+            }
+
+            for (int layer = 0; layer < LayerCount; layer++)
+            {
+                if (LabelledTiles[type].Contains(grid[y, x, layer].tileID))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        internal bool IsMineTile(int tileID)
+        {
+            return LabelledTiles[LabelledType.Mine].Contains(tileID);
+        }
+
+        internal bool IsFootstepSoundStone(Point worldPoint)
+        {
+            return IsLabelledTile(worldPoint.X / actualTileSize, worldPoint.Y / actualTileSize, LabelledType.Stone);
+        }
+        #endregion
+
+        #region Shops, lights, water
+        internal ShopLevelData GetShopData(int homeID)
+        {
+            return shopsInLevel.Find(shop => shop.ShopID == homeID);
+        }
+
+        internal void LoadShopData()
+        {
+            shopsInLevel.Clear();
+            string filepath = GetExtraFilePath(MapName, Hidden, "_ShopData.xml");
+            if (File.Exists(filepath))
+            {
+                shopDataSerializer = shopDataSerializer ?? new XmlSerializer(typeof(List<ShopLevelData>));
+                using (XmlReader reader = XmlReader.Create(filepath))
+                {
+                    shopsInLevel = (List<ShopLevelData>)shopDataSerializer.Deserialize(reader);
+                }
+            }
+        }
+
+        private void SaveShopData()
+        {
+            string filepath = GetExtraFilePath(MapName, Hidden, "_ShopData.xml");
+            if (shopsInLevel.Count == 0)
+            {
+                if (File.Exists(filepath))
+                {
+                    File.Delete(filepath);
+                }
+                return;
+            }
+
+            shopDataSerializer = shopDataSerializer ?? new XmlSerializer(typeof(List<ShopLevelData>));
+            using (XmlWriter writer = XmlWriter.Create(filepath, new XmlWriterSettings() { Indent = true }))
+            {
+                shopDataSerializer.Serialize(writer, shopsInLevel);
+            }
+        }
+
+        /// <summary>
+        /// Loads the level's time of day colours and its placed lights.
+        /// </summary>
+        internal void LoadLighting()
+        {
+            GameStatePlayGame.LoadLighting(MapName);
+            lightsLoaded = true;
+            Lights.Clear();
+            string filepath = GetExtraFilePath(MapName, Hidden, "_Lights.txt");
+            if (File.Exists(filepath))
+            {
+                foreach (string line in File.ReadAllLines(filepath))
+                {
+                    Lights.Add(new PlaceableLight(line));
+                }
+            }
+        }
+
+        internal void DrawLights(BaseGame game)
+        {
+            for (int i = 0; i < Lights.Count; i++)
+            {
+                Lights[i].Draw(game);
+            }
+        }
+
+        internal void DrawWaterForLayer(BaseGame game, Rectangle onscreenBounds)
+        {
+            foreach (List<Polygon> waterList in new List<Polygon>[] { Rivers, Lakes, Waterfalls })
+            {
+                foreach (Polygon water in waterList)
+                {
+                    if (onscreenBounds.Intersects(water.Bounds))
+                    {
+                        water.Draw(game, true, false, water.HasWidth);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Written as v2_ then x,y,width,speed for each node, then |type|open, and |1 when the
+        /// nodes have widths.
+        /// </summary>
+        private static string PolygonToLine(Polygon polygon)
+        {
+            StringBuilder str = new StringBuilder("v2_");
+            for (int i = 0; i < polygon.Nodes.Count; i++)
+            {
+                Polygon.Node node = polygon.Nodes[i];
+                str.Append(i > 0 ? "," : "").Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2},{3}", node.Position.X, node.Position.Y, node.Width, node.Speed));
+            }
+            str.Append("|" + polygon.Type + "|" + (polygon.Open ? 1 : 0));
+            if (polygon.HasWidth)
+            {
+                str.Append("|1");
+            }
+            return str.ToString();
+        }
+
+        private static Polygon PolygonFromLine(string line)
+        {
+            string[] sections = line.Substring(3).Split('|');
+            string[] values = sections[0].Split(',');
+            Polygon polygon = new Polygon();
+            for (int i = 0; i + 3 < values.Length; i += 4)
+            {
+                polygon.Nodes.Add(new Polygon.Node(new Vector2(ParseInvariant(values[i]), ParseInvariant(values[i + 1])), ParseInvariant(values[i + 2]), ParseInvariant(values[i + 3])));
+            }
+            polygon.Type = sections.Length > 1 ? int.Parse(sections[1]) : 0;
+            polygon.Open = sections.Length > 2 && sections[2] == "1";
+            polygon.HasWidth = sections.Length > 3 && sections[3] == "1";
+            // The copy works out the node normals
+            return new Polygon(polygon);
+        }
+
+        private static float ParseInvariant(string value)
+        {
+            return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        private List<Polygon> LoadPolygons(string filepath)
+        {
+            List<Polygon> polygons = new List<Polygon>();
+            if (File.Exists(filepath))
+            {
+                foreach (string line in File.ReadAllLines(filepath))
+                {
+                    if (line.StartsWith("v2_"))
+                    {
+                        polygons.Add(PolygonFromLine(line));
+                    }
+                }
+            }
+            return polygons;
+        }
+
+        /// <summary>
+        /// An empty list leaves no file behind.
+        /// </summary>
+        private void SavePolygons(string filepath, List<Polygon> polygons)
+        {
+            if (polygons.Count == 0)
+            {
+                if (File.Exists(filepath))
+                {
+                    File.Delete(filepath);
+                }
+                return;
+            }
+            File.WriteAllLines(filepath, polygons.Select(PolygonToLine));
+        }
+
+        private Polygon GetDefaultCloudBoundary()
+        {
+            return new Polygon(new Rectangle(0, 0, PixelWidth, PixelHeight));
+        }
+
+        private void LoadMapExtras()
+        {
+            LoadNav();
+            LoadShopData();
+            List<Polygon> boundary = LoadPolygons(GetBoundaryFilePath(MapName, Hidden));
+            CloudBoundary = boundary.Count > 0 ? boundary[0] : GetDefaultCloudBoundary();
+            InteriorMasks = LoadPolygons(GetExtraFilePath(MapName, Hidden, "_Interiors.txt"));
+            Rivers = LoadPolygons(GetExtraFilePath(MapName, Hidden, "_Rivers.txt"));
+            Lakes = LoadPolygons(GetExtraFilePath(MapName, Hidden, "_Lakes.txt"));
+            Waterfalls = LoadPolygons(GetExtraFilePath(MapName, Hidden, "_Waterfalls.txt"));
+            Editor_LevelWeather.LoadFromFile(this, GetExtraFilePath(MapName, Hidden, "_Weather.txt"));
+        }
+
+        private void SaveMapExtras()
+        {
+            SaveNav();
+            SaveShopData();
+            // An unedited boundary, the whole map, is not kept
+            List<Polygon> boundary = new List<Polygon>();
+            if (CloudBoundary != null && PolygonToLine(CloudBoundary) != PolygonToLine(GetDefaultCloudBoundary()))
+            {
+                boundary.Add(CloudBoundary);
+            }
+            SavePolygons(GetBoundaryFilePath(MapName, Hidden), boundary);
+            SavePolygons(GetExtraFilePath(MapName, Hidden, "_Interiors.txt"), InteriorMasks);
+            SavePolygons(GetExtraFilePath(MapName, Hidden, "_Rivers.txt"), Rivers);
+            SavePolygons(GetExtraFilePath(MapName, Hidden, "_Lakes.txt"), Lakes);
+            SavePolygons(GetExtraFilePath(MapName, Hidden, "_Waterfalls.txt"), Waterfalls);
+            Editor_LevelWeather.SaveToFile(this, GetExtraFilePath(MapName, Hidden, "_Weather.txt"));
+            // Lights not loaded yet would save as none
+            if (lightsLoaded)
+            {
+                File.WriteAllLines(GetExtraFilePath(MapName, Hidden, "_Lights.txt"), Lights.Select(light => light.SaveString()));
+            }
+        }
+        #endregion
+        #endregion
     }
 }

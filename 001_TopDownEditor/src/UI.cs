@@ -91,7 +91,8 @@ namespace TopDownEditor
         KEY_ITEMS,
         UNKNOWN_TRAITS,
         ORE,
-        MAX
+        MAX,
+        MEAT, Armor, Rune
     };
     /// <summary>
     /// Members have implicit values from their order; AnyAnimal comes before Sheep in that
@@ -145,7 +146,8 @@ namespace TopDownEditor
         VOIDE = 0x08,
         SIMPLEWOOD = 0x09,
         MIDWOOD = 0x0A,
-        TOUGHWOOD = 0x0B
+        TOUGHWOOD = 0x0B,
+        FROG = 0x0C, GEM = 0x0D
     };
 
     public enum Gender
@@ -217,6 +219,7 @@ namespace TopDownEditor
         Like,
         Start,
         End,
+        TaskComplete, TellMeAQuest, TellMyDad, WaitForFriend
     }
 
     public enum GenerationsStoryTaskDataType

@@ -96,10 +96,10 @@ namespace TopDownEditor
         /// </summary>
         protected void SetupKeys()
         {
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.DOWN, KeyBindingType.DOWN, PressDown, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.UP, KeyBindingType.DOWN, PressUp, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.UI_DOWN, KeyBindingType.DOWN, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.UI_UP, KeyBindingType.DOWN, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.UI_LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.RACING, MappingLookup.UI_RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
 
             BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.DOWN, KeyBindingType.DOWN, 0.2), PressDown);
             BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.RACING, StickDirection.UP, KeyBindingType.DOWN, 0.2), PressUp);
@@ -140,7 +140,7 @@ namespace TopDownEditor
         {
             // A or INTERACT places the bet immediately, with the selection and amount as they are
             // now.
-            if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.INTERACT))
+            if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT))
             {
                 StartRace();
             }
@@ -253,7 +253,7 @@ namespace TopDownEditor
             game.DrawString("Betting Amount", new Vector2(BaseGame.GameWindowWidth / 2 - 100, 330 + 14), Color.White);
             UI_Helpers.DrawBrassAmount(game, amountToBet, new Vector2(BaseGame.GameWindowWidth / 2 + 120, 330 + 14));
 
-            mouseOverBet = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Racing_Bet, MappingLookup.INTERACT);
+            mouseOverBet = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Racing_Bet, MappingLookup.UI_ACCEPT);
 
             int x = (BaseGame.GameWindowWidth / 2);
             int y = 300;
@@ -263,14 +263,14 @@ namespace TopDownEditor
             downArrow = new Rectangle(x, y + 80, s, s);
             if (CanBetHigher())
             {
-                if (BaseGame.currentGamePadState.IsButtonDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP) || BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || upArrow.Intersects(BaseGame.mouseInput.MousePosition))
+                if (BaseGame.currentGamePadState.IsButtonDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP) || BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || upArrow.Intersects(BaseGame.mouseInput.MousePosition))
                     game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25146), upArrow, Color.White);
                 else
                     game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25123), upArrow, Color.White);
             }
             if (CanBetLower())
             {
-                if (BaseGame.currentGamePadState.IsButtonDown(Buttons.B) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN) || BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || downArrow.Intersects(BaseGame.mouseInput.MousePosition))
+                if (BaseGame.currentGamePadState.IsButtonDown(Buttons.B) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN) || BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || downArrow.Intersects(BaseGame.mouseInput.MousePosition))
                     game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25147), downArrow, Color.White);
                 else
                     game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(25124), downArrow, Color.White);

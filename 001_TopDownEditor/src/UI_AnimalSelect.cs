@@ -110,9 +110,9 @@ namespace TopDownEditor
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), PressRight);
 
-			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, PressLeft, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, PressRight, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.ALT_USE, KeyBindingType.JUST_DOWN, SetPriceToggle, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, PressLeft, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, PressRight, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(2, MappingLookup.GAME_ALT_USE, KeyBindingType.JUST_DOWN, SetPriceToggle, 0.2);
 
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), PressLeft);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(2, StickDirection.RIGHT, KeyBindingType.JUST_DOWN, 0.2), PressRight);
@@ -160,7 +160,7 @@ namespace TopDownEditor
 
 				// Selling from price mode plays a sound and returns at once so nothing else runs
 				// on the same frame.
-				if (CanGift() && (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.INTERACT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept)))
+				if (CanGift() && (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept)))
 				{
 					currentStall.SetPet(toPickFrom[currentHighlight].UniqueID, priceWidget.GetValue());
 					SoundManager.PlaySound("switch");
@@ -193,7 +193,7 @@ namespace TopDownEditor
 
 				if (CanGift())
 				{
-					if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.INTERACT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept))
+					if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept))
 					{
 						currentStall.SetPet(toPickFrom[currentHighlight].UniqueID, priceWidget.GetValue());
 						Finished = true;
@@ -290,10 +290,10 @@ namespace TopDownEditor
 
 			if (CanGift())
 			{
-				mouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Sell", UIPositionManager.AnimalSelect_SellCI.OnScreenPosition);
+				mouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Sell", UIPositionManager.AnimalSelect_SellCI.OnScreenPosition);
 			}
 
-			mouseOverAdjustPrice = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey.ToString(), "Adjust Price", UIPositionManager.AnimalSelect_AdjustPriceCI.OnScreenPosition);
+			mouseOverAdjustPrice = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_ALT_USE].mappedkey.ToString(), "Adjust Price", UIPositionManager.AnimalSelect_AdjustPriceCI.OnScreenPosition);
 			mouseOverExit = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "B" : "Esc", "Close", new Point(BaseGame.GameWindowWidth - 190, BaseGame.GameWindowHeight - 60));
 		}
 	}

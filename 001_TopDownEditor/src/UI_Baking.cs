@@ -127,7 +127,7 @@ namespace TopDownEditor
         private void CookingUpdate()
         {
             // Stick or RIGHT moves the tray 5 px per update, clamped at TRAY_MAX_MOVE.
-            if(BaseGame.currentGamePadState.ThumbSticks.Left.X > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT))
+            if(BaseGame.currentGamePadState.ThumbSticks.Left.X > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT))
             {
                 if (TrayOffsetX < TRAY_MAX_MOVE)
                     TrayOffsetX += 5;
@@ -149,7 +149,7 @@ namespace TopDownEditor
             {
                 if (!startedHeating)
                 {
-                    if(BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP))
+                    if(BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP))
                     {
                         // Raising goes in steps of 5 and starts heating when the offset reaches
                         // -128 or beyond; -128 is not a multiple of 5, so the last step lands at
@@ -172,7 +172,7 @@ namespace TopDownEditor
                     }
                 }else
                 {
-                    if(BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN))
+                    if(BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN))
                     {
                         if (PaddleOffsetY < 0)
                             PaddleOffsetY+= 5;
@@ -216,14 +216,14 @@ namespace TopDownEditor
                     return;
                 }
             }
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.USE_ITEM) || BaseGame.WasButtonPressed(Buttons.Y))
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ACTION) || BaseGame.WasButtonPressed(Buttons.Y))
             {
                 GameStatePlayGame.player.ReactToUse(Dinner);
                 CookReset();
             }
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD))
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED))
                 CookReset();
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || BaseGame.mouseInput.mouseRightClickedOnScreen || BaseGame.WasButtonPressed(Buttons.A))
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || BaseGame.mouseInput.mouseRightClickedOnScreen || BaseGame.WasButtonPressed(Buttons.A))
             {
                 GameStatePlayGame.player.StoreObject(Dinner, false);
                 CookReset();

@@ -175,7 +175,7 @@ namespace TopDownEditor
 
 			if (HitReaction == 0)
 			{
-				if ( GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.INTERACT)|| BaseGame.IsButtonJustDown(Buttons.A) || ( GameStatePlayGame.IsPrimaryMouseButtonJustPressed() && mouseOverStop))
+				if ( GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT)|| BaseGame.IsButtonJustDown(Buttons.A) || ( GameStatePlayGame.IsPrimaryMouseButtonJustPressed() && mouseOverStop))
 				{
 					if (IsInPlayerZone())
 					{
@@ -242,7 +242,7 @@ namespace TopDownEditor
 
 			if (!BaseGame.LastUsedController)
 			{
-				mouseOverStop = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), TextManager.GiveMeTextFromSingleLineGroup("Barter_Stop"), new Point(BaseGame.GameWindowWidth - 200, BaseGame.GameWindowHeight-100));
+				mouseOverStop = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), TextManager.GiveMeTextFromSingleLineGroup("Barter_Stop"), new Point(BaseGame.GameWindowWidth - 200, BaseGame.GameWindowHeight-100));
 			}
 			else
 			{

@@ -17,7 +17,10 @@ namespace TopDownEditor
             PENDING,
             SUCCESS,
             FAILURE,
-            ABORT
+            ABORT,
+
+            NOT_COMPLETED = PENDING,
+            NOT_RESOLVED = PENDING,
         }
         /// <summary>
         /// Stays SUCCESS until Init sets PENDING; callers wait for a value other than PENDING.

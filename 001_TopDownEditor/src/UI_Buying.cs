@@ -77,10 +77,10 @@ namespace TopDownEditor
             BaseGame.inputManager.AddKeyAction(new KeyBinding((int)InputManagerID.UI_GENERIC, StickDirection.RIGHT, KeyBindingType.JUST_DOWN), PressRight);
 
 
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.DOWN, KeyBindingType.JUST_DOWN, PressDown);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.UP, KeyBindingType.JUST_DOWN, PressUp);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, PressLeft);
-            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, PressRight);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.UI_DOWN, KeyBindingType.JUST_DOWN, PressDown);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.UI_UP, KeyBindingType.JUST_DOWN, PressUp);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, PressLeft);
+            GameStatePlayGame.keybindings.SetInputManagerAction((int)InputManagerID.UI_GENERIC, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, PressRight);
 
 
 
@@ -225,7 +225,7 @@ namespace TopDownEditor
             {
                 // A click only buys when the cursor is on an item this frame; Draw has already
                 // moved the highlight to that item.
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverItem != -1))
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverItem != -1))
                 {
                     ConfirmPurchase();
                 }
@@ -384,7 +384,7 @@ namespace TopDownEditor
                 // value otherwise.
                 if (_parent.BrassCount >= sellinglist[highlight].GetCost())
                 {
-                    mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Buying_Buy, MappingLookup.INTERACT);
+                    mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Buying_Buy, MappingLookup.UI_ACCEPT);
                 }
             }
 
@@ -393,7 +393,7 @@ namespace TopDownEditor
 
             if (IsPlayerFocusOnScreen())
             {
-                mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Buying_Cancel, MappingLookup.CANCEL);
+                mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Buying_Cancel, MappingLookup.UI_CANCEL);
             }
             else
             {

@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
+using System.Collections.Generic;
 
 namespace TopDownEditor
 {
@@ -394,7 +395,7 @@ namespace TopDownEditor
         /// Counts the player's known events that fall on the given day and season. Returns 0 when
         /// none match.
         /// </summary>
-        internal int GetEventsOnDate(int day, int season)
+        internal static int GetEventsOnDate(int day, int season)
         {
             int count = 0;
             foreach (CalendarEvent ce in GameStatePlayGame.player.KnownEvents)
@@ -404,6 +405,23 @@ namespace TopDownEditor
             }
 
             return count;
+        }
+
+        /// <summary>Fills events (cleared first) with the player's known events on that date.</summary>
+        internal static void GetEventsOnDate(int day, int season, List<CalendarEvent> events)
+        {
+            events.Clear();
+            foreach (CalendarEvent ce in GameStatePlayGame.player.KnownEvents)
+            {
+                if (ce.Day == day && ce.Season == season)
+                    events.Add(ce);
+            }
+        }
+
+        /// <summary>Whether the player knows of an event on today's date.</summary>
+        internal static bool HasCalendarEventToday()
+        {
+            return GetEventsOnDate(GameStatePlayGame.CURRENT_DAY, GameStatePlayGame.CURRENT_SEASON) > 0;
         }
 
         /// <summary>

@@ -272,7 +272,7 @@ namespace TopDownEditor
                 case ChatTreeSection.T2Gift:
                     // A gift is accepted on the interact mapping, on a click inside the chat item
                     // grid, or on a click on the accept hint.
-                    if ((GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT)) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && UIPositionManager.ChatSystem_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept))
+                    if ((GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT)) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && UIPositionManager.ChatSystem_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept))
                     {
                         GiftAccept();
                     }
@@ -315,7 +315,7 @@ namespace TopDownEditor
                     break;
             }
             // The screen closes on a confirm press only after a branch has set CanExit.
-            if (buttonDownOnUI && (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) 
+            if (buttonDownOnUI && (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) 
                 || BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.A) ||
                 (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverSelect!=-1)) )
             {
@@ -498,7 +498,7 @@ namespace TopDownEditor
             // The bounds check protects the CurrentOptions[selectedOption] reads in every handler.
             if (buttonDownOnUI && ( CurrentOptions.Count > selectedOption && selectedOption >= 0 ) )
             {
-                if (((GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT)) || BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.A) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverSelect != -1)))
+                if (((GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT)) || BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.A) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverSelect != -1)))
                 {
                     if (CanExit)
                     {
@@ -1496,8 +1496,8 @@ namespace TopDownEditor
                 UI_Helpers.DrawSpriteAndGetDrawnSize(game, 7584, new Point(300, 250) + new Point(0, 0));
                 box.Draw(game);
                 DrawNPCLikeDislikes(game);
-                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.ChatSystem_AcceptGift, MappingLookup.INTERACT);
-                mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.ChatSystem_CancelGift, MappingLookup.CANCEL);
+                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.ChatSystem_AcceptGift, MappingLookup.UI_ACCEPT);
+                mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.ChatSystem_CancelGift, MappingLookup.UI_CANCEL);
             }
             else if (ResponseText != "")
             {

@@ -175,40 +175,40 @@ namespace TopDownEditor
         /// </summary>
         protected void DirectionKeyCheck()
         {
-            if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT)
+            if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT)
                 || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadRight)
                 || BaseGame.currentGamePadState.ThumbSticks.Left.X > 0
-                || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.LEFT)
+                || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_LEFT)
                 || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadLeft)
                 || BaseGame.currentGamePadState.ThumbSticks.Left.X < 0
-                || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP)
+                || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP)
                 || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp)
                 || BaseGame.currentGamePadState.ThumbSticks.Left.Y < 0
-                || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN)
+                || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN)
                 || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown)
                 || BaseGame.currentGamePadState.ThumbSticks.Left.Y > 0)
             {
                 if (HoldCount == 0)
                 {
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.LEFT)
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_LEFT)
                         || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadLeft)
                         || BaseGame.currentGamePadState.ThumbSticks.Left.X < 0)
                     {
                         PressLeft();
                     }
-                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT)
+                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT)
                         || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadRight)
                         || BaseGame.currentGamePadState.ThumbSticks.Left.X > 0)
                     {
                         PressRight();
                     }
-                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP)
+                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP)
                         || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp)
                         || BaseGame.currentGamePadState.ThumbSticks.Left.Y > 0)
                     {
                         PressUp();
                     }
-                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN)
+                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN)
                          || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown)
                         || BaseGame.currentGamePadState.ThumbSticks.Left.Y < 0)
                     {
@@ -224,25 +224,25 @@ namespace TopDownEditor
                 // lands on frame HOLD_COUNT and not on frame 0.
                 if (HoldCount % HOLD_COUNT == 0)
                 {
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.LEFT)
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_LEFT)
                          || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadLeft)
                         || BaseGame.currentGamePadState.ThumbSticks.Left.X < 0)
                     {
                         PressLeft();
                     }
-                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT)
+                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT)
                          || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadRight)
                         || BaseGame.currentGamePadState.ThumbSticks.Left.X > 0)
                     {
                         PressRight();
                     }
-                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP)
+                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP)
                          || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp)
                         || BaseGame.currentGamePadState.ThumbSticks.Left.Y > 0)
                     {
                         PressUp();
                     }
-                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN)
+                    else if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN)
                          || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown)
                         || BaseGame.currentGamePadState.ThumbSticks.Left.Y < 0)
                     {
@@ -264,7 +264,7 @@ namespace TopDownEditor
                 Finished = true;
             }
 
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD)
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED)
                 || (mouseOverBook && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
             {
                 // Clamps selectedRecipe into range before the book reopens. With no known recipes
@@ -306,7 +306,7 @@ namespace TopDownEditor
             {
                 // PrepForCookingState runs before the state switches, so the subclass sees the
                 // PREP state while it sets up.
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || BaseGame.WasButtonPressed(Buttons.A) || (mouseOverStartCookin && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || BaseGame.WasButtonPressed(Buttons.A) || (mouseOverStartCookin && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
                 {
                     PrepForCookingState();
                     state = CookingState.COOKING;
@@ -341,7 +341,7 @@ namespace TopDownEditor
             // ingredients the press is ignored and the screen stays on recipe select.
             if (buttonDownOnUI)
             {
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || GameStatePlayGame.IsPrimaryMouseButtonClicked())
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || GameStatePlayGame.IsPrimaryMouseButtonClicked())
                 {
                     if (HasIngredientsForRecipe())
                     {
@@ -539,8 +539,8 @@ namespace TopDownEditor
 
                 DrawSelectedRecipe(game, grid);
                 UI_Helpers.DrawCenteredMiniBox(game, "Move to select recipe", new Point(BaseGame.GameWindowWidth / 2, BaseGame.GameWindowHeight - 60), false);
-                UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Cooking_SelectRecipe, MappingLookup.INTERACT);
-                mouseOverExit = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Book_Close, MappingLookup.CANCEL);
+                UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Cooking_SelectRecipe, MappingLookup.UI_ACCEPT);
+                mouseOverExit = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Book_Close, MappingLookup.UI_CANCEL);
             }
             else
             {
@@ -727,7 +727,7 @@ namespace TopDownEditor
                 if (HasAtLeastOneIngredient())
                 {
                     mouseOverStartCookin = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A"
-                        : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Start Cooking!", new Point(BaseGame.GameWindowWidth / 2 - 60, 20), 0);
+                        : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Start Cooking!", new Point(BaseGame.GameWindowWidth / 2 - 60, 20), 0);
                 }
                 if(BaseGame.LastUsedController == true)
                 {
@@ -737,9 +737,9 @@ namespace TopDownEditor
                 {
                     UI_Helpers.DrawCenteredMiniBox(game, "Mousewheel to change ingredient, Left/Right to switch slot", new Point(BaseGame.GameWindowWidth / 2, BaseGame.GameWindowHeight - 60), false);
                 }
-                mouseOverExit = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Book_Close, MappingLookup.CANCEL);
+                mouseOverExit = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Book_Close, MappingLookup.UI_CANCEL);
                 mouseOverBook = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "X" :
-                    GameStatePlayGame.keybindings.BindingLookup[MappingLookup.DISCARD].mappedkey.ToString(), state == CookingState.PREP ? "Recipe book" : "Close Book", 
+                    GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_DISCARD_NOT_USED].mappedkey.ToString(), state == CookingState.PREP ? "Recipe book" : "Close Book", 
                         new Point(100, 20), 0);
             }
         }
@@ -820,17 +820,17 @@ namespace TopDownEditor
             {
                 if (BaseGame.LastUsedController)
                 {
-                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Cooking_Store, MappingLookup.INTERACT);
-                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Cooking_Eat, MappingLookup.ALT_USE);
-                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Cooking_Discard, MappingLookup.CANCEL);
+                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Cooking_Store, MappingLookup.UI_ACCEPT);
+                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Cooking_Eat, MappingLookup.GAME_ALT_USE);
+                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Cooking_Discard, MappingLookup.UI_CANCEL);
                 }
                 else
                 {
                     mouseOverStore = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.allSprites.GetExpandedSprite(UI_SpecificHelp.GetSecondaryMouseSprite()),
                         "Store", new Point(100, BaseGame.GameWindowHeight - 80), 0);
-                    mouseOverEat = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.USE_ITEM].mappedkey.ToString(),
+                    mouseOverEat = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_ACTION].mappedkey.ToString(),
                         "Eat", new Point(550, BaseGame.GameWindowHeight - 80), 0);
-                    mouseOverDiscard = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.DISCARD].mappedkey.ToString(),
+                    mouseOverDiscard = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_DISCARD_NOT_USED].mappedkey.ToString(),
                         "Discard", new Point(900, BaseGame.GameWindowHeight - 80), 0);
                 }
             }

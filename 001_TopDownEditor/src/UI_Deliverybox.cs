@@ -129,7 +129,7 @@ namespace TopDownEditor
         {
             base.Update();
 
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.ALT_USE) ||
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ALT_USE) ||
                 (mouseOverGift && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
             {
                 GiftItem();
@@ -349,7 +349,7 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseOverGift = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey.ToString(), "Confirm", UIPositionManager.SellingBox_SellingConfirm.OnScreenPosition);
+                    mouseOverGift = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_ALT_USE].mappedkey.ToString(), "Confirm", UIPositionManager.SellingBox_SellingConfirm.OnScreenPosition);
                 }
 
                 if (!foundWantedItem)

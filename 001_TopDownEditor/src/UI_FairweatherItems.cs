@@ -17,6 +17,8 @@ namespace TopDownEditor
         public static int ChoiceCount { get; private set; } = 0;
         public static int XSpacing = 180;
         public static int startItemY = 300;
+        /// <summary>Height of an item slot (items are 42 across, hence the 21 in GetStartX).</summary>
+        public static int YSpacing = 42;
         public static int XOffset = 235;
 
         public bool ChoosingItems;

@@ -86,8 +86,8 @@ namespace TopDownEditor
             // All bindings use id 9 so Cleanup can remove them together.
             BaseGame.inputManager.AddKeyAction(new KeyBinding(9, Buttons.DPadLeft, KeyBindingType.DOWN, 0.2), PressLeft);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(9, Buttons.DPadRight, KeyBindingType.DOWN, 0.2), PressRight);
-            GameStatePlayGame.keybindings.SetInputManagerAction(9, MappingLookup.LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(9, MappingLookup.RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(9, MappingLookup.UI_LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(9, MappingLookup.UI_RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(9, StickDirection.LEFT, KeyBindingType.DOWN, 0.2), PressLeft);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(9, StickDirection.RIGHT, KeyBindingType.DOWN, 0.2), PressRight);
             return base.InitForUse();

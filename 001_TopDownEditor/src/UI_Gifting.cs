@@ -255,7 +255,7 @@ namespace TopDownEditor
                 {
                     if (buttonDownOnUI)
                     {
-                        if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || GameStatePlayGame.IsPrimaryMouseButtonClicked() && (UIPositionManager.Gifting_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)))
+                        if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || GameStatePlayGame.IsPrimaryMouseButtonClicked() && (UIPositionManager.Gifting_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)))
                         {
                             if (box.GetSelectedItem() != -1)
                             {
@@ -319,7 +319,7 @@ namespace TopDownEditor
                         }
                     }
 
-                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.ALT_USE) ||
+                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ALT_USE) ||
                         mouseOverSetPrice && GameStatePlayGame.IsPrimaryMouseButtonClicked())
                     {
                         // With an item chosen this opens pricing; with nothing chosen it saves an
@@ -346,7 +346,7 @@ namespace TopDownEditor
                         settingPrice = false;
                     }
 
-                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
                     {
                         if (interactableObject.stall != null)
                         {
@@ -388,7 +388,7 @@ namespace TopDownEditor
             {
                 if (buttonDownOnUI)
                 {
-                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || GameStatePlayGame.IsPrimaryMouseButtonClicked() && (UIPositionManager.Gifting_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)))
+                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || GameStatePlayGame.IsPrimaryMouseButtonClicked() && (UIPositionManager.Gifting_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)))
                     {
                         GiftAccept();
                     }
@@ -653,17 +653,17 @@ namespace TopDownEditor
             {
                 UIPositionManager.Gifting_AHint.Text = text;
                 // The hover result feeds the mouse click handling for the price accept button.
-                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gifting_AHint, MappingLookup.INTERACT); //need to put this here - before A indicator, so that click detection works
+                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gifting_AHint, MappingLookup.UI_ACCEPT); //need to put this here - before A indicator, so that click detection works
 
                 if(BaseGame.LastUsedController && IsStorage())
                 {
-                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gifting_AHint, MappingLookup.INTERACT);
+                    UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gifting_AHint, MappingLookup.UI_ACCEPT);
                 }
             }
 
             if(IsOverValidLarderItem())
             {
-                UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gifting_YHint, MappingLookup.ALT_USE);
+                UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gifting_YHint, MappingLookup.GAME_ALT_USE);
             }
 
             if (ShowInfoPanel())
@@ -703,7 +703,7 @@ namespace TopDownEditor
             {
                 UIPositionManager.Gifting_BHint.Text = settingPrice ? "Cancel sale" : "Close";
                 // The result is used by Update for mouse closing or cancelling the pricing step.
-                mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gifting_BHint, MappingLookup.CANCEL);
+                mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gifting_BHint, MappingLookup.UI_CANCEL);
             }
 
             DrawHelp(game);
@@ -747,7 +747,7 @@ namespace TopDownEditor
                     {
                         // This runs only on mouse and keyboard input, so the key label is the
                         // bound ALT_USE key.
-                        mouseOverSetPrice = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey.ToString(), "Set Sell Price", UIPositionManager.SellingBox_SellingConfirm.OnScreenPosition);
+                        mouseOverSetPrice = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_ALT_USE].mappedkey.ToString(), "Set Sell Price", UIPositionManager.SellingBox_SellingConfirm.OnScreenPosition);
                     }
                 }
                 else
@@ -760,7 +760,7 @@ namespace TopDownEditor
                     }
                     else
                     {
-                        mouseOverSetPrice = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey.ToString(), "Confirm No Item For Sale", UIPositionManager.SellingBox_SellingConfirm.OnScreenPosition);
+                        mouseOverSetPrice = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_ALT_USE].mappedkey.ToString(), "Confirm No Item For Sale", UIPositionManager.SellingBox_SellingConfirm.OnScreenPosition);
                     }
                 }
 
@@ -796,7 +796,7 @@ namespace TopDownEditor
             }
             else //selling variant SETTING PRICE
             {
-                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GiftSellingItemSetItem, MappingLookup.INTERACT);
+                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GiftSellingItemSetItem, MappingLookup.UI_ACCEPT);
                 if (GameStatePlayGame.DrawShopperDebug)
                 {
                     // Debug readout of the reputation for the price being set, using a blank

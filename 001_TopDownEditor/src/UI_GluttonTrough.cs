@@ -53,7 +53,7 @@ namespace TopDownEditor
                 // Adding needs either a primary click inside the item grid or the interact
                 // mapping, and only while a valid food item is selected and the trough has room.
                 if ((gridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)  && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || 
-                    GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT))
+                    GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT))
                 {
                     // The selection is read before RemoveOneOfSelectedItem runs, so the stock
                     // entry records the item and star rating that were actually taken out of the
@@ -70,7 +70,7 @@ namespace TopDownEditor
                 RemoveOneItem();
             }
 
-            if ((mouseOverClearAll && GameStatePlayGame.IsPrimaryMouseButtonClicked() && buttonDownOnUI) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD))
+            if ((mouseOverClearAll && GameStatePlayGame.IsPrimaryMouseButtonClicked() && buttonDownOnUI) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED))
             {
                 ClearAll();
             }
@@ -132,12 +132,12 @@ namespace TopDownEditor
 
             if (CanAddItem())
             {
-                UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Add", new Point(1000, BaseGame.GameWindowHeight - 300));
+                UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Add", new Point(1000, BaseGame.GameWindowHeight - 300));
             }
             // These hover flags are set while drawing and read by the next Update, so a click acts
             // on what was hovered in the previous frame.
             mouseOverRemoveOne = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "X" : "RMB", "Remove 1", new Point(1000, BaseGame.GameWindowHeight - 250));
-            mouseOverClearAll = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.DISCARD].mappedkey.ToString(), "Clear All", new Point(1000, BaseGame.GameWindowHeight - 200));
+            mouseOverClearAll = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_DISCARD_NOT_USED].mappedkey.ToString(), "Clear All", new Point(1000, BaseGame.GameWindowHeight - 200));
             mouseOverExit = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "B" : "Esc", "Close", new Point(1000, BaseGame.GameWindowHeight - 150));
         }
 

@@ -97,9 +97,9 @@ namespace TopDownEditor
 
       box.ShowRatings = true;
       // The screen only opens if the player holds at least one liked or disliked goddess item.
-      var result = GameStatePlayGame.player.Inventory.GetGroupedItemsForCategory(FilterForItems.GODDESS_LIKE).Count > 0 || GameStatePlayGame.player.Inventory.GetGroupedItemsForCategory(FilterForItems.GODDESS_DISLIKE).Count > 0;
+      var result = GameStatePlayGame.player.Inventory.GetGroupedItemsForCategory(FilterForItems.GODDESS_BOON_LIKE_NEWUI).Count > 0 || GameStatePlayGame.player.Inventory.GetGroupedItemsForCategory(FilterForItems.GODDESS_JINX_LIKE_NEWUI).Count > 0;
       box.InitItemBox(UIPositionManager.Gifting_ItemGridSize.OnScreenRect, UIPositionManager.Gifting_ItemGridBorder.OnScreenRect, FilterForItems.GODDESS_FOOD);
-      box.SetupFilters(new List<FilterForItems>() { FilterForItems.GODDESS_LIKE, FilterForItems.GODDESS_DISLIKE });
+      box.SetupFilters(new List<FilterForItems>() { FilterForItems.GODDESS_BOON_LIKE_NEWUI, FilterForItems.GODDESS_JINX_LIKE_NEWUI });
 
       DrawCharacter = false;
 
@@ -184,7 +184,7 @@ namespace TopDownEditor
 
       if (showingResults)
       {
-        if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT))
+        if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT))
         {
           Finished = true;
         }
@@ -194,7 +194,7 @@ namespace TopDownEditor
 
       if (box.GetSelectedItem() != -1)
       {
-        if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) ||
+        if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) ||
             (GameStatePlayGame.IsPrimaryMouseButtonClicked() && UIPositionManager.Gifting_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)))
         {
           SetupModifierEffect(box.GetSelectedItem());
@@ -210,7 +210,7 @@ namespace TopDownEditor
         box.FilterUp();
       }
 
-      if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD) ||
+      if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED) ||
               (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverBowl) || 
               (mouseOverRemove && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
       {
@@ -218,7 +218,7 @@ namespace TopDownEditor
       }
 
       if (BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.Y) ||
-          GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.USE_ITEM) ||
+          GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ACTION) ||
           (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverConfirm))
       {
         SoundManager.PlaySound("UITick");
@@ -512,7 +512,7 @@ namespace TopDownEditor
           }
         }
 
-        mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_BHint, MappingLookup.CANCEL);
+        mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_BHint, MappingLookup.UI_CANCEL);
       }
       else
       {
@@ -634,14 +634,14 @@ namespace TopDownEditor
         }
         base.Draw(game);
 
-        UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_AHint, MappingLookup.INTERACT);
-        mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_BHint, MappingLookup.CANCEL);
+        UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_AHint, MappingLookup.UI_ACCEPT);
+        mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_BHint, MappingLookup.UI_CANCEL);
         mouseOverRemove = false;
         if (currentOfferings[GetCurrentTopGoddess()].UID != -1)
         {
-          mouseOverRemove = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_XHint, MappingLookup.DISCARD);
+          mouseOverRemove = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_XHint, MappingLookup.GAME_DISCARD_NOT_USED);
         }
-        mouseOverConfirm = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_YHint, MappingLookup.USE_ITEM, Microsoft.Xna.Framework.Input.Buttons.Y);
+        mouseOverConfirm = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Goddess_YHint, MappingLookup.GAME_ACTION, Microsoft.Xna.Framework.Input.Buttons.Y);
         DrawConfirm(game);
       }
 

@@ -2,6 +2,7 @@ using MonoProtoFramework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework.GUI;
+using static MonoProtoFramework.GUI.UIPositionManager;
 
 namespace TopDownEditor
 {
@@ -59,8 +60,8 @@ namespace TopDownEditor
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, Buttons.DPadLeft, KeyBindingType.PRESSED, 0.2), PressLeft);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, Buttons.DPadRight, KeyBindingType.PRESSED, 0.2), PressRight);
 
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.LEFT, KeyBindingType.PRESSED, PressLeft);
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.RIGHT, KeyBindingType.PRESSED, PressRight);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.UI_LEFT, KeyBindingType.PRESSED, PressLeft);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.ID10_UIScreen, MappingLookup.UI_RIGHT, KeyBindingType.PRESSED, PressRight);
 
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirection.LEFT_LEFT, KeyBindingType.PRESSED, 0.2), PressLeft);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.ID10_UIScreen, StickDirection.LEFT_RIGHT, KeyBindingType.PRESSED, 0.2), PressRight);
@@ -130,7 +131,7 @@ namespace TopDownEditor
 					// never assigned on this screen, so it stays an empty rectangle.
 					if (buttonDownOnUI)
 					{
-						if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || BaseGame.WasButtonPressed(Buttons.A) ||
+						if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || BaseGame.WasButtonPressed(Buttons.A) ||
 							(offeringBox.Intersects(BaseGame.mouseInput.MousePosition) && GameStatePlayGame.IsPrimaryMouseButtonClicked()) ||
 							(travelBox.Intersects(BaseGame.mouseInput.MousePosition) && GameStatePlayGame.IsPrimaryMouseButtonClicked()) ||
 							(statusBox.Intersects(BaseGame.mouseInput.MousePosition) && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
@@ -178,7 +179,7 @@ namespace TopDownEditor
 					{
 						// Leaving by the studio transport closes the statue screen. Any other
 						// result of the map returns to CHOICE.
-						if (GameStatePlayGame.transportMethod == TransportMethod.studio)
+						if (GameStatePlayGame.transportMethod == TransportMethod.GoddessTeleport)
 						{
 							Finished = true;
 						}

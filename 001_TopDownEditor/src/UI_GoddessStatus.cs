@@ -89,7 +89,7 @@ namespace TopDownEditor
 					this.Finished = true;
 				}
 				if (BaseGame.IsButtonJustDown(Buttons.X) || 
-					GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD) ||
+					GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED) ||
 					(this.MouseOverInfo && GameStatePlayGame.IsPrimaryMouseButtonClicked()) ||
 					(this.MouseOverClose && this.InfoToggle && GameStatePlayGame.IsPrimaryMouseButtonClicked()) ||
 					 BaseGame.WasButtonPressed(Buttons.B))
@@ -101,7 +101,7 @@ namespace TopDownEditor
 					UIPositionManager.GoddessControlHint_Info.Text = this.InfoToggle ? "Hide Info" : "Show Info";
 				}
 
-				if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) ||
+				if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) ||
 					BaseGame.WasButtonPressed(Buttons.A) ||
 					(this.MouseOverAssign && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
 				{
@@ -327,14 +327,14 @@ namespace TopDownEditor
 			{
 				if (GameStatePlayGame.saveData.PlayerData.offeringData.CurrentWeeklyPoints > 0)
 				{
-					MouseOverAssign = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GoddessControlHint_Assign, MappingLookup.INTERACT);
+					MouseOverAssign = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GoddessControlHint_Assign, MappingLookup.UI_ACCEPT);
 				}
 			}
 
-			MouseOverClose = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GoddessControlHint_Back, MappingLookup.CANCEL);
+			MouseOverClose = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GoddessControlHint_Back, MappingLookup.UI_CANCEL);
 			if (assigningPoints == false)
 			{
-				MouseOverInfo = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GoddessControlHint_Info, MappingLookup.DISCARD);
+				MouseOverInfo = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GoddessControlHint_Info, MappingLookup.GAME_DISCARD_NOT_USED);
 			}
 
 			if (GameStatePlayGame.saveData.PlayerData.offeringData.CurrentWeeklyPoints > 0)

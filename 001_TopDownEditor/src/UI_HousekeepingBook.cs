@@ -108,12 +108,12 @@ namespace TopDownEditor
       BaseGame.inputManager.AddKeyAction(new KeyBinding(12, MonoProtoFramework.StickDirection.RIGHT, KeyBindingType.JUST_DOWN, addedKeyRepeatWait), new Action(PressRight));
       BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.Y, KeyBindingType.JUST_DOWN, 0.2), new Action(PressGather));
       BaseGame.inputManager.AddKeyAction(new KeyBinding(12, Buttons.A, KeyBindingType.JUST_DOWN, 0.2), new Action(PressA));
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.INTERACT, KeyBindingType.JUST_DOWN, new Action(PressA), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.ALT_USE, KeyBindingType.JUST_DOWN, new Action(PressGather), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.DOWN, KeyBindingType.JUST_DOWN, new Action(PressDown), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.UP, KeyBindingType.JUST_DOWN, new Action(PressUp), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, new Action(PressLeft), addedKeyRepeatWait);
-      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, new Action(PressRight), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.UI_ACCEPT, KeyBindingType.JUST_DOWN, new Action(PressA), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.GAME_ALT_USE, KeyBindingType.JUST_DOWN, new Action(PressGather), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.UI_DOWN, KeyBindingType.JUST_DOWN, new Action(PressDown), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.UI_UP, KeyBindingType.JUST_DOWN, new Action(PressUp), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, new Action(PressLeft), addedKeyRepeatWait);
+      GameStatePlayGame.keybindings.SetInputManagerAction(12, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, new Action(PressRight), addedKeyRepeatWait);
     }
 
     public override void Cleanup()
@@ -538,7 +538,7 @@ namespace TopDownEditor
       if (showingHelpInfo)
       {
         BaseGame.inputManager.SuspendKeysForFrame = true;
-        if ((IsExitKeyPressed()) || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT)))
+        if ((IsExitKeyPressed()) || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT)))
         {
           showingHelpInfo = false;
         }
@@ -562,7 +562,7 @@ namespace TopDownEditor
         {
           usingDropdown = false;
         }
-        if ((mouseOverDropdown && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT)))
+        if ((mouseOverDropdown && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT)))
         {
           // With a day selected, the chosen template's hours are copied into the weekday one by
           // one. This relies on the template having at least as many hours as the routine being
@@ -607,7 +607,7 @@ namespace TopDownEditor
         }
         if (schedulerTab == SchedulerTab.Orders)
         {
-          if ((GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT)) || (BaseGame.WasButtonPressed(Buttons.A)) || ((mouseOverHour) && (GameStatePlayGame.IsPrimaryMouseButtonClicked()) && (!BaseGame.LastUsedController)))
+          if ((GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT)) || (BaseGame.WasButtonPressed(Buttons.A)) || ((mouseOverHour) && (GameStatePlayGame.IsPrimaryMouseButtonClicked()) && (!BaseGame.LastUsedController)))
           {
             SetupDropdown();
           }
@@ -1017,7 +1017,7 @@ namespace TopDownEditor
       }
       if (!GameStatePlayGame.saveData.PlayerData.IsGatherActive(GameStatePlayGame.saveData.PlayerData.Partner))
       {
-        mouseOverGatherStart = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gathering_GatherCI, MappingLookup.ALT_USE) && !settingEquipslot;
+        mouseOverGatherStart = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Gathering_GatherCI, MappingLookup.GAME_ALT_USE) && !settingEquipslot;
       }
       UI_Helpers.DrawMiniBox(game, "Progress", UIPositionManager.GatheringProgressHeader.OnScreenPosition, false);
       UI_TileBox progressBox = new UI_TileBox(UIPositionManager.GatheringProgressBox.OnScreenRect, IsSelectedGatherActive() ? GameStatePlayGame.PaperTileBoxSource : GameStatePlayGame.YellowTileBoxSource);
@@ -1196,7 +1196,7 @@ namespace TopDownEditor
         {
           game.DrawStyledString("Already equipped item like this", UIPositionManager.GatheringEquipmentNameLevel.OnScreenPosition.ToVector2() + new Vector2(200, 0), TextStyleEnum.MediumInvalidWrapping);
         }
-        mouseOverEquipThis = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GatheringEquipThis, MappingLookup.INTERACT);
+        mouseOverEquipThis = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.GatheringEquipThis, MappingLookup.UI_ACCEPT);
       }
     }
 
@@ -1308,8 +1308,8 @@ namespace TopDownEditor
 
       if ((BaseGame.LastUsedController) && (!usingDropdown))
       {
-        UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Planner_ToggleDaySelectCI, MappingLookup.DISCARD);
-        UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Planner_SetCI, MappingLookup.INTERACT);
+        UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Planner_ToggleDaySelectCI, MappingLookup.GAME_DISCARD_NOT_USED);
+        UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Planner_SetCI, MappingLookup.UI_ACCEPT);
       }
       #endregion Draw control indicators
 
@@ -1344,8 +1344,8 @@ namespace TopDownEditor
 
         if (BaseGame.LastUsedController)
         {
-          UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Planner_AcceptCI, MappingLookup.INTERACT);
-          UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Planner_CancelCI, MappingLookup.CANCEL);
+          UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Planner_AcceptCI, MappingLookup.UI_ACCEPT);
+          UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Planner_CancelCI, MappingLookup.UI_CANCEL);
         }
         #endregion Draw control indicators
       }

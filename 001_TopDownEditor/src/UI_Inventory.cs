@@ -507,7 +507,7 @@ namespace TopDownEditor
                 // of "Sleepers Zest", so recipe pages must have consecutive IDs starting at that
                 // item.
                 game.DrawWrappedString(LootManager.FullItemList[
-                    RecipeManager.recipes[currentCategoryList[selectedObjectIdx].UniqueID - LootManager.GetIDFromName("Sleepers Zest")].Result].Description,
+                    RecipeManager.recipes[currentCategoryList[selectedObjectIdx].UniqueID - LootManager.GetIDFromName("Sleepers Zest")].result].Description,
                     new Vector2(textStart, selectedPanelStartY + 180), Color.Gold, SELECTED_PANEL_WIDTH - 20);
             }
 

@@ -286,7 +286,7 @@ namespace TopDownEditor
 
         private bool MovementKeyDown()
         {
-            return GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.LEFT) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT);
+            return GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_LEFT) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT);
         }
 
         internal void Update()
@@ -298,7 +298,7 @@ namespace TopDownEditor
                 // resets it to -1 so the next press acts at once.
                 if (BaseGame.gametime.TotalGameTime.TotalSeconds > heldDelay)
                 {
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN))
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN))
                     {
                         selectedObjectIdx += ItemsPerRow;
                         // Scroll one row once the selection passes the last visible line. With 5
@@ -309,15 +309,15 @@ namespace TopDownEditor
                             LineOffset += ItemsPerRow;
                         }
                     }
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP))
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP))
                     {
                         selectedObjectIdx -= ItemsPerRow;
                     }
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.LEFT) && !BaseGame.IsShiftDown())
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_LEFT) && !BaseGame.IsShiftDown())
                     {
                         selectedObjectIdx--;
                     }
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT) && !BaseGame.IsShiftDown())
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT) && !BaseGame.IsShiftDown())
                     {
                         selectedObjectIdx++;
                     }
@@ -367,12 +367,12 @@ namespace TopDownEditor
 
                 if (SplitRatings)
                 {
-                    if (BaseGame.WasButtonPressed(Buttons.LeftShoulder) || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.LEFT) && BaseGame.IsShiftDown()))
+                    if (BaseGame.WasButtonPressed(Buttons.LeftShoulder) || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_LEFT) && BaseGame.IsShiftDown()))
                     {
                         LeftRating();
                     }
 
-                    if (BaseGame.WasButtonPressed(Buttons.RightShoulder) || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.RIGHT) && BaseGame.IsShiftDown()))
+                    if (BaseGame.WasButtonPressed(Buttons.RightShoulder) || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_RIGHT) && BaseGame.IsShiftDown()))
                     {                        
                         RightRating();
                     }
@@ -828,11 +828,11 @@ namespace TopDownEditor
 
         private string GetFilterName()
         {
-            if(currentfilter == FilterForItems.GODDESS_LIKE)
+            if(currentfilter == FilterForItems.GODDESS_BOON_LIKE_NEWUI)
             {
                 return "DESIRED";
             }
-            if(currentfilter == FilterForItems.GODDESS_DISLIKE)
+            if(currentfilter == FilterForItems.GODDESS_JINX_LIKE_NEWUI)
             {
                 return "UNDESIRED";
             }

@@ -128,18 +128,18 @@ namespace TopDownEditor {
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadLeft, KeyBindingType.DOWN, 0.2), PressLeft);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.DPadRight, KeyBindingType.DOWN, 0.2), PressRight);
 
-			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.DOWN, KeyBindingType.DOWN, PressDown, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.UP, KeyBindingType.DOWN, PressUp, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.UI_DOWN, KeyBindingType.DOWN, PressDown, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.UI_UP, KeyBindingType.DOWN, PressUp, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.UI_LEFT, KeyBindingType.DOWN, PressLeft, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(1, MappingLookup.UI_RIGHT, KeyBindingType.DOWN, PressRight, 0.2);
 
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.DOWN, KeyBindingType.DOWN, 0.2), PressDown);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.UP, KeyBindingType.DOWN, 0.2), PressUp);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.LEFT, KeyBindingType.DOWN, 0.2), PressLeft);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, StickDirection.RIGHT, KeyBindingType.DOWN, 0.2), PressRight);
 
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.DISCARD].mappedkey, KeyBindingType.PRESSED, 0.2), MenuSpecificAction );
-			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey, KeyBindingType.PRESSED, 0.2), SelectShop);
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_DISCARD_NOT_USED].mappedkey, KeyBindingType.PRESSED, 0.2), MenuSpecificAction );
+			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_ALT_USE].mappedkey, KeyBindingType.PRESSED, 0.2), SelectShop);
 
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.RightShoulder, KeyBindingType.DOWN, 0.2), MenuChangeRight);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(1, Buttons.LeftShoulder, KeyBindingType.DOWN, 0.2), MenuChangeLeft);
@@ -802,11 +802,11 @@ namespace TopDownEditor {
 			// all input until dismissed, and Draw shows the bonus box while the flag is set.
 			if (currentShop.shopStats.WorldRepChanged) {
 				state = LedgerState.STATUS;
-				if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.INTERACT) || (mouseOverContinue && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
+				if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT) || (mouseOverContinue && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
 					currentShop.shopStats.WorldRepChanged = false;
 				}
 				return;
-			} else if (GameStatePlayGame.WasHelpKeyPressed() || (showingTips && ((BaseGame.WasButtonPressed(Buttons.B) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || (mouseOverContinue && GameStatePlayGame.IsPrimaryMouseButtonClicked()))))) {
+			} else if (GameStatePlayGame.WasHelpKeyPressed() || (showingTips && ((BaseGame.WasButtonPressed(Buttons.B) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || (mouseOverContinue && GameStatePlayGame.IsPrimaryMouseButtonClicked()))))) {
 				showingTips = !showingTips;
 				overrideTipTag = "";
 				return;
@@ -945,7 +945,7 @@ namespace TopDownEditor {
 							// Toggling sort order needs the UI button press flag, so a click
 							// outside the ledger UI does not flip it.
 							if (buttonDownOnUI) {
-								if (GameStatePlayGame.keybindings.WasMappingPressed( MappingLookup.INTERACT ) || (BaseGame.LastUsedController == false && mouseOverToggleOrder && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
+								if (GameStatePlayGame.keybindings.WasMappingPressed( MappingLookup.UI_ACCEPT ) || (BaseGame.LastUsedController == false && mouseOverToggleOrder && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
 									transactionRecentLast = !transactionRecentLast;
 								}
 							}
@@ -970,7 +970,7 @@ namespace TopDownEditor {
 					case LedgerState.EDIT:
 						// Selling starts only from the EDIT page and always needs the separate
 						// confirmation prompt.
-						if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverXDetails)) {
+						if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverXDetails)) {
 							SellShopPrompt = true;
 						}
 						break;
@@ -1145,7 +1145,7 @@ namespace TopDownEditor {
 		}
 
 		private static bool IsAcceptKeyPressed() {
-			return GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT);
+			return GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT);
 		}
 
 		/// <summary>
@@ -1178,7 +1178,7 @@ namespace TopDownEditor {
 				if( mouseOverStock && GameStatePlayGame.IsSecondaryMouseButtonClicked() ) {
 					PressDown();
 				}
-			} else if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) && HasStockItemInInventory()) {
+			} else if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) && HasStockItemInInventory()) {
 				PutInventoryItemInStock();
 				SoundManager.PlaySound("switch");
 			}
@@ -1290,12 +1290,12 @@ namespace TopDownEditor {
 				game.DrawStyledString(_parent.OwnedShops[shopIdx].Name, BaseGame.GameWindowRect.Center.ToVector2(), TextStyleEnum.TODO8, GUI.TextAlignment.CENTER_ALIGNED, GlobalFonts.HeadingsFont);
 				game.DrawStyledString(_parent.OwnedShops[shopIdx].typeOfShop == ShopType.GoodsStore ? "Goods Store" : _parent.OwnedShops[shopIdx].typeOfShop.ToString(), BaseGame.GameWindowRect.Center.ToVector2() + new Vector2(0, 50), TextStyleEnum.TODO8, GUI.TextAlignment.CENTER_ALIGNED, GlobalFonts.HeadingsFont);
 				game.DrawStyledString("Up/Down to select", BaseGame.GameWindowRect.Center.ToVector2() + new Vector2(0, 100), TextStyleEnum.TODO8, GUI.TextAlignment.CENTER_ALIGNED, GlobalFonts.HeadingsFont);
-				mouseOverSelectShop = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Ledger_ViewShop, MappingLookup.INTERACT);
+				mouseOverSelectShop = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Ledger_ViewShop, MappingLookup.UI_ACCEPT);
 				return;
 			}
 			// Hidden while renaming, because the rename box draws its own Cancel hint.
 			if (!EditShopName) {
-				mouseOverExit = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_Close, MappingLookup.CANCEL );
+				mouseOverExit = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_Close, MappingLookup.UI_CANCEL );
 			}
 
 			int countingPosition = 10;
@@ -1379,7 +1379,7 @@ namespace TopDownEditor {
 				}
 			} else if (currentShop.shopStats.WorldRepChanged) {
 				UI_Helpers.DrawWordsInBox(game, "Your shop has reached world rep level " + currentShop.shopStats.WorldRepLevel + "!\nBonuses for this level are\n" + GameStatePlayGame.shopBalance.GetLevelBonusForShopLevel(currentShop), UIPositionManager.Ledger_TipRect.OnScreenRect, TextStyleEnum.TODO8, GameStatePlayGame.SimpleTileBoxSource);
-				mouseOverContinue = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Continue", new Point(BaseGame.GameWindowWidth - 400, BaseGame.GameWindowHeight - 160), 0, 1f);
+				mouseOverContinue = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Continue", new Point(BaseGame.GameWindowWidth - 400, BaseGame.GameWindowHeight - 160), 0, 1f);
 			}
 		}
 
@@ -1437,7 +1437,7 @@ namespace TopDownEditor {
 				mouseOverDown = UI_Helpers.DrawSpriteIsMouseOver(game, 6206, UIPositionManager.Ledger_HireWorkerDown.OnScreenPosition);
 			}
 
-			mouseOverToggleOrder = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Ledger_ToggleOrder, MappingLookup.INTERACT);
+			mouseOverToggleOrder = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Ledger_ToggleOrder, MappingLookup.UI_ACCEPT);
 		}
 
 		/// <summary>
@@ -1820,7 +1820,7 @@ namespace TopDownEditor {
 					
 				} 
 				UIPositionManager.Ledger_AControlHint.Text = editShopHours ? "Set Hours" : "Edit Hours";
-				mouseOverYes = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_AControlHint, MappingLookup.INTERACT );
+				mouseOverYes = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_AControlHint, MappingLookup.UI_ACCEPT );
 				if (editShopHours) {
 					mouseOverNo = UI_Helpers.DrawControlIndicatorIsMouseOver( game, BaseGame.LastUsedController ? "B" : "Esc", "Cancel", UIPositionManager.Ledger_BControl.OnScreenPosition );
 				} else {
@@ -1872,7 +1872,7 @@ namespace TopDownEditor {
 				DrawOrderStockPage( game );
 			} else {
 				if (HasStockItemInInventory()) {
-					UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_InvToStockHint, MappingLookup.INTERACT );
+					UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_InvToStockHint, MappingLookup.UI_ACCEPT );
 				}
 				if (VisibleStockIDs.Count > stockIdx && currentShop.IsOnOrder(VisibleStockIDs[stockIdx])) {
 					UIPositionManager.Ledger_SelectedStockNoOrder.Draw(game);
@@ -1909,9 +1909,9 @@ namespace TopDownEditor {
 			if( GameStatePlayGame.player.BrassCount < GetOrderCost() ) {
 				game.DrawStyledString( "You can't afford that order", UIPositionManager.Ledger_SelectedStockOrderRepNeeded.OnScreenPosition.ToVector2(), TextStyleEnum.TODO13, GUI.TextAlignment.TOP_LEFT );
 			} else {
-				mouseOverYes = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.OrderStockConfirm, MappingLookup.INTERACT);
+				mouseOverYes = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.OrderStockConfirm, MappingLookup.UI_ACCEPT);
 			}
-			mouseOverNo = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.OrderStockCancel, MappingLookup.CANCEL);
+			mouseOverNo = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.OrderStockCancel, MappingLookup.UI_CANCEL);
 		}
 
 		private int GetAvailabilityOfSelectedOre() {
@@ -2046,7 +2046,7 @@ namespace TopDownEditor {
 
 				if (forHireWorkers.Count > 0 && currentShop.Workers.Count < WORKER_CAP) {
 					UIPositionManager.Ledger_AControlHint.Text = "Hire";
-					mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Ledger_AControlHint, MappingLookup.INTERACT); 
+					mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Ledger_AControlHint, MappingLookup.UI_ACCEPT); 
 				}
 				if (hireStaffPrompt) {
 					mouseOverAccept = false;
@@ -2110,7 +2110,7 @@ namespace TopDownEditor {
 					game.DrawStyledString( "No workers employed", new Vector2( 200, ypos + 50 ), TextStyleEnum.TODO13, GUI.TextAlignment.TOP_LEFT );
 				} else {
 					UIPositionManager.Ledger_AControlHint.Text = GetTextForStaffEdit();
-					mouseOverAccept = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_AControlHint, MappingLookup.INTERACT );
+					mouseOverAccept = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_AControlHint, MappingLookup.UI_ACCEPT );
 				}
 			}
 
@@ -2357,14 +2357,14 @@ namespace TopDownEditor {
 			game.DrawStyledString(currentShop.Name, new Vector2(BaseGame.GameWindowWidth / 2 + 250, 140), TextStyleEnum.TODO8, GUI.TextAlignment.CENTER_ALIGNED, GlobalFonts.HeadingsFont );
 			if (XDetails != "") {
 				UIPositionManager.Ledger_XControlHint.Text = XDetails;
-				mouseOverXDetails = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_XControlHint, MappingLookup.DISCARD ); 
+				mouseOverXDetails = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_XControlHint, MappingLookup.GAME_DISCARD_NOT_USED ); 
 			} else {
 				mouseOverXDetails = false;
 			}
 			// Hidden while renaming or editing staff, since switching shops then would leave the
 			// edit behind.
 			if (GameStatePlayGame.saveData.PlayerData.ShopsOwned.Count > 1 && !EditShopName && !settingStaffValue) {
-				mouseOverSelectShop = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_YControlHint, MappingLookup.ALT_USE );
+				mouseOverSelectShop = UI_SpecificHelp.DrawControlHint( game, UIPositionManager.Ledger_YControlHint, MappingLookup.GAME_ALT_USE );
 			}
 			UI_Helpers.DrawBrassCounter(game, UIPositionManager.LedgerMoney_Position.OnScreenPosition, GameStatePlayGame.player.BrassCount);
 		}

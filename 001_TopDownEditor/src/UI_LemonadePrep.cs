@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
+using MonoProtoFramework.GUI;
 using Microsoft.Xna.Framework.Input;
 
 namespace TopDownEditor
@@ -233,10 +234,10 @@ namespace TopDownEditor
 		/// </summary>
 		private void SetupKeys()
 		{
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.DOWN, KeyBindingType.JUST_DOWN, PressDown, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.UP, KeyBindingType.JUST_DOWN, PressUp, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, PressLeft, 0.2);
-			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, PressRight, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.UI_DOWN, KeyBindingType.JUST_DOWN, PressDown, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.UI_UP, KeyBindingType.JUST_DOWN, PressUp, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, PressLeft, 0.2);
+			GameStatePlayGame.keybindings.SetInputManagerAction(InputManagerID.UIPREP_BOX, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, PressRight, 0.2);
 			
 
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(InputManagerID.UIPREP_BOX, StickDirection.LEFT_DOWN, KeyBindingType.JUST_DOWN, 0.2), PressDown);
@@ -325,7 +326,7 @@ namespace TopDownEditor
 
 			// Accept runs before the screen switch below, so a press can move to the next screen
 			// and then have that screen's scroll and mouse handling run in the same frame.
-			if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.INTERACT))
+			if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT))
 			{
 				Accept();
 			}
@@ -392,7 +393,7 @@ namespace TopDownEditor
 				}
 			}
 			
-			if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.ALT_USE))
+			if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ALT_USE))
 			{
 				// The chooser opens only when there is something to pick.
 				if (currentScreen == Screen.ITEM_TO_SELL && sellableItems.Count > 0)
@@ -740,7 +741,7 @@ namespace TopDownEditor
 
 			if (CanGoHigher())
 			{
-				if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP)
+				if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP)
 					|| BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY
 					|| (upArrow.Intersects(BaseGame.mouseInput.MousePosition) && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
 				{
@@ -754,7 +755,7 @@ namespace TopDownEditor
 
 			if (CanGoLower())
 			{
-				if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN)
+				if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN)
 					|| BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY
 					|| downArrow.Intersects(BaseGame.mouseInput.MousePosition) && GameStatePlayGame.IsPrimaryMouseButtonClicked())
 				{
@@ -782,7 +783,7 @@ namespace TopDownEditor
 					{
 						isMouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(
 							game,
-							BaseGame.LastUsedController? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(),
+							BaseGame.LastUsedController? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(),
 							"Accept",
 							new Point(acceptBoxXStart, boxTop));
 
@@ -810,13 +811,13 @@ namespace TopDownEditor
 				case Screen.ITEM_TO_SELL:
 					isMouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(
 							game, 
-							BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(),
+							BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(),
 							"Begin",
 							new Point(acceptBoxXStart, boxTop + 80));
 
 					isMouseOverChoose = UI_Helpers.DrawControlIndicatorIsMouseOver(
 							game,
-							BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey.ToString(),
+							BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_ALT_USE].mappedkey.ToString(),
 							"Choose",
 							new Point(250, 95));
 
@@ -939,7 +940,7 @@ namespace TopDownEditor
 				else
 				{
 					game.DrawStyledString("Move to select item, " 
-						+ GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString()  + " to select item, Esc to Exit",
+						+ GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString()  + " to select item, Esc to Exit",
 						new Vector2(BaseGame.GameWindowWidth / 2, BaseGame.GameWindowHeight - 50),
 						TextStyleEnum.BORDERED_TEXT,
 						TextAlignment.CENTER);

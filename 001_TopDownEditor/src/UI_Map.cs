@@ -9,7 +9,7 @@ namespace TopDownEditor
     /// </summary>
     public class UI_Map : UI_ScreenBase
     {
-        List<MapNode> mapNodes = new List<MapNode>();
+        internal List<MapNode> mapNodes = new List<MapNode>();
 
         public UI_Map(PlayerEntity parent) : base(parent)
         {

@@ -133,7 +133,7 @@ namespace TopDownEditor
                 // Placed after the last row, since drawStartPos has advanced past every resident.
                 UI_Helpers.DrawMiniBox(game, "Item permission granted", drawStartPos + new Point(440, 0));
             }
-            mouseOverClose = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Mon_Close, MappingLookup.CANCEL);
+            mouseOverClose = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Mon_Close, MappingLookup.UI_CANCEL);
         }
 
         internal override void DebugAdd()

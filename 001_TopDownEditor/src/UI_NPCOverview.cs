@@ -182,7 +182,7 @@ namespace TopDownEditor
 				    GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP))
 				{
 					heldDelay = BaseGame.gametime.TotalGameTime.TotalSeconds +
-					            GameStatePlayGame.INVENTORY_HELD_TIME_TILL_MOVE;
+					            UI_Inventory.INVENTORY_HELD_TIME_TILL_MOVE;
 				}
 				else
 				{

@@ -64,7 +64,7 @@ namespace TopDownEditor
             DrawInfo(game, _parent, target, InfoType.TRAIT_1, new Point(middle.X - 100, middle.Y + 150), 140, Color.LightCoral, Color.Black, 3181);
             DrawInfo(game, _parent, target, InfoType.TRAIT_2, new Point(middle.X - 100, middle.Y + 150+30), 140, Color.LightCoral, Color.Black, 3181);
             DrawInfo(game, _parent, target, InfoType.TRAIT_3, new Point(middle.X - 100, middle.Y + 150 + 60), 140, Color.LightCoral, Color.Black, 3181);
-            mouseOverExit = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Map_Close, MappingLookup.CANCEL);
+            mouseOverExit = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Map_Close, MappingLookup.UI_CANCEL);
         }
 
         /// <summary>

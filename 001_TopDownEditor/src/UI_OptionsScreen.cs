@@ -608,7 +608,7 @@ namespace TopDownEditor
         internal override void Update()
         {
             base.CommonUpdate();
-            BaseGame.ShowMouseCursor_MaybeRedundant = true;
+            BaseGame.ShowMouseCursor = true;
             BaseGame.EnableBlur = true;
             // Highlights a ratio button when the camera width matches that mode: 800 for 4:3 and
             // 960 for 16:9.

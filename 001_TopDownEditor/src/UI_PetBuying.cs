@@ -68,8 +68,8 @@ namespace TopDownEditor
             BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.JUST_DOWN), PressLeft);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.JUST_DOWN), PressRight);
 
-            GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, PressLeft);
-            GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, PressRight);
+            GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, PressLeft);
+            GameStatePlayGame.keybindings.SetInputManagerAction(UIKeyPressID, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, PressRight);
 
             BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.LEFT_LEFT, KeyBindingType.JUST_DOWN), PressLeft);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(UIKeyPressID, StickDirection.LEFT_RIGHT, KeyBindingType.JUST_DOWN), PressRight);
@@ -109,7 +109,7 @@ namespace TopDownEditor
 
         internal override void Update()
         {
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.A) || (mouseOverBuy && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.A) || (mouseOverBuy && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
             {
                 BuyPet();
             }
@@ -188,7 +188,7 @@ namespace TopDownEditor
                 count++;
             }
 
-            mouseOverBuy = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Buy", new Point(BaseGame.GameWindowWidth/2 - 250, tb.Location.Bottom + 30));
+            mouseOverBuy = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Buy", new Point(BaseGame.GameWindowWidth/2 - 250, tb.Location.Bottom + 30));
             mouseOverCancel = UI_Helpers.DrawControlIndicatorIsMouseOver(game, "B", "Cancel", new Point(BaseGame.GameWindowWidth / 2 + 150, tb.Location.Bottom + 30));
 
             UI_Helpers.DrawBrassCounter(game, Point.Zero, GameStatePlayGame.player.BrassCount);

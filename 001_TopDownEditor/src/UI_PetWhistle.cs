@@ -88,8 +88,8 @@ namespace TopDownEditor
         {
             // All bindings use ID 15, so ClearKeys can remove them in one call; both sticks and
             // the d-pad repeat every 0.2.
-            GameStatePlayGame.keybindings.SetInputManagerAction(15, MappingLookup.UP, KeyBindingType.DOWN, PressUp, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(15, MappingLookup.DOWN, KeyBindingType.DOWN, PressDown, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(15, MappingLookup.UI_UP, KeyBindingType.DOWN, PressUp, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(15, MappingLookup.UI_DOWN, KeyBindingType.DOWN, PressDown, 0.2);
 
             BaseGame.inputManager.AddKeyAction(new KeyBinding(15, Buttons.DPadUp, KeyBindingType.DOWN, 0.2), PressUp);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(15, Buttons.DPadDown, KeyBindingType.DOWN, 0.2), PressDown);
@@ -153,17 +153,17 @@ namespace TopDownEditor
                 if (pet.Personality != null && pet.Personality.ToldToFollow) {
                     // A pet told to follow can be sent home or made to stay; otherwise only a
                     // summon is offered.
-                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD) || BaseGame.WasButtonPressed(Buttons.X) || (mouseOverSendHome && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
+                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED) || BaseGame.WasButtonPressed(Buttons.X) || (mouseOverSendHome && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
                         pet.Personality.ToggleFollowOverride();
                         SoundManager.PlaySound("DogWhistleSendHome");
                     }
 
-                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.ALT_USE) || BaseGame.WasButtonPressed(Buttons.Y) || (mouseOverStay && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
+                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ALT_USE) || BaseGame.WasButtonPressed(Buttons.Y) || (mouseOverStay && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
                         pet.Personality.ToggleFollowToStay();
                         SoundManager.PlaySound("DogWhistleStay");
                     }
                 }
-                else if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || BaseGame.WasButtonPressed(Buttons.A) || (mouseOverSummon && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
+                else if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || BaseGame.WasButtonPressed(Buttons.A) || (mouseOverSummon && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
                     // An owl may have no personality yet; one is made so ToggleFollowOverride
                     // below has an object.
                     if (anim.animalType == AnimalType.Owl && anim.Personality == null) {
@@ -207,7 +207,7 @@ namespace TopDownEditor
             }
 
             // Closes on exit, Cancel click, the DISMOUNT mapping or left shoulder.
-            if (IsExitKeyPressed() || (mouseOverCancel && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISMOUNT) || BaseGame.WasButtonPressed(Buttons.LeftShoulder)) {
+            if (IsExitKeyPressed() || (mouseOverCancel && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISMOUNT) || BaseGame.WasButtonPressed(Buttons.LeftShoulder)) {
                 Finished = true;
             }
         }
@@ -261,7 +261,7 @@ namespace TopDownEditor
             // Arrows are drawn only when more pets lie in that direction; otherwise the hover flag
             // keeps its last value.
             if (selectedPet > 0) {
-                if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP) ||
+                if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP) ||
                     BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY ||
                     (mouseOverUp && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
                     mouseOverUp = UI_Helpers.DrawSpriteIsMouseOver(game, 6205, UIPositionManager.PetWhistleUpArrow.OnScreenPosition);
@@ -272,7 +272,7 @@ namespace TopDownEditor
             }
             
             if (selectedPet < availablePets.Count - 1) {
-                if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN) ||
+                if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN) ||
                     BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY ||
                     (mouseOverDown && GameStatePlayGame.IsPrimaryMouseButtonClicked())) {
                     mouseOverDown = UI_Helpers.DrawSpriteIsMouseOver(game, 6206, UIPositionManager.PetWhistleDownArrow.OnScreenPosition);
@@ -282,7 +282,7 @@ namespace TopDownEditor
                 }
             }
 
-            mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.PetWhistleClose, MappingLookup.CANCEL);
+            mouseOverCancel = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.PetWhistleClose, MappingLookup.UI_CANCEL);
 
             // Action hover flags are reset every frame so hints not drawn cannot take a click in
             // Update.
@@ -294,11 +294,11 @@ namespace TopDownEditor
             ScriptSimBase pet = SimManager.PermanentSimLookup[availablePets[selectedPet]];
             if (selectedPet >= 0 && selectedPet < availablePets.Count && pet is ScriptSim_Animal anim && !anim.ForSale) {
                 if (pet.Personality != null && pet.Personality.ToldToFollow) {
-                    mouseOverSendHome = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.PetWhistleSendHome, MappingLookup.DISCARD);
-                    mouseOverStay = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.PetWhistleStay, MappingLookup.ALT_USE);
+                    mouseOverSendHome = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.PetWhistleSendHome, MappingLookup.GAME_DISCARD_NOT_USED);
+                    mouseOverStay = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.PetWhistleStay, MappingLookup.GAME_ALT_USE);
                 }
                 else {
-                    mouseOverSummon = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.PetWhistleSummon, MappingLookup.INTERACT);
+                    mouseOverSummon = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.PetWhistleSummon, MappingLookup.UI_ACCEPT);
                 }
             }
         }

@@ -52,16 +52,16 @@ namespace TopDownEditor
             // not clamped either.
             if (BaseGame.gametime.TotalGameTime.TotalSeconds > heldDelay)
             {
-                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN))                
+                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN))                
                     PressDown();               
 
-                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP))
+                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP))
                     PressUp();
 
-                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.LEFT))
+                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_LEFT))
                     PressLeft();
 
-                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT))
+                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT))
                     PressRight();
 
 
@@ -149,10 +149,10 @@ namespace TopDownEditor
 
         private bool MovementKeyDown()
         {
-            return GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN) || 
-                 GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP)    ||
-                 GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.LEFT)   ||
-                 GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT);                 
+            return GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN) || 
+                 GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP)    ||
+                 GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_LEFT)   ||
+                 GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT);                 
 
         }
 
@@ -190,12 +190,12 @@ namespace TopDownEditor
                     {
                         // The arrow is drawn 4 pixels higher while pushed, as press feedback. Its
                         // hover result feeds the next Update, so it is a frame behind the input.
-                        if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP) || BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || (mouseOverUp && GameStatePlayGame.IsPrimaryMouseButtonClicked()))                       
+                        if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP) || BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || (mouseOverUp && GameStatePlayGame.IsPrimaryMouseButtonClicked()))                       
                             mouseOverUp = UI_Helpers.DrawSpriteIsMouseOver(game, (int)SpriteName.UI_ARROW, new Point(location.X - 10, location.Y - 24));                        
                         else
                             mouseOverUp = UI_Helpers.DrawSpriteIsMouseOver(game, (int)SpriteName.UI_ARROW, new Point(location.X - 10, location.Y - 20));
 
-                        if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN) || BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || (mouseOverDown && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+                        if (BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN) || BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY || (mouseOverDown && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
                             mouseOverDown = UI_Helpers.DrawSpriteIsMouseOver(game, (int)SpriteName.UI_ARROW_DOWN, new Point(location.X - 10, location.Y + 32));                        
                         else
                             mouseOverDown = UI_Helpers.DrawSpriteIsMouseOver(game, (int)SpriteName.UI_ARROW_DOWN, new Point(location.X - 10, location.Y + 28));

@@ -29,7 +29,7 @@ namespace TopDownEditor
 
             if (buttonDownOnUI)
             {
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) ||
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) ||
                      (mouseoverAccept && !BaseGame.LastUsedController && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
                 {
                     SoundManager.PlaySound("Bubble", 1f, 0f, false);
@@ -69,7 +69,7 @@ namespace TopDownEditor
                 UI_Helpers.DrawStarRating(game, GameStatePlayGame.saveData.PlayerData.sack[0].StarRating, UIPositionManager.Sack_Rating.OnScreenPosition);
 
                 // The hint's mouse-over state is stored here for the next Update's click test.
-                mouseoverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Sack_Accept, MappingLookup.INTERACT);                        
+                mouseoverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Sack_Accept, MappingLookup.UI_ACCEPT);                        
                 
             }            
         }       

@@ -112,7 +112,7 @@ namespace TopDownEditor
             // Sell Confirm Option.
             if (ToSell != -1)
             {
-                if ((mouseOverSell && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.ALT_USE))
+                if ((mouseOverSell && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ALT_USE))
                 {
                     SellItemToShopkeep();
                 }
@@ -293,7 +293,7 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    mouseOverSell = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.ALT_USE].mappedkey.ToString(), "Confirm", UIPositionManager.SellingBox_SellingConfirm.OnScreenPosition);
+                    mouseOverSell = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "Y" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.GAME_ALT_USE].mappedkey.ToString(), "Confirm", UIPositionManager.SellingBox_SellingConfirm.OnScreenPosition);
                 }
             }
 

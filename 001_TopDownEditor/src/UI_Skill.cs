@@ -116,7 +116,7 @@ namespace TopDownEditor
             {
                 if (SkillCompleteText != "")
                 {
-                    if (BaseGame.WasKeyPressed(Keys.Escape, false) || ( buttonDownOnUI && ( GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()) ) ) )
+                    if (BaseGame.WasKeyPressed(Keys.Escape, false) || ( buttonDownOnUI && ( GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()) ) ) )
                     {
                         SkillCompleteText = "";
                     }
@@ -222,16 +222,16 @@ namespace TopDownEditor
             // keys resets the delay.
             if (BaseGame.gametime.TotalGameTime.TotalSeconds > heldDelay)
             {
-                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN))
+                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN))
                 {
                     currentSkillTree.MoveHighlightDown();
                 }
-                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP))
+                if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP))
                 {
                     currentSkillTree.MoveHighlightUp();
                 }
 
-                if ((GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP)))
+                if ((GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN) || GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP)))
                 {
                     heldDelay = BaseGame.gametime.TotalGameTime.TotalSeconds + UI_ItemBox.INVENTORY_HELD_TIME_TILL_MOVE;
                 }
@@ -241,7 +241,7 @@ namespace TopDownEditor
                 }
             }
 
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
             {
                 if (buttonDownOnUI && GameStatePlayGame.player.TargetedSim != null && GameStatePlayGame.player.TargetedSim.IsMaster())
                 {
@@ -300,7 +300,7 @@ namespace TopDownEditor
 
             if (GameStatePlayGame.player.TargetedSim != null && GameStatePlayGame.player.TargetedSim.IsMaster())
             {
-                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Skill_ReturnToGifting, MappingLookup.INTERACT, Buttons.A);
+                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Skill_ReturnToGifting, MappingLookup.UI_ACCEPT, Buttons.A);
             }
             if (GameStatePlayGame.player.playerMode == PlayerMode.AnyKeyDismissRead)
             {
@@ -323,7 +323,7 @@ namespace TopDownEditor
             {
                 game.DrawColoredRectangle(BaseGame.GameWindowRect, Color.Black * 0.8f);
                 UI_Helpers.DrawBoxWithText(game, SkillCompleteText, new Point(0, 200), GameStatePlayGame.CompleteDarkTileBoxSource);
-                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Skill_Complete, MappingLookup.INTERACT, Buttons.A);
+                mouseOverAccept = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Skill_Complete, MappingLookup.UI_ACCEPT, Buttons.A);
             }
         }
 

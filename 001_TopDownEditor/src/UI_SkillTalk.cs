@@ -49,8 +49,8 @@ namespace TopDownEditor
 
         void SetupKeys()
         {
-            GameStatePlayGame.keybindings.SetInputManagerAction(6, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, this.PressLeft, 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(6, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, this.PressRight, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(6, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, this.PressLeft, 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(6, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, this.PressRight, 0.2);
 
             //Duplicate these keybindings into the inputmanager for the dpad, this is called outside of the game
             BaseGame.inputManager.AddKeyAction(new KeyBinding(6, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), this.PressLeft);
@@ -110,7 +110,7 @@ namespace TopDownEditor
 
             if(CanGiftTowardsSkill())
             {
-                if (BaseGame.IsButtonJustDown(Microsoft.Xna.Framework.Input.Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.INTERACT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept))
+                if (BaseGame.IsButtonJustDown(Microsoft.Xna.Framework.Input.Buttons.A) || GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && mouseOverAccept))
                 {
                     //hey giveme that!
                     ScriptSim_NPC target = GameStatePlayGame.player.TargetedSim as ScriptSim_NPC;
@@ -244,7 +244,7 @@ namespace TopDownEditor
             // The Gift prompt is drawn only while a gift is possible. Otherwise mouseOverAccept
             // keeps its last value, and Update checks CanGiftTowardsSkill before reading it.
             if(CanGiftTowardsSkill())
-                mouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Gift", new Point((BaseGame.GameWindowWidth / 2) - 75, (BaseGame.GameWindowHeight - 60)));
+                mouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Gift", new Point((BaseGame.GameWindowWidth / 2) - 75, (BaseGame.GameWindowHeight - 60)));
 
             mouseOverExit = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "B" : "Esc", "Close", new Point((BaseGame.GameWindowWidth - 190), (BaseGame.GameWindowHeight - 60)));
         }

@@ -93,10 +93,10 @@ namespace TopDownEditor
             MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadUp, KeyBindingType.JUST_DOWN, 0.2), new Action(PressUp));
             MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), new Action(PressLeft));
             MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), new Action(PressRight));
-            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.DOWN, KeyBindingType.JUST_DOWN, new Action(PressDown), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.UP, KeyBindingType.JUST_DOWN, new Action(PressUp), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.LEFT, KeyBindingType.JUST_DOWN, new Action(PressLeft), 0.2);
-            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.RIGHT, KeyBindingType.JUST_DOWN, new Action(PressRight), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.UI_DOWN, KeyBindingType.JUST_DOWN, new Action(PressDown), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.UI_UP, KeyBindingType.JUST_DOWN, new Action(PressUp), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.UI_LEFT, KeyBindingType.JUST_DOWN, new Action(PressLeft), 0.2);
+            GameStatePlayGame.keybindings.SetInputManagerAction(5, MappingLookup.UI_RIGHT, KeyBindingType.JUST_DOWN, new Action(PressRight), 0.2);
             MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.DOWN, KeyBindingType.JUST_DOWN, 0.2), new Action(PressDown));
             MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.UP, KeyBindingType.JUST_DOWN, 0.2), new Action(PressUp));
             MonoProtoFramework.BaseGame.inputManager.AddKeyAction(new KeyBinding(5, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), new Action(PressLeft));
@@ -304,7 +304,7 @@ namespace TopDownEditor
             switch (squealState)
             {
                 case SquealState.INTRO:
-                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
                     {
                         // Without the fee, pressing interact leaves the screen. Draw shows the
                         // no-money text in that case.
@@ -355,7 +355,7 @@ namespace TopDownEditor
                     }
                     break;
                 case SquealState.TUTORIAL:
-                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || BaseGame.WasButtonPressed(Buttons.A)|| (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || BaseGame.WasButtonPressed(Buttons.A)|| (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
                     {
                         GameStatePlayGame.saveData.PlayerData.SquealTutorialDone =true;
                         GameStatePlayGame.SwitchInTempMusic("[EVENT] heartbeat(loop)",true,true, false);
@@ -364,7 +364,7 @@ namespace TopDownEditor
                     }
                     break;
                 case SquealState.DECLINE:
-                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || BaseGame.WasButtonPressed(Buttons.A) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+                    if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || BaseGame.WasButtonPressed(Buttons.A) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
                     {
                         HandleFinish();
                     }
@@ -384,7 +384,7 @@ namespace TopDownEditor
 
                         // A mouse click counts anywhere on screen. It pops whatever balloonOver
                         // holds, which the hover loop above has just updated.
-                        if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || GameStatePlayGame.IsPrimaryMouseButtonClicked())
+                        if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || GameStatePlayGame.IsPrimaryMouseButtonClicked())
                         {
                             if (!balloons[balloonOver].popped)
                             {
@@ -425,7 +425,7 @@ namespace TopDownEditor
                             this.balloonOver = i;
                         }
                     }
-                    if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || GameStatePlayGame.IsPrimaryMouseButtonClicked())
+                    if (BaseGame.IsButtonJustDown(Buttons.A) || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || GameStatePlayGame.IsPrimaryMouseButtonClicked())
                     {
                         // Popping an already popped balloon does nothing, so the round only ends
                         // on the remaining balloon.
@@ -618,15 +618,15 @@ namespace TopDownEditor
                     // Each state's Draw call sets mouseOverAccept/mouseOverExit, and Update reads
                     // them. So hover state lags one frame and holds its last value in states that
                     // do not draw the control.
-                    mouseOverAccept = MonoProtoFramework.UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Continue", new Point(BaseGame.GameWindowWidth - 480, 300));
+                    mouseOverAccept = MonoProtoFramework.UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Continue", new Point(BaseGame.GameWindowWidth - 480, 300));
                     break;
                 case SquealState.TUTORIAL:
                     MonoProtoFramework.UI_Helpers.DrawBoxWithText(game, TextManager.GiveMeSpecificTextFromGroup("GnomeEdTUTORIAL", 0), new Point(0, 100), GameStatePlayGame.LightGreenTileBoxSource);
-                    mouseOverAccept = MonoProtoFramework.UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Continue", new Point(BaseGame.GameWindowWidth - 480, BaseGame.GameWindowHeight - 100));
+                    mouseOverAccept = MonoProtoFramework.UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Continue", new Point(BaseGame.GameWindowWidth - 480, BaseGame.GameWindowHeight - 100));
                     break;
                 case SquealState.DECLINE:
                     MonoProtoFramework.UI_Helpers.DrawBoxWithText(game, TextManager.GiveMeSpecificTextFromGroup("GnomeEdLEAVE_IMMEDIATE", 0), new Point(0, 100), GameStatePlayGame.LightGreenTileBoxSource);
-                    mouseOverAccept = MonoProtoFramework.UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Continue", new Point(BaseGame.GameWindowWidth - 480, BaseGame.GameWindowHeight - 100));
+                    mouseOverAccept = MonoProtoFramework.UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Continue", new Point(BaseGame.GameWindowWidth - 480, BaseGame.GameWindowHeight - 100));
                     break;
                 case SquealState.GAME_CHOICE:
                     MonoProtoFramework.UI_Helpers.DrawBoxWithText(game, TextManager.GiveMeSpecificTextFromGroup("GnomeEdINTRO", this.introLine), new Point(0, 100), GameStatePlayGame.LightGreenTileBoxSource);

@@ -151,7 +151,7 @@ namespace TopDownEditor
             BaseGame.EnableBlur = true;
 
             if(IsExitKeyPressed() || ((GameStatePlayGame.IsPrimaryMouseButtonClicked()  && mouseOverExit ) 
-                || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.PLAYER_INFO) ) )
+                || GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_PLAYER_INFO) ) )
 			{
                 // Close goes back one level: it hides the details overlay first, and a second
                 // press closes the screen.
@@ -202,7 +202,7 @@ namespace TopDownEditor
 
             if (currentSection == StatusSection.PLAYER)
             {
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD) || (mouseOverToggle && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED) || (mouseOverToggle && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
                 {
                     showDetails = !showDetails;
                 }
@@ -235,7 +235,7 @@ namespace TopDownEditor
 
             if (currentSection == StatusSection.PLAYER)
             {
-                mouseOverToggle = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Status_ToggleDetails, MappingLookup.DISCARD, Buttons.X);
+                mouseOverToggle = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Status_ToggleDetails, MappingLookup.GAME_DISCARD_NOT_USED, Buttons.X);
 
             }
 
@@ -248,7 +248,7 @@ namespace TopDownEditor
                 DrawDetails(game);
                 // The toggle hint is redrawn above the dark overlay so it can still be seen and
                 // clicked.
-                mouseOverToggle = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Status_ToggleDetails, MappingLookup.DISCARD, Buttons.X);
+                mouseOverToggle = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.Status_ToggleDetails, MappingLookup.GAME_DISCARD_NOT_USED, Buttons.X);
                 return;
             }
             else

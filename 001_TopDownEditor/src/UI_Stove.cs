@@ -103,7 +103,7 @@ namespace TopDownEditor
                 // Serving runs before this frame's add, stir and heat handling. The same INTERACT
                 // or A press can't both serve and add an ingredient, because the add branch checks
                 // inPot.Count < MaxInPot and the pot is full.
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) ||
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) ||
                     BaseGame.WasButtonPressed(Buttons.A) ||
                     BaseGame.mouseInput.mouseRightClicked)
                 {
@@ -122,7 +122,7 @@ namespace TopDownEditor
             if (buttonDownOnUI)
             {
 
-                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) ||
+                if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) ||
                         BaseGame.WasButtonPressed(Buttons.A) ||
                         GameStatePlayGame.IsPrimaryMouseButtonClicked())
                 {
@@ -153,7 +153,7 @@ namespace TopDownEditor
             }
 
             if (BaseGame.currentGamePadState.Triggers.Right > 0.2 ||
-                GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.ACTION) ||
+                GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.GAME_ACTION) ||
                 GameStatePlayGame.IsSecondaryMouseButtonPressed())
             {
                 // StirringStart is recorded only on the frame stirring begins, so the stirrer's
@@ -194,14 +194,14 @@ namespace TopDownEditor
             // Up raises the heat and down lowers it, clamped to 0..MAX_HEAT_LEVEL. The thumbstick
             // test is inverted on Y, with negative meaning up. A held stick changes the level
             // every frame, while a key press changes it once.
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UP) ||
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_UP) ||
                 BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY)
             {
                 HeatLevel++;
                 if (HeatLevel > MAX_HEAT_LEVEL)
                     HeatLevel = MAX_HEAT_LEVEL;
             }
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DOWN) ||
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_DOWN) ||
                 BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY)
             {
                 HeatLevel--;
@@ -337,18 +337,18 @@ namespace TopDownEditor
 
             // The keyboard and pad paths do not return. If eat and store were both pressed in one
             // frame, both would run on the same Dinner.
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.USE_ITEM) || 
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_ACTION) || 
                 BaseGame.WasButtonPressed(Buttons.B))
             {
                 GameStatePlayGame.player.ReactToUse(Dinner);
                 Reset();
             }
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.DISCARD))
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.GAME_DISCARD_NOT_USED))
             {
                 Reset();
             }
 
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) ||
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) ||
                 GameStatePlayGame.IsSecondaryMouseButtonClicked() ||
                 BaseGame.WasButtonPressed(Buttons.A))
             {

@@ -108,7 +108,7 @@ namespace TopDownEditor
 
                     if (box.GetSelectedItem() != -1)
                     {
-                        if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && (!mouseOverBackout && UIPositionManager.TaskBox_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition))))
+                        if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || (GameStatePlayGame.IsPrimaryMouseButtonClicked() && (!mouseOverBackout && UIPositionManager.TaskBox_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition))))
                         {
                             Option1ID = box.GetSelectedItem();
                             currentCreateTaskState = CreatingTaskState.SELECT_OPTION2;
@@ -120,7 +120,7 @@ namespace TopDownEditor
                 }
             }
 
-            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || (mouseOverNext && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+            if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || (mouseOverNext && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
             {
                 if (currentCreateTaskState == CreatingTaskState.SELECT_TYPE && HasTasksToCreate())
                 {
@@ -705,10 +705,10 @@ namespace TopDownEditor
             if (currentCreateTaskState != CreatingTaskState.SELECT_TYPE || HasTasksToCreate())
             {
                 UIPositionManager.TaskCreate_Next.Text = (currentCreateTaskState == CreatingTaskState.FINAL_CONFIRM) ? "Confirm" : "Next";
-                mouseOverNext = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.TaskCreate_Next, MappingLookup.INTERACT);
+                mouseOverNext = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.TaskCreate_Next, MappingLookup.UI_ACCEPT);
             }
 
-            mouseOverBackout = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.TaskCreate_Back, MappingLookup.CANCEL);
+            mouseOverBackout = UI_SpecificHelp.DrawControlHint(game, UIPositionManager.TaskCreate_Back, MappingLookup.UI_CANCEL);
         }
 
         /// <summary>

@@ -189,7 +189,7 @@ namespace TopDownEditor
                     // Player.Age is checked again here, after the years are applied, to pick the
                     // adult character 117 or 118 by gender.
                     if (GameStatePlayGame.player.Age >= ScriptSim_NPC.AdultChange)
-                        GameStatePlayGame.SetPlayerCharacter(GameStatePlayGame.player.PlayerGender == Gender.FEMALE ? 117 : 118);
+                        GameStatePlayGame.SetPlayerCharacter(GameStatePlayGame.player.PlayerGender == Gender.Female ? 117 : 118);
                     if (!GameStatePlayGame.saveData.PlayerData.EnteredSandbox)
                         GameStatePlayGame.ReturnFromFairweather (true);
                     Finished = true;
@@ -215,21 +215,21 @@ namespace TopDownEditor
                     if (AgeTransition == AdultAppearsTick)
                     {
                         
-                        currentAnim = new ActiveAnimation(CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.FEMALE ?
+                        currentAnim = new ActiveAnimation(CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.Female ?
                             117 : 118].TryGettingState(AnimationState.DOWN_IDLE), true);
                         if (GameStatePlayGame.currentHair != 0)
                             GameStatePlayGame.SetHairColor(0, GameStatePlayGame.currentHair,
-                                CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.FEMALE ? 117 : 118]);
+                                CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.Female ? 117 : 118]);
                         // The skin color is applied to both adult characters, while the hair color
                         // is applied only to the one used by this gender.
                         if (GameStatePlayGame.saveData.PlayerData.skinColor != 0)
                         {
                             GameStatePlayGame.SetSkinColor(0, GameStatePlayGame.saveData.PlayerData.skinColor,
-                                CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.FEMALE ? 117 : 118]);
+                                CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.Female ? 117 : 118]);
                             GameStatePlayGame.SetSkinColor(0, GameStatePlayGame.saveData.PlayerData.skinColor,
-                                CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.FEMALE ? 118 : 117]);
+                                CharacterManager.Characters[GameStatePlayGame.player.PlayerGender == Gender.Female ? 118 : 117]);
                         }
-                        currentAnim.body = GameStatePlayGame.player.PlayerGender == Gender.FEMALE ? BodyVariant.AF :
+                        currentAnim.body = GameStatePlayGame.player.PlayerGender == Gender.Female ? BodyVariant.AF :
                             BodyVariant.AM;
                         currentAnim.SetHeadType(GameStatePlayGame.player.animComponent.activeAnim.head, false);
                     }

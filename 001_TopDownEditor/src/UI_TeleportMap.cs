@@ -25,7 +25,7 @@ namespace TopDownEditor
 		{
 			base.Update();
 
-			BaseGame.ShowMouseCursor_MaybeRedundant = true;
+			BaseGame.ShowMouseCursor = true;
 			CommonUpdate();
 
 			if (buttonDownOnUI && IsExitKeyPressed()) Finished = true;

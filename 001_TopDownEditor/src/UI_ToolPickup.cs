@@ -79,7 +79,7 @@ namespace TopDownEditor
 			if (ButtonSlots.USE_PC_MAPPINGS && !BaseGame.LastUsedController)
 			{
 				// INTERACT only equips when buttonDownOnUI holds.
-				if (buttonDownOnUI && GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT))
+				if (buttonDownOnUI && GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT))
 				{
 					EquipAndClose();
 				}
@@ -449,7 +449,7 @@ namespace TopDownEditor
 			mouseOverEquipAndClose = false;
 			if (ButtonSlots.USE_PC_MAPPINGS && !BaseGame.LastUsedController && Slot != -1)
 			{
-				mouseOverEquipAndClose = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), "Equip and close", new Point(dialogSidesTwoPanel.X + 30, dialogSidesTwoPanel.Bottom + 15));
+				mouseOverEquipAndClose = UI_Helpers.DrawControlIndicatorIsMouseOver(game, GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), "Equip and close", new Point(dialogSidesTwoPanel.X + 30, dialogSidesTwoPanel.Bottom + 15));
 			}
 
 			// The Close indicator appears only when no free slot exists for the item.

@@ -42,22 +42,22 @@ namespace TopDownEditor
                 // one step.
                 if (BaseGame.gametime.TotalGameTime.TotalSeconds > heldDelay)
                 {
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.DOWN))
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_DOWN))
                     {
                         PressDown();
                     }
 
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UP))
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_UP))
                     {
                         PressUp();
                     }
 
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.LEFT))
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_LEFT))
                     {
                         PressLeft();
                     }
 
-                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.RIGHT))
+                    if (GameStatePlayGame.keybindings.IsMappingDown(MappingLookup.UI_RIGHT))
                     {
                         PressRight();
                     }
@@ -77,7 +77,7 @@ namespace TopDownEditor
             }
 
             // On page 1 this only flips to page 2; a second confirmation is needed to finish.
-            if(GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.INTERACT) || BaseGame.WasButtonPressed(Buttons.A) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+            if(GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT) || BaseGame.WasButtonPressed(Buttons.A) || (mouseOverAccept && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
             {
                 if(PageShowing == 1)
                 {
@@ -223,7 +223,7 @@ namespace TopDownEditor
 
             }
 
-            mouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.INTERACT].mappedkey.ToString(), PageShowing == 1 ? "Accept Date" : "Accept Location", UIPositionManager.MarriagePlanner_AcceptCI.OnScreenPosition);
+            mouseOverAccept = UI_Helpers.DrawControlIndicatorIsMouseOver(game, BaseGame.LastUsedController ? "A" : GameStatePlayGame.keybindings.BindingLookup[MappingLookup.UI_ACCEPT].mappedkey.ToString(), PageShowing == 1 ? "Accept Date" : "Accept Location", UIPositionManager.MarriagePlanner_AcceptCI.OnScreenPosition);
         }
 
         /// <summary>

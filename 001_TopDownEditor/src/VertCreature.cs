@@ -106,7 +106,7 @@ using Microsoft.Xna.Framework;using System;using System.Collections.Generic;usin
                 creature.AnimComp.Update(creature);
                 // Enemies in any lane but BPos play the pulse animation while attacking.
                 // Everything else uses walk.
-                SetAnimState(state == EnemyState.Attacking && lane != CombatButtonPosition.BPos ? AnimationState.pulse : AnimationState.walk);
+                SetAnimState(state == EnemyState.Attacking && lane != CombatButtonPosition.BPos ? AnimationState.INFLATE : AnimationState.DOWN_WALK);
             }
             if (tickToCombat && creature != null)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
+using MonoProtoFramework.GUI;
 using System.IO;
 
 namespace TopDownEditor

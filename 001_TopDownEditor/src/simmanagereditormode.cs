@@ -292,7 +292,7 @@ namespace TopDownEditor
                             case SimEditMode.EDIT_GENDER:
                                 // Toggles between MALE and FEMALE only; any other Gender value
                                 // becomes MALE.
-                                this.FilteredSimList[this.selectedSimForEdit].SimGender = this.FilteredSimList[this.selectedSimForEdit].SimGender == Gender.MALE ? Gender.FEMALE : Gender.MALE;
+                                this.FilteredSimList[this.selectedSimForEdit].SimGender = this.FilteredSimList[this.selectedSimForEdit].SimGender == Gender.Male ? Gender.Female : Gender.Male;
                                 break;
                             case SimEditMode.BROWSE_ROUTINES:
                                 this.mode = mouseOverMode;

@@ -22,6 +22,10 @@ namespace MonoProtoFramework
         /// of waiting.
         /// </summary>
         private bool loaded;
+        /// <summary>
+        /// How many assets, from the start of the list, LoadAssets has loaded.
+        /// </summary>
+        private int loadedCount;
 
         public AutoReloadedAssetManager(Game game) : base(game)
         {
@@ -60,6 +64,28 @@ namespace MonoProtoFramework
                 asset.Load(GraphicsDevice);
             }
             loaded = true;
+            loadedCount = assets.Count;
+        }
+
+        public bool AreAssetsLoaded()
+        {
+            return loaded;
+        }
+
+        /// <summary>
+        /// Loads the next asset not yet loaded, one per call, and returns how many are loaded.
+        /// LoadContent normally loads them all at once, so this only finishes the rest.
+        /// </summary>
+        public int LoadAssets()
+        {
+            if (!loaded && loadedCount < assets.Count)
+            {
+                AutoReloadedAsset asset = assets[loadedCount++];
+                asset.FileWriteDate = File.GetLastWriteTime(asset.FilePath);
+                asset.Load(GraphicsDevice);
+            }
+            loaded = loadedCount >= assets.Count;
+            return loadedCount;
         }
 
         public bool Loaded
@@ -87,6 +113,10 @@ namespace MonoProtoFramework
     public abstract class AutoReloadedAsset
     {
         public string FilePath { get; private set; }
+        /// <summary>
+        /// The file's name with its extension, without the folder.
+        /// </summary>
+        public string FileName { get { return Path.GetFileName(FilePath); } }
         public DateTime FileWriteDate { get; set; }
 
         protected AutoReloadedAsset(string file)

@@ -12,6 +12,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework.Debug;
 using MonoProtoFramework.GUI;
+using MonoProtoFramework.NewUI;
 
 namespace MonoProtoFramework
 {
@@ -133,6 +134,10 @@ namespace MonoProtoFramework
         /// </summary>
         private static Point screenshotDimensions = new Point(-1);
         public static string DataPath = "Data";
+        public static string TextPath = Path.Combine(DataPath, "Text");
+        public static string SavePath = "Saves";
+        public static string EASavePath = Path.Combine(SavePath, "EarlyAccess");   //saves of the old format are moved here
+        public static string LogPath = Path.Combine(SavePath, "Logs");
         public static string SoundPath = "Audio";
 
         private bool ShowSessionInfo = false;                   //Whether to show session info
@@ -148,6 +153,29 @@ namespace MonoProtoFramework
         public static bool ShuttingDown = false;             //set once the game is exiting, so background readers stop
         public static bool CameraPlaybackMode = false;       //whether the camera playback tool has the screen
         public static bool ShowMouseCursor = true;
+        public static bool ForceHideCursor = false;          //hides the mouse cursor even while ShowMouseCursor is on
+        public static bool ShowPauseNotice = true;           //whether a notice is drawn while the game is paused
+        public static bool EnableTransition = false;         //whether the screen transition fade is drawn
+        public static float TransitionSlider = 0;            //how far the transition fade has gone, 0 (none) to 1 (black)
+        public static bool DrawProfilingHistory = false;     //whether the game state draws its profiling history
+        public static bool UsePlayerAsWindSource = false;    //the player's movement drives the wind instead of the shared simulation
+        public static int UpdateFrames = 0;                  //Update calls since the start
+        public const int TargetFps = 60;                     //updates per second at the fixed time step
+        public const float MINIMUM_THUMBSTICK_SENSITIVITY = 0.2f;   //stick deflection below this counts as centred
+        public const float MINIMUM_TRIGGER_SENSITIVITY = 0.2f;      //trigger pressure below this counts as released
+        public static int LUTID = -1;                        //background texture index of the colour lookup texture in use
+        public static BaseGame gameInstance;                 //the running game
+        public static UIManagerBase uiManager { get { return UIManagerBase.Instance; } }
+        public static GameWindow GameWindow { get { return gameInstance.Window; } }
+        public static Rectangle CameraWindowRect { get { return PixelWindowRect; } }   //the camera's visible area in world space
+        public static bool IsDebugEnabled { get { return EnableDebug; } }
+        public static List<string> DebugStrings = new List<string>();  //lines drawn this frame while debug is on, then cleared
+        public static ActivityLog LevelLog = new ActivityLog();        //frames spent per activity in the current level
+        public static ProfilingAssistance profilingAssistance = new ProfilingAssistance();
+        public static Action<string> ErrorDetected;          //told of every error RecordError records
+        public static RenderTarget2D minimap;                //the editor's minimap, redrawn only when the map changes
+        private static int hitStopFrames;                    //Update calls left in the current hit stop
+        private static int windSimulatedFrame = -1;          //the UpdateFrames value at which SimulateWind last ran
 
         private static bool spriteListEditorMode = false;
         private static bool comboSpriteEditorMode = false;
@@ -204,6 +232,7 @@ namespace MonoProtoFramework
         /// </summary>
         public BaseGame()
         {
+            gameInstance = this;
             graphics = new GraphicsDeviceManager(this);
             Content.RootDirectory = "Content";
             graphics.PreferredBackBufferWidth = BaseGame.GameWindowWidth;
@@ -292,6 +321,8 @@ namespace MonoProtoFramework
 
             blank = new Texture2D(GraphicsDevice, 1, 1);            //initialize draw stuff
             blank.SetData(new[] { Color.White });                   //initialize a one pixel white texture
+            // The minimap keeps what was drawn on it, since it is only redrawn when the map changes.
+            minimap = new RenderTarget2D(GraphicsDevice, 200, 200, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
 
             // Render targets are sized from the back buffer already set up by the constructor's
             // ApplyChanges.
@@ -411,6 +442,8 @@ namespace MonoProtoFramework
             gametime = gameTime;                //Store the gametime
 
             SessionLog.Update();                //update the session info
+            LevelLog.Update();
+            UpdateFrames++;
 
             inputManager.Update();              //update the input manager
 
@@ -583,7 +616,13 @@ namespace MonoProtoFramework
                 }
                 else
                 {
-                    currentGameState.Update(gameTime, this);    //update the current gamestate if not paused
+                    // During a hit stop the game state's Update is skipped for the requested
+                    // number of updates; UpdateEvenDuringHitStop runs either way.
+                    if (hitStopFrames > 0)
+                        hitStopFrames--;
+                    else
+                        currentGameState.Update(gameTime, this);    //update the current gamestate if not paused
+                    currentGameState.UpdateEvenDuringHitStop(gameTime, this);
                 }
             }
             
@@ -592,6 +631,7 @@ namespace MonoProtoFramework
 
             // The pixel window must be refreshed before the mouse's world position, which is
             // derived from it.
+            camera.Update();
             UpdatePixelWindow();
 
             UpdateMouseRelativePosition();
@@ -855,6 +895,9 @@ namespace MonoProtoFramework
         {
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
+            // Render targets the game state keeps (such as the editor's minimap) are drawn first,
+            // before any target below is set.
+            currentGameState.DrawToBuffer(this);
             // Draw Lights, render object to the light layer target, which will be used in the DoLight called from world,render
             // This should be the first thing called in the draw function for correct info for lights
             if(UseLighting)
@@ -866,7 +909,7 @@ namespace MonoProtoFramework
                 GraphicsDevice.Clear(Color.Black);
 
                 spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive);
-                currentGameState.DrawLighting(this);
+                currentGameState.DrawLighting(this, 0);
                 renderer.DrawEmissionSprites();
                 spriteBatch.End();
 
@@ -996,6 +1039,18 @@ namespace MonoProtoFramework
             if (EnableDebug)
             {
                 debugmanager.Draw(gameTime, this);
+                // Lines added through DebugStrings are shown for one frame only.
+                for (int i = 0; i < DebugStrings.Count; i++)
+                    DrawString(DebugStrings[i], new Vector2(10, 150 + i * 20), Color.White);
+            }
+            DebugStrings.Clear();
+            if (EnableTransition)
+            {
+                DrawColoredRectangle(GameWindowRect, Color.Black * TransitionSlider);
+            }
+            if (paused && ShowPauseNotice)
+            {
+                DrawOutlinedString("PAUSED", new Vector2(GameWindowWidth / 2, 40), Color.White, Color.Black, true);
             }
             // Both lists are walked backwards, so the oldest entries are drawn last and sit on
             // top.
@@ -1031,7 +1086,7 @@ namespace MonoProtoFramework
             if (DrawTimeFromStart)
                 DrawSmallString(gametime.TotalGameTime.TotalSeconds.ToString("N2"), new Vector2(5, 5), Color.White);
             
-            if (ShowMouseCursor)
+            if (ShowMouseCursor && !ForceHideCursor)
                 mouseInput.Draw(spriteBatch);
             if(AwaitingExitConfirmation)
             {
@@ -1888,7 +1943,7 @@ namespace MonoProtoFramework
         public static bool IsKeyDown(Keys key, bool alwaysgettruth = false)
         {
             // While the debug menu is open, held-key queries report false unless alwaysgettruth is
-            // passed. IsKeyUp and the Shift, Ctrl and Alt checks do not apply this filter.
+            // passed. IsKeyUp and the Shift, Ctrl and Alt checks without an argument do not apply it.
             if (!alwaysgettruth && DebugMenuActive)
                 return false;
 
@@ -2037,6 +2092,17 @@ namespace MonoProtoFramework
                     return i;
             }
             return 0;
+        }
+
+        /// <summary>
+        /// The form the game's later files call. Each caller expects what the one-argument form
+        /// gives: Component_OldWater looks "Water" up with true in the table SeasonSpriteManager
+        /// filled without it, and SeasonTextureEditor reads 0 as missing. So the flags select
+        /// nothing here.
+        /// </summary>
+        public static int GetBackgroundTextureIndex(string filename, bool zeroIfMissing, bool otherFlag = true)
+        {
+            return GetBackgroundTextureIndex(filename);
         }
 
         public static ConfigSettings GetConfigSettings()
@@ -2266,6 +2332,25 @@ namespace MonoProtoFramework
         {
             return mKeys.IsKeyDown(Keys.RightControl) || mKeys.IsKeyDown(Keys.LeftControl);
         }
+
+        /// <summary>
+        /// The Shift, Alt and Ctrl checks filtered as IsKeyDown is: false while the debug menu is
+        /// open unless alwaysgettruth is passed.
+        /// </summary>
+        public static bool IsShiftDown(bool alwaysgettruth)
+        {
+            return (alwaysgettruth || !DebugMenuActive) && IsShiftDown();
+        }
+
+        public static bool IsAltDown(bool alwaysgettruth)
+        {
+            return (alwaysgettruth || !DebugMenuActive) && IsAltDown();
+        }
+
+        public static bool IsCtrlDown(bool alwaysgettruth)
+        {
+            return (alwaysgettruth || !DebugMenuActive) && IsCtrlDown();
+        }
         /// <summary>
         /// Letters, top-row digits, space and the listed punctuation count as printable. Everything
         /// else counts as special, including the numpad, Backspace and Escape.
@@ -2374,6 +2459,302 @@ namespace MonoProtoFramework
             return returnthis;
         }
 
+        #endregion
+
+        #region Input helpers
+        public static bool IsKeyDown_Old(Keys key, bool alwaysgettruth = false) { return IsKeyDown(key, alwaysgettruth); }
+        public static bool WasKeyPressed_Old(Keys key, bool alwaysgettruth = false) { return WasKeyPressed(key, alwaysgettruth); }
+        public static bool IsKeyJustDown_Old(Keys key) { return IsKeyJustDown(key); }
+        public static bool IsButtonJustDown_Old(Buttons button) { return IsButtonJustDown(button); }
+        public static bool WasButtonPressed_Old(Buttons button) { return WasButtonPressed(button); }
+
+        public static bool IsKeyDownLastFrame(Keys key)
+        {
+            return mPreKeys.IsKeyDown(key);
+        }
+
+        public static bool IsButtonDown(Buttons button)
+        {
+            return currentGamePadState.IsButtonDown(button);
+        }
+
+        public static bool IsButtonDownLastFrame(Buttons button)
+        {
+            return oldGamePadState.IsButtonDown(button);
+        }
+
+        public static Keys[] GetPressedKeys()
+        {
+            return mKeys.GetPressedKeys();
+        }
+
+        /// <summary>
+        /// Like WasKeyPressed, for any key: true on the frame some key is released.
+        /// </summary>
+        public static bool WasAnyKeyPressed()
+        {
+            foreach (Keys key in mPreKeys.GetPressedKeys())
+            {
+                if (mKeys.IsKeyUp(key))
+                    return true;
+            }
+            return false;
+        }
+
+        public static bool IsThumbstickDirection(Buttons button)
+        {
+            switch (button)
+            {
+                case Buttons.LeftThumbstickUp:
+                case Buttons.LeftThumbstickDown:
+                case Buttons.LeftThumbstickLeft:
+                case Buttons.LeftThumbstickRight:
+                case Buttons.RightThumbstickUp:
+                case Buttons.RightThumbstickDown:
+                case Buttons.RightThumbstickLeft:
+                case Buttons.RightThumbstickRight:
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Like GetDirectionFromVector, but biased to the sides: up or down only when the vertical
+        /// part is more than twice the horizontal one. A zero vector gives NONE.
+        /// </summary>
+        public static StickDirection GetBiasedDirectionFromVector(Vector2 vector)
+        {
+            if (vector == Vector2.Zero)
+                return StickDirection.NONE;
+            if (Math.Abs(vector.Y) > Math.Abs(vector.X) * 2)
+                return vector.Y > 0 ? StickDirection.DOWN : StickDirection.UP;
+            return vector.X > 0 ? StickDirection.RIGHT : StickDirection.LEFT;
+        }
+
+        public static bool IsOpposite(StickDirection a, StickDirection b)
+        {
+            return (a == StickDirection.LEFT && b == StickDirection.RIGHT) || (a == StickDirection.RIGHT && b == StickDirection.LEFT)
+                || (a == StickDirection.UP && b == StickDirection.DOWN) || (a == StickDirection.DOWN && b == StickDirection.UP);
+        }
+        #endregion
+
+        #region Camera, wind and hit stop
+        /// <summary>
+        /// The usual editor camera controls: keys, the right stick, a right-button drag and the
+        /// zoom keys and wheel. The mouse parts are skipped while the mouse is inside ignoreArea
+        /// (a panel, say).
+        /// </summary>
+        public static void CheckCameraAndZoomInput(Rectangle ignoreArea = default(Rectangle))
+        {
+            CheckKeyCameraMove();
+            CheckControllerCameraMove();
+            CheckCameraZoomControls();
+            if (!ignoreArea.Intersects(mouseInput.MousePosition))
+            {
+                CheckRightMouseCameraMove();
+                CheckMouseWheelZoom();
+            }
+        }
+
+        /// <summary>
+        /// Each wheel notch zooms by a tenth (a whole step with Shift held).
+        /// </summary>
+        public static void CheckMouseWheelZoom()
+        {
+            int wheel = mouseInput.GetScrollWheelDifference();
+            if (wheel != 0)
+                camera.Zoom += Math.Sign(wheel) * (IsShiftDown() ? 1 : 0.1f);
+        }
+
+        /// <summary>
+        /// Freezes the game state's Update for the given number of updates, for the weight of a
+        /// hit. A longer stop already running is kept.
+        /// </summary>
+        public static void HitStop(int frames)
+        {
+            hitStopFrames = Math.Max(hitStopFrames, frames);
+        }
+
+        public static bool HitStopped { get { return hitStopFrames > 0; } }
+
+        /// <summary>
+        /// Marks the shared wind simulation as running this update; AllowWindSim then lets wind
+        /// push things until the next update without it.
+        /// </summary>
+        public static void SimulateWind()
+        {
+            windSimulatedFrame = UpdateFrames;
+        }
+
+        public static bool AllowWindSim()
+        {
+            return windSimulatedFrame >= UpdateFrames - 1;
+        }
+
+        public Vector2 ConvertToScreenSpace(Vector2 world)
+        {
+            // The inverse of GetMouseRelativePosition: world space to window pixels.
+            return new Vector2((world.X - PixelWindowRect.X) * GameWindowWidth / PixelWindowRect.Width,
+                (world.Y - PixelWindowRect.Y) * GameWindowHeight / PixelWindowRect.Height);
+        }
+
+        public Point ConvertToScreenSpace(Point world)
+        {
+            return ConvertToScreenSpace(world.ToVector2()).ToPoint();
+        }
+
+        public Rectangle ConvertToScreenSpace(Rectangle world)
+        {
+            Point topLeft = ConvertToScreenSpace(world.Location);
+            return new Rectangle(topLeft, ConvertToScreenSpace(new Point(world.Right, world.Bottom)) - topLeft);
+        }
+        #endregion
+
+        #region Drawing helpers
+        /// <summary>
+        /// Draws text in a named style, placed against position by alignment (TopLeft: position is
+        /// the text's top-left corner). A font overrides the style's, a maxLineWidth above 0 wraps
+        /// the text and alpha fades it.
+        /// </summary>
+        public void DrawStyledString(string text, Vector2 position, TextStyleEnum style = TextStyleEnum.Default, GUI.TextAlignment alignment = GUI.TextAlignment.TopLeft, SpriteFont font = null, float maxLineWidth = 0, float alpha = 1f)
+        {
+            if (string.IsNullOrEmpty(text))
+                return;
+            TextStyleInfo info = TextStyles.Get(style);
+            font = font ?? info.Font ?? GlobalFonts.GUIFont;
+            if (maxLineWidth > 0)
+                text = WrapText(font, text, maxLineWidth);
+            Vector2 size = font.MeasureString(text);
+            int place = (int)alignment;
+            position -= new Vector2(size.X * (place % 3) / 2, size.Y * (place / 3) / 2);
+            position = new Vector2((int)position.X, (int)position.Y);
+            if (info.Shadow.HasValue)
+                DrawString(text, position + Vector2.One, info.Shadow.Value * alpha, font);
+            if (info.Outline.HasValue)
+                DrawOutlinedString(text, position, info.Inner * alpha, info.Outline.Value * alpha, font);
+            else
+                DrawString(text, position, info.Inner * alpha, font);
+        }
+
+        public static int GetStringWidth(string text, SpriteFont font = null)
+        {
+            return (int)(font ?? GlobalFonts.GUIFont).MeasureString(text).X;
+        }
+
+        public static int GetStringHeight(string text, SpriteFont font = null)
+        {
+            return (int)(font ?? GlobalFonts.GUIFont).MeasureString(text).Y;
+        }
+
+        /// <summary>
+        /// The text with every character the GUI font cannot draw left out (line breaks are kept).
+        /// </summary>
+        public static string GetValidInputFromString(string text)
+        {
+            StringBuilder valid = new StringBuilder();
+            foreach (char c in text)
+            {
+                if (c == '\n' || c == '\r' || GlobalFonts.GUIFont.Characters.Contains(c))
+                    valid.Append(c);
+            }
+            return valid.ToString();
+        }
+
+        public static void NoteInvalidInputForString(string text)
+        {
+            RecordError("Text has characters the font cannot draw: " + text);
+        }
+
+        /// <summary>
+        /// Reports a data or setup error: to the debug output and to ErrorDetected (the editor
+        /// lists them).
+        /// </summary>
+        public static void RecordError(string error)
+        {
+            System.Diagnostics.Debug.WriteLine(error);
+            ErrorDetected?.Invoke(error);
+        }
+
+        /// <summary>
+        /// Whether a background texture was loaded from a file of this name (folders are ignored).
+        /// </summary>
+        public static bool HasBackgroundTextureCalled(string filename)
+        {
+            string name = Path.GetFileName(filename.Replace('\\', Path.DirectorySeparatorChar));
+            return backgroundtextures.Exists(t => string.Equals(t.FileName, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public void DrawColoredRectangleWithOutline(Rectangle dest, Color outline, Color fill, int thickness)
+        {
+            DrawColoredRectangle(dest, fill);
+            DrawRectOutline(outline, dest, thickness);
+        }
+
+        /// <summary>
+        /// Draws a world-space rectangle while the batch is in screen space.
+        /// </summary>
+        public void DrawColoredRectangleScreenRelative(Rectangle world, Color color)
+        {
+            DrawColoredRectangle(ConvertToScreenSpace(world), color);
+        }
+
+        public void DrawRectOutlineRelative(Color color, Rectangle world, float width = 1)
+        {
+            DrawRectOutline(color, ConvertToScreenSpace(world), width);
+        }
+
+        /// <summary>
+        /// A small cross marking a point, such as an origin or a navigation point.
+        /// </summary>
+        public void DrawFocusLine(int x, int y, Color color, int width)
+        {
+            DrawLine(color, new Vector2(x - 8, y), new Vector2(x + 8, y), width);
+            DrawLine(color, new Vector2(x, y - 8), new Vector2(x, y + 8), width);
+        }
+
+        public bool DrawStringInBoxCentered(string text, Vector2 center, Color textColor, Color boxColor)
+        {
+            Vector2 size = GlobalFonts.GUIFont.MeasureString(text);
+            return DrawStringInBox(text, new Vector2((int)(center.X - size.X / 2), (int)(center.Y - size.Y / 2)), textColor, boxColor, 4);
+        }
+
+        /// <summary>
+        /// Starts drawing onto target; EndSpriteBatch ends it and returns to the back buffer.
+        /// </summary>
+        public void SetRenderTarget(RenderTarget2D target)
+        {
+            GraphicsDevice.SetRenderTarget(target);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointWrap, null, null);
+        }
+
+        public void EndSpriteBatch()
+        {
+            spriteBatch.End();
+            GraphicsDevice.SetRenderTarget(null);
+        }
+
+        /// <summary>
+        /// A debug slider for a field of target: moving it writes the variable's value back to
+        /// the field.
+        /// </summary>
+        public static GUIControlSlider CreateSliderForDebug(System.Reflection.FieldInfo field, object target, VariableBase variable)
+        {
+            GUIControlSlider slider = new GUIControlSlider(new Rectangle(0, 0, GUIControlSlider.RECOMMENDED_SLIDER_WIDTH, GUIControlSlider.RECOMMENDED_SLIDER_HEIGHT), 20, field.Name, variable, false);
+            slider.ValueChanged = () => field.SetValue(target, Convert.ChangeType(variable.GetType().GetProperty("Value").GetValue(variable), field.FieldType));
+            return slider;
+        }
+
+        /// <summary>
+        /// Opens the combo sprite editor on the combo sprite at comboIndex.
+        /// </summary>
+        public static void OpenComboEditor(int comboIndex)
+        {
+            spriteListEditorMode = false;
+            comboSpriteEditorMode = true;
+            comboEditor.Setup();
+            comboEditor.SelectComboSprite(comboIndex);
+            camera.ResetToScreenSize();
+        }
         #endregion
     }
 }

@@ -33,6 +33,20 @@ namespace MonoProtoFramework
 
         public Matrix _transform;
 
+        /// <summary>
+        /// Off in the options turns every Shake into nothing.
+        /// </summary>
+        public static bool ScreenshakeEnabled = true;
+        /// <summary>
+        /// How far the view is pushed by the current shake; GetTransformation adds it.
+        /// </summary>
+        public Vector2 ShakeOffset { get; private set; }
+        private float shakeStrength;
+        /// <summary>
+        /// Set while the camera follows the player's own camera (not a cutscene or editor camera).
+        /// </summary>
+        public bool UsingDefaultPlayerCamera;
+
         public Camera2d()
         {            
             BaseGame.debugmenu.AddMenuItem("Camera ->", new MenuVariable("CameraZoom", zoom));
@@ -78,6 +92,43 @@ namespace MonoProtoFramework
             }
         }
 
+        /// <summary>
+        /// Shakes the view by up to strength pixels; the shake dies away over the next updates.
+        /// A weaker shake does not cut a stronger one short.
+        /// </summary>
+        public void Shake(float strength)
+        {
+            if (ScreenshakeEnabled)
+                shakeStrength = Math.Max(shakeStrength, strength);
+        }
+
+        /// <summary>
+        /// Called once per update: picks this frame's shake offset and lets the shake die down.
+        /// </summary>
+        public void Update()
+        {
+            if (shakeStrength <= 0.1f)
+            {
+                shakeStrength = 0;
+                ShakeOffset = Vector2.Zero;
+                return;
+            }
+            ShakeOffset = new Vector2((float)(BaseGame.randgenerator.NextDouble() * 2 - 1), (float)(BaseGame.randgenerator.NextDouble() * 2 - 1)) * shakeStrength;
+            shakeStrength *= 0.85f;
+        }
+
+        /// <summary>
+        /// The world position at the top-left corner of the view.
+        /// </summary>
+        public Vector2 TopLeft
+        {
+            get
+            {
+                Rectangle area = GetVisibleArea();
+                return new Vector2(area.X, area.Y);
+            }
+        }
+
         public void Move(Vector2 amount)
         {
             midPointPos.Value += amount;
@@ -110,7 +161,7 @@ namespace MonoProtoFramework
         public Matrix GetTransformation(GraphicsDevice graphicsDevice)
         {
             //create translation matrix
-            Matrix translationMatrix = Matrix.CreateTranslation(new Vector3(-midPointPos.Value.X, -midPointPos.Value.Y,0));
+            Matrix translationMatrix = Matrix.CreateTranslation(new Vector3(-midPointPos.Value.X + ShakeOffset.X, -midPointPos.Value.Y + ShakeOffset.Y,0));
 
             //create rotation matrix
             Matrix rotationMatrix = Matrix.CreateRotationZ(MathHelper.ToRadians(Rotation));

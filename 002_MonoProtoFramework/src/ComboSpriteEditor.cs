@@ -90,6 +90,14 @@ namespace MonoProtoFramework
             }
         }
 
+        /// <summary>
+        /// Makes the combo sprite at index (kept within the list) the one being edited.
+        /// </summary>
+        public void SelectComboSprite(int index)
+        {
+            currentComboSprite = MathHelper.Clamp(index, 0, data.comboSprites.Count - 1);
+        }
+
         public void Cleanup()
         {
             draggingComponent = false;

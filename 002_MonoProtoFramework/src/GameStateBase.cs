@@ -54,7 +54,10 @@ namespace MonoProtoFramework
 			}
 		}
 
-		public virtual void DrawLighting(BaseGame game)
+		/// <summary>
+		/// Draws the lights of one light group into the light mask; BaseGame draws group 0.
+		/// </summary>
+		public virtual void DrawLighting(BaseGame game, int lightGroup)
 		{
 		}
 
@@ -64,6 +67,108 @@ namespace MonoProtoFramework
 		
 		public virtual void PrepForCameraMove()
 		{
+		}
+
+		public virtual void Cleanup()
+		{
+		}
+
+		public virtual void Dispose()
+		{
+		}
+
+		public virtual bool CheckKeybindings()
+		{
+			return false;
+		}
+
+		public virtual bool GamepadDisabled()
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// Whether the state can still be used at a resolution the game does not support.
+		/// </summary>
+		public virtual bool HasFallbackForUnsupportedResolution()
+		{
+			return false;
+		}
+
+		public virtual void UpdateWhileInactive(GameTime gameTime)
+		{
+		}
+
+		public virtual void UpdateEvenDuringHitStop(GameTime gameTime, BaseGame game)
+		{
+		}
+
+		// Hooks for the layered world drawing; a state without a world draws none of them.
+		public virtual void DrawToBuffer(BaseGame game)
+		{
+		}
+
+		public virtual void DrawCloudOverlay(BaseGame baseGame, List<Vector2> cloudEdgePoints, float scale)
+		{
+		}
+
+		/// <summary>
+		/// Draws the lighting mask before it is blurred and returns how many lights it drew.
+		/// </summary>
+		public virtual int DrawLightingMask_PreBlur(BaseGame game)
+		{
+			return 0;
+		}
+
+		public virtual void DrawLightingMask_PostBlur(BaseGame game)
+		{
+		}
+
+		public virtual void DrawShadowLayer()
+		{
+		}
+
+		public virtual void DrawBlurLevelOverlay(BaseGame game)
+		{
+		}
+
+		/// <summary>
+		/// The colour grading the world is drawn with; null for none.
+		/// </summary>
+		public virtual Renderer.LUTPair GetLUTPair()
+		{
+			return null;
+		}
+
+		public virtual Vector2 WindPower(Vector2 atPosition)
+		{
+			return Vector2.Zero;
+		}
+
+		public virtual void DrawWaterFlow(BaseGame game)
+		{
+		}
+
+		public virtual void DrawWaterFlowMask(BaseGame game)
+		{
+		}
+
+		public virtual int WaterSourcesOnScreen()
+		{
+			return 0;
+		}
+
+		/// <summary>
+		/// True when IsPositionInterior decides what counts as inside instead of the map.
+		/// </summary>
+		public virtual bool OverrideIsPositionInterior()
+		{
+			return false;
+		}
+
+		public virtual bool IsPositionInterior(Vector2 position)
+		{
+			return false;
 		}
 	}
 }

@@ -8,11 +8,19 @@ namespace MonoProtoFramework {
         public string introString = "Name is:";
         private int HeightPerLine = 50;
         public bool ReadyToGo = false;
+        /// <summary>
+        /// The longest text Update accepts when it is given no limit.
+        /// </summary>
+        public int MaxLength = 32;
+        /// <summary>
+        /// The entered text trimmed, without characters the font cannot draw.
+        /// </summary>
+        public string SanitisedResult { get { return BaseGame.GetValidInputFromString(currentName.Trim()); } }
         float cursorAlpha;
 
-        public void Update(int maxlength = 32) {
+        public void Update(int maxlength = -1) {
             bool anyTyped;
-            currentName = BaseGame.CheckForTextInput(currentName, out anyTyped,maxlength);
+            currentName = BaseGame.CheckForTextInput(currentName, out anyTyped, maxlength < 0 ? MaxLength : maxlength);
             if (anyTyped) {
                 // Typing sets alpha to 0.9, which keeps the cursor visible for several frames
                 // after a keystroke.

@@ -46,6 +46,23 @@ namespace MonoProtoFramework
             BaseGame.AddBanner("Couldn't find key to remove " + key.ToString() );
         }
 
+        /// <summary>
+        /// As above, for the entry added under the given id.
+        /// </summary>
+        public void RemoveKeyAction(int id, Keys key, Action action)
+        {
+            foreach (KeyValuePair<KeyBinding, Action> entry in KeysAndAction)
+            {
+                if ((entry.Key.ID == id) && (entry.Key.key == key) && (entry.Value == action))
+                {
+                    KeysAndAction.Remove(entry.Key);
+                    return;
+                }
+            }
+
+            BaseGame.AddBanner("Couldn't find key to remove " + key.ToString() );
+        }
+
         public void Update()
         {
             foreach (KeyValuePair<KeyBinding, Action> entry in KeysAndAction)

@@ -11,6 +11,12 @@ namespace MonoProtoFramework
     {
         public Keys key;
         MouseButton mousebutton = MouseButton.NONE;
+        Buttons? button;
+
+        /// <summary>
+        /// The id the binding was added under: a screen removes the bindings it added by it.
+        /// </summary>
+        public int ID;
         KeyBindingType bindingtype = KeyBindingType.PRESSED;
 
         double HELD_INTERVAL = 0.2; //in seconds, set initial interval to something reasonable
@@ -35,14 +41,45 @@ namespace MonoProtoFramework
             this.HELD_INTERVAL = HeldInterval;
         }
 
-        public override string ToString()
+        public KeyBinding(int inID, Keys inKey, KeyBindingType intype = KeyBindingType.PRESSED, double HeldInterval = 0.2) : this(inKey, intype, HeldInterval)
         {
-            return this.key.ToString() + " " + bindingtype.ToString();
+            this.ID = inID;
+        }
+
+        public KeyBinding(int inID, Buttons inButton, KeyBindingType intype = KeyBindingType.PRESSED, double HeldInterval = 0.2) : this(Keys.None, intype, HeldInterval)
+        {
+            this.ID = inID;
+            this.button = inButton;
         }
 
         /// <summary>
-        /// A null callback does nothing. Mouse bindings are checked first; a mouse-only binding
-        /// keeps Keys.None and stops at the key check.
+        /// A stick pushed one way, read as the pad's thumbstick buttons; the plain directions are
+        /// the left stick. NONE never fires.
+        /// </summary>
+        public KeyBinding(int inID, StickDirection direction, KeyBindingType intype = KeyBindingType.PRESSED, double HeldInterval = 0.2) : this(Keys.None, intype, HeldInterval)
+        {
+            this.ID = inID;
+            switch (direction)
+            {
+                case StickDirection.LEFT: case StickDirection.LEFT_LEFT: button = Buttons.LeftThumbstickLeft; break;
+                case StickDirection.RIGHT: case StickDirection.LEFT_RIGHT: button = Buttons.LeftThumbstickRight; break;
+                case StickDirection.UP: case StickDirection.LEFT_UP: button = Buttons.LeftThumbstickUp; break;
+                case StickDirection.DOWN: case StickDirection.LEFT_DOWN: button = Buttons.LeftThumbstickDown; break;
+                case StickDirection.RIGHT_LEFT: button = Buttons.RightThumbstickLeft; break;
+                case StickDirection.RIGHT_RIGHT: button = Buttons.RightThumbstickRight; break;
+                case StickDirection.RIGHT_UP: button = Buttons.RightThumbstickUp; break;
+                case StickDirection.RIGHT_DOWN: button = Buttons.RightThumbstickDown; break;
+            }
+        }
+
+        public override string ToString()
+        {
+            return (button != null ? button.ToString() : this.key.ToString()) + " " + bindingtype.ToString();
+        }
+
+        /// <summary>
+        /// A null callback does nothing. Mouse and pad bindings are checked first; they keep
+        /// Keys.None and stop at the key check.
         /// </summary>
         internal void Update(Action value)
         {
@@ -52,6 +89,11 @@ namespace MonoProtoFramework
             if (mousebutton != MouseButton.NONE)
             {
                 CheckMouseUpdate(value);
+            }
+
+            if (button != null)
+            {
+                CheckButtonUpdate((Buttons)button, value);
             }
 
             if (key == Keys.None)
@@ -81,6 +123,34 @@ namespace MonoProtoFramework
                     break;
             }
 
+        }
+
+        /// <summary>
+        /// The pad's counterpart of the key checks.
+        /// </summary>
+        private void CheckButtonUpdate(Buttons b, Action value)
+        {
+            switch (bindingtype)
+            {
+                case KeyBindingType.JUST_DOWN:
+                    if (BaseGame.IsButtonJustDown(b))
+                        value();
+                    break;
+                case KeyBindingType.DOWN:
+                    if (BaseGame.currentGamePadState.IsButtonDown(b))
+                    {
+                        if (NextHeldTime < BaseGame.gametime.TotalGameTime.TotalSeconds)
+                        {
+                            value();
+                            NextHeldTime = BaseGame.gametime.TotalGameTime.TotalSeconds + HELD_INTERVAL;
+                        }
+                    }
+                    break;
+                case KeyBindingType.PRESSED:
+                    if (BaseGame.WasButtonPressed(b))
+                        value();
+                    break;
+            }
         }
 
         /// <summary>

@@ -203,12 +203,21 @@ namespace MonoProtoFramework
             return (BaseGame.mouseInput.MousePosition.Center - position).ToVector2();
         }
 
-        private bool HasMouseLocationChanged()
+        internal bool HasMouseLocationChanged()
         {
             if (oldMouseState.X != mouseState.X || oldMouseState.Y != mouseState.Y)
                 return true;
 
             return false;
+        }
+
+        /// <summary>
+        /// The form the game's later files call. Every caller passes false and wants the check
+        /// above, whether the real mouse moved.
+        /// </summary>
+        internal bool HasMouseLocationChanged(bool includeFakeMouse)
+        {
+            return HasMouseLocationChanged();
         }
 
         public void ClearLeftClickedStatus()

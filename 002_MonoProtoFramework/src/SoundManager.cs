@@ -92,17 +92,36 @@ namespace MonoProtoFramework
 
 
 		/// <summary>
-		/// A volume of -1 means play at the instance's default volume.
+		/// The sound each event last started, for stopPrevious.
 		/// </summary>
-		public static void PlaySound(String EventName, float volume = -1)
+		private static Dictionary<string, SoundEffectInstance> lastPlayed = new Dictionary<string, SoundEffectInstance>();
+
+		/// <summary>
+		/// A volume of -1 means play at the instance's default volume. Pitch runs from -1 (an
+		/// octave down) to 1 (an octave up). stopPrevious stops the sound this event last started,
+		/// so a sound played again and again restarts rather than piling up. delay is in frames;
+		/// every caller starts its sound at once (0).
+		/// </summary>
+		public static SoundEffectInstance PlaySound(String EventName, float volume = -1, float pitch = 0, bool stopPrevious = false, int delay = 0)
 		{
 			if (SoundManager.eventsAndSounds.ContainsKey(EventName))
 			{
-				SoundManager.eventsAndSounds[EventName].PlaySound(volume);
+				if (stopPrevious && lastPlayed.TryGetValue(EventName, out SoundEffectInstance previous))
+				{
+					previous.Stop();
+				}
+				SoundEffectInstance sound = SoundManager.eventsAndSounds[EventName].PlaySound(volume);
+				if (sound != null)
+				{
+					sound.Pitch = pitch;
+					lastPlayed[EventName] = sound;
+				}
+				return sound;
 			}
 			else
 			{
 				BaseGame.AddBanner("Sound Event not found " + EventName,Color.Red);
+				return null;
 			}
 		}
 
@@ -282,12 +301,13 @@ namespace MonoProtoFramework
 		/// <summary>
 		/// Only the first listed sound is ever played.
 		/// </summary>
-		internal void PlaySound(float volume)
+		internal SoundEffectInstance PlaySound(float volume)
 		{
 			if (this.sounds.Count > 0)
 			{
-				this.sounds[0].PlaySound(volume, false);
+				return this.sounds[0].PlaySound(volume, false);
 			}
+			return null;
 		}
 		internal SoundEffectInstance  PlayLoopingSound(float volume)
 		{

@@ -52,6 +52,38 @@ namespace MonoProtoFramework
         public static List<TextStyle> OutlineStyles = new List<TextStyle>();
         public static List<TextStyle> NormalStyles = new List<TextStyle>();
 
+        // Colours of the UI windows' text: the plain ones sit on the window's light paper, the
+        // light ones on its dark panels.
+        public static Color COLOR_UI_BASE = new Color(74, 35, 14);
+        public static Color COLOR_UI_GOLD = new Color(230, 180, 60);
+        public static Color COLOR_UI_GREEN = new Color(58, 118, 36);
+        public static Color COLOR_UI_GREEN_LIGHT = new Color(140, 210, 100);
+        public static Color COLOR_UI_RED = new Color(160, 40, 30);
+        public static Color COLOR_UI_RED_LIGHT = new Color(240, 110, 90);
+
+        public enum SpecialColors
+        {
+            Base,
+            Gold,
+            Green,
+            Red
+        }
+
+        public static Color GetColor(SpecialColors color)
+        {
+            switch (color)
+            {
+                case SpecialColors.Gold:
+                    return COLOR_UI_GOLD;
+                case SpecialColors.Green:
+                    return COLOR_UI_GREEN;
+                case SpecialColors.Red:
+                    return COLOR_UI_RED;
+                default:
+                    return COLOR_UI_BASE;
+            }
+        }
+
         /// <summary>
         /// Each call appends to the lists, so it must run only once or the indices shift past the
         /// original set.

@@ -74,7 +74,7 @@ namespace TopDownEditor.AI {
                 spawnpos = TopDownMap.ToWorldPoint(Data.TargetTile, false) + TopDownMap.TILE_CENTER_OFFSET;
             }
             ScriptSimBase s = null;
-            if(Data.CreateSimType == CreateSimType.SimManagerCreate) {
+            if(Data.CreateSimType == CreateSimType.TypeString) {
                 // Builds the spawn string as "<type> Name:<name>|<x>,<y>|None". For example, type
                 // Farmer, name Ada at 320,160 gives "Farmer Name:Ada|320,160|None".
                 s = SimManager.CreateSim(string.Format("{0} Name:{1}|{2},{3}|None", Data.SimType, Data.SimName, spawnpos.X, spawnpos.Y));

@@ -127,7 +127,7 @@ namespace TopDownEditor.AI
 
             ScriptSimBase sim = null;
 
-            if (Data.CreateSimType == CreateSimType.Manual)
+            if (Data.CreateSimType == CreateSimType.TypeString)
                 sim = SimManager.CreateSim(string.Format("{0} Name:{1}|{2},{3}|None", Data.SimType, Data.SimName, spawnPoint.X, spawnPoint.Y));
             else if (Data.CreateSimType == CreateSimType.RandomNPC)
                 sim = SimManager.CommonCreate(null, spawnPoint, ScriptedBehaviours.None, 

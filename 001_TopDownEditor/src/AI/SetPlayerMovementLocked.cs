@@ -20,7 +20,7 @@ namespace TopDownEditor.AI
 
         public override BehaviourStatus Run()
         {
-            GameStatePlayGame.player.SetPlayerMode(Data.Locked ? PlayerMode.PlayerMode_Lock : PlayerMode.PlayerMode_Normal);
+            GameStatePlayGame.player.SetPlayerMode(Data.Locked ? PlayerMode.StuckOnSpot : PlayerMode.FreeMove);
             return BehaviourStatus.Success;
         }
 

@@ -325,7 +325,8 @@ namespace TopDownEditor.AI
 	public enum PlayerSequenceTaskThatterwayType
 	{
 		None,
-		TargetSimMailbox
+		TargetSimMailbox,
+		PlayerJournal
 	}
 
 	//************************************************
@@ -345,7 +346,8 @@ namespace TopDownEditor.AI
 	public enum SpawnSimType
 	{
 		Position,
-		Region
+		Region,
+		Player
 	}
 
 	public enum TempSimSearchType

@@ -29,10 +29,10 @@ namespace TopDownEditor.AI
 			}
 			if (scriptSim_NPC != null)
 			{
-				scriptSim_NPC.saveData.simChatData.AddLineToSay(Data.LineID, Data.SayWholeGroup ? SimSaveData.TextType.WHOLEGROUP : SimSaveData.TextType.NORMAL, Data.ShouldRepeat, -1, Data.Context);
+				scriptSim_NPC.saveData.simChatData.AddLineToSay(Data.LineID, Data.SayWholeGroup ? SimSaveData.TextType.WholeGroup : SimSaveData.TextType.RandomLine, Data.ShouldRepeat, -1, Data.Context);
 				if (Data.SetRepeatLine)
 				{
-					scriptSim_NPC.saveData.simChatData.SetRepeatingLine(Data.LineID, Data.SayWholeGroup ? SimSaveData.TextType.WHOLEGROUP : SimSaveData.TextType.NORMAL, -1, Data.Context);
+					scriptSim_NPC.saveData.simChatData.SetRepeatingLine(Data.LineID, Data.SayWholeGroup ? SimSaveData.TextType.WholeGroup : SimSaveData.TextType.RandomLine, -1, Data.Context);
 				}
 			}
 			// The node succeeds even when no NPC was found, so a missing sim silently skips the

@@ -22,7 +22,7 @@ namespace TopDownEditor.AI
 				SimManager.PermanentSimLookup[Data.SimID].SetCurrentScriptedBehaviour(Data.scriptedBehaviour, true);
 				// A non-default behaviour forces an immediate script and order update, so it takes
 				// effect this frame. Default waits for the sim's normal update.
-				if (Data.scriptedBehaviour != ScriptedBehaviours.Default)
+				if (Data.scriptedBehaviour != ScriptedBehaviours.None)
 				{
 					SimManager.PermanentSimLookup[Data.SimID].UpdateScript();
 					SimManager.PermanentSimLookup[Data.SimID].BrainOrders.Update();

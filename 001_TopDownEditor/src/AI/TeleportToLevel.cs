@@ -30,7 +30,7 @@ namespace TopDownEditor.AI
 			// CurrentLevel is changed before the exit checks. A later Failure therefore leaves the
 			// sim on the new level without a position.
 			Tree.Sim.CurrentLevel = num;
-			if (Data.TeleportToLevelType == TeleportToLevelType.ExitToExit)
+			if (Data.TeleportToLevelType == TeleportToLevelType.UseNearestEntry)
 			{
 				OverviewMap overviewMap;
 				if (!GameStatePlayGame.Overview.MapLookup.TryGetValue(num, out overviewMap))

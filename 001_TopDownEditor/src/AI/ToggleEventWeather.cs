@@ -30,7 +30,7 @@ namespace TopDownEditor.AI
 					int num = GameStatePlayGame.HOURS_IN_DAY - GameStatePlayGame.TimeOfDay - 1;
 					if (num > 0)
 					{
-						GameStatePlayGame.Weather.ForceWeather(num, WeatherSim.Scale.Neutral, WeatherSim.Scale.Neutral, WeatherSim.Scale.Light, null, null, null, null, null);
+						GameStatePlayGame.Weather.ForceWeather(num, Weather.WeatherSim.Scale.Neutral, Weather.WeatherSim.Scale.Neutral, Weather.WeatherSim.Scale.Light, null, null, null, null, null);
 					}
 				}
 			}

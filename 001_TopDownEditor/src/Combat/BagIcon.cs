@@ -45,11 +45,11 @@ namespace TopDownEditor.Combat
 
 				rightButton = new UIButton(this, new Rectangle(33, 0, 24, 32), "Combat/UI", "bag_button",
 					"bag_button", "bag_button_press", "", true, activeMode: UIFeature_Pressable.ActiveModes.Once,
-					playerAction: UIManagerBase.Actions.Right, getButton: Buttons.RightShoulder)
+					button: Buttons.RightShoulder)
 					.Align(Aligns.Right) as UIButton;
 				leftButton = new UIButton(this, new Rectangle(-33, 0, 24, 32), "Combat/UI", "bagleft_button",
 					"bagleft_button", "bagleft_button_press", "", true, activeMode: UIFeature_Pressable.ActiveModes.Once,
-					playerAction: UIManagerBase.Actions.Left, getButton: Buttons.LeftShoulder)
+					button: Buttons.LeftShoulder)
 					.Align(Aligns.Left) as UIButton;
 
 				rightButton.Activated += CycleRight;

@@ -280,7 +280,7 @@ namespace TopDownEditor.Combat
             }
         }
 
-        protected void DepleteStamina(float amount)
+        protected void DepleteStamina(float amount = 1f)
         {
             if (!CanDepleteStamina()) return;
 

@@ -29,7 +29,7 @@ namespace TopDownEditor.Combat
 
         public int? RoomsDuration = null;
 
-        public CombatBuffEffect(Character character, CombatBuffType type, float duration)
+        public CombatBuffEffect(Character character, CombatBuffType type, float duration = 0f)
         {
             Character = character;
             Type = type;

@@ -881,7 +881,7 @@ namespace TopDownEditor.Combat
                     {
                         // Only starts rain if it is not already raining, so existing rain is left
                         // as it is.
-                        GameStatePlayGame.Weather.SetRain(50, WeatherSim.SetSpeed.Normal);
+                        GameStatePlayGame.Weather.SetRain(50, Weather.WeatherSim.SetSpeed.Normal);
                     }
                     break;
                 case WishingWellRewardType.RestockArrows:

@@ -72,7 +72,7 @@ namespace TopDownEditor.Combat
 
                         // ShowHelp is passed as a callback, so the control-help screen is reached
                         // only from this popup.
-                        PopUpBoxPrefab.PopUpScrollingText(BookManager.Books[BookManager.BookID.Mapping].GetWholeText(),
+                        PopUpBoxPrefab.PopUpScrollingText(BookManager.Books[(int)BookManager.BookID.Mapping].GetWholeText(),
                             null, ShowHelp, UIRoot.ClickOutsideActions.Close, 320, 256);
                     }), true);
             

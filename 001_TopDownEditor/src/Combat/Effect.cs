@@ -409,7 +409,7 @@ namespace TopDownEditor.Combat
                         {
 							// About half the bounces play the sound, quieter as horizontal speed
 							// decays.
-							SoundManager.PlaySound(bounceSound, volume: velocity * 0.5f, pitchVariation: BaseGame.randgenerator.Next(50) / 100f);
+							SoundManager.PlaySound(bounceSound, volume: velocity * 0.5f, pitch: BaseGame.randgenerator.Next(50) / 100f);
                         }
 					}
 

@@ -16,6 +16,7 @@ namespace TopDownEditor.Combat
         /// <summary>
         /// None - No knock back animation
         /// </summary>
-        None
+        None,
+        Heavy
     }
 }

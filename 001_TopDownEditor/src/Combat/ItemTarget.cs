@@ -28,8 +28,8 @@ namespace TopDownEditor.Combat
 
             AnimateIn(AnimationTypes.Opacity, 2, 1);
 
-            AddFeature(new UIFeature_Pressable(this, playerAction: UIManagerBase.Actions.Confirm,
-                mouseClickButtons: UIFeature_Pressable.MouseClicks.LMB, action: Choose), true);
+            AddFeature(new UIFeature_Pressable(this, action: UIManagerBase.Actions.Confirm,
+                mouseClick: UIFeature_Pressable.MouseClicks.LMB, clicked: Choose), true);
 
             // Maps the node to the matching opponent action; every other location, including
             // players, falls to OppBottom.

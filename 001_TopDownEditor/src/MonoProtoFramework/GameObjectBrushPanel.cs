@@ -11,7 +11,7 @@ namespace MonoProtoFramework
     /// Side panel holding brush settings for scattering objects, plus a sprite picker and a close
     /// button that sets Finished.
     /// </summary>
-    class GameObjectBrushPanel
+    public class GameObjectBrushPanel
     {
         public bool Finished;
 

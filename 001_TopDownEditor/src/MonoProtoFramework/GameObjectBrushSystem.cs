@@ -203,7 +203,7 @@ namespace MonoProtoFramework
                             pobj.Name = "PL_Test_" + (GameStateGameModeEditor.currentMap.GameObjects.Count + 1);
                             pobj.Location.Location = p.position.Location;
                             pobj.Location.Size = p.position.Size;
-                            TopDownEditor.PrefabObject addedObject = new TopDownEditor.PrefabObject(TopDownEditor.PrefabManager.CreateOrGetPrefabID(pobj), pobj.Location.Location, brushSettingsPanel.horiFlipCheckbox.Checked);
+                            TopDownEditor.PrefabObject addedObject = new TopDownEditor.PrefabObject(TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.CreateOrGetPrefabID(pobj), pobj.Location.Location, brushSettingsPanel.horiFlipCheckbox.Checked);
                             addedObject.HorizontalFlip = brushSettingsPanel.horiFlipCheckbox.Checked;
                             addedObject.ResetSize();
                             buttonDownCollection.Add(addedObject);
@@ -221,7 +221,7 @@ namespace MonoProtoFramework
 
                     foreach (TopDownEditor.PrefabObject go in GameStateGameModeEditor.currentMap.PrefabObjects)
                     {
-                        TopDownEditor.PlaceableObject pobj = TopDownEditor.PrefabManager.PrefabsForDrawing[go.PrefabID].fabbedObject as TopDownEditor.PlaceableObject;
+                        TopDownEditor.PlaceableObject pobj = TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[go.PrefabID].fabbedObject as TopDownEditor.PlaceableObject;
                         if (pobj != null)
                         {
                             if (go.LocationRect.Intersects(brushRect))
@@ -292,7 +292,7 @@ namespace MonoProtoFramework
                 if (buttonDownCollection.Count > 0)
                 {
 
-                    TopDownEditor.UndoOperationGameObject undoop = new TopDownEditor.UndoOperationGameObject(brushMode == BrushMode.ADD ? TopDownEditor.GameObjectOperation.PLACE : TopDownEditor.GameObjectOperation.REMOVE, buttonDownCollection);
+                    TopDownEditor.UndoOperationGameObject undoop = new TopDownEditor.UndoOperationGameObject(brushMode == BrushMode.ADD ? TopDownEditor.GameObjectOperation.ADD : TopDownEditor.GameObjectOperation.REMOVE, buttonDownCollection);
                     GameStateGameModeEditor.undoManager.PushToStack(undoop);
                     // The list is cleared so the next stroke starts a new undo entry.
                     buttonDownCollection.Clear();
@@ -304,7 +304,7 @@ namespace MonoProtoFramework
                     // eyedropper pick.
                     foreach (TopDownEditor.PrefabObject go in GameStateGameModeEditor.currentMap.PrefabObjects)
                     {
-                        TopDownEditor.PlaceableObject pobj = TopDownEditor.PrefabManager.PrefabsForDrawing[go.PrefabID].fabbedObject as TopDownEditor.PlaceableObject;
+                        TopDownEditor.PlaceableObject pobj = TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[go.PrefabID].fabbedObject as TopDownEditor.PlaceableObject;
                         if (pobj != null)
                         {
                             if (go.LocationRect.Contains(brushRect.Center))
@@ -395,7 +395,7 @@ namespace MonoProtoFramework
                     if (!brushSettingsPanel.avoidSameObjectsOnlyCheckbox.Checked)
                         return false;
 
-                    TopDownEditor.PlaceableObject pobj = TopDownEditor.PrefabManager.PrefabsForDrawing[go.PrefabID].fabbedObject as TopDownEditor.PlaceableObject;
+                    TopDownEditor.PlaceableObject pobj = TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[go.PrefabID].fabbedObject as TopDownEditor.PlaceableObject;
                     if (pobj != null)
                     {
                         if (pobj.SpriteIdx == brushSettingsPanel.CurrentSpriteIdx)
@@ -421,10 +421,10 @@ namespace MonoProtoFramework
 
             foreach (TopDownEditor.PrefabObject go in GameStateGameModeEditor.currentMap.PrefabObjects)
             {
-                if (!TopDownEditor.PrefabManager.PrefabsForDrawing.ContainsKey(go.PrefabID))
+                if (!TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing.ContainsKey(go.PrefabID))
                     return;
 
-                TopDownEditor.PlaceableObject pobj = TopDownEditor.PrefabManager.PrefabsForDrawing[go.PrefabID].fabbedObject as TopDownEditor.PlaceableObject;
+                TopDownEditor.PlaceableObject pobj = TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[go.PrefabID].fabbedObject as TopDownEditor.PlaceableObject;
                 if (pobj != null)
                 {
                     if (pobj.SpriteIdx == brushSettingsPanel.CurrentSpriteIdx)

@@ -84,7 +84,7 @@ namespace MonoProtoFramework
             GameStateGameModeEditor.currentMap.ChangeAllPrefabs(this.SelectedPrefab.PrefabID, this.PrefabsList[this.mouseSelectedIdx].UniqueID);
             // Use counts are rebuilt from the whole map after any prefab ID change, since the
             // per-row "uses" labels read from them.
-            TopDownEditor.PrefabManager.GenerateUseCountFromMap(GameStateGameModeEditor.currentMap.PrefabObjects);
+            TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.GenerateUseCountFromMap(GameStateGameModeEditor.currentMap.PrefabObjects);
             GameStateGameModeEditor.editingPanel.selectedObjectPanel.SetSelectedPrefab(this.SelectedPrefab);
         }
 
@@ -110,7 +110,7 @@ namespace MonoProtoFramework
                 if (this.EditingSelectedObject)
                 {
                     this.SelectedPrefab.PrefabID = this.PrefabsList[this.mouseSelectedIdx].UniqueID;
-                    TopDownEditor.PrefabManager.GenerateUseCountFromMap(GameStateGameModeEditor.currentMap.PrefabObjects);
+                    TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.GenerateUseCountFromMap(GameStateGameModeEditor.currentMap.PrefabObjects);
                     GameStateGameModeEditor.editingPanel.selectedObjectPanel.SetSelectedPrefab(this.SelectedPrefab);
                 }
                 else
@@ -143,7 +143,7 @@ namespace MonoProtoFramework
             // Because the list is sorted by type, that is the start of that type's block.
             for (int index = 0; index < this.PrefabsList.Count; ++index)
             {
-                if (this.SelectedPrefab != null && this.PrefabsList[index].PrefabType == TopDownEditor.PrefabManager.PrefabsForDrawing[this.SelectedPrefab.PrefabID].PrefabType)
+                if (this.SelectedPrefab != null && this.PrefabsList[index].PrefabType == TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[this.SelectedPrefab.PrefabID].PrefabType)
                 {
                     this.onscreenIDStart = index;
                     break;
@@ -182,7 +182,7 @@ namespace MonoProtoFramework
         private void PopulatePrefabList()
         {
             this.PrefabsList.Clear();
-            foreach (TopDownEditor.Prefab allPrefab in TopDownEditor.PrefabManager.AllPrefabs)
+            foreach (TopDownEditor.Prefab allPrefab in TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.AllPrefabs)
             {
                 if (this.IsItemInFilter(allPrefab))
                     this.PrefabsList.Add(allPrefab);
@@ -379,8 +379,8 @@ namespace MonoProtoFramework
                 game.DrawString(this.PrefabsList[index1].PrefabType, new Vector2(50f, (float)num1), Color.Black, false);
                 if (this.SelectedPrefab != null && this.PrefabsList[index1].UniqueID == this.SelectedPrefab.PrefabID)
                     game.DrawString("SELECTED", new Vector2(300f, (float)num1), Color.Gold, false);
-                if (TopDownEditor.PrefabManager.PrefabUseCount.ContainsKey(this.PrefabsList[index1].UniqueID))
-                    game.DrawString(TopDownEditor.PrefabManager.PrefabUseCount[this.PrefabsList[index1].UniqueID].ToString() + " uses", new Vector2(400f, (float)num1), Color.White, false);
+                if (TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabUseCount.ContainsKey(this.PrefabsList[index1].UniqueID))
+                    game.DrawString(TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabUseCount[this.PrefabsList[index1].UniqueID].ToString() + " uses", new Vector2(400f, (float)num1), Color.White, false);
                 if (this.PrefabsList[index1].fabbedObject.collisionComp != null)
                 {
                     game.DrawColoredRectangle(new Rectangle(20, num1, 20, 20), Color.Red);
@@ -423,9 +423,9 @@ namespace MonoProtoFramework
         {
             if (!GameStateGameModeEditor.currentMap.HasMultipleObjectsOfThisPrefab(this.SelectedPrefab.PrefabID))
                 return;
-            TopDownEditor.ScriptableGameObject objectBasedOnId = TopDownEditor.PrefabManager.CreateNewObjectBasedOnID(this.SelectedPrefab);
-            this.SelectedPrefab.PrefabID = TopDownEditor.PrefabManager.CreateNewPrefabID(objectBasedOnId);
-            TopDownEditor.PrefabManager.GenerateUseCountFromMap(GameStateGameModeEditor.currentMap.PrefabObjects);
+            TopDownEditor.ScriptableGameObject objectBasedOnId = TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.CreateNewObjectBasedOnID(this.SelectedPrefab);
+            this.SelectedPrefab.PrefabID = TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.CreateNewPrefabID(objectBasedOnId);
+            TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.GenerateUseCountFromMap(GameStateGameModeEditor.currentMap.PrefabObjects);
             GameStateGameModeEditor.editingPanel.selectedObjectPanel.SetSelectedPrefab(this.SelectedPrefab);
         }
     }

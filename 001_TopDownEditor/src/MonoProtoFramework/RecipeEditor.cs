@@ -55,13 +55,13 @@ namespace MonoProtoFramework
         /// Writes straight into the shared recipe list on every counter change; nothing is kept
         /// until Save.
         /// </summary>
-        private void ChangedResult() => TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].Result = this.resultEditCounter.CounterValue;
+        private void ChangedResult() => TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].result = this.resultEditCounter.CounterValue;
 
         internal void Refresh()
         {
             this.resultEditCounter.SetMax(TopDownEditor.LootManager.FullItemList.Count);
             // Indexes the recipe list without a bounds check, so an empty recipe list throws here.
-            this.resultEditCounter.SetValue(TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].Result);
+            this.resultEditCounter.SetValue(TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].result);
         }
 
         private void SaveButton_Clicked(object sender)
@@ -97,14 +97,14 @@ namespace MonoProtoFramework
                 --this.CurrentRecipeComboIdx;
                 if (this.CurrentRecipeComboIdx < 0)
                     this.CurrentRecipeComboIdx = TopDownEditor.RecipeManager.recipes.Count - 1;
-                this.resultEditCounter.SetValue(TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].Result);
+                this.resultEditCounter.SetValue(TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].result);
             }
             if (BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.RightShoulder) || BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.OemCloseBrackets))
             {
                 ++this.CurrentRecipeComboIdx;
                 if (this.CurrentRecipeComboIdx > TopDownEditor.RecipeManager.recipes.Count - 1)
                     this.CurrentRecipeComboIdx = 0;
-                this.resultEditCounter.SetValue(TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].Result);
+                this.resultEditCounter.SetValue(TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].result);
             }
             if (BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.Escape) || BaseGame.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.Back))
                 this.Finished = true;
@@ -154,7 +154,7 @@ namespace MonoProtoFramework
                 Rectangle rectangle = new Rectangle(100 + num2 * WIDTH_PER_ITEM, START_Y + num1 * HEIGHT_PER_ITEM, ITEM_SIZE, ITEM_SIZE);
                 // Ingredient cells are green with full-opacity sprites; the others are red with
                 // faded sprites.
-                bool flag = TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].ContainsLootIdx(index2);
+                bool flag = TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].ContainsItemID(index2);
                 game.DrawColoredRectangle(rectangle, flag ? Color.Green : Color.Red);
                 if (this.mouseHoverIdx == index2)
                 {

@@ -30,7 +30,7 @@ namespace TopDownEditor.NewUI {
             bg.Align(UIElementBase.Aligns.Center);
 
             int width = 224;
-            var list = new UISideList(bg, null, names, new Point(16, 16), width, 0, (value) => { }, UISideList.Styles.Default, width, centered: true);
+            var list = new UISideList(bg, null, names, new Point(16, 16), width, 0, (value) => { }, UISideList.Styles.Default, width);
 
             var select = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Accept", UIManagerBase.Actions.Select);
             select.Activated += () => {

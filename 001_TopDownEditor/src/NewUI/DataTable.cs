@@ -230,7 +230,7 @@ namespace TopDownEditor.NewUI
                                     {
                                         var item2 = LootManager.FullItemLookup[number.Value];
 
-                                        var image2 = new UIPickupableObject(this, item2, featureless: true);
+                                        var image2 = new UIPickupableObject(this, item2);
                                         image2.DrawStars = false;
                                         image2.DrawQuantity = UIPickupableObject.NumberModes.None;
                                         name.SetText(LootManager.FullItemLookup[number.Value].Name);
@@ -272,7 +272,7 @@ namespace TopDownEditor.NewUI
                                             {
                                                 var item = LootManager.FullItemLookup[number.Value];
 
-                                                var image = new UIPickupableObject(this, item, featureless: true);
+                                                var image = new UIPickupableObject(this, item);
                                                 image.DrawStars = false;
                                                 image.DrawQuantity = UIPickupableObject.NumberModes.None;
                                                 name.SetText(LootManager.FullItemLookup[number.Value].Name);

@@ -325,8 +325,8 @@ namespace TopDownEditor.NewUI
             {
                 GameStatePlayGame.saveData.PlayerData.ChatHistory.AddChat(Sim.UniqueID, new IngameTime(),
                     keyToLog,
-                    isSingle: mode == Modes.Single || mode == Modes.CustomSingle,
-                    DailyChatSeed: sim.saveData.DailyChatSeed,
+                    singleLine: mode == Modes.Single || mode == Modes.CustomSingle,
+                    chatSeed: sim.saveData.DailyChatSeed,
                     sim.GetCurrentAge(),
                     TextManager.GetRandomPersonalityFromKey(keyToLog, sim, sim.saveData.DailyChatSeed)
                     );
@@ -345,7 +345,7 @@ namespace TopDownEditor.NewUI
                 // straight away instead of typing lines.
                 if (totalLines == 0)
                 {
-                    box.SetText("No text found for key: " + overrideKey, includeInHistory: false);
+                    box.SetText("No text found for key: " + overrideKey);
                 }
             }
             else
@@ -854,7 +854,7 @@ namespace TopDownEditor.NewUI
 
             if (Mode == Modes.FullText)
             {
-                box.SetText(fullText, includeInHistory: false);
+                box.SetText(fullText);
             }
             else
             {
@@ -862,7 +862,7 @@ namespace TopDownEditor.NewUI
                 {
                     if (totalLines > 1)
                     {
-                        box.SetText(TextManager.GiveMeSpecificTextFromGroup(overrideKey, line, sim), includeInHistory: false);
+                        box.SetText(TextManager.GiveMeSpecificTextFromGroup(overrideKey, line, sim));
                     }
                     else
                     {
@@ -870,17 +870,17 @@ namespace TopDownEditor.NewUI
                         // character.
                         if (overrideKey == BABY_TALK)
                         {
-                            box.SetText(TextManager.GiveMeRandomTextFromGroup(overrideKey, null), includeInHistory: false);
+                            box.SetText(TextManager.GiveMeRandomTextFromGroup(overrideKey, null));
                         }
                         else
                         {
-                            box.SetText(TextManager.GiveMeRandomTextFromGroup(overrideKey, sim), includeInHistory: false);
+                            box.SetText(TextManager.GiveMeRandomTextFromGroup(overrideKey, sim));
                         }
                     }
                 }
                 else
                 {
-                    box.SetText(TextManager.GiveMeTextWithFallbacks(overrideKey, null, line), includeInHistory: false);
+                    box.SetText(TextManager.GiveMeTextWithFallbacks(overrideKey, null, line));
                 }
             }
 

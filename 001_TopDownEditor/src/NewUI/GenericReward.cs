@@ -55,7 +55,7 @@ namespace TopDownEditor.NewUI
                 this.Align(Aligns.MiddleTop);
                 var left = new UISprite(this, "UI/Misc", "reward_avatar_box", new Point(24, 8)).Align(Aligns.MiddleLeft);
                 var sim_ui = new UISim(left, sim.UniqueID, new Point(2), true, UISim.Types.Avatar, UISim.Outlines.None);
-                this.label = new UILabel(this, Text(), new Point(22, 14), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, panel_text: false).Align(Aligns.MiddleTop) as UILabel;
+                this.label = new UILabel(this, Text(), new Point(22, 14), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, bold: false).Align(Aligns.MiddleTop) as UILabel;
                 heartBar = new HeartBar(this, new Point(22, 29), sim, UISimRow.Styles.Normal, true).Align(Aligns.MiddleTop) as HeartBar;
                 // Start the bar showing the old happiness by offsetting it back by the whole
                 // change, then step the offset towards zero as the counter runs down.
@@ -154,8 +154,8 @@ namespace TopDownEditor.NewUI
                 this.Align(Aligns.MiddleTop);
                 var left = new UISprite(this, "UI/Misc", "reward_avatar_box", new Point(24, 8)).Align(Aligns.MiddleLeft);
                 var sim_ui = new UISim(left, 0, new Point(2), true, UISim.Types.Avatar, UISim.Outlines.None);
-                new UILabel(this, NPCStats.GetStatName(stat), new Point(58, 20), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.HeaderLarge_Integral, panel_text: false);
-                statLabel = new UILabel(this, StringCache.Get(value), new Point(-16, 20), UILabel.TextHAlignments.Right, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.HeaderLarge_Integral, panel_text: false).Align(Aligns.MiddleRight) as UILabel;
+                new UILabel(this, NPCStats.GetStatName(stat), new Point(58, 20), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.HeaderLarge_Integral, bold: false);
+                statLabel = new UILabel(this, StringCache.Get(value), new Point(-16, 20), UILabel.TextHAlignments.Right, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.HeaderLarge_Integral, bold: false).Align(Aligns.MiddleRight) as UILabel;
                 new ThreeSlice(this, "UI/ThreeSlice", "reward_top", Point.Zero, parent.Offset.Width - 30).Align(Aligns.MiddleTop);
             }
 
@@ -205,7 +205,7 @@ namespace TopDownEditor.NewUI
             string codeString;
             public SecretCodeSection(UIElementBase parent, ScriptSimBase sim, List<int> code) : base(parent, new Rectangle(0, 0, parent.Offset.Width, 40))
             {
-                new UILabel(this, TextManager.Get("UI_Reward_SecretCode"), new Point(12, 14), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, panel_text: false).Align(Aligns.TopLeft);
+                new UILabel(this, TextManager.Get("UI_Reward_SecretCode"), new Point(12, 14), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, bold: false).Align(Aligns.TopLeft);
                 // The tag makes the label type out the digits slowly. Example: code 1,2,3 gives
                 // "<speed:0.2>1 2 3", spaces only between digits.
                 codeString = "<speed:0.2>";
@@ -228,7 +228,7 @@ namespace TopDownEditor.NewUI
                 // the section is reached, not when the popup opens.
                 if(waitFrames == 0)
                 {
-                    var label = new UILabel(this, codeString, new Point(-12, 14), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Speed, TextStyleEnum.Text, panel_text: false).Align(Aligns.MiddleRight) as UILabel;
+                    var label = new UILabel(this, codeString, new Point(-12, 14), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Speed, TextStyleEnum.Text, bold: false).Align(Aligns.MiddleRight) as UILabel;
                     // Shift left by its own width so the right-aligned text ends at the right
                     // margin.
                     label.Offset.X -= label.RenderedWidth;
@@ -296,13 +296,13 @@ namespace TopDownEditor.NewUI
                 // With no eligible tool the row only shows a message and Action finishes at once.
                 if (obj == null)
                 {
-                    new UILabel(this, "No tools", new Point(0, 16), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, panel_text: false).Align(Aligns.MiddleTop);
+                    new UILabel(this, "No tools", new Point(0, 16), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, bold: false).Align(Aligns.MiddleTop);
                 }
                 else
                 {
                     Name = TextManager.Get("ToolType_"+ toolType.ToString());
-                    label = new UILabel(this, Text(), new Point(-16, 12), UILabel.TextHAlignments.Right, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, panel_text: false).Align(Aligns.MiddleRight) as UILabel;
-                    label2 = new UILabel(this, "", new Point(16, 12), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, panel_text: false);
+                    label = new UILabel(this, Text(), new Point(-16, 12), UILabel.TextHAlignments.Right, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, bold: false).Align(Aligns.MiddleRight) as UILabel;
+                    label2 = new UILabel(this, "", new Point(16, 12), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, bold: false);
                     label2.SetText(TextManager.GiveMeRandomTextFromGroupWithSubstitution("UI_Items_Level", obj.GetItemLevel().ToString()));
                     bar = new Bar(this, new Point(0, 32), Bar.Color.Purple, 1f, 128, Bar.Background.Standard).Align(Aligns.MiddleTop) as Bar;
                     bar.Set(obj.GetPercentToLevel());
@@ -387,8 +387,8 @@ namespace TopDownEditor.NewUI
                 this.nonCumulativePointsPrior = nonCumulativePointsPrior;
                 
                 Name = TextManager.Get("UI_Grandmaster_Reward");
-                label = new UILabel(this, Text(), new Point(-16, 12), UILabel.TextHAlignments.Right, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, panel_text: false).Align(Aligns.MiddleRight) as UILabel;
-                label2 = new UILabel(this, TextManager.Get("UI_Grandmaster_Full"), new Point(16, 12), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, panel_text: false) { Visible = false };
+                label = new UILabel(this, Text(), new Point(-16, 12), UILabel.TextHAlignments.Right, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, bold: false).Align(Aligns.MiddleRight) as UILabel;
+                label2 = new UILabel(this, TextManager.Get("UI_Grandmaster_Full"), new Point(16, 12), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, bold: false) { Visible = false };
                 bar = new Bar(this, new Point(0, 32), Bar.Color.Blue, 1f, 128, Bar.Background.Standard).Align(Aligns.MiddleTop) as Bar;
                 // Bar starts at the prior non-cumulative points as a fraction of the current
                 // target.
@@ -587,7 +587,7 @@ namespace TopDownEditor.NewUI
             sectionStartY = 39;
             if (withRewardTitle)
             {
-                new UILabel(nineSlice, TextManager.Get("UI_RewardNoun"), new Point(0, 11), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, panel_text: true).Align(Aligns.MiddleTop);
+                new UILabel(nineSlice, TextManager.Get("UI_RewardNoun"), new Point(0, 11), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.Text, bold: true).Align(Aligns.MiddleTop);
 
                 // A title pushes the banner and all sections down by 21.
                 currentY += 21;
@@ -595,7 +595,7 @@ namespace TopDownEditor.NewUI
             }
 
             var header = new ThreeSlice(nineSlice, "UI/ThreeSlice", gathering ? "reward_banner_red" : "reward_banner", new Point(0, currentY), 196, null, 0, false, true).Align(Aligns.MiddleTop);
-            name = new UILabel(header, "", new Point(0, 5), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.HeaderLarge_Integral, panel_text: false).Align(Aligns.MiddleTop) as UILabel;
+            name = new UILabel(header, "", new Point(0, 5), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.HeaderLarge_Integral, bold: false).Align(Aligns.MiddleTop) as UILabel;
             PopupTextMessage.PlayPaperSound();
             sections = new List<RewardSection>();
 

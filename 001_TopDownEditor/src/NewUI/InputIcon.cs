@@ -162,7 +162,7 @@ namespace TopDownEditor.NewUI
 			}).Align(Aligns.MiddleRight);
 			// The label is sized from the bound key each time the icon is built, so a rebinding
 			// needs a new icon.
-			keyLabel = (new UILabel(this, StringCache.GetKeyName(Manager.KeyMapping(action)), new Point(10, 0), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Normal, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.Button, autoGenerateCache: false, null, sizeToSprites: true)).Align(Aligns.MiddleLeft) as UILabel;
+			keyLabel = (new UILabel(this, StringCache.GetKeyName(Manager.KeyMapping(action)), new Point(10, 0), UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Normal, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.Button, false, null, sizeToSprites: true)).Align(Aligns.MiddleLeft) as UILabel;
 		}
 
 		public InputIcon(UIElementBase parent, Input.CombatActions action, Alts alt, MouseMotions mouse, Point offset) : base(parent, new Rectangle(offset, Point.Zero))
@@ -194,7 +194,7 @@ namespace TopDownEditor.NewUI
 				{
 					SpriteEffect = SpriteEffects.FlipHorizontally
 				}).Align(Aligns.MiddleRight);
-				keyLabel = (new UILabel(this, StringCache.GetKeyName(Input.GetKeyMapping(action).Value), Point.Zero, UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Normal, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.Button, autoGenerateCache: false, null, sizeToSprites: true)).Align(Aligns.MiddleRight) as UILabel;
+				keyLabel = (new UILabel(this, StringCache.GetKeyName(Input.GetKeyMapping(action).Value), Point.Zero, UILabel.TextHAlignments.Middle, UILabel.TextVAlignments.Normal, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.Button, false, null, sizeToSprites: true)).Align(Aligns.MiddleRight) as UILabel;
 			}
 			else
 			{

@@ -24,7 +24,12 @@ namespace TopDownEditor.NewUI
         public enum Types
         {
             OK,
-            Good
+            Good,
+
+            Okay = OK,
+            Normal = OK,
+            Great = Good,
+            Crit = Good,
         }
 
         public enum States

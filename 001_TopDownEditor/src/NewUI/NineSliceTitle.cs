@@ -42,7 +42,7 @@ namespace TopDownEditor.NewUI
 				new UISprite(this, "UI/NineSlice", "Inventory_Properties_TitleDecoration", new Point(0, 16)) { SpriteEffect = SpriteEffects.FlipHorizontally, HAlign = HAligns.Right }.Align(Aligns.TopRight);
 			}
 
-			this.labelTitle = new UILabel(this, title, new Rectangle(0, -2, this.Offset.Width, this.Offset.Height), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.Rustic, centered: false, wrappedAfterDone: true)
+			this.labelTitle = new UILabel(this, title, new Rectangle(0, -2, this.Offset.Width, this.Offset.Height), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.Rustic)
 			{
 				HAlign = HAligns.Center,
 				VAlign = VAligns.Top,

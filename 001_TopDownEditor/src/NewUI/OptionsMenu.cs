@@ -162,11 +162,11 @@ namespace TopDownEditor.NewUI
             ElementList genericControlsOptions = new ElementList(p2, new Point(16, 16), listWidth, 4);
             ElementList list1 = new ElementList(p1, new Point(16, 16), listWidth, 4);
 
-            list4.AddCheckBox("UI_Settings_Fullscreen", BaseGame.graphics.IsFullScreen, new Action<bool>(Program.ActiveGame.SetFullScreen));
+            list4.AddCheckBox("UI_Settings_Fullscreen", BaseGame.graphics.IsFullScreen, new Action<bool>(TopDownEditor.Program.ActiveGame.SetFullScreen));
             list4.AddCheckBox("UI_Settings_Vsync", ConfigSetup.VSync, delegate (bool value)
             {
                 ConfigSetup.VSync = value;
-                Program.ActiveGame.SetVsyncMode(value);
+                TopDownEditor.Program.ActiveGame.SetVsyncMode(value);
             });
             list4.AddSpace();
             list4.AddSideList(TextManager.Get("UI_Settings_Emission"), new List<string>

@@ -219,7 +219,7 @@ namespace TopDownEditor.NewUI {
 			return popUpBox;
 		}
 		public static PopUpBoxPrefab PopUpSimpleText(string key, string buttonKey = null, Action buttonAction = null, int offsetY = 0, UIRoot.ClickOutsideActions clickOutside = UIRoot.ClickOutsideActions.Close, int width = 180, string substitute = null, string substitute2 = null, bool delayIfSecondRoot = true, string buttonSub = null) {
-			PopUpBoxPrefab popUpBox = new PopUpBoxPrefab(UIManagerBase.Instance.AddNewRoot(delayIfSecondRoot: delayIfSecondRoot), key, clickOutside: clickOutside, width: width, substitute: substitute, substitute2: substitute2).OffsetBox(new Point(0, offsetY));
+			PopUpBoxPrefab popUpBox = new PopUpBoxPrefab(UIManagerBase.Instance.AddNewRoot(), key, clickOutside: clickOutside, width: width, substitute: substitute, substitute2: substitute2).OffsetBox(new Point(0, offsetY));
 			if (buttonKey == null) {
 				popUpBox.Root.CloseOnAnyInput();
 				(popUpBox.contentElement as UILabel).TextHAlignment = TextHAlignments.Center;
@@ -240,7 +240,7 @@ namespace TopDownEditor.NewUI {
 			UILabel label = new UILabel(content, text, new Rectangle(0, 0, content.Offset.Width, 0), TextHAlignments.Left, style: TextStyleEnum.Dark).Align(Aligns.Center) as UILabel;
 			// The number field is placed just below the label's rendered text. The content is then
 			// made tall enough to end at the field's bottom.
-			UINumberInput number = new UINumberInput(content, 0, label.RenderedHeight, min, max, true, defaultValue: defaultValue).Align(Aligns.Center) as UINumberInput;
+			UINumberInput number = new UINumberInput(content, 0, label.RenderedHeight, min, max, true, defaultvalue: defaultValue).Align(Aligns.Center) as UINumberInput;
 			content.Offset.Height = number.Offset.Bottom;
 			PopUpBoxPrefab popUpBox = new PopUpBoxPrefab((afterOtherRootsClose? UIManagerBase.Instance.AddNewRootAfterCurrentRootsCleared() : UIManagerBase.Instance.AddNewRoot()), content, button, () => {
 				// The chosen value is read when the button is pressed, not when the box is built.
@@ -313,7 +313,7 @@ namespace TopDownEditor.NewUI {
 				button = "UI_OK";
 			}
 			UINineSlice backgroundNineSlice = new UINineSlice(null, UINineSlice.Types.TextBox, new Rectangle(0, 0, width, height));
-			UIScrollableBox scrollingText = new UIScrollableBox(backgroundNineSlice, new Rectangle(4, 4, backgroundNineSlice.Offset.Width - 6, backgroundNineSlice.Offset.Height - 8), enhancedDraw: true);
+			UIScrollableBox scrollingText = new UIScrollableBox(backgroundNineSlice, new Rectangle(4, 4, backgroundNineSlice.Offset.Width - 6, backgroundNineSlice.Offset.Height - 8));
 			UILabel textLabel = new UILabel(scrollingText, text, new Rectangle(0, 0, scrollingText.Content.WidthSubPadding, 0), UILabel.TextHAlignments.Left) { SpaceParagraphs = spaceParagraphs };
 			// The box shrinks to fit short text, at the text height plus 16, but never grows past
 			// the height asked for. Longer text scrolls.

@@ -83,8 +83,8 @@ namespace TopDownEditor.NewUI
 
                 // Both handlers fire only while this strip has local focus, and they fire on
                 // release because delayFire is set.
-                AddFeature(new UIFeature_Pressable(this, move, activeMode: UIFeature_Pressable.ActiveModes.LocalFocus, delayFire: true, doThisRegardless: new Action(() => ScrollThrough(-1))), true);
-                AddFeature(new UIFeature_Pressable(this, prev, activeMode: UIFeature_Pressable.ActiveModes.LocalFocus, delayFire: true, doThisRegardless: new Action(() => ScrollThrough(1))), true);
+                AddFeature(new UIFeature_Pressable(this, move, activeMode: UIFeature_Pressable.ActiveModes.LocalFocus, delayFire: true, clicked: new Action(() => ScrollThrough(-1))), true);
+                AddFeature(new UIFeature_Pressable(this, prev, activeMode: UIFeature_Pressable.ActiveModes.LocalFocus, delayFire: true, clicked: new Action(() => ScrollThrough(1))), true);
             }
 
             public Tab Add(string key, string icon, string label, Action action = null, SideColors color = SideColors.Green, NewSprite customIcon = null)

@@ -33,8 +33,9 @@ namespace TopDownEditor.NewUI
 
         /// <summary>
         /// The initial 8px thickness is replaced by the sprite's own size once the frame is loaded.
+        /// A size of 0 takes the sprite's own length (twice, less the shared column, when mirrored).
         /// </summary>
-        public ThreeSlice(UIElementBase parent, string group, string sprite, Point position, int size, string text = null, int textOffsetY = 0, bool vertical = false, bool mirrorSecondHalf = false, TextStyleEnum textStyle = TextStyleEnum.GrayWhite, bool bold = true, bool doNotQueueText = false, Color? textSolidBackground = null) : base(parent, new Rectangle(position, new Point(vertical ? 8 : size, vertical ? size : 8)), false) {
+        public ThreeSlice(UIElementBase parent, string group, string sprite, Point position = default(Point), int size = 0, string text = null, int textOffsetY = 0, bool vertical = false, bool mirrorSecondHalf = false, TextStyleEnum textStyle = TextStyleEnum.GrayWhite, bool bold = true, bool doNotQueueText = false, Color? textSolidBackground = null) : base(parent, new Rectangle(position, new Point(vertical ? 8 : size, vertical ? size : 8)), false) {
             this.group = group;
             this.textOffsetY = textOffsetY;
             this.vertical = vertical;
@@ -42,6 +43,10 @@ namespace TopDownEditor.NewUI
             this.textSolidBackground = textSolidBackground == null ? Color.Transparent : textSolidBackground.Value;
             this.doNotQueueText = doNotQueueText;
             this.frame = SpriteSheets.GetSpriteFrame(group, sprite, false);
+            if (size <= 0) {
+                int length = vertical ? this.frame.SourceSize.Y : this.frame.SourceSize.X;
+                size = mirrorSecondHalf ? length * 2 - 1 : length;
+            }
             if (vertical) {
                 this.Offset = new Rectangle(position, new Point(this.frame.SourceSize.X, size));
             } else {

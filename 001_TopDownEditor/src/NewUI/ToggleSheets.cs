@@ -11,7 +11,7 @@ namespace TopDownEditor.NewUI
 		Dictionary<UINineSlice, string> sheetTags;
 		int sheet;
 
-		public enum Types { Side, Floating }
+		public enum Types { Side, Floating, Horizontal = Side, Vertical = Floating }
 
 		public ToggleSheets(UIElementBase parent, Rectangle offset, Types type) : base(parent, new Rectangle(offset.X - 2, offset.Y, offset.Width, offset.Height), false)
 		{

@@ -29,7 +29,7 @@ namespace TopDownEditor.NewUI
             label.DoNotQueue = true;
             // The label is moved into the nine-slice below, so the bubble's size and the text
             // position follow the label's rendered size.
-            nineSlice = new UINineSlice(this, UINineSlice.Types.Help_Bubble, new Rectangle(0, 0, 16, 16), autoActivate: true).Align(Aligns.TopLeft) as UINineSlice;
+            nineSlice = new UINineSlice(this, UINineSlice.Types.Help_Bubble, new Rectangle(0, 0, 16, 16)).Align(Aligns.TopLeft) as UINineSlice;
             label.SetParent(nineSlice);
             arrow = new UISprite(nineSlice, "UI/ThreeSlice", "help_bubble_arrow", new Point(0, 10)).Align(Aligns.TopLeft);
             SetText(text);

@@ -19,20 +19,20 @@ namespace TopDownEditor.NewUI
         /// </summary>
         public class ControlLabel : UIElementBase
         {
-            public ControlLabel( UIElementBase parent, Point offset, string key, UIManagerBase.Actions action, InputIcon.Alts alt, InputIcon.MouseMotions mouse ) : base( parent, new Rectangle( offset, Point.Zero ), participateInDims: false )
+            public ControlLabel( UIElementBase parent, Point offset, string key, UIManagerBase.Actions action, InputIcon.Alts alt, InputIcon.MouseMotions mouse ) : base( parent, new Rectangle( offset, Point.Zero ), selectable: false )
             {
                 // A null or empty key gives empty text instead of a lookup.
-                label = new UILabel( this, key?.Length > 0 ? TextManager.Get( key ) : "", new Point( 0, 0 ), UILabel.TextHAlignments.Right, htmlFormat: true ).Align( Aligns.Right ) as UILabel;
+                label = new UILabel( this, key?.Length > 0 ? TextManager.Get( key ) : "", new Point( 0, 0 ), UILabel.TextHAlignments.Right).Align( Aligns.Right ) as UILabel;
                 AddIcon( action, alt, mouse );
             }
-            public ControlLabel( UIElementBase parent, Point offset, string key, CombatActions action, InputIcon.Alts alt, InputIcon.MouseMotions mouse ) : base( parent, new Rectangle( offset, Point.Zero ), participateInDims: false )
+            public ControlLabel( UIElementBase parent, Point offset, string key, CombatActions action, InputIcon.Alts alt, InputIcon.MouseMotions mouse ) : base( parent, new Rectangle( offset, Point.Zero ), selectable: false )
             {
-                label = new UILabel( this, key?.Length > 0 ? TextManager.Get( key ) : "", new Point( 4, 0 ), UILabel.TextHAlignments.Right, htmlFormat: true ).Align( Aligns.Right ) as UILabel;
+                label = new UILabel( this, key?.Length > 0 ? TextManager.Get( key ) : "", new Point( 4, 0 ), UILabel.TextHAlignments.Right).Align( Aligns.Right ) as UILabel;
                 AddIcon( action, alt, mouse );
             }
-            public ControlLabel( UIElementBase parent, Point offset, string key, InputIcon.Alts alt, InputIcon.MouseMotions mouse ) : base( parent, new Rectangle( offset, Point.Zero ), participateInDims: false )
+            public ControlLabel( UIElementBase parent, Point offset, string key, InputIcon.Alts alt, InputIcon.MouseMotions mouse ) : base( parent, new Rectangle( offset, Point.Zero ), selectable: false )
             {
-                label = new UILabel( this, key?.Length > 0 ? TextManager.Get( key ) : "", new Point( 4, 0 ), UILabel.TextHAlignments.Right, htmlFormat: true ).Align( Aligns.Right ) as UILabel;
+                label = new UILabel( this, key?.Length > 0 ? TextManager.Get( key ) : "", new Point( 4, 0 ), UILabel.TextHAlignments.Right).Align( Aligns.Right ) as UILabel;
                 AddIcon( alt, mouse );
             }
 
@@ -139,7 +139,7 @@ namespace TopDownEditor.NewUI
             private int currentIcon = 0;
         }
 
-        public TutorialOverlay( UIElementBase parent ) : base( parent, participateInDims: false )
+        public TutorialOverlay( UIElementBase parent ) : base( parent, selectable: false )
         {
             // Flags the root as a tutorial overlay and leaves the roots beneath it undimmed, so
             // the game stays visible behind the hints.

@@ -486,7 +486,7 @@ namespace TopDownEditor.NewUI
                 // The button goes at the outer corner. The right page's button is placed 46 px in
                 // from the page's right edge.
                 var offset = Side == Sides.Left ? new Point(1, 0) : new Point(Offset.Width - 46, 0);
-                turnButton = new UIButton(this, offset, group, neutral, hover, press, disabled, false, UIFeature_Pressable.ActiveModes.Select, GameStatePlayGame.keybindings.GetButton(Side == Sides.Left ? MappingLookup.Prev : MappingLookup.Next)).Align(Aligns.HorizontalCenter) as UIButton;
+                turnButton = new UIButton(this, offset, group, neutral, hover, press, disabled, false, UIFeature_Pressable.ActiveModes.Select, GameStatePlayGame.keybindings.GetButton(Side == Sides.Left ? MappingLookup.UI_TAB_PREV : MappingLookup.UI_TAB_NEXT)).Align(Aligns.HorizontalCenter) as UIButton;
                 if (Side == Sides.Left)
                     turnButton.SpriteEffect = SpriteEffects.FlipHorizontally;
                 turnButton.Selectable = false;

@@ -61,14 +61,14 @@ namespace TopDownEditor.NewUI
 
 			titleThreeslice.Visible = false;
 			title = new UILabel(titleThreeslice, mapNode != null ? mapNode.Name : TextManager.Get("UI_Map_Underground"), new Point(0, 3),
-				UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, textStyle: TextStyleEnum.Subheader2_Grey_Header1_Shaded).Align(Aligns.TopCenter) as UILabel;
+				UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, style: TextStyleEnum.Subheader2_Grey_Header1_Shaded).Align(Aligns.TopCenter) as UILabel;
 			// The banner is sized after the title text is rendered, with 80 pixels of margin
 			// around it.
 			titleThreeslice.Offset.Width = title.RenderedWidth + 80;
 
 			labels = new List<UILabel>();
 
-			playerPos = new UISim(null, 0, Point.Zero, true, UISim.Types.Avatar, spriteOutline: UISim.Outlines.None);
+			playerPos = new UISim(null, 0, Point.Zero, true, UISim.Types.Avatar, outlined: UISim.Outlines.None);
 			playerPosHolder = new ShadowedNPC(this, Point.Zero, playerPos);
 
 			UI_ControlHint cancel = new UI_ControlHint(Root, UIRoot.Corners.TopLeft, "UI_Close", UIManagerBase.Actions.Menu_Cancel);
@@ -104,7 +104,7 @@ namespace TopDownEditor.NewUI
 					foreach (int npcId in npcs)
 					{
 						new ShadowedNPC(npcHolder, new Point(index, 0),
-							new UISim(npcHolder, SimManager.PermanentSimLookup[npcId], Point.Zero, true, UISim.Types.Avatar, spriteOutline: UISim.Outlines.None));
+							new UISim(npcHolder, SimManager.PermanentSimLookup[npcId], Point.Zero, true, UISim.Types.Avatar, outlined: UISim.Outlines.None));
 						index += 24;
 					}
 				}
@@ -188,7 +188,7 @@ namespace TopDownEditor.NewUI
 					// Each fish name goes 16 pixels below the previous one, starting at y 48.
 					foreach (int id in fish.Distinct())
 						anglingMap.Add(new UILabel(this, StringCache.GetItemTag(id), new Point(8, 48 + (anglingMap.Count * 16)),
-							UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, textStyle: TextStyleEnum.Subheader2_Grey_Header1_Shaded) { Visible = false });
+							UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, style: TextStyleEnum.Subheader2_Grey_Header1_Shaded) { Visible = false });
 
 					foreach (InteractableObject iO in GameStatePlayGame.currentMap.CachedInteractableObjects)
 					{
@@ -263,7 +263,7 @@ namespace TopDownEditor.NewUI
 				anglingMapIndex = filters.Count;
 				filters.Add(TextManager.Get("SkillName_Angling_Map"));
 			}
-			filter = new UISideList(this, "", filters, new Point(16), rectBuffer: 128, onSelectionChanged: Filter, sidebar: UISideList.Styles.Default);
+			filter = new UISideList(this, "", filters, new Point(16), 128, 0, Filter, UISideList.Styles.Default);
 			filter.Visible = mapNode != null;
 			filter.Disabled = mapNode != null ? DisabledValues.None : DisabledValues.DisableAll;
 
@@ -287,7 +287,7 @@ namespace TopDownEditor.NewUI
 			ThreeSlice background = new ThreeSlice(this, "UI/ThreeSlice", "maplabel", worldPosition,
 				16, null, 0, false, true, TextStyleEnum.Human) { Visible = false };
 			UILabel label = new UILabel(background, name, new Point(0, 2),
-				UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, textStyle: TextStyleEnum.MapLabel).Align(Aligns.TopCenter) as UILabel;
+				UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, style: TextStyleEnum.MapLabel).Align(Aligns.TopCenter) as UILabel;
 			background.Offset.Width = label.RenderedWidth + 8;
 			background.AddShadow();
 
@@ -563,7 +563,7 @@ namespace TopDownEditor.NewUI
 				foreach (UIElementBase label in labels)
 					if ((!label.Visible) && !hasScanned)
 					{
-						label.AnimateIn(AnimationTypes.Bubble, maxDelay: 0.5f);
+						label.AnimateIn(AnimationTypes.Bubble);
 						hasScanned = true;
 					}
 			}
@@ -578,7 +578,7 @@ namespace TopDownEditor.NewUI
 				game.DrawColoredRectangle(Renderer.RenderRectangle, Color.Black);
 
 			if (close)
-				titleThreeslice.AnimateOut(AnimationTypes.MechNoZoom, fc: 2f, ft: 2f);
+				titleThreeslice.AnimateOut(AnimationTypes.MechNoZoom);
 			else if (lerpIn >= 0.25f)
 				titleThreeslice.AnimateIn(AnimationTypes.MechNoZoom);
 

@@ -16,20 +16,20 @@ namespace TopDownEditor.NewUI
     {
         public UIManager() : base()
         {
-            RegisterGameSpecificMapping(Actions.Start, (int)MappingLookup.Start);
-            RegisterGameSpecificMapping(Actions.Interact1, (int)MappingLookup.Interact);
-            RegisterGameSpecificMapping(Actions.Interact2, (int)MappingLookup.Interact2);
-            RegisterGameSpecificMapping(Actions.Up, (int)MappingLookup.Up);
-            RegisterGameSpecificMapping(Actions.Down, (int)MappingLookup.Down);
-            RegisterGameSpecificMapping(Actions.Left, (int)MappingLookup.Left);
-            RegisterGameSpecificMapping(Actions.Right, (int)MappingLookup.Right);
-            RegisterGameSpecificMapping(Actions.Back, (int)MappingLookup.Back);
-            RegisterGameSpecificMapping(Actions.Crouch, (int)MappingLookup.Crouch);
-            RegisterGameSpecificMapping(Actions.Backpack, (int)MappingLookup.Backpack);
-            RegisterGameSpecificMapping(Actions.Map, (int)MappingLookup.Map);
-            RegisterGameSpecificMapping(Actions.Inventory, (int)MappingLookup.Inventory);
-            RegisterGameSpecificMapping(Actions.Journal, (int)MappingLookup.Journal);
-            RegisterGameSpecificMapping(Actions.Skills, (int)MappingLookup.Skills);
+            RegisterGameSpecificMapping(Actions.Start, (int)MappingLookup.GAME_PAUSE);
+            RegisterGameSpecificMapping(Actions.Interact1, (int)MappingLookup.UI_ACCEPT);
+            RegisterGameSpecificMapping(Actions.Interact2, (int)MappingLookup.UI_ALT);
+            RegisterGameSpecificMapping(Actions.Up, (int)MappingLookup.UI_UP);
+            RegisterGameSpecificMapping(Actions.Down, (int)MappingLookup.UI_DOWN);
+            RegisterGameSpecificMapping(Actions.Left, (int)MappingLookup.UI_LEFT);
+            RegisterGameSpecificMapping(Actions.Right, (int)MappingLookup.UI_RIGHT);
+            RegisterGameSpecificMapping(Actions.Back, (int)MappingLookup.UI_CANCEL);
+            RegisterGameSpecificMapping(Actions.Crouch, (int)MappingLookup.UI_ALT2);
+            RegisterGameSpecificMapping(Actions.Backpack, (int)MappingLookup.GAME_INVENTORY);
+            RegisterGameSpecificMapping(Actions.Map, (int)MappingLookup.GAME_MAP);
+            RegisterGameSpecificMapping(Actions.Inventory, (int)MappingLookup.GAME_INVENTORY);
+            RegisterGameSpecificMapping(Actions.Journal, (int)MappingLookup.GAME_STATUS);
+            RegisterGameSpecificMapping(Actions.Skills, (int)MappingLookup.GAME_SKILLS);
             // Registration must be closed before any lookup runs; the mappings above are the only
             // actions the UI can resolve.
             EndRegistration();

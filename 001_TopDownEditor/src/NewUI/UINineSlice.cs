@@ -113,6 +113,17 @@ namespace TopDownEditor.NewUI
 			Invisible,
 
 			Help_Bubble,
+
+			Paper,
+			Paper_LargeRecipe,
+			Paper_LargeHolidayRecipe,
+			Page,
+			Row,
+			GridEntryBack1,
+			GridEntryBack2,
+			GridEntryBack3,
+			ThinWindowLeftMargin,
+			ThinWindowTopMargin,
 		}
 
 		#endregion ENUM
@@ -282,15 +293,19 @@ namespace TopDownEditor.NewUI
 			}
 		}
 
-		public UINineSlice(UIElementBase parent, Types type, Modes mode = Modes.Simple, bool noPadding = false, ScrollBar.Styles scrollBar = ScrollBar.Styles.Inventory)
+		public UINineSlice(UIElementBase parent, Types type, Modes mode = Modes.Simple, bool noPadding = false, ScrollBar.Styles scrollBar = TopDownEditor.NewUI.ScrollBar.Styles.Inventory)
 			: base(parent, mode, noPadding)
 		{
 			this.SetType(type, scrollBar);
+			// Scrolling panels have their bar from the start, so callers can set it up at once.
+			if (mode == Modes.Scrolling) this.AddScrollBar();
 		}
-		public UINineSlice(UIElementBase parent, Types type, Rectangle rect, Modes mode = Modes.Simple, bool noPadding = false, ScrollBar.Styles scrollBar = ScrollBar.Styles.Inventory)
+		public UINineSlice(UIElementBase parent, Types type, Rectangle rect, Modes mode = Modes.Simple, bool noPadding = false, ScrollBar.Styles scrollBar = TopDownEditor.NewUI.ScrollBar.Styles.Inventory)
 			: base(parent, rect, mode, noPadding)
 		{
 			this.SetType(type, scrollBar);
+			// Scrolling panels have their bar from the start, so callers can set it up at once.
+			if (mode == Modes.Scrolling) this.AddScrollBar();
 		}
 
 		/// <summary>
@@ -348,7 +363,7 @@ namespace TopDownEditor.NewUI
 			// This overload passes no style, so the scroll bar style falls back to Inventory.
 			this.SetType((Types)typeEnum);
 		}
-		public void SetType(Types type, ScrollBar.Styles scrollBar = ScrollBar.Styles.Inventory)
+		public void SetType(Types type, ScrollBar.Styles scrollBar = TopDownEditor.NewUI.ScrollBar.Styles.Inventory)
 		{
 			// Setting the same type again does nothing. It keeps the existing scroll bar style and
 			// adds no second set of seasonal sprites.
@@ -418,6 +433,9 @@ namespace TopDownEditor.NewUI
 				case Types.Paper_Diary:
 				case Types.Paper_DiaryFlip:
 				case Types.Paper_Recipe:
+				case Types.Paper:
+				case Types.Paper_LargeRecipe:
+				case Types.Paper_LargeHolidayRecipe:
 				case Types.Proverb:
 				case Types.Paper_NewCharacter:
 				case Types.Paper_LoadSave:
@@ -551,6 +569,7 @@ namespace TopDownEditor.NewUI
 			// Keeps the scroll step in step with the current notch size before the base layout
 			// runs.
 			if (this.ScrollBar != null) this.ScrollBar.ScrollAmount = this.ScrollNotchSize;
+			if (this.ScrollBar != null && this.ScrollBar.Parent == this.Parent) { this.ScrollBar.HAlign = this.HAlign; this.ScrollBar.VAlign = this.VAlign; }
 			base.Update();
 		}
 	}

@@ -26,7 +26,13 @@ namespace TopDownEditor.NewUI {
 			Quantity,
 			Cost,
 			TaskLimit,
+
+			Amount = Quantity,
+			Highlight = Quantity,
+			Overlay = Quantity,
 		}
+		/// <summary>Width of a full-size slot, the cell size of the grids that hold them.</summary>
+		public const int PickupSize = 42;
 		private const float MINIMUM_STAR_SPREAD = 0.5f;
 		private enum StarFrames {
 			None,
@@ -80,7 +86,7 @@ namespace TopDownEditor.NewUI {
 		public bool GoingToTargetOffset => goToTargetOffset;
 		Point targetOffsetEnd;
 		public bool MotionBlur { get; set; }
-		public bool DrawLate { get; set; }
+		public new bool DrawLate { get => base.DrawLate; set => base.DrawLate = value; }
 		public bool DrawStars {
 			get => drawStars;
 			set {
@@ -362,6 +368,11 @@ namespace TopDownEditor.NewUI {
 				MotionBlur = false;
 			}
 		}
+		/// <summary>Takes every feature off, so the emptied slot no longer reacts to input.</summary>
+		public void RemoveFeatures () {
+			features.Clear ();
+			Pressable = null;
+		}
 		public void CustomiseQuantityLabel (TextStyleEnum? textStyle, Point offset) {
 			OverrideQuantityTextStyle = textStyle;
 			OverrideQuantityOffset = offset;
@@ -432,8 +443,8 @@ namespace TopDownEditor.NewUI {
 			SetStarSprites (StarFrames.Star, false, true);
 		}
 		public void AnimateDropIn (AnimationTypes type, float extra) {
-			AnimateIn (AnimationTypes.ThrowLeftEaseOut, 2.5f - extra * 0.5f, 1f + extra * 0.5f, extra * 10, autoCenter: false);
-			quantityLabel.AnimateIn (AnimationTypes.ThrowLeftEaseOut, 2f - extra * 0.5f, 0.5f + extra * 0.5f, extra * 10, autoCenter: false);
+			AnimateIn (AnimationTypes.ThrowLeftEaseOut, 2.5f - extra * 0.5f, 1f + extra * 0.5f, extra * 10);
+			quantityLabel.AnimateIn (AnimationTypes.ThrowLeftEaseOut, 2f - extra * 0.5f, 0.5f + extra * 0.5f, extra * 10);
 			for (int i = 0; i < starSprites.Count; i++) {
 				if (i < starRating) {
 					starSprites [i].AnimateIn (AnimationTypes.ThrowLeftEaseOut, 2f - extra * 0.5f, 0.5f + extra * 0.5f, extra * 10, true);

@@ -83,17 +83,17 @@ namespace TopDownEditor.NewUI
 
 			countdown = new UILabel(this, "", new Point(-80, 0), align: UILabel.TextHAlignments.Right).Align(Aligns.BottomRight) as UILabel;
 
-			pressable = AddFeature(new UIFeature_Pressable(threeSlice, actionLeft: UIManagerBase.Actions.Select, pressedButtonLeft: null, clicksForLeft: UIFeature_Pressable.MouseClicks.Left, activeMode: UIFeature_Pressable.ActiveModes.AnyRoot, keyInput: false, down: () => Begin(false))) as UIFeature_Pressable;
+			pressable = AddFeature(new UIFeature_Pressable(threeSlice, action: UIManagerBase.Actions.Select, button: null, mouseClick: UIFeature_Pressable.MouseClicks.Left, activeMode: UIFeature_Pressable.ActiveModes.AnyRoot, requiresHold: false, down: () => Begin(false))) as UIFeature_Pressable;
 			pressable.DownClicked += DownClicked;
-			pressableR = AddFeature(new UIFeature_Pressable(threeSlice, actionLeft: UIManagerBase.Actions.None, pressedButtonLeft: null, clicksForLeft: UIFeature_Pressable.MouseClicks.Right, activeMode: UIFeature_Pressable.ActiveModes.AnyRoot, keyInput: false, down: () => { })) as UIFeature_Pressable;
+			pressableR = AddFeature(new UIFeature_Pressable(threeSlice, action: UIManagerBase.Actions.None, button: null, mouseClick: UIFeature_Pressable.MouseClicks.Right, activeMode: UIFeature_Pressable.ActiveModes.AnyRoot, requiresHold: false, down: () => { })) as UIFeature_Pressable;
 			pressableR.DownClicked += DownClicked;
 			if (dual)
 			{
-				pressableAlt = AddFeature(new UIFeature_Pressable(threeSliceAlt, actionLeft: UIManagerBase.Actions.Select, pressedButtonLeft: null, clicksForLeft: UIFeature_Pressable.MouseClicks.Left, activeMode: UIFeature_Pressable.ActiveModes.AnyRoot, keyInput: false, down: () => Begin(true))) as UIFeature_Pressable;
+				pressableAlt = AddFeature(new UIFeature_Pressable(threeSliceAlt, action: UIManagerBase.Actions.Select, button: null, mouseClick: UIFeature_Pressable.MouseClicks.Left, activeMode: UIFeature_Pressable.ActiveModes.AnyRoot, requiresHold: false, down: () => Begin(true))) as UIFeature_Pressable;
 				pressableAlt.DownClicked += DownClickedAlt;
 				// Unlike the main slot's right-click handler, which only plays a sound, a right
 				// click here also starts remapping.
-				pressableAltR = AddFeature(new UIFeature_Pressable(threeSliceAlt, actionLeft: UIManagerBase.Actions.None, pressedButtonLeft: null, clicksForLeft: UIFeature_Pressable.MouseClicks.Right, activeMode: UIFeature_Pressable.ActiveModes.AnyRoot, keyInput: false, down: () => Begin(true))) as UIFeature_Pressable;
+				pressableAltR = AddFeature(new UIFeature_Pressable(threeSliceAlt, action: UIManagerBase.Actions.None, button: null, mouseClick: UIFeature_Pressable.MouseClicks.Right, activeMode: UIFeature_Pressable.ActiveModes.AnyRoot, requiresHold: false, down: () => Begin(true))) as UIFeature_Pressable;
 				pressableAltR.DownClicked += DownClickedAlt;
 			}
 

@@ -47,7 +47,7 @@ namespace TopDownEditor.NewUI
 
             if (label != null && label.Length > 0)
             {
-                this.label = new UILabel(this, "", new Rectangle(0, 0, width - buttonSize, 0), ss: style == Styles.Paper ? MonoProtoFramework.TextStyleEnum._labelPaperHeadline : TextStyleEnum.Font40) { TruncateWithEllipsis = true };
+                this.label = new UILabel(this, "", new Rectangle(0, 0, width - buttonSize, 0), style: style == Styles.Paper ? MonoProtoFramework.TextStyleEnum._labelPaperHeadline : TextStyleEnum.Font40) { TruncateWithEllipsis = true };
                 this.label.SetText(label);
             }
 
@@ -62,7 +62,7 @@ namespace TopDownEditor.NewUI
             BlockScrolling(Directions.Left, Left, true);
             BlockScrolling(Directions.Right, Right, true);
 
-            pressable = AddFeature(new UIFeature_Pressable(this, pressedAction: Manager.NontypicalActions.USEORCONFIRM, clickMode: UIFeature_Pressable.MouseClicks.UP), true) as UIFeature_Pressable;
+            pressable = AddFeature(new UIFeature_Pressable(this, action: Manager.NontypicalActions.USEORCONFIRM, mouseClick: UIFeature_Pressable.MouseClicks.UP), true) as UIFeature_Pressable;
             // A mouse click goes back on the left half of the button and forward on the right. A
             // gamepad confirm uses the last stored side.
             pressable.Clicked += () =>
@@ -80,7 +80,7 @@ namespace TopDownEditor.NewUI
             SetAction = setAction;
             Value = defaultState;
             threeSlice = new ThreeSlice(this, SpriteGroup, "off", Point.Zero, buttonSize).Align(Aligns.TopRight) as ThreeSlice;
-            selectedLabel = new UILabel(threeSlice, values[defaultState], Point.Zero, MonoProtoFramework.NewUI.UILabel.TextHAlignments.Center, MonoProtoFramework.NewUI.UILabel.TextVAlignments.Top, int.MaxValue, MonoProtoFramework.NewUI.UILabel.WriteStyles.Immediate, style == Styles.Paper ? TextStyleEnum._labelPaperHeadlineWhite : TextStyleEnum.Font40, verticalMargin: true).Align(Aligns.Center) as UILabel;
+            selectedLabel = new UILabel(threeSlice, values[defaultState], Point.Zero, MonoProtoFramework.NewUI.UILabel.TextHAlignments.Center, MonoProtoFramework.NewUI.UILabel.TextVAlignments.Top, int.MaxValue, MonoProtoFramework.NewUI.UILabel.WriteStyles.Immediate, style == Styles.Paper ? TextStyleEnum._labelPaperHeadlineWhite : TextStyleEnum.Font40).Align(Aligns.Center) as UILabel;
             this.values = new List<string>(values.Count);
             this.values.AddRange(values);
         }

@@ -98,7 +98,7 @@ namespace TopDownEditor.NewUI
             };
             this.label = new UILabel(textBoxNine, "", new Rectangle(3, 3, width - 4 - 6, 16 * linesOf16), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.GrayBlack, false, true) { ScissorChildren = true };
 
-            if (this.OwnSelectableProperty) {
+            if (this.Selectable) {
                 this.BlockScrolling(Directions.Down, TryScrollDown);
                 this.BlockScrolling(Directions.Up,TryScrollUp);
             } else {

@@ -7,6 +7,14 @@ namespace TopDownEditor.NewUI
 {
     class UI_ControlHint : UIControlHintBase
     {
+        /// <summary>A small icon shown beside the text (e.g. an important dialogue option's mark).</summary>
+        public UISprite miniIcon;
+
+        /// <summary>The root's "Back" hint in the bottom-right corner, on the cancel action.</summary>
+        public UI_ControlHint(UIRoot root) : this(root, UIRoot.Corners.BottomRight, "UI_Back", UIManagerBase.Actions.Cancel)
+        {
+        }
+
         /// <summary>
         /// Corner hints put the key glyph on the left in the bottom-right corner and on the right
         /// in the other corners, so it faces inward.

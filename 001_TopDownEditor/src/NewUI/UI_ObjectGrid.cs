@@ -53,6 +53,12 @@ namespace TopDownEditor.NewUI
 
         public UILabel TitleLabel { get; private set; }
         public bool neverOpenRing { get; set; }
+        /// <summary>The cursor may leave the grid past its top row.</summary>
+        public bool AllowScrollingOffTop { get; set; }
+        /// <summary>The cursor may leave the grid past its last row.</summary>
+        public bool AllowScrollingOffBottom { get; set; }
+        /// <summary>The cursor cannot leave the grid in any direction.</summary>
+        public bool RestrictAccess { get; set; }
         private bool onlyEmptyContainers_ThisWillStackThem;
         private Point locationWhereNextItemWouldBe;
 
@@ -82,7 +88,7 @@ namespace TopDownEditor.NewUI
             {
                 ThreeSlice diaryPinned = new ThreeSlice(el, "UI/ThreeSlice", "diary_pinned",
                                 new Point(0, 16), el.Offset.Width - 32, title, -2, false, false, TextStyleEnum.SMALL_GIBSON_GRAY, true, true
-                                , backColor: new Color(64, 30, 57)).Align(UIElementBase.Aligns.TOP_CENTER) as ThreeSlice;
+                                , textSolidBackground: new Color(64, 30, 57)).Align(UIElementBase.Aligns.TOP_CENTER) as ThreeSlice;
                 g.TitleLabel = diaryPinned.Label;
             }
 
@@ -116,7 +122,7 @@ namespace TopDownEditor.NewUI
             {
                 ThreeSlice diaryPinned = new ThreeSlice(el, "UI/ThreeSlice", "diary_pinned",
                                 new Point(0, 16), el.Offset.Width - 32, title, -2, false, false, TextStyleEnum.SMALL_GIBSON_GRAY, true, true
-                                , backColor: new Color(64, 30, 57)).Align(UIElementBase.Aligns.TOP_CENTER) as ThreeSlice;
+                                , textSolidBackground: new Color(64, 30, 57)).Align(UIElementBase.Aligns.TOP_CENTER) as ThreeSlice;
                 g.TitleLabel = diaryPinned.Label;
             }
 
@@ -520,7 +526,7 @@ namespace TopDownEditor.NewUI
             if (rightClick)
             {
                 // A false return from a click action means it was refused, and the item shakes.
-                if (itemActionRight != null && !itemActionRight(Hovered))
+                if (itemActionRight != null && !itemActionRight(Hovered, false))
                     Hovered?.Shake();
                 return;
             }
@@ -535,7 +541,7 @@ namespace TopDownEditor.NewUI
                 // children[0] is therefore assumed to be the ItemRing.
                 if (ItemRingRoot == null)
                 {
-                    ItemRingRoot = UIManager.UIs[0].AddNewRoot(false, false, true, UIRoot.SoundSets.None);
+                    ItemRingRoot = UIManager.Instance.AddNewRoot(false, false, true, UIRoot.SoundSets.None);
                     ItemRingRoot.SetCloseAnimation(UIElementBase.AnimationTypes.None);
                     ItemRingRoot.ClickOutsideAction = UIRoot.ClickOutsideActions.Close;
                     ItemRingRoot.CloseOnCancel = UIRoot.CloseStyles.Close;
@@ -547,7 +553,7 @@ namespace TopDownEditor.NewUI
             }
             else
             {
-                if (itemAction == null || itemAction(Hovered))
+                if (itemAction == null || itemAction(Hovered, false))
                 {
                     // Success
                 }
@@ -968,6 +974,17 @@ namespace TopDownEditor.NewUI
             if (!Visible)
                 return;
             base.Update();
+            // At an edge the base lets the cursor leave; the top and bottom stay shut unless
+            // allowed, and every side when access is restricted.
+            int last = ItemCount - 1;
+            if (Coordinate.Y == 0 && (RestrictAccess || !AllowScrollingOffTop))
+                BlockScrolling(Directions.Up, null, true);
+            if ((Coordinate.Y + 1) * GridSize.X > last && (RestrictAccess || !AllowScrollingOffBottom))
+                BlockScrolling(Directions.Down, null, true);
+            if (RestrictAccess && Coordinate.X == 0)
+                BlockScrolling(Directions.Left, null, true);
+            if (RestrictAccess && !(Coordinate.X < GridSize.X - 1 && Coordinate.X + Coordinate.Y * GridSize.X < last))
+                BlockScrolling(Directions.Right, null, true);
             foreach (UIPickupableObject obj in FilteredContents)
             {
                 if (colorOverrides != null)
@@ -1289,7 +1306,9 @@ namespace TopDownEditor.NewUI
             Two = 2,
             Three = 3,
             Four = 4,
-            Five = 5
+            Five = 5,
+
+            NONE = All,
         }
     }
 }

@@ -118,7 +118,7 @@ namespace TopDownEditor.NewUI
 			if (Visited)
 			{
 				string text = TextManager.Get($"MapName_{mapId}");
-				label = new UILabel(null, text, new Point(0, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.WriteFullWord, TextStyleEnum.World_Map_Text, writeShaddow: false);
+				label = new UILabel(null, text, new Point(0, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.WriteFullWord, TextStyleEnum.World_Map_Text);
 			}
 			Goddess = GameStatePlayGame.saveData.PlayerData.GoddessStatuePlacesVisited.Contains(MapID);
 			foreach (int level in GameStatePlayGame.RootwayLevels)

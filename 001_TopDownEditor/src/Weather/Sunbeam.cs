@@ -9,7 +9,7 @@ namespace TopDownEditor.Weather
     /// Light shaft that fades in at a random spot on screen and back out, cycling while the map
     /// stays light, or placed and faded by the caller when manualControl is set.
     /// </summary>
-    class Sunbeam:WeatherObject,IDraw
+    public class Sunbeam:WeatherObject,IDraw
     {
         /// <summary>
         /// Area checked against interior masks: 256x192, starting 320 left and 96 above the beam

@@ -31,7 +31,7 @@ namespace MonoProtoFramework.Debug
             get { return interval; }
         }
 
-        public FloatVariable(float val, float min, float max, float inter, int rounding, string text)
+        public FloatVariable(float val, float min, float max, float inter, int rounding, string text = "{0}")
         {
             countervalue = val;
             minvalue = min;

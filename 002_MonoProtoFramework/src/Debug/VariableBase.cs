@@ -10,7 +10,7 @@ namespace MonoProtoFramework.Debug
     {
         internal string text;
         public string Text
-        { get { return text; } }
+        { get { return text; } set { text = value; } }
 
         /// <summary>
         /// Number of separately editable components. valueindex must stay below this, and vector

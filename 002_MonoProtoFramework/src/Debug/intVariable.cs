@@ -31,7 +31,7 @@ namespace MonoProtoFramework.Debug
             get { return interval; }
         }
 
-        public IntVariable(int val, int min, int max, int inter, string text)
+        public IntVariable(int val, int min, int max, int inter = 1, string text = "{0}")
         {
             countervalue = val;
             minvalue = min;

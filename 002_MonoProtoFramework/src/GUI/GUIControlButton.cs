@@ -18,6 +18,9 @@ namespace MonoProtoFramework.GUI {
 		public event EventHandler Clicked;
 
 		public System.Action RightClicked;
+		public System.Action LeftClicked;
+
+		public bool HasClickedEvent { get { return Clicked != null; } }
 
 		/// <summary>
 		/// Initialised from the static default at construction; later changes to buttonrect do not
@@ -55,6 +58,19 @@ namespace MonoProtoFramework.GUI {
 			UpdateLocation(loc.X, loc.Y);
 		}
 
+		/// <summary>
+		/// The same place given as a NewUI alignment.
+		/// </summary>
+		public GUIControlButton(Rectangle loc, string text, TextAlignment textAlign) : this(loc, text, textAlign.ToTextLocation()) {
+		}
+
+		/// <summary>
+		/// A button that runs clicked when it is clicked.
+		/// </summary>
+		public GUIControlButton(Rectangle loc, string text, System.Action clicked) : this(loc, text) {
+			Clicked += sender => clicked();
+		}
+
 		public GUIControlButton(Rectangle source, Rectangle loc) {
 			controlRect = loc;
 			sourcerect = source;
@@ -88,6 +104,19 @@ namespace MonoProtoFramework.GUI {
 				centre = true;
 				activeColor = Color.SaddleBrown;
 			}
+		}
+
+		/// <summary>
+		/// A label button drawn with a sprite, as the -2 form is with a border: no surround, no
+		/// tooltip, centred text. expanded says whether spriteIdx counts expanded sprites.
+		/// </summary>
+		public GUIControlButton(int spriteIdx, bool expanded, Rectangle loc, string text) : this(spriteIdx, loc, text) {
+			this.expanded = expanded;
+			ShowSurround = false;
+			tooltipText = false;
+			textLocation = TextLocation.MiddleMiddle;
+			centre = true;
+			UpdateLocation(loc.X, loc.Y);
 		}
 
 		public void SetName(string inName) {
@@ -140,6 +169,9 @@ namespace MonoProtoFramework.GUI {
 					if (active) {
 						if (Clicked != null) {
 							Clicked(this);
+						}
+						if (LeftClicked != null) {
+							LeftClicked();
 						}
 					}
 				}
@@ -210,6 +242,7 @@ namespace MonoProtoFramework.GUI {
 					}
 				}
 			}
+			DrawTooltip(game);
 		}
 
 		public void SetColor(Color newColor) {

@@ -22,10 +22,34 @@ namespace MonoProtoFramework.GUI {
 				if (EnabledChanged != null) {
 					EnabledChanged();
 				}
+				if (CheckedChanged != null) {
+					CheckedChanged(enabled);
+				}
 			}
 		}
 
 		public System.Action EnabledChanged;
+
+		/// <summary>
+		/// Sets the state; when silent, without raising EnabledChanged or CheckedChanged.
+		/// </summary>
+		public void SilentSet(bool value, bool silent = true) {
+			if (silent) {
+				enabled = value;
+			} else {
+				Checked = value;
+			}
+		}
+
+		/// <summary>
+		/// Raised with the new state wherever EnabledChanged is raised.
+		/// </summary>
+		public System.Action<bool> CheckedChanged;
+
+		/// <summary>
+		/// The box's fill behind the control when it has no border.
+		/// </summary>
+		private Color fillColor = Color.DarkGray;
 
 		/// <summary>
 		/// Checkbox texture area
@@ -50,7 +74,7 @@ namespace MonoProtoFramework.GUI {
 		/// <summary>
 		/// Constructor for a checkbox control;
 		/// </summary>
-		public GUIControlCheckbox(Rectangle loc, string text, bool initialstate, bool UseBorder) {
+		public GUIControlCheckbox(Rectangle loc, string text, bool initialstate = false, bool UseBorder = false) {
 			// A copy of the rectangle, so the control owns its position independent of the caller.
 			controlRect = new Rectangle(loc.X, loc.Y, loc.Width, loc.Height);
 			name = text;
@@ -58,6 +82,11 @@ namespace MonoProtoFramework.GUI {
 			this.UseBorder = UseBorder;
 
 			UpdateLocation(loc.X, loc.Y);
+		}
+
+		public GUIControlCheckbox(Rectangle loc, string text, bool initialstate, bool UseBorder, Color fillColor, System.Action<bool> checkedChanged = null) : this(loc, text, initialstate, UseBorder) {
+			this.fillColor = fillColor;
+			CheckedChanged = checkedChanged;
 		}
 
 		public override void UpdateLocation(int x, int y) {
@@ -87,6 +116,9 @@ namespace MonoProtoFramework.GUI {
 						if (EnabledChanged != null) {
 							EnabledChanged();
 						}
+						if (CheckedChanged != null) {
+							CheckedChanged(enabled);
+						}
 					}
 				}
 			}  else {
@@ -99,7 +131,7 @@ namespace MonoProtoFramework.GUI {
 				var uib = new UI_Border(controlRect, Color.SaddleBrown);
 				uib.Draw(game);
 			} else {
-				game.DrawColoredRectangle(controlRect, Color.DarkGray);
+				game.DrawColoredRectangle(controlRect, fillColor);
 			}
 
 			if (enabled) {
@@ -115,6 +147,7 @@ namespace MonoProtoFramework.GUI {
 					game.DrawString(name, namelocation, Color.Black, font, true);
 				}
 			}
+			DrawTooltip(game);
 		}
 	}
 }

@@ -12,6 +12,8 @@ namespace MonoProtoFramework.GUI
     {
 
         public int CounterValue {  get { return countervalue; } }
+        public int MinValue { get { return minvalue; } }
+        public int MaxValue { get { return maxvalue; } }
 
         
 

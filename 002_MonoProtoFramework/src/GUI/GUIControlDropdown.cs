@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
@@ -12,6 +13,9 @@ namespace MonoProtoFramework.GUI
     public class GUIControlDropdown : GUIControlBase
     {
         public int Index { get { return index; } }
+        public int CurrentIndex { get { return index; } }
+        public int OptionCount { get { return options.Length; } }
+        public string GetOption(int i) { return options[i]; }
 
         /// <summary>
         /// Throws when options is empty, since index cannot be valid then.
@@ -34,6 +38,29 @@ namespace MonoProtoFramework.GUI
 
         public Action ChangedIndex;
         public Action ChangedDropDown;
+        public Action RightClicked;
+        /// <summary>
+        /// Told the chosen option's text and AssociatedObject whenever the choice changes in Update.
+        /// </summary>
+        public Action<string, object> setValue;
+        /// <summary>
+        /// Height of the open option panel when above 0, in place of the 200 pixel default.
+        /// </summary>
+        public int OverrideHeight;
+        private int PanelHeight { get { return OverrideHeight > 0 ? OverrideHeight : MAX_DROPDOWN_HEIGHT; } }
+
+        /// <summary>
+        /// The option indices the open panel lists, in display order: all of them unless sorted
+        /// or filtered. index always stays an index into options.
+        /// </summary>
+        List<int> shown = new List<int>();
+        bool sorted;
+        Func<int, bool> customFilter;
+        /// <summary>
+        /// Text typed while the panel is open and the mouse is over it; only options containing it
+        /// are listed.
+        /// </summary>
+        string filterText = "";
 
         public bool ShowingDropdown;
         bool SelectedSomething;
@@ -72,7 +99,55 @@ namespace MonoProtoFramework.GUI
             scrollBar.ChangedScrollPosition += ChangedScrollPosition;
 
             UpdateLocation(loc.X, loc.Y);
+            RefreshShown();
         }
+
+        /// <summary>
+        /// Rebuilds the listed options from the custom filter, the typed text and the sort.
+        /// </summary>
+        private void RefreshShown()
+        {
+            shown = Enumerable.Range(0, options.Length).Where(i => (customFilter == null || customFilter(i))
+                && options[i].IndexOf(filterText, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            if (sorted)
+                shown = shown.OrderBy(i => options[i], StringComparer.OrdinalIgnoreCase).ToList();
+        }
+
+        public void SortAlphabetically()
+        {
+            sorted = true;
+            RefreshShown();
+        }
+
+        /// <summary>
+        /// Lists only the options whose index passes filter.
+        /// </summary>
+        public void SetCustomFilter(Func<int, bool> filter)
+        {
+            customFilter = filter;
+            RefreshShown();
+        }
+
+        public void ClearFilterText()
+        {
+            filterText = "";
+            RefreshShown();
+        }
+
+        public void SetChoices(string[] choices)
+        {
+            UpdateChoices(choices);
+        }
+
+        /// <summary>
+        /// Whether the open panel has the mouse, so clicks there belong to the dropdown.
+        /// </summary>
+        public bool IsMouseInUse()
+        {
+            return ShowingDropdown && new Rectangle(controlRect.X, controlRect.Y, controlRect.Width, controlRect.Height + PanelHeight).Intersects(BaseGame.mouseInput.MousePosition);
+        }
+
+        public override bool IsFocused { get { return IsMouseInUse(); } }
 
        
 
@@ -106,6 +181,7 @@ namespace MonoProtoFramework.GUI
             {
                 index = 0;
             }
+            RefreshShown();
 
         }
 
@@ -160,10 +236,24 @@ namespace MonoProtoFramework.GUI
             {
                 return;
             }
+            int oldIndex = index;
+
+            if (ShowingDropdown && IsMouseInUse())
+            {
+                bool typed;
+                string text = BaseGame.CheckForTextInput(filterText, out typed);
+                if (typed && text != filterText)
+                {
+                    filterText = text;
+                    RefreshShown();
+                }
+            }
 
             if (BaseGame.mouseInput.MousePosition.Intersects(controlRect))
             {
                 mouseover = true;
+                if (BaseGame.mouseInput.mouseRightClicked && RightClicked != null)
+                    RightClicked();
 
                 // Comma, a wheel scroll down or D-pad down moves to the previous option, stopping
                 // at the first.
@@ -222,7 +312,7 @@ namespace MonoProtoFramework.GUI
                 BaseGame.mouseInput.MousePosition.X >= controlRect.X && //if the mouse is near and
                 BaseGame.mouseInput.MousePosition.X <= controlRect.Right && //if the mouse is near and
                 BaseGame.mouseInput.MousePosition.Y >= controlRect.Bottom + OPTION_TEXT_YMARGIN && //if the mouse is under the top of the box and
-                BaseGame.mouseInput.MousePosition.Y <= controlRect.Bottom + MAX_DROPDOWN_HEIGHT) //if the mouse is above the bottom of the box
+                BaseGame.mouseInput.MousePosition.Y <= controlRect.Bottom + PanelHeight) //if the mouse is above the bottom of the box
             {
                 SelectedSomething = true;
                 //calc the y position of the box the mouse was hovering on
@@ -231,7 +321,7 @@ namespace MonoProtoFramework.GUI
                 // highlighted.
                 int optionY = controlRect.Y + controlRect.Height + (mousedOption * OPTION_HEIGHT) + scrollBar.OffsetPixels;
 
-                if ((mousedOption < options.Length) && (optionY >= controlRect.Bottom)) //if its within the range of the options and is below the bottom of the dropdown
+                if ((mousedOption < shown.Count) && (optionY >= controlRect.Bottom)) //if its within the range of the options and is below the bottom of the dropdown
                 {
 
                     selectedRect.Y = optionY; //draw a yellow rect
@@ -241,14 +331,14 @@ namespace MonoProtoFramework.GUI
                         // option.
                         if (BaseGame.mouseInput.MousePosition.X < controlRect.Right - SCROLLBAR_WIDTH) //if its in the selection field of the dropdown
                         {
-                            if (index != mousedOption) //if the option we just clicked wasn't the one that was already selected
+                            if (index != shown[mousedOption]) //if the option we just clicked wasn't the one that was already selected
                             {
                                 // Input is cleared before changing the index so the same click or
                                 // A press is not handled again this frame by another control.
                                 BaseGame.ClearOldGamepadInput();
                                 BaseGame.mouseInput.ClearLeftClickedStatus();
 
-                                index = mousedOption;
+                                index = shown[mousedOption];
                                 if (HideDropDownOnClick)
                                 {
                                     SetDropdown(false);
@@ -266,9 +356,11 @@ namespace MonoProtoFramework.GUI
 
                 // Only runs while the mouse is over the panel, so the bar cannot be dragged from
                 // outside it.
-                scrollBar.Update(options.Length * OPTION_HEIGHT, MAX_DROPDOWN_HEIGHT);
+                scrollBar.Update(shown.Count * OPTION_HEIGHT, PanelHeight);
             }
 
+            if (index != oldIndex && setValue != null && options.Length > 0)
+                setValue(CurrentOption, AssociatedObject);
         }
 
         /// <summary>
@@ -320,7 +412,7 @@ namespace MonoProtoFramework.GUI
         private int GetDropdownHeight()
         {
             // E.g. 3 options give 75 pixels, 20 options are capped at 200.
-            return Math.Min(MAX_DROPDOWN_HEIGHT, options.Length * OPTION_HEIGHT);
+            return Math.Min(PanelHeight, shown.Count * OPTION_HEIGHT);
         }
 
         public override void Draw(BaseGame game, SpriteFont font = null)
@@ -341,7 +433,7 @@ namespace MonoProtoFramework.GUI
                 return;
 
             //selected option
-            game.DrawSmallString(CurrentOption, new Vector2(controlRect.X + 25, controlRect.Y + (controlRect.Height / 2)), Color.Black, false);
+            game.DrawSmallString(filterText.Length > 0 && ShowingDropdown ? "[" + filterText + "]" : CurrentOption, new Vector2(controlRect.X + 25, controlRect.Y + (controlRect.Height / 2)), Color.Black, false);
             dropdownButton.Draw(game);
            
 
@@ -355,14 +447,14 @@ namespace MonoProtoFramework.GUI
                     game.DrawColoredRectangle(selectedRect, Color.Yellow);
                 }
 
-                for (int i = 0; i < options.Length; ++i) //for each option, calc position.
+                for (int i = 0; i < shown.Count; ++i) //for each option, calc position.
                 {                                        //if its out of view, don't draw it. It draws behind the option selection rect if its in the selection rect.
                     int drawPos = controlRect.Y + controlRect.Height + OPTION_TEXT_YMARGIN + (i * OPTION_HEIGHT) + scrollBar.OffsetPixels;
                     // Only rows whose text falls inside the panel are drawn, so scrolled rows do
                     // not spill over the box.
-                    if (drawPos > (controlRect.Y + controlRect.Height) && drawPos < (controlRect.Y + controlRect.Height + MAX_DROPDOWN_HEIGHT))
+                    if (drawPos > (controlRect.Y + controlRect.Height) && drawPos < (controlRect.Y + controlRect.Height + PanelHeight))
                     {
-                        game.DrawSmallString(options[i], new Vector2(controlRect.X + 25, drawPos), Color.Black, false);
+                        game.DrawSmallString(options[shown[i]], new Vector2(controlRect.X + 25, drawPos), Color.Black, false);
                     }
                     
                 }

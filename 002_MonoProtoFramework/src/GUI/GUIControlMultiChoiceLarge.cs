@@ -37,6 +37,10 @@ namespace MonoProtoFramework.GUI
         bool EnableLeftRight;
 
         public Action ChangedIndex;
+        /// <summary>
+        /// Raised when any of the choices is clicked, after the choice is made.
+        /// </summary>
+        public event GUIControlButton.EventHandler Clicked;
 
         Color fill = Color.White;
 
@@ -297,6 +301,8 @@ namespace MonoProtoFramework.GUI
                     buttons[i].Active = true;
                 }
             }
+            if (Clicked != null)
+                Clicked(this);
         }
 
         /// <summary>

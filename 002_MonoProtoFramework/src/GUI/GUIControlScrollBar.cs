@@ -22,6 +22,7 @@ namespace MonoProtoFramework.GUI
         public float PercentScrolled { get { return percentScrolled; } }
 
         public int Width { get { return scrollAreaRect.Width; } }
+        public int Right { get { return scrollAreaRect.Right; } }
 
         /// <summary>
         /// Negative offset to add to content positions, e.g. 0.5 scrolled over a 300 pixel panel

@@ -35,6 +35,18 @@ namespace MonoProtoFramework.GUI
         public int xoffset = 4;
         public int yoffset = 15;
 
+        /// <summary>
+        /// The track the knob runs along, when given a width; otherwise the whole control.
+        /// </summary>
+        public Rectangle SliderArea;
+        private Rectangle Track { get { return SliderArea.Width > 0 ? SliderArea : controlRect; } }
+
+        /// <summary>
+        /// A sprite drawn as the bar in place of the plain rectangle; -1 for none.
+        /// </summary>
+        private int sprite = -1;
+        private bool expanded;
+
 
         public static Rectangle sliderrect = new Rectangle(0, 64, 16, 64);
         public static Rectangle buttonrect = new Rectangle(64, 64, 448, 64);
@@ -42,7 +54,7 @@ namespace MonoProtoFramework.GUI
         public static int RECOMMENDED_SLIDER_HEIGHT = 10;
         public static int RECOMMENDED_SLIDER_WIDTH = 250;
 
-        public GUIControlSlider(Rectangle loc, int sliderheight, string text, VariableBase variable, bool UseBorder)
+        public GUIControlSlider(Rectangle loc, int sliderheight, string text, VariableBase variable, bool UseBorder = false)
         {
             this.UseBorder = UseBorder;
             controlRect = loc;
@@ -58,11 +70,94 @@ namespace MonoProtoFramework.GUI
             UpdateLocation(controlRect.X, controlRect.Y);
         }
 
+        /// <summary>
+        /// A slider whose value text is centred when the alignment is a centred one, and which
+        /// hands the variable's new value to valueChanged whenever ValueChanged is raised.
+        /// </summary>
+        public GUIControlSlider(Rectangle loc, int sliderheight, string text, IntVariable variable, bool UseBorder, TextAlignment alignment, Action<int> valueChanged) : this(loc, sliderheight, text, variable, UseBorder)
+        {
+            centre = (int)alignment % 3 == 1;
+            if (valueChanged != null)
+            {
+                ValueChanged += () => valueChanged(((IntVariable)this.variable).Value);
+            }
+        }
+
+        public GUIControlSlider(Rectangle loc, int sliderheight, string text, FloatVariable variable, bool UseBorder, TextAlignment alignment, Action<float> valueChanged) : this(loc, sliderheight, text, variable, UseBorder)
+        {
+            centre = (int)alignment % 3 == 1;
+            if (valueChanged != null)
+            {
+                ValueChanged += () => valueChanged(((FloatVariable)this.variable).Value);
+            }
+        }
+
         public void SetVariable(VariableBase variable)
         {
             this.variable = variable;
             updateSliderX();
         }
+
+        public VariableBase GetVariable()
+        {
+            return variable;
+        }
+
+        /// <summary>
+        /// The value as the slider shows it.
+        /// </summary>
+        public string GetValue()
+        {
+            return variable.GetStringToDraw();
+        }
+
+        /// <summary>
+        /// The value of an int (or other numeric) variable, as a whole number.
+        /// </summary>
+        public int GetVariableValue()
+        {
+            IntVariable intVariable = variable as IntVariable;
+            if (intVariable != null)
+                return intVariable.Value;
+            return (int)Convert.ToDouble(variable.GetType().GetProperty("Value").GetValue(variable));
+        }
+
+        public void SetVariableValue(int value)
+        {
+            IntVariable intVariable = variable as IntVariable;
+            if (intVariable != null)
+                intVariable.Value = value;
+            else
+            {
+                System.Reflection.PropertyInfo property = variable.GetType().GetProperty("Value");
+                property.SetValue(variable, Convert.ChangeType(value, property.PropertyType));
+            }
+            updateSliderX();
+        }
+
+        /// <summary>
+        /// Steps the value by amount normal steps (negative steps down), as the step keys do.
+        /// </summary>
+        public void AdjustValue(int amount)
+        {
+            for (int i = 0; i < Math.Abs(amount); i++)
+            {
+                if (amount > 0)
+                    variable.IncNormal();
+                else
+                    variable.DecNormal();
+            }
+            if (ValueChanged != null)
+                ValueChanged();
+        }
+
+        public void SetSprite(int spriteIdx, bool expandedSprite)
+        {
+            sprite = spriteIdx;
+            expanded = expandedSprite;
+        }
+
+        public override bool IsFocused { get { return mousemovingslider; } }
 
         public override void UpdateLocation(int x, int y)
         {
@@ -154,16 +249,16 @@ namespace MonoProtoFramework.GUI
                     // Clamps the knob so the percent stays in 0..1. Example: a bar at X 100, width
                     // 250, xoffset 4 lets the knob range from 96 to 346. A cursor at 225 puts the
                     // knob at 221, giving (221-96)/250 = 0.5.
-                    if (sliderpos.X < controlRect.X - xoffset)
+                    if (sliderpos.X < Track.X - xoffset)
                     {
-                        sliderpos.X = controlRect.X - xoffset;
+                        sliderpos.X = Track.X - xoffset;
                     }
-                    else if (sliderpos.X >  controlRect.X - xoffset + controlRect.Width)
+                    else if (sliderpos.X >  Track.X - xoffset + Track.Width)
                     {
-                        sliderpos.X = controlRect.X - xoffset + controlRect.Width;
+                        sliderpos.X = Track.X - xoffset + Track.Width;
                     }
-                    // controlRect.Width must be non-zero for this division.
-                    double newXPercent = ((double)(sliderpos.X - (controlRect.X - xoffset))) / controlRect.Width;
+                    // The track's width must be non-zero for this division.
+                    double newXPercent = ((double)(sliderpos.X - (Track.X - xoffset))) / Track.Width;
                     variable.SetPercent(newXPercent);
 
                     if (ValueChanged != null)
@@ -181,11 +276,11 @@ namespace MonoProtoFramework.GUI
             {
                 if (BaseGame.WasKeyPressed(Keys.OemComma, false) || BaseGame.WasButtonPressed(Buttons.DPadLeft))
                 {
-                    variable.DecNormal();
+                    AdjustValue(-1);
                 }
                 if (BaseGame.WasKeyPressed(Keys.OemPeriod, false) || BaseGame.WasButtonPressed(Buttons.DPadRight))
                 {
-                    variable.IncNormal();
+                    AdjustValue(1);
                 }
             }
             
@@ -197,7 +292,7 @@ namespace MonoProtoFramework.GUI
         /// </summary>
         private void updateSliderX()
         {
-            sliderpos.X = controlRect.X - xoffset + (int)(variable.GetPercent() * controlRect.Width);
+            sliderpos.X = Track.X - xoffset + (int)(variable.GetPercent() * Track.Width);
         }
 
         public override void Draw(BaseGame game, SpriteFont font = null)
@@ -226,6 +321,10 @@ namespace MonoProtoFramework.GUI
                 UI_Border border = new UI_Border(controlRect, borderColor);
                 border.Draw(game);
             }
+            else if (sprite != -1)
+            {
+                game.DrawSprite(expanded ? BaseGame.allSprites.GetExpandedSprite(sprite) : BaseGame.allSprites.sprites[sprite], controlRect, Color.White);
+            }
             else
             {
                 game.DrawColoredRectangle(controlRect, borderColor);
@@ -241,6 +340,7 @@ namespace MonoProtoFramework.GUI
             {
                 game.DrawString(variable.GetStringToDraw(), namelocation, Color.Black, font);
             }            
+            DrawTooltip(game);
         }
     }
 }

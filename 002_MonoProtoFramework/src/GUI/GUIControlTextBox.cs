@@ -18,6 +18,13 @@ namespace MonoProtoFramework.GUI
 
         public int TextLimit = 100;
 
+        public Action RightClicked;
+
+        /// <summary>
+        /// A label drawn before the text, naming the value the box holds; null for none.
+        /// </summary>
+        public string ValueVar;
+
         public bool EnterNameMode { get { return enterNameMode; } }
 
         public GUIControlTextBox(Rectangle loc, string text)
@@ -32,16 +39,45 @@ namespace MonoProtoFramework.GUI
         {
             game.DrawColoredRectangle(controlRect, Color.RosyBrown);
 
-            game.DrawString(name, namelocation, Color.White);
+            game.DrawString(ValueVar != null ? ValueVar + ": " + name : name, namelocation, Color.White);
 
             if (enterNameMode)
             {
                 enterName.Draw(game);
             }
+            DrawTooltip(game);
         }
+
+        /// <summary>
+        /// Starts editing the text, as a click on the box does.
+        /// </summary>
+        public void EnterTextEditMode()
+        {
+            enterName.EnterMode(name);
+            enterNameMode = true;
+        }
+
+        /// <summary>
+        /// Stops editing and keeps the text as it was.
+        /// </summary>
+        public void CancelTextEditMode()
+        {
+            enterNameMode = false;
+            BaseGame.IsInputtingText = false;
+        }
+
+        public bool IsEditingText()
+        {
+            return enterNameMode;
+        }
+
+        public override bool IsFocused { get { return enterNameMode; } }
 
         public override void Update()
         {
+            mouseover = BaseGame.mouseInput.MousePosition.Intersects(controlRect);
+            if (mouseover && BaseGame.mouseInput.mouseRightClicked && RightClicked != null)
+                RightClicked();
             // While inactive, editing neither starts nor advances. An edit already in progress is
             // paused, not cancelled.
             if (!Active)

@@ -18,7 +18,7 @@ namespace MonoProtoFramework.NewUI
         /// <summary>The button plays its click sounds.</summary>
         public bool Sound = true;
 
-        readonly string group, neutral, hover, press, disabledSprite;
+        string group, neutral, hover, press, disabledSprite;
         readonly int neutralType, hoverType, pressType;
         UINineSliceBase nineSlice;
 
@@ -91,6 +91,17 @@ namespace MonoProtoFramework.NewUI
         public void SetText(string text)
         {
             if (Label != null) Label.SetText(text);
+        }
+
+        /// <summary>Changes the sprites of a sprite button.</summary>
+        public void SetSprites(string group, string neutral, string hover, string press, string disabled = null)
+        {
+            this.group = group;
+            this.neutral = neutral;
+            this.hover = hover;
+            this.press = press;
+            disabledSprite = string.IsNullOrEmpty(disabled) ? null : disabled;
+            ApplyState();
         }
 
         protected virtual void PlayDownClickSound() { }

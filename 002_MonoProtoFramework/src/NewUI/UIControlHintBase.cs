@@ -23,6 +23,7 @@ namespace MonoProtoFramework.NewUI
         const int Spacing = 4, Height = 16;
 
         protected UIFeature_Pressable pressable;
+        public UIFeature_Pressable Pressable { get { return pressable; } }
         protected UIFeature_Pressable cancelPressable;
         /// <summary>The actions the hint answers to; the first is the one shown.</summary>
         protected Actions[] mappings;
@@ -37,6 +38,7 @@ namespace MonoProtoFramework.NewUI
         public bool OnlyDrawIfCurrentRoot;
 
         bool controlsSet;
+        int minimumTextWidth;
 
         protected UIControlHintBase(UIElementBase parent, Point location, string text, Actions mapping, ButtonPosition buttonPosition = ButtonPosition.Left, Buttons? specificButton = null, bool defaultCancel = false, bool requiresHold = false, bool gamePadOnly = false, Modes mode = Modes.Normal, Keys? specificKey = null)
             : base(parent, new Rectangle(location, new Point(0, Height)), false)
@@ -77,13 +79,20 @@ namespace MonoProtoFramework.NewUI
             Layout();
         }
 
+        /// <summary>The text takes at least this width, so hints side by side line up.</summary>
+        public void SetMinimumTextWidth(int width)
+        {
+            minimumTextWidth = width;
+            Layout();
+        }
+
         /// <summary>Key box and text side by side; the hint takes their total size.</summary>
         protected void Layout()
         {
             int keyWidth = Math.Max(Height, labelKey.RenderedWidth + 6);
             keyBox.Offset.Width = keyWidth;
             labelKey.Offset.Width = keyWidth;
-            int textWidth = Label.RenderedWidth;
+            int textWidth = Math.Max(Label.RenderedWidth, minimumTextWidth);
             if (buttonPosition == ButtonPosition.Left)
             {
                 keyBox.Offset.X = 0;

@@ -49,6 +49,8 @@ namespace MonoProtoFramework.NewUI
         public Vector2 AnimateOffset { get { return animOffset; } }
         /// <summary>Opacity the running animation gives the element.</summary>
         public float AnimateAlpha { get { return animAlpha; } }
+        /// <summary>How much the running animation's scale adds to the element's size.</summary>
+        public Vector2 AnimateSizeOffset { get { return Offset.Size.ToVector2() * (animScale - Vector2.One); } }
 
         AnimationTypes closeAnimation = AnimationTypes.None;
         float closeSpeed = 1, closeAmount = 1;

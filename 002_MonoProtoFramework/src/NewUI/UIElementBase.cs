@@ -117,6 +117,8 @@ namespace MonoProtoFramework.NewUI
         public event Action OnClose;
         /// <summary>Raised when the element becomes the selected element.</summary>
         public event Action Selected;
+        /// <summary>Raised when the element stops being the selected element.</summary>
+        public event Action Deselected;
 
         public bool ReadyToDestroy;
         bool destroyed;
@@ -289,6 +291,7 @@ namespace MonoProtoFramework.NewUI
         }
 
         internal void RaiseSelected() { Selected?.Invoke(); }
+        internal void RaiseDeselected() { Deselected?.Invoke(); }
 
         /// <summary>True when this is the parent, grandparent... of element.</summary>
         public bool IsAncestorOf(UIElementBase element)

@@ -24,17 +24,17 @@ namespace MonoProtoFramework.NewUI
             Grow,
             /// <summary>Clips its children and scrolls them when they do not fit.</summary>
             Scrolling,
-            /// <summary>Clips its children.</summary>
+            /// <summary>Clips its children; they scroll only when told to (SetScroll, ScrollToChildElement).</summary>
             Clip,
 
             Normal = Simple, Default = Simple, Regular = Simple, Standard = Simple, None = Simple, Static = Simple,
             Absolute = Simple, Visible = Simple, Rough = Simple, LOOSE = Simple, DrawOutside = Simple,
             DrawOutsideWithoutScrollBar = Simple, UseWidthAndHeight = Simple, DrawSetSize = Simple, ConnectingPin = Simple,
             BlockAll = Simple, BlockSelect = Simple, InnerSizeIsOffset = Simple, OuterSizeIsOffset = Simple, FullSize = Simple,
-            Small = Simple, Three = Simple, Shadow = Simple, Contour = Simple, WatermarkWithHighlight = Simple, Padded = Simple,
+            Small = Simple, Three = Simple, Shadow = Simple, Contour = Simple, Padded = Simple,
             Stretched = Stretch, StretchVertical = Stretch, Scale = Stretch, AutoTile = Simple,
-            GrowR = Grow, SizeToContent = Grow, Fit_Content = Grow, ExtendOnly = Grow, Auto = Grow, CreateDefaultPlus = Grow,
-            DrawOutsideWithScrollBar = Scrolling, Inside = Clip, Mask = Clip,
+            GrowR = Grow, SizeToContent = Grow, Fit_Content = Grow, ExtendOnly = Grow, CreateDefaultPlus = Grow,
+            DrawOutsideWithScrollBar = Scrolling, WatermarkWithHighlight = Scrolling, Auto = Scrolling, Inside = Clip, Mask = Clip,
         }
 
         /// <summary>Simple stretches the edges; Hardmode repeats them at their own size.</summary>
@@ -55,6 +55,11 @@ namespace MonoProtoFramework.NewUI
         /// <summary>Pixels one scroll step moves the content.</summary>
         public int ScrollNotchSize = 16;
         public ScrollBarBase ScrollBar;
+        /// <summary>Step scrolling stops on whole notches (multiples of ScrollNotchSize).</summary>
+        public bool SnapToNotches = true;
+
+        /// <summary>The children sit on the margin with no padding inside it.</summary>
+        public bool NoPadding { get { return Padding == 0; } set { Padding = value ? 0 : 4; } }
 
         /// <summary>Name of the sprite frame in ImageGroup.</summary>
         protected abstract string ImageName { get; }
@@ -131,7 +136,9 @@ namespace MonoProtoFramework.NewUI
         /// <summary>Moves the content by amount (positive moves it down, showing what is above).</summary>
         public void Scroll(Vector2 amount, bool snap = false)
         {
-            scrollTarget = new Vector2(0, MathHelper.Clamp(scrollTarget.Y + amount.Y, -MaxScroll, 0));
+            float y = MathHelper.Clamp(scrollTarget.Y + amount.Y, -MaxScroll, 0);
+            if (SnapToNotches && ScrollNotchSize > 0 && y > -MaxScroll) y = (float)Math.Round(y / ScrollNotchSize) * ScrollNotchSize;
+            scrollTarget = new Vector2(0, y);
             if (snap) scroll = scrollTarget;
         }
 
@@ -144,6 +151,16 @@ namespace MonoProtoFramework.NewUI
 
         public void ResetScroll() { scroll = scrollTarget = Vector2.Zero; }
 
+        /// <summary>Scrolls the least amount that shows the element (a child or a deeper descendant); snap skips the easing.</summary>
+        public void ScrollToChildElement(UIElementBase element, bool snap = false)
+        {
+            if (element == null || !IsAncestorOf(element)) return;
+            int top = element.Position.Y - (ChildArea.Y + OffsetChildren.Y);
+            float shown = -scrollTarget.Y;
+            if (top < shown) SetScroll(new Vector2(0, top), snap);
+            else if (top + element.Position.Height > shown + ViewPortSize.Y) SetScroll(new Vector2(0, top + element.Position.Height - ViewPortSize.Y), snap);
+        }
+
         #endregion
 
         protected override void Update()
@@ -153,9 +170,9 @@ namespace MonoProtoFramework.NewUI
                 int height = Math.Max(originalOffset.Height, LowestChildBottom() + Inset * 2);
                 if (height != Offset.Height) { Offset.Height = height; UpdatePosition(); }
             }
-            if (Mode == Modes.Scrolling)
+            if (Mode == Modes.Scrolling || Mode == Modes.Clip)
             {
-                if (ScrollBar == null && MaxScroll > 0) AddScrollBar();
+                if (Mode == Modes.Scrolling && ScrollBar == null && MaxScroll > 0) AddScrollBar();
                 scrollTarget.Y = MathHelper.Clamp(scrollTarget.Y, -MaxScroll, 0);
                 scroll = Vector2.Lerp(scroll, scrollTarget, 0.35f);
                 if (Math.Abs(scroll.Y - scrollTarget.Y) < 0.5f) scroll = scrollTarget;

@@ -221,7 +221,9 @@ namespace MonoProtoFramework.NewUI
         void SetSelected(UIElementBase element)
         {
             if (element == selectedElement) return;
+            UIElementBase previous = selectedElement;
             selectedElement = element;
+            if (previous != null) previous.RaiseDeselected();
             SelectedThisFrame = element != null;
             if (element != null) element.RaiseSelected();
         }

@@ -61,6 +61,8 @@ namespace TopDownEditor.NewUI.Apothecary
 			private bool cannotMakeItHere;
 
 			public InventoryCard RecipeCard { get; set;  }
+			/// <summary>How far the recipe is faded out (0 drawn normally, 1 not seen), e.g. when a filter leaves it out.</summary>
+			public float SemiTransparent;
 			private Inventory.UIInventory inventory;
 
 			public bool CannotMakeItHere
@@ -100,6 +102,11 @@ namespace TopDownEditor.NewUI.Apothecary
 				}
 			}
 
+			public override void Draw(BaseGame game, UIElementBase parent, Color color, bool instant = false)
+			{
+				base.Draw(game, parent, color * (1f - SemiTransparent), instant);
+			}
+
 			public RecipeInBook(BookPage page, Point offset, int id, Inventory.UIInventory inventory, IRecipe recipe, ApothecaryRecipes apothecaryRecipes, int height, bool currentlyValid) : base(page, new Rectangle(offset.X, offset.Y, page.Offset.Width - 32, height))
 			{
 				Page = page;
@@ -127,7 +134,7 @@ namespace TopDownEditor.NewUI.Apothecary
 						break;
 				}
 
-				UINineSlice recipeBackground = new UINineSlice(panel, UINineSlice.Types.Recipe_Apothecary, UINineSlice.Modes.Stretch, multiply: ScrollBar.Styles.Inventory);
+				UINineSlice recipeBackground = new UINineSlice(panel, UINineSlice.Types.Recipe_Apothecary, UINineSlice.Modes.Stretch, scrollBar: ScrollBar.Styles.Inventory);
 
 				int nameWidth = (int)GlobalFonts.CleanPixelFontNativeBold.MeasureString(name).X;
 
@@ -169,7 +176,7 @@ namespace TopDownEditor.NewUI.Apothecary
 				switch (apothecaryRecipes.type)
 				{
 					case Types.Apothecary:
-						new UINineSlice(panel, UINineSlice.Types.Recipe_Apothecary, new Rectangle(0, 0, 32, 32), UINineSlice.Modes.Stretch, multiply: ScrollBar.Styles.Inventory).Align(Aligns.Centre);
+						new UINineSlice(panel, UINineSlice.Types.Recipe_Apothecary, new Rectangle(0, 0, 32, 32), UINineSlice.Modes.Stretch, scrollBar: ScrollBar.Styles.Inventory).Align(Aligns.Centre);
 						UIPickupableObject pickupable = new UIPickupableObject(panel, new PickupableObject(recipe.Result()), UIPickupableObject.Features.None, null, new Point(5, 0)) { DrawQuantity = UIPickupableObject.NumberModes.None, DrawStars = false }.Align(Aligns.Centre) as UIPickupableObject;
 
 						if (cannotMakeItHere)
@@ -179,17 +186,17 @@ namespace TopDownEditor.NewUI.Apothecary
 
 						if (currentlyValid)
 						{
-							new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Rectangle(4, 6, Offset.Width - 8, 32), text: TextManager.GetSub("UI_Apothecary_Cures", traitName), scale: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading, selectColouring: true);
+							new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Rectangle(4, 6, Offset.Width - 8, 32), text: TextManager.GetSub("UI_Apothecary_Cures", traitName), writeStyle: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading);
 							int yoff = 23;
 							foreach (ItemTrait trait in GameStatePlayGame.ApothRecipeManager.GetTraitsForCure(CraftableRecipe.Result()))
 							{
-								new UILabel(panel, align: UILabel.TextHAlignments.Left, offset: new Rectangle(8, yoff, -8, 58), text: StringCache.GetTraitTag((int)trait), scale: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading, selectColouring: true);
+								new UILabel(panel, align: UILabel.TextHAlignments.Left, offset: new Rectangle(8, yoff, -8, 58), text: StringCache.GetTraitTag((int)trait), writeStyle: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading);
 								yoff += 16;
 							}
 						}
 						else
 						{
-							new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Rectangle(4, 28, Offset.Width - 8, 32), text: TextManager.Get("UI_Apothecary_NotAvailable"), scale: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading, selectColouring: true);
+							new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Rectangle(4, 28, Offset.Width - 8, 32), text: TextManager.Get("UI_Apothecary_NotAvailable"), writeStyle: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading);
 						}
 						break;
 					case Types.Cooking:
@@ -250,7 +257,7 @@ namespace TopDownEditor.NewUI.Apothecary
 								}
 							}
 
-							new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Point(-22, 8), text: TextManager.Get(text), scale: UILabel.WriteStyles.Instant, style: TextStyleEnum.Cooking_Recipe_Label).Align(Aligns.Top);
+							new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Point(-22, 8), text: TextManager.Get(text), writeStyle: UILabel.WriteStyles.Instant, style: TextStyleEnum.Cooking_Recipe_Label).Align(Aligns.Top);
 						}
 
 						bool hasRecipe = GameStatePlayGame.saveData.PlayerData.HasCreatedRecipe(recipe.Result());
@@ -267,7 +274,7 @@ namespace TopDownEditor.NewUI.Apothecary
 								{
 									// Traits stay hidden as unknown until the player has made this
 									// dish once.
-									new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Point(0, 32 + i * 14), text: !hasRecipe ? LabelHelper.UNKNOWN : TextManager.Get(traitsball.itemTraits[i]), scale: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading, selectColouring: true).Align(Aligns.Top);
+									new UILabel(panel, align: UILabel.TextHAlignments.Centre, offset: new Point(0, 32 + i * 14), text: !hasRecipe ? LabelHelper.UNKNOWN : TextManager.Get(traitsball.itemTraits[i]), writeStyle: UILabel.WriteStyles.Instant, style: TextStyleEnum.Heading).Align(Aligns.Top);
 									temp_usedTraits.Add((int)traitsball.itemTraits[i]);
 								}
 							}
@@ -283,7 +290,7 @@ namespace TopDownEditor.NewUI.Apothecary
 
 				Result = new PickupableObject(recipe.Result());
 
-				UIFeature_Pressable acceptFeature = AddFeature(new UIFeature_Pressable(this, accept: UIManagerBase.Actions.Accept)) as UIFeature_Pressable;
+				UIFeature_Pressable acceptFeature = AddFeature(new UIFeature_Pressable(this, action: UIManagerBase.Actions.Accept)) as UIFeature_Pressable;
 
 				acceptFeature.Clicked += SelectRecipe;
 
@@ -434,7 +441,7 @@ namespace TopDownEditor.NewUI.Apothecary
 			{
 				bookPageHeight = 256;
 			}
-			book = new UIBook(this, new Rectangle(0, bookOffsetY, 438, bookPageHeight), SpriteGroupBook, backgroundSprite: type == Types.Cooking ? "cook_back" : "recipe_back", pageSprite: type == Types.Cooking ? "cook_page" : "recipe_page", overflowOffset: new Point(-5, 0)) { HAlign = HAligns.Centre };
+			book = new UIBook(this, new Rectangle(0, bookOffsetY, 438, bookPageHeight), SpriteGroupBook, backSpriteName: type == Types.Cooking ? "cook_back" : "recipe_back", pageSpriteName: type == Types.Cooking ? "cook_page" : "recipe_page", backSpriteOffset: new Point(-5, 0)) { HAlign = HAligns.Centre };
 			book.TurnedPage += SetCurrentTab;
 			book.PageNumbers = true;
 
@@ -469,7 +476,7 @@ namespace TopDownEditor.NewUI.Apothecary
 
 			if (type == Types.Cooking)
 			{
-				UI_ControlHint hint = new UI_ControlHint(Root, UIRoot.Corners.TopLeft, "UI_Filter", actionsToShow: UIManagerBase.Actions.Activate);
+				UI_ControlHint hint = new UI_ControlHint(Root, UIRoot.Corners.TopLeft, "UI_Filter", mapping: UIManagerBase.Actions.Activate);
 				hint.Activated += ShowFilterWindow;
 
 				// Reopens the cooking book at the page saved when it was last closed.

@@ -395,7 +395,7 @@ namespace TopDownEditor.NewUI.Apothecary {
             liquidMultiplier /= Math.Max(1, apothecary.GetLinkedShop().ShopData.CraftingMaterials.Count);
 
             liquidStateBox = new UINineSlice(Root, UINineSlice.Types.Message_Generic, new Rectangle(0, 32, 128, 40), UINineSlice.Modes.SizeToContent, true, ScrollBar.Styles.Inventory) {Visible = false}.Align(Aligns.Center) as UINineSlice;
-            liquidStateLabel = new UILabel(liquidStateBox, "", new Point(0, 12), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Instant, TextStyleEnum.NEWSTYLE, perLetterWrap: false).Align(Aligns.Center) as UILabel;
+            liquidStateLabel = new UILabel(liquidStateBox, "", new Point(0, 12), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Instant, TextStyleEnum.NEWSTYLE).Align(Aligns.Center) as UILabel;
         }
 
         public void SetLiquidColor(Color color) {

@@ -681,11 +681,11 @@ namespace TopDownEditor.NewUI.Apothecary
 			InfrontChopperPanel.children.Remove(piece);
 			if (behind)
 			{
-				piece.SetParent(behindChopperPanel, isNew: false);
+				piece.SetParent(behindChopperPanel);
 			}
 			else
 			{
-				piece.SetParent(InfrontChopperPanel, isNew: false);
+				piece.SetParent(InfrontChopperPanel);
 			}
 		}
 

@@ -53,7 +53,7 @@ namespace TopDownEditor.NewUI.Apothecary
             return null;
         }
 
-        public CustomerChat(UIElementBase parent, Shop shop, CustomerOrder order, ScriptSimBase sim) : base(parent, removeIfNotParent: false)
+        public CustomerChat(UIElementBase parent, Shop shop, CustomerOrder order, ScriptSimBase sim) : base(parent, selectable: false)
         {
             // Tagging the root lets IsCurrentRoot and GetCurrentChat find this chat among all UI
             // roots.
@@ -99,7 +99,7 @@ namespace TopDownEditor.NewUI.Apothecary
                 new Apothecary(
                     Manager.AddNewRoot(),
                     sim as ScriptSim_NPC,
-                    Apothecary.Stations.Recipes,
+                    Stations.Recipes,
                     null
                     );
                 // Hiding the conversation is what lets Update detect the return to this root and
@@ -112,7 +112,7 @@ namespace TopDownEditor.NewUI.Apothecary
                 new Apothecary(
                     Manager.AddNewRoot(),
                     sim as ScriptSim_NPC,
-                    Apothecary.Stations.Storage,
+                    Stations.Storage,
                     null
                     );
                 conversation.Visible = false;

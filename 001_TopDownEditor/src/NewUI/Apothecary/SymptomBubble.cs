@@ -15,13 +15,13 @@ namespace TopDownEditor.NewUI.Apothecary
         /// <summary>
         /// Every bubble has a fixed size of 140 by 64.
         /// </summary>
-        public SymptomBubble(UIElementBase parent, Point startOffset, Point idealOffset, string symptom) : base(parent, new Rectangle(startOffset, new Point(140, 64)), removeIfNotParent: false)
+        public SymptomBubble(UIElementBase parent, Point startOffset, Point idealOffset, string symptom) : base(parent, new Rectangle(startOffset, new Point(140, 64)), selectable: false)
         {
             nineSlice = new UINineSlice(
                 this,
                 UINineSlice.Types.Dialogue_Square,
                 UINineSliceBase.Modes.ExtendOnly, 
-                styleScrollbar:ScrollBar.Styles.Inventory).SetPointer(Directions.Left);
+                scrollBar:ScrollBar.Styles.Inventory).SetPointer(Directions.Left);
 
             UIElementBase label = new UILabel(
                 nineSlice, 
@@ -30,7 +30,7 @@ namespace TopDownEditor.NewUI.Apothecary
                 UILabel.TextHAlignments.Center, 
                 UILabel.TextVAlignments.Center, 
                 writeStyle: UILabel.WriteStyles.Instant,
-                alignment: TextStyleEnum.ShadowCenter);
+                style: TextStyleEnum.ShadowCenter);
             label.HAlign = HAligns.Center;
             label.VAlign = VAligns.Center;
             AnimateIn(AnimationTypes.Float);

@@ -9,7 +9,7 @@ namespace TopDownEditor.NewUI.Apothecary
     /// piece let go is placed in the free spot nearest to it (or a given spot), and gets that
     /// spot's offset to move to; grabbing it frees its spot again.
     /// </summary>
-    class UI_DropSlots
+    public class UI_DropSlots
     {
         public class Slot
         {

@@ -12,7 +12,7 @@ namespace TopDownEditor.NewUI.Blacksmith
     /// </summary>
     class Spark : UIElementBase
     {
-        public enum Modes { Random, Left, Right };
+        public enum Modes { Random, Left, Right, TopGrind = Left, BottomGrind = Right };
         const string SPRITEGROUP = "UI_Blacksmith";
 
         Vector2 pos;

@@ -321,7 +321,7 @@ namespace TopDownEditor.NewUI.Blacksmith
             flexibility = Flexibilities[(ItemLookup)ore.UniqueID];
 
             // Only these three moulds allow sharpening, which adds the Grind stage after Cool.
-            CanSharpen = Mould.UniqueID == (int)ItemLookup.Advanced_Tool_Mould || Mould.UniqueID == (int)ItemLookup.Vorpal_Blade || Mould.UniqueID == (int)ItemLookup.Imperial_Weapon_Mould;
+            CanSharpen = Mould.UniqueID == (int)ItemLookup.Advanced_Tool_Mould || Mould.UniqueID == (int)ItemLookup.Vorpal_Sword_Mould || Mould.UniqueID == (int)ItemLookup.Imperial_Weapon_Mould;
 
             hud.Begin();
         }

@@ -52,10 +52,7 @@ namespace TopDownEditor.NewUI.Blacksmith
                 UISprite;
             this.stone.SetAnimation(
                 Grind.SPRITEGROUP,
-                "grind_stone",
-                playing: true,
-                loop: int.MaxValue,
-                doesntAffectWidthHeight: false);
+                "grind_stone");
             
             this.sword =
                 new UISprite(this, Grind.SPRITEGROUP, "grind_sword_0")
@@ -63,8 +60,7 @@ namespace TopDownEditor.NewUI.Blacksmith
                 UISprite;
             this.sword.SetAnimation(
                 Grind.SPRITEGROUP,
-                "grind_sword",
-                playing: true);
+                "grind_sword");
             this.sword.Sprite.PaletteSwap = new PaletteSwapInstance("BlacksmithMetal");
             this.sword.Sprite.PaletteSwap.Set(0, blacksmith.Palette);
 
@@ -184,7 +180,7 @@ namespace TopDownEditor.NewUI.Blacksmith
                 if (this.completeTimer == 30)
                 {
                     new MinigameProgress(
-                        MinigameProgress.Purposes.Normal,
+                        MinigameProgress.Purposes.Blacksmith,
                         this.Root,
                         this.blacksmith.Sharpness >= 50 ?
                             MinigameProgress.Types.Crit :

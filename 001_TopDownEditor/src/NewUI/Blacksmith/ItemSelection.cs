@@ -34,7 +34,7 @@ namespace TopDownEditor.NewUI.Blacksmith
             craft.Activated += () => Begin(blacksmith.Shop);
 
             Root.CentralBottomControlHintOffset = -244;
-            UI_ControlHint leave = new UI_ControlHint(Root, UIRoot.Corners.TopLeft, "UI_Leave", UIManagerBase.Actions.UI_Cancel, ctrlPositionMatches: true);
+            UI_ControlHint leave = new UI_ControlHint(Root, UIRoot.Corners.TopLeft, "UI_Leave", UIManagerBase.Actions.UI_Cancel);
             leave.Activated += Manager.RequestCloseAllRoots;
 
             if (blacksmith.Shop != null)
@@ -61,11 +61,11 @@ namespace TopDownEditor.NewUI.Blacksmith
 
             // A Vorpal_Blade mould accepts only Abysstone ore; any other ore shows a warning and
             // aborts before payment or ore removal.
-            if (blacksmith.Mould.UniqueID == (int)ItemLookup.Vorpal_Blade && blacksmith.Ore.UniqueID != (int)ItemLookup.Abysstone_Ore)
+            if (blacksmith.Mould.UniqueID == (int)ItemLookup.Vorpal_Sword_Mould && blacksmith.Ore.UniqueID != (int)ItemLookup.Abysstone_Ore)
             {
                 PopUpBoxPrefab.PopUpSimpleText("UI_Blacksmith_VorpalWarning",
                     width: 180,
-                    tag: StringCache.GetItemTag((int)ItemLookup.Abysstone_Ore));
+                    substitute: StringCache.GetItemTag((int)ItemLookup.Abysstone_Ore));
                 return;
             }
 

@@ -23,7 +23,7 @@ namespace TopDownEditor.NewUI.Cooking
             SimplePot = new SimplePot(this, new Point(192, -72), simplePotType);
             // This local shadows the shelf field, so the field stays unassigned.
             var shelf = new IngredientsShelf(this, ingredients);
-            // The final true presumably makes the board report completion once the shelf empties.
+            // The final true makes the board report completion once the shelf empties.
             cookingChoppingBoard = new ChoppingBoard(this, SimplePot, shelf, true);
             shelf.Setup(null, SimplePot, cookingChoppingBoard, null);
         }

@@ -20,13 +20,18 @@ namespace TopDownEditor.NewUI.Cooking
             Chopping,
             Moving,
             Swiping,
-            Angled
+            Angled,
+
+            None = Waiting,
+            Placement = Waiting,
         }
         public enum Types
         {
             FilletSlices,
             Angled,
-            Apothecary
+            Apothecary,
+
+            Straight = FilletSlices,
         }
 
         public States State { get; private set; }
@@ -61,6 +66,25 @@ namespace TopDownEditor.NewUI.Cooking
         TopDownEditor.NewUI.Apothecary.Ingredient ApothIngredient;
         public TopDownEditor.NewUI.Apothecary.ChoppingBoard ApothBoard { get; private set; }
 
+        /// <summary>A board that hands its chopped ingredients to a pot; with endWhenEverythingChopped the stage ends once the shelf is empty.</summary>
+        public ChoppingBoard(UIElementBase parent, Pot pot, IngredientsShelf shelf, bool endWhenEverythingChopped = false)
+            : base(parent, new Rectangle(DefaultPosition.ToPoint(), Point.Zero), false)
+        {
+            Pot = pot;
+            this.shelf = shelf;
+            this.endWhenEverythingChopped = endWhenEverythingChopped;
+            Init();
+        }
+
+        public ChoppingBoard(UIElementBase parent, SimplePot simplePot, IngredientsShelf shelf, bool endWhenEverythingChopped = false)
+            : base(parent, new Rectangle(DefaultPosition.ToPoint(), Point.Zero), false)
+        {
+            SimplePot = simplePot;
+            this.shelf = shelf;
+            this.endWhenEverythingChopped = endWhenEverythingChopped;
+            Init();
+        }
+
         void Init()
         {
             Choppables = new List<Choppable>(32);
@@ -70,6 +94,8 @@ namespace TopDownEditor.NewUI.Cooking
             Align(Aligns.Bot);
 
             BoardSprite = new UISprite(this, "UI_Apothecary", "board_1").Align(Aligns.Bot) as UISprite;
+            // The board is the size of its sprite, so its left edge is the sprite's.
+            SetSizeAndOriginalSize(BoardSprite.Offset.Size);
 
             // The apothecary board shares the default offset (32, -68) so both boards appear in
             // the same spot. Only one sprite is visible at a time.

@@ -21,7 +21,9 @@ namespace TopDownEditor.NewUI.Cooking
             Pudding = 4,
             Sandwich = 5,
             Soup = 6,
-            Stew = 7
+            Stew = 7,
+            FlipGrill = 8,
+            Blender = 9
         }
 
         public enum Stations
@@ -328,11 +330,9 @@ namespace TopDownEditor.NewUI.Cooking
             }
             if (controlHints)
             {
-                // On the recipe screen (counter 1) the hints are not given applyActive, while
-                // every step screen after it passes true.
-                var hint = new UI_ControlHint(root, UIRoot.Corners.UpperRight, "UI_Exit", UIManagerBase.Actions.Pause, applyActive: ProgressCounter > 1);
+                var hint = new UI_ControlHint(root, UIRoot.Corners.UpperRight, "UI_Exit", UIManagerBase.Actions.Pause);
                 hint.Activated += root.Manager.RequestCloseRoot;
-                var hint2 = new UI_ControlHint(root, UIRoot.Corners.UpperRight, "UI_Help", UIManagerBase.Actions.Menu, applyActive: ProgressCounter > 1);
+                var hint2 = new UI_ControlHint(root, UIRoot.Corners.UpperRight, "UI_Help", UIManagerBase.Actions.Menu);
                 hint2.Activated += () =>
                     PopUpBoxPrefab.PopUpScrollingText(BookManager.Books[GetBookForStation()].GetWholeText(), null, ShowTutorialOverlay, UIRoot.ClickOutsideActions.CollapseManager);
             }

@@ -22,7 +22,7 @@ namespace TopDownEditor.NewUI.Cooking
             // A list holding only -1 as the item filter leaves the grid empty, so only the recipe
             // book shows.
             inventory.ObjectGrid.SetSpecificItemsFilter(new List<int>() { -1 }, false, UI_ObjectGrid.StarFilters.All);
-            inventory.AddFeature(new UIFeature_Pressable(inventory, UIManagerBase.Actions.Pause, activeMode: UIFeature_Pressable.ActiveModes.Hoovered, clickAction: () => OpenRecipeBook(station)), true);
+            inventory.AddFeature(new UIFeature_Pressable(inventory, UIManagerBase.Actions.Pause, activeMode: UIFeature_Pressable.ActiveModes.Hoovered, clicked: () => OpenRecipeBook(station)), true);
             OpenRecipeBook(station);
         }
 

@@ -180,7 +180,7 @@ namespace TopDownEditor.NewUI.Cooking
             canSelect = true;
             if (choppingBoard != null)
             {
-                if (choppingBoard.State != ChoppingBoard.CurrentState.Waiting)
+                if (choppingBoard.State != ChoppingBoard.States.Waiting)
                 {
                     canSelect = false;
                 }

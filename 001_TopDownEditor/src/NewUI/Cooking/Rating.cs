@@ -198,12 +198,12 @@ namespace TopDownEditor.NewUI.Cooking
 
             for (int i = 0; i < ingredients.Count; i++)
             {
-                new UIPickupableObject(this, ingredients[i], position: new Point(0, -18 + i * 30)) { DrawQuantity = UIPickupableObject.NumberModes.None, DrawStars = false }.Align(Aligns.center);
+                new UIPickupableObject(this, ingredients[i], UIPickupableObject.Features.None, null, new Point(0, -18 + i * 30)) { DrawQuantity = UIPickupableObject.NumberModes.None, DrawStars = false }.Align(Aligns.center);
             }
             // The stack count is shown on the rosette. Accept still hands out howMany separate
             // copies.
             result.Count = howMany;
-            new UIPickupableObject(spriteRosette, result, position: new Point(9, 8)) { DrawLate = true, DrawQuantity = result.Count > 1 ? UIPickupableObject.NumberModes.Overlay : UIPickupableObject.NumberModes.None };
+            new UIPickupableObject(spriteRosette, result, UIPickupableObject.Features.None, null, new Point(9, 8)) { DrawLate = true, DrawQuantity = result.Count > 1 ? UIPickupableObject.NumberModes.Overlay : UIPickupableObject.NumberModes.None };
                 
             leftTraits = new Dictionary<string, TraitLabel>();
             rightTraits = new Dictionary<string, TraitLabel>();

@@ -30,7 +30,7 @@ namespace TopDownEditor.NewUI.Inventory
 			: base(parent, new Rectangle(0, 0, 0, 0))
 		{
 			circle = new UISprite(this, "UI/Inventory", "gamepadequip_circle", Point.Zero).Align(Aligns.Center_Middle) as UISprite;
-			icon = new UIPickupableObject(this, new PickupableObject(), autoSetTextureDimentions: false, autoSetMouseRectangle: false).Align(Aligns.Center_Middle) as UIPickupableObject;
+			icon = new UIPickupableObject(this, new PickupableObject()).Align(Aligns.Center_Middle) as UIPickupableObject;
 			spriteB = new UISprite(this, "UI/Inventory", "gamepadequip_b", Point.Zero).Align(Aligns.Center_Middle) as UISprite;
 			spriteX = new UISprite(this, "UI/Inventory", "gamepadequip_x", Point.Zero).Align(Aligns.Center_Middle) as UISprite;
 			spriteY = new UISprite(this, "UI/Inventory", "gamepadequip_y", Point.Zero).Align(Aligns.Center_Middle) as UISprite;

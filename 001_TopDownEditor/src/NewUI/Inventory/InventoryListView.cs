@@ -16,7 +16,7 @@ namespace TopDownEditor.NewUI.Inventory {
 
         public InventoryListView(UIElementBase parent, Point offset, UI_ObjectGrid objectGrid) : base(parent, new Rectangle(offset, Point.Zero)) {
             this.objectGrid = objectGrid;
-            this.scrollable = new UIScrollableBox(this, new Rectangle(0, 0, parent.Offset.Width + 14, 162), UINineSlice.Types.Invisible, vertical: true, override_width: 18, righthand: true, barStyle: ScrollBar.Styles.Inventory);
+            this.scrollable = new UIScrollableBox(this, new Rectangle(0, 0, parent.Offset.Width + 14, 162), UINineSlice.Types.Invisible, scrollBar: ScrollBar.Styles.Inventory);
 
             this.items = new List<ListItem>(64);
         }

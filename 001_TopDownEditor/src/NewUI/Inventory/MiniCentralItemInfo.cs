@@ -30,7 +30,7 @@ namespace TopDownEditor.NewUI.Inventory {
 
             UIElementBase basicItemContainer = new UINineSlice(this, withTraits ? UINineSlice.Types.Page : UINineSlice.Types.Row, new Rectangle(0, 0, 128, 84), UINineSliceBase.Modes.GrowR).Align(Aligns.Right);
 
-            UIElementBase basicTitleContainer = new ThreeSlice(basicItemContainer, "UI/ThreeSlice", withTraits ? "paper_title" : "paper_title_solo", new Point(0, -38 + 17), (int)(basicItemContainer.Offset.Width + 4), drawShadow: true).Align(Aligns.Right);
+            UIElementBase basicTitleContainer = new ThreeSlice(basicItemContainer, "UI/ThreeSlice", withTraits ? "paper_title" : "paper_title_solo", new Point(0, -38 + 17), (int)(basicItemContainer.Offset.Width + 4)).Align(Aligns.Right);
 
             basicTitle = new UILabel(basicTitleContainer, "", new Rectangle(0, 1, (int)(basicItemContainer.Offset.Width), 0), UILabel.TextHAlignments.Centre) { TextStyleEnum = TextStyleEnum.PaperTitle, TruncateWithEllipsis = true }.Align(Aligns.Centre) as UILabel;
             
@@ -38,7 +38,7 @@ namespace TopDownEditor.NewUI.Inventory {
                 basicTraits = new UILabel[3];
 
                 for (int i = 0; i < 3; i++) {
-                    UIElementBase singleTraitContainer = new ThreeSlice(basicItemContainer, "UI/ThreeSlice", "paper_brackets", new Point(0, 8 + i * 17), 96, drawShadow:true).Align(Aligns.Right);
+                    UIElementBase singleTraitContainer = new ThreeSlice(basicItemContainer, "UI/ThreeSlice", "paper_brackets", new Point(0, 8 + i * 17), 96).Align(Aligns.Right);
 
                     basicTraits[i] = new UILabel(singleTraitContainer, "", new Rectangle(0, 0, 128, 0), UILabel.TextHAlignments.Centre) { TextStyleEnum = TextStyleEnum.PaperSmall }.Align(Aligns.Right) as UILabel;
                 }

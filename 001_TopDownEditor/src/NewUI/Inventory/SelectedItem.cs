@@ -27,7 +27,7 @@ internal class SelectedItem : UIElementBase
     private UIFeature_Pressable pressable;
 
     public SelectedItem(UIElementBase parent, Rectangle offset, int id, SelectableItemList list, bool selectable, int offsetItemIconY = 0)
-        : base(parent, offset, permanentFocus: true)
+        : base(parent, offset)
     {
         this.list = list;
         this.id = id;
@@ -48,13 +48,13 @@ internal class SelectedItem : UIElementBase
     public void TransferObjects(UIPickupableObject ringStack, UIPickupableObject baseStack)
     {
         PickupableObject obj = new PickupableObject(ringStack.PickupableObject);
-        PickupableObject = new UIPickupableObject(this, obj, forceSetPickupableObject: false).Align(Aligns.Center) as UIPickupableObject;
+        PickupableObject = new UIPickupableObject(this, obj).Align(Aligns.Center) as UIPickupableObject;
         PickupableObject.Offset.Location = ringStack.Position.Location - base.Position.Location + new Point(16);
         PickupableObject.GoToOffset(offsetItemIcon, new Vector2(0f, -8f));
         PickupableObject.DrawQuantity = UIPickupableObject.NumberModes.None;
         PickupableObject.HideStars();
         sourceObject = baseStack;
-        sourceObject.MinimizeStars(animate: false);
+        sourceObject.MinimizeStars();
         if (!list.AllowMultipleTheSame)
         {
             // Graying the source stack marks that it cannot be picked again when the list forbids
@@ -106,7 +106,7 @@ internal class SelectedItem : UIElementBase
             return;
         }
         PickupableObject obj2 = new PickupableObject(obj);
-        this.PickupableObject = new UIPickupableObject(this, obj2, UIPickupableObject.Features.Pressable, ReturnObject, widenOut: false);
+        this.PickupableObject = new UIPickupableObject(this, obj2, UIPickupableObject.Features.Pressable, ReturnObject);
         if (animate)
         {
             PickupableObject.AnimateDropIn(AnimationTypes.MoveY, (float)id * 0.5f);

@@ -95,6 +95,7 @@ namespace TopDownEditor.NewUI.Inventory
             ShopStall,
             Blacksmith,
             BlacksmithSell,
+            ApothecaryCraft,
         }
         public Configurations Configuration { get; private set; }
 
@@ -1251,7 +1252,7 @@ namespace TopDownEditor.NewUI.Inventory
         }
         protected override void AfterChildrenDraw(BaseGame game, Color color)
         {
-            UILabel.RenderQueuedText(game, UILabel.TextLayer.Main, exitEarly: true, withColor: color);
+            UILabel.RenderQueuedText(game, UILabel.TextLayer.Main, tint: color);
         }
         protected override void ReturnFromDeeperRootB()
         {

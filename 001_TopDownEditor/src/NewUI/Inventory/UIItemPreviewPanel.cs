@@ -51,7 +51,7 @@ internal class UIItemPreviewPanel : UIElementBase
         this.grid = grid;
         this.mode = mode;
         this.genericMode = genericMode;
-        panel = new UINineSlice(this, UINineSlice.Types.Inventory_Properties, new Rectangle(0, 0, base.Offset.Width, base.Offset.Height), UINineSliceBase.Modes.Absolute, permanentFocus: false, ScrollBar.Styles.Inventory)
+        panel = new UINineSlice(this, UINineSlice.Types.Inventory_Properties, new Rectangle(0, 0, base.Offset.Width, base.Offset.Height), UINineSliceBase.Modes.Absolute, noPadding: false, ScrollBar.Styles.Inventory)
         {
             Padding = 8
         };

@@ -190,24 +190,24 @@ namespace TopDownEditor.NewUI.Overlays
 
             public ControlLabel(UIElementBase parent, MappingLookup mapping) : base(parent, new Rectangle())
             {
-                this.label = new UILabel(this, "", new Point(-24, 0), UILabel.TextHAlignments.Right, style: TextStyleEnum.Small, overrideTextRootScale: true);
-                this.keyboardLabel = new UILabel(this, "", new Point(-20, 0), UILabel.TextHAlignments.Left, style: TextStyleEnum.Small, overrideTextRootScale: true);
+                this.label = new UILabel(this, "", new Point(-24, 0), UILabel.TextHAlignments.Right, style: TextStyleEnum.Small);
+                this.keyboardLabel = new UILabel(this, "", new Point(-20, 0), UILabel.TextHAlignments.Left, style: TextStyleEnum.Small);
                 this.Mapping = mapping;
                 this.Mouse = ControlLabels.Mouse.None;
             }
 
             public ControlLabel(UIElementBase parent, Mouse mouse) : base(parent, new Rectangle())
             {
-                this.label = new UILabel(this, "", new Point(-24, 0), UILabel.TextHAlignments.Right, style: TextStyleEnum.Small, overrideTextRootScale: true);
-                this.keyboardLabel = new UILabel(this, "", new Point(-20, 0), UILabel.TextHAlignments.Left, style: TextStyleEnum.Small, overrideTextRootScale: true);
+                this.label = new UILabel(this, "", new Point(-24, 0), UILabel.TextHAlignments.Right, style: TextStyleEnum.Small);
+                this.keyboardLabel = new UILabel(this, "", new Point(-20, 0), UILabel.TextHAlignments.Left, style: TextStyleEnum.Small);
                 this.Mouse = mouse;
                 this.Mapping = MappingLookup.NONE;
             }
 
             public ControlLabel(UIElementBase parent, Buttons button) : base(parent, new Rectangle())
             {
-                this.label = new UILabel(this, "", new Point(-24, 0), UILabel.TextHAlignments.Right, style: TextStyleEnum.Small, overrideTextRootScale: true);
-                this.keyboardLabel = new UILabel(this, "", new Point(-20, 0), UILabel.TextHAlignments.Left, style: TextStyleEnum.Small, overrideTextRootScale: true);
+                this.label = new UILabel(this, "", new Point(-24, 0), UILabel.TextHAlignments.Right, style: TextStyleEnum.Small);
+                this.keyboardLabel = new UILabel(this, "", new Point(-20, 0), UILabel.TextHAlignments.Left, style: TextStyleEnum.Small);
                 this.Mouse = ControlLabels.Mouse.None;
                 this.Mapping = MappingLookup.NONE;
                 this.Button = new Buttons?(button);

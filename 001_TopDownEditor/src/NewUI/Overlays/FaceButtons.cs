@@ -59,7 +59,7 @@ namespace TopDownEditor.NewUI.Overlays
             foreach (FaceButton child in faceButtons)
                 if (child.Lookup == lookup)
                     faceButton = child;
-            new GamepadItemSelect(Manager.AddNewRoot(overlayOnly: true, activateControllerInput: true), defaultObject, faceButton);
+            new GamepadItemSelect(Manager.AddNewRoot(overlay: true, blockInput: true), defaultObject, faceButton);
         }
 
         /// <summary>

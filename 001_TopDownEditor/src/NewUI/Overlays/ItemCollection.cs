@@ -117,7 +117,7 @@ namespace TopDownEditor.NewUI.Overlays
 			if (GameStatePlayGame.combat.Active) { return false; }
 			if (UIManagerBase.Instance.HasCurrentRootOrRootToAdd) { return false; }
 			if (GameStatePlayGame.CutsceneMode) { return false; }
-            if (GameStatePlayGame.player.minigameMode != MinigameMode.None) { return false; }
+            if (GameStatePlayGame.player.minigameMode != MinigameMode.NONE) { return false; }
             return true;
 		}
 		

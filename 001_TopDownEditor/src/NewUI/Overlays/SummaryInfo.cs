@@ -303,7 +303,7 @@ namespace TopDownEditor.NewUI.Overlays
                 // a rendered width of 100 gives X = -50.
                 label.Offset.Width = DEFAULT_WIDTH;
                 label.writeStyle = writeStyle;
-                label.SetText(text, triggerWriteStyle_Typewriter: false);
+                label.SetText(text, typewrite: false);
                 Position = position;
                 label.WorldPosition = position;
                 label.Offset.Width = label.RenderedWidth;

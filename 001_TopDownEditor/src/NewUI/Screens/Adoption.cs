@@ -209,7 +209,7 @@ namespace TopDownEditor.NewUI.Screens
 					npc,
 					new Point(0,4));
 				// Pressing a card opens the confirm popup rather than acting at once.
-				pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.Activate1, onPress: AskAdopt)) as UIFeature_Pressable;
+				pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.Activate1, clicked: AskAdopt)) as UIFeature_Pressable;
 			}
 
             protected override void Update()

@@ -83,7 +83,7 @@ namespace TopDownEditor.NewUI.Screens
         #region Open
         public new static void Open()
         {
-            UIRoot rootScreen = UIManager.AddNewRoot(false, true, true);
+            UIRoot rootScreen = UIManager.Instance.AddNewRoot(false, true, true);
 
             new UI_ControlHint(rootScreen, UIRoot.Corners.BottomCenter, "UI_Close", MonoProtoFramework.NewUI.UIManagerBase.Actions.Back).Activated += rootScreen.Manager.RequestCloseRoot;
 

@@ -82,11 +82,10 @@ namespace TopDownEditor.NewUI.Screens
 
             Conversation = new DialogueConversation(
                 parent: this,
-                sim: sim,
-                conversationMode: DialogueConversation.Modes.WholeGroup,
-                overrideKey: null,
-                forceImportant: false,
-                chatRoot: this);
+                simInteract: sim,
+                mode: DialogueConversation.Modes.WholeGroup,
+                forcedText: null,
+                chat: this);
 
             switch (mode)
             {
@@ -118,6 +117,9 @@ namespace TopDownEditor.NewUI.Screens
             OfferFavour,
             GiftRequest,
             Chat,
+
+            Default = Introduction,
+            TaskNotification = OfferFavour,
         }
 
         private void SayChatOrDisplayOptions()
@@ -170,7 +172,7 @@ namespace TopDownEditor.NewUI.Screens
                     int simID = Sim.UniqueID;
                     SimSaveData.SimChatData.SimChatLine line = Sim.saveData.simChatData.lines[0];
                     string lineKey = line.TextKey;
-                    Conversation.SetText(Sim.saveData.simChatData.lines[0].TextKey, Sim.saveData.simChatData.lines[0].GetDialogueConversationType(), dialogue_color: line.DialogueColor());
+                    Conversation.SetText(Sim.saveData.simChatData.lines[0].TextKey, Sim.saveData.simChatData.lines[0].GetDialogueConversationType(), color: line.DialogueColor());
 
                     // An auto action: once the line finishes it reports the line, then either
                     // chains the next queued line or shows the options.
@@ -336,8 +338,7 @@ namespace TopDownEditor.NewUI.Screens
             Conversation.AddOption("UI_Chat_HowAreYou", HowAreYou, DialogueConversation.OptionButtons.Accept);
             if (askedHowAreYou)
                 Conversation.Options.Last().LockCustomColor = dim;
-            // Extra spacing is added when a favour can be offered.
-            Conversation.AddOption("UI_Chat_WhatsHappening", WhatsHappening, DialogueConversation.OptionButtons.AltAccept, spacing: CanOfferFavour(Sim));
+            Conversation.AddOption("UI_Chat_WhatsHappening", WhatsHappening, DialogueConversation.OptionButtons.AltAccept);
             if (askedWhatsHappening)
                 Conversation.Options.Last().LockCustomColor = dim;
             string giftButtonText = Sim.GetItemsWantedList(includeAnyRatingFromItem: true).Count > 0 ?
@@ -422,7 +423,7 @@ namespace TopDownEditor.NewUI.Screens
                 if (Sim.saveData.simChatData.HasTextContextTypeLine(TextContextType.TaskFollowUp))
                 {
                     var line = Sim.saveData.simChatData.GetAndRemoveTextContextTypeLine(TextContextType.TaskFollowUp);
-                    Conversation.SetText(line.TextKey, line.textType == SimSaveData.SimChatData.TextType.HintCharm ? DialogueConversation.Modes.CustomSingle : DialogueConversation.Modes.Single, important: line.important, dialogue_color: line.DialogueColor());
+                    Conversation.SetText(line.TextKey, line.textType == SimSaveData.TextType.HintCharm ? DialogueConversation.Modes.CustomSingle : DialogueConversation.Modes.Single, color: line.DialogueColor());
                     Conversation.SetEndAction(() =>
                     {
                         ScriptedSequenceManager.HandleCharacterSpoke(Sim.UniqueID, line.TextKey);
@@ -553,7 +554,7 @@ namespace TopDownEditor.NewUI.Screens
 
                         int simID = Sim.UniqueID;
                         string lineKey = line.TextKey;
-                        Conversation.SetText(lineKey, line.GetDialogueConversationType(), dialogue_color: DialogueBox.Colors.NPCStory);
+                        Conversation.SetText(lineKey, line.GetDialogueConversationType(), color: DialogueBox.Colors.NPCStory);
 
                         Conversation.SetEndAutoAction(() =>
                         {

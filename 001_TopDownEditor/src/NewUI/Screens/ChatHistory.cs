@@ -11,7 +11,7 @@ namespace TopDownEditor.NewUI.Screens
         #region Open
         public static void Open(int simId)
         {
-            UIRoot rootScreen = UIManager.AddNewRoot(false, true, true);
+            UIRoot rootScreen = UIManager.Instance.AddNewRoot(false, true, true);
             rootScreen.ClickOutsideAction = UIRoot.ClickOutsideActions.Empty;
 
             new ChatHistory(rootScreen, simId).Align(Aligns.Center);

@@ -19,7 +19,7 @@ namespace TopDownEditor.NewUI.Screens
 		private class UICompetitionResult : UIElementBase
 		{
 			public UICompetitionResult(UIElementBase parent, int y, int place, CompetitionResult result)
-				: base(parent, new Rectangle(0, y, 224, 64), raycastTarget: false)
+				: base(parent, new Rectangle(0, y, 224, 64), selectable: false)
 			{
 				// Place 1 uses GridEntryBack3 and place 2 uses GridEntryBack2. Any other place
 				// uses GridEntryBack1.
@@ -66,7 +66,7 @@ namespace TopDownEditor.NewUI.Screens
 
 		public static void OpenBakeOff(List<CompetitionResult> results, int fromIndex, int count)
 		{
-			var root = UIManagerBase.Instance.AddNewRoot(raiseGame: false, blockInput: true, blockThrough: true);
+			var root = UIManagerBase.Instance.AddNewRoot(overlay: false, blockInput: true, blockThrough: true);
 			root.CloseOnAnyInput();
 			int row = 0;
 			// The loop walks results downward from fromIndex for count entries. The first card is
@@ -76,7 +76,7 @@ namespace TopDownEditor.NewUI.Screens
 			{
 				var entry = new UICompetitionResult(root, 96 - row * 96, index + 1, results[index]).Align(UIElementBase.Aligns.Center);
 				// Each card's animation starts 30 later than the one before it.
-				entry.AnimateIn(UIElementBase.AnimationTypes.Resize, 1f, 1f, row * 30, relative: false);
+				entry.AnimateIn(UIElementBase.AnimationTypes.Resize, 1f, 1f, row * 30);
 				row++;
 			}
 		}

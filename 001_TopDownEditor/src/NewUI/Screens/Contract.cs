@@ -19,7 +19,7 @@ namespace TopDownEditor.NewUI.Screens
         /// </summary>
         public static new void Open(string text)
         {
-            var root = UIManager.AddNewRoot(false, true);
+            var root = UIManager.Instance.AddNewRoot(false, true);
             new Contract(root, text);
         }
 

@@ -14,7 +14,7 @@ namespace TopDownEditor.NewUI.Screens
         #region Open
         public static void Open()
         {
-            UIRoot rootScreen = UIManager.AddNewRoot(false, true, true);
+            UIRoot rootScreen = UIManager.Instance.AddNewRoot(false, true, true);
             rootScreen.BlurGameWorld = MonoProtoFramework.Blurer.Modes.Constant;
             rootScreen.CloseOnCancel = UIRoot.CloseStyles.InstantAll;
 

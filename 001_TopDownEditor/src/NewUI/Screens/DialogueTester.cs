@@ -28,7 +28,7 @@ namespace TopDownEditor.NewUI.Screens
         /// </summary>
         public static new void Open()
         {
-            var root = UIManager.AddNewRoot(false, true);
+            var root = UIManager.Instance.AddNewRoot(false, true);
             root.HideMainOverlay = true;
             new DialogueTester(root);
         }

@@ -16,7 +16,7 @@ namespace TopDownEditor.NewUI.Screens
 		{
 			// The root blocks input and closes on any input or on a click outside it, so the
 			// screen is read-only.
-			var root = UIManagerBase.Instance.AddNewRoot(raiseGame: false, blockInput: true, blockThrough: true, UIRoot.SoundSets.Zoom);
+			var root = UIManagerBase.Instance.AddNewRoot(overlay: false, blockInput: true, blockThrough: true, UIRoot.SoundSets.Zoom);
 			root.ClickOutsideAction = UIRoot.ClickOutsideActions.Close;
 			root.CloseOnAnyInput();
 
@@ -31,7 +31,7 @@ namespace TopDownEditor.NewUI.Screens
 			// Change both together.
 			int extraHeight = ((GameStatePlayGame.player.HomeID == home.UID) ? 34 : 0);
 
-			var back = new UINineSlice(root, UINineSlice.Types.Monument, new Rectangle(0, 0, 340, 116 + activeNPCS.Count * 34 + extraHeight), UINineSliceBase.Modes.Stretched, alpha: true, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Center);
+			var back = new UINineSlice(root, UINineSlice.Types.Monument, new Rectangle(0, 0, 340, 116 + activeNPCS.Count * 34 + extraHeight), UINineSliceBase.Modes.Stretched, noPadding: true, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Center);
 			var empty = new UIEmpty(back, new Rectangle(25, 25, back.Offset.Width - 50, back.Offset.Height - 50));
 			// The label starts with no parent so its rendered width can size the title before the
 			// label is attached to it.
@@ -148,7 +148,7 @@ namespace TopDownEditor.NewUI.Screens
 		public UIFeature_SelectableListItem SelectableListItem { get; private set; }
 
 		public UISimRow(UIElementBase parent, Point offset, ScriptSimBase npc)
-			: base(parent, new Rectangle(offset.X, offset.Y, 272, 36), raycastTarget: false)
+			: base(parent, new Rectangle(offset.X, offset.Y, 272, 36), selectable: false)
 		{
 			style = Styles.Stone;
 			Sim = npc;
@@ -163,7 +163,7 @@ namespace TopDownEditor.NewUI.Screens
 		}
 
 		public UISimRow(UIElementBase parent, int y, int width, ScriptSimBase npc, bool showRelationship = true, Modes mode = Modes.SelectableListItem, Action pressableAction = null)
-			: base(parent, new Rectangle(16, y, width, 36), raycastTarget: true)
+			: base(parent, new Rectangle(16, y, width, 36), selectable: true)
 		{
 			Sim = npc;
 			greyOutIfUnknown = true;
@@ -180,7 +180,7 @@ namespace TopDownEditor.NewUI.Screens
 		}
 
 		public UISimRow(UIElementBase parent, int y, int width, PlayerEntity player)
-			: base(parent, new Rectangle(16, y, width, 36), raycastTarget: true)
+			: base(parent, new Rectangle(16, y, width, 36), selectable: true)
 		{
 			Player = player;
 			empty = new UIEmpty(this, new Point(0, 2));
@@ -231,7 +231,7 @@ namespace TopDownEditor.NewUI.Screens
 				{
 					if (itemId >= 0)
 					{
-						itemsAdded.Add(new UIPickupableObject(threeSlice, LootManager.FullItemLookup[itemId], UIPickupableObject.Features.None, null, new Point(itemsAdded.Count * -13 - 10, -3), border: true)
+						itemsAdded.Add(new UIPickupableObject(threeSlice, LootManager.FullItemLookup[itemId], UIPickupableObject.Features.None, null, new Point(itemsAdded.Count * -13 - 10, -3))
 						{
 							DrawStars = false,
 							DrawQuantity = UIPickupableObject.NumberModes.None

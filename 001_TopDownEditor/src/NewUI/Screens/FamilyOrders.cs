@@ -37,7 +37,7 @@ namespace TopDownEditor.NewUI.Screens
             {
                 return;
             }
-            UIRoot rootScreen = UIManager.AddNewRoot(false, true, true);
+            UIRoot rootScreen = UIManager.Instance.AddNewRoot(false, true, true);
             FamilyOrders elements = new FamilyOrders(rootScreen, list);
         }
         #endregion

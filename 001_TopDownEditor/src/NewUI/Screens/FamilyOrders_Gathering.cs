@@ -353,20 +353,20 @@ namespace TopDownEditor.NewUI.Screens
             this.combatLocation = combat;
             if (region.HasValue)
             {
-                this.destinationButton.SetLabelText(FamilyOrders_Gathering.LocationName(region.Value));
+                this.destinationButton.SetText(FamilyOrders_Gathering.LocationName(region.Value));
                 this.destinationLabel.SetText(FamilyOrders_Gathering.LocationName(region.Value));
                 if (andShake) this.destinationButton.Shake(1f, UIElementBase.ShakeModes.Default);
             }
             else if (combat.HasValue)
             {
                 // This reads the field just assigned from combat, so it is the same value.
-                this.destinationButton.SetLabelText(FamilyOrders_Gathering.LocationName(this.combatLocation.Value));
+                this.destinationButton.SetText(FamilyOrders_Gathering.LocationName(this.combatLocation.Value));
                 this.destinationLabel.SetText(FamilyOrders_Gathering.LocationName(this.combatLocation.Value));
                 if (andShake) this.destinationButton.Shake(1f, UIElementBase.ShakeModes.Default);
             }
             else
             {
-                this.destinationButton.SetLabelText(TextManager.Get("UI_FamilyLedger_SelectDestination"));
+                this.destinationButton.SetText(TextManager.Get("UI_FamilyLedger_SelectDestination"));
                 this.destinationLabel.SetText("");
             }
 

@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using MonoProtoFramework.NewUI;
 using System;
 using System.Collections.Generic;
 using TopDownEditor.NewUI.Screens.Ledger;

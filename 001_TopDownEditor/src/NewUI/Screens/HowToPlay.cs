@@ -101,7 +101,7 @@ namespace TopDownEditor.NewUI.Screens
 				// The row is named after the entry's ID so SelectBlock can find it by key.
 				task.ElementName = block.Key;
 				choices.Add(task);
-				ThreeSlice threeSlice = new ThreeSlice(task, "UI/Tasks", "task", new Point(10, 0), task.Offset.Width - 10, extraPadding: 0);
+				ThreeSlice threeSlice = new ThreeSlice(task, "UI/Tasks", "task", new Point(10, 0), task.Offset.Width - 10);
 				UILabel label = new UILabel(threeSlice, "", new Rectangle(18, 2, task.Offset.Width - 28, 16), style: TextStyleEnum.TaskTitle) { TruncateWithEllipsis = true };
 				label.SetText(block.Name);
 				UIFeature_Pressable pressable = task.AddFeature(new UIFeature_Pressable(task, UIManagerBase.Actions.Select)) as UIFeature_Pressable;
@@ -128,7 +128,7 @@ namespace TopDownEditor.NewUI.Screens
 				offY += 22;
 			}
 
-			title = new UILabel(scrollBox, "Test", new Rectangle(0, 0, nineSlicePaper.Offset.Width - 32, 16), UILabel.TextHAlignments.Center, style: TextStyleEnum.TaskTitle, italic: true) { LineHeight = 16 };
+			title = new UILabel(scrollBox, "Test", new Rectangle(0, 0, nineSlicePaper.Offset.Width - 32, 16), UILabel.TextHAlignments.Center, style: TextStyleEnum.TaskTitle) { LineHeight = 16 };
 			text = new UILabel(scrollBox, "Test text", new Rectangle(0, 20, nineSlicePaper.Offset.Width - 32, 0));
 			// Links inside an entry's text jump to the entry whose ID matches the link.
 			text.LinkClicked += SelectBlock;

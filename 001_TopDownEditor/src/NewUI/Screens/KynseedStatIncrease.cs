@@ -18,7 +18,7 @@ namespace TopDownEditor.NewUI.Screens
 		NPCStats stats;
 		private KynseedStatIncrease(UIElementBase parent) : base(parent, new Rectangle(0, 0, 256, 208), false)
 		{
-			UINineSlice root = new UINineSlice(this, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, Offset.Width, Offset.Height), updateChildren: true);
+			UINineSlice root = new UINineSlice(this, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, Offset.Width, Offset.Height));
 			// The preview starts from the player's base stats; Change overlays the chosen stat's
 			// gain.
 			stats = new NPCStats(root, 12, 16, 240, 18, TextStyleEnum.Message, true, null, true);

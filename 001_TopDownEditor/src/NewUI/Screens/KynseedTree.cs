@@ -17,7 +17,7 @@ namespace TopDownEditor.NewUI.Screens
         }
         private KynseedTree(UIElementBase parent) : base(parent)
         {
-            scrollBox = new UIScrollableBox(this, new Rectangle(0, 0, Offset.Width, Offset.Height), scrollWheelInertia: 180);
+            scrollBox = new UIScrollableBox(this, new Rectangle(0, 0, Offset.Width, Offset.Height));
             UIEmpty uproot = new UIEmpty(scrollBox, new Rectangle(0, 37, 128, 46)) { Selectable = true };
             var ts = new ThreeSlice(uproot, "UI/KynseedTree", "uproot", Point.Zero, 32, TextManager.Get("UI_KynseedTree_Uproot"), 14);
             // The button is sized to the localized label plus 96 px of end caps, and the parent
@@ -46,8 +46,8 @@ namespace TopDownEditor.NewUI.Screens
             // This empty 1x1 element sits 80 px below the last card so the scroll box content
             // reaches past it and the last card can scroll fully into view.
             new UIEmpty(scrollBox, new Rectangle(0, y + 80, 1, 1));
-            var close = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Close", control: Actions.B);
-            var help = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Help", control: Actions.LeftTrigger);
+            var close = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Close", mapping: Actions.B);
+            var help = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Help", mapping: Actions.LeftTrigger);
             close.Activated += Manager.RequestCloseRoot;
             help.Activated += Help;
 
@@ -98,8 +98,8 @@ namespace TopDownEditor.NewUI.Screens
                 Align(Aligns.TopMiddle);
                 UISprite back = new UISprite(this, "UI/KynseedTree", "avatar_back", new Point(-64, 22)) { Selectable = true };
 
-                UIElementBase cardSlice = new ThreeSlice(back, "UI/KynseedTree", "name_banner", new Point(0, -22), fontStyle: MonoProtoFramework.TextStyleEnum.KYNSEED_TREE).Align(Aligns.TopMiddle);
-                UILabel label = new UILabel(cardSlice, person.Name, new Point(0, 3), hAlign: UILabel.TextHAlignments.Center, writeStyle: UILabel.WriteStyles.Instant, fontStyle: MonoProtoFramework.TextStyleEnum.SMALL_GOLD).Align(Aligns.TopMiddle) as UILabel;
+                UIElementBase cardSlice = new ThreeSlice(back, "UI/KynseedTree", "name_banner", new Point(0, -22), textStyle: MonoProtoFramework.TextStyleEnum.KYNSEED_TREE).Align(Aligns.TopMiddle);
+                UILabel label = new UILabel(cardSlice, person.Name, new Point(0, 3), align: UILabel.TextHAlignments.Center, writeStyle: UILabel.WriteStyles.Instant, style: MonoProtoFramework.TextStyleEnum.SMALL_GOLD).Align(Aligns.TopMiddle) as UILabel;
                 // The banner is never narrower than the 96 px card, and it widens for long names,
                 // leaving 56 px for its ends.
                 cardSlice.Offset.Width = Math.Max(96, label.RenderedWidth + 56);
@@ -195,8 +195,8 @@ namespace TopDownEditor.NewUI.Screens
                 UIEmpty highlight = new UIEmpty(this, new Rectangle(13, 1, 161, 24)) { FillColor = new Color(64, 30, 57) };
                 ThreeSlice ts = new ThreeSlice(this, "UI/KynseedTree", "challengebar", Point.Zero, Offset.Width, null, 0, false, false);
                 new UISprite(ts, "UI/KynseedTree", "challengebar_circle_" + color, new Point(1, 7));
-                new UILabel(ts, left, new Point(18, 5), fontStyle: MonoProtoFramework.TextStyleEnum.SELL_VALUE);
-                new UILabel(ts, right, new Point(-8, 5), hAlign: UILabel.TextHAlignments.Right, fontStyle: MonoProtoFramework.TextStyleEnum.SELL_VALUE).Align(Aligns.TopRight);
+                new UILabel(ts, left, new Point(18, 5), style: MonoProtoFramework.TextStyleEnum.SELL_VALUE);
+                new UILabel(ts, right, new Point(-8, 5), align: UILabel.TextHAlignments.Right, style: MonoProtoFramework.TextStyleEnum.SELL_VALUE).Align(Aligns.TopRight);
                 Color c;
                 // The colour keys must match the sprite suffixes used for the circle and end cap;
                 // any unknown key, such as purple, gets the default fill.

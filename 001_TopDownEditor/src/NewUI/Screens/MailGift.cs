@@ -31,7 +31,7 @@ namespace TopDownEditor.NewUI.Screens
             Root.SetCloseAnimation(Root.CloseAnimation, 1, 0);
             giftSprite = new UISprite(this, @"UI/MailBox", "gift") .Align(Aligns.Center);
             pickupable = new UIPickupableObject(this, giftMail.gift.GetItem(), false, false) { Visible = false, DrawQuantity = UIPickupableObject.NumberModes.None } .Align(Aligns.Center) as UIPickupableObject;
-            name = new UILabel(this, TextManager.Get("UI_Mail_WaitGift"), new Point(0, 32), UILabel.TextHAlignments.Center, disposableText: true) { Visible = false } .Align(Aligns.Center) as UILabel;
+            name = new UILabel(this, TextManager.Get("UI_Mail_WaitGift"), new Point(0, 32), UILabel.TextHAlignments.Center) { Visible = false } .Align(Aligns.Center) as UILabel;
 
             // A forced gift waits with a prompt until the player tries to close, which starts the
             // shake instead of closing.

@@ -53,7 +53,7 @@ namespace TopDownEditor.NewUI.Screens
             ThreeSlice top = new ThreeSlice(container, "UI/ThreeSlice", "bag_top", Point.Zero, container.Offset.Width, null, 0, false, true, TextStyleEnum.HUD);
             UIElementBase bottom = new ThreeSlice(container, "UI/ThreeSlice", "bag_bottom", Point.Zero, container.Offset.Width - 6, null, 0, false, true, TextStyleEnum.HUD).Align(UIElementBase.Aligns.BottomCenter);
 
-            UIScrollableBox scrollableBox = new UIScrollableBox(container, new Rectangle(0, 58, container.Offset.Width - 12, 230), contentRowDrawH: 46);
+            UIScrollableBox scrollableBox = new UIScrollableBox(container, new Rectangle(0, 58, container.Offset.Width - 12, 230));
 
             int y = 0;
             foreach (ScriptSimBase sim in SimManager.PermanentSims)

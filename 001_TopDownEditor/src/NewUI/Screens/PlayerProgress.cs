@@ -169,7 +169,7 @@ namespace TopDownEditor.NewUI.Screens
 
             // The label
             UIElementBase renownText = new ThreeSlice(slice, "UI/ThreeSlice", "banner_renown", new Point(0, 130),
-                174, TextManager.Get(string.Format("UI_ToolLevel_{0}", gp == null ? 0 : gp.Level - 1)), 2, drawBottom: false).Align(Aligns.TopCenter);
+                174, TextManager.Get(string.Format("UI_ToolLevel_{0}", gp == null ? 0 : gp.Level - 1)), 2).Align(Aligns.TopCenter);
 
             // Ten collectibles in two rows of five, 26 px apart across and 30 px down. For
             // example, i = 7 gives x = 10 + 2*26 = 62 and y = 174 + 1*30 = 204.
@@ -222,7 +222,7 @@ namespace TopDownEditor.NewUI.Screens
             UIElementBase background = new UINineSlice(root, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, 256, 320)).Align(Aligns.Center);
 
             UIScrollableBox elementBox = new UIScrollableBox(background,
-                new Rectangle(8, 16, background.Offset.Width - 16, background.Offset.Height - 32), automaticScrollbar: true,
+                new Rectangle(8, 16, background.Offset.Width - 16, background.Offset.Height - 32),
                 topPadding: 16, scrollbarStyle: ScrollBar.Styles.Inventory);
 
             ElementList list = new ElementList(elementBox, new Point(4, 0), elementBox.Offset.Width - 16).Align(Aligns.TopCenter) as ElementList;

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
+using MonoProtoFramework.NewUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
+using MonoProtoFramework.NewUI;
 
 namespace TopDownEditor.NewUI.Screens
 {

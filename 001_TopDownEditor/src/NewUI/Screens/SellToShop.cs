@@ -31,8 +31,8 @@ namespace TopDownEditor.NewUI.Screens
          // Goods stores accept plain items only; any other shop type also takes weapons, armor and
          // runes.
          FilterForItems mask =
-            shop.typeOfShop == ShopType.GoodsStore ? FilterForItems.Item
-               : FilterForItems.Item | FilterForItems.Weapon | FilterForItems.Armor | FilterForItems.Rune;
+            shop.typeOfShop == ShopType.GoodsStore ? FilterForItems.ITEMS
+               : FilterForItems.ITEMS | FilterForItems.WEAPONS | FilterForItems.Armor | FilterForItems.Rune;
          grid = UI_ObjectGrid.CreateInNineSlice(this, 8, 4, Clicked, new Point(0, 96), Aligns.Center, mask, true, UINineSlice.Types.Inventory, null, TextManager.Get("UI_SellToShop_Title"), false, true);
          tabs = new TabbedPanels(grid.Parent.Parent, new Point(0, 1), TabbedPanels.Styles.Top);
          filters = shop.typeOfShop == ShopType.GoodsStore ? Storage.Storage.GoodsStoreItems : Storage.Storage.BlacksmithSoldItems;

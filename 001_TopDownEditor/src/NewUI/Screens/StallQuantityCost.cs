@@ -41,20 +41,20 @@ namespace TopDownEditor.NewUI.Screens
 			this.item = item;
 			this.starRating = starRating;
 
-			var nineSlice = new UINineSlice(this, UINineSlice.Types.Paper_Decorated, new Rectangle(0, 0, Offset.Width, Offset.Height), UINineSliceBase.Modes.DrawSetSize, scrollBarStyle: ScrollBar.Styles.Inventory);
+			var nineSlice = new UINineSlice(this, UINineSlice.Types.Paper_Decorated, new Rectangle(0, 0, Offset.Width, Offset.Height), UINineSliceBase.Modes.DrawSetSize, scrollBar: ScrollBar.Styles.Inventory);
 						
 			var pickupable = new UIPickupableObject(nineSlice, new PickupableObject(LootManager.FullItemLookup[item]) { StarRating = starRating }, false, false) { DrawQuantity = UIPickupableObject.NumberModes.None }.Align(Aligns.TopOf) as UIPickupableObject;
 			pickupable.Offset.Y = 8;
 			pickupable.MaximiseStars();
 
-			new UILabel(nineSlice, TextManager.Get("UI_GoodsStore_SetPrice"), new Point(12, 40), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.Decorated);
+			new UILabel(nineSlice, TextManager.Get("UI_GoodsStore_SetPrice"), new Point(12, 40), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, style: TextStyleEnum.Decorated);
 			// The price is limited to 1 to 9999. With a quantity field it sits at the left beside
 			// it, otherwise it is centred.
 			cost = new UINumberInput(nineSlice, showQuantity ? 12 : 0, 58, 1, 9999, true, true, UINumberInput.Themes.Light).Align(showQuantity ? Aligns.TopLeft : Aligns.TopOf) as UINumberInput;
 
 			if (showQuantity)
 			{
-				new UILabel(nineSlice, TextManager.Get("UI_GoodsStore_SetQuantity"), new Point(90, 40), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.Decorated);
+				new UILabel(nineSlice, TextManager.Get("UI_GoodsStore_SetQuantity"), new Point(90, 40), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, style: TextStyleEnum.Decorated);
 
 				// The quantity limit counts the player's inventory plus the linked shop's larder
 				// at this exact rating. Set later draws down both sources, so the limit must cover

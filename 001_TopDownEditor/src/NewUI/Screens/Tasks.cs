@@ -91,9 +91,9 @@ namespace TopDownEditor.NewUI.Screens
         static void CreateTasksUI(UIElementBase mainElement, UIElementBase taskPanel)
         {
             sideTabs = new TabbedPanels(taskPanel, new Point(1, 10), TabbedPanels.Styles.Side);
-            var leftPage = new UINineSlice(taskPanel, UINineSlice.Types.DiaryLeft, new Rectangle(0, 0, mainElement.Offset.Width / 2, mainElement.Offset.Height), scrollbarStyle: ScrollBar.Styles.Inventory);
+            var leftPage = new UINineSlice(taskPanel, UINineSlice.Types.DiaryLeft, new Rectangle(0, 0, mainElement.Offset.Width / 2, mainElement.Offset.Height), scrollBar: ScrollBar.Styles.Inventory);
             UINineSlice rightPage = new UINineSlice(taskPanel, UINineSlice.Types.DiaryRight, new Rectangle(0, 0, mainElement.Offset.Width / 2, mainElement.Offset.Height), UINineSliceBase.Modes.Visible, true, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Right) as UINineSlice;
-            nineSlicePaper = new UINineSlice(rightPage, UINineSlice.Types.Paper_Diary, new Rectangle(0, 8, rightPage.Offset.Width - 7, rightPage.Offset.Height - 15), scrollbarStyle: ScrollBar.Styles.Inventory);
+            nineSlicePaper = new UINineSlice(rightPage, UINineSlice.Types.Paper_Diary, new Rectangle(0, 8, rightPage.Offset.Width - 7, rightPage.Offset.Height - 15), scrollBar: ScrollBar.Styles.Inventory);
             new UISprite(nineSlicePaper, "UI/Tasks", "wonkypaper", new Point(nineSlicePaper.Offset.Right - 19, 0));
 
             Color solidBackground = new Color(64, 30, 57);

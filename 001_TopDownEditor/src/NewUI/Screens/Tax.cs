@@ -40,14 +40,14 @@ namespace TopDownEditor.NewUI.Screens
 		{			
 			var blackout = new UISolidColor(this, new Rectangle(-32, -32, Offset.Width + 64, Offset.Height + 64), Color.Black);
 						
-			invoice = new UINineSlice(this, UINineSlice.Types.Paper_NewItem, new Rectangle(0, 0, 156, 256), UINineSliceBase.Modes.DrawSetSize, scrollBarStyle: ScrollBar.Styles.Inventory) .Align(Aligns.Middle);
+			invoice = new UINineSlice(this, UINineSlice.Types.Paper_NewItem, new Rectangle(0, 0, 156, 256), UINineSliceBase.Modes.DrawSetSize, scrollBar: ScrollBar.Styles.Inventory) .Align(Aligns.Middle);
 			
 			// The invoice content is laid out in this box, and the running bottom below decides
 			// the invoice's final height.
 			var box = new UIEmpty(invoice, new Rectangle(12, 16, invoice.Offset.Width - 24, 0));
 
 			var maxOnScreen = 5;
-			var banner = new ThreeSlice(invoice, "UI/Tax", "banner", new Point(0, 17), 32, style: TextStyleEnum.LargeTitle) .Align(Aligns.TopOf);
+			var banner = new ThreeSlice(invoice, "UI/Tax", "banner", new Point(0, 17), 32, textStyle: TextStyleEnum.LargeTitle) .Align(Aligns.TopOf);
 			new UISprite(banner, "UI/Tax", "wax", new Point(0, -6)).Align(Aligns.Middle);
 			
 			var titleTax = new ThreeSlice(box, "UI/ThreeSlice", "dialogue_top", new Point(0, 40), box.Offset.Width, TextManager.Get("UI_Tax_LifeTax"), -4, false, false, TextStyleEnum.Decorated, true, false, new Color(249, 244, 236));
@@ -121,13 +121,13 @@ namespace TopDownEditor.NewUI.Screens
 			
 			startYears = GameStatePlayGame.player.Age;
 
-			label = new UILabel(mirror, StringCache.Get(startYears), new Point(0, -4), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.BigMenuText).Align(Aligns.BottomOf) as UILabel;
+			label = new UILabel(mirror, StringCache.Get(startYears), new Point(0, -4), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, style: TextStyleEnum.BigMenuText).Align(Aligns.BottomOf) as UILabel;
 		}
 
 		void AddLine(UIElementBase parent, string text, string years, ref int y, bool bold)
 		{
-			new UILabel(parent, text, new Point(0, y), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.Decorated, bold: bold);
-			new UILabel(parent, years, new Point(0, y), UILabel.TextHAlignments.Right, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.Decorated, bold: bold).Align(Aligns.TopRight);
+			new UILabel(parent, text, new Point(0, y), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, style: TextStyleEnum.Decorated, bold: bold);
+			new UILabel(parent, years, new Point(0, y), UILabel.TextHAlignments.Right, UILabel.TextVAlignments.Top, style: TextStyleEnum.Decorated, bold: bold).Align(Aligns.TopRight);
 			y += LINE_HEIGHT;
 		}
 		

@@ -35,19 +35,19 @@ namespace TopDownEditor.NewUI.Screens
 						
 			var nineSlice = new UINineSlice(this, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, Offset.Width, Offset.Height), UINineSliceBase.Modes.DrawSetSize, false, ScrollBar.Styles.Inventory);
 			
-			new UILabel(nineSlice, TextManager.Get("UI_ThrowingGame_Hit"), new Point(-32, 8), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
-			new UILabel(nineSlice, TextManager.Get("UI_ThrowingGame_Perfect"), new Point(+32,  8), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
+			new UILabel(nineSlice, TextManager.Get("UI_ThrowingGame_Hit"), new Point(-32, 8), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, style: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
+			new UILabel(nineSlice, TextManager.Get("UI_ThrowingGame_Perfect"), new Point(+32,  8), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, style: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
 
 			new UISprite(nineSlice, SPRITEGROUP, "hit", new Point(-32, 28)).Align(Aligns.TopOf);
 			new UISprite(nineSlice, SPRITEGROUP, "perfect", new Point(+32, 28)).Align(Aligns.TopOf);
 
-			new UILabel(nineSlice, StringCache.Get(hit), new Point(-32, 56), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
-			new UILabel(nineSlice, StringCache.Get(perfect), new Point(+32 , 56), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
+			new UILabel(nineSlice, StringCache.Get(hit), new Point(-32, 56), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, style: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
+			new UILabel(nineSlice, StringCache.Get(perfect), new Point(+32 , 56), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, style: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
 
-			new UILabel(nineSlice, TextManager.GetSub("UI_ThrowingGame_Score", StringCache.Get(score)), new Point(0, 72), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
+			new UILabel(nineSlice, TextManager.GetSub("UI_ThrowingGame_Score", StringCache.Get(score)), new Point(0, 72), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, style: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
 
 			if (newScore)
-				newScoreLabel = new UILabel(nineSlice, TextManager.Get("UI_ThrowingGame_HighScore"), new Point(0, 88), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, styleName: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
+				newScoreLabel = new UILabel(nineSlice, TextManager.Get("UI_ThrowingGame_HighScore"), new Point(0, 88), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, style: TextStyleEnum.BigMenuText).Align(Aligns.TopOf);
 
 			if (prize != null)
 			{

@@ -207,7 +207,7 @@ namespace TopDownEditor.NewUI.Screens
                 .Align(Aligns.Center);
             var scrollable2 = new UIScrollableBox(desc, new Rectangle(8, 16, desc.Offset.Width - 16, desc.Offset.Height - 24), UINineSlice.Types.Invisible, true, true, 16, true, ScrollBar.Styles.Paper);
             titleLabel = new UILabel(scrollable2, "", new Point(), UILabel.TextHAlignments.CENTER) { LineHeight = 16 }.Align(Aligns.Top) as UILabel;
-            descriptionLabel = new UILabel(scrollable2, "", new Rectangle(0, 24, scrollable2.Offset.Width, 0), canInteractWithLinks: true) { LineHeight = 16 } as UILabel;
+            descriptionLabel = new UILabel(scrollable2, "", new Rectangle(0, 24, scrollable2.Offset.Width, 0)) { LineHeight = 16 } as UILabel;
 
             // Starting at 8, the three groups end at 8 + 3×16 + 8×28 = 280, with the last row's y
             // omitting its final +28. That is taller than the 240 box, so the list scrolls.

@@ -131,7 +131,7 @@ namespace TopDownEditor.NewUI.Screens
             }
             // A common apothecary result teaches its recipe on purchase, but only while the player
             // owns an apothecary. Contains keeps the recipe list free of duplicates.
-            if (Component_Inventory.MatchesFilter(o, FilterForItems.APOTH_RESULTS, false) && GameStatePlayGame.saveData.OwnsShopOfType(ShopType.Apothecary) && GameStatePlayGame.ApothRecipeManager.GetCureQuality(uniqueId) == ApothRecipeManager.CureQuality.Common && !GameStatePlayGame.saveData.PlayerData.KnownRecipes.Contains(uniqueId))
+            if (Component_Inventory.MatchesFilter(o, FilterForItems.APOTH_RESULTS, false) && GameStatePlayGame.saveData.OwnsShopOfType(ShopType.Apothecary) && GameStatePlayGame.ApothRecipeManager.GetCureQuality(uniqueId) == ApothResult.BrandedCure && !GameStatePlayGame.saveData.PlayerData.KnownRecipes.Contains(uniqueId))
             {
                 GameStatePlayGame.saveData.PlayerData.KnownRecipes.Add(uniqueId);
             }

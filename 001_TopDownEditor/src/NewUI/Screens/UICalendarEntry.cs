@@ -41,7 +41,7 @@ namespace TopDownEditor.NewUI.Screens
             }
 
             threeSlice = new ThreeSlice(empty, "UI/Tasks", "entry", new Point(2, 0), this.Offset.Width - 8);
-            label = new UILabel(threeSlice, "", new Point(16, 2), textStyle: TextStyleEnum.Task_LabelSmall);
+            label = new UILabel(threeSlice, "", new Point(16, 2), style: TextStyleEnum.Task_LabelSmall);
             star = new UISprite(threeSlice, "UI/Calendar", "star_yellow", new Point(4, 5));
         }
         #endregion

@@ -49,13 +49,13 @@ namespace TopDownEditor.NewUI.Screens
             // The slice is 18 px narrower than the row and starts 8 px in, leaving room for the
             // icons placed at negative X.
             threeSlice = new ThreeSlice(secondaryBase, "UI/Tasks", "task", new Point(8, 0), Offset.Width - 18);
-            pressablePin = AddFeature(new UIFeature_Pressable(this, clicksUsed: UIFeature_Pressable.MouseClicks.Left, onActivated: TogglePinned)) as UIFeature_Pressable;
+            pressablePin = AddFeature(new UIFeature_Pressable(this, mouseClick: UIFeature_Pressable.MouseClicks.Left, clicked: TogglePinned)) as UIFeature_Pressable;
 
             dot = new UISprite(secondaryBase, "UI/Tasks", "dot_misc", new(0, 2));
             dot.Offset.Size = new(16, 16);
 
             UIEmpty pinHolder = new UIEmpty(secondaryBase, new(-10, 2, 12, 16));
-            UIFeature_Pressable pinPress = pinHolder.AddFeature(new UIFeature_Pressable(pinHolder, onActivated: () =>
+            UIFeature_Pressable pinPress = pinHolder.AddFeature(new UIFeature_Pressable(pinHolder, clicked: () =>
             {
                 // Pressing the pin does nothing while this row's task is the tracked one. The
                 // press dip below uses the same condition, so the button does not look pressable.
@@ -69,7 +69,7 @@ namespace TopDownEditor.NewUI.Screens
             pin = new UISprite(pinHolder, "UI/Tasks", "dot_pin", new(-3, 0));
 
             UIEmpty thatterwayHolder = new UIEmpty(secondaryBase, new(-25, 2, 16, 16));
-            UIFeature_Pressable thatPress = thatterwayHolder.AddFeature(new UIFeature_Pressable(thatterwayHolder, onActivated: () =>
+            UIFeature_Pressable thatPress = thatterwayHolder.AddFeature(new UIFeature_Pressable(thatterwayHolder, clicked: () =>
             {
                 if (GameStatePlayGame.player.ptm.activeTask == Task)
                     GameStatePlayGame.player.ptm.SetActiveTask(null);
@@ -495,7 +495,7 @@ namespace TopDownEditor.NewUI.Screens
 
             // The box fills the rest of the panel under the reward area, so its height shrinks as
             // rewardOffset grows.
-            UIScrollableBox scrollBox = new UIScrollableBox(fullTask, new(0, rewardOffset, taskBase.WidthSubPadding, taskBase.HeightSubPadding - rewardOffset), UINineSlice.Types.Paper_InnerBorder, occupyInvisible: true, paddedHeight: 16, touchHitboxMultiplier: false, styleType: ScrollBar.Styles.Paper);
+            UIScrollableBox scrollBox = new UIScrollableBox(fullTask, new(0, rewardOffset, taskBase.WidthSubPadding, taskBase.HeightSubPadding - rewardOffset), UINineSlice.Types.Paper_InnerBorder, scrollBar: ScrollBar.Styles.Paper);
 
             int stepDescriptionOffset = 0;
             // Steps 1 to CurrentTaskStep are listed. Earlier steps show as done, and the current

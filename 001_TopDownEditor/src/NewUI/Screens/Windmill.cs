@@ -38,7 +38,7 @@ namespace TopDownEditor.NewUI.Screens
 
         MonoProtoFramework.SoundManager.TrackedSound sound;
 
-        private Windmill(UIElementBase parent) : base(parent, allowPixelPerfect: false)
+        private Windmill(UIElementBase parent) : base(parent)
         {
             // the grinder
             grinder = new Grinder(this, new Point(32, 0)).Align(Aligns.Center) as Grinder;
@@ -48,14 +48,14 @@ namespace TopDownEditor.NewUI.Screens
             // rating.
             for (int i = 1; i <= 5; i++)
                 wheatList.Add(new PickupableObject(ItemLookup.Wheat) { StarRating = i, Count = GameStatePlayGame.player.Inventory.GetItemIDCountAtRating(14, i) });
-            grid = new UI_ObjectGrid(this, new Point(32, 0), new Point(5, 1), features: UIPickupableObject.Features.Pressable, heldClickAction: TransferToGrinder, inventory: wheatList, autoHeight: true).Align(Aligns.Right) as UI_ObjectGrid;
+            grid = new UI_ObjectGrid(this, new Point(32, 0), new Point(5, 1), itemFeature: UIPickupableObject.Features.Pressable, itemAction: TransferToGrinder, contents: wheatList).Align(Aligns.Right) as UI_ObjectGrid;
             flyers = new List<FlyingObject>(4);
 
             centralHolder = new UISprite(grinder, "UI/Misc", "itemholder_plain").Align(Aligns.Center);
             centralWheat = new List<UIPickupableObject>(8);
 
             flourHolder = new UISprite(this, "UI/Misc", "itemholder_plain", new Point(-80, 0)).Align(Aligns.Bottom);
-            flour = new UIPickupableObject(flourHolder, new PickupableObject(ItemLookup.Flour), drawDisabled: false, clickable: false).Align(Aligns.Center) as UIPickupableObject;
+            flour = new UIPickupableObject(flourHolder, new PickupableObject(ItemLookup.Flour)).Align(Aligns.Center) as UIPickupableObject;
             flour.PickupableObject.Count = GameStatePlayGame.player.Inventory.GetItemIDCount(326);
 
             sound = MonoProtoFramework.SoundManager.PlayTracked("MillGrind", loop: true, pitch: -.5f + GameStatePlayGame.Weather.WindSpeed);
@@ -79,7 +79,7 @@ namespace TopDownEditor.NewUI.Screens
         {
             var newFlyer = new FlyingObject();
             // The flyer carries a copy with a count of one, so each press sends a single grain.
-            newFlyer.Obj = new UIPickupableObject(Root, new PickupableObject(obj.PickupableObject) { Count = 1 }, drawDisabled: false, clickable: false)
+            newFlyer.Obj = new UIPickupableObject(Root, new PickupableObject(obj.PickupableObject) { Count = 1 })
             {
                 DrawQuantity = UIPickupableObject.NumberModes.None,
                 DrawStars = false,
@@ -108,7 +108,7 @@ namespace TopDownEditor.NewUI.Screens
         private void TransferToFlour()
         {
             var newFlyer = new FlyingObject();
-            newFlyer.Obj = new UIPickupableObject(Root, new PickupableObject(ItemLookup.Flour) { Count = 1 }, drawDisabled: false, clickable: false)
+            newFlyer.Obj = new UIPickupableObject(Root, new PickupableObject(ItemLookup.Flour) { Count = 1 })
             {
                 DrawQuantity = UIPickupableObject.NumberModes.None,
                 DrawStars = false,
@@ -235,7 +235,7 @@ namespace TopDownEditor.NewUI.Screens
         class Grinder : UIElementBase
         {
             MonoProtoFramework.NewSprites.NewSprite stone;
-            public Grinder(UIElementBase parent, Point offset) : base(parent, new Rectangle(offset.X, offset.Y, 0, 0), allowPixelPerfect: false)
+            public Grinder(UIElementBase parent, Point offset) : base(parent, new Rectangle(offset.X, offset.Y, 0, 0))
             {
                 stone = new MonoProtoFramework.NewSprites.NewSprite("UI/Windmill", "grinder");
             }

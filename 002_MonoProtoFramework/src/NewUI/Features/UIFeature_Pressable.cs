@@ -54,7 +54,7 @@ namespace MonoProtoFramework.NewUI
         /// <summary>For Toggle mode: whether it is toggled on.</summary>
         public bool Toggled { get; private set; }
 
-        bool keyHeld, mouseHeld, holdFired;
+        bool keyHeld, mouseHeld, holdFired, overridePress;
         int heldFrames;
 
         public UIFeature_Pressable(UIElementBase element, Actions action = Actions.None, Buttons? button = null, MouseClicks mouseClick = MouseClicks.Left, ActiveModes activeMode = ActiveModes.Select, bool requiresHold = false, Action clicked = null, bool delayFire = false, Action down = null)
@@ -75,6 +75,12 @@ namespace MonoProtoFramework.NewUI
         {
             specificKey = key;
         }
+
+        /// <summary>
+        /// Holds it down from code for this frame, as if its action were held: it fires on the
+        /// first frame, then every HeldFrequency frames while called each frame.
+        /// </summary>
+        public void OverridePress() { overridePress = true; }
 
         /// <summary>Runs the click as if it were pressed.</summary>
         public void InvokeClicked()
@@ -193,10 +199,12 @@ namespace MonoProtoFramework.NewUI
                 if (mouseOver) InvokeClicked();
             }
 
-            // Action, key or button.
-            if (ActiveMode != ActiveModes.Collision && Listening)
+            // Action, key or button (or a press from code).
+            bool forced = overridePress;
+            overridePress = false;
+            if (ActiveMode != ActiveModes.Collision && (Listening || forced))
             {
-                if (KeyJustDown(m))
+                if (KeyJustDown(m) || (forced && !keyHeld))
                 {
                     keyHeld = true;
                     heldFrames = 0;
@@ -207,7 +215,7 @@ namespace MonoProtoFramework.NewUI
                 }
                 else if (keyHeld)
                 {
-                    if (KeyDown(m))
+                    if (KeyDown(m) || forced)
                     {
                         heldFrames++;
                         if (RequiresHold && !holdFired && heldFrames >= HoldFrames) { holdFired = true; InvokeClicked(); }

@@ -255,7 +255,7 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
             var slab = (new UIEmpty(Root, new Point(90, 32))).Align(Aligns.BottomCentre);
             Root.CentralBottomControlHintOffset = -135;
 
-            offerHint = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_GoddessOfferings_OfferItem", UIManager.Actions.RTShoulder, frame: true, center: true);
+            offerHint = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_GoddessOfferings_OfferItem", UIManager.Actions.RTShoulder);
 
             finishHint = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Confirm", UIManager.Actions.LTShoulder);
             finishHint.Activated += Confirm;

@@ -17,7 +17,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 		public Bar(UIElementBase parent, Microsoft.Xna.Framework.Point offset, Color color, float maxNumber, int width, Background background = Background.Standard) : base(parent, new Rectangle(offset.X, offset.Y, width, 12), false)
 		{
 			this.maxNumber = maxNumber;
-			var frontSlice = new ThreeSlice(this, "UI/Ledger", background == Background.Standard ? "bar_border" : "bar_border_black", width: width);
+			var frontSlice = new ThreeSlice(this, "UI/Ledger", background == Background.Standard ? "bar_border" : "bar_border_black", size: width);
 			// Only the standard background has a back slice. With the black background, backSlice
 			// stays null.
 			if (background == Background.Standard)

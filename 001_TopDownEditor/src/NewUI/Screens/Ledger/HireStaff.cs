@@ -447,7 +447,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
                     var pressable = employeePick.AddFeature(
                         new UIFeature_Pressable(
                             employeePick, UIManagerBase.Actions.Action1,
-                            mouseClicks: UIFeature_Pressable.MouseClicks.LeftButton), true)
+                            mouseClick: UIFeature_Pressable.MouseClicks.LeftButton), true)
                         as UIFeature_Pressable;
                     pressable.Clicked += () =>
                     {

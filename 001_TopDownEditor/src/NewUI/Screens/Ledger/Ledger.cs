@@ -86,17 +86,17 @@ namespace TopDownEditor.NewUI.Screens.Ledger
             // The banner is at least 200 pixels wide and grows to fit a longer shop name.
             int width = (int)Math.Max(200f, GlobalFonts.CleanPixelFont.MeasureString(shop.Name).X);
 
-            UIElementBase nameLabel = new ThreeSlice(this, "UI/ThreeSlice", "banner_shop_name", new Point(20, -146), width, shop.Name, 3, false, true, parentScissor:false)
+            UIElementBase nameLabel = new ThreeSlice(this, "UI/ThreeSlice", "banner_shop_name", new Point(20, -146), width, shop.Name, 3, false, true)
                 .Align(Aligns.MiddleCenter);
             nameLabel.AddShadow();
             
-            UI_ControlHint closeButton = new UI_ControlHint(Root, Root.Corners.BottomRight, "UI_Close", Actions.Cancel);
+            UI_ControlHint closeButton = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Close", Actions.Cancel);
             closeButton.Activated += Manager.RequestCloseRoot;
             // Closing the ledger also calls the shop's OnEnterLevel with true.
             closeButton.Activated += () => shop.OnEnterLevel(true);
 
 
-            UI_ControlHint allLedgers = new UI_ControlHint(Root, Root.Corners.BottomLeft, "UI_Ledger_AllLedgers", Actions.View);
+            UI_ControlHint allLedgers = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Ledger_AllLedgers", Actions.View);
             allLedgers.Activated += ViewAllLedgers;
         }
 

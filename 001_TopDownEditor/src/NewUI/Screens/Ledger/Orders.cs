@@ -37,12 +37,12 @@ namespace TopDownEditor.NewUI.Screens.Ledger
             // The section heading appears only on the left page.
             if (!right)
             {
-                new UILabel(this, TextManager.Get("UI_Ledger_Orders"), new Point(page.Offset.Width / 2, 16), UILabel.TextHAlignments.Center, Bold: true);
+                new UILabel(this, TextManager.Get("UI_Ledger_Orders"), new Point(page.Offset.Width / 2, 16), UILabel.TextHAlignments.Center, bold: true);
             }
 
             new UILabel(this, TextManager.Get(right ? "UI_Ledger_Orders_Upcoming" : "UI_Ledger_Orders_DueToday"), new Point(10, 31));
 
-            UINineSlice box = new UINineSlice(this, UINineSlice.Types.Paper_Border_Light, new Rectangle(10, 48, 252, 222), parentScissor: true, scrollBarStyle: ScrollBar.Styles.Inventory);
+            UINineSlice box = new UINineSlice(this, UINineSlice.Types.Paper_Border_Light, new Rectangle(10, 48, 252, 222), scrollBar: ScrollBar.Styles.Inventory);
             UIScrollableBox scrolly = new UIScrollableBox(box, new Rectangle(3, 3, box.Offset.Width-6, box.Offset.Height-6), UINineSlice.Types.Invisible, true, false, Order.HEIGHT, true, ScrollBar.Styles.Paper);
 
               

@@ -41,7 +41,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 
             
 
-            UI_ControlHint back = new UI_ControlHint(Root, Root.Corners.BottomRight, "UI_Back", Actions.Cancel);
+            UI_ControlHint back = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Back", Actions.Cancel);
             // The shop this screen came from may have been sold in the meantime. In that case
             // there is no ledger to return to, so every root closes.
             back.Activated += () =>
@@ -104,7 +104,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
                 region += " ";
                 region += TextManager.Get(shop.typeOfShop);
 
-                nameLabel = new UILabel(slice, shop.Name, new Point(16, 4), UILabel.TextHAlignments.Center, Bold: true).Align(Aligns.TopCenter) as UILabel;
+                nameLabel = new UILabel(slice, shop.Name, new Point(16, 4), UILabel.TextHAlignments.Center, bold: true).Align(Aligns.TopCenter) as UILabel;
                 new UILabel(slice, region, new Point(16, 20), UILabel.TextHAlignments.Center).Align(Aligns.TopCenter);
 
                 pressable = AddFeature(new UIFeature_Pressable(this, Actions.Select, activeMode: UIFeature_Pressable.ActiveModes.Toggle)) as UIFeature_Pressable;
@@ -156,7 +156,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
                 // menu.
                 nameLabel = namelabel;
 
-                UIElementBase panel = new UINineSlice(this, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, 176, 0), parentScissor: false).Align(Aligns.MiddleCenter);
+                UIElementBase panel = new UINineSlice(this, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, 176, 0)).Align(Aligns.MiddleCenter);
                 ElementList list = new ElementList(panel, new Point(8), 160, 4);
 
                 nameLabel2 = list.AddLabelText(shop.Name, UILabel.TextHAlignments.Center);
@@ -169,7 +169,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
                 // of padding.
                 panel.Offset.Height = list.Offset.Height + 24;
                 
-                UI_ControlHint back = new UI_ControlHint(Root, Root.Corners.TopRight,
+                UI_ControlHint back = new UI_ControlHint(Root, UIRoot.Corners.TopRight,
                     "UI_Cancel", Actions.Cancel);
                 back.Activated += Manager.RequestCloseRoot;
 
@@ -203,7 +203,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
                         shop.PlayerSellShop();
                         // Closes the confirmation and the menu together, then rebuilds the list
                         // without the sold shop.
-                        Manager.RequestCloseRoot(levels: 2);
+                        Manager.RequestCloseRoot(count: 2);
                         overview.Refresh();
                     }, 0, UIRoot.ClickOutsideActions.KeepInside, 180, shop.Name, shop.GetSellPrice().ToString(), 
                     true, null).AddCancelButton("UI_Cancel");

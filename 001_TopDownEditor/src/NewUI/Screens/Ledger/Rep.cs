@@ -366,7 +366,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 
 				ShowCursorForMouse = true;
 
-				pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.SELECT, mouseClicks: UIFeature_Pressable.MouseClicks.LEFT)) as UIFeature_Pressable;
+				pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.SELECT, mouseClick: UIFeature_Pressable.MouseClicks.LEFT)) as UIFeature_Pressable;
 				pressable.Clicked += AskUnlock;
 
 				unlocked = GameStatePlayGame.saveData.PlayerData.shopData.HasPerk(perk);
@@ -519,7 +519,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 				UIEmpty parent = new UIEmpty(null, new Rectangle(0, 0, 180, 0));
 
 				new UILabel(parent, title.RawText, Point.Zero,
-					UILabel.TextHAlignments.CENTER, UILabel.TextVAlignments.TOP, int.MaxValue, UILabel.WriteStyles.STANDARD, TextStyleEnum.SMALL_INFO, defaultColor: true).Align(Aligns.TOP);
+					UILabel.TextHAlignments.CENTER, UILabel.TextVAlignments.TOP, int.MaxValue, UILabel.WriteStyles.STANDARD, TextStyleEnum.SMALL_INFO).Align(Aligns.TOP);
 
 				UILabel desc = new UILabel(parent, description.RawText, new Rectangle(0, 24, 180, 0),
 					UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.TOP, int.MaxValue, UILabel.WriteStyles.STANDARD, TextStyleEnum.SMALL_INFO, wrap: true)

@@ -208,7 +208,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 					// drag cannot start there; the slot shakes instead.
 					if (familyOrders.Sim.IsAdult() == false) {
 						if (orderSlot.TimeSlot == 0 || orderSlot.TimeSlot == 1) {
-							orderSlot.Shake(bounce: ShakeModes.Sideways);
+							orderSlot.Shake(mode: ShakeModes.Sideways);
 							return;
 						}
 					}
@@ -627,11 +627,11 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 				// refreshes.
 				if (delay == 0) {
 					if (uiSim?.SimId >= 0 && sim == null) {
-						iconHolder.Shake(bounce: ShakeModes.Sideways);
+						iconHolder.Shake(mode: ShakeModes.Sideways);
 					}
 
 					if (orderSprite?.OwnVisibleProperty == true && order == null) {
-						iconHolder.Shake(bounce: ShakeModes.Sideways);
+						iconHolder.Shake(mode: ShakeModes.Sideways);
 					}
 
 					if (sim != null &&uiSim.SimId != sim?.UniqueID) {

@@ -75,7 +75,7 @@ namespace TopDownEditor.NewUI.Screens.Title
             {
                 // Scoped block keeps this hint's local separate from the "back" hint made in
                 // ProceedToNaming.
-                var back = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Back", UIManagerBase.Actions.UI_Cancel, keyOverride: Keys.Escape);
+                var back = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Back", UIManagerBase.Actions.UI_Cancel, specificKey: Keys.Escape);
                 back.Activated += Manager.RequestCloseRoot;
             }
         }
@@ -137,7 +137,7 @@ namespace TopDownEditor.NewUI.Screens.Title
             // An empty box does nothing; a name of only spaces passes this check and is caught by
             // the trim in Begin.
             n.nameEntryAccept.Activated += () => { if (n.nameEntry.Text.Length > 0) Begin(n.nameEntryAccept.Root, n.nameEntry); };
-            var back = new UI_ControlHint(root, UIRoot.Corners.BottomRight, "UI_Back", UIManagerBase.Actions.None, GameStatePlayGame.keybindings.GetButton(MappingLookup.UI_CANCEL), keyOverride: Keys.Escape);
+            var back = new UI_ControlHint(root, UIRoot.Corners.BottomRight, "UI_Back", UIManagerBase.Actions.None, GameStatePlayGame.keybindings.GetButton(MappingLookup.UI_CANCEL), specificKey: Keys.Escape);
             back.Activated += BackFromNaming;
         }
 

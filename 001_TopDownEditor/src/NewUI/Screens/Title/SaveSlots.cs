@@ -36,7 +36,7 @@ namespace TopDownEditor.NewUI.Screens.Title
 		UI_ControlHint delete;
 
 		public SaveSlots(UIElementBase parent, GameStateBase gameState)
-			: base(parent, normalWhenOverlayed: false)
+			: base(parent)
 		{
 			Align(Aligns.Center);
 			// Stays hidden until CreateSlots runs, which drops the root into view.
@@ -47,10 +47,10 @@ namespace TopDownEditor.NewUI.Screens.Title
 			UI_ControlHint back = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Back", Actions.Back);
 			back.Activated += Manager.RequestCloseRoot;
 
-			delete = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Delete", Actions.CustomButton, onlyWhenSelected: true);
+			delete = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Delete", Actions.CustomButton);
 			delete.Activated += AskDelete;
 
-			savesContainer = new UINineSlice(this, UINineSlice.Types.Paper_LoadSave, new Rectangle(0, 0, 352, 332), thinBorders: true)
+			savesContainer = new UINineSlice(this, UINineSlice.Types.Paper_LoadSave, new Rectangle(0, 0, 352, 332))
 				.Align(Aligns.Center) as UINineSlice;
 
 			// This invisible parent is narrower than the paper frame so the scrolling list sits
@@ -270,7 +270,7 @@ namespace TopDownEditor.NewUI.Screens.Title
 						break;
 				}
 
-				slice = new UINineSlice(this, messageSlice, new Rectangle(0, 0, this.Rectangle.Width, height));
+				slice = new UINineSlice(this, messageSlice, new Rectangle(0, 0, this.Offset.Width, height));
 
 				UIElementBase portrait = new Portrait(slice, new Point(-12, 0), info).Align(Aligns.Left);
 
