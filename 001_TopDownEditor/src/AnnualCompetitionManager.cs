@@ -179,7 +179,7 @@ namespace TopDownEditor
             string key = $"AnnualCompetition_Theme_{competition.CurrentTheme}";
             if (competition.CurrentTheme != PickupType.MAX && TextManager.DoesTextExist(key))
             {
-                themeText = TextManager.GiveMeTextFromSingleLineGroup(key, null, singleText: true);
+                themeText = TextManager.GiveMeTextFromSingleLineGroup(key, null, expectingText: true);
             }
 
             line = line.Replace("<CompetitionName>", GetCompetitionName(competition))
@@ -200,7 +200,7 @@ namespace TopDownEditor
 
         public static string GetCompetitionName(AnnualCompetition competition)
         {
-            return TextManager.GiveMeTextFromSingleLineGroup($"AnnualCompetition_Name_{competition.CompetitionType}", null, singleText: true);
+            return TextManager.GiveMeTextFromSingleLineGroup($"AnnualCompetition_Name_{competition.CompetitionType}", null, expectingText: true);
         }
 
         public static string GetActiveCompetitionDate()
@@ -210,12 +210,12 @@ namespace TopDownEditor
 
         public static string GetCompetitionDate(AnnualCompetition competition)
         {
-            return TextManager.GiveMeTextFromSingleLineGroup($"AnnualCompetition_Date_{competition.CompetitionType}", null, singleText: true);
+            return TextManager.GiveMeTextFromSingleLineGroup($"AnnualCompetition_Date_{competition.CompetitionType}", null, expectingText: true);
         }
 
         public static string GetCompetitionLocation(AnnualCompetition competition)
         {
-            return TextManager.GiveMeTextFromSingleLineGroup($"AnnualCompetition_Location_{competition.CompetitionType}", null, singleText: true);
+            return TextManager.GiveMeTextFromSingleLineGroup($"AnnualCompetition_Location_{competition.CompetitionType}", null, expectingText: true);
         }
 
         /// <summary>

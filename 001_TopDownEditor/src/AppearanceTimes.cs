@@ -12,9 +12,9 @@ namespace TopDownEditor
         {
             // Out-of-season autogrow plants never appear, even with the skill, greenhouse or
             // blessing exceptions below.
-            if (!SeasonSpriteManager.IsSeasonMaskValidForCurrentSeason(GrowablePresetManager.presets[Preset].seasonUse) & autogrow)
+            if (!SeasonSpriteManager.IsSeasonValidToDraw(GrowablePresetManager.presets[Preset].seasonUse) & autogrow)
                 return false;
-            if (!SeasonSpriteManager.IsSeasonMaskValidForCurrentSeason(GrowablePresetManager.presets[Preset].seasonUse) && !GameStatePlayGame.saveData.PlayerData.HasSkill(SkillID.Hardy) && !ingreenhouse && (GameStatePlayGame.GetCurrentMapID() != 0 || !GameStatePlayGame.saveData.PlayerData.offeringData.IsGoddessOfferingActive(Goddess.Aurore, GoddessOffering.GoddessEffect.BLESSING)))
+            if (!SeasonSpriteManager.IsSeasonValidToDraw(GrowablePresetManager.presets[Preset].seasonUse) && !GameStatePlayGame.saveData.PlayerData.HasSkill(SkillID.Hardy) && !ingreenhouse && (GameStatePlayGame.GetCurrentMapID() != 0 || !GameStatePlayGame.saveData.PlayerData.offeringData.IsGoddessOfferingActive(Goddess.Aurore, GoddessOffering.GoddessEffect.BLESSING)))
                 return false;
             // A rain-triggered preset returns here, so any time and day settings it has are
             // ignored. HoursSinceRain must be non-negative and below the limit.

@@ -1564,5 +1564,236 @@ namespace TopDownEditor
         }
 
         public SlotMappingLight globalLantern;
+
+        #region PC hotbar
+        /// <summary>
+        /// Whether the keyboard hotbar is used, an option the player can turn off.
+        /// </summary>
+        public static bool USE_PC_MAPPINGS = true;
+        public static MappingLookup[] HotBarButtons = { MappingLookup.HOTBAR_1, MappingLookup.HOTBAR_2, MappingLookup.HOTBAR_3, MappingLookup.HOTBAR_4, MappingLookup.HOTBAR_5,
+            MappingLookup.HOTBAR_6, MappingLookup.HOTBAR_7, MappingLookup.HOTBAR_8, MappingLookup.HOTBAR_9, MappingLookup.HOTBAR_10 };
+        /// <summary>
+        /// The names TryToAddCustomSlot makes tools of; every other item is thrown.
+        /// </summary>
+        private static string[] CustomSlotNames = { "Glass Jar", "Lantern", "Spade", "Lute", "Slingshot", "Fishing Rod", "Bucket", "Watering Can", "Sickle", "Rainstick" };
+        private const int PC_SLOT_SIZE = 48;
+        private const int PC_SLOT_GAP = 4;
+
+        /// <summary>
+        /// The hotbar's slots, one per hotbar key, shared by both modes.
+        /// </summary>
+        public SlotMappingRef[] PC_Mappings = Enumerable.Range(0, 10).Select(i => new SlotMappingRef()).ToArray();
+
+        /// <summary>
+        /// The hotbar slot holding the active mapping of the current mode, -1 when none does.
+        /// </summary>
+        public int Get_PC_Active_Mapping
+        {
+            get
+            {
+                SlotMappingBase active = combatMode ? ActiveCombatMapping : ActiveNonCombatMapping;
+                return active == null ? -1 : Array.FindIndex(PC_Mappings, slot => slot.slotMapping == active);
+            }
+        }
+
+        internal int GetCurrentPCMapping()
+        {
+            return Get_PC_Active_Mapping;
+        }
+
+        /// <summary>
+        /// Puts the mapping in the hotbar slot, taking it out of any other slot.
+        /// </summary>
+        internal void SetPCMapping(int index, SlotMappingBase mapping, bool combat = false)
+        {
+            if (index < 0 || index >= PC_Mappings.Length)
+            {
+                return;
+            }
+            foreach (SlotMappingRef slot in PC_Mappings)
+            {
+                if (mapping != null && slot.slotMapping == mapping)
+                {
+                    slot.slotMapping = null;
+                }
+            }
+            PC_Mappings[index].slotMapping = mapping;
+        }
+
+        /// <summary>
+        /// Makes the slot's mapping the active one of the mode, or puts it away when it is active
+        /// already.
+        /// </summary>
+        internal void ActivatePCMapping(int index, bool combat = false)
+        {
+            if (index < 0 || index >= PC_Mappings.Length || PC_Mappings[index].slotMapping == null)
+            {
+                return;
+            }
+            if (combat == combatMode && Get_PC_Active_Mapping == index)
+            {
+                DeactivatePCMapping(combat);
+                return;
+            }
+
+            SoundManager.PlaySound("UITick");
+            if (combat)
+            {
+                ActiveCombatMapping?.CleanUp();
+                ActiveCombatMapping = PC_Mappings[index].slotMapping;
+            }
+            else
+            {
+                ActiveNonCombatMapping?.CleanUp();
+                ActiveNonCombatMapping = PC_Mappings[index].slotMapping;
+                ActivateMapping(ActiveNonCombatMapping);
+            }
+        }
+
+        internal void DeactivatePCMapping(bool combat = false)
+        {
+            if (combat)
+            {
+                ActiveCombatMapping?.CleanUp();
+                ActiveCombatMapping = null;
+            }
+            else
+            {
+                ActiveNonCombatMapping?.CleanUp();
+                ActiveNonCombatMapping = null;
+            }
+            ActiveButton = Buttons.RightShoulder;
+            StartControlActionDisplay = -1;
+        }
+
+        /// <summary>
+        /// The slot already holding the named mapping, else the first empty one, else -1.
+        /// </summary>
+        internal int GetFreePCMapping(string name)
+        {
+            int index = Array.FindIndex(PC_Mappings, slot => slot.slotMapping != null && slot.slotMapping.Name == name);
+            return index != -1 ? index : Array.FindIndex(PC_Mappings, slot => slot.slotMapping == null);
+        }
+
+        internal string GetPCMappingName(int index)
+        {
+            return index >= 0 && index < PC_Mappings.Length && PC_Mappings[index].slotMapping != null ? PC_Mappings[index].slotMapping.Name : "EMPTY";
+        }
+
+        /// <summary>
+        /// Where a hotbar slot sits on screen: a row along the bottom centre.
+        /// </summary>
+        private Rectangle GetPCMappingRectangle(int index)
+        {
+            int width = PC_Mappings.Length * (PC_SLOT_SIZE + PC_SLOT_GAP);
+            return new Rectangle(BaseGame.GameWindowWidth / 2 - width / 2 + index * (PC_SLOT_SIZE + PC_SLOT_GAP), BaseGame.GameWindowHeight - PC_SLOT_SIZE - 16, PC_SLOT_SIZE, PC_SLOT_SIZE);
+        }
+
+        internal int GetPCMappingAtMouse()
+        {
+            for (int i = 0; i < PC_Mappings.Length; i++)
+            {
+                if (GetPCMappingRectangle(i).Contains(BaseGame.mouseInput.MousePosition.Location))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        internal void DrawSlotHighlight(BaseGame game, int index)
+        {
+            game.DrawRectOutline(Color.Gold, GetPCMappingRectangle(index), 3);
+        }
+
+        /// <summary>
+        /// The mapping that uses the item: its container's, an existing one or a new one.
+        /// </summary>
+        internal SlotMappingBase GetOrCreateMapping(PickupableObject item, ItemContainer container = null)
+        {
+            if (container != null)
+            {
+                return new SlotMappingBottle(container);
+            }
+            if (item.bottle != null)
+            {
+                return item.bottle;
+            }
+
+            SlotMappingBase existing = AllNonCombatMappings.Concat(AllCombatMappings).FirstOrDefault(mapping => mapping.Name == item.Name);
+            if (existing != null)
+            {
+                return existing;
+            }
+            AddMapping(item, false, false);
+            return GetMapping(item.Name) ?? AllNonCombatMappings.Last();
+        }
+
+        /// <summary>
+        /// The player's mapping for the item of that ID.
+        /// </summary>
+        internal static SlotMappingBase CreateSlotMapping(int itemID)
+        {
+            return GameStatePlayGame.player.buttonSlots.GetOrCreateMapping(LootManager.GetNewPickupableBasedOnID(itemID));
+        }
+
+        internal bool IsThrowable(PickupableObject item)
+        {
+            SlotMappingBase mapping = GetMapping(item.Name);
+            return mapping != null ? mapping.type == AbilityType.Throwable : !CustomSlotNames.Contains(item.Name);
+        }
+
+        /// <summary>
+        /// Raises the player's level for the tool type, and the tool mappings of it.
+        /// </summary>
+        internal void LevelUpToolsOfType(ToolLevellingType type)
+        {
+            PickupableObject tool = GameStatePlayGame.player.Inventory.GetPickupForTool(type);
+            ToolLevel level = GameStatePlayGame.saveData.PlayerData.GetToolLevel(type);
+            if (tool != null)
+            {
+                level.LevelUp(tool);
+            }
+            else
+            {
+                level.LevelUp();
+            }
+            foreach (SlotMappingBase mapping in AllNonCombatMappings.Concat(AllCombatMappings))
+            {
+                if (mapping.LinkedItemReference?.GetToolLevellingType() == type)
+                {
+                    mapping.LevelUp();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts in combat mode with the combat mappings, loading them if demo mode left none.
+        /// </summary>
+        internal void CombatTestSetup()
+        {
+            if (AllCombatMappings.Count == 0)
+            {
+                LoadCombatMappings();
+                Combat_B_Mapping = AllCombatMappings[0];
+                Combat_X_Mapping = AllCombatMappings[1];
+                Combat_Y_Mapping = AllCombatMappings[2];
+            }
+            combatMode = true;
+            ActiveCombatMapping = Combat_X_Mapping;
+            ActiveButton = Buttons.X;
+        }
+
+        /// <summary>
+        /// The hotbar's links are stored as item IDs and container indices.
+        /// </summary>
+        internal void PrepForSave()
+        {
+            foreach (SlotMappingRef slot in PC_Mappings)
+            {
+                slot.UpdateIndexBeforeSave(this);
+            }
+        }
+        #endregion
     }
 }

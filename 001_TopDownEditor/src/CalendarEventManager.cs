@@ -38,6 +38,18 @@ namespace TopDownEditor
 		public int Day;
 		public int Season;
 		public string EventName="";
+		/// <summary>Text key of the event's description.</summary>
+		public string Description;
+		public int LevelID;
+		public CalendarEventType calendarEventType;
+		public CalendarEvent(int day, int season, string description, LevelLookup level, CalendarEventType type)
+		{
+			Day = day;
+			Season = season;
+			Description = description;
+			LevelID = (int)level;
+			calendarEventType = type;
+		}
 		public CalendarEvent()
 		{
 			// Day is drawn from 0 up to DAYS_IN_SEASON minus one.

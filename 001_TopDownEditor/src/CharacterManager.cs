@@ -362,8 +362,33 @@ namespace TopDownEditor
 		}
 
 		/// <summary>
+		/// Every texture the character's frames are cut from, each once, in the order first used.
+		/// </summary>
+		internal List<Microsoft.Xna.Framework.Graphics.Texture2D> GetSourceTexturesForCharacter()
+		{
+			List<Microsoft.Xna.Framework.Graphics.Texture2D> textures = new List<Microsoft.Xna.Framework.Graphics.Texture2D>();
+			foreach (AnimationInfo info in animationStates.Values)
+			{
+				for (int frame = 0; frame < Math.Max(1, info.TotalFrameCount); frame++)
+				{
+					Sprite sprite = BaseGame.allSprites.GetExpandedSprite(info.StartFrame + frame);
+					if (sprite == null)
+						continue;
+					int textureIndex = sprite.OverallImageIndex == -1 ? sprite.SourceImageIndex : sprite.OverallImageIndex;
+					if (textureIndex < 0 || textureIndex >= BaseGame.BackgroundTextureCount)
+						continue;
+					Microsoft.Xna.Framework.Graphics.Texture2D texture = BaseGame.GetBackgroundTexture(textureIndex);
+					if (!textures.Contains(texture))
+						textures.Add(texture);
+				}
+			}
+			return textures;
+		}
+
+		/// <summary>
 		/// Frame 0 is where new states start until art is chosen for them.
 		/// </summary>
+
 		internal bool HasPlaceholderSpritesInAnimation()
 		{
 			foreach (AnimationInfo info in animationStates.Values)
@@ -495,8 +520,23 @@ namespace TopDownEditor
 			HorizontalFlip = hori;
 		}
 
+		/// <summary>
+		/// True when a frame of the animation has no sprite or one marked dead in the sprite list.
+		/// </summary>
+		internal bool HasDeadSprites()
+		{
+			for (int frame = 0; frame < TotalFrameCount; frame++)
+			{
+				Sprite sprite = BaseGame.allSprites.GetExpandedSprite(StartFrame + frame);
+				if (sprite == null || sprite.Dead)
+					return true;
+			}
+			return false;
+		}
+
 		public void AddKeyframe(int frame, string SoundName)
 		{
+
 			if (AudioKeyFrames == null)
 				AudioKeyFrames = new Dictionary<int, string>();
 

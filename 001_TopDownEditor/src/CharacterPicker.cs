@@ -66,7 +66,7 @@ namespace TopDownEditor {
 						if (SimManager.PermanentSims[i].UniqueID == currentCharacterPick) {
 							game.DrawRectOutline(Microsoft.Xna.Framework.Color.Gold, r);
 						}
-						game.DrawStyledString(name, new Microsoft.Xna.Framework.Vector2(r.Center.X, r.Bottom + 2), TextAlignment.Center, Math.Max(100, r.Width));
+						game.DrawStyledString(name, new Microsoft.Xna.Framework.Vector2(r.Center.X, r.Bottom + 2), TextStyleEnum.Default, TextAlignment.Center, null, Math.Max(100, r.Width));
 					}
 				}
 			}

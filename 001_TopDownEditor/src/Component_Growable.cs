@@ -70,6 +70,7 @@ namespace TopDownEditor
             }
             activeObject = pickupableGameObject;
             // A presetID of -1 means the settings come from the item's own growable preset.
+            presetIdx = presetID == -1 ? activeObject.GrowablePresetIdx : presetID;
             if (presetID == -1)
             {
                 maxGrowingStage = GrowablePresetManager.presets[activeObject.GrowablePresetIdx].MaxGrowingStage;
@@ -203,6 +204,7 @@ namespace TopDownEditor
             growingStage = 0;
             wateredCurrentDay = false;
             Fertilised = false;
+            FertiliseType = BottleContent.EMPTY;
         }
 
         internal void DrawUI(BaseGame game, InteractableObject parent)
@@ -253,15 +255,76 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Fertilising works only once, at stage 0, and sets the ripe stage to 2.
+        /// Fertilising works only once, at stage 0, and sets the ripe stage to 2. What it was
+        /// fertilised with is kept.
         /// </summary>
-        internal void Fertilise()
+        internal void Fertilise(BottleContent fertiliser = BottleContent.EMPTY)
         {
             if (!Fertilised && growingStage == 0)
             {
                 Fertilised = true;
+                FertiliseType = fertiliser;
                 maxGrowingStage = 2;
             }
+        }
+
+        /// <summary>
+        /// The most water a preset can ask for, the wettest a plot gets.
+        /// </summary>
+        public const int WATER_REQUIRED_CAP = 100;
+
+        /// <summary>
+        /// What the plot was fertilised with, EMPTY when it was not.
+        /// </summary>
+        public BottleContent FertiliseType = BottleContent.EMPTY;
+        private int presetIdx = -1;
+
+        public InteractableObject Parent
+        {
+            get { return parent; }
+        }
+
+        /// <summary>
+        /// How much of the water needed today the plot has had, 0 to 1.
+        /// </summary>
+        public float WetnessCompletion
+        {
+            get { return requiredWaterToGrow > 0 ? System.Math.Min(1f, wetnessFactor / (float)requiredWaterToGrow) : 0f; }
+        }
+
+        internal GrowablePreset GetPreset()
+        {
+            return activeObject != null && presetIdx >= 0 && presetIdx < GrowablePresetManager.presets.Count ? GrowablePresetManager.presets[presetIdx] : null;
+        }
+
+        /// <summary>
+        /// True when a crop is in and is at most stagesShort stages from ripe.
+        /// </summary>
+        internal bool IsGrown(int stagesShort)
+        {
+            return activeObject != null && growingStage >= maxGrowingStage - stagesShort;
+        }
+
+        /// <summary>
+        /// Waters the plot fully for the day at once, as a worker does.
+        /// </summary>
+        internal void GiveRequiredWater()
+        {
+            wetnessFactor = System.Math.Min(MAX_WETNESS, System.Math.Max(wetnessFactor, requiredWaterToGrow + 1));
+            wateredCurrentDay = true;
+        }
+
+        /// <summary>
+        /// Seeds can only be planted in the seasons their crop grows in.
+        /// </summary>
+        internal bool CanPlantThis(int itemID)
+        {
+            if (!LootManager.FullItemLookup.TryGetValue(itemID, out PickupableObject item) || item.typeOfPickup != PickupType.SEED
+                || item.GrowablePresetIdx < 0 || item.GrowablePresetIdx >= GrowablePresetManager.presets.Count)
+            {
+                return true;
+            }
+            return SeasonSpriteManager.IsSeasonValidToDraw(GrowablePresetManager.presets[item.GrowablePresetIdx].seasonUse);
         }
 
         internal void DrawDebug(BaseGame game)

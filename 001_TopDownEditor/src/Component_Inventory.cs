@@ -1,6 +1,7 @@
 using MonoProtoFramework;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TopDownEditor
 {
@@ -34,6 +35,13 @@ namespace TopDownEditor
             }
 
             System.Diagnostics.Trace.WriteLine(objToPickup.Name + " added to inventory");
+
+            // Bottles, jars and buckets are kept as containers, which hold their contents
+            if (objToPickup.typeOfPickup == PickupType.CONTAINER)
+            {
+                Containers.Add(new ItemContainer(objToPickup));
+                return;
+            }
 
             pickups.Add(objToPickup);
         }
@@ -230,6 +238,119 @@ namespace TopDownEditor
             return filteredList;
         }
 
+        internal static bool MatchesFilter(int uniqueID, FilterForItems filter, bool includeLiquids = false)
+        {
+            return uniqueID >= 0 && uniqueID < LootManager.FullItemList.Count && MatchesFilter(LootManager.FullItemList[uniqueID], filter, includeLiquids);
+        }
+
+        /// <summary>
+        /// Whether the item belongs in the filter, mostly by its type. Liquids only match when
+        /// includeLiquids is set or the filter is for liquids.
+        /// </summary>
+        internal static bool MatchesFilter(PickupableObject item, FilterForItems filter, bool includeLiquids = false)
+        {
+            if (item == null || (item.IsLiquid() && !includeLiquids && filter != FilterForItems.STORABLE_LIQUIDS))
+            {
+                return false;
+            }
+
+            PickupType type = item.typeOfPickup;
+            string name = item.GetItemLookup().ToString();
+            bool weapon = type == PickupType.WEAPON || type == PickupType.WEAPON_MELEE || type == PickupType.WEAPON_RANGED;
+            bool book = type == PickupType.BOOK_LORE_FOR_NEWUI_INVENTORY || type == PickupType.BOOK_NONSENSE_FOR_NEWUI_INVENTORY || type == PickupType.BOOK_USEFUL_FOR_NEWUI_INVENTORY;
+            bool rawFood = type == PickupType.MEAT || type == PickupType.FRUIT_VEG || type == PickupType.FRUIT || type == PickupType.VEG || type == PickupType.FISH || type == PickupType.EGG || type == PickupType.HERB;
+            bool madeFood = item.IsMadeFood && type != PickupType.MADE_POTION && type != PickupType.MADE_POWDER;
+            bool potion = type == PickupType.MADE_POTION || type == PickupType.MADE_POWDER;
+            bool apothIngredient = type == PickupType.HERB || type == PickupType.MONSTER_DROP || type == PickupType.INGREDIENT;
+            switch (filter)
+            {
+                case FilterForItems.ANY: return true;
+                case FilterForItems.ANY_NOT_BOOK_NEWUI: return !book;
+                case FilterForItems.FOOD:
+                case FilterForItems.EDIBLE:
+                case FilterForItems.GODDESS_FOOD:
+                case FilterForItems.GODDESS_BOON_LIKE_NEWUI:
+                case FilterForItems.GODDESS_JINX_LIKE_NEWUI: return rawFood || madeFood;
+                case FilterForItems.EDIBLE_AND_DYE: return rawFood || madeFood || item.IsFlower;
+                case FilterForItems.COOKABLE_FOOD: return rawFood || type == PickupType.INGREDIENT;
+                case FilterForItems.OTHER_FOOD: return type == PickupType.EGG || type == PickupType.INGREDIENT;
+                case FilterForItems.DOG_FOOD: return type == PickupType.MEAT || type == PickupType.FISH;
+                case FilterForItems.COOKED:
+                case FilterForItems.COOKING_RESULT: return madeFood;
+                case FilterForItems.BAKED_GOODS: return type == PickupType.MADE_BREAD || type == PickupType.MADE_PIES;
+                case FilterForItems.MADE_BREAD: return type == PickupType.MADE_BREAD;
+                case FilterForItems.MADE_JAM: return type == PickupType.MADE_JAM;
+                case FilterForItems.MADE_PIES: return type == PickupType.MADE_PIES;
+                case FilterForItems.MADE_PUDDING: return type == PickupType.MADE_PUDDING;
+                case FilterForItems.MADE_SANDWICH: return type == PickupType.MADE_SANDWICH;
+                case FilterForItems.MADE_SOUP: return type == PickupType.MADE_SOUP;
+                case FilterForItems.MADE_STEW: return type == PickupType.MADE_STEW;
+                case FilterForItems.FRUITNVEG: return type == PickupType.FRUIT_VEG || type == PickupType.FRUIT || type == PickupType.VEG;
+                case FilterForItems.VEG:
+                case FilterForItems.VEGCOMPETITION: return type == PickupType.VEG || type == PickupType.FRUIT_VEG;
+                case FilterForItems.FLOWERS:
+                case FilterForItems.FLOWERCOMPETITION: return item.IsFlower;
+                case FilterForItems.MUSHROOM: return name.Contains("Mushroom") || name.Contains("shroom");
+                case FilterForItems.FISH: return type == PickupType.FISH;
+                case FilterForItems.HERBS: return type == PickupType.HERB;
+                case FilterForItems.MEAT: return type == PickupType.MEAT;
+                case FilterForItems.ORE: return type == PickupType.ORE;
+                case FilterForItems.MONSTER: return type == PickupType.MONSTER_DROP;
+                case FilterForItems.KEY_ITEMS: return type == PickupType.KEY_ITEM;
+                case FilterForItems.ARCANE: return type == PickupType.FW_ARCANE;
+                case FilterForItems.INSECT: return type == PickupType.INSECT_FOR_NEWUI_INVENTORY;
+                case FilterForItems.SEEDS: return type == PickupType.SEED;
+                case FilterForItems.MAGICSEED: return type == PickupType.SEED && name.Contains("Kynseed");
+                case FilterForItems.NONMAGICSEEDS: return type == PickupType.SEED && !name.Contains("Kynseed");
+                case FilterForItems.PROVERB:
+                case FilterForItems.OTHER_PROVERB:
+                case FilterForItems.PROVERBS_MISC: return type == PickupType.PROVERB;
+                case FilterForItems.RECIPE:
+                case FilterForItems.COOKING_RECIPE_COMBAT:
+                case FilterForItems.COOKING_RECIPE_COMMERCE:
+                case FilterForItems.COOKING_RECIPE_GOSSIP:
+                case FilterForItems.COOKING_RECIPE_PRANKS:
+                case FilterForItems.COOKING_RECIPE_ROMANCE: return type == PickupType.RECIPE;
+                case FilterForItems.BOOK_LORE: return type == PickupType.BOOK_LORE_FOR_NEWUI_INVENTORY;
+                case FilterForItems.BOOK_USEFUL: return type == PickupType.BOOK_USEFUL_FOR_NEWUI_INVENTORY;
+                case FilterForItems.BOOK_NONSENSE: return type == PickupType.BOOK_NONSENSE_FOR_NEWUI_INVENTORY;
+                case FilterForItems.TO_SELL: return item.HasStarRating() && !book;
+                case FilterForItems.TO_GIFT:
+                case FilterForItems.GIFTS:
+                case FilterForItems.PRIEST_GIFT: return type == PickupType.GIFT;
+                case FilterForItems.ITEMS: return !weapon && type != PickupType.TOOLS && type != PickupType.CLOTHING;
+                case FilterForItems.OTHER_ITEMS: return type == PickupType.OTHER || type == PickupType.MATERIALS || type == PickupType.USABLE_ITEM;
+                case FilterForItems.EQUIPMENT:
+                case FilterForItems.TOOLS_AND_EQUIPABLES: return weapon || type == PickupType.TOOLS || type == PickupType.CLOTHING || type == PickupType.USABLE_ITEM;
+                case FilterForItems.OTHER_EQUIP:
+                case FilterForItems.Armor:
+                case FilterForItems.BLACKSMITH_JEWELRY: return type == PickupType.CLOTHING;
+                case FilterForItems.WEAPONS:
+                case FilterForItems.BLACKSMITH_WEAPON: return weapon;
+                case FilterForItems.TOOLS:
+                case FilterForItems.SHOVELS:
+                case FilterForItems.BLACKSMITH_TOOL:
+                case FilterForItems.GATHER_TOOL_NEWUI:
+                case FilterForItems.GATHEREQUIP: return type == PickupType.TOOLS;
+                case FilterForItems.BLACKSMITH_CRAFTED:
+                case FilterForItems.BLACKSMITH_SELLABLE: return weapon || type == PickupType.TOOLS || type == PickupType.CLOTHING;
+                case FilterForItems.BLACKSMITH_CRAFTING: return type == PickupType.ORE || type == PickupType.MATERIALS;
+                case FilterForItems.BLACKSMITH_MOULD: return type == PickupType.MOULD;
+                case FilterForItems.JARS: return type == PickupType.CONTAINER;
+                case FilterForItems.STORABLE_LIQUIDS: return type == PickupType.LIQUID;
+                case FilterForItems.APOTH_RESULTS:
+                case FilterForItems.APOTH_CURE_RESULTS: return potion;
+                case FilterForItems.APOTH_CRAFTING: return apothIngredient;
+                case FilterForItems.APOTH_ALL: return potion || apothIngredient;
+                case FilterForItems.COMBAT_ITEMS:
+                case FilterForItems.WARDS:
+                case FilterForItems.CHARMS:
+                case FilterForItems.Rune: return type == PickupType.USABLE_ITEM;
+                // The rest (NONE, UNKNOWN_TRAITS, MAX) name no kind of item.
+                default: return false;
+            }
+        }
+
         private bool MatchesFilter(PickupType pickupType, FilterForGift filter)
         {
             switch (filter)
@@ -299,7 +420,9 @@ namespace TopDownEditor
                     return true;
                 }
             }
-            return false;
+            // Containers are taken too, an empty one first
+            ItemContainer container = Containers.OrderBy(held => held.contents != BottleContent.EMPTY).FirstOrDefault(held => held.LinkedItemID == uniqueID);
+            return container != null && Containers.Remove(container);
         }
 
         internal bool ContainsItemOfID(int uniqueID)
@@ -311,7 +434,7 @@ namespace TopDownEditor
                     return true;
                 }
             }
-            return false;
+            return Containers.Exists(container => container.LinkedItemID == uniqueID);
         }
 
 
@@ -327,7 +450,7 @@ namespace TopDownEditor
 
         internal int GetItemIDCount(int uniqueID)
         {
-            int count = 0;
+            int count = Containers.Count(container => container.LinkedItemID == uniqueID);
             for (int i = pickups.Count - 1; i >= 0; i--)
             {
                 if (pickups[i].UniqueID == uniqueID)
@@ -349,5 +472,172 @@ namespace TopDownEditor
             }
             return null;
         }
+
+        #region Ratings, containers and filters
+        /// <summary>
+        /// The bottles, jars and buckets carried, each with its contents.
+        /// </summary>
+        public List<ItemContainer> Containers = new List<ItemContainer>();
+
+        /// <summary>
+        /// The items carried, as one stack per item ID counting each star rating.
+        /// </summary>
+        internal Dictionary<int, NewLarder.ItemStack> AllItems
+        {
+            get
+            {
+                Dictionary<int, NewLarder.ItemStack> stacks = new Dictionary<int, NewLarder.ItemStack>();
+                foreach (PickupableObject pickup in pickups)
+                {
+                    if (!stacks.ContainsKey(pickup.UniqueID))
+                    {
+                        stacks.Add(pickup.UniqueID, new NewLarder.ItemStack() { UniqueID = pickup.UniqueID });
+                    }
+                    stacks[pickup.UniqueID].Count[Math.Max(1, Math.Min(5, pickup.StarRating)) - 1]++;
+                }
+                return stacks;
+            }
+        }
+
+        internal void ClearInventory()
+        {
+            pickups.Clear();
+            filteredList.Clear();
+            Containers.Clear();
+        }
+
+        internal int GetItemIDCountAtRating(int uniqueID, int starRating)
+        {
+            return pickups.Count(pickup => pickup.UniqueID == uniqueID && pickup.StarRating == starRating);
+        }
+
+        internal int GetItemIDCountAtRating(ItemLookup item, int starRating)
+        {
+            return GetItemIDCountAtRating((int)item, starRating);
+        }
+
+        internal PickupableObject GetItemIfPresent(int uniqueID, int starRating)
+        {
+            return pickups.Find(pickup => pickup.UniqueID == uniqueID && pickup.StarRating == starRating);
+        }
+
+        /// <summary>
+        /// True when an item of the ID is held at the rating or better.
+        /// </summary>
+        internal bool ContainsItemOfIDWithRatingAbove(int uniqueID, int starRating)
+        {
+            return pickups.Exists(pickup => pickup.UniqueID == uniqueID && pickup.StarRating >= starRating);
+        }
+
+        /// <summary>
+        /// The best rating held of the item, 0 when none is held.
+        /// </summary>
+        internal int GetHighestRatingOfItem(int uniqueID)
+        {
+            return pickups.Where(pickup => pickup.UniqueID == uniqueID).Select(pickup => pickup.StarRating).DefaultIfEmpty(0).Max();
+        }
+
+        /// <summary>
+        /// The worst rating held of the item, 0 when none is held.
+        /// </summary>
+        internal int GetLowestRatingOfItem(int uniqueID)
+        {
+            return pickups.Where(pickup => pickup.UniqueID == uniqueID).Select(pickup => pickup.StarRating).DefaultIfEmpty(0).Min();
+        }
+
+        /// <summary>
+        /// Takes one item of the ID at the rating from the inventory, or, when none is carried,
+        /// from the larder given.
+        /// </summary>
+        internal bool RemoveOneItemOfIDAtRating(int uniqueID, int starRating, NewLarder larder = null)
+        {
+            PickupableObject pickup = GetItemIfPresent(uniqueID, starRating);
+            if (pickup != null)
+            {
+                return RemoveOneItemOfID(pickup);
+            }
+            return larder != null && larder.RemoveOneItem(uniqueID, starRating);
+        }
+
+        internal int GetCategoryItemCount(PickupType type)
+        {
+            return pickups.Count(pickup => pickup.typeOfPickup == type);
+        }
+
+        internal PickupableObject GetPickupForTool(ToolLevellingType type)
+        {
+            return pickups.Find(pickup => pickup.GetToolLevellingType() == type);
+        }
+
+        internal void GivePlayerItemIfNotAcquired(int uniqueID)
+        {
+            if (!ContainsItemOfID(uniqueID))
+            {
+                Add(LootManager.GetNewPickupableBasedOnID(uniqueID));
+            }
+        }
+
+        internal bool HasAtLeastOneFromFilter(FilterForItems filter)
+        {
+            return pickups.Exists(pickup => MatchesFilter(pickup, filter));
+        }
+
+        /// <summary>
+        /// The first item carried that the filter takes, null when there is none.
+        /// </summary>
+        internal PickupableObject GrabFirstItemOfType(FilterForItems filter)
+        {
+            return pickups.Find(pickup => MatchesFilter(pickup, filter));
+        }
+
+        /// <summary>
+        /// Each container as an item standing for it, linked back to the container.
+        /// </summary>
+        internal List<PickupableObject> GetAllFakeContainers()
+        {
+            return Containers.Select(container => container.GetFakeContainer()).ToList();
+        }
+
+        internal int GetContainerIndex(ItemContainer container)
+        {
+            return Containers.IndexOf(container);
+        }
+
+        internal int GetContainerCount(int uniqueID, BottleContent contents)
+        {
+            return Containers.Count(container => container.LinkedItemID == uniqueID && container.contents == contents);
+        }
+
+        /// <summary>
+        /// Empty containers of the ID, at the rating when one is given.
+        /// </summary>
+        internal int GetEmptyContainerCount(int uniqueID, int? starRating)
+        {
+            return Containers.Count(container => container.LinkedItemID == uniqueID && container.contents == BottleContent.EMPTY
+                && (!starRating.HasValue || container.LinkedItemRating == starRating.Value));
+        }
+
+        /// <summary>
+        /// True when a container holds what the item is, such as a bottle of milk for milk.
+        /// </summary>
+        internal bool ContainsContainerWithContents(ItemLookup item)
+        {
+            return Containers.Exists(container => container.GetContentItemID() == (int)item);
+        }
+
+        /// <summary>
+        /// A container with the contents, with preferFullest the fullest one, null when none has
+        /// them.
+        /// </summary>
+        internal ItemContainer GetBottle(BottleContent contents, bool preferFullest)
+        {
+            List<ItemContainer> found = Containers.FindAll(container => container.contents == contents);
+            if (found.Count == 0)
+            {
+                return null;
+            }
+            return preferFullest ? found.OrderByDescending(container => container.PercentFilled).First() : found[0];
+        }
+        #endregion
     }
 }

@@ -273,7 +273,7 @@ namespace TopDownEditor
         {
             base.DrawOverlay(game);
 
-            if (tableMode == TableMode.TRAIT_VIEW)
+            if (tableMode == TableMode.Edit)
             {
                 game.DrawStyledString(ItemTraitManager.itemTraitDetails.Count + " out of " + fullDataList.Count + " items setup for traits", new Vector2(10, 2), TextStyleEnum.SHOP_LIST, TextAlignment.CENTER_ALIGN, null, 0, 1f);
             }

@@ -22,19 +22,19 @@ namespace TopDownEditor
 			this.ShowNoticeboardCheckbox = new GUIControlCheckbox(new Rectangle(500, 800, 250, 30), "Noticeboard", this.ShowNoticeboardTasks, false, Color.White, new Action<bool>(this.ChangedShowNoticeboard));
 			this.ShowNPCStoryCheckbox = new GUIControlCheckbox(new Rectangle(800, 800, 250, 30), "NPC Story", this.ShowNPCStoryTasks, false, Color.White, new Action<bool>(this.ChangedShowNPCStory));
 			this.ShowWitchHunterCheckbox = new GUIControlCheckbox(new Rectangle(1100, 800, 250, 30), "WitchHunter", this.ShowWitchHunterTasks, false, Color.White, new Action<bool>(this.ChangedShowWitchHunter));
-			this.FilterTextbox = new GUIControlTextBox(new Rectangle(500, 875, 300, 30), "", true, false, true, null, null, null);
+			this.FilterTextbox = new GUIControlTextBox(new Rectangle(500, 875, 300, 30), "", true, false, true);
 			this.FilterTextbox.NameChanged = new Action<string>(this.FilterNameChanged);
 			this.propertyTab = new GUIControlButton(new Rectangle(150, 130, 100, 30), "Properties", new Action(this.SetPropertyTab));
 			this.conditionsTab = new GUIControlButton(new Rectangle(300, 130, 100, 30), "Conditions", new Action(this.SetConditionTab));
 			this.detailsTab = new GUIControlButton(new Rectangle(450, 130, 100, 30), "Details", new Action(this.SetDetailsTab));
 			this.rewardTab = new GUIControlButton(new Rectangle(600, 130, 100, 30), "Rewards", new Action(this.SetRewardsTab));
-			this.nameTextBox = new GUIControlTextBox(new Rectangle(150, 180, 400, 30), "Name", false, false, true, null, null, null);
+			this.nameTextBox = new GUIControlTextBox(new Rectangle(150, 180, 400, 30), "Name", false, false, true);
 			this.nameTextBox.NameChanged = new Action<string>(this.ChangedName);
-			this.descriptionTextBox = new GUIControlTextBox(new Rectangle(150, 240, 800, 30), "Description", false, false, true, null, null, null);
+			this.descriptionTextBox = new GUIControlTextBox(new Rectangle(150, 240, 800, 30), "Description", false, false, true);
 			this.descriptionTextBox.NameChanged = new Action<string>(this.ChangedDescription);
-			this.weightingTextBox = new GUIControlTextBox(new Rectangle(150, 300, 300, 30), "Weighting", false, false, true, null, null, null);
+			this.weightingTextBox = new GUIControlTextBox(new Rectangle(150, 300, 300, 30), "Weighting", false, false, true);
 			this.weightingTextBox.NameChanged = new Action<string>(this.ChangedWeighting);
-			this.recurrenceDropdown = new GUIControlDropdown(new Rectangle(150, 340, 200, 30), "Recurrence", UtilityFunctions.GetEnumValues(typeof(TriggerFrequency)), 0, -1, false, null, null, null, null);
+			this.recurrenceDropdown = new GUIControlDropdown(new Rectangle(150, 340, 200, 30), "Recurrence", UtilityFunctions.GetEnumValues(typeof(TriggerFrequency)), 0, -1, false);
 			this.randomRewardCB = new GUIControlCheckbox(new Rectangle(150, 380, 250, 30), "Random Reward", true, false, Color.White, new Action<bool>(this.ChangedRandomReward));
 			this.needsCharacterCB = new GUIControlCheckbox(new Rectangle(150, 420, 250, 30), "Needs Character", true, false, Color.White, new Action<bool>(this.ChangedNeedCharacter));
 			this.npcStoryCB = new GUIControlCheckbox(new Rectangle(150, 460, 250, 30), "NPC Story?", true, false, Color.White, new Action<bool>(this.ChangedNPCStory));
@@ -43,7 +43,7 @@ namespace TopDownEditor
 			this.favourCB = new GUIControlCheckbox(new Rectangle(150, 580, 250, 30), "Favour", true, false, Color.White, new Action<bool>(this.ChangedFavour));
 			this.onlyFavourCB = new GUIControlCheckbox(new Rectangle(150, 620, 250, 30), "Only Favour?", true, false, Color.White, new Action<bool>(this.ChangedOnlyFavour));
 			this.recurrenceDropdown.ChangedIndex = new Action<int>(this.ChangedRecurrence);
-			this.taskDropdown = new GUIControlDropdown(new Rectangle(150, 200, 200, 30), "Task Type", UtilityFunctions.GetEnumValues(typeof(TriggerTaskType)), 0, -1, false, null, null, null, null);
+			this.taskDropdown = new GUIControlDropdown(new Rectangle(150, 200, 200, 30), "Task Type", UtilityFunctions.GetEnumValues(typeof(TriggerTaskType)), 0, -1, false);
 			this.taskDropdown.ChangedIndex = new Action<int>(this.ChangedTask);
 			base.ShowObjectHighlight = false;
 			// Marks item IDs 0 to 9999 as found in the save data that this editor session uses.
@@ -402,7 +402,7 @@ namespace TopDownEditor
 					int i = 0;
 					while (i < this.currentTaskTrigger.conditions.Count)
 					{
-						GUIControlButton button = new GUIControlButton(new Rectangle(xpos, ypos, 500, 30), this.currentTaskTrigger.conditions[i].GetDisplayInfo(), TextAlignment.Center, null, null, null, null);
+						GUIControlButton button = new GUIControlButton(new Rectangle(xpos, ypos, 500, 30), this.currentTaskTrigger.conditions[i].GetDisplayInfo(), TextAlignment.Center);
 						button.AssociatedObject = this.currentTaskTrigger.conditions[i];
 						// The test runs the condition once against an empty ID list; any exception
 						// tints the button red, so a condition that cannot be evaluated stands out
@@ -437,7 +437,7 @@ namespace TopDownEditor
 					int i = 0;
 					while (i < this.currentTaskTrigger.rewards.Count)
 					{
-						GUIControlButton button2 = new GUIControlButton(new Rectangle(xpos, ypos, 500, 30), this.currentTaskTrigger.rewards[i].GetDisplayInfo(), TextAlignment.Center, null, null, null, null);
+						GUIControlButton button2 = new GUIControlButton(new Rectangle(xpos, ypos, 500, 30), this.currentTaskTrigger.rewards[i].GetDisplayInfo(), TextAlignment.Center);
 						button2.AssociatedObject = this.currentTaskTrigger.rewards[i];
 						// Builds a throwaway task from the trigger and feeds it to this reward; an
 						// exception while doing so tints the button red.
@@ -467,7 +467,7 @@ namespace TopDownEditor
 					int i = 0;
 					while (i < this.currentTaskTrigger.details.Count)
 					{
-						GUIControlButton button3 = new GUIControlButton(new Rectangle(xpos, ypos, 500, 30), this.currentTaskTrigger.details[i].GetDisplayInfo(), TextAlignment.Center, null, null, null, null);
+						GUIControlButton button3 = new GUIControlButton(new Rectangle(xpos, ypos, 500, 30), this.currentTaskTrigger.details[i].GetDisplayInfo(), TextAlignment.Center);
 						button3.AssociatedObject = this.currentTaskTrigger.details[i];
 						// The detail is tested against a new, empty task of the concrete class for
 						// this trigger's task type, so a detail that does not fit that task type
@@ -724,7 +724,7 @@ namespace TopDownEditor
 					{
 						// The field's current value is used directly as a key into FullItemLookup,
 						// so the value must already be a known item ID when the panel opens.
-						GUIControlButton button = new GUIControlButton(new Rectangle(xpos, ypos, 400, 30), LootManager.FullItemLookup[(int)attrib.GetValue((T)((object)sourceClass))].Name, TextAlignment.Center, null, null, null, null);
+						GUIControlButton button = new GUIControlButton(new Rectangle(xpos, ypos, 400, 30), LootManager.FullItemLookup[(int)attrib.GetValue((T)((object)sourceClass))].Name, TextAlignment.Center);
 						button.LeftClicked = delegate()
 						{
 							this.itemPicker = new ItemPicker((int)attrib.GetValue((T)((object)sourceClass)), delegate(int value)
@@ -750,7 +750,7 @@ namespace TopDownEditor
 								break;
 							}
 						}
-						GUIControlDropdown item = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, SimManager.GetPermanentNPCs(), selection, -1, false, null, null, null, null);
+						GUIControlDropdown item = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, SimManager.GetPermanentNPCs(), selection, -1, false);
 						item.ChangedIndex = delegate(int value)
 						{
 							// Converts the chosen position back to a character ID before storing
@@ -764,7 +764,7 @@ namespace TopDownEditor
 						// The stored value is used as the initial dropdown index, while a change
 						// stores the home ID from GetHomeID; the two line up only when a home's ID
 						// equals its position in GetAllHomes.
-						GUIControlDropdown item2 = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, GameStatePlayGame.Overview.GetAllHomes(), (int)attrib.GetValue((T)((object)sourceClass)), -1, false, null, null, null, null);
+						GUIControlDropdown item2 = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, GameStatePlayGame.Overview.GetAllHomes(), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
 						item2.ChangedIndex = delegate(int value)
 						{
 							attrib.SetValue((T)((object)sourceClass), GameStatePlayGame.Overview.GetHomeID(GameStatePlayGame.Overview.GetAllHomes()[value]));
@@ -775,7 +775,7 @@ namespace TopDownEditor
 					{
 						// The loot table is stored as its position in GetLootTableNames, so
 						// reordering that list changes which table existing triggers point to.
-						GUIControlDropdown item3 = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, LootManager.GetLootTableNames(), (int)attrib.GetValue((T)((object)sourceClass)), -1, false, null, null, null, null);
+						GUIControlDropdown item3 = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, LootManager.GetLootTableNames(), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
 						item3.ChangedIndex = delegate(int value)
 						{
 							attrib.SetValue((T)((object)sourceClass), value);
@@ -793,12 +793,12 @@ namespace TopDownEditor
 							this.OnscreenControls.Insert(0, new GUIControlSlider(new Rectangle(xpos, ypos, 400, 30), 22, attrib.Name, variable, false, TextAlignment.Left, delegate(int value)
 							{
 								attrib.SetValue((T)((object)sourceClass), value);
-							}, null, null, null));
+							}));
 						}
 						else
 						{
 							int value = (int)attrib.GetValue((T)((object)sourceClass));
-							GUIControlTextBox textbox = new GUIControlTextBox(new Rectangle(xpos, ypos, 400, 30), value.ToString(), false, false, true, null, null, null);
+							GUIControlTextBox textbox = new GUIControlTextBox(new Rectangle(xpos, ypos, 400, 30), value.ToString(), false, false, true);
 							// Text that does not parse as an int is ignored and the field keeps
 							// its last valid value; the box itself is not reset.
 							textbox.NameChanged += delegate(string sender)
@@ -824,12 +824,12 @@ namespace TopDownEditor
 						this.OnscreenControls.Insert(0, new GUIControlSlider(new Rectangle(xpos, ypos, 400, 30), 22, attrib.Name, variable2, false, TextAlignment.Left, delegate(float value)
 						{
 							attrib.SetValue((T)((object)sourceClass), value);
-						}, null, null, null));
+						}));
 					}
 					else
 					{
 						float value2 = (float)attrib.GetValue((T)((object)sourceClass));
-						GUIControlTextBox textbox = new GUIControlTextBox(new Rectangle(xpos, ypos, 400, 30), value2.ToString(), false, false, true, null, null, null);
+						GUIControlTextBox textbox = new GUIControlTextBox(new Rectangle(xpos, ypos, 400, 30), value2.ToString(), false, false, true);
 						textbox.NameChanged += delegate(string sender)
 						{
 							float floatvalue;
@@ -843,7 +843,7 @@ namespace TopDownEditor
 				}
 				else if (attrib.FieldType.BaseType.Name == "Enum")
 				{
-					GUIControlDropdown item4 = new GUIControlDropdown(new Rectangle(xpos, ypos, 300, 30), attrib.Name, UtilityFunctions.GetEnumValues(attrib.FieldType), (int)attrib.GetValue((T)((object)sourceClass)), -1, false, null, null, null, null);
+					GUIControlDropdown item4 = new GUIControlDropdown(new Rectangle(xpos, ypos, 300, 30), attrib.Name, UtilityFunctions.GetEnumValues(attrib.FieldType), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
 					item4.ChangedIndex = delegate(int value)
 					{
 						attrib.SetValue((T)((object)sourceClass), value);
@@ -860,7 +860,7 @@ namespace TopDownEditor
 				}
 				else if (attrib.FieldType.Name == "String")
 				{
-					GUIControlTextBox textbox = new GUIControlTextBox(new Rectangle(xpos, ypos, 400, 30), (string)attrib.GetValue((T)((object)sourceClass)), true, false, true, null, null, null);
+					GUIControlTextBox textbox = new GUIControlTextBox(new Rectangle(xpos, ypos, 400, 30), (string)attrib.GetValue((T)((object)sourceClass)), true, false, true);
 					textbox.NameChanged += delegate(string sender)
 					{
 						attrib.SetValue((T)((object)sourceClass), textbox.Name);
@@ -871,7 +871,7 @@ namespace TopDownEditor
 				{
 					// Fields of any other type get a plain button showing the field name only;
 					// they cannot be edited here.
-					this.OnscreenControls.Insert(0, new GUIControlButton(new Rectangle(xpos, ypos, 200, 30), attrib.Name, TextAlignment.Center, null, null, null, null));
+					this.OnscreenControls.Insert(0, new GUIControlButton(new Rectangle(xpos, ypos, 200, 30), attrib.Name, TextAlignment.Center));
 				}
 				ypos += 40;
 			}
@@ -894,7 +894,7 @@ namespace TopDownEditor
 			}
 			if (enumerableOfType.IndexOf(sourceClass.GetType().Name) != -1)
 			{
-				GUIControlDropdown item = new GUIControlDropdown(new Rectangle(xpos, ypos, 350, 30), "Type", enumerableOfType.ToArray(), enumerableOfType.IndexOf(sourceClass.GetType().Name), -1, false, null, null, null, null);
+				GUIControlDropdown item = new GUIControlDropdown(new Rectangle(xpos, ypos, 350, 30), "Type", enumerableOfType.ToArray(), enumerableOfType.IndexOf(sourceClass.GetType().Name), -1, false);
 				item.AssociatedObject = sourceClass;
 				item.setValue = changeClassType;
 				this.OnscreenControls.Insert(0, item);

@@ -31,8 +31,8 @@ namespace TopDownEditor
             layerModeChoice = new GUIControlMultiChoiceLarge(new Rectangle(x,y,EditorPanel.PANEL_WIDTH, CONTROL_HEIGHT), "Layer Mode",
                 new string[] { "Show All", "Show Current", "Show Current and lower"},
                 new List<Rectangle>() { GUIControlBase.LAYERS, GUIControlBase.LAYERS_2, GUIControlBase.LAYERS_2 },
-                startIndex: 0,
-                controlHeight: CONTROL_HEIGHT, imageWidth: CONTROL_HEIGHT, verticalLayout: false, controlColor: Color.LightSeaGreen);
+                0,
+                CONTROL_HEIGHT, CONTROL_HEIGHT, false, Color.LightSeaGreen);
             for (int i = 0; i < LayerCount; i++)
             {
                 // Rows are laid out in reverse, so layer 7 is at the top and layer 0 at the

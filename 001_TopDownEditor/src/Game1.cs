@@ -25,6 +25,7 @@ namespace TopDownEditor
 
         protected override void GameSpecificInit()
         {
+            new NewUI.UIManager() { Game = this };
             gameStateMenu = new GameStateMenu(this);
             currentGameState = gameStateMenu;
          

@@ -264,7 +264,7 @@ namespace TopDownEditor
             InTestZone = !InTestZone;
             if (!InTestZone)
             {
-                BaseGame.camera.SetNewMidPoint((int)OldCameraPos.X, (int)OldCameraPos.Y, false);
+                BaseGame.camera.SetNewMidPoint((int)OldCameraPos.X, (int)OldCameraPos.Y);
                 theTestZone.CleanupKeys();
             }
             else

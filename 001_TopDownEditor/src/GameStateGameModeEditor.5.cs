@@ -248,7 +248,7 @@ namespace TopDownEditor
                                 editorgameObjectState.UpdateSelectedPrefabObjectSizes();
                                 // Leaving the interior editor puts the camera back at the position
                                 // saved before it was entered.
-                                BaseGame.camera.SetNewMidPoint((int)StoredOldCameraPos.X, (int)StoredOldCameraPos.Y, false);
+                                BaseGame.camera.SetNewMidPoint((int)StoredOldCameraPos.X, (int)StoredOldCameraPos.Y);
                                 InteriorEditMode = false;
                                 return;
                             }
@@ -559,7 +559,7 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    BaseGame.camera.SetNewMidPoint((int)OldCameraPos.X, (int)OldCameraPos.Y, false);
+                    BaseGame.camera.SetNewMidPoint((int)OldCameraPos.X, (int)OldCameraPos.Y);
                 }
                 // The accepted flag is reset before it is used, so the chosen sprite is applied
                 // only once. With no callback set, the sprite goes to the tile selector.

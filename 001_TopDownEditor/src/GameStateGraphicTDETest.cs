@@ -85,7 +85,7 @@ public class GameStateGraphicTDETest : GameStateBase
 
 	private List<CoinDrop> coins = new List<CoinDrop>();
 
-	private GUI2DControlWidget widget = new GUI2DControlWidget(new Rectangle(new Point(200), new Point(16)), null);
+	private GUI2DControlWidget widget = new GUI2DControlWidget(new Rectangle(new Point(200), new Point(16)));
 
 	private List<ScriptSimBase> avoidanceObjects = new List<ScriptSimBase>();
 
@@ -277,8 +277,8 @@ public class GameStateGraphicTDETest : GameStateBase
 		case GameStateGraphicTDETest.GraphicTest.TextDrawer:
 			labels = new List<UILabel>();
 			labels.Add(new UILabel(null, "Testing some pretty text.", new Point(32, 100), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, int.MaxValue, UILabel.WriteStyles.Default, TextStyleEnum.PLAYER_DIALOG_FORE, false, null, true));
-			labels.Add(new UILabel(null, "Juggling her [color.special]religion[/color] and education, while also using rap as a vessel to heal and be heard, has allowed the emerging lyricist to stay true to her core beliefs while inspiring more young people to use rap to express their feelings. This text is just here to test the full stop!", new Rectangle(400, 100, 320, 0), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, int.MaxValue, UILabel.WriteStyles.LetterByLetter, TextStyleEnum.PLAYER_DIALOG_FORE, scaleToToPerfectWidth: true));
-			labels.Add(new UILabel(null, "Juggling her religion and education, while also using rap as a vessel to heal and be heard, has allowed the emerging lyricist to stay true to her core beliefs while inspiring more young people to use rap to express their feelings.", new Rectangle(800, 100, 256, 0), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, 5, UILabel.WriteStyles.Default, TextStyleEnum.PLAYER_DIALOG_FORE, scaleToToPerfectWidth: true));
+			labels.Add(new UILabel(null, "Juggling her [color.special]religion[/color] and education, while also using rap as a vessel to heal and be heard, has allowed the emerging lyricist to stay true to her core beliefs while inspiring more young people to use rap to express their feelings. This text is just here to test the full stop!", new Rectangle(400, 100, 320, 0), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, int.MaxValue, UILabel.WriteStyles.LetterByLetter, TextStyleEnum.PLAYER_DIALOG_FORE));
+			labels.Add(new UILabel(null, "Juggling her religion and education, while also using rap as a vessel to heal and be heard, has allowed the emerging lyricist to stay true to her core beliefs while inspiring more young people to use rap to express their feelings.", new Rectangle(800, 100, 256, 0), UILabel.TextHAlignments.LEFT, UILabel.TextVAlignments.CENTER_ONE_LINE, 5, UILabel.WriteStyles.Default, TextStyleEnum.PLAYER_DIALOG_FORE));
 			break;
 		case GameStateGraphicTDETest.GraphicTest.Easing:
 			easingCool.Debug();
@@ -662,7 +662,7 @@ public class GameStateGraphicTDETest : GameStateBase
 			PlayerEntity.HUD_RADIAL_UNSELECTED.Draw(null, null, null, null);
 			break;
 		case GameStateGraphicTDETest.GraphicTest.Particles:
-			pengine.Draw(game);
+			pengine.Draw(game, true);
 			break;
 		case GameStateGraphicTDETest.GraphicTest.Easing:
 			easingCool.Draw(game, new Point(100, 100));

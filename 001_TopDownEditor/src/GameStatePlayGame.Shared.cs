@@ -33,8 +33,11 @@ namespace TopDownEditor
         public static WorldEventSystem worldEventSystem = new WorldEventSystem();
         public static AnimationHitBoxData animationHitboxes = new AnimationHitBoxData();
         public static PrefabManager GamePrefabManager = new PrefabManager();
-        public static ScreenshotGameMode CutsceneThing = new ScreenshotGameMode();
-        public static UI_FairweatherItems uI_FairweatherItems = new UI_FairweatherItems();
+        // These two build UI and sprites, so they are made on first use, once the art is loaded.
+        private static ScreenshotGameMode cutsceneThing;
+        private static UI_FairweatherItems fairweatherItems;
+        public static ScreenshotGameMode CutsceneThing { get { return cutsceneThing ?? (cutsceneThing = new ScreenshotGameMode()); } }
+        public static UI_FairweatherItems uI_FairweatherItems { get { return fairweatherItems ?? (fairweatherItems = new UI_FairweatherItems()); } }
         /// <summary>
         /// The weather of the play state, made with it in Setup; the old <see cref="weather"/>
         /// still runs the demo's rain and snow.
@@ -63,6 +66,7 @@ namespace TopDownEditor
             ApothRecipeManager.LoadApothRecipes();
             ContextDialogueManager.Load();
             animationHitboxes = AnimationHitBoxEditor.LoadAnimHitboxData();
+            SimManager.LoadInsects();
             if (!colorGradingStarted)
             {
                 colorGradingManager.Init();

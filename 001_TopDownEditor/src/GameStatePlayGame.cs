@@ -672,7 +672,8 @@ namespace TopDownEditor
             currentMap = map;
 
             player = new PlayerEntity(this);
-            Weather = new TopDownEditor.Weather.WeatherSim(this);
+            // Made once: it listens to OnNewHour from then on.
+            Weather = Weather ?? new TopDownEditor.Weather.WeatherSim(this);
 
             LoadMapStuff();
             if (DemoMode)
@@ -707,7 +708,7 @@ namespace TopDownEditor
             }
             if (DemoScreenEntry == false)
             {
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Entering...", currentMap.MapName + "!");
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Entering...", currentMap.MapName + "!");
             }
 
             if (DemoScreenEntry)
@@ -1203,7 +1204,7 @@ namespace TopDownEditor
         public override void Update(GameTime gameTime, BaseGame game)
         {
             UpdateSharedState(gameTime);
-            ScreenBanner.Update();
+            ScreenBannerManager.Update();
             
             scriptManager.Update();
 
@@ -1410,7 +1411,7 @@ namespace TopDownEditor
                         {
                             AddHour();
                             HourChanged = true;
-                            if (!DemoMode && ScreenBanner.IsShowingAnyKeyDismiss)
+                            if (!DemoMode && ScreenBannerManager.IsShowingAnyKeyDismiss)
                             {
                                 player.SetTempPlayerMode(PlayerMode.AnyKeyDismissRead);
                             }
@@ -1548,7 +1549,7 @@ namespace TopDownEditor
         /// playing it. If several files match, the last one wins. Later calls only restart the day
         /// loop when it has stopped.
         /// </summary>
-        public void SetupAmbient()
+        public static void SetupAmbient()
         {
             if (ambient == null)
             {
@@ -1944,7 +1945,7 @@ namespace TopDownEditor
 
             player.NewDay();
 
-            ScreenBanner.SetupTextToDisplay(BannerType.Large, "Day " + CURRENT_DAY, "Weather is expected to mostly be sunny with a " + ChanceOfRain + "% chance of rain\n\n" + player.ptm.GetNewDayString());
+            ScreenBannerManager.SetupTextToDisplay(BannerType.Large, "Day " + CURRENT_DAY, "Weather is expected to mostly be sunny with a " + ChanceOfRain + "% chance of rain\n\n" + player.ptm.GetNewDayString());
         }
 
         internal static void HandlePlayerLevelExit(ScriptObject_LevelExit exit)
@@ -2182,7 +2183,7 @@ namespace TopDownEditor
 
                 levelTransitioning = true;
                 transitionStart = (double)BaseGame.gametime.TotalGameTime.TotalSeconds;
-                gamemarker = Overview.GetSelectableMap(destinationLevel).GetInLevelLinkPosition(destinationMarker);
+                gamemarker = Overview.GetSelectableMap(destinationLevel).GetInLevelLinkPosition(destinationMarker, out _);
                 Overview.mouseoverMap = Overview.GetSelectableMap(destinationLevel);
 
                 levelTransitionRects.Clear();
@@ -2206,7 +2207,7 @@ namespace TopDownEditor
         {
             if (BaseGame.gametime.TotalGameTime.TotalSeconds > transitionStart + TIME_TO_COVER_LEVEL + TIME_TO_REVEAL_LEVEL)
             {
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Entering...", currentMap.MapName + "!");
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Entering...", currentMap.MapName + "!");
                 levelTransitioning = false;
             }
             else if (BaseGame.gametime.TotalGameTime.TotalSeconds > transitionStart + TIME_TO_COVER_LEVEL)
@@ -2800,7 +2801,7 @@ namespace TopDownEditor
 
                     pengine.DrawOverlay(game);
 
-                    ScreenBanner.Draw(game);
+                    ScreenBannerManager.Draw(game);
                 }
             }
         }
@@ -3030,7 +3031,7 @@ namespace TopDownEditor
                 bool success = true;
                 if (!GivenGuaranteedJarForDemo && DemoMode)
                 {
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Dig success!", "Found an old jar, this looks handy for catching stuff");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Dig success!", "Found an old jar, this looks handy for catching stuff");
                     PickupableObject newItem = LootManager.GetNewPickupableBasedOnName("Glass Jar");
                     player.Inventory.Add(newItem, false);
                     player.buttonSlots.AddMapping(newItem, false, true);
@@ -3038,29 +3039,29 @@ namespace TopDownEditor
                 }
                 else if (BaseGame.randgenerator.Next(5) == 0)
                 {
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Dig success!", "Found a bone, creepy but probably what your dog has been after");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Dig success!", "Found a bone, creepy but probably what your dog has been after");
                     player.ActionComponent.ActivatePickup(LootManager.GetNewPickupableBasedOnName("Bone"));
                 }
                 else if (BaseGame.randgenerator.Next(5) == 0)
                 {
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Dig fail!", "Just some broken pottery...");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Dig fail!", "Just some broken pottery...");
                     success = false;
                 }
                 else if (BaseGame.randgenerator.Next(5) == 0)
                 {
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Dig success!", "Found some buried brass, time to buy something good!");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Dig success!", "Found some buried brass, time to buy something good!");
                     player.ChangeBrass(1);
                 }
                 else if (BaseGame.randgenerator.Next(5) == 0)
                 {
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Dig success!", "Found an old jar, this looks handy for catching stuff");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Dig success!", "Found an old jar, this looks handy for catching stuff");
                     PickupableObject newItem = LootManager.GetNewPickupableBasedOnName("Glass Jar");
                     player.Inventory.Add(newItem, false);
                     player.buttonSlots.AddMapping(newItem, false, true);
                 }
                 else
                 {
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Dig fail!", "Nothing salvageable...");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Dig fail!", "Nothing salvageable...");
                     success = false;
                 }
                 // The spot is used up whatever the outcome.

@@ -542,7 +542,7 @@ namespace TopDownEditor
                     if (Pinned == false)
                     {
                         // Only unpinned tasks get the banner; pinned ones are already on screen.
-                        ScreenBanner.SetupTextToDisplay(BannerType.TaskComplete,"Completed Task!", String.Format(DisplayText, Count), 3);
+                        ScreenBannerManager.SetupTextToDisplay(BannerType.TaskComplete,"Completed Task!", String.Format(DisplayText, Count), 3);
                     }
                     SoundManager.PlaySound("TaskComplete");
                 }

@@ -55,12 +55,56 @@ namespace TopDownEditor
         public int MaxGrowingStage;
         public int WaterRequiredToGrow;
         public int ResultLootID;
+        /// <summary>
+        /// The seasons the plant grows in, as SeasonValidity flags; all four by default.
+        /// </summary>
+        public int seasonUse = (int)(SeasonValidity.SPRING | SeasonValidity.SUMMER | SeasonValidity.AUTUMN | SeasonValidity.WINTER);
+        public SimpleConditionType activateCondition;
+        /// <summary>
+        /// The hours the plant shows between; both 0 means all day.
+        /// </summary>
+        public int StartTimeOfDay;
+        public int EndTimeOfDay;
+        /// <summary>
+        /// The day of the week the plant shows on, 0 for every day.
+        /// </summary>
+        public int SpecificDayPresent;
+        /// <summary>
+        /// When above 0, the plant only shows for this many hours after rain.
+        /// </summary>
+        public int HoursAfterRain;
+        public int HighlightSprite = -1;
+        public bool StartRipe;
+        /// <summary>
+        /// The ripe plant is drawn with the picture of the item it gives.
+        /// </summary>
+        public bool UseLootPic;
 
+        [JsonConstructor]
         public GrowablePreset(int maxstage, int waterreq, int loot)
         {
             MaxGrowingStage = maxstage;
             WaterRequiredToGrow = waterreq;
             ResultLootID = loot;
+        }
+
+        public GrowablePreset(int maxstage, int waterreq, int loot, bool startRipe, bool useLootPic, int startTimeOfDay, int endTimeOfDay) : this(maxstage, waterreq, loot)
+        {
+            StartRipe = startRipe;
+            UseLootPic = useLootPic;
+            StartTimeOfDay = startTimeOfDay;
+            EndTimeOfDay = endTimeOfDay;
+        }
+
+        [JsonIgnore]
+        public string ResultName
+        {
+            get { return LootManager.FullItemLookup.TryGetValue(ResultLootID, out PickupableObject item) ? item.Name : ""; }
+        }
+
+        public bool ValidForSeason(SeasonEnum season)
+        {
+            return season != SeasonEnum.NONE && ((SeasonValidity)seasonUse).HasFlag((SeasonValidity)(1 << (int)season));
         }
     }
 }

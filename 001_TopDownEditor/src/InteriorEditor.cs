@@ -66,11 +66,11 @@ namespace TopDownEditor
 			layerDropdown.ChangedIndex += LayerChanged;
 
 			spritePicker = new SpritePicker();
-			spritePicker.Setup(new Point(BaseGame.GameWindowWidth - 250, 0), false);
+			spritePicker.Setup(new Point(BaseGame.GameWindowWidth - 250, 0));
 			spritePicker.LeftClickedSprite += SelectedSprite;
 			// If the tag is absent IndexOf gives -1, which is passed to SetChoice as is.
 			spritePicker.category.SetChoice(BaseGame.allSprites.tagNames.IndexOf("BuildingTest"));
-			spritePicker.CategoryChanged(0);
+			spritePicker.CategoryChanged();
 		}
 
 

@@ -45,6 +45,8 @@ namespace TopDownEditor
                 }
             }
 
+            LoadItemSets();
+
             #region CheckItemTextAgainstFont
             // Every name and description is measured with the GUI font. A character the font
             // cannot draw throws, the cases are collected, written to TextErrors.txt, and loading
@@ -206,6 +208,8 @@ namespace TopDownEditor
             // The new item goes on the end, so its ID matches its list index.
             newItem.UniqueID = FullItemList.Count;
             FullItemList.Add(newItem);
+            FullItemLookup[newItem.UniqueID] = newItem;
+            EAItems.Add(newItem);
         }
 
         /// <summary>
@@ -216,6 +220,8 @@ namespace TopDownEditor
             PickupableObject newItem = new PickupableObject(FullItemList[lootIdx]);
             newItem.UniqueID = FullItemList.Count;
             FullItemList.Add(newItem);
+            FullItemLookup[newItem.UniqueID] = newItem;
+            EAItems.Add(newItem);
         }
 
         internal static PickupableObject GetNewPickupableBasedOnID(int resultLootID)
@@ -304,6 +310,368 @@ namespace TopDownEditor
             }
             return 0;
         }
+
+        #region Item sets
+        /// <summary>
+        /// Every item by its UniqueID, removed ones left out.
+        /// </summary>
+        public static Dictionary<int, PickupableObject> FullItemLookup = new Dictionary<int, PickupableObject>();
+        /// <summary>
+        /// The items in the game, and the others that are kept but not used (HiddenItems.txt
+        /// lists their IDs).
+        /// </summary>
+        public static List<PickupableObject> EAItems = new List<PickupableObject>();
+        public static List<PickupableObject> OtherItems = new List<PickupableObject>();
+        /// <summary>
+        /// The proverbs each item has, by item ID.
+        /// </summary>
+        public static Dictionary<int, ProverbSet> ItemProverbs = new Dictionary<int, ProverbSet>();
+        /// <summary>
+        /// The contents of each family's secret box, by box ID.
+        /// </summary>
+        public static List<SecretBoxContents> SecretBoxes = new List<SecretBoxContents>();
+
+        private static string HiddenItemsFile { get { return Path.Combine(BaseGame.DataPath, "HiddenItems.txt"); } }
+        private static string ItemProverbsFile { get { return Path.Combine(BaseGame.DataPath, "ItemProverbs.txt"); } }
+        private static string FamilySecretsFile { get { return Path.Combine(BaseGame.DataPath, "FamilySecrets.txt"); } }
+
+        /// <summary>
+        /// Sorts the loaded items into the game's and the hidden ones, and reads their proverbs
+        /// and the secret boxes.
+        /// </summary>
+        private static void LoadItemSets()
+        {
+            HashSet<int> hidden = new HashSet<int>();
+            if (File.Exists(HiddenItemsFile))
+            {
+                foreach (string line in File.ReadAllLines(HiddenItemsFile))
+                {
+                    if (!string.IsNullOrWhiteSpace(line))
+                    {
+                        hidden.Add(UtilityFunctions.ParseInt(line));
+                    }
+                }
+            }
+            FullItemLookup.Clear();
+            EAItems.Clear();
+            OtherItems.Clear();
+            foreach (PickupableObject item in FullItemList)
+            {
+                FullItemLookup[item.UniqueID] = item;
+                (hidden.Contains(item.UniqueID) ? OtherItems : EAItems).Add(item);
+            }
+
+            ItemProverbs.Clear();
+            if (File.Exists(ItemProverbsFile))
+            {
+                foreach (string line in File.ReadAllLines(ItemProverbsFile))
+                {
+                    string[] split = line.Split(',');
+                    if (split.Length >= 4)
+                    {
+                        ItemProverbs[UtilityFunctions.ParseInt(split[0])] = new ProverbSet(split);
+                    }
+                }
+            }
+
+            SecretBoxes.Clear();
+            if (File.Exists(FamilySecretsFile))
+            {
+                foreach (string line in File.ReadAllLines(FamilySecretsFile))
+                {
+                    if (!string.IsNullOrWhiteSpace(line))
+                    {
+                        SecretBoxes.Add(new SecretBoxContents(line.Split(',')));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes every item in ID order to AllItems.txt, and the IDs of the hidden ones.
+        /// </summary>
+        internal static void SaveItemFiles()
+        {
+            using (StreamWriter lineWriter = new StreamWriter(Path.Combine(BaseGame.DataPath, "AllItems.txt")))
+            {
+                foreach (PickupableObject p in FullItemList)
+                {
+                    lineWriter.WriteLine(p.ToString());
+                }
+            }
+            using (StreamWriter lineWriter = new StreamWriter(HiddenItemsFile))
+            {
+                foreach (PickupableObject p in FullItemList)
+                {
+                    if (!EAItems.Contains(p))
+                    {
+                        lineWriter.WriteLine(p.UniqueID);
+                    }
+                }
+            }
+        }
+
+        internal static PickupableObject GetMasterItemEntryFromUID(ItemLookup item)
+        {
+            return GetMasterItemEntryFromUID((int)item);
+        }
+
+        internal static PickupableObject GetMasterItemEntryFromUID(int uniqueID)
+        {
+            return FullItemLookup.TryGetValue(uniqueID, out PickupableObject item) ? item : null;
+        }
+
+        internal static int GetIDFromNameCaseInsensitive(string inName)
+        {
+            PickupableObject item = FullItemList.Find(p => string.Equals(p.Name, inName, StringComparison.OrdinalIgnoreCase));
+            return item != null ? item.UniqueID : -1;
+        }
+
+        /// <summary>
+        /// A copy of the item as a new item, in the game's items or the hidden ones; returns its ID.
+        /// </summary>
+        internal static int CopyToNewItem(int lootIdx, bool inGame)
+        {
+            AddNewItem(lootIdx);
+            PickupableObject copy = FullItemList[FullItemList.Count - 1];
+            if (!inGame)
+            {
+                EAItems.Remove(copy);
+                OtherItems.Add(copy);
+            }
+            return copy.UniqueID;
+        }
+
+        /// <summary>
+        /// Takes the item out of use. Its ID stays taken, so the IDs after it keep theirs; it is
+        /// saved among the hidden items.
+        /// </summary>
+        internal static void RemoveItem(int lootIdx)
+        {
+            if (FullItemLookup.TryGetValue(lootIdx, out PickupableObject item))
+            {
+                FullItemLookup.Remove(lootIdx);
+                EAItems.Remove(item);
+                OtherItems.Remove(item);
+            }
+        }
+
+        /// <summary>
+        /// Moves the item between the game's items and the hidden ones, and its text between
+        /// their text files.
+        /// </summary>
+        internal static void SwitchLoottable(PickupableObject item)
+        {
+            bool toGame = !EAItems.Contains(item);
+            (toGame ? OtherItems : EAItems).Remove(item);
+            (toGame ? EAItems : OtherItems).Add(item);
+            string from = toGame ? "Text_EN_HiddenPickups" : "Text_EN_Pickups";
+            foreach (string key in new[] { item.DisplayNameKey(), item.DisplayDescriptionKey() })
+            {
+                if (TextManager.KeysForFile.ContainsKey(from))
+                {
+                    TextManager.KeysForFile[from].Remove(key);
+                }
+            }
+            AddTextForPickup(item, toGame ? "Text_EN_Pickups" : "Text_EN_HiddenPickups");
+        }
+
+        /// <summary>
+        /// Puts the item's name and description keys in the text file, with the item's own text
+        /// where a key has none.
+        /// </summary>
+        internal static void AddTextForPickup(PickupableObject item, string textFile)
+        {
+            foreach ((string key, string text) in new[] { (item.DisplayNameKey(), item.Name), (item.DisplayDescriptionKey(), item.Description) })
+            {
+                if (!TextManager.DoesTextExist(key))
+                {
+                    TextManager.AddText(textFile, key, text);
+                }
+                else if (!TextManager.GetFileForKey(key).Equals(textFile))
+                {
+                    if (!TextManager.KeysForFile.ContainsKey(textFile))
+                    {
+                        TextManager.KeysForFile.Add(textFile, new List<string>());
+                    }
+                    TextManager.KeysForFile[textFile].Add(key);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Legacy items are those no longer in the game: hidden or removed ones.
+        /// </summary>
+        internal static bool IsLegacyItem(int itemID)
+        {
+            return !FullItemLookup.TryGetValue(itemID, out PickupableObject item) || !EAItems.Contains(item);
+        }
+
+        /// <summary>
+        /// Items found in the fae lands: in a loot table of Tir Na Nog, Evergreen, the Briar or
+        /// the Voide.
+        /// </summary>
+        internal static bool IsFaeItem(ItemLookup item)
+        {
+            foreach (LootTableIDLookup table in Enum.GetValues(typeof(LootTableIDLookup)))
+            {
+                string name = table.ToString().ToUpperInvariant();
+                if ((name.Contains("TIRNANOG") || name.Contains("EVERGREEN") || name.Contains("BRIAR") || name.Contains("VOIDE")) && DoesLoottableContainItem(table, (int)item))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        internal static bool TryGetItemLookupFromLookID(int itemID, out ItemLookup item)
+        {
+            item = (ItemLookup)itemID;
+            return Enum.IsDefined(typeof(ItemLookup), item);
+        }
+
+        internal static PickupType GetItemType(ItemLookup item)
+        {
+            return FullItemLookup[(int)item].typeOfPickup;
+        }
+
+        /// <summary>
+        /// The base cost of what the stall sells.
+        /// </summary>
+        internal static int GetItemCost(Component_Stall stall)
+        {
+            return FullItemLookup.TryGetValue(stall.ItemToSell, out PickupableObject item) ? item.Cost : 0;
+        }
+        #endregion
+
+        #region Loot tables
+        internal static bool DoesLoottableContainItem(LootTableIDLookup table, int itemID)
+        {
+            return (int)table < LootTables.Count && LootTables[(int)table].ContainsLootIdx(itemID);
+        }
+
+        internal static int GetLootTableCountContaining(int itemID)
+        {
+            return LootTables.Count(table => table.ContainsLootIdx(itemID));
+        }
+
+        internal static string[] GetLootTableNames()
+        {
+            return LootTables.Select(table => table.Name).ToArray();
+        }
+
+        /// <summary>
+        /// An item the table drops, weighted by its drop chances.
+        /// </summary>
+        internal static ItemLookup GetRandomItemFromLoottable(LootTableIDLookup table)
+        {
+            LootTable lootTable = LootTables[(int)table];
+            return (ItemLookup)lootTable.LootPositions[lootTable.GetLootPosition()];
+        }
+
+        /// <summary>
+        /// A random item of the game matching the filter and not in the exclusions table; -1 when
+        /// there is none.
+        /// </summary>
+        internal static int GetRandomPickupBasedOnFilter(FilterForItems filter, LootTableIDLookup? exclusions = null)
+        {
+            List<PickupableObject> items = EAItems.Where(item => Component_Inventory.MatchesFilter(item, filter) && (!exclusions.HasValue || !DoesLoottableContainItem(exclusions.Value, item.UniqueID))).ToList();
+            return items.Count == 0 ? -1 : items[BaseGame.randgenerator.Next(items.Count)].UniqueID;
+        }
+
+        /// <summary>
+        /// A random item of the type, from the game's items only when inGameOnly; -1 when none.
+        /// </summary>
+        internal static int GetRandomPickupBasedOnType(PickupType type, bool inGameOnly = false)
+        {
+            List<PickupableObject> items = (inGameOnly ? EAItems : FullItemLookup.Values.ToList()).Where(item => item.typeOfPickup == type).ToList();
+            return items.Count == 0 ? -1 : items[BaseGame.randgenerator.Next(items.Count)].UniqueID;
+        }
+        #endregion
+
+        #region Proverbs
+        private static ref int ProverbField(ProverbSet set, ColumnType column)
+        {
+            if (column == ColumnType.LocProverb2)
+            {
+                return ref set.LocationProverb2;
+            }
+            if (column == ColumnType.UseProverb)
+            {
+                return ref set.UseProverb;
+            }
+            return ref set.LocationProverb1;
+        }
+
+        /// <summary>
+        /// The item's proverb for the column (LocProverb1, LocProverb2 or UseProverb); -1 for none.
+        /// </summary>
+        internal static int GetProverb(int itemID, ColumnType column)
+        {
+            return ItemProverbs.TryGetValue(itemID, out ProverbSet set) ? ProverbField(set, column) : -1;
+        }
+
+        internal static void SetProverb(int itemID, ColumnType column, int proverbID)
+        {
+            if (!ItemProverbs.ContainsKey(itemID))
+            {
+                ItemProverbs.Add(itemID, new ProverbSet());
+            }
+            ProverbField(ItemProverbs[itemID], column) = proverbID;
+        }
+
+        /// <summary>
+        /// The item a proverb is about, or -1.
+        /// </summary>
+        internal static int GetItemForProverb(int proverbID)
+        {
+            foreach (KeyValuePair<int, ProverbSet> pair in ItemProverbs)
+            {
+                if (pair.Value.LocationProverb1 == proverbID || pair.Value.LocationProverb2 == proverbID || pair.Value.UseProverb == proverbID)
+                {
+                    return pair.Key;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// One line an item: item ID, then its three proverbs.
+        /// </summary>
+        internal static void SaveItemProverbs()
+        {
+            using (StreamWriter sw = new StreamWriter(ItemProverbsFile))
+            {
+                foreach (KeyValuePair<int, ProverbSet> pair in ItemProverbs)
+                {
+                    sw.WriteLine(pair.Key + "," + pair.Value.ToString());
+                }
+            }
+        }
+        #endregion
+
+        #region Secret boxes
+        internal static SecretBoxContents GetSecretBox(int boxID)
+        {
+            return SecretBoxes.Find(box => box.UID == boxID);
+        }
+
+        internal static void AddNewSecretBox()
+        {
+            SecretBoxes.Add(new SecretBoxContents() { UID = SecretBoxes.Count == 0 ? 0 : SecretBoxes.Max(box => box.UID) + 1 });
+        }
+
+        internal static void SaveFamilySecrets()
+        {
+            using (StreamWriter sw = new StreamWriter(FamilySecretsFile))
+            {
+                foreach (SecretBoxContents box in SecretBoxes)
+                {
+                    sw.WriteLine(box.GetSaveString());
+                }
+            }
+        }
+        #endregion
 
         internal static int GetDemoItemCount()
         {
@@ -415,6 +783,12 @@ namespace TopDownEditor
             {
                 LootDropChanceTotal += LootDropChances[i];
             }
+
+            if (lineSplits.Length > 5)
+            {
+                StarRating = int.Parse(lineSplits[4]);
+                lootTableType = (LootTableType)int.Parse(lineSplits[5]);
+            }
         }
 
         public override string ToString()
@@ -443,7 +817,89 @@ namespace TopDownEditor
 
             // This must match the format the line constructor parses. An empty table saves as an
             // empty line.
-            return output.Substring(0, output.Length - 1) + "|" + Name + "|" + lootQ.TrimEnd(',') + "|" + lootDC.TrimEnd(',');
+            return output.Substring(0, output.Length - 1) + "|" + Name + "|" + lootQ.TrimEnd(',') + "|" + lootDC.TrimEnd(',') + "|" + StarRating + "|" + (int)lootTableType;
+        }
+
+        /// <summary>
+        /// The rating what the table gives comes at, and what kind of loot it holds.
+        /// </summary>
+        public int StarRating = 1;
+        public LootTableType lootTableType = LootTableType.Other;
+
+        public int Count
+        {
+            get { return LootPositions.Count; }
+        }
+
+        internal int GetStarRating()
+        {
+            return StarRating;
+        }
+
+        internal bool ContainsItemID(int itemID)
+        {
+            return ContainsLootIdx(itemID);
+        }
+
+        internal List<int> GetAllItems()
+        {
+            return new List<int>(LootPositions);
+        }
+
+        /// <summary>
+        /// The item at a place in the table.
+        /// </summary>
+        internal int GetLootAtPosition(int position)
+        {
+            return LootPositions[position];
+        }
+
+        internal int GetLootPosition(int position)
+        {
+            return GetLootAtPosition(position);
+        }
+
+        /// <summary>
+        /// How many of the table's places hold the item.
+        /// </summary>
+        internal int GetLootCount(int itemID)
+        {
+            return LootPositions.Count(position => position == itemID);
+        }
+
+        /// <summary>
+        /// A weighted random item of the table, -1 when the table is empty.
+        /// </summary>
+        internal int GetRandomLoot()
+        {
+            return LootPositions.Count > 0 ? GetLootPosition() : -1;
+        }
+
+        /// <summary>
+        /// A random item of the table that the filter takes and the player does not carry, -1 when
+        /// there is none.
+        /// </summary>
+        internal int FindItemNotInInventory(FilterForItems filter)
+        {
+            List<int> notHeld = LootPositions.FindAll(itemID => Component_Inventory.MatchesFilter(itemID, filter) && !GameStatePlayGame.player.Inventory.ContainsItemOfID(itemID));
+            return notHeld.Count > 0 ? notHeld[BaseGame.randgenerator.Next(notHeld.Count)] : -1;
+        }
+
+        internal void AddLootDrop(int itemID)
+        {
+            if (!LootPositions.Contains(itemID))
+            {
+                LootPositions.Add(itemID);
+                LootDropChances.Add(1);
+                LootDropChanceTotal += 1;
+            }
+        }
+
+        internal void ClearTable()
+        {
+            LootPositions.Clear();
+            LootDropChances.Clear();
+            LootDropChanceTotal = 0;
         }
 
         public bool ContainsLootIdx(int idx)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -27,13 +28,35 @@ namespace TopDownEditor
 		public List<MapNode> Links = new List<MapNode>();
 		public bool UpdatedCollision;
 
+		/// <summary>
+		/// The UniqueID of the node's level, and whether the player has been there and has its
+		/// map.
+		/// </summary>
+		public int MapID = -1;
+		public bool Visited;
+		public bool HasMap;
+
+		/// <summary>
+		/// Set by DrawLocalMap for the level the player is on: where the player was, whether that
+		/// is inside the level's cloud boundary, and the scale the map was drawn at (0 before it
+		/// has been drawn).
+		/// </summary>
+		public static Vector2 lastKnownPlayerLocation;
+		public static bool insideCloudBoundary;
+		public static float RenderTargetScale;
+
+		public MapNode()
+		{
+		}
+
 		public MapNode(Point point, string name)
 		{
 			position = new Rectangle(point, new Point(16));
 			Name = name;
 			if (GameStatePlayGame.Overview != null)
 			{
-				SelectableMap map = GameStatePlayGame.Overview.GetSelectableMap(Name);
+				MapID = GameStatePlayGame.Overview.GetLevelIndexOf(name);
+				OverviewMap map = GameStatePlayGame.Overview.GetSelectableMap(Name);
 				if (map != null)
 				{
 					// Integer division drops a trailing odd row or column, so a 33-tile-wide map
@@ -103,6 +126,59 @@ namespace TopDownEditor
 			// The close hint is drawn on every map node, current or not, and shows the controller
 			// label only while the mouse override is off.
 			game.DrawOutlinedString((BaseGame.LastUsedController && !GameStatePlayGame.MouseOverride ?"B to Close":"RMB to Close"), new Vector2(BaseGame.PixelWindowRect.Width - 130, BaseGame.PixelWindowRect.Height-25), Color.Black, Color.White);
+		}
+
+		/// <summary>
+		/// Where a world position falls on the map drawn with that scale and offset.
+		/// </summary>
+		internal Vector2 PositionToMapTexturePosition(Vector2 worldPosition, ScaleAndOffset sao)
+		{
+			return sao.Offset + worldPosition * sao.Scale;
+		}
+
+		/// <summary>
+		/// Draws the level's ground layer shrunk to fit the screen, fading in with lerpIn, and
+		/// records where the player is on it. The labels the filter picks are drawn by the caller.
+		/// </summary>
+		internal ScaleAndOffset DrawLocalMap(BaseGame game, TopDownMap map, bool trackPlayer, LocalMapFilter filter, float lerpIn)
+		{
+			Rectangle area = Renderer.RenderRectangle;
+			ScaleAndOffset sao = new ScaleAndOffset();
+			sao.Scale = Math.Min(area.Width / (float)map.PixelWidth, area.Height / (float)map.PixelHeight);
+			sao.Offset = area.Center.ToVector2() - new Vector2(map.PixelWidth, map.PixelHeight) * sao.Scale / 2;
+			int tileSize = (int)Math.Ceiling(map.actualTileSize * sao.Scale);
+			Color tint = Color.White * MathHelper.Clamp(lerpIn, 0, 1);
+			for (int y = 0; y < map.MapHeight; y++)
+			{
+				for (int x = 0; x < map.MapWidth; x++)
+				{
+					if (map.grid[y, x, 0].tileID >= 0)
+					{
+						Vector2 corner = PositionToMapTexturePosition(new Vector2(x * map.actualTileSize, y * map.actualTileSize), sao);
+						game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(map.grid[y, x, 0].tileID), new Rectangle(corner.ToPoint(), new Point(tileSize)), tint);
+					}
+				}
+			}
+
+			RenderTargetScale = sao.Scale;
+			if (trackPlayer && GameStatePlayGame.player != null && GameStatePlayGame.currentMap == map)
+			{
+				lastKnownPlayerLocation = GameStatePlayGame.player.MovementComp.Location.Center.ToVector2();
+				insideCloudBoundary = map.CloudBoundary == null || map.CloudBoundary.PointInside(lastKnownPlayerLocation, false);
+			}
+			return sao;
+		}
+
+		/// <summary>
+		/// Draws the node on the world map, in the highlight colour while the mouse is over it,
+		/// and tells whether it is.
+		/// </summary>
+		internal bool DrawHighlight(BaseGame game, Point worldMapOffset, OverviewMapSelector overview, Color highlight, Color normal)
+		{
+			Rectangle node = new Rectangle(worldMapOffset + position.Location / new Point(2), position.Size);
+			bool mouseOver = node.Contains(BaseGame.mouseInput.MousePosition.Location);
+			game.DrawRectOutline(mouseOver ? highlight : normal, node, 2);
+			return mouseOver;
 		}
 
 		public bool IsCurrentMap()

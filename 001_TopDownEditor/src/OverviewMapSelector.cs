@@ -21,15 +21,15 @@ namespace TopDownEditor
         [XmlIgnore]
         public bool SelectedMap = false;
 
-        public List<SelectableMap> allMaps { get; set; }
+        public List<OverviewMap> allMaps { get; set; }
 
         public Point CameraPosition; 
 
         public string ProjectName { get; set; }
         [XmlIgnore]
-        public SelectableMap mouseoverMap;
+        public OverviewMap mouseoverMap;
         [XmlIgnore]
-        public SelectableMap editingMap;
+        public OverviewMap editingMap;
         public static bool StealthMode = false;
         /// <summary>
         /// One serializer is shared by both loading and saving.
@@ -90,20 +90,24 @@ namespace TopDownEditor
             {
                 loadedOverview = new OverviewMapSelector();
 
-                loadedOverview.allMaps = new List<SelectableMap>();
-                loadedOverview.allMaps.Add(new SelectableMap("Willowdown Farm", 200, 200, 600, 200, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Cowpat Farm", 200, 200, 200, 200, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Village", 800, 800, 500, 600, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Cuckoo Wood", 400, 400, 400, 100, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Mosswhisper Ruin", 150, 150, 800, 100, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Candlewych Cottage", 250, 250, 100, 500, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Crumblechalk Mine", 300, 300, 900, 600, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Flickering Grotto", 300, 300, 600, 800, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Dreamers Nook", 300, 300, 100, 900, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Pet Graveyard", 150, 150, 300, 900, ReleaseValue.First_Release));
-                loadedOverview.allMaps.Add(new SelectableMap("Sorrowpoint Cemetary", 200, 200, 100, 100, ReleaseValue.First_Release));
+                loadedOverview.allMaps = new List<OverviewMap>();
+                loadedOverview.allMaps.Add(new OverviewMap("Willowdown Farm", 200, 200, 600, 200, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Cowpat Farm", 200, 200, 200, 200, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Village", 800, 800, 500, 600, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Cuckoo Wood", 400, 400, 400, 100, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Mosswhisper Ruin", 150, 150, 800, 100, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Candlewych Cottage", 250, 250, 100, 500, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Crumblechalk Mine", 300, 300, 900, 600, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Flickering Grotto", 300, 300, 600, 800, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Dreamers Nook", 300, 300, 100, 900, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Pet Graveyard", 150, 150, 300, 900, ReleaseValue.First_Release));
+                loadedOverview.allMaps.Add(new OverviewMap("Sorrowpoint Cemetary", 200, 200, 100, 100, ReleaseValue.First_Release));
 
 
+                for (int i = 0; i < loadedOverview.allMaps.Count; i++)
+                {
+                    loadedOverview.allMaps[i].UniqueID = i;
+                }
                 loadedOverview.ProjectName = name;
                 loadedOverview.Save();
             }
@@ -227,9 +231,11 @@ namespace TopDownEditor
                     {
                         // A new area starts at 10 by 10 at the mouse and goes straight into
                         // renaming.
-                        allMaps.Add(new SelectableMap("TestMap", 10, 10,
+                        allMaps.Add(new OverviewMap("TestMap", 10, 10,
                             BaseGame.MouseRelativePosition.X, BaseGame.MouseRelativePosition.Y, ReleaseValue.First_Release)); 
                         editingMap = allMaps[allMaps.Count - 1];
+                        editingMap.UniqueID = allMaps.Max(map => map.UniqueID) + 1;
+                        mapLookup = null;
                         EnterNameMode = true;
                         enterName.EnterMode(editingMap.LevelName);
                     }
@@ -371,12 +377,12 @@ namespace TopDownEditor
                     if (allMaps[i].OnScreenRect.Intersects(BaseGame.MouseRelativePosition))
                     {
                         //Remove other links
-                        if (selectedExit.DestinationLevel != allMaps[i].LevelName)
+                        if (selectedExit.DestinationID != allMaps[i].UniqueID)
                             ClearExistingLink(selectedExit);
 
                         // Clicking an area points the exit at it, and the old link on the previous
                         // target is cleared first only when the target is a different area.
-                        allMaps[i].GetOrCreateFreeLevelLink(selectedExit); 
+                        allMaps[i].GetOrCreateFreeLevelLink(selectedExit, editingMap.UniqueID); 
                     }
                 }
             }
@@ -390,7 +396,7 @@ namespace TopDownEditor
         {
             for (int i = 0; i < allMaps.Count; i++)
             {
-                if (linkToRemove.DestinationLevel != allMaps[i].LevelName)
+                if (linkToRemove.DestinationID != allMaps[i].UniqueID)
                     ClearExistingLink(linkToRemove);
             }
             editingMap.RemoveLink(linkToRemove);
@@ -413,7 +419,7 @@ namespace TopDownEditor
             //reset other maps to have no destination link
             for (int i = 0; i < allMaps.Count; i++)
             {
-                if (allMaps[i].LevelName.Equals(selectedExit.DestinationLevel))
+                if (allMaps[i].UniqueID == selectedExit.DestinationID)
                 {
                     allMaps[i].ClearLink(selectedExit.DestinationMarker);
                     return;
@@ -453,10 +459,10 @@ namespace TopDownEditor
                 allMaps[i].Draw(game);
                 for (int j = 0; j < allMaps[i].LevelLinks.Count; j++)
                 {
-                    if (!String.IsNullOrEmpty(allMaps[i].LevelLinks[j].DestinationLevel))
+                    if (allMaps[i].LevelLinks[j].DestinationID != -1)
                     {
                         Vector2 destinationPosition = GetDestinationPosition(
-                            allMaps[i].LevelLinks[j].DestinationLevel, allMaps[i].LevelLinks[j].DestinationMarker);
+                            allMaps[i].LevelLinks[j].DestinationID, allMaps[i].LevelLinks[j].DestinationMarker);
                         
                         // The line for a link starts below its area, with links spaced 30 pixels
                         // apart, for example link 2 starts at X+70 and Bottom+20.
@@ -487,11 +493,11 @@ namespace TopDownEditor
         /// An unknown destination returns Vector2.Zero, so its link line is drawn to the world
         /// origin.
         /// </summary>
-        private Vector2 GetDestinationPosition(string destinationLevel, string destinationMarker)
+        private Vector2 GetDestinationPosition(int destinationID, string destinationMarker)
         {
             for (int i = 0; i < allMaps.Count; i++)
             {
-                if (allMaps[i].LevelName.Equals(destinationLevel))
+                if (allMaps[i].UniqueID == destinationID)
                     return allMaps[i].GetLinkPosition(destinationMarker);
             }
             return Vector2.Zero;
@@ -582,7 +588,12 @@ namespace TopDownEditor
             return levels;
         }
 
-        internal SelectableMap GetSelectableMap(string destinationLevel)
+        internal OverviewMap GetSelectableMap(int levelID)
+        {
+            return MapLookup.TryGetValue(levelID, out OverviewMap map) ? map : null;
+        }
+
+        internal OverviewMap GetSelectableMap(string destinationLevel)
         {
             for (int i = 0; i < allMaps.Count; i++)
             {
@@ -630,5 +641,269 @@ namespace TopDownEditor
                     allMaps[i].AssociatedMap.ClearGameObjects();
             }
         }
+
+        #region Level and home lookups
+        /// <summary>
+        /// One colour per region, for the links drawn on the overview.
+        /// </summary>
+        public static Color[] RegionColors = new Color[] { Color.BlueViolet, Color.Gold, Color.LimeGreen, Color.DarkOliveGreen, Color.SlateGray, Color.ForestGreen,
+            Color.HotPink, Color.SeaGreen, Color.Firebrick, Color.Indigo, Color.White, Color.Orange };
+
+        /// <summary>
+        /// The UID the next new home takes.
+        /// </summary>
+        public int IDForNewHome;
+
+        [XmlIgnore]
+        internal ItemOverview eAItemChecklist;
+        [XmlIgnore]
+        public PrefabObject objectToFocusOnLoad;
+
+        private Dictionary<int, OverviewMap> mapLookup;
+        private Dictionary<int, SimHome> homeLookup;
+        private List<KeyValuePair<OverviewMap, DevelopmentNote>> feedbackNotes = new List<KeyValuePair<OverviewMap, DevelopmentNote>>();
+
+        /// <summary>
+        /// Every level by its UniqueID, rebuilt when levels are added or removed.
+        /// </summary>
+        [XmlIgnore]
+        public Dictionary<int, OverviewMap> MapLookup
+        {
+            get
+            {
+                if (mapLookup == null || mapLookup.Count != allMaps.Count)
+                {
+                    mapLookup = new Dictionary<int, OverviewMap>();
+                    foreach (OverviewMap map in allMaps)
+                    {
+                        mapLookup[map.UniqueID] = map;
+                    }
+                }
+                return mapLookup;
+            }
+        }
+
+        /// <summary>
+        /// Every home of every level by its UID. New homes are added to it as they are made.
+        /// </summary>
+        [XmlIgnore]
+        public Dictionary<int, SimHome> HomeLookup
+        {
+            get
+            {
+                if (homeLookup == null)
+                {
+                    homeLookup = new Dictionary<int, SimHome>();
+                    foreach (OverviewMap map in allMaps)
+                    {
+                        foreach (SimHome home in map.Homes ?? new List<SimHome>())
+                        {
+                            homeLookup[home.UID] = home;
+                            IDForNewHome = Math.Max(IDForNewHome, home.UID + 1);
+                        }
+                    }
+                }
+                return homeLookup;
+            }
+        }
+
+        /// <summary>
+        /// The UniqueID of the named level, -1 when there is none.
+        /// </summary>
+        internal int GetLevelIndexOf(string mapName)
+        {
+            OverviewMap map = allMaps.Find(level => level.LevelName == mapName);
+            return map != null ? map.UniqueID : -1;
+        }
+
+        internal string GetLastLoadedMapName()
+        {
+            return LastLoadedMap;
+        }
+
+        internal void SelectMap(int levelID, bool loadMap)
+        {
+            if (MapLookup.ContainsKey(levelID))
+            {
+                SelectMap(MapLookup[levelID].LevelName);
+                if (loadMap)
+                {
+                    SelectedMap = true;
+                    HandleLoadingMap();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets the camera to where the exit's partner in the destination level starts the player.
+        /// </summary>
+        internal void SetCameraPositionToDestination(ScriptObject_LevelExit levelExit)
+        {
+            ScriptObject_LevelExit destination = MapLookup.ContainsKey(levelExit.DestinationID) ? MapLookup[levelExit.DestinationID].GetMarker(levelExit.DestinationMarker) : null;
+            if (destination != null)
+            {
+                CameraPosition = destination.StartPoint;
+            }
+        }
+
+        /// <summary>
+        /// Opens a level in the editor, at the point or with the prefab selected.
+        /// </summary>
+        internal void OpenLevel(string levelName, Point location)
+        {
+            CameraPosition = location;
+            LoadLevel(levelName);
+        }
+
+        internal void OpenLevel(string levelName, PrefabObject focusOn)
+        {
+            objectToFocusOnLoad = focusOn;
+            if (focusOn != null)
+            {
+                CameraPosition = focusOn.Location;
+            }
+            LoadLevel(levelName);
+        }
+
+        internal void ChangedResolution()
+        {
+            SaveButton.UpdateLocation(BaseGame.GameWindowWidth - 170, 20);
+        }
+
+        internal void PauseMusic()
+        {
+            GameStatePlayGame.StopMusic();
+        }
+
+        internal void SetupItemview()
+        {
+            eAItemChecklist = new ItemOverview();
+            eAItemChecklist.Setup(this);
+        }
+
+        internal RegionRep GetRegionForLevel(int levelID)
+        {
+            return MapLookup.ContainsKey(levelID) ? (RegionRep)MapLookup[levelID].RegionID : RegionRep.NONE;
+        }
+
+        internal bool IsHubLevel(int levelID)
+        {
+            return GetRegionForLevel(levelID) == RegionRep.HUB;
+        }
+
+        /// <summary>
+        /// The exit of the first level that leads on towards the second, null when there is no way.
+        /// </summary>
+        internal ScriptObject_LevelExit GetLinkToLevel(int fromLevelID, int toLevelID)
+        {
+            if (!MapLookup.ContainsKey(fromLevelID) || !MapLookup.ContainsKey(toLevelID))
+            {
+                return null;
+            }
+
+            List<int> route = NodeConnection.CalculateMapNodeRoute(this, fromLevelID, toLevelID, true, false);
+            int nextLevel = route.Count > 0 ? route[0] : toLevelID;
+            return MapLookup[fromLevelID].LevelLinks.Find(link => link.DestinationID == nextLevel);
+        }
+
+        internal Point GetNearestExitFromLevelToDestinationLevel(int fromLevelID, int toLevelID)
+        {
+            ScriptObject_LevelExit exit = GetLinkToLevel(fromLevelID, toLevelID);
+            return exit != null ? exit.Location.Center : Point.Zero;
+        }
+
+        /// <summary>
+        /// Opens or closes every exit with that name.
+        /// </summary>
+        internal void SetLevelLinkState(string exitName, bool open)
+        {
+            foreach (OverviewMap map in allMaps)
+            {
+                foreach (ScriptObject_LevelExit exit in map.LevelLinks)
+                {
+                    if (exit.Name == exitName)
+                    {
+                        exit.SetExitState(open);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Home names indexed by UID, for picking a home from a list.
+        /// </summary>
+        internal string[] GetAllHomes()
+        {
+            string[] homes = new string[HomeLookup.Count > 0 ? HomeLookup.Keys.Max() + 1 : 0];
+            for (int i = 0; i < homes.Length; i++)
+            {
+                homes[i] = HomeLookup.ContainsKey(i) ? HomeLookup[i].Name : "";
+            }
+            return homes;
+        }
+
+        /// <summary>
+        /// The UID of the home with that name, -1 when there is none.
+        /// </summary>
+        internal int GetHomeID(string homeName)
+        {
+            SimHome home = HomeLookup.Values.FirstOrDefault(simHome => simHome.Name == homeName);
+            return home != null ? home.UID : -1;
+        }
+
+        private OverviewMap GetOverviewMapFor(TopDownMap map)
+        {
+            return map != null ? allMaps.Find(level => level.LevelName == map.MapName) : null;
+        }
+
+        internal string[] GetHouseNamesOnMap(TopDownMap map)
+        {
+            OverviewMap level = GetOverviewMapFor(map);
+            return level != null ? level.Homes.Select(home => home.Name).ToArray() : new string[0];
+        }
+
+        /// <summary>
+        /// The UID of the option'th home of the map being edited, -1 when there is none.
+        /// </summary>
+        internal int GetHomeIDOnMap(int option)
+        {
+            OverviewMap level = GetOverviewMapFor(GameStateGameModeEditor.currentMap);
+            return level != null && option >= 0 && option < level.Homes.Count ? level.Homes[option].UID : -1;
+        }
+
+        /// <summary>
+        /// Reads the feedback notes written in play (map|x,y|type|text, one file per user) into
+        /// their levels' notes, in place of the ones read before.
+        /// </summary>
+        internal void LoadDevNotes()
+        {
+            foreach (KeyValuePair<OverviewMap, DevelopmentNote> note in feedbackNotes)
+            {
+                note.Key.DevNotes.Remove(note.Value);
+            }
+            feedbackNotes.Clear();
+
+            foreach (string filename in Directory.GetFiles("..", "DevNotes*.txt"))
+            {
+                foreach (string line in File.ReadAllLines(filename))
+                {
+                    string[] chunks = line.Split(new char[] { '|' }, 4);
+                    if (chunks.Length < 4 || !int.TryParse(chunks[0], out int levelID) || !MapLookup.ContainsKey(levelID))
+                    {
+                        continue;
+                    }
+                    string[] position = chunks[1].Split(',');
+                    DevelopmentNote note = new DevelopmentNote()
+                    {
+                        createdDate = File.GetLastWriteTime(filename),
+                        Details = "[" + (DevNoteType)int.Parse(chunks[2]) + "] " + chunks[3],
+                        Location = new Rectangle(int.Parse(position[0]), int.Parse(position[1]), 32, 32)
+                    };
+                    MapLookup[levelID].DevNotes.Add(note);
+                    feedbackNotes.Add(new KeyValuePair<OverviewMap, DevelopmentNote>(MapLookup[levelID], note));
+                }
+            }
+        }
+        #endregion
     }
 }

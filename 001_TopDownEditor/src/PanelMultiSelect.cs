@@ -132,12 +132,12 @@ namespace TopDownEditor
                 if (this.gameObjectState.selectedobjects[i].GetGameObject() is PlaceableObject placeableItem)
                 {
                     comboSprite.AddComponent(new ComboSpriteComponent(placeableItem.SpriteIdx, 
-                        this.gameObjectState.selectedobjects[i].Location - startPoint));
+                        this.gameObjectState.selectedobjects[i].Location - startPoint), false);
                 }
                 else if ( this.gameObjectState.selectedobjects[i].GetGameObject() is PlaceableAnimatedObject animItem )
                 {
                     comboSprite.AddComponent(new AnimComboSpriteComponent(animItem.SpriteIdx,
-                        this.gameObjectState.selectedobjects[i].Location - startPoint));
+                        this.gameObjectState.selectedobjects[i].Location - startPoint), false);
                 }
             }
             BaseGame.comboSpriteData.comboSprites.Add(comboSprite);

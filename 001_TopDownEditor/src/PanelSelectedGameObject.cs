@@ -58,19 +58,19 @@ namespace TopDownEditor
         public PanelSelectedGameObject(int x, int y) : base(x, y, "Selected Object")
         {
             LevelNameDropdown = new GUIControlDropdown(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 25), "Level Name", GameStateGameModeEditor.currentOverview.GetListOfLevels(), 0);
-            LevelNameDropdown.ChangedIndex += ChangedLevelName;
+            LevelNameDropdown.ChangedIndex += i => ChangedLevelName();
             LevelNameDropdown.ChangedDropDown += ChangedDropDown;
 
             MarkerNameDropdown = new GUIControlDropdown(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 25), "Marker Name", GameStateGameModeEditor.currentOverview.GetMarkersForLevel(""), 0);
-            MarkerNameDropdown.ChangedIndex += ChangedMarkerName;
+            MarkerNameDropdown.ChangedIndex += i => ChangedMarkerName();
             MarkerNameDropdown.ChangedDropDown += ChangedDropDown;
 
             InteractableTypeDropdown = new GUIControlDropdown(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 25), "Type", InteractableObject.GetTypes(), 0);
-            InteractableTypeDropdown.ChangedIndex += ChangedInteractableType;
+            InteractableTypeDropdown.ChangedIndex += i => ChangedInteractableType();
             InteractableTypeDropdown.ChangedDropDown += ChangedDropDown;
 
             MarkerTypeDropdown = new GUIControlDropdown(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 25), "Type", ScriptObject_LevelMarker.GetTypes(), 0);
-            MarkerTypeDropdown.ChangedIndex += ChangedMarkerType;
+            MarkerTypeDropdown.ChangedIndex += i => ChangedMarkerType();
             MarkerTypeDropdown.ChangedDropDown += ChangedDropDown;
 
             DeleteButton = new GUIControlButton(new Rectangle(0, 0, 64, CONTROL_HEIGHT), "Delete", TextLocation.MiddleMiddle);

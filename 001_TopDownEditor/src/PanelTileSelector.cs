@@ -50,7 +50,7 @@ namespace TopDownEditor
             scrollbar.ChangedScrollPosition += ChangedScrollPosition;
             tagFilterDropdown = new MonoProtoFramework.GUI.GUIControlDropdown(new Rectangle(x, y + HeaderButton.GetHeight(), EditorPanel.CONTROL_WIDTH, 30), "Tags To Filter", BaseGame.allSprites.tagNames.ToArray(), 0);
             tagFilterDropdown.HideDropDownOnClick = true;
-            tagFilterDropdown.ChangedIndex += ChangedFilterIndex;
+            tagFilterDropdown.ChangedIndex += i => ChangedFilterIndex();
             tagFilterDropdown.ChangedDropDown += ChangedDropDown;
             // This must run after the scrollbar and dropdown exist, because ChangedScrollPosition
             // reads the scrollbar and positions the tiles.

@@ -484,7 +484,38 @@ namespace TopDownEditor
 
         public int GetRewardPriceBasedOnRating(int rating)
         {
-            return (int)(Cost * (1 + (rating - 1) * VALUE_PER_STAR));
+            return (int)GetDecimalOrderCostBasedOnRating(rating);
+        }
+
+        /// <summary>
+        /// What a shop pays to order the item in at a rating, its value at that rating.
+        /// </summary>
+        public int GetOrderCostBasedOnRating(int rating)
+        {
+            return GetRewardPriceBasedOnRating(rating);
+        }
+
+        public float GetDecimalOrderCostBasedOnRating(int rating)
+        {
+            return Cost * (1 + (rating - 1) * VALUE_PER_STAR);
+        }
+
+        public bool IsInInventory()
+        {
+            return GameStatePlayGame.player.Inventory.ContainsItemOfID(UniqueID);
+        }
+
+        public bool IsLiquid()
+        {
+            return typeOfPickup == PickupType.LIQUID;
+        }
+
+        /// <summary>
+        /// Items with a rating, other than liquids, are the ones people ask for.
+        /// </summary>
+        public bool IsSuitableWantedItem()
+        {
+            return HasStarRating() && !IsLiquid();
         }
 
         /// <summary>
@@ -496,13 +527,13 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// What the item costs to buy, with the markup of the shop selling it (the given one, else
-        /// the item's own shop).
+        /// What the item costs to buy, with the markup percentage of the shop selling it (the given
+        /// one, else the item's own shop).
         /// </summary>
         public int GetCost(Shop shop = null)
         {
             Shop seller = shop ?? ParentShop;
-            return Math.Max(1, (int)Math.Ceiling(GetRewardPriceBasedOnRating(StarRating) * (seller != null ? seller.SaleMarkup : 1f)));
+            return Math.Max(1, (int)Math.Ceiling(GetRewardPriceBasedOnRating(StarRating) * (1 + (seller != null ? seller.SaleMarkup : 0) / 100f)));
         }
 
         public bool IdAndStarRatingEqual(PickupableObject other)

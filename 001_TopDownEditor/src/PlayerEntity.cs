@@ -1369,7 +1369,7 @@ namespace TopDownEditor
                 }
                 else if (BaseGame.IsKeyJustDown(Keys.R) || BaseGame.IsButtonJustDown(Buttons.Y))
                 {
-                    ScreenBanner.SetupTextToDisplay(BannerType.Large, LootManager.GetNewPickupableBasedOnID(readingItem).Name, LootManager.GetNewPickupableBasedOnID(readingItem).Description);
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.Large, LootManager.GetNewPickupableBasedOnID(readingItem).Name, LootManager.GetNewPickupableBasedOnID(readingItem).Description);
                     SetPlayerMode(PlayerMode.AnyKeyDismissRead);
                 }
                 return;
@@ -1392,7 +1392,7 @@ namespace TopDownEditor
                 if (BaseGame.IsKeyJustDown(Keys.E) || BaseGame.IsButtonJustDown(Buttons.A) || BaseGame.IsButtonJustDown(Buttons.X)  || BaseGame.IsButtonJustDown(Buttons.Y)  || BaseGame.IsButtonJustDown(Buttons.B)
                     || BaseGame.IsButtonJustDown(Buttons.DPadDown)|| BaseGame.IsButtonJustDown(Buttons.DPadLeft)|| BaseGame.IsButtonJustDown(Buttons.DPadRight) || BaseGame.IsButtonJustDown(Buttons.DPadUp) || BaseGame.mouseInput.MouseRightButtonJustPressed )
                 {
-                    ScreenBanner.ClearText();
+                    ScreenBannerManager.ClearText();
                     SetPlayerMode(PlayerMode.ThrowingMiniGame);
                 }
                 return;
@@ -1451,7 +1451,7 @@ namespace TopDownEditor
                     // Gift giving can leave a dismiss-on-any-key banner up. Switching to a
                     // temporary AnyKeyDismissRead remembers FreeMove as oldMode, so dismissing the
                     // banner goes back there.
-                    if (ScreenBanner.IsShowingAnyKeyDismiss)
+                    if (ScreenBannerManager.IsShowingAnyKeyDismiss)
                     {
                         SetTempPlayerMode(PlayerMode.AnyKeyDismissRead);
                     }
@@ -1503,7 +1503,7 @@ namespace TopDownEditor
                     ui_Sleeping.Cleanup();
                     ui_Sleeping.ResetState();
                     SetPlayerMode(PlayerMode.FreeMove);
-                    if (ScreenBanner.IsShowingAnyKeyDismiss)
+                    if (ScreenBannerManager.IsShowingAnyKeyDismiss)
                     {
                         SetTempPlayerMode(PlayerMode.AnyKeyDismissRead);
                     }
@@ -1841,7 +1841,7 @@ namespace TopDownEditor
                 StoreObject(LootManager.GetNewPickupableBasedOnID(readingItem), true);
                 readingItem = -1;
             }
-            ScreenBanner.ClearText();
+            ScreenBannerManager.ClearText();
             ReturnToPreviousMode();
         }
 
@@ -1915,7 +1915,7 @@ namespace TopDownEditor
             }
             else
             {
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Nothing to fill", "You need to empty an existing container or find a new one!",2);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Nothing to fill", "You need to empty an existing container or find a new one!",2);
             }
         }
 
@@ -2017,7 +2017,7 @@ namespace TopDownEditor
                 if (!SeenMiniGameRules)
                 {
                     SetPlayerMode(PlayerMode.MiniGameRules);
-                    ScreenBanner.SetupTextToDisplay(BannerType.Large, "Throwing Minigame", MiniGame.GetRulesText());
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.Large, "Throwing Minigame", MiniGame.GetRulesText());
                     SeenMiniGameRules = true;
                 }
 				else
@@ -2299,7 +2299,7 @@ namespace TopDownEditor
         {
             if (LootManager.FullItemList[inObjToPickup.StandinForObjectID].pickupType == PickupType.TOOLS)
             {
-                ScreenBanner.SetupTextToDisplay(BannerType.Large, "Collected Tool!", LootManager.FullItemList[inObjToPickup.StandinForObjectID].Name + "\n\n" + LootManager.FullItemList[inObjToPickup.StandinForObjectID].Description, -1, LootManager.FullItemList[inObjToPickup.StandinForObjectID].spriteIdx);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.Large, "Collected Tool!", LootManager.FullItemList[inObjToPickup.StandinForObjectID].Name + "\n\n" + LootManager.FullItemList[inObjToPickup.StandinForObjectID].Description, -1, LootManager.FullItemList[inObjToPickup.StandinForObjectID].spriteIdx);
                 SoundManager.PlaySound("ToolPickup", 0.1f);
                 // Tools are stored straight into the inventory and mapped to a slot, instead of
                 // being held.
@@ -2310,7 +2310,7 @@ namespace TopDownEditor
             {
                 int resultSprite = GetRecipeResultSprite(LootManager.FullItemList[inObjToPickup.StandinForObjectID].UniqueID);
                 SoundManager.PlaySound("PagePickup", 0.1f);
-                ScreenBanner.SetupTextToDisplay(BannerType.Large, "New Recipe Discovered!", LootManager.FullItemList[inObjToPickup.StandinForObjectID].Name , optionalsprite: resultSprite);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.Large, "New Recipe Discovered!", LootManager.FullItemList[inObjToPickup.StandinForObjectID].Name , optionalsprite: resultSprite);
                 readingItem = inObjToPickup.StandinForObjectID;
                 //Add options when this screen shows.  Store it; read it!
                 SetPlayerMode(PlayerMode.StoreOrReadChoice);
@@ -2318,7 +2318,7 @@ namespace TopDownEditor
             else if (LootManager.FullItemList[inObjToPickup.StandinForObjectID].pickupType == PickupType.PROVERB)
             {
                 SoundManager.PlaySound("PagePickup", 0.1f);
-                ScreenBanner.SetupTextToDisplay(BannerType.Large, "New Proverb Discovered!", GetProverbBannerText(inObjToPickup));
+                ScreenBannerManager.SetupTextToDisplay(BannerType.Large, "New Proverb Discovered!", GetProverbBannerText(inObjToPickup));
                 readingItem = inObjToPickup.StandinForObjectID;
                 SetPlayerMode(PlayerMode.AnyKeyDismissRead);
 
@@ -2501,7 +2501,7 @@ namespace TopDownEditor
             }
 			else
 			{
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Nothing to plant", "You don't have any seeds to place", 2);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Nothing to plant", "You don't have any seeds to place", 2);
             }
         }
 
@@ -2514,7 +2514,7 @@ namespace TopDownEditor
             }
 			else
 			{
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Nothing to store", "You don't have anything to store", 2);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Nothing to store", "You don't have anything to store", 2);
             }
         }
         internal void PrepForStoveScreen()
@@ -2528,7 +2528,7 @@ namespace TopDownEditor
             }
             else
             {
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Nothing to cook", "You don't have anything to cook", 2);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Nothing to cook", "You don't have anything to cook", 2);
             }
         }
 
@@ -2541,7 +2541,7 @@ namespace TopDownEditor
             }
             else
             {
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Nothing to offer", "You don't have anything to offer", 2);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Nothing to offer", "You don't have anything to offer", 2);
             }
         }
 

@@ -354,7 +354,7 @@ namespace TopDownEditor
             }
             if (showPopup)
             {
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "New Task!", gameTask.GetFormattedDisplayText(), 3);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "New Task!", gameTask.GetFormattedDisplayText(), 3);
             }
         }
 

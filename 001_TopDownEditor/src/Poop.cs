@@ -34,10 +34,10 @@ namespace TopDownEditor
       switch (type)
       {
         case BottleContent.PIGPOOP:
-          game.DrawExpandedSprite(collectable ? 21108 : 21110, location.Location);
+          UI_Helpers.DrawExpandedSprite(game, collectable ? 21108 : 21110, location.Location);
           break;
         case BottleContent.SHEEPPOOP:
-          game.DrawExpandedSprite(collectable ? 21107 : 21109, location.Location);
+          UI_Helpers.DrawExpandedSprite(game, collectable ? 21107 : 21109, location.Location);
           break;
         default:
           game.DrawColoredRectangle(location, Color.SandyBrown);

@@ -9,39 +9,46 @@ namespace TopDownEditor
     using Microsoft.Xna.Framework.Input;
 
     /// <summary>
-    /// A single on-screen message; a new call replaces the current one.
+    /// A single on-screen message; ScreenBannerManager keeps the one shown, and a new one replaces
+    /// it.
     /// </summary>
-    public static class ScreenBanner
+    public class ScreenBanner
     {
         const int HEADER_SIZE = 48;
         const int LARGE_HEADER_SIZE = 60;
 
 
-        internal static BannerType currentType = BannerType.Large;
-        static string Heading;
-        static string Details;
+        internal BannerType currentType = BannerType.Large;
+        string Heading;
+        string Details;
         /// <summary>
         /// -1 means nothing is shown.
         /// </summary>
-        static double StartTime = -1;
-        static double Duration = 2.0;
-        static double ExpansionTime = 0.6;
+        double StartTime = -1;
+        double Duration = 2.0;
+        double ExpansionTime = 0.6;
 
-        static int sprite = -1;
+        int sprite = -1;
         
         
-        static Rectangle displayRect;
+        Rectangle displayRect;
 
-        static Color BorderColor = Color.Yellow;
-        static Color HeadingColor = Color.Gold;
+        Color BorderColor = Color.Yellow;
+        Color HeadingColor = Color.Gold;
 
-        static Vector2 StartTop;
-        static Vector2 EndTop;
+        Vector2 StartTop;
+        Vector2 EndTop;
 
-        static Vector2 StartBottom;
-        static Vector2 EndBottom;
+        Vector2 StartBottom;
+        Vector2 EndBottom;
 
-        public static bool IsShowingAnyKeyDismiss
+        /// <summary>Whether the "continue" hint is drawn under a banner that waits for a key.</summary>
+        public bool ShowControl = true;
+        /// <summary>A key hint drawn under the banner, the key's name and what it does.</summary>
+        public string KeyName;
+        public string KeyDesc;
+
+        public bool IsShowingAnyKeyDismiss
         {
             get
             {
@@ -50,7 +57,11 @@ namespace TopDownEditor
             }
         }
 
-        public static void SetupTextToDisplay(BannerType type, string heading, string details, double duration = 2.0, int optionalsprite = -1)
+        /// <summary>
+        /// rating is -1 for none (no banner shows one); the banner has no sound of its own, so
+        /// playSound changes nothing here.
+        /// </summary>
+        public ScreenBanner(BannerType type, string heading, string details, double duration, int optionalsprite, int rating, bool playSound)
         {
             currentType = type;
             Heading = heading;
@@ -104,7 +115,7 @@ namespace TopDownEditor
             UpdateExpansion();
         }
 
-        public static void Update()
+        public void Update()
         {
             if (StartTime != -1)
             {
@@ -112,7 +123,7 @@ namespace TopDownEditor
             }
         }
 
-        private static void UpdateExpansion()
+        private void UpdateExpansion()
         {
 
             float expandPos;
@@ -153,7 +164,7 @@ namespace TopDownEditor
             }
         }
 
-        public static void Draw(BaseGame game)
+        public void Draw(BaseGame game)
         {
             if (StartTime != -1)
             {
@@ -183,7 +194,12 @@ namespace TopDownEditor
                     game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(sprite), new Rectangle(displayRect.Right - 96, displayRect.Center.Y - 32, 64, 64), Color.White);
                 }
 
-                if (Duration == -1)
+                if (KeyName != null)
+                {
+                    game.DrawString(KeyName + " - " + KeyDesc, new Vector2(BaseGame.GameWindowWidth / 2, displayRect.Bottom - 20), Color.White, true);
+                }
+
+                if (Duration == -1 && ShowControl)
                 {
                     if (BaseGame.LastUsedController && GameStatePlayGame.MouseOverride == false)
                     {
@@ -199,7 +215,7 @@ namespace TopDownEditor
             }
         }
 
-        internal static void ClearText()
+        internal void ClearText()
         {
             StartTime = -1;
         }

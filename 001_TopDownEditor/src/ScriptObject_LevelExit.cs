@@ -55,6 +55,10 @@ namespace TopDownEditor
         public bool ValidNPCExit = true;
         public bool ShouldDrawOnLocalMap = true;
         /// <summary>
+        /// The exit takes the player indoors.
+        /// </summary>
+        public bool LeadsToInterior;
+        /// <summary>
         /// A closed exit takes nobody anywhere.
         /// </summary>
         public bool Open = true;
@@ -149,6 +153,7 @@ namespace TopDownEditor
             PlayerStandStill = existing.PlayerStandStill;
             ValidNPCExit = existing.ValidNPCExit;
             ShouldDrawOnLocalMap = existing.ShouldDrawOnLocalMap;
+            LeadsToInterior = existing.LeadsToInterior;
             StartPoint = existing.StartPoint;
             Copy(existing);
         }

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
 using TopDownEditor.NewUI.Overlays;
 using static TopDownEditor.NewUI.Screens.Ledger.Rota;
@@ -1043,6 +1044,83 @@ namespace TopDownEditor
             return (int)(this.ShopPrice * SELLING_SHOP_PERCENTAGE);
         }
 
+        #region Ledger
+        /// <summary>
+        /// Worker moods, the values Worker.Mood takes.
+        /// </summary>
+        public static class CharacterMood
+        {
+            public const int Exhausted = 0;
+            public const int Tired = 1;
+            public const int Normal = 2;
+            public const int Happy = 3;
+        }
+
+        /// <summary>
+        /// The percentage added to (or, below 0, taken off) the price of what the shop sells.
+        /// </summary>
+        public int SaleMarkup;
+
+        /// <summary>
+        /// The hours the shop opens on each day of the week, with the workers for them.
+        /// </summary>
+        public List<OpeningHour> openingHours = Enumerable.Range(0, 7).Select(day => new OpeningHour(9, 17)).ToList();
+
+        /// <summary>
+        /// The item the shop pays three times the price for today, chosen each new day; -1 for none.
+        /// </summary>
+        public int CurrentWantedItem = -1;
+
+        internal int GetStockForItem(int uid)
+        {
+            return GetTotalItemsInStock(uid);
+        }
+
+        internal int GetStockForRating(int uid, int rating)
+        {
+            return Larder_CraftedShelf.CountItems(uid, rating) + Larder_BlacksmithOrders.CountItems(uid, rating) + Larder_Materials.CountItems(uid, rating);
+        }
+
+        /// <summary>
+        /// Stock of a rating can be ordered once the shop's world level reaches the rating.
+        /// </summary>
+        internal bool HasRepForRating(int rating)
+        {
+            return rating <= GetWorldShopLevel();
+        }
+
+        /// <summary>
+        /// Takes the order's item out of stock, from the orders first.
+        /// </summary>
+        internal void RemoveOrderItems(CustomerOrder order)
+        {
+            PickupableObject item = GetOrderItems(order);
+            if (item != null)
+            {
+                RemoveBlacksmithOrderItem(item);
+            }
+        }
+
+        /// <summary>
+        /// Orders the old-style piles by item and then by rating, best first.
+        /// </summary>
+        internal void SortPiles()
+        {
+            Comparison<PickupableObject> byItemThenRating = (a, b) => a.UniqueID != b.UniqueID ? a.UniqueID.CompareTo(b.UniqueID) : b.StarRating.CompareTo(a.StarRating);
+            ShelfPile?.Sort(byItemThenRating);
+            OrderPile?.Sort(byItemThenRating);
+        }
+
+        /// <summary>
+        /// Starts each hour afresh: no item made and no customers yet.
+        /// </summary>
+        internal void HandleNewHour()
+        {
+            MadeItemThisHour = false;
+            hourlyCustomers = 0;
+        }
+        #endregion
+
         private ScriptedBehaviours GetSecondWorkerScript()
         {
             return ScriptedBehaviours.BlacksmithCrafter;
@@ -1242,6 +1320,8 @@ namespace TopDownEditor
         {
             // Daily funds are 25 for a goods store and 100 for other shops.
             this.RemainingFundsForDay = (typeOfShop == ShopType.GoodsStore ? 25 : 100);
+            // Each day the shop wants one item from its loot table
+            CurrentWantedItem = this.LootTableID >= 0 && this.LootTableID < LootManager.LootTables.Count ? LootManager.LootTables[this.LootTableID].GetRandomLoot() : -1;
             if (typeOfShop == ShopType.GoodsStore && !IsPlayerOwned())
             {
                 // An unowned goods store restocks on day 1 and every third day. Its plinths are

@@ -72,7 +72,7 @@ namespace TopDownEditor {
 			// Reset each frame so a click off every row keeps the current sign.
 			selected = -1;
 
-			game.DrawWordsInBox(interactableObj.GetMessage(), new Point(200, 100), TextStyleEnum.InGameDefault, GameStatePlayGame.CompleteLightTileBoxSource);
+			UI_Helpers.DrawWordsInBox(game, interactableObj.GetMessage(), new Rectangle(200, 100, 400, 180), TextStyleEnum.InGameDefault, GameStatePlayGame.CompleteLightTileBoxSource);
 
 			game.DrawColoredRectangleWithOutline(new Rectangle(10, 300, BaseGame.GameWindowWidth - 20, BaseGame.GameWindowHeight - 340), Color.Black, Color.White, 1);
 			var y = 320;

@@ -163,7 +163,7 @@ namespace TopDownEditor
                         if (stateFrames == 180)
                         {
                             var choice = FairweatherItemChoice.Open();
-                            choice.Root.AfterClose += NewUIManager.Instance.RequestCloseAllRoots;
+                            choice.Root.AfterClose += UIManagerBase.Instance.RequestCloseAllRoots;
                             GameStatePlayGame.FairWeatherIntro = false;
                         }
                     }
@@ -240,7 +240,7 @@ namespace TopDownEditor
                             // This waits until the contract has closed and the intro
                             // conversation's root is current again before showing the next lines.
                             if (GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove) && NewUIMode &&
-                                NewUIManager.Instance.CurrentRoot == conversation.Root
+                                UIManagerBase.Instance.CurrentRoot == conversation.Root
                                 )
                             {
                                 conversation.SetText("INTRO2", DialogueConversation.Modes.WholeGroup, false)
@@ -563,7 +563,7 @@ namespace TopDownEditor
                                 ksanimframe -= 15;
                             }
                         }
-                        game.DrawCenteredExpandedSpriteAndGetDrawnSize(14759 + ksanimframe, new Point(BaseGame.CameraWindowRect.Center.X +50, BaseGame.CameraWindowRect.Y + 330));
+                        UI_Helpers.DrawCenteredExpandedSpriteAndGetDrawnSize(game, 14759 + ksanimframe, new Point(BaseGame.CameraWindowRect.Center.X +50, BaseGame.CameraWindowRect.Y + 330));
                 }
             }
         }
@@ -741,7 +741,7 @@ namespace TopDownEditor
                 int addSize = Math.Min(ksanimframe * 12, 128);
                 GameStatePlayGame.AddNewLightSource(new Rectangle(lp.X - addSize, lp.Y - addSize + 16, addSize * 2, addSize * 2), new Color(255, 255, 128), LightSource.Shapes.Circle, LightSource.LightGroup.Exterior);
                 GameStatePlayGame.AddNewLightSource(new Rectangle(lp.X - addSize, lp.Y - addSize + 16, addSize * 2, addSize * 2), new Color(255, 255, 128), LightSource.Shapes.Circle, LightSource.LightGroup.Exterior);
-                game.DrawCenteredExpandedSpriteAndGetDrawnSize(14759 + ksanimframe, lp);
+                UI_Helpers.DrawCenteredExpandedSpriteAndGetDrawnSize(game, 14759 + ksanimframe, lp);
             }
         }
     }
@@ -782,7 +782,7 @@ namespace TopDownEditor
                         {
                             // Slot positions match UI_FairweatherItems, so the puffs land on the
                             // item slots.
-                            game.DrawCenteredExpandedSpriteAndGetDrawnSize(puff + framecounter / 8, new Point(BaseGame.CameraWindowRect.X + UI_FairweatherItems.GetStartX() + UI_FairweatherItems.XSpacing * i, BaseGame.GameWindowHeight - (UI_FairweatherItems.startItemY - UI_FairweatherItems.YSpacing / 2) + BaseGame.CameraWindowRect.Y - UI_FairweatherItems.YSpacing / 2));
+                            UI_Helpers.DrawCenteredExpandedSpriteAndGetDrawnSize(game, puff + framecounter / 8, new Point(BaseGame.CameraWindowRect.X + UI_FairweatherItems.GetStartX() + UI_FairweatherItems.XSpacing * i, BaseGame.GameWindowHeight - (UI_FairweatherItems.startItemY - UI_FairweatherItems.YSpacing / 2) + BaseGame.CameraWindowRect.Y - UI_FairweatherItems.YSpacing / 2));
                         }
                         return;
                     }
@@ -793,16 +793,16 @@ namespace TopDownEditor
                     framecounter++;
                     if (framecounter < 80)
                     {
-                        game.DrawCenteredExpandedSpriteAndGetDrawnSize(swirl + framecounter / 10, new Point(BaseGame.CameraWindowRect.X + UI_FairweatherItems.GetStartX(), BaseGame.GameWindowHeight - (UI_FairweatherItems.startItemY - UI_FairweatherItems.YSpacing / 2) + BaseGame.CameraWindowRect.Y - UI_FairweatherItems.YSpacing / 2));
+                        UI_Helpers.DrawCenteredExpandedSpriteAndGetDrawnSize(game, swirl + framecounter / 10, new Point(BaseGame.CameraWindowRect.X + UI_FairweatherItems.GetStartX(), BaseGame.GameWindowHeight - (UI_FairweatherItems.startItemY - UI_FairweatherItems.YSpacing / 2) + BaseGame.CameraWindowRect.Y - UI_FairweatherItems.YSpacing / 2));
                         // Each extra swirl starts 10 frames later and uses one sprite lower, so
                         // the slots are staggered but finish together.
                         if (framecounter > 10 && UI_FairweatherItems.ChoiceCount > 1)
                         {
-                            game.DrawCenteredExpandedSpriteAndGetDrawnSize(swirl - 1 + framecounter / 10, new Point(BaseGame.CameraWindowRect.X + UI_FairweatherItems.GetStartX() + UI_FairweatherItems.XSpacing, BaseGame.GameWindowHeight - (UI_FairweatherItems.startItemY - UI_FairweatherItems.YSpacing / 2) + BaseGame.CameraWindowRect.Y - UI_FairweatherItems.YSpacing / 2));
+                            UI_Helpers.DrawCenteredExpandedSpriteAndGetDrawnSize(game, swirl - 1 + framecounter / 10, new Point(BaseGame.CameraWindowRect.X + UI_FairweatherItems.GetStartX() + UI_FairweatherItems.XSpacing, BaseGame.GameWindowHeight - (UI_FairweatherItems.startItemY - UI_FairweatherItems.YSpacing / 2) + BaseGame.CameraWindowRect.Y - UI_FairweatherItems.YSpacing / 2));
                         }
                         if (framecounter > 20 && UI_FairweatherItems.ChoiceCount > 2)
                         {
-                            game.DrawCenteredExpandedSpriteAndGetDrawnSize(swirl - 2 + framecounter / 10, new Point(BaseGame.CameraWindowRect.X + UI_FairweatherItems.GetStartX() + UI_FairweatherItems.XSpacing * 2, BaseGame.GameWindowHeight - (UI_FairweatherItems.startItemY - UI_FairweatherItems.YSpacing / 2) + BaseGame.CameraWindowRect.Y - UI_FairweatherItems.YSpacing / 2));
+                            UI_Helpers.DrawCenteredExpandedSpriteAndGetDrawnSize(game, swirl - 2 + framecounter / 10, new Point(BaseGame.CameraWindowRect.X + UI_FairweatherItems.GetStartX() + UI_FairweatherItems.XSpacing * 2, BaseGame.GameWindowHeight - (UI_FairweatherItems.startItemY - UI_FairweatherItems.YSpacing / 2) + BaseGame.CameraWindowRect.Y - UI_FairweatherItems.YSpacing / 2));
                         }
                     }
                 }

@@ -264,7 +264,7 @@ namespace TopDownEditor
                     {
                         // With the shop's specialisation patience perk active, patience drops only
                         // on odd counters, so it lasts twice as long.
-                        if (shop.GetSpecialisation() == Shop.ShopSpecialisation.NONE || !GameStatePlayGame.saveData.PlayerData.shopData.HasSpecialisationPatiencePerkActive(shop.GetSpecialisation())
+                        if (shop.GetSpecialisation() == ShopSpecialisation.None || !GameStatePlayGame.saveData.PlayerData.shopData.HasSpecialisationPatiencePerkActive(shop.GetSpecialisation())
                             || GameStatePlayGame.Counter % 2 != 0)
                             shop.ShopData.patienceCounter--;
                     }

@@ -113,7 +113,7 @@ namespace TopDownEditor
             {
                 Level++;
 
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, name + " Level " + Level + " Gained!", "You have gained a level in " + name + "!\n" + UpgradeEffect);
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, name + " Level " + Level + " Gained!", "You have gained a level in " + name + "!\n" + UpgradeEffect);
 
                 SoundManager.PlaySound("Levelup", 0.2f);
 

@@ -66,6 +66,35 @@ namespace TopDownEditor
             spriteIdx = inSprite;
         }
 
+        /// <summary>
+        /// The mapping itself, for code that holds mappings and mapping references alike.
+        /// </summary>
+        internal SlotMappingBase slotMapping
+        {
+            get { return this; }
+        }
+
+        /// <summary>
+        /// The ID of the item the mapping uses, -1 when it has none.
+        /// </summary>
+        internal virtual int LinkedItemID
+        {
+            get { return associatedObject != null ? associatedObject.UniqueID : LootManager.GetNewPickupableBasedOnName(Name)?.UniqueID ?? -1; }
+        }
+
+        internal PickupableObject LinkedItemReference
+        {
+            get { return LinkedItemID >= 0 && LinkedItemID < LootManager.FullItemList.Count ? LootManager.FullItemList[LinkedItemID] : null; }
+        }
+
+        /// <summary>
+        /// The item the mapping uses: the one held for it, else the item carried with its ID.
+        /// </summary>
+        internal virtual PickupableObject GetLinkedItem()
+        {
+            return associatedObject ?? GameStatePlayGame.player.Inventory.GetItemOfID(LinkedItemID);
+        }
+
         public virtual void CleanUp()
         {
         }

@@ -69,6 +69,54 @@ namespace TopDownEditor
             this.type = AbilityType.Container;
         }
 
+        /// <summary>
+        /// The inventory container this mapping uses, null for a stand-alone one.
+        /// </summary>
+        private ItemContainer container;
+
+        /// <summary>
+        /// A mapping for a carried container, starting with what the container holds.
+        /// </summary>
+        public SlotMappingBottle(ItemContainer inContainer) : this(inContainer.LinkedItemReference.Name, inContainer.LinkedItemReference.spriteIdx, inContainer.Enclosed)
+        {
+            container = inContainer;
+            contents = inContainer.contents;
+            PercentFilled = inContainer.PercentFilled;
+            creatureContent = inContainer.creatureContent;
+        }
+
+        internal override int LinkedItemID
+        {
+            get { return container != null ? container.LinkedItemID : base.LinkedItemID; }
+        }
+
+        /// <summary>
+        /// The star rating of the contents, 1 when they have none.
+        /// </summary>
+        internal int StarRating
+        {
+            get { return container != null && DoesContentHaveStarRating() ? container.ContentStarRating : 1; }
+        }
+
+        internal bool DoesContentHaveStarRating()
+        {
+            return contents == BottleContent.HONEY || contents == BottleContent.YUM;
+        }
+
+        /// <summary>
+        /// The container, brought up to date with what this mapping holds now.
+        /// </summary>
+        internal ItemContainer GetContainer()
+        {
+            if (container != null)
+            {
+                container.contents = contents;
+                container.PercentFilled = PercentFilled;
+                container.creatureContent = creatureContent;
+            }
+            return container;
+        }
+
         internal override string GetRightBumperAction()
         {
             return "";
@@ -440,7 +488,7 @@ namespace TopDownEditor
                 {
                     if (interactable.CollectLevel > 0)
                     {
-                        ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Filled " + Name, "You collected some honey!");
+                        ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Filled " + Name, "You collected some honey!");
                         this.contents = BottleContent.HONEY;
                         // Each fill takes 20 from the hive. A level of 10 still allows one fill
                         // and leaves -10.
@@ -448,7 +496,7 @@ namespace TopDownEditor
                     }
                     else
                     {
-                        ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Nothing to collect", "");
+                        ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Nothing to collect", "");
                         this.contents = BottleContent.EMPTY;
                     }
                 }
@@ -457,18 +505,18 @@ namespace TopDownEditor
                     // Jam, water and fertiliser are always available. There is no stock check.
                     GameStatePlayGame.player.eventsController.Add(EventType.MAKE);
 
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Filled " + Name, "You collected some jam!");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Filled " + Name, "You collected some jam!");
                     this.contents = BottleContent.JAM;
                 }
                 else if (interactable.type == InteractType.Well)
                 {
                     GameStatePlayGame.player.eventsController.Add(EventType.COLLECT_WATER);
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Filled " + Name, "You collected some water!");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Filled " + Name, "You collected some water!");
                     this.contents = BottleContent.WATER;
                 }
                 else if (interactable.type == InteractType.CompostHeap)
                 {
-                    ScreenBanner.SetupTextToDisplay(BannerType.ConciseNeutral, "Filled " + Name, "You collected some fertiliser!");
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Filled " + Name, "You collected some fertiliser!");
                     this.contents = BottleContent.FERTILISER;
                 }
 
@@ -493,7 +541,7 @@ namespace TopDownEditor
                 STREAM_DROP_COLOUR = GetColorOfContent();
             }
             else
-                ScreenBanner.SetupTextToDisplay(BannerType.ConciseError, "Nothing to collect", "");
+                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, "Nothing to collect", "");
         }
 
         private SpillType GetSpillType()

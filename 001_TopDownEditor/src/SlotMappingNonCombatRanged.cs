@@ -8,6 +8,16 @@ namespace TopDownEditor
         {
         }
 
+        /// <summary>
+        /// Set by a first hit, after which further hits give the slingshot experience.
+        /// </summary>
+        internal bool XPGainingAction;
+
+        internal void GainToolXP()
+        {
+            (GetLinkedItem() ?? LinkedItemReference)?.GainToolXP(1);
+        }
+
         protected override void Init()
         {
             // Runs first so the assignments below override whatever the ranged base class sets.

@@ -35,6 +35,15 @@ namespace TopDownEditor
         /// circle, so changing it changes both.
         /// </summary>
         public static int DIG_RADIUS = 40;
+
+        /// <summary>
+        /// What digging turns up: a bone or an old jar, as DigAtLocation finds. The shovel does not
+        /// change the odds.
+        /// </summary>
+        internal static ItemLookup GetRandomDigSpotItem(ItemLookup shovel)
+        {
+            return BaseGame.randgenerator.Next(2) == 0 ? ItemLookup.Bone : ItemLookup.Glass_Jar;
+        }
         float inUseAngle = 0;
 
         ToolType typeOfTool = ToolType.Waterer;

@@ -122,7 +122,7 @@ namespace TopDownEditor
                 }
                 if (amount > 0)
                 {
-                    game.DrawStyledString("Spawn in " + eaitemlevels.Key + " x " + amount, pos, newStyle: TextStyleEnum.SkillLvl);
+                    game.DrawStyledString("Spawn in " + eaitemlevels.Key + " x " + amount, pos, style: TextStyleEnum.SkillLvl);
                     pos.Y += 30;
                 }
             }
@@ -136,7 +136,7 @@ namespace TopDownEditor
                 enterName.Draw(game);
                 return;
             }
-            game.DrawStyledString("Spawn Editor", new Vector2(10, 10), newStyle: TextStyleEnum.TITLE);
+            game.DrawStyledString("Spawn Editor", new Vector2(10, 10), style: TextStyleEnum.TITLE);
             mouseOverPreset = -1;
             for (int i = 0; i < SpawnPresetManager.Presets.Count; i++)
             {

@@ -309,7 +309,7 @@ namespace TopDownEditor
         {
             CharacterManager.LoadCharacterAnims();
 
-            previewSizeButton = new GUIControlCounter(new Rectangle(1506, 923, 150, 24), "Preview Size", current: 2, min: 1, max: 4);
+            previewSizeButton = new GUIControlCounter(new Rectangle(1506, 923, 150, 24), "Preview Size", 2, 1, 4);
 
             frameSlider = new GUIControlSlider(new Rectangle(900, 120, 600, 24), 20, "Frame count", frameCount);
             frameSlider.ValueChanged += FramesChanged;

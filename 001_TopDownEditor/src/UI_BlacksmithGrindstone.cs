@@ -120,7 +120,7 @@ namespace TopDownEditor
                         if (playerActionSound == null)
                         {
                             SoundManager.Play("GrindingImpact");
-                            playerActionSound = SoundManager.PlayLoopingSoundWithFadeIn("GrindingOn");
+                            playerActionSound = SoundManager.PlayLoopingSoundWithFadeIn("GrindingOn", 0.2);
                         }
                         RotationDegrees += ROTATION_SPEED;
                         firstArrowPos.X = GetArrowPosition();
@@ -160,7 +160,7 @@ namespace TopDownEditor
                         if (playerActionSound == null)
                         {
                             SoundManager.Play("GrindingImpact");
-                            playerActionSound = SoundManager.PlayLoopingSoundWithFadeIn("GrindingOn");
+                            playerActionSound = SoundManager.PlayLoopingSoundWithFadeIn("GrindingOn", 0.2);
                         }
                         RotationDegrees += ROTATION_SPEED;
                         secondArrowPos.X = GetArrowPosition();

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
-using GUI = MonoProtoFramework.GUI;
 using NewSprites = MonoProtoFramework.NewSprites;
 
 namespace TopDownEditor {

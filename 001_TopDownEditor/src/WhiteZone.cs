@@ -324,7 +324,7 @@ namespace TopDownEditor
                 currentAnim.SetStartFrame(newIdx);
             }
 
-            BaseGame.camera.SetCameraPositionArea(0f, 0f, BaseGame.GameWindowWidth, BaseGame.GameWindowHeight);
+            BaseGame.camera.SetCameraPositionArea(0f, 0f, BaseGame.GameWindowWidth, BaseGame.GameWindowHeight, true);
 
             GameStateGameModeEditor.returnFromSpriteEditorAction = null;
         }

@@ -59,7 +59,7 @@ namespace TopDownEditor
 
                     int z = 3 - (spriteID > 6574 ? spriteID - 6574 : spriteID - 6570);
 
-                    Particle particleFloat = new Particle(new Vector2(this.sim.moveComp.Location.Center.X + BaseGame.randgenerator.Next(-8, 8), this.sim.moveComp.Location.Bottom - 12), new Vector2(0f, BaseGame.randgenerator.Next(10, 50)), Color.White, 10f / 600f, BaseGame.randgenerator.Next(30, 50), isTimedParticle: true, -1);
+                    Particle particleFloat = new Particle(new Vector2(this.sim.moveComp.Location.Center.X + BaseGame.randgenerator.Next(-8, 8), this.sim.moveComp.Location.Bottom - 12), new Vector2(0f, BaseGame.randgenerator.Next(10, 50)), Color.White, 10f / 600f, BaseGame.randgenerator.Next(30, 50), true, -1);
 
                     particleFloat.SetSprite(BaseGame.randgenerator.Next(6570, 6578), SpriteTypes.Standard);
 
@@ -70,7 +70,7 @@ namespace TopDownEditor
             {
                 if (this.particleFrame % 2 == 0)
                 {
-                    Particle particleFloat = new Particle(new Vector2(this.sim.moveComp.Location.Center.X + BaseGame.randgenerator.Next(-8, 8), this.sim.moveComp.Location.Bottom - 12), new Vector2(0f, BaseGame.randgenerator.Next(10, 50)), Color.White, 10f / 600f, BaseGame.randgenerator.Next(30, 50), isTimedParticle: true, -1);
+                    Particle particleFloat = new Particle(new Vector2(this.sim.moveComp.Location.Center.X + BaseGame.randgenerator.Next(-8, 8), this.sim.moveComp.Location.Bottom - 12), new Vector2(0f, BaseGame.randgenerator.Next(10, 50)), Color.White, 10f / 600f, BaseGame.randgenerator.Next(30, 50), true, -1);
 
                     particleFloat.SetSprite(BaseGame.randgenerator.Next(6570, 6578), SpriteTypes.Standard);
 

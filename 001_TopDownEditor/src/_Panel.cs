@@ -105,15 +105,15 @@ namespace TopDownEditor
             : base(x, y, "Selected AI")
         {
             AnimalTypeDropdown = new GUIControlDropdown(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 30), "Animal", ScriptSim_Animal.GetTypes());
-            AnimalTypeDropdown.ChangedIndex += ChangedAnimalType;
+            AnimalTypeDropdown.ChangedIndex += i => ChangedAnimalType();
             AnimalTypeDropdown.ChangedDropDown += ChangedDropDown;
 
             CreatureTypeDropdown = new GUIControlDropdown(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 30), "Creature", ScriptSim_Creature.GetTypes());
-            CreatureTypeDropdown.ChangedIndex += ChangedCreatureType;
+            CreatureTypeDropdown.ChangedIndex += i => ChangedCreatureType();
             CreatureTypeDropdown.ChangedDropDown += ChangedDropDown;
 
             ScriptedDropdown = new GUIControlDropdown(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 30), "Scripting", new string[] { "None", "Scripted", "ScriptedTrader" });
-            ScriptedDropdown.ChangedIndex += ChangedScripted;
+            ScriptedDropdown.ChangedIndex += i => ChangedScripted();
             ScriptedDropdown.ChangedDropDown += ChangedDropDown;
 
             NameTextBox = new GUIControlTextBox(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 30), "");

@@ -20,17 +20,20 @@ namespace MonoProtoFramework
             FrameCounter++;
         }
         
-        public void Draw(BaseGame game)
+        /// <summary>
+        /// The list is drawn x pixels from the left.
+        /// </summary>
+        public void Draw(BaseGame game, int x = 90)
         {
             int count = 0;  
             foreach (KeyValuePair<string,ulong> activity in activities)
             {
                 // Totals are listed 30 pixels apart starting at y = 50, below the current-activity
                 // line at y = 20.
-                game.DrawString(activity.Key + ": " + activity.Value, new Microsoft.Xna.Framework.Vector2(90, 50+count*30), Microsoft.Xna.Framework.Color.White);
+                game.DrawString(activity.Key + ": " + activity.Value, new Microsoft.Xna.Framework.Vector2(x, 50+count*30), Microsoft.Xna.Framework.Color.White);
                 count++;
             }
-            game.DrawString(CurrentActivity + ": " + (FrameCounter - ActivityStartFrame), new Microsoft.Xna.Framework.Vector2(90, 20), Microsoft.Xna.Framework.Color.White);
+            game.DrawString(CurrentActivity + ": " + (FrameCounter - ActivityStartFrame), new Microsoft.Xna.Framework.Vector2(x, 20), Microsoft.Xna.Framework.Color.White);
         }
 
         // finish & log last activity, set new activity

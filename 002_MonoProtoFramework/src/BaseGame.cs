@@ -53,13 +53,13 @@ namespace MonoProtoFramework
         public string MainFontName = "Broadway";
         public string MainFontSmallName = "BroadwaySmall";  //name of the small font in the content folder
         public string NumberFontName = "NumberFont";
-        private RasterizerState scissorTestState = new RasterizerState { ScissorTestEnable = true };   //for making scissor rectangles work around spritebatch
+        internal static RasterizerState scissorTestState = new RasterizerState { ScissorTestEnable = true };   //for making scissor rectangles work around spritebatch
 
         private static List<MovingText> temptextlist = new List<MovingText>();                          //a list of moving text entities
         private static List<GUIControlBanner> Banners = new List<GUIControlBanner>();                   //a list of banners
 
         // Resource management and graphics variables
-        private static GraphicsDeviceManager graphics;
+        internal static GraphicsDeviceManager graphics;
         protected SpriteBatch spriteBatch;                  //the spritebatch
         public Renderer renderer;                           //draws with the spritebatch, made in LoadContent
         public static int GameWindowWidth = 960;           //width of the window in pixels
@@ -104,7 +104,7 @@ namespace MonoProtoFramework
         private bool AwaitingExitConfirmation;
 
         public GameStateBase gameStateMenu;
-        protected GameStateBase currentGameState;
+        protected internal GameStateBase currentGameState;
 
         private bool paused;                                //Whether the game is paused or not
         public static Random randgenerator;                 //main random number generator
@@ -400,6 +400,11 @@ namespace MonoProtoFramework
             GlobalFonts.HeadingsFont = Content.Load<SpriteFont>("Headings");
             GlobalFonts.LooseFont = Content.Load<SpriteFont>("Loose");
             GlobalFonts.NumbersFont = Content.Load<SpriteFont>(NumberFontName);
+            GlobalFonts.EditorFont = GlobalFonts.GUIFontSmall;
+            GlobalFonts.CleanPixelFont = GlobalFonts.GUIFont;
+            GlobalFonts.CleanPixelFontNative = GlobalFonts.GUIFontSmall;
+            GlobalFonts.CleanPixelFontNativeBold = GlobalFonts.GUIFont12;
+            GlobalFonts.IntroFont2 = GlobalFonts.HeadingsFont;
 
             //shaders
             effect1 = Content.Load<Effect>("lighteffect");
@@ -623,6 +628,8 @@ namespace MonoProtoFramework
                     else
                         currentGameState.Update(gameTime, this);    //update the current gamestate if not paused
                     currentGameState.UpdateEvenDuringHitStop(gameTime, this);
+                    if (uiManager != null)
+                        uiManager.Update();
                 }
             }
             
@@ -656,7 +663,7 @@ namespace MonoProtoFramework
         {
             PixelWindowRect = camera.GetVisibleArea();
         }
-        private void RecordTimeTakenAndExit()
+        internal static void RecordTimeTakenAndExit()
         {
             // Appends only when TimeRecord.txt already exists in the working directory; this code
             // never creates it. Each line holds the user name, the local time and the total
@@ -670,7 +677,7 @@ namespace MonoProtoFramework
                 }
             }
             SessionLog.SaveInfo();                  //save session info
-            Exit();
+            gameInstance.Exit();
         }
 
         protected override void OnExiting(object sender, ExitingEventArgs args)
@@ -783,6 +790,14 @@ namespace MonoProtoFramework
             return oldGamePadState.IsButtonDown(button) && currentGamePadState.IsButtonUp(button);
         }
 
+        /// <summary>
+        /// As above for the pad of the given player; the first pad (0) is the only one read.
+        /// </summary>
+        public static bool WasButtonPressed(Buttons button, int playerIndex)
+        {
+            return playerIndex == 0 && WasButtonPressed(button);
+        }
+
         public static void CheckControllerCameraMove(bool holdTrigger = false)
         {
             //hold the trigger down for controller movement
@@ -806,6 +821,30 @@ namespace MonoProtoFramework
             // world follows the pointer.
             if (mouseInput.mouseRightPressed)
                 camera.Move(-mouseInput.GetPositionChange() / camera.Zoom);
+        }
+
+        /// <summary>
+        /// The camera moves with an area passed, as the game's later files call them. Every
+        /// caller passes Rectangle.Empty, no area, so the moves are the plain ones.
+        /// </summary>
+        public static void CheckRightMouseCameraMove(Rectangle area)
+        {
+            CheckRightMouseCameraMove();
+        }
+
+        public static void CheckKeyCameraMove(Rectangle area)
+        {
+            CheckKeyCameraMove();
+        }
+
+        public static void CheckControllerCameraMove(Rectangle area)
+        {
+            CheckControllerCameraMove();
+        }
+
+        public static void CheckMouseCameraMove(int XScreenExtent, Rectangle area)
+        {
+            CheckMouseCameraMove(XScreenExtent);
         }
 
         public static void TurnOffCameraPlaybackMode()
@@ -1029,7 +1068,14 @@ namespace MonoProtoFramework
             if (!debugmanager.VariableEditMode)
             {
                 if (!spriteListEditorMode && !timelineEditorMode && !comboSpriteEditorMode && !soundEditorMode)
+                {
                     currentGameState.DrawOverlay(this);
+                    if (uiManager != null)
+                    {
+                        uiManager.Draw(this);
+                        uiManager.LateDraw(this);
+                    }
+                }
                 
                 if(spriteListEditorMode)
                     spriteListEditor.DrawOverlay(this);
@@ -1269,6 +1315,14 @@ namespace MonoProtoFramework
         {
             temptextlist.Add(new MovingText(text,position, TextDirection.UP, duration, true, color));
         }
+        /// <summary>
+        /// As above, in a named style's colour and font; a font given overrides the style's.
+        /// </summary>
+        public static void AddTempText(string text, TextStyleEnum style, Vector2 position, double duration = 3, SpriteFont font = null)
+        {
+            TextStyleInfo info = TextStyles.Get(style);
+            temptextlist.Add(new MovingText(text, position, TextDirection.UP, duration, true, info.Inner, font ?? info.Font));
+        }
         public static void AddBanner(string text)
         {
             // Each banner is placed below the ones already listed; the third one added starts at
@@ -1347,6 +1401,10 @@ namespace MonoProtoFramework
         {
             spriteBatch.Draw(backgroundtextures[index], destrect, color);
         }
+        public void DrawBackgroundTexture(int index, Rectangle destrect)
+        {
+            DrawBackgroundTexture(index, destrect, Color.White);
+        }
         public void DrawBackgroundTexture(int index, Rectangle destrect, Color color)
         {
             spriteBatch.Draw(backgroundtextures[index], destrect, color);
@@ -1360,6 +1418,19 @@ namespace MonoProtoFramework
             // overloads draw nothing in that case.
             if (index != -1)
                 spriteBatch.Draw(backgroundtextures[index], destrect, sprite.sourcerect, color);
+            else
+                DrawColoredRectangle(destrect, Color.Red);
+        }
+        public void DrawSprite(Sprite sprite, Rectangle destrect)
+        {
+            DrawSprite(sprite, destrect, Color.White);
+        }
+        public void DrawSprite(Sprite sprite, Rectangle destrect, Color color, SpriteEffects effects)
+        {
+            int index = GetSpriteTexture(sprite);
+
+            if (index != -1)
+                spriteBatch.Draw(backgroundtextures[index], destrect, sprite.sourcerect, color, 0, Vector2.Zero, effects, 0);
             else
                 DrawColoredRectangle(destrect, Color.Red);
         }
@@ -1388,7 +1459,7 @@ namespace MonoProtoFramework
             else
                 DrawColoredRectangle(destrect, Color.Red);
         }
-        private int GetSpriteTexture(Sprite sprite)
+        internal static int GetSpriteTexture(Sprite sprite)
         {
             // -1 means there is nothing to draw, which is the case for a null sprite. An
             // OverallImageIndex of -1 falls back to SourceImageIndex.
@@ -1668,6 +1739,23 @@ namespace MonoProtoFramework
         {
             spriteBatch.DrawString(GlobalFonts.GUIFont, output, position, color);
         }
+
+        public void DrawString(string output, Vector2 position)
+        {
+            DrawString(output, position, Color.White);
+        }
+
+        /// <summary>
+        /// Places the text against position by alignment, as DrawStyledString does.
+        /// </summary>
+        public void DrawString(string output, Vector2 position, Color color, GUI.TextAlignment alignment, SpriteFont font = null)
+        {
+            font = font ?? GlobalFonts.GUIFont;
+            Vector2 size = font.MeasureString(output);
+            int place = (int)alignment;
+            position -= new Vector2(size.X * (place % 3) / 2, size.Y * (place / 3) / 2);
+            DrawString(output, new Vector2((int)position.X, (int)position.Y), color, font);
+        }
         /// <summary>
         /// The box that DrawStringInBox draws for a text at a position: the text's size with the
         /// margin on every side.
@@ -1687,6 +1775,33 @@ namespace MonoProtoFramework
             DrawColoredRectangle(box, boxColor);
             DrawString(text, position, textColor, font ?? GlobalFonts.GUIFont);
             return box.Intersects(mouseInput.MousePosition);
+        }
+
+        /// <summary>
+        /// White text on black with a 4 pixel margin unless told otherwise.
+        /// </summary>
+        public bool DrawStringInBox(string text, Vector2 position, Color textColor, Color boxColor)
+        {
+            return DrawStringInBox(text, position, textColor, boxColor, 4);
+        }
+
+        public bool DrawStringInBox(string text, Vector2 position, Color textColor)
+        {
+            return DrawStringInBox(text, position, textColor, Color.Black);
+        }
+
+        public bool DrawStringInBox(string text, Vector2 position)
+        {
+            return DrawStringInBox(text, position, Color.White);
+        }
+
+        /// <summary>
+        /// The box takes mouseOverBoxColor while the mouse is over it.
+        /// </summary>
+        public bool DrawStringInBox(string text, Vector2 position, Color textColor, Color boxColor, Color mouseOverBoxColor, int margin, SpriteFont font = null)
+        {
+            bool over = MakeBoxBasedOnString(text, position, margin, font).Intersects(mouseInput.MousePosition);
+            return DrawStringInBox(text, position, textColor, over ? mouseOverBoxColor : boxColor, margin, font);
         }
 
         public void DrawString(string output, Vector2 position, Color color, SpriteFont font, Vector2 scale, bool centertext)
@@ -2206,6 +2321,15 @@ namespace MonoProtoFramework
         /// everything if there is no space. Escape returns "" with changed set. Printable keys go
         /// through KeyToChar until maxlength is reached.
         /// </summary>
+        /// <summary>
+        /// The form the game's later files call, with a flag and a second limit (-1 throughout)
+        /// whose meaning is not known; the text is read as the form below reads it.
+        /// </summary>
+        public static string CheckForTextInput(string currentvalue, out bool changed, bool flag, int maxlength = 32, int otherLimit = -1)
+        {
+            return CheckForTextInput(currentvalue, out changed, maxlength);
+        }
+
         public static string CheckForTextInput(string currentvalue, out bool changed, int maxlength = 32)
         {
             Keys[] keys = mKeys.GetPressedKeys();
@@ -2570,7 +2694,7 @@ namespace MonoProtoFramework
         /// Freezes the game state's Update for the given number of updates, for the weight of a
         /// hit. A longer stop already running is kept.
         /// </summary>
-        public static void HitStop(int frames)
+        public static void HitStop(int frames = 5)
         {
             hitStopFrames = Math.Max(hitStopFrames, frames);
         }

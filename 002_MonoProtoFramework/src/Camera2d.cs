@@ -160,6 +160,16 @@ namespace MonoProtoFramework
         /// </summary>
         public Matrix GetTransformation(GraphicsDevice graphicsDevice)
         {
+            _transform = GetTransformation(BaseGame.GameWindowWidth, BaseGame.GameWindowHeight);
+            return _transform;
+        }
+
+        /// <summary>
+        /// The same transformation for a target of the given size, whose centre the midpoint goes
+        /// to; the camera's own transform is left as it is.
+        /// </summary>
+        public Matrix GetTransformation(int width, int height)
+        {
             //create translation matrix
             Matrix translationMatrix = Matrix.CreateTranslation(new Vector3(-midPointPos.Value.X + ShakeOffset.X, -midPointPos.Value.Y + ShakeOffset.Y,0));
 
@@ -170,12 +180,10 @@ namespace MonoProtoFramework
             Matrix zoomMatrix = Matrix.CreateScale(new Vector3(Zoom, Zoom, 1));
 
             //create translation camera position matrix
-            Matrix posMatrix = Matrix.CreateTranslation(new Vector3(BaseGame.GameWindowWidth * .5f, BaseGame.GameWindowHeight * .5f, 0));
+            Matrix posMatrix = Matrix.CreateTranslation(new Vector3(width * .5f, height * .5f, 0));
 
             //combine them all together and return the final transformation matrix
-            _transform = translationMatrix * rotationMatrix * zoomMatrix * posMatrix;            
-
-            return _transform;
+            return translationMatrix * rotationMatrix * zoomMatrix * posMatrix;
         }
 
         /// <summary>

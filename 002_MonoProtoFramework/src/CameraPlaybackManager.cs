@@ -399,16 +399,21 @@ namespace MonoProtoFramework
 		/// </summary>
 		private static void DrawCloseButton(BaseGame game)
 		{
-			Rectangle closeButton = new Rectangle(30, 10, 25, 25);
+			if (DrawCloseButton(game, new Point(30, 10)))
+			{
+				BaseGame.TurnOffCameraPlaybackMode();
+			}
+		}
+
+		/// <summary>
+		/// Draws a close button with its top-left at position and tells whether it was clicked.
+		/// </summary>
+		internal static bool DrawCloseButton(BaseGame game, Point position)
+		{
+			Rectangle closeButton = new Rectangle(position.X, position.Y, 25, 25);
 			game.DrawColoredRectangle(closeButton, BaseGame.mouseInput.MousePosition.Intersects(closeButton) ? Color.Red : Color.DarkRed);
 			game.DrawString("X", new Vector2(closeButton.X + 7, closeButton.Y + 3), Color.White);
-			if (BaseGame.mouseInput.mouseLeftClicked)
-			{
-				if (closeButton.Intersects(BaseGame.mouseInput.MousePosition))
-				{
-					BaseGame.TurnOffCameraPlaybackMode();
-				}
-			}
+			return BaseGame.mouseInput.mouseLeftClicked && closeButton.Intersects(BaseGame.mouseInput.MousePosition);
 		}
 	}
 

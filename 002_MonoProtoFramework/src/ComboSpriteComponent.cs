@@ -18,6 +18,16 @@ namespace MonoProtoFramework
         public int SpriteIdx;
         public Point RelativeLocation;
         /// <summary>
+        /// Drawn mirrored left to right.
+        /// </summary>
+        public bool Flip;
+        /// <summary>
+        /// How far a faded component fades (interiors fade the parts in front of the player).
+        /// </summary>
+        public static float MIN_ALPHA = 0.7f;
+        [XmlIgnore]
+        public float Alpha = 1f;
+        /// <summary>
         /// Not serialized; size comes back from AdjustSizeToSprite and position from
         /// SetActualLocation.
         /// </summary>
@@ -49,9 +59,25 @@ namespace MonoProtoFramework
             AdjustSizeToSprite();
         }
 
+        public ComboSpriteComponent(int sprite, Point relativeLocation) : this(sprite)
+        {
+            RelativeLocation = relativeLocation;
+        }
+
         internal virtual void Draw(BaseGame game)
         {
-            game.DrawSprite(BaseGame.allSprites.sprites[SpriteIdx], ActualLocation, Color.White);
+            game.DrawSprite(BaseGame.allSprites.sprites[SpriteIdx], ActualLocation, Color.White * Alpha, Flip);
+        }
+
+        /// <summary>
+        /// Fades the component towards MIN_ALPHA while the player (BaseGame.PlayerPos) is within
+        /// location moved down by yOffset, and back to solid otherwise, a little each call.
+        /// </summary>
+        public void HandleAlpha(Rectangle location, int yOffset)
+        {
+            location.Y += yOffset;
+            bool behind = location.Contains(new Vector2(BaseGame.PlayerPos.X, BaseGame.PlayerPos.Y));
+            Alpha = MathHelper.Clamp(Alpha + (behind ? -0.05f : 0.05f), MIN_ALPHA, 1f);
         }
 
         /// <summary>

@@ -214,6 +214,14 @@ namespace MonoProtoFramework
 			return false;
 		}
 
+		/// <summary>
+		/// Hides the console, as Escape does.
+		/// </summary>
+		public static void Close()
+		{
+			Active = false;
+		}
+
 		public static bool Active
 		{
 			get

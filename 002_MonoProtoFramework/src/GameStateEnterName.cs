@@ -18,6 +18,15 @@ namespace MonoProtoFramework {
         public string SanitisedResult { get { return BaseGame.GetValidInputFromString(currentName.Trim()); } }
         float cursorAlpha;
 
+        /// <summary>
+        /// name is the starting text; null, which every caller passes, keeps it empty.
+        /// </summary>
+        public GameStateEnterName(string name = null) {
+            if (name != null) {
+                currentName = name;
+            }
+        }
+
         public void Update(int maxlength = -1) {
             bool anyTyped;
             currentName = BaseGame.CheckForTextInput(currentName, out anyTyped, maxlength < 0 ? MaxLength : maxlength);

@@ -21,5 +21,12 @@ namespace MonoProtoFramework
         public static SpriteFont FrightenedFont;
         public static SpriteFont HeadingsFont;
         public static SpriteFont LooseFont;
+        // These have no font files of their own; BaseGame.LoadContent points them at the fonts
+        // above.
+        public static SpriteFont EditorFont;
+        public static SpriteFont CleanPixelFont;
+        public static SpriteFont CleanPixelFontNative;
+        public static SpriteFont CleanPixelFontNativeBold;
+        public static SpriteFont IntroFont2;
     }
 }

@@ -10,6 +10,42 @@ namespace MonoProtoFramework
     public class InputManager
     {
         Dictionary<KeyBinding, Action> KeysAndAction = new Dictionary<KeyBinding, Action>();
+
+        /// <summary>
+        /// Set to skip every binding on the next Update (for the frame a screen opens, say); it
+        /// clears itself.
+        /// </summary>
+        public bool SuspendKeysForFrame;
+
+        public void ClearAllKeys()
+        {
+            KeysAndAction.Clear();
+        }
+
+        public bool IsKeyUsed(Keys key)
+        {
+            foreach (KeyBinding binding in KeysAndAction.Keys)
+            {
+                if (binding.key == key)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Removes every binding added under the given id, such as all of one screen's keys.
+        /// </summary>
+        public void RemoveAllKeyActionsForID(int id)
+        {
+            List<KeyBinding> toRemove = new List<KeyBinding>();
+            foreach (KeyBinding binding in KeysAndAction.Keys)
+            {
+                if (binding.ID == id)
+                    toRemove.Add(binding);
+            }
+            foreach (KeyBinding binding in toRemove)
+                KeysAndAction.Remove(binding);
+        }
 		
         /// <summary>
         /// Only the first action for a binding is kept; a second call with an equal binding shows a
@@ -65,6 +101,11 @@ namespace MonoProtoFramework
 
         public void Update()
         {
+            if (SuspendKeysForFrame)
+            {
+                SuspendKeysForFrame = false;
+                return;
+            }
             foreach (KeyValuePair<KeyBinding, Action> entry in KeysAndAction)
             {
                 entry.Key.Update(entry.Value);

@@ -25,6 +25,24 @@ namespace MonoProtoFramework
         public bool MouseRightButtonJustPressed { get { return mouseRightPressed && !mouseRightPressedLastFrame; } }
 
         public bool MouseMiddleButtonJustPressed { get { return mouseMiddlePressed && !mouseMiddlePressedLastFrame; } }
+        /// <summary>
+        /// MouseLeftButtonJustPressed, used up: reading it true hides the press from everything
+        /// that reads it later this frame.
+        /// </summary>
+        public bool MouseLeftButtonJustPressedAndCancel
+        {
+            get
+            {
+                bool pressed = MouseLeftButtonJustPressed;
+                if (pressed)
+                    mouseLeftPressedLastFrame = true;
+                return pressed;
+            }
+        }
+        /// <summary>
+        /// How far the mouse moved since the last frame.
+        /// </summary>
+        public Vector2 MouseVelocity { get { return GetPositionChange(); } }
 
         public MouseInput(Texture2D texture, bool starttextureatcentre = false)
         {
@@ -218,6 +236,14 @@ namespace MonoProtoFramework
         internal bool HasMouseLocationChanged(bool includeFakeMouse)
         {
             return HasMouseLocationChanged();
+        }
+
+        /// <summary>
+        /// Whether mouse button 4 (the first side button) was clicked this frame.
+        /// </summary>
+        public bool HasPressedMouseButton4()
+        {
+            return mouseXButton1Clicked;
         }
 
         public void ClearLeftClickedStatus()

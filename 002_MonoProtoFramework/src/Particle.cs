@@ -20,6 +20,10 @@ namespace MonoProtoFramework
         float alpha;
         float decayrate;
         int spriteIdx = -1;
+        /// <summary>
+        /// The list spriteIdx is read from: the expanded sprites unless SetSprite says otherwise.
+        /// </summary>
+        NewSprites.SpriteTypes spriteType = NewSprites.SpriteTypes.Expanded;
 
         float frames;
         float framesinc = 0.5f;
@@ -169,7 +173,16 @@ namespace MonoProtoFramework
                 game.DrawColoredRectangle(drawLocation, color * alpha);
             }
             else
-                game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(spriteIdx), drawLocation, color * alpha);
+                game.DrawSprite(spriteType == NewSprites.SpriteTypes.Standard ? BaseGame.allSprites.sprites[spriteIdx] : BaseGame.allSprites.GetExpandedSprite(spriteIdx), drawLocation, color * alpha);
+        }
+
+        /// <summary>
+        /// Draws the particle as a sprite from the given list in place of a square.
+        /// </summary>
+        public void SetSprite(int index, NewSprites.SpriteTypes type)
+        {
+            spriteIdx = index;
+            spriteType = type;
         }
 
         public void Draw(BaseGame game, Rectangle sourcerect)

@@ -110,7 +110,7 @@ namespace MonoProtoFramework
         /// Frames to skip between spawns. With 0, particles spawn every update; with 2, every third
         /// update.
         /// </summary>
-        int EmitterRate = 1;
+        internal int EmitterRate = 1;
         int EmitterFrameCount;
         public int ParticleCount { get { return particles.Count; } }
         #endregion

@@ -73,12 +73,12 @@ namespace MonoProtoFramework
             return c * Math.Pow(2, -10 * t) * Math.Sin((t * d - s) * (2 * Math.PI) / p) + c + b;
         }
 
-        public static double BackEaseIn(double t, double b, double c, double d)
+        public static double BackEaseIn(double t, double b, double c, double d = 1)
         {
             return c * (t /= d) * t * ((1.70158 + 1) * t - 1.70158) + b;
         }
 
-        public static double BackEaseOut(double t, double b, double c, double d)
+        public static double BackEaseOut(double t, double b, double c, double d = 1)
         {
             return c * ((t = t / d - 1) * t * ((1.70158 + 1) * t + 1.70158) + 1) + b;
         }

@@ -20,6 +20,14 @@ namespace MonoProtoFramework
             currentScript = CutsceneScript.Load(name);
         }
 
+        /// <summary>
+        /// Stops the running script at once, as if it had finished.
+        /// </summary>
+        public void EndScript()
+        {
+            currentScript = null;
+        }
+
         public void Update()
         {
             if (currentScript != null)

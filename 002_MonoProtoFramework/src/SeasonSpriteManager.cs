@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -79,6 +80,22 @@ namespace MonoProtoFramework
                     return None;
             }
         }
+
+        /// <summary>
+        /// Sets the texture for a season numbered as CURRENT_SEASON is (1 spring to 4 winter;
+        /// anything else sets None).
+        /// </summary>
+        public void SetSeasonTextureIdx(int season, int textureIdx)
+        {
+            switch (season)
+            {
+                case (int)SeasonEnum.SPRING + 1: Spring = textureIdx; break;
+                case (int)SeasonEnum.SUMMER + 1: Summer = textureIdx; break;
+                case (int)SeasonEnum.AUTUMN + 1: Autumn = textureIdx; break;
+                case (int)SeasonEnum.WINTER + 1: Winter = textureIdx; break;
+                default: None = textureIdx; break;
+            }
+        }
     }
 
     /// <summary>
@@ -144,6 +161,16 @@ namespace MonoProtoFramework
                 }
             }
 
+            // Expanded sprites cut from a seasonal sheet are tagged the same way.
+            ExpandedSpritesToSeasonTexture = new Dictionary<int, int>();
+            for (int i = 0; i < BaseGame.allSprites.expandedSprites.Count; ++i)
+            {
+                Sprite sprite = BaseGame.allSprites.expandedSprites[i];
+                int sheet = sprite.OverallImageIndex == -1 ? sprite.SourceImageIndex : sprite.OverallImageIndex;
+                if (SeasonToTextureFileIndex.ContainsKey(sheet))
+                    ExpandedSpritesToSeasonTexture.Add(i, sheet);
+            }
+
             // Water is added whether or not any sprite uses it. Its None texture is the summer
             // one, "Water 2".
             SeasonToTextureFileIndex.Add(BaseGame.GetBackgroundTextureIndex("Water"),
@@ -160,7 +187,51 @@ namespace MonoProtoFramework
         /// <summary>
         /// Undoes the plus-one offset. The default value 5 becomes SeasonEnum.NONE.
         /// </summary>
-        public static SeasonEnum SeasonAsEnum { get { return (SeasonEnum)(CURRENT_SEASON - 1); } }
+        public static SeasonEnum SeasonAsEnum { get { return GetSeason != null ? GetSeason() : (SeasonEnum)(CURRENT_SEASON - 1); } }
+
+        /// <summary>
+        /// When set, SeasonAsEnum asks it for the season (a preview game's, say) instead of using
+        /// CURRENT_SEASON.
+        /// </summary>
+        public static Func<SeasonEnum> GetSeason;
+
+        /// <summary>
+        /// Gives a texture an entry of its own for every season, if it has none yet; the season
+        /// editor then changes them.
+        /// </summary>
+        public static void AddTextureForSeason(int textureIdx)
+        {
+            if (!SeasonToTextureFileIndex.ContainsKey(textureIdx))
+                SeasonToTextureFileIndex.Add(textureIdx, new SeasonTextures() { Spring = textureIdx, Summer = textureIdx, Autumn = textureIdx, Winter = textureIdx, None = textureIdx });
+        }
+
+        /// <summary>
+        /// Sets or clears one season's flag in a SeasonValidity mask.
+        /// </summary>
+        public static void AdjustSeasonMask(ref int seasonUse, SeasonValidity season, bool valid)
+        {
+            if (valid)
+                seasonUse |= (int)season;
+            else
+                seasonUse &= ~(int)season;
+        }
+
+        /// <summary>
+        /// Writes the season setup to SeasonTextures.txt in the data folder, one sheet a line:
+        /// "sheet|spring|summer|autumn|winter|none", by file name, since texture indices change
+        /// with what is loaded.
+        /// </summary>
+        public static void SaveSeasonTextureList()
+        {
+            using (StreamWriter writer = new StreamWriter(Path.Combine(BaseGame.DataPath, "SeasonTextures.txt")))
+            {
+                foreach (KeyValuePair<int, SeasonTextures> entry in SeasonToTextureFileIndex)
+                {
+                    SeasonTextures t = entry.Value;
+                    writer.WriteLine(string.Join("|", new[] { entry.Key, t.Spring, t.Summer, t.Autumn, t.Winter, t.None }.Select(i => BaseGame.GetTexture(i).FileName)));
+                }
+            }
+        }
 
         /// <summary>
         /// Look up the sprite from the "Tag" list that store the initial sprite texture and its source rectangle change based upon season to get the correct texture
@@ -217,5 +288,10 @@ namespace MonoProtoFramework
         /// The tagged sprites and the texture index of the sprite sheet each one uses
         /// </summary>
         public static Dictionary<int, int> SpritesToSeasonTexture;
+
+        /// <summary>
+        /// As SpritesToSeasonTexture, for the expanded sprites.
+        /// </summary>
+        public static Dictionary<int, int> ExpandedSpritesToSeasonTexture = new Dictionary<int, int>();
     }
 }

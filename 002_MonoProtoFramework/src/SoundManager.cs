@@ -98,7 +98,7 @@ namespace MonoProtoFramework
 
 		/// <summary>
 		/// A volume of -1 means play at the instance's default volume. Pitch runs from -1 (an
-		/// octave down) to 1 (an octave up). stopPrevious stops the sound this event last started,
+		/// octave down) to 1 (an octave up) and is held within that. stopPrevious stops the sound this event last started,
 		/// so a sound played again and again restarts rather than piling up. delay is in frames;
 		/// every caller starts its sound at once (0).
 		/// </summary>
@@ -113,7 +113,7 @@ namespace MonoProtoFramework
 				SoundEffectInstance sound = SoundManager.eventsAndSounds[EventName].PlaySound(volume);
 				if (sound != null)
 				{
-					sound.Pitch = pitch;
+					sound.Pitch = MathHelper.Clamp(pitch, -1f, 1f);
 					lastPlayed[EventName] = sound;
 				}
 				return sound;
@@ -130,7 +130,7 @@ namespace MonoProtoFramework
 		{
 			if (SoundManager.eventsAndSounds.ContainsKey(EventName))
 			{
-				return SoundManager.eventsAndSounds[EventName].PlayLoopingSound(volume);
+				return KeepLooping(SoundManager.eventsAndSounds[EventName].PlayLoopingSound(volume));
 			}
 			else
 			{

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework.GUI;
 using System.Collections.Generic;
+using System.IO;
 
 namespace MonoProtoFramework
 {
@@ -112,6 +113,19 @@ namespace MonoProtoFramework
         public Color Backcolor;
 
         public int CurrentSpriteIndex = -1;
+        /// <summary>
+        /// Set when Enter accepts the selected sprite and closes the editor; whoever opened the
+        /// editor reads the choice and clears it.
+        /// </summary>
+        public bool AcceptedSprite;
+        /// <summary>
+        /// Added to the X of each sprite made from a selection, e.g. to cut the next frame along.
+        /// </summary>
+        public int NewSpriteXOffset;
+        /// <summary>
+        /// What the sprite is being chosen for, shown at the top while choosing.
+        /// </summary>
+        private string purpose;
         public int CurrentGeneratedSpriteIndex = -1;
         private int mouseOverSpriteIndex = -1;
 
@@ -283,9 +297,68 @@ namespace MonoProtoFramework
         /// only one of them handles input in a frame and the sprite keys below are ignored while
         /// any of them is active.
         /// </summary>
+        public void SetPurpose(string newPurpose)
+        {
+            purpose = newPurpose;
+        }
+
+        /// <summary>
+        /// Opens the editor's choice for a caller: the sprite kind, the sprite shown selected (the
+        /// camera moved to it when moveCamera) and what it is being chosen for.
+        /// </summary>
+        public void Setup(SpriteSelectionMode newmode, bool moveCamera, int spriteIdx, string newPurpose)
+        {
+            ChangeSelectMode(newmode);
+            SetSelectedSpriteIndex(spriteIdx);
+            SetPurpose(newPurpose);
+            if (moveCamera)
+                MoveCameraToCurrentSprite();
+        }
+
+        /// <summary>
+        /// Opens the image an expanded sprite is cut from in the system's image viewer.
+        /// </summary>
+        public static void OpenImageFile(int expandedSpriteIdx)
+        {
+            string path = Path.GetFullPath(BaseGame.allSprites.GetExpandedSprite(expandedSpriteIdx).GetTexturePath());
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// Checks, on several threads, that every live sprite lies inside its image, then records
+        /// an error for each that does not.
+        /// </summary>
+        public void ThreadedSpriteCheck()
+        {
+            List<Sprite> all = new List<Sprite>(BaseGame.allSprites.sprites);
+            all.AddRange(BaseGame.allSprites.expandedSprites);
+            string[] problems = new string[all.Count];
+            System.Threading.Tasks.Parallel.For(0, all.Count, i =>
+            {
+                Sprite sprite = all[i];
+                int texture = sprite.OverallImageIndex == -1 ? sprite.SourceImageIndex : sprite.OverallImageIndex;
+                if (!sprite.Dead && (texture < 0 || texture >= BaseGame.BackgroundTextureCount
+                    || !BaseGame.GetBackgroundTexture(texture).Bounds.Contains(sprite.sourcerect)))
+                    problems[i] = (i < BaseGame.allSprites.sprites.Count ? "Sprite " + i : "Expanded sprite " + (i - BaseGame.allSprites.sprites.Count)) + " lies outside its image";
+            });
+            foreach (string problem in problems)
+            {
+                if (problem != null)
+                    BaseGame.RecordError(problem);
+            }
+        }
+
         public void Update(GameTime gametime, BaseGame game)
         {
             BaseGame.CheckCameraZoomControls();
+            if (BaseGame.WasKeyPressed(Keys.Enter) && !BaseGame.IsInputtingText)
+            {
+                // Enter accepts the selected sprite for whatever opened the editor.
+                AcceptedSprite = true;
+                purpose = null;
+                BaseGame.ToggleSpriteListEditorMode();
+                return;
+            }
             if (BaseGame.WasButtonPressed(Buttons.Y) || BaseGame.WasKeyPressed(Keys.Y))
             {
                 this.showingRightClickMenu = !this.showingRightClickMenu;
@@ -822,6 +895,15 @@ namespace MonoProtoFramework
             UpdateList();
         }
 
+        /// <summary>
+        /// The form the game's later files call, with a flag (true throughout) whose meaning is not
+        /// known; the mode changes as above.
+        /// </summary>
+        public void ChangeSelectMode(SpriteSelectionMode newmode, bool flag)
+        {
+            ChangeSelectMode(newmode);
+        }
+
         public void SetSelectedSpriteIndex(int idx)
         {
             if (this.selectMode == SpriteSelectionMode.GENERATED)
@@ -1070,6 +1152,7 @@ namespace MonoProtoFramework
             UnsavedChanges = true;
             // The new sprite uses the sheet of the sprite currently shown, has a zero origin, and
             // becomes current.
+            matchcurrentsize.X += NewSpriteXOffset;
             CurrentSpriteList.SetupNewSprite(new Sprite(matchcurrentsize, imageidx, Vector2.Zero));
             this.CurrentSpriteIndex = this.CurrentSpriteList.sprites.Count - 1;
             UpdateList();
@@ -1604,6 +1687,10 @@ namespace MonoProtoFramework
             if (UnsavedChanges)
             {
                 game.DrawString("UNSAVED CHANGES", new Vector2(10, 10), Color.Red);
+            }
+            if (!string.IsNullOrEmpty(purpose))
+            {
+                game.DrawOutlinedString(purpose + " (Enter to accept)", new Vector2(BaseGame.GameWindowWidth / 2, 20), Color.White, Color.Black, true);
             }
             if (imageListMode)
             {

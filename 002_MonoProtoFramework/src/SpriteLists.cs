@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -223,6 +224,7 @@ namespace MonoProtoFramework
 					{
 						this.expandedSprites.Add(new Sprite(new Rectangle(x * (csg.SpriteWidth + csg.SpriteGap) + csg.SpriteGap, y * (csg.SpriteHeight + csg.SpriteGap) + csg.SpriteGap, csg.SpriteWidth, csg.SpriteHeight), csg.OverallImageIndex));
 						this.expandedSprites[this.expandedSprites.Count - 1].SourceImageIndex = csg.SourceImageIndex;
+						this.expandedSprites[this.expandedSprites.Count - 1].UID = this.expandedSprites.Count - 1;
 					}
 				}
 
@@ -301,6 +303,10 @@ namespace MonoProtoFramework
 
 			UncompactSprites();
 			LoadTileStamps();
+			for (int i = 0; i < this.sprites.Count; i++)
+			{
+				this.sprites[i].UID = i;
+			}
 
 			this.CompletedSetup = true;
 		}
@@ -461,6 +467,109 @@ namespace MonoProtoFramework
 			return null;
 		}
 
+		/// <summary>
+		/// Whether a sprite carries the named tag.
+		/// </summary>
+		public bool ContainsTag(int spriteIdx, string tagName)
+		{
+			int tag = this.tagNames.IndexOf(tagName);
+			return tag != -1 && this.sprites[spriteIdx].Tags.Contains(tag);
+		}
+
+		public List<string> GetTagsForSprite(int spriteIdx)
+		{
+			return this.sprites[spriteIdx].Tags.Where(t => t >= 0 && t < this.tagNames.Count).Select(t => this.tagNames[t]).ToList();
+		}
+
+		/// <summary>
+		/// The file name of the image a sprite (or an expanded sprite) is cut from.
+		/// </summary>
+		public string GetFilenameForSprite(int spriteIdx, bool expanded)
+		{
+			return (expanded ? GetExpandedSprite(spriteIdx) : this.sprites[spriteIdx]).GetTextureName();
+		}
+
+		/// <summary>
+		/// How many frames an animated sprite has: the sprite and those after it in the list that
+		/// continue it as a strip (same image, same size, same row, each right next to the one
+		/// before). 1 for a sprite that is not animated.
+		/// </summary>
+		public int GetAnimatedFrameCount(int spriteIdx)
+		{
+			int count = 1;
+			while (spriteIdx + count < this.sprites.Count)
+			{
+				Rectangle previous = this.sprites[spriteIdx + count - 1].sourcerect;
+				Sprite next = this.sprites[spriteIdx + count];
+				if (next.OverallImageIndex != this.sprites[spriteIdx].OverallImageIndex || next.sourcerect.Size != previous.Size
+					|| next.sourcerect.Y != previous.Y || next.sourcerect.X != previous.Right)
+					break;
+				count++;
+			}
+			return count;
+		}
+
+		/// <summary>
+		/// For the compacted sheet a sprite is cut from: X is the expanded index of its first
+		/// sprite and Y how many expanded sprites it gives; (-1, 0) when the image is not
+		/// compacted.
+		/// </summary>
+		public Point GetCompactSpriteInfo(int spriteIdx)
+		{
+			int image = this.sprites[spriteIdx].OverallImageIndex;
+			int start = 0;
+			foreach (CompactSpriteGenerator csg in this.compactSprites)
+			{
+				int count = csg.FakeSprites != -1 ? csg.FakeSprites
+					: (csg.sourcerect.Height / (csg.SpriteHeight + csg.SpriteGap)) * (csg.sourcerect.Width / (csg.SpriteWidth + csg.SpriteGap));
+				if (csg.OverallImageIndex == image)
+					return new Point(start, count);
+				start += count;
+			}
+			return new Point(-1, 0);
+		}
+
+		public bool IsUsedForCompactedSprites(int textureIdx)
+		{
+			return this.compactSprites.Exists(c => c.OverallImageIndex == textureIdx);
+		}
+
+		/// <summary>
+		/// Records an error for every tile stamp holding a placeholder tile.
+		/// </summary>
+		public void CheckForPlaceholderInTilestamps()
+		{
+			for (int i = 0; i < this.TileStamps.Count; i++)
+			{
+				foreach (int tile in this.TileStamps[i].tileCollection)
+				{
+					if (tile != -1 && GetExpandedSprite(tile) != null && GetExpandedSprite(tile).IsPlaceholder())
+					{
+						BaseGame.RecordError("Tile stamp " + i + " uses placeholder tile " + tile);
+						break;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Records an error for every tile brush (tile set) holding a placeholder tile.
+		/// </summary>
+		public void CheckForPlaceholderInBrushes()
+		{
+			for (int i = 0; i < this.tileRects.Count; i++)
+			{
+				foreach (int tile in this.tileRects[i].sprites)
+				{
+					if (tile != -1 && GetExpandedSprite(tile) != null && GetExpandedSprite(tile).IsPlaceholder())
+					{
+						BaseGame.RecordError("Tile brush " + i + " uses placeholder tile " + tile);
+						break;
+					}
+				}
+			}
+		}
+
 		public int GetStampFromTile(int spriteIdx)
 		{
 			for (int i=0;i< this.TileStamps.Count; i++)
@@ -496,6 +605,39 @@ namespace MonoProtoFramework
 		public int OverallImageIndex;
 
 		public bool Dead = false;
+
+		/// <summary>
+		/// The sprite's index in its own list (sprites or expandedSprites), set when the list is
+		/// set up.
+		/// </summary>
+		[XmlIgnore]
+		public int UID = -1;
+
+		public Point sourceLoc { get { return this.sourcerect.Location; } }
+		public Point sourceSize { get { return this.sourcerect.Size; } }
+
+		private int TextureIndex { get { return this.OverallImageIndex == -1 ? this.SourceImageIndex : this.OverallImageIndex; } }
+
+		/// <summary>
+		/// The path of the image the sprite is cut from.
+		/// </summary>
+		public string GetTexturePath()
+		{
+			return BaseGame.GetTexture(TextureIndex).FilePath;
+		}
+
+		public string GetTextureName()
+		{
+			return BaseGame.GetTexture(TextureIndex).FileName;
+		}
+
+		/// <summary>
+		/// Whether the sprite is cut from a placeholder image.
+		/// </summary>
+		public bool IsPlaceholder()
+		{
+			return GetTexturePath().Contains("Placeholder");
+		}
 
 		public Sprite()
 		{

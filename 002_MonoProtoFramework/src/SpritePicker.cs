@@ -19,7 +19,7 @@ namespace MonoProtoFramework
         private int walkspeed = 8;
         private int runspeed = 16;
         private int yOffset;
-        private GUIControlMultiChoice category;
+        internal GUIControlMultiChoice category;
         public Action<int> LeftClickedSprite;
         public Action<int> RightClickedSprite;
         /// <summary>

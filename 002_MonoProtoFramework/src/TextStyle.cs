@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace MonoProtoFramework
 {
@@ -113,6 +114,15 @@ namespace MonoProtoFramework
     {
         public Color Inner;
         public Color Outer;
+        /// <summary>
+        /// The font the style draws in; null for the GUI font.
+        /// </summary>
+        public SpriteFont Font;
+
+        public void SetFont(SpriteFont font)
+        {
+            Font = font;
+        }
 
         /// <summary>
         /// A single colour is used for both fill and outline, so text drawn with an outline pass

@@ -129,5 +129,15 @@ namespace MonoProtoFramework
             reduceleftButton.Draw(game);
             reducerightButton.Draw(game);
         }
+
+        /// <summary>
+        /// The screen-space part: which stamp is shown, its size and the keys.
+        /// </summary>
+        internal void DrawOverlay(BaseGame game)
+        {
+            TileStamp stamp = CurrentSpriteList.TileStamps[currentStampIdx];
+            game.DrawString("Tile stamp " + (currentStampIdx + 1) + " of " + CurrentSpriteList.TileStamps.Count + ": " + stamp.Width + "x" + stamp.Height, new Vector2(10, 10), Color.White);
+            game.DrawString(", and . change stamp, Backspace deletes it, / finishes", new Vector2(10, 30), Color.White);
+        }
     }
 }

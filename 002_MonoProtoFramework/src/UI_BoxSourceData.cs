@@ -14,6 +14,12 @@ namespace MonoProtoFramework
         /// </summary>
         public int Padding;
 
+        /// <summary>
+        /// The expanded sprite index of the art's top-left tile when its texture is also cut into
+        /// tiles (the first expanded sprite taken from it), or -1; the tiles run on from it.
+        /// </summary>
+        public int TopLeft { get { return BaseGame.allSprites.expandedSprites.FindIndex(s => s.OverallImageIndex == TextureIndex); } }
+
         public UI_BoxSourceData(int textureIndex, int minimumWidth, int minimumHeight, int padding)
         {
             TextureIndex = textureIndex;

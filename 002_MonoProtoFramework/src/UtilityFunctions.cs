@@ -28,11 +28,11 @@ namespace MonoProtoFramework
 			}
 		}
 
-		public static Point ParsePoint(string input)
+		public static Point ParsePoint(string input, char separator = ',')
 		{
 			// Expects "x,y", e.g. "12,-4" gives (12, -4); any other comma count throws, and
 			// int.Parse throws on non-numeric parts.
-			string[] strsplit = input.Split(new char[] { ',' });
+			string[] strsplit = input.Split(new char[] { separator });
 			if (strsplit.Length == 2)
 			{
 				return new Point(int.Parse(strsplit[0]), int.Parse(strsplit[1]));

@@ -75,8 +75,8 @@ namespace TopDownEditor.Combat
             results.BuffApplied = CombatBuffType.StaminaUp;
             // The buff always lasts 5 and draws one random entry from PossibleStatChanges, so that
             // list must not be empty.
-            CombatBuffManager.AddBuffToCharacter(new CombatBuffStats(target, BuffType: BuffType, 
-                Duration: 5, Stats: PossibleStatChanges.GetRandomItem().GetStats(difficultyLevel)));
+            CombatBuffManager.AddBuffToCharacter(new CombatBuffStats(target, buffType: BuffType, 
+                duration: 5, effects: PossibleStatChanges.GetRandomItem().GetStats(difficultyLevel)));
         }
 
         public enum TargetType

@@ -151,7 +151,7 @@ namespace TopDownEditor.Combat
                                 SoundManager.PlayTracked("Combat_Banshee_Node", Position);
                             if (Sprite.AnimationHitFrame(6))
                             {
-                                Item.Get(this, Move, TargetNode, elite ? Item.CombatItems.BansheeCircleOfTerrorAbility2 : Item.CombatItems.BansheeCircleOfTerrorAbility);
+                                Item.Get(this, Move, TargetNode, elite ? Item.CombatItems.EliteCircleOfTerror : Item.CombatItems.CircleOfTerror);
                                 DepleteStamina(1);
                             }
                             if (Sprite.AnimationEnded())
@@ -198,7 +198,7 @@ namespace TopDownEditor.Combat
                 SoundManager.PlayTracked("Combat_Banshee_Orb", Position);
             if (Sprite.AnimationHitFrame(6))
             {
-                Item item = Item.Get(this, Move, TargetNode, elite ? Item.CombatItems.BansheeGuardian2 : Item.CombatItems.BansheeGuardian);
+                Item item = Item.Get(this, Move, TargetNode, elite ? Item.CombatItems.EliteBansheeOrb : Item.CombatItems.BansheeOrb);
                 item.Position = Position;
                 DepleteStamina(1);
             }

@@ -1491,7 +1491,7 @@ namespace TopDownEditor.Combat
             {
                 // A parry needs the parry window, a parryable move (a null move counts as
                 // parryable) and no tutorial ban on parrying.
-                if (ReadyToParry && (move == null || move.IsParryable != CombatMoveData.ParryTypes.NotParryable) && !(Combat.Instance.Tutorial?.State.banParry ?? false))
+                if (ReadyToParry && (move == null || move.IsParryable != CombatMoveData.ParryTypes.None) && !(Combat.Instance.Tutorial?.State.banParry ?? false))
                 {
                     SoundManager.PlaySound("Combat_Parry");
                     // A successful parry refunds 1 stamina, never above the maximum, and ends Hit

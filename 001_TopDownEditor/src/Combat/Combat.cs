@@ -210,7 +210,7 @@ class Combat
         switch (mode)
         {
             case Modes.Normal:
-                new UI.Loadout(NewUIManagerBase.Instance.AddNewRoot());
+                new UI.Loadout(UIManagerBase.Instance.AddNewRoot());
 
                 CombatLocationV = Vector2.Zero;
                 camera = Vector2.Zero;
@@ -872,9 +872,9 @@ class Combat
         {
             SelectNextRoom();
         }
-        else if (!NewUIManagerBase.Instance.HasCurrentRootOrRootToAdd)
+        else if (!UIManagerBase.Instance.HasCurrentRootOrRootToAdd)
         {
-            var newRoot = NewUIManagerBase.Instance.AddNewRoot();
+            var newRoot = UIManagerBase.Instance.AddNewRoot();
             newRoot.IsPausingTime = false;
             newRoot.ClickOutsideAction = UIRoot.ClickOutsideActions.Ignore;
 
@@ -896,16 +896,16 @@ class Combat
             MainOverlay.Open();
             PCHotbar.Open();
 
-            var root = NewUIManagerBase.Instance.AddNewRoot();
+            var root = UIManagerBase.Instance.AddNewRoot();
             new UI.Ending(root, Ending.Types.Win);
         }
         else
         {
             // Navigation opens only when no UI is open, or when the loot window is the current
             // root.
-            if (NewUIManagerBase.Instance.HasCurrentRootOrRootToAdd == false || NewUIManagerBase.Instance.CurrentRoot?.Tag == "UIGetLoot")
+            if (UIManagerBase.Instance.HasCurrentRootOrRootToAdd == false || UIManagerBase.Instance.CurrentRoot?.Tag == "UIGetLoot")
             {
-                var newRoot = NewUIManagerBase.Instance.AddNewRoot(true);
+                var newRoot = UIManagerBase.Instance.AddNewRoot(true);
                     newRoot.BlurGameWorld = Blurer.Modes.None;
                     newRoot.IsPausingTime = false;
                     newRoot.Tag = "CombatNavigation";
@@ -915,7 +915,7 @@ class Combat
                     buttonContinue.Activated += () =>
                     {
                         Player.Leave(Player.LeaveDirections.Right);
-                        NewUIManagerBase.Instance.RequestCloseRoot();
+                        UIManagerBase.Instance.RequestCloseRoot();
                     };
 
                 // The deeper option is hidden at level 10, the same cap that LoadNextRoom
@@ -927,7 +927,7 @@ class Combat
                     buttonDeeper.Activated += () =>
                     {
                         Player.Leave(Player.LeaveDirections.Up);
-                        NewUIManagerBase.Instance.RequestCloseRoot();
+                        UIManagerBase.Instance.RequestCloseRoot();
                     };
                 }
 
@@ -945,7 +945,7 @@ class Combat
 
     void ConfirmEscape()
     {
-        var root = NewUIManagerBase.Instance.AddNewRoot();
+        var root = UIManagerBase.Instance.AddNewRoot();
         var popup = new PopUpBoxPrefab(root, "UI_Combat_ConfirmLeave");
 
         popup.AddButton("UI_Yes", () =>
@@ -961,7 +961,7 @@ class Combat
                 Ending.EndCombatAndAwardRep(() =>
                 {
                     Player.Leave(Player.LeaveDirections.Left);
-                    NewUIManagerBase.Instance.RequestCloseAllRoots();
+                    UIManagerBase.Instance.RequestCloseAllRoots();
                 });
             };
         });
@@ -1010,7 +1010,7 @@ class Combat
 
         Tutorial?.Update();
 
-        if (!NewUIManagerBase.Instance.IsUIActive)
+        if (!UIManagerBase.Instance.IsUIActive)
             Input.Update();
 
         Player.UpdateEvenDuringHitStop();
@@ -1022,7 +1022,7 @@ class Combat
 
         // Both navigation highlights are reset each frame and then set again from whichever button
         // currently has focus. Deeper flashes both the next-room and next-level highlights.
-        if (NewUIManagerBase.Instance.CurrentRoot?.Tag == "CombatNavigation")
+        if (UIManagerBase.Instance.CurrentRoot?.Tag == "CombatNavigation")
         {
             UI.Navigation.FlashNextLevel = false;
             UI.Navigation.FlashNextRoom = false;

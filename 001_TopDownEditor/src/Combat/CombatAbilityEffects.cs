@@ -23,7 +23,7 @@ namespace TopDownEditor.Combat
         /// </summary>
         public override void Apply(ref CombatAbilityResults results, CombatMoveData move, Character source, CharacterNode targetNode, int difficultyLevel)
         {
-            Character target = targetNode.GetCharacterAtNode(onlyLivingCharacters: true);
+            Character target = targetNode.GetCharacterAtNode(mustBeAlive: true);
 
             if (target == null)
             {
@@ -138,7 +138,7 @@ namespace TopDownEditor.Combat
 
         public override void Apply(ref CombatAbilityResults results, CombatMoveData move, Character source, CharacterNode targetNode, int difficultyLevel)
         {
-            Character target = targetNode.GetCharacterAtNode(onlyLivingCharacters: true);
+            Character target = targetNode.GetCharacterAtNode(mustBeAlive: true);
 
             if (target == null)
             {
@@ -163,7 +163,7 @@ namespace TopDownEditor.Combat
 
         public override void Apply(ref CombatAbilityResults results, CombatMoveData move, Character source, CharacterNode targetNode, int difficultyLevel)
         {
-            Character target = targetNode.GetCharacterAtNode(onlyLivingCharacters: true);
+            Character target = targetNode.GetCharacterAtNode(mustBeAlive: true);
 
             if (target == null)
             {
@@ -219,7 +219,7 @@ namespace TopDownEditor.Combat
 
         public override void Apply(ref CombatAbilityResults results, CombatMoveData move, Character source, CharacterNode targetNode, int difficultyLevel)
         {
-            Character target = targetNode.GetCharacterAtNode(onlyLivingCharacters: true);
+            Character target = targetNode.GetCharacterAtNode(mustBeAlive: true);
 
             if (target == null)
             {

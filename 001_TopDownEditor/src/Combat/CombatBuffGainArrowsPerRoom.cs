@@ -7,7 +7,7 @@ namespace TopDownEditor.Combat
 	{
 		public int Amount;
 
-		public CombatBuffGainArrowsPerRoom(Character character, int amount)
+		public CombatBuffGainArrowsPerRoom(Character character, int amount = 1)
 			: base(character, CombatBuffType.GoddessArrowsPerRoom)
 		{
 			this.Amount = amount;

@@ -7,7 +7,7 @@ namespace TopDownEditor.Combat
 	{
 		public int Amount;
 
-		public CombatBuffGoddessLootLoseStars(Character character, int amount)
+		public CombatBuffGoddessLootLoseStars(Character character, int amount = 1)
 			: base(character, CombatBuffType.GoddessLootLoseStars)
 		{
 			this.Amount = amount;

@@ -12,7 +12,7 @@ namespace TopDownEditor.Combat
     {
         public int Amount;
 
-        public CombatBuffLowerEnemyCritChance(Character character, int amount, CombatBuffType type, float? duration)
+        public CombatBuffLowerEnemyCritChance(Character character, int amount, CombatBuffType type, float? duration = null)
             : base(character, type, duration.HasValue ? duration.Value : 0f)
         {
             Amount = amount;

@@ -585,6 +585,7 @@ namespace TopDownEditor.Combat
 
 		public static void ApplyTraitEffects()
 		{
+			// The trait buffs are permanent for this combat and end with it, as its player does.
 			// Each stat above or below 10 gives a trait buff in proportion to the difference. A
 			// stat of exactly 10 adds nothing.
 			CombatStats stats = CurrentCombat.Player.Stats;
@@ -592,21 +593,21 @@ namespace TopDownEditor.Combat
 			{
 				// Constitution 14 gives (14 - 10) * 5 = 20. Constitution 7 gives (10 - 7) * -5 =
 				// -15.
-				AddBuffToCharacter(new CombatBuffResistStatusEffect(CurrentCombat.Player, CombatBuffType.CombatTrait, (stats.Constitution - 10) * 5, destroyOnEndCombat: true), allowDuplicateType: true);
+				AddBuffToCharacter(new CombatBuffResistStatusEffect(CurrentCombat.Player, CombatBuffType.CombatTrait, (stats.Constitution - 10) * 5, true, 0f), allowDuplicateType: true);
 			}
 			else if (stats.Constitution < 10)
 			{
-				AddBuffToCharacter(new CombatBuffResistStatusEffect(CurrentCombat.Player, CombatBuffType.CombatTrait, (10 - stats.Constitution) * -5, destroyOnEndCombat: true), allowDuplicateType: true);
+				AddBuffToCharacter(new CombatBuffResistStatusEffect(CurrentCombat.Player, CombatBuffType.CombatTrait, (10 - stats.Constitution) * -5, true, 0f), allowDuplicateType: true);
 			}
 			if (stats.Speed > 10)
 			{
 				// Parry frames are half a frame per Speed point and truncate toward zero. Speed 13
 				// gives 1, Speed 7 gives -1.
-				AddBuffToCharacter(new CombatBuffAddParryFrames(CurrentCombat.Player, CombatBuffType.CombatTrait, (int)((stats.Speed - 10f) * 0.5f), destroyOnEndCombat: true), allowDuplicateType: true);
+				AddBuffToCharacter(new CombatBuffAddParryFrames(CurrentCombat.Player, CombatBuffType.CombatTrait, (int)((stats.Speed - 10f) * 0.5f), true, 0f), allowDuplicateType: true);
 			}
 			else if (stats.Speed < 10)
 			{
-				AddBuffToCharacter(new CombatBuffAddParryFrames(CurrentCombat.Player, CombatBuffType.CombatTrait, (int)((10f - stats.Speed) * -0.5f), destroyOnEndCombat: true), allowDuplicateType: true);
+				AddBuffToCharacter(new CombatBuffAddParryFrames(CurrentCombat.Player, CombatBuffType.CombatTrait, (int)((10f - stats.Speed) * -0.5f), true, 0f), allowDuplicateType: true);
 			}
 			if (GameStatePlayGame.player.HasActiveTrait(ItemTrait.Healing) || GameStatePlayGame.player.HasActiveTrait(ItemTrait.Poisonous))
 			{
@@ -621,7 +622,7 @@ namespace TopDownEditor.Combat
 				}
 				if (healingIntensity > 0)
 				{
-					AddBuffToCharacter(new CombatBuffHealingModifier(CurrentCombat.Player, CombatBuffType.CombatTrait, healingIntensity * healingFactor, destroyOnEndCombat: true), allowDuplicateType: true);
+					AddBuffToCharacter(new CombatBuffHealingModifier(CurrentCombat.Player, CombatBuffType.CombatTrait, healingIntensity * healingFactor, true, 0f), allowDuplicateType: true);
 				}
 			}
 			if (GameStatePlayGame.player.HasActiveTrait(ItemTrait.Bravery) || GameStatePlayGame.player.HasActiveTrait(ItemTrait.Cowardly))
@@ -635,7 +636,7 @@ namespace TopDownEditor.Combat
 				}
 				if (braveryIntensity > 0)
 				{
-					AddBuffToCharacter(new CombatBuffAddCounterDamage(CurrentCombat.Player, CombatBuffType.CombatTrait, braveryIntensity * braveryFactor, destroyOnEndCombat: true), allowDuplicateType: true);
+					AddBuffToCharacter(new CombatBuffAddCounterDamage(CurrentCombat.Player, CombatBuffType.CombatTrait, braveryIntensity * braveryFactor, true, 0f), allowDuplicateType: true);
 				}
 			}
 			if (GameStatePlayGame.player.HasActiveTrait(ItemTrait.AntiSickness) || GameStatePlayGame.player.HasActiveTrait(ItemTrait.Emetic))
@@ -651,7 +652,7 @@ namespace TopDownEditor.Combat
 				}
 				if (sicknessIntensity > 0)
 				{
-					AddBuffToCharacter(new CombatBuffModifyDebuffDuration(CurrentCombat.Player, CombatBuffType.CombatTrait, sicknessIntensity * sicknessFactor, destroyOnEndCombat: true), allowDuplicateType: true);
+					AddBuffToCharacter(new CombatBuffModifyDebuffDuration(CurrentCombat.Player, CombatBuffType.CombatTrait, sicknessIntensity * sicknessFactor, true, 0f), allowDuplicateType: true);
 				}
 			}
 			if (GameStatePlayGame.player.HasActiveTrait(ItemTrait.Blessed) || GameStatePlayGame.player.HasActiveTrait(ItemTrait.Cursed))
@@ -667,7 +668,7 @@ namespace TopDownEditor.Combat
 				}
 				if (blessingIntensity > 0)
 				{
-					AddBuffToCharacter(new CombatBuffModifyEffigyChargeMax(CurrentCombat.Player, CombatBuffType.CombatTrait, blessingIntensity * blessingFactor, destroyOnEndCombat: true), allowDuplicateType: true);
+					AddBuffToCharacter(new CombatBuffModifyEffigyChargeMax(CurrentCombat.Player, CombatBuffType.CombatTrait, blessingIntensity * blessingFactor, true, 0f), allowDuplicateType: true);
 				}
 			}
 			// This early return is only correct because the proof traits are the last block. Any
@@ -686,7 +687,7 @@ namespace TopDownEditor.Combat
 			}
 			if (proofIntensity > 0)
 			{
-				AddBuffToCharacter(new CombatBuffReduceDamageFromMoveWithTag(CurrentCombat.Player, CombatBuffType.CombatTrait, proofIntensity * proofFactor, tag, destroyOnEndCombat: true), allowDuplicateType: true);
+				AddBuffToCharacter(new CombatBuffReduceDamageFromMoveWithTag(CurrentCombat.Player, CombatBuffType.CombatTrait, proofIntensity * proofFactor, tag, true, 0f), allowDuplicateType: true);
 			}
 		}
 

@@ -239,7 +239,9 @@ namespace TopDownEditor.Combat
         {
             BlueAsh,
             RedAsh,
-            ExplosionFire
+            ExplosionFire,
+            HarvesterSouls,
+            PortalBit
         }
     }
 }

@@ -75,7 +75,7 @@ namespace TopDownEditor.Combat
                         Character opp = Combat.opponentNodes[node]?.GetCharacterAtNode(true);
                         // Only a monster with Stamina strictly between 0.05 and 0.2 qualifies, and
                         // only if the pet's own hit check does not miss.
-                        if (opp != null && opp.Category == Categories.Monster && opp.Stamina > 0.05f && opp.Stamina < 0.2f
+                        if (opp != null && opp.Category == Categories.Character && opp.Stamina > 0.05f && opp.Stamina < 0.2f
                             && OverrideHit(EmptyMove, EmptyResult, CombatWeaponTypes.None) != CombatHitTypes.Miss)
                         {
                             Target = Combat.opponentNodes[node];

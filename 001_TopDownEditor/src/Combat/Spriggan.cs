@@ -356,7 +356,7 @@ namespace TopDownEditor.Combat
 
                             if (BigMode)
                             {
-                                bigRollSound = SoundManager.PlayTracked("Combat_Spriggan_BigRoll", null, 1, 0, looping: true);
+                                bigRollSound = SoundManager.PlayTracked("Combat_Spriggan_BigRoll", null, 1, 0, loop: true);
                             }
                         }
                     }

@@ -37,6 +37,7 @@ namespace MonoProtoFramework.GUI {
 			if (!string.IsNullOrEmpty(name)) {
 				game.DrawStyledString(name, namelocation, style, TextAlignment.TOP_LEFT);
 			}
+			DrawTooltip(game);
 		}
 	}
 }

@@ -106,6 +106,7 @@ namespace MonoProtoFramework.GUI {
 				game.DrawRectOutline(Color.Black, rect, 1);
 				game.DrawSmallString(options[i], rect.Center.ToVector2(), Color.Black, true);
 			}
+			DrawTooltip(game);
 		}
 	}
 }

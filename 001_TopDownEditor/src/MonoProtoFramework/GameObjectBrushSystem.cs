@@ -43,7 +43,7 @@ namespace MonoProtoFramework
         public GameObjectBrushSystem()
         {
             brushSettingsPanel.placementSpeedSlider.ValueChanged += () => PlacementSpeedChanged();
-            brushSettingsPanel.tagFilterDropdown.ChangedIndex += () => TagIndexChanged();
+            brushSettingsPanel.tagFilterDropdown.ChangedIndex += i => TagIndexChanged();
             brushSettingsPanel.spritePicker.LeftClickedSprite += (idx) => SetSpriteIdx(idx);
             // Fills the filtered sprite list on construction so a sprite is selected from the
             // start.
@@ -433,7 +433,7 @@ namespace MonoProtoFramework
                         {
                             if (BaseGame.IsAltDown()) // if we are in eyedropper mode
                             {
-                                game.DrawCircle(go.LocationRect.Center.ToVector2(), brushSettingsPanel.closenessRadiusVar.Value, Color.Pink, 2f, 24);
+                                game.DrawCircle(go.LocationRect.Center.ToVector2(), brushSettingsPanel.closenessRadiusVar.Value, Color.Pink, 2, 24);
                             }
                         }
                         else if (brushMode == BrushMode.REMOVE_CURRENT)
@@ -474,7 +474,7 @@ namespace MonoProtoFramework
         {
             // The circle uses the on-screen mouse position, while brushRect uses the map-relative
             // one.
-            game.DrawCircle(BaseGame.mouseInput.MousePosition.Center.ToVector2(), brushSettingsPanel.brushRadiusVar.Value, brushMode == BrushMode.ADD ? Color.White : Color.Red, 2f, 24); // use mouse position center for awesome precision
+            game.DrawCircle(BaseGame.mouseInput.MousePosition.Center.ToVector2(), brushSettingsPanel.brushRadiusVar.Value, brushMode == BrushMode.ADD ? Color.White : Color.Red, 2, 24); // use mouse position center for awesome precision
             if (DisplayGameObjectBrushPanel)
             {
                 brushSettingsPanel.DrawOverlay(game);

@@ -67,8 +67,8 @@ namespace MonoProtoFramework
             nameeditButton.Clicked += NameeditButton_Clicked;
             descriptioneditButton.Clicked += DescriptioneditButton_Clicked;
             spriteeditButton.Clicked += SpriteeditButton_Clicked;
-            pickupTypeDropdown.ChangedIndex += PickupTypeDropdown_Changed;
-            itemTraitTypeDropdown.ChangedIndex += ItemTraitTypeDropdown_Changed;
+            pickupTypeDropdown.ChangedIndex += i => PickupTypeDropdown_Changed();
+            itemTraitTypeDropdown.ChangedIndex += i => ItemTraitTypeDropdown_Changed();
             growablePresetCounter.ChangedIndex += Growable_Changed;
             traitProbabilityCounter.ChangedIndex += TraitProbability_Changed;
             returntoeditorButton.Clicked += ReturnToEditorButton_Clicked;

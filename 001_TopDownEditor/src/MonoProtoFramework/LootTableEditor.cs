@@ -40,6 +40,11 @@ namespace MonoProtoFramework
         public bool Finished = false;
 
         /// <summary>
+        /// Told the table shown when the editor is left with Exit.
+        /// </summary>
+        private Action<int> onAcceptedTable;
+
+        /// <summary>
         /// Unlike the other four, this one has a minimum of 1. As long as the values stay in range,
         /// the total from GetTotalLootChance is therefore at least 1.
         /// </summary>
@@ -155,6 +160,19 @@ namespace MonoProtoFramework
         void ReturnToEditorButton_Clicked(object sender)
         {
             Finished = true;
+            if (onAcceptedTable != null)
+                onAcceptedTable(CurrentLootTableIdx);
+        }
+
+        /// <summary>
+        /// Opens the editor on a table; onAccepted (may be null) is told the table chosen on exit.
+        /// </summary>
+        internal void Init(int lootTableIdx, Action<int> onAccepted)
+        {
+            Finished = false;
+            editMode = EditMode.BROWSING;
+            onAcceptedTable = onAccepted;
+            SetTable(lootTableIdx);
         }
 
         /// <summary>

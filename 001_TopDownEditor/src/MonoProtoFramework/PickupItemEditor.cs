@@ -771,7 +771,7 @@ namespace MonoProtoFramework
             copyIntoNewButton.Draw(game, TextStyleEnum.BODYSTANDARD, null);
             saveButton.Draw(game, TextStyleEnum.BODYSTANDARD, null);
 
-            ScrollBar.Draw(game, TextStyleEnum.BODYSTANDARD, null);
+            ScrollBar.Draw(game);
 
             for (int i = 0; i < controls.Count; i++)
             {

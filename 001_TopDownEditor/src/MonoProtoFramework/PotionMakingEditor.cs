@@ -53,7 +53,7 @@ namespace MonoProtoFramework
             skillInfluenceCheckbox.EnabledChanged += ChangedSkillInfluence;
             minslider.ValueChanged += MinValueChanged;
             maxslider.ValueChanged += MaxValueChanged;
-            effectdropdown.ChangedIndex += EffectDropdownChanged;
+            effectdropdown.ChangedIndex += i => EffectDropdownChanged();
 
             returntoeditorButton.Clicked += ReturnToEditorButton_Clicked;
             createnewButton.Clicked += CreateNewButton_Clicked;

@@ -15,6 +15,10 @@ namespace MonoProtoFramework
     internal class PrefabPicker
     {
         public bool Finished;
+        /// <summary>
+        /// Lets the editor show game object details while the picker is open.
+        /// </summary>
+        public bool ShowDebug;
         private TopDownEditor.PrefabObject SelectedPrefab;
         private bool EditingSelectedObject;
 
@@ -246,6 +250,14 @@ namespace MonoProtoFramework
             else if (this.objectTypeFilter.CurrentOption == "Animated" && item.fabbedObject is TopDownEditor.PlaceableAnimatedObject)
                 return true;
             return false;
+        }
+
+        /// <summary>
+        /// Keeps the scroll bar at the right edge of the new window size.
+        /// </summary>
+        internal void ChangedResolution()
+        {
+            this.ScrollBar.UpdateLocation(BaseGame.GameWindowWidth - 40, 50);
         }
 
         internal void Update()

@@ -727,7 +727,7 @@ namespace TopDownEditor.NewUI
                 for (int i = Manager.RootsToAddWhenNoRootsActive.Count - 1; i >= 0; i--)
                 {
                     UIRoot lookat = Manager.RootsToAddWhenNoRootsActive[i];
-                    GenericReward reward = lookat.FindChildRecursive(typeof(GenericReward)) as GenericReward;
+                    GenericReward reward = lookat.FindElementOfType<GenericReward>();
                     if (reward != null)
                     {
                         Manager.AddRoot(lookat);

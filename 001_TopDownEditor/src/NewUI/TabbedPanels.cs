@@ -355,6 +355,54 @@ namespace TopDownEditor.NewUI
 
                 bool customSprite;
 
+                /// <summary>
+                /// Top tabs sit above the strip and open to show their label when selected; side
+                /// tabs stack down its left edge and grow leftwards. The icon is from "UI/Icons"
+                /// unless a custom sprite is given.
+                /// </summary>
+                public Tab(Tabs tabs, string key, string icon, string label, Action action, SideColors color, NewSprite customIcon)
+                    : base(tabs, false)
+                {
+                    this.tabs = tabs;
+                    this.key = key;
+                    this.action = action;
+                    sideColor = color;
+                    customSprite = customIcon != null;
+
+                    Point iconOffset;
+                    if (tabs.Style == Styles.Top)
+                    {
+                        minTargetWidth = maxTargetWidth = width = 40;
+                        threeSlice = new ThreeSlice(this, "UI/Tabs", "top_unselected", Point.Zero, 40);
+                        Offset = new Rectangle(0, -threeSlice.Offset.Height, 40, threeSlice.Offset.Height);
+                        pressableElement = new UIEmpty(this, new Rectangle(0, 0, 30, Offset.Height));
+                        // The label shows on the selected tab only, clipped while the tab opens.
+                        scissorLabelElement = new UIEmpty(this, new Rectangle(0, 0, 35, Offset.Height)) { ScissorChildren = true };
+                        if (label != null)
+                            Label = new UILabel(scissorLabelElement, label, new Rectangle(30, 0, 0, Offset.Height), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Middle, 1, UILabel.WriteStyles.Instant, TextStyleEnum.ButtonText);
+                        iconOffset = new Point(7, 4);
+                    }
+                    else
+                    {
+                        minTargetWidth = width = 30;
+                        maxTargetWidth = 38;
+                        sideTab = new ThreeSlice(this, "UI/Tabs", SideTabSprites[color][1], Point.Zero, 30);
+                        Offset = new Rectangle(0, 0, 30, sideTab.Offset.Height);
+                        HAlign = HAligns.Right;
+                        pressableElement = new UIEmpty(this, new Rectangle(0, 0, 30, Offset.Height));
+                        iconOffset = new Point(9, 8);
+                    }
+                    originalOffset = Offset;
+
+                    if (customIcon != null)
+                        spriteIcon = new UISprite(this, customIcon.SpriteGroup, customIcon.SpriteFrame != null ? customIcon.SpriteFrame.Name : null, iconOffset);
+                    else if (!string.IsNullOrEmpty(icon))
+                        spriteIcon = new UISprite(this, "UI/Icons", icon, iconOffset);
+
+                    pressable = pressableElement.AddFeature(new UIFeature_Pressable(pressableElement, UIManagerBase.Actions.None)) as UIFeature_Pressable;
+                    pressable.Clicked += () => tabs.SelectTab(key);
+                }
+
                 public void SetLerp(float lerp)
                 {
                     this.lerp = lerp;

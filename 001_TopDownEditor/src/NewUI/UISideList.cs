@@ -62,7 +62,7 @@ namespace TopDownEditor.NewUI
             BlockScrolling(Directions.Left, Left, true);
             BlockScrolling(Directions.Right, Right, true);
 
-            pressable = AddFeature(new UIFeature_Pressable(this, action: Manager.NontypicalActions.USEORCONFIRM, mouseClick: UIFeature_Pressable.MouseClicks.UP), true) as UIFeature_Pressable;
+            pressable = AddFeature(new UIFeature_Pressable(this, action: Actions.Interact1, mouseClick: UIFeature_Pressable.MouseClicks.UP), true) as UIFeature_Pressable;
             // A mouse click goes back on the left half of the button and forward on the right. A
             // gamepad confirm uses the last stored side.
             pressable.Clicked += () =>

@@ -42,6 +42,7 @@ namespace TopDownEditor.NewUI {
         public const int SIBLING_YOUNG = 20000000;
         private static Dictionary<int, string[]> avatars = new Dictionary<int, string[]>();
         private Microsoft.Xna.Framework.Graphics.RenderTarget2D bigAvatar;
+        private UISolidColor bigAvatarBack;
         private PersonInfo person = null;
         private bool displayQuestionMarkIfNull = false;
 
@@ -61,6 +62,9 @@ namespace TopDownEditor.NewUI {
             this.outlined = outlined;
 
             SetSim(idOrZero, Specials.None, NewSprite.Origins.MiddleCenter, bigSpriteBackgroundColor);
+        }
+        /// <summary>An empty avatar (id -1 hides it) until SetSim gives it a sim.</summary>
+        public UISim(UIElementBase parent) : this(parent, -1, Microsoft.Xna.Framework.Point.Zero) {
         }
         public UISim(UIElementBase parent, PersonInfo person, Microsoft.Xna.Framework.Point offset, Types type
         ) : base(parent, new Microsoft.Xna.Framework.Rectangle(offset, Microsoft.Xna.Framework.Point.Zero), false) {
@@ -401,7 +405,7 @@ namespace TopDownEditor.NewUI {
                     ScriptSimBase currentSim = CurrentSim ?? SimManager.PermanentSimLookup[idOrZero];
                     currentSim.HandleCharacterSprite();
                     UISprite.SetSprite(currentSim.GetDefaultSprite(), SpriteTypes.Expanded);
-                    UISprite2.SetSprite(null);
+                    UISprite2.SetSprite((SpriteFrame)null);
                 }
             }
 
@@ -417,6 +421,24 @@ namespace TopDownEditor.NewUI {
             GreyOutIfUnknown(idOrZero, null, false);
             UISprite.UpdateAutoSize();
             UISprite2.UpdateAutoSize();
+        }
+        /// <summary>
+        /// The large portrait: the full sprite (body and head) on a panel of the background
+        /// colour, which covers the body frame; no panel when the colour is null.
+        /// </summary>
+        private void SetBigAvatar(Microsoft.Xna.Framework.Color? backgroundColor) {
+            SetFullSprite(NewSprite.Origins.MiddleCenter);
+            if (backgroundColor == null) {
+                if (bigAvatarBack != null) bigAvatarBack.Visible = false;
+                return;
+            }
+            if (bigAvatarBack == null) {
+                bigAvatarBack = new UISolidColor(this, Microsoft.Xna.Framework.Rectangle.Empty, backgroundColor.Value);
+                SendChildToBack(bigAvatarBack);
+            }
+            bigAvatarBack.Color = backgroundColor.Value;
+            bigAvatarBack.Visible = true;
+            bigAvatarBack.Offset = new Microsoft.Xna.Framework.Rectangle(UISprite.Offset.Location, UISprite.Sprite.SpriteFrame.SourceSize);
         }
         /// <summary>
         /// Writes the loaded slot's date into the global game state and re-skins the live player

@@ -68,6 +68,56 @@ namespace TopDownEditor.NewUI
 
 		bool snapBoxPosition;
 
+		/// <summary>
+		/// The world map on its root: the Tiled world drawn once into a render target, the info
+		/// panel for the selected place, and for the warp types a hint that travels there. It
+		/// starts on the current map's place; the directions move between places and cancel
+		/// closes it.
+		/// </summary>
+		public UIWorldMap(UIElementBase parent, Types type, Action cancelAction = null, Action acceptAction = null)
+			: base(parent)
+		{
+			this.type = type;
+			this.cancelAction = cancelAction;
+			this.acceptAction = acceptAction;
+			Root.RunHDDraw = true;
+
+			Render();
+			mapLayer = new RenderTarget2D(Renderer.StaticGraphicsDevice, 1280, 720);
+			info = new WorldMapInfo(this);
+			lastZoom = zoom = targetZoom = 2;
+			lerpZoom = 1;
+
+			if (type != Types.View)
+			{
+				warpHint = new UI_ControlHint(Root, UIRoot.Corners.BottomRight, "UI_Map_Travel", UIManagerBase.Actions.Interact1);
+				warpHint.Activated += Pressed;
+			}
+			UI_ControlHint back = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Back", UIManagerBase.Actions.Cancel);
+			back.Activated += () =>
+			{
+				cancelAction?.Invoke();
+				Manager.RequestCloseRoot();
+			};
+
+			int currentMap = GameStatePlayGame.GetCurrentMapID();
+			WorldMapLocation start = locations.Find(l => l.MapID == currentMap) ?? (locations.Count > 0 ? locations[0] : null);
+			if (start != null)
+			{
+				SetCurrentLocation(start);
+				SnapToCurrent();
+				CameraToCurrent(true);
+
+				// The map takes the cursor so the directions step between places.
+				Selectable = true;
+				BlockScrolling(Directions.Up, () => ScrollMap(new Vector2(0, -1)));
+				BlockScrolling(Directions.Down, () => ScrollMap(new Vector2(0, 1)));
+				BlockScrolling(Directions.Left, () => ScrollMap(new Vector2(-1, 0)));
+				BlockScrolling(Directions.Right, () => ScrollMap(new Vector2(1, 0)));
+				Root.ForceSelectElement(this, false);
+			}
+		}
+
 		void Clicked()
 		{
 		}
@@ -379,7 +429,7 @@ namespace TopDownEditor.NewUI
 
 			// The targets are drawn only after the root has updated once, as the UI layer draws
 			// the root's elements.
-			if (Root.HasUpdatedOnce)
+			if (Root.HasUpdatedOnce && CurrentLocation != null)
 			{
 				DrawToTargets();
 			}

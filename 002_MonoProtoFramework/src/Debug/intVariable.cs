@@ -40,6 +40,14 @@ namespace MonoProtoFramework.Debug
             this.text = text;
         }
 
+        /// <summary>
+        /// The value as a volume from 0 to 1, e.g. 80 of 0..100 gives 0.8.
+        /// </summary>
+        public float GetAsVolume()
+        {
+            return (float)GetPercent();
+        }
+
         public override double GetPercent()
         {
             // Double division, so min equal to max gives NaN or infinity rather than an exception.

@@ -38,6 +38,13 @@ namespace MonoProtoFramework.GUI {
 			AlphaSlider.ValueChanged += ValueChanged;
 		}
 
+		/// <summary>
+		/// A picker starting at the given colour.
+		/// </summary>
+		public GUIControlColor(Rectangle area, string text, Color color) : this(area, text) {
+			SetColor(color);
+		}
+
 		public void SetColor(Color color) {
 			redVariable.Value = color.R;
 			blueVariable.Value = color.B;

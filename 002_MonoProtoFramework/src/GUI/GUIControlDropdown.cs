@@ -36,7 +36,10 @@ namespace MonoProtoFramework.GUI
         int index;
         string[] options;
 
-        public Action ChangedIndex;
+        /// <summary>
+        /// Told the new index whenever the choice changes.
+        /// </summary>
+        public Action<int> ChangedIndex;
         public Action ChangedDropDown;
         public Action RightClicked;
         /// <summary>
@@ -79,13 +82,17 @@ namespace MonoProtoFramework.GUI
         /// <param name="text">Dropdown text of dropdown.</param>
         /// <param name="choices">The different options you can select.</param>
         /// <param name="initialchoice">The index of the initial option.</param>
-        public GUIControlDropdown(Rectangle loc, string text, string[] choices, int initialchoice)
+        /// <param name="overrideHeight">The open panel's height; -1 keeps the default.</param>
+        /// <param name="flag">A flag later callers pass; what it selects is not known, and the
+        /// dropdown works the same whatever it says.</param>
+        public GUIControlDropdown(Rectangle loc, string text, string[] choices, int initialchoice = 0, int overrideHeight = -1, bool flag = false)
         {
             controlRect = loc;
             name = text;
             options = choices;
             namelocation = new Vector2(loc.X + (loc.Width / 2), loc.Y + 5);
             index = initialchoice;
+            OverrideHeight = overrideHeight;
             // The highlight spans the panel width minus the scroll bar column.
             selectedRect.Width = controlRect.Width - SCROLLBAR_WIDTH;
             selectedRect.Height = OPTION_HEIGHT;
@@ -263,7 +270,7 @@ namespace MonoProtoFramework.GUI
                     {
                         index--;
                         if (ChangedIndex != null)
-                            ChangedIndex();
+                            ChangedIndex(index);
                     }
                    
                 }
@@ -274,7 +281,7 @@ namespace MonoProtoFramework.GUI
                     {
                         index++;
                         if (ChangedIndex != null)
-                            ChangedIndex();
+                            ChangedIndex(index);
                     }
                 }
             }
@@ -346,7 +353,7 @@ namespace MonoProtoFramework.GUI
                               
                                 
                                 if (ChangedIndex != null)
-                                    ChangedIndex();
+                                    ChangedIndex(index);
                             }
                         }
 
@@ -378,7 +385,7 @@ namespace MonoProtoFramework.GUI
 
             }
             if (ChangedIndex != null)
-                ChangedIndex();
+                ChangedIndex(index);
         }
         /// <summary>
         /// Sets the dropdown to the previous option.
@@ -393,7 +400,7 @@ namespace MonoProtoFramework.GUI
                 index = options.Length - 1;
             }
             if (ChangedIndex != null)
-                ChangedIndex();
+                ChangedIndex(index);
         }
 
         public override int GetHeight()
@@ -464,6 +471,7 @@ namespace MonoProtoFramework.GUI
                 
 
             }
+            DrawTooltip(game);
         }
     }
 }

@@ -38,11 +38,15 @@ namespace MonoProtoFramework.GUI
         /// </summary>
         int mouseStartYPos = -1;
         
-        public GUIControlScrollBar(Rectangle scrollArea, int panelHeight)
+        /// <summary>
+        /// handleHeight is the handle's height in pixels; both callers that give it give the 20
+        /// used otherwise.
+        /// </summary>
+        public GUIControlScrollBar(Rectangle scrollArea, int panelHeight, int handleHeight = 20)
         {
             this.panelHeight = panelHeight;
             this.scrollAreaRect = scrollArea;
-            scrollPositionRect = new Rectangle(this.scrollAreaRect.X, 0, scrollArea.Width, 20);
+            scrollPositionRect = new Rectangle(this.scrollAreaRect.X, 0, scrollArea.Width, handleHeight);
             AdjustScrollPosition();
             AdjustPercentPerScroll();
         }

@@ -27,7 +27,12 @@ namespace MonoProtoFramework.GUI
 
         public bool EnterNameMode { get { return enterNameMode; } }
 
-        public GUIControlTextBox(Rectangle loc, string text)
+        /// <summary>
+        /// The three flags are the ones later callers pass; numbersOnly is true for whole-number
+        /// fields. What the other two select is not known, and this box edits the same way
+        /// whatever they say.
+        /// </summary>
+        public GUIControlTextBox(Rectangle loc, string text = "", bool flagA = false, bool numbersOnly = false, bool flagC = false)
         {
             controlRect = loc;
             name = text;

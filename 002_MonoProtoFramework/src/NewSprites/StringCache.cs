@@ -158,6 +158,9 @@ namespace MonoProtoFramework
                     return name.Substring(1);
                 if (key >= Keys.NumPad0 && key <= Keys.NumPad9)
                     return "Num " + name.Substring(6);
+                if (key == Keys.OemMinus) return "-";
+                if (key == Keys.OemComma) return ",";
+                if (key == Keys.OemPeriod) return ".";
                 if (name.StartsWith("Left") || name.StartsWith("Right"))
                     return System.Text.RegularExpressions.Regex.Replace(name, "^(Left|Right)", "$1 ");
                 return name;

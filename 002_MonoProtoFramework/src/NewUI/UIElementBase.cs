@@ -312,6 +312,18 @@ namespace MonoProtoFramework.NewUI
             return null;
         }
 
+        /// <summary>The first descendant (depth first) that is of the type or derives from it.</summary>
+        public UIElementBase FindChildRecursive(Type type)
+        {
+            foreach (UIElementBase child in children)
+            {
+                if (type.IsInstanceOfType(child)) return child;
+                UIElementBase found = child.FindChildRecursive(type);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
         public T FindElementOfType<T>() where T : UIElementBase
         {
             foreach (UIElementBase child in children)

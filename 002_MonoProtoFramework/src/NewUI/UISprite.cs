@@ -45,6 +45,12 @@ namespace MonoProtoFramework.NewUI
 
         public UISprite(UIElementBase parent) : this(parent, Point.Zero) { }
 
+        /// <summary>A sprite showing the given frame.</summary>
+        public UISprite(UIElementBase parent, SpriteFrame frame, Point offset) : this(parent, offset)
+        {
+            SetSprite(frame);
+        }
+
         /// <summary>A sprite by its id in the game's sprite list.</summary>
         public UISprite(UIElementBase parent, int spriteId, SpriteTypes type = default(SpriteTypes)) : this(parent, Point.Zero)
         {
@@ -72,6 +78,15 @@ namespace MonoProtoFramework.NewUI
         {
             this.group = group;
             Sprite.SetSprite(group, name);
+            UpdateAutoSize();
+            return this;
+        }
+
+        /// <summary>Shows the given frame (e.g. another sprite's current frame).</summary>
+        public UISprite SetSprite(SpriteFrame frame)
+        {
+            Sprite.UnsetAnimation();
+            Sprite.SpriteFrame = frame;
             UpdateAutoSize();
             return this;
         }

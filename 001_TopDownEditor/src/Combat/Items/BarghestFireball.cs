@@ -52,7 +52,7 @@ namespace TopDownEditor.Combat.Items
 
             if (landed)
             {
-                if (Node.Location == CharacterNode.Locations.Pc1 || Node.Location == CharacterNode.Locations.PlayerMiddle || Node.Location == CharacterNode.Locations.PlayerBottom)
+                if (Node.Location == CharacterNode.Locations.PlayerTop || Node.Location == CharacterNode.Locations.PlayerMiddle || Node.Location == CharacterNode.Locations.PlayerBottom)
                 {
                     SoundManager.PlayTracked("Combat_Barghest_Fireball_Explode", Position);
                     // 360/5 = 72 degrees, so five bursts ring the impact point 24 units out.

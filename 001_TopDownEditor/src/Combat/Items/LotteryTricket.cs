@@ -75,7 +75,7 @@ namespace TopDownEditor.Combat.Items
 
             if (attack)
             {
-                this.Sprite.SetAnimation(this.SpriteGroup, "lottery_tricket_attack", false);
+                this.Sprite.SetAnimation(SpriteGroup, "lottery_tricket_attack", false);
                 if (this.Sprite.AnimationHitFrame(4))
                 {
                     // Damage lands once, on frame 4 of the attack animation, while the victim is
@@ -90,14 +90,14 @@ namespace TopDownEditor.Combat.Items
                     // The held character is released to Idle before the reference is cleared.
                     attackingCharacter?.SetState(Character.States.Idle, Character.SubStates.None);
                     attackingCharacter = null;
-                    this.Sprite.SetAnimation(this.SpriteGroup, "lottery_tricket_idle", true);
+                    this.Sprite.SetAnimation(SpriteGroup, "lottery_tricket_idle", true);
                     attack = false;
                     finished = true;
                 }
             }
             else if (finished)
             {
-                this.Sprite.SetAnimation(this.SpriteGroup, "lottery_tricket_disappear", false);
+                this.Sprite.SetAnimation(SpriteGroup, "lottery_tricket_disappear", false);
                 if (this.Sprite.AnimationEnded())
                 {
                     this.Deactivate();
@@ -107,7 +107,7 @@ namespace TopDownEditor.Combat.Items
             {
                 if (this.Sprite.AnimationEnded("lottery_tricket_appear") && lerp >= 1.0f)
                 {
-                    this.Sprite.SetAnimation(this.SpriteGroup, "lottery_tricket_idle", true);
+                    this.Sprite.SetAnimation(SpriteGroup, "lottery_tricket_idle", true);
                 }
             }
 

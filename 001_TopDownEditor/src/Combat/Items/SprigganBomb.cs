@@ -69,7 +69,7 @@ namespace TopDownEditor.Combat.Items
                     return;
                 }
 
-                this.Sprite.SetAnimation(this.SpriteGroup, "spriggan_bomb", true);
+                this.Sprite.SetAnimation(SpriteGroup, "spriggan_bomb", true);
             }
         }
 
@@ -79,7 +79,7 @@ namespace TopDownEditor.Combat.Items
 
         protected override void Init()
         {
-            this.Sprite.SetAnimation(this.SpriteGroup, "spriggan_bomb", true);
+            this.Sprite.SetAnimation(SpriteGroup, "spriggan_bomb", true);
         }
 
         protected override Item.StepOnResults CharacterStepOn(Character character)

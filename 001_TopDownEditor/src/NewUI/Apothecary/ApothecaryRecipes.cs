@@ -207,8 +207,8 @@ namespace TopDownEditor.NewUI.Apothecary
 
 						// Layout assumes either three or five ingredients; any other count uses
 						// the five-slot positions.
-						UISprite resultSprite = new UISprite(panel, SpriteSheets.GetSpriteFrame(recipe.GetResultSprite(), SpriteTypes.Expanded), new Point(temp_ingredients.Count == 3 ? 59 : 72, 6)).Align(Aligns.Top);
-						UISprite stat = new UISprite(panel, "UI_Cooking/BookTabs", temp_ingredients.Count == 3 ? "ingredient_backing_3" : "ingredient_backing_5", new Point(0, 4)) { }.Align(Aligns.Top);
+						UISprite resultSprite = new UISprite(panel, SpriteSheets.GetSpriteFrame(recipe.GetResultSprite(), SpriteTypes.Expanded), new Point(temp_ingredients.Count == 3 ? 59 : 72, 6)).Align(Aligns.Top) as UISprite;
+						UISprite stat = new UISprite(panel, "UI_Cooking/BookTabs", temp_ingredients.Count == 3 ? "ingredient_backing_3" : "ingredient_backing_5", new Point(0, 4)) { }.Align(Aligns.Top) as UISprite;
 
 
 						if (currentlyValid)
@@ -513,7 +513,7 @@ namespace TopDownEditor.NewUI.Apothecary
 			elemList.AddCheckBox("UI_Apothecary_ForRomance", filters[FilterForItems.COOKING_RECIPE_ROMANCE], (value) => { Filter(FilterForItems.COOKING_RECIPE_ROMANCE, value); });
 
 			elemList.AddButton(TextManager.Get("UI_OK"), Manager.RequestCloseRoot);
-			new PopUpBoxPrefab(root, elemList);
+			new PopUpBoxPrefab(root, elemList, null, null);
 		}
 
 		private void Filter(FilterForItems filter, bool value)

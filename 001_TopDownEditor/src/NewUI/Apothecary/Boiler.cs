@@ -51,7 +51,7 @@ namespace TopDownEditor.NewUI.Apothecary
                     case 2: offset = new Point(-8, -135); break;
                 }
 
-                Ingredient ingredient = new Ingredient(this, stock[i], offset, null);
+                Ingredient ingredient = new Ingredient(this, stock[i], offset, null, false);
                 colors.Add(ingredient.GetItemIconColor().ToVector3());
             }
 

@@ -154,7 +154,7 @@ namespace TopDownEditor.NewUI.Apothecary
 					int xShift = ((ingredientType == Ingredient.Types.Meat) ? (-12) : 0);
 					for (int j = 0; j < ((ingredientType == Ingredient.Types.Meat) ? 2 : 1); j++)
 					{
-						ingredients.Add(new Ingredient((i == 1) ? behindChopperPanel : InfrontChopperPanel, apothecary.GetLinkedShop().ShopData.CraftingMaterials[i], position + new Point(xShift + j * 24, 0), this)
+						ingredients.Add(new Ingredient((i == 1) ? behindChopperPanel : InfrontChopperPanel, apothecary.GetLinkedShop().ShopData.CraftingMaterials[i], position + new Point(xShift + j * 24, 0), this, i == 1)
 						{
 							HAlign = HAligns.Middle,
 							VAlign = VAligns.Center

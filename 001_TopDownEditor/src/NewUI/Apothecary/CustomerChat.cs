@@ -116,7 +116,7 @@ namespace TopDownEditor.NewUI.Apothecary
                     null
                     );
                 conversation.Visible = false;
-            }, options: DialogueConversation.OptionButtons.AltAccept);
+            }, optionButton: DialogueConversation.OptionButtons.AltAccept);
 
             conversation.AddOption("UI_Apothecary_Placebo", Placebo, DialogueConversation.OptionButtons.Other);
 

@@ -18,7 +18,7 @@ namespace TopDownEditor.NewUI.Cooking
         UIInventory inventory;
         public CookingRecipes(UIElementBase parent, CookingManager.Stations station) : base(parent, false)
         {
-            inventory = new UIInventory(this, UIInventory.Configurations.Cooking, null, null, Program.ActiveGame, false, FilterForItems.ANY_NOT_BOOK_NEWUI);
+            inventory = new UIInventory(this, UIInventory.Configurations.Cooking, (Shop)null, null, Program.ActiveGame, false, FilterForItems.ANY_NOT_BOOK_NEWUI);
             // A list holding only -1 as the item filter leaves the grid empty, so only the recipe
             // book shows.
             inventory.ObjectGrid.SetSpecificItemsFilter(new List<int>() { -1 }, false, UI_ObjectGrid.StarFilters.All);

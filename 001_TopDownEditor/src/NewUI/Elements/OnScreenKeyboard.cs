@@ -95,6 +95,47 @@ namespace TopDownEditor.NewUI.Elements
             UIFeature_Pressable pressable;
             Keys key;
             OnScreenKeyboard keyboard;
+            UITextInputFull textInput;
+
+            public Key(OnScreenKeyboard keyboard, ww.Point location, Keys key, UITextInputFull textInput)
+                : base(keyboard, new ww.Rectangle(location, ww.Point.Zero), true)
+            {
+                this.keyboard = keyboard;
+                this.key = key;
+                this.textInput = textInput;
+                sprite = new UISprite(this, "UI/Buttons", key == Keys.Space ? "OnScreenSpace" : key == Keys.LeftShift ? "OnScreenShift" : key == Keys.Back ? "OnScreenBackspace" : "OnScreenKey");
+                SetSizeAndOriginalSize(sprite.Offset.Size);
+                label = new UILabel(this, "", new ww.Rectangle(ww.Point.Zero, Offset.Size), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Middle, 1, UILabel.WriteStyles.Instant, TextStyleEnum.ButtonText);
+                pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.Interact1)) as UIFeature_Pressable;
+                pressable.Clicked += Press;
+            }
+
+            /// <summary>
+            /// Types the key into the text box as the keyboard would. Shift lasts for one letter;
+            /// a leading space is refused, as in UITextInputFull.TextInput.
+            /// </summary>
+            void Press()
+            {
+                switch (key)
+                {
+                    case Keys.LeftShift:
+                        keyboard.shiftOn = !keyboard.shiftOn;
+                        break;
+                    case Keys.Back:
+                        textInput.Backspace();
+                        break;
+                    case Keys.Space:
+                        if (textInput.Text.Length > 0)
+                            textInput.AddCharacter(' ');
+                        break;
+                    default:
+                        string character = Character;
+                        if (character.Length > 0)
+                            textInput.AddCharacter(character[0]);
+                        keyboard.ShiftOff();
+                        break;
+                }
+            }
             string Character
             {
                 get

@@ -127,6 +127,10 @@ namespace TopDownEditor.NewUI.Inventory
         /// Two constructors differ only in whether an item box or a shop is linked; both defer to
         /// Init with the other one null.
         /// </summary>
+        /// <summary>The player's own inventory, with no shop, item box or base element.</summary>
+        public UIInventory(UIElementBase parent, Configurations configuration) : this(parent, configuration, (Shop)null, null, UIManagerBase.Instance.Game, false)
+        {
+        }
         public UIInventory(UIElementBase parent, Configurations configuration, ItemBox itemBox, UIElementBase baseElement, BaseGame game, bool largePreviewBox, FilterForItems filter = FilterForItems.ANY, InventoryTempRemovalList removalList = null, UIItemPreviewPanel.GenericModes genericMode = UIItemPreviewPanel.GenericModes.Normal, string title = null, bool threeSliceTitle = false) : base(parent, new Rectangle(0, 0, 1, 1))
         {
             Init(parent, configuration, null, baseElement, game, largePreviewBox, itemBox, filter, removalList, genericMode, title, threeSliceTitle);
@@ -236,7 +240,7 @@ namespace TopDownEditor.NewUI.Inventory
 
             mainInventoryParts = new UIEmpty(this, new Rectangle(gridOffset, Offset.Size));
             inventoryBackground = new UINineSlice(mainInventoryParts, background,
-                new Rectangle(gridOffset.X, gridOffset.Y, gridWidth * 40 + 40, gridHeight * 40 + 40), ScrollBar.Styles.Inventory)
+                new Rectangle(gridOffset.X, gridOffset.Y, gridWidth * 40 + 40, gridHeight * 40 + 40), scrollBar: ScrollBar.Styles.Inventory)
             {
                 HAlign = HAligns.Middle,
                 VAlign = VAligns.Middle,
@@ -415,7 +419,7 @@ namespace TopDownEditor.NewUI.Inventory
             if (title != null && title != "" && !threeSliceTitle)
             {
                 UILabel text = (new UILabel(null, title, new Point(0, -12), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Instant, TextStyleEnum.Header_InventorySheet, false)).Align(Aligns.TopMiddle) as UILabel;
-                UIElementBase coverUp = (new UINineSlice(inventoryBackground, UINineSlice.Types.Inventory_Properties, new Rectangle(0, -26, text.RenderedWidth + 16, 24), ScrollBar.Styles.Inventory)).Align(Aligns.TopMiddle);
+                UIElementBase coverUp = (new UINineSlice(inventoryBackground, UINineSlice.Types.Inventory_Properties, new Rectangle(0, -26, text.RenderedWidth + 16, 24), scrollBar: ScrollBar.Styles.Inventory)).Align(Aligns.TopMiddle);
                 // The label is created without a parent so its width can size the patch before it
                 // is attached.
                 text.SetParent(coverUp);

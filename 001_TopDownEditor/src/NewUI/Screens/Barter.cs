@@ -119,7 +119,7 @@ namespace TopDownEditor.NewUI.Screens
 				upo.MaximiseStars();
 			}
 			
-			pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Action1)) as UIFeature_Pressable;
+			pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.Action1)) as UIFeature_Pressable;
 
 			BrassDisplay.CreateTopMiddle(Root);
 

@@ -20,6 +20,38 @@ namespace TopDownEditor.NewUI.Screens
 			bool firstVisible;
 			UIFeature_Pressable pressable;
 
+			/// <summary>
+			/// A bubble naming the object, above it on screen (the world is drawn at twice the UI
+			/// scale), with an arrow down to it; pressing it opens the object's description. An
+			/// object with no name gets no bubble: it destroys itself at once.
+			/// </summary>
+			public Bubble(UIRoot root, IBubbleHelp interactable) : base(root, false)
+			{
+				this.interactable = interactable;
+				TextKey = interactable.GetBubbleKey();
+				string name = interactable.GetBubbleName();
+				if (string.IsNullOrEmpty(name))
+				{
+					Destroy();
+					return;
+				}
+
+				Rectangle target = interactable.GetBubbleLocation();
+				Point above = new Point((target.Center.X - BaseGame.CameraWindowRect.X) / 2, (target.Top - BaseGame.CameraWindowRect.Y) / 2);
+
+				ThreeSlice = new ThreeSlice(this, "UI/ThreeSlice", "help_bubble", Point.Zero, 32) { Selectable = true };
+				// The text is clipped to the drawn width of the bubble while it expands.
+				scissor = new UIEmpty(ThreeSlice, new Rectangle(0, 0, ThreeSlice.Offset.Width, ThreeSlice.Offset.Height)) { ScissorChildren = true };
+				UILabel label = new UILabel(scissor, name, new Rectangle(8, 0, 0, ThreeSlice.Offset.Height), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Middle, 1, UILabel.WriteStyles.Instant, TextStyleEnum.ButtonText);
+				ThreeSlice.Offset.Width = label.RenderedWidth + 16;
+				ThreeSlice.SetLocationAndOriginalLocation(new Point(above.X - ThreeSlice.Offset.Width / 2, above.Y - ThreeSlice.Offset.Height - 8));
+
+				arrow = new UISprite(ThreeSlice, "UI/ThreeSlice", "help_bubble_arrow", new Point(ThreeSlice.Offset.Width / 2 - 9, ThreeSlice.Offset.Height - 2));
+
+				pressable = ThreeSlice.AddFeature(new UIFeature_Pressable(ThreeSlice, UIManagerBase.Actions.Interact1)) as UIFeature_Pressable;
+				pressable.Clicked += Open;
+			}
+
 			protected override void Update()
 			{
 				if (ReadyToDestroy)
@@ -42,7 +74,7 @@ namespace TopDownEditor.NewUI.Screens
 
 			void Open()
 			{
-				PopupTextMessage.OpenGeneric(interactable.GetBubbleName(), interactable.GetBubbleDescription());
+				PopupTextMessage.OpenGeneric(interactable.GetBubbleName(), interactable.GetBubbleDescription(), false, -1);
 
 				if (GameStatePlayGame.player.IsPlayerMode(PlayerMode.BubbleHelpToContinue))
 					GameStatePlayGame.player.SetPlayerMode(PlayerMode.FreeMove);

@@ -572,7 +572,7 @@ namespace TopDownEditor.NewUI.Screens
                         // at random and says it when the current text ends.
                         if (gossipLevel == GossipLevel.High)
                         {
-                            Conversation.AddOption("UI_Chat_Gossip_People", () => SayGossip(gossipLevel, GossipType.People, chat, Conversation, Sim));
+                            Conversation.AddOption("UI_Chat_Gossip_People", () => SayGossip(gossipLevel, GossipType.People, chat, Conversation, Sim), DialogueConversation.OptionButtons.Accept);
                             Conversation.AddOption("UI_Chat_Gossip_Items", () => SayGossip(gossipLevel, GossipType.Items, chat, Conversation, Sim), DialogueConversation.OptionButtons.AltAccept);
                             Conversation.AddOption("UI_Chat_Gossip_World", () => SayGossip(gossipLevel, GossipType.Lore, chat, Conversation, Sim), DialogueConversation.OptionButtons.Other);
                         }

@@ -195,10 +195,9 @@ namespace TopDownEditor.NewUI.Screens
                 gift,
                 NewItemTypes.Item,
                 "FirstPickup",
-                amount: 1,
-                tutorial: false,
-                title: TextManager.Get("Pickup_Kynseed"),
-                desc: TextManager.Get("Pickup_KynseedDesc"));
+                count: 1,
+                overrideName: TextManager.Get("Pickup_Kynseed"),
+                overrideDescription: TextManager.Get("Pickup_KynseedDesc"));
 
             displayedPopUp = true;
         }

@@ -373,7 +373,7 @@ namespace TopDownEditor.NewUI.Screens
                 // Ignores clicks while the tile is already inside the popup.
                 if (Parent != originalParent)
                     return;
-                PopUpBoxPrefab popup = PopUpBoxPrefab.PopUpSimpleText("UI_Fairweather_Confirm", "UI_Take", Take, cost: 180, closeActions: UIRoot.ClickOutsideActions.Ignore, objectName: Item.Name);
+                PopUpBoxPrefab popup = PopUpBoxPrefab.PopUpSimpleText("UI_Fairweather_Confirm", "UI_Take", Take, width: 180, clickOutside: UIRoot.ClickOutsideActions.Ignore, substitute: Item.Name);
                 popup.AddCancelButton("UI_Cancel", () =>
                 {
                     SetParent(originalParent, false);

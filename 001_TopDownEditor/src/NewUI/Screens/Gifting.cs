@@ -126,11 +126,11 @@ namespace TopDownEditor.NewUI.Screens
             {
                 // Sheep accept food, fish produce and meat, other animals only food. The priest
                 // NPC accepts any item, other NPCs only giftable items.
-                inventory = new UIInventory( Root, config, shop, null, UIManagerBase.Instance.Game, leftAligned: true, filter: obj != null ? obj.GetRelevantFilterForItems() : ( animal != null ? ( animal.animalType == AnimalType.Sheep ? ( FilterForItems.FOOD | FilterForItems.FISH | FilterForItems.MEAT ) : FilterForItems.FOOD ) : ( sim.IsNPC( NPCLookup.Priest ) ? FilterForItems.ANY : FilterForItems.GIFTS ) ) );
+                inventory = new UIInventory( Root, config, shop, null, UIManagerBase.Instance.Game, largePreviewBox: false, filter: obj != null ? obj.GetRelevantFilterForItems() : ( animal != null ? ( animal.animalType == AnimalType.Sheep ? ( FilterForItems.FOOD | FilterForItems.FISH | FilterForItems.MEAT ) : FilterForItems.FOOD ) : ( sim.IsNPC( NPCLookup.Priest ) ? FilterForItems.ANY : FilterForItems.GIFTS ) ) );
             }
             else
             {
-                inventory = new UIInventory( Root, config, null, null, UIManagerBase.Instance.Game, leftAligned: true, filter: obj != null ? obj.GetRelevantFilterForItems() : ( animal != null ? ( animal.animalType == AnimalType.Sheep ? ( FilterForItems.FOOD | FilterForItems.FISH | FilterForItems.MEAT ) : FilterForItems.FOOD ) : ( sim.IsNPC( NPCLookup.Priest ) ? FilterForItems.ANY : FilterForItems.GIFTS ) ) );
+                inventory = new UIInventory( Root, config, (Shop)null, null, UIManagerBase.Instance.Game, largePreviewBox: false, filter: obj != null ? obj.GetRelevantFilterForItems() : ( animal != null ? ( animal.animalType == AnimalType.Sheep ? ( FilterForItems.FOOD | FilterForItems.FISH | FilterForItems.MEAT ) : FilterForItems.FOOD ) : ( sim.IsNPC( NPCLookup.Priest ) ? FilterForItems.ANY : FilterForItems.GIFTS ) ) );
             }
             if ( obj == null)
             {

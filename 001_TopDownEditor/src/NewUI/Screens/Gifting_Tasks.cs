@@ -48,7 +48,7 @@ namespace TopDownEditor.NewUI.Screens
             banner.Align( Aligns.BottomCenter ).AnimateIn( AnimationTypes.MoveDown, 1, 1 ).RenderQueuedTextBeforeThis = true;
             banner.LockColorToWhite = true;
 
-            UIEmpty empty = new UIEmpty( banner, new Rectangle( 0, -2, 250, 50 ) ).Align( Aligns.BottomCenter );
+            UIEmpty empty = new UIEmpty( banner, new Rectangle( 0, -2, 250, 50 ) ).Align( Aligns.BottomCenter ) as UIEmpty;
             requiredItems = new List<SkillRequiredItem>();
             List<int> filteredItems = new List<int>();
             this.task = task;
@@ -94,7 +94,7 @@ namespace TopDownEditor.NewUI.Screens
             var bgRect = new Rectangle( 16, 16, wid * 40 - 20, height * 40 );
 
             var losedd3 = new UINineSlice( losedd, UINineSlice.Types.Invisible, bgRect, UINineSliceBase.Modes.Normal, true, ScrollBar.Styles.Inventory );
-            grid = new UI_ObjectGrid( losedd3, new Point(usedScrollBar ? -4 : 0, 0), new Point( wid, height ), UIPickupableObject.Features.Pressable, ClickAction ).Align( Aligns.Left ) as UI_ObjectGrid;
+            grid = new UI_ObjectGrid( losedd3, new Point(usedScrollBar ? -4 : 0, 0), new Point( wid, height ), UIPickupableObject.Features.Pressable, ClickAction, FilterForItems.ANY ).Align( Aligns.Left ) as UI_ObjectGrid;
 
             grid.scrollBar.Offset.X -= 32;
             grid.SetSpecificItemsFilter( filteredItems );

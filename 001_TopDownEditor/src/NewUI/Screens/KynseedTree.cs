@@ -61,7 +61,7 @@ namespace TopDownEditor.NewUI.Screens
         }
         private void Help()
         {
-            PopUpBoxPrefab.PopUpScrollingText(TextManager.Get("UI_KynseedTask_Help"), null, clickOutsideAction: UIRoot.ClickOutsideActions.Cancel);
+            PopUpBoxPrefab.PopUpScrollingText(TextManager.Get("UI_KynseedTask_Help"), null, clickOutside: UIRoot.ClickOutsideActions.Cancel);
         }
 
         protected override void Update()

@@ -203,7 +203,7 @@ namespace TopDownEditor.NewUI.Screens
         private void ChangeItem()
         {
             var root = Manager.AddNewRoot(false, true, true);
-            var inventory = new UIInventory(root, UIInventory.Configurations.GenericSelection, null, null, game, false, FilterForItems.FOOD);
+            var inventory = new UIInventory(root, UIInventory.Configurations.GenericSelection, (Shop)null, null, game, false, FilterForItems.FOOD);
             inventory.AddMainInventoryTabs(UIInventory.AddTabsModes.Gift);
             var button = new UI_ControlHint(root, UIRoot.Corners.BottomLeft, "UI_Cancel", UIManagerBase.Actions.DecisionNegative);
             button.Activated += Manager.RequestCloseRoot;

@@ -486,7 +486,7 @@ namespace TopDownEditor.NewUI.Screens
 				// Option, and root is kept for reuse, so the count stays at four.
 				NPCInteract.root.AfterClose += delegate
 				{
-					this.avatar?.SetSim(null, MonoProtoFramework.NewSprites.NewSprite.Origins.BottomCenter, null);
+					this.avatar?.SetSim((ScriptSimBase)null, MonoProtoFramework.NewSprites.NewSprite.Origins.BottomCenter, null);
 				};
 			}
 

@@ -148,7 +148,7 @@ namespace TopDownEditor.NewUI.Screens
                 // Once the goal is met the full vase animation starts at frame 6 without looping,
                 // so it opens already filled.
                 if (gp.HasReachedCurrentRepGoal())
-                    vase.Sprite.SetAnimation(SPRITEGROUP, "gmvase_full", true, loop: false, startFrame: 6);
+                    vase.Sprite.SetAnimation(SPRITEGROUP, "gmvase_full", false, true).SetAnimationFrame(6);
 
                 barGlow = new UISprite(bar, SPRITEGROUP, "bar_full", new Point(0, -1));
                 // The glow starts transparent and only becomes visible through Update, scaled by
@@ -223,7 +223,7 @@ namespace TopDownEditor.NewUI.Screens
 
             UIScrollableBox elementBox = new UIScrollableBox(background,
                 new Rectangle(8, 16, background.Offset.Width - 16, background.Offset.Height - 32),
-                topPadding: 16, scrollbarStyle: ScrollBar.Styles.Inventory);
+                scrollBar: ScrollBar.Styles.Inventory);
 
             ElementList list = new ElementList(elementBox, new Point(4, 0), elementBox.Offset.Width - 16).Align(Aligns.TopCenter) as ElementList;
 

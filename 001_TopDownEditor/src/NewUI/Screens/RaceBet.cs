@@ -45,7 +45,7 @@ namespace TopDownEditor.NewUI.Screens
                 return;
             }
 
-            UIRoot root = UI.AddNewRoot();
+            UIRoot root = UIManagerBase.Instance.AddNewRoot();
             new RaceBet(root, playerRacing).Align(Aligns.Center);
         }
 

@@ -28,7 +28,7 @@ namespace TopDownEditor.NewUI.Screens
             // wording.
             var pupBox = PopUpBoxPrefab.PopUpTextInput(refundNutIfCancelled ? TextManager.GetSub("UI_Rename_RenamePet", pet.Name) : TextManager.Get("UI_Rename_SetName"), pet.Name, sim, 128, "UI_Accept", (name) => GameStatePlayGame.saveData.PlayerData.SetAnimalName(pet.UniqueID, name), false);
             // Escape and the bound cancel button run the same refund before closing.
-            pupBox.AddButton("UI_Cancel", () => { if (refundNutIfCancelled) GameStatePlayGame.player.SilentPickup(LootManager.GetNewPickupableBasedOnID(ItemLookup.H_Pepper_s_Naming_Nut)); UI.RequestCloseRoot(); }, UIManagerBase.Actions.None, 96, false, Keys.Escape, null, GameStatePlayGame.keybindings.GetButton(MappingLookup.UI_CANCEL));
+            pupBox.AddButton("UI_Cancel", () => { if (refundNutIfCancelled) GameStatePlayGame.player.SilentPickup(LootManager.GetNewPickupableBasedOnID(ItemLookup.H_Pepper_s_Naming_Nut)); UIManagerBase.Instance.RequestCloseRoot(); }, UIManagerBase.Actions.None, 96, false, Keys.Escape, null, GameStatePlayGame.keybindings.GetButton(MappingLookup.UI_CANCEL));
         }
 
         private Rename(UIElementBase parent, SavedAnimalInfo pet, bool refundNutIfCancelled, bool mustRenameOrCancel) : base(parent, false) 
@@ -37,7 +37,7 @@ namespace TopDownEditor.NewUI.Screens
             this.refundNutIfCancelled = refundNutIfCancelled;
             this.mustRenameOrCancel = mustRenameOrCancel;
 
-            var view = new UINineSlice(this, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, 192, 144), UINineSliceBase.Modes.CreateDefaultPlus8, true, ScrollBar.Styles.Inventory).Align(Aligns.Center);
+            var view = new UINineSlice(this, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, 192, 144), UINineSliceBase.Modes.CreateDefaultPlus, true, ScrollBar.Styles.Inventory).Align(Aligns.Center);
 
             var bannerBackdrop = new ThreeSlice(view, "UI/ThreeSlice", "banner_newcharacter", new Point(0, -16), view.Offset.Width + 64, mustRenameOrCancel ? TextManager.GetSub("UI_Rename_RenamePet", pet.Name) : TextManager.Get("UI_Rename_SetName"), 9, false, true, TextStyleEnum.costs_brass_font, true).Align(Aligns.TopCenter);
             bannerBackdrop.AnimateIn(AnimationTypes.Pop); 

@@ -103,17 +103,17 @@ namespace TopDownEditor.NewUI.Screens
             int yWalker = 0;
             yWalker += -4;
             yWalker += new ThreeSlice(leftPage, "UI/ThreeSlice", "diary_pinned", new Point(0, yWalker), leftPage.WidthSubPadding).Offset.Height + 2;
-            new UILabel(leftPage, TextManager.Get("UI_Calendar_StoryTask"), new Point(0, yWalker - 16), UILabel.TextHAlignments.Center, TextStyleEnum.Task_DiaryHeader) { DoNotQueue = true, SolidBackground = solidBackground }.Align(UIElementBase.Aligns.Center);
+            new UILabel(leftPage, TextManager.Get("UI_Calendar_StoryTask"), new Point(0, yWalker - 16), UILabel.TextHAlignments.Center, style: TextStyleEnum.Task_DiaryHeader) { DoNotQueue = true, SolidBackground = solidBackground }.Align(UIElementBase.Aligns.Center);
             UITask storyTask = new UITask(leftPage, new Point(-8, yWalker), null, nineSlicePaper, UITask.Special.Story);
             yWalker += storyTask.Offset.Height + 2;
 
             yWalker += new ThreeSlice(leftPage, "UI/ThreeSlice", "diary_pinned", new Point(0, yWalker), leftPage.WidthSubPadding).Offset.Height + 2;
-            new UILabel(leftPage, TextManager.Get("UI_Calendar_ActiveTask"), new Point(0, yWalker - 16), UILabel.TextHAlignments.Center, TextStyleEnum.Task_DiaryHeader) { DoNotQueue = true, SolidBackground = solidBackground }.Align(UIElementBase.Aligns.Center);
+            new UILabel(leftPage, TextManager.Get("UI_Calendar_ActiveTask"), new Point(0, yWalker - 16), UILabel.TextHAlignments.Center, style: TextStyleEnum.Task_DiaryHeader) { DoNotQueue = true, SolidBackground = solidBackground }.Align(UIElementBase.Aligns.Center);
             UITask activeTask = new UITask(leftPage, new Point(-8, yWalker), null, nineSlicePaper, UITask.Special.AlwaysActiveTask);
             yWalker += activeTask.Offset.Height + 2;
 
             yWalker += new ThreeSlice(leftPage, "UI/ThreeSlice", "diary_pinned", new Point(0, yWalker), leftPage.WidthSubPadding).Offset.Height + 2;
-            allTasksTitle = new UILabel(leftPage, TextManager.Get("UI_Calendar_AllTasks"), new Point(0, yWalker - 16), UILabel.TextHAlignments.Center, TextStyleEnum.Task_DiaryHeader) { DoNotQueue = true, SolidBackground = solidBackground }.Align(UIElementBase.Aligns.Center) as UILabel;
+            allTasksTitle = new UILabel(leftPage, TextManager.Get("UI_Calendar_AllTasks"), new Point(0, yWalker - 16), UILabel.TextHAlignments.Center, style: TextStyleEnum.Task_DiaryHeader) { DoNotQueue = true, SolidBackground = solidBackground }.Align(UIElementBase.Aligns.Center) as UILabel;
             // The list sits at the running y with a fixed height of 132, so it does not grow with
             // the number of tasks.
             scrollableTasks = new UIScrollableBox(leftPage, new Rectangle(-8, yWalker, leftPage.Offset.Width - leftPage.Padding, 132), UINineSlice.Types.Invisible, true, false, 22, true, ScrollBar.Styles.Inventory);

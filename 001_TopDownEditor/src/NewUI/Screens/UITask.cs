@@ -38,8 +38,8 @@ namespace TopDownEditor.NewUI.Screens
         private UIFeature_Pressable pressablePin;
         private UIFeature_Pressable pressableActive;
 
-        public UITask(UIElementBase parent, Point offset, GameTask task, UINineSlice taskBase, Special special)
-            : base(parent, new(offset, new(206, 20)))
+        public UITask(UIElementBase parent, Point offset, GameTask task, UINineSlice taskBase, Special special = Special.None)
+            : base(parent, new Rectangle(offset, new Point(206, 20)))
         {
             this.taskBase = taskBase;
             this.special = special;
@@ -113,7 +113,7 @@ namespace TopDownEditor.NewUI.Screens
             fullTask = null;
 
             if (label == null)
-                label = new UILabel(threeSlice, "", new(10, 2, threeSlice.Offset.Width - 12, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, TextStyleEnum.PixelDark)
+                label = new UILabel(threeSlice, "", new Rectangle(10, 2, threeSlice.Offset.Width - 12, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.PixelDark)
                 {
                     TruncateWithEllipsis = true,
                 };
@@ -449,7 +449,7 @@ namespace TopDownEditor.NewUI.Screens
         {
             fullTask = new UIEmpty(null, new(0, 0, taskBase.WidthSubPadding, taskBase.Offset.Height));
 
-            UIElementBase title = new UILabel(fullTask, Task.GetFormattedDisplayText(), new(0, 0, fullTask.Offset.Width, 0), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, TextStyleEnum.YellowSquareOutlineThin)
+            UIElementBase title = new UILabel(fullTask, Task.GetFormattedDisplayText(), new Rectangle(0, 0, fullTask.Offset.Width, 0), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.YellowSquareOutlineThin)
             {
                 LineHeight = 16,
             }.Align(Aligns.Top);
@@ -457,7 +457,7 @@ namespace TopDownEditor.NewUI.Screens
             // px after it spaces the scroll box.
             int rewardOffset = title.Offset.Bottom;
 
-            UILabel reward = new UILabel(fullTask, "", new(0, title.Offset.Bottom, fullTask.Offset.Width, 0), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, TextStyleEnum.YellowSquareOutlineThin, false)
+            UILabel reward = new UILabel(fullTask, "", new Rectangle(0, title.Offset.Bottom, fullTask.Offset.Width, 0), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.YellowSquareOutlineThin, false)
             {
                 LineHeight = 16,
             }.Align(Aligns.Top) as UILabel;
@@ -504,7 +504,7 @@ namespace TopDownEditor.NewUI.Screens
             {
                 for (int i = 1; i <= Task.CurrentTaskStep; i++)
                 {
-                    UILabel thisTaskStep = new UILabel(scrollBox, (i == Task.CurrentTaskStep ? "☐ " : "☑ ") + Task.GetStepDescription(i), new(0, stepDescriptionOffset, scrollBox.InnerWidth, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, TextStyleEnum.YellowSquareOutlineThin, false)
+                    UILabel thisTaskStep = new UILabel(scrollBox, (i == Task.CurrentTaskStep ? "☐ " : "☑ ") + Task.GetStepDescription(i), new Rectangle(0, stepDescriptionOffset, scrollBox.InnerWidth, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.YellowSquareOutlineThin, false)
                     {
                         LineHeight = 16,
                     }.Align(Aligns.Top) as UILabel;
@@ -515,7 +515,7 @@ namespace TopDownEditor.NewUI.Screens
                 }
             }
 
-            UILabel description = new UILabel(scrollBox, Task.GetDescription(), new(0, stepDescriptionOffset, scrollBox.InnerWidth, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, TextStyleEnum.YellowSquareOutlineThin, false)
+            UILabel description = new UILabel(scrollBox, Task.GetDescription(), new Rectangle(0, stepDescriptionOffset, scrollBox.InnerWidth, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.YellowSquareOutlineThin, false)
             {
                 LineHeight = 16,
             }.Align(Aligns.Top) as UILabel;

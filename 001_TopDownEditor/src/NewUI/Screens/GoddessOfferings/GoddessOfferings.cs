@@ -125,7 +125,7 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 
         private void Help()
         {
-            PopUpBoxPrefab.PopUpScrollingText(TextManager.Get("GoddessOffering_Help"), manner: UIRoot.ClickOutsideActions.Ignore);
+            PopUpBoxPrefab.PopUpScrollingText(TextManager.Get("GoddessOffering_Help"), clickOutside: UIRoot.ClickOutsideActions.Ignore);
         }
 
         private void AddBoonsAndJinxs(UIElementBase slab)
@@ -305,7 +305,7 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
                         "UI_GoddessOfferings_ConfirmMultiple", 
                         "UI_GoddessOfferings_Offer", 
                         MakeOffering,
-                        formatter: StringCache.Get(itemCount))
+                        substitute: StringCache.Get(itemCount))
                         .AddCancelButton("UI_Cancel");
                 }
             }

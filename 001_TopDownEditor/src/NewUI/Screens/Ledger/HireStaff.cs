@@ -291,7 +291,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
                 {
                     PopUpBoxPrefab.PopUpSimpleText(
                         "UI_Ledger_FireQuestion", "UI_Ledger_Fire",
-                        Fire, 0, PopUpBoxPrefab.Actions.ClickOutside, 180,
+                        Fire, 0, UIRoot.ClickOutsideActions.Close, 180,
                         employee.DisplayName, null, true)
                         .AddCancelButton();
                 }
@@ -486,7 +486,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
             {
                 var popupBox = PopUpBoxPrefab.PopUpSimpleText(
                 "UI_Ledger_HireQuestion", "UI_Ledger_Hire",
-                delegate { Hire(sim); }, 0, PopUpBoxPrefab.Actions.ClickOutside, 180,
+                delegate { Hire(sim); }, 0, UIRoot.ClickOutsideActions.Close, 180,
                 sim.Name, sim.Wage.ToString(), true);
 
                 popupBox.AddCancelButton();

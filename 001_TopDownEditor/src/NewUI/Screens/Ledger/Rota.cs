@@ -660,7 +660,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 				// finished.
 				if (delay < 0) {
 					if (rota.type == Rota.Types.Staff && sim == null && !iconHolder.Shaking && uiSim.SimId >= 0) {
-						uiSim.SetSim(null);
+						uiSim.SetSim((ScriptSimBase)null);
 					}
 
 					if (rota.type == Rota.Types.Orders && order == null && !iconHolder.Shaking && orderSprite.OwnVisibleProperty) {

@@ -113,7 +113,7 @@ namespace TopDownEditor.NewUI.Screens.Title
 						PopUpBoxPrefab.PopUpSimpleText("UI_Title_CannotDelete");
 						return;
 					}
-				}, messageSlice: UINineSlice.Types.Message_Generic);
+				}, type: UINineSlice.Types.Message_Generic);
 
 				box.AddCancelButton();
 			}
