@@ -35,6 +35,16 @@ namespace Tests
                 light.Parameters["SampleWeights"].SetValue(new float[samples]);
                 light.Parameters["SampleOffsets"].SetValue(new Vector2[samples]);
 
+                Effect effects = content.Load<Effect>("effects");
+                Assert.NotNull(effects.Techniques["Colored"]);
+                foreach (string matrix in new[] { "xView", "xProjection", "xWorld" })
+                    effects.Parameters[matrix].SetValue(Matrix.Identity);
+                effects.Parameters["xLightDirection"].SetValue(Vector3.Down);
+                effects.Parameters["xAmbient"].SetValue(0.1f);
+                effects.Parameters["xEnableLighting"].SetValue(true);
+
+                content.Load<Effect>("creameffect").Parameters["pixel"].SetValue(1f / 128f);
+
                 // The Renderer's sprite effects (Effects/NAME) and the parameters the game sets on them.
                 string[][] spriteEffects = { new[] { "Water", "colourMode" }, new[] { "Portal", "value", "bottomLeft", "bottomRight", "time", "bigPortal", "OtherTexture" },
                     new[] { "Rainbow", "RainbowTexture", "Resolution", "Time", "ScrollOffset" }, new[] { "SmokeWave", "time", "textureSize", "source" },

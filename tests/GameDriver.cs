@@ -147,7 +147,7 @@ namespace Tests
         public void Dispose()
         {
             keys?.Clear();
-            Game.Dispose();
+            Game?.Dispose();
             Directory.SetCurrentDirectory(previousFolder);
             Directory.Delete(root, true);
         }

@@ -233,7 +233,7 @@ namespace TopDownEditor
                             // non-NULL override routine, and otherwise the normal routine.
                             game.DrawStyledString(sims[i].saveData.orderRota.GetActivityForCurrentHour().ToString(), new Vector2(location5.X - 10, ypos), TextStyleEnum.DEFAULT, TextAlignment.CENTRE);
                         }
-                        else if (sims[i].OverrideRoutine != null && sims[i].OverrideRoutine.GetActivityForHour() != NPCActivities.NULL)
+                        else if (sims[i].OverrideRoutine != null && sims[i].OverrideRoutine.GetActivityForHour() != SimActivity.NONE)
                         {
                             game.DrawStyledString(sims[i].OverrideRoutine.GetActivityForHour().ToString(), new Vector2(location5.X - 10, ypos), TextStyleEnum.BLUE, TextAlignment.CENTRE);
                         }
@@ -414,7 +414,7 @@ namespace TopDownEditor
             {
                 excludedList.Clear();
             }
-            game.DrawStringInBox(GameStatePlayGame.GetTimeOfDayString(), new Vector2(BaseGame.GameWindowWidth - 200, 5f), Color.White, Color.Black, 2);
+            game.DrawStringInBox(GameStatePlayGame.GetTimeOfDayString(GameStatePlayGame.TimeOfDay), new Vector2(BaseGame.GameWindowWidth - 200, 5f), Color.White, Color.Black, 2);
             Rectangle rectangle = new Rectangle(BaseGame.GameWindowWidth - 30, 10, 25, 25);
             game.DrawColoredRectangle(rectangle, (!BaseGame.mouseInput.MousePosition.Intersects(rectangle)) ? Color.DarkRed : Color.Red);
             // Uses mouseLeftClicked rather than mouseLeftClickedOnScreen and does not check

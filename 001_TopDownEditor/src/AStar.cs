@@ -18,7 +18,7 @@ namespace TopDownEditor
         /// goal is blocked or cannot be reached. Value 5 counts as passable only when
         /// ignoreThrowCollision is set.
         /// </summary>
-        public static Stack<Point> CalculateRouteAStar(Point start, Point goal, bool ignoreThrowCollision)
+        public static Stack<Point> CalculateRouteAStar(Point start, Point goal, bool ignoreThrowCollision = false)
         {
             // If goal is in a wall
             int layerDepth = 0;
@@ -123,6 +123,84 @@ namespace TopDownEditor
             }
             return null;
         }
+
+        #region Route queue
+        /// <summary>
+        /// A route asked for and not worked out yet.
+        /// </summary>
+        public class RouteRequest
+        {
+            public Point Start;
+            public Point Goal;
+            public bool IgnoreThrowCollision;
+            public MovementComponent MoveComp;
+        }
+
+        /// <summary>
+        /// How many queued routes Update works out each frame.
+        /// </summary>
+        private const int ROUTES_PER_UPDATE = 4;
+        private static Queue<RouteRequest> routeQueue = new Queue<RouteRequest>();
+
+        /// <summary>
+        /// The waiting requests, by the UniqueID of the sim that asked.
+        /// </summary>
+        public static Dictionary<int, RouteRequest> SimRequestLookup = new Dictionary<int, RouteRequest>();
+
+        private static int GetRequestKey(MovementComponent moveComp)
+        {
+            return moveComp.simParent != null ? moveComp.simParent.UniqueID : moveComp.GetHashCode();
+        }
+
+        /// <summary>
+        /// Queues a route for the movement component; a newer request from the same sim replaces
+        /// the older one.
+        /// </summary>
+        public static void AddRouteToQueue(Point start, Point goal, bool ignoreThrowCollision, MovementComponent moveComp)
+        {
+            RouteRequest request = new RouteRequest() { Start = start, Goal = goal, IgnoreThrowCollision = ignoreThrowCollision, MoveComp = moveComp };
+            SimRequestLookup[GetRequestKey(moveComp)] = request;
+            routeQueue.Enqueue(request);
+        }
+
+        /// <summary>
+        /// Works out the next few queued routes on MapToNav and hands each to its movement
+        /// component, start tile taken off; a route that cannot be found marks it failed.
+        /// </summary>
+        public static void Update()
+        {
+            for (int i = 0; i < ROUTES_PER_UPDATE && routeQueue.Count > 0; i++)
+            {
+                RouteRequest request = routeQueue.Dequeue();
+                int key = GetRequestKey(request.MoveComp);
+                // Replaced by a newer request from the same sim
+                if (!SimRequestLookup.TryGetValue(key, out RouteRequest current) || current != request)
+                {
+                    continue;
+                }
+                SimRequestLookup.Remove(key);
+
+                Stack<Point> route = null;
+                if (MapToNav != null && request.Goal.X >= 0 && request.Goal.Y >= 0 && request.Goal.X < MapToNav.MapWidth && request.Goal.Y < MapToNav.MapHeight)
+                {
+                    route = CalculateRouteAStar(request.Start, request.Goal, request.IgnoreThrowCollision);
+                }
+                if (route != null && route.Count > 0)
+                {
+                    route.Pop();
+                }
+                request.MoveComp.currentRouteToDestination = route;
+                request.MoveComp.FailedRoute = route == null;
+                request.MoveComp.WaitingOnRoute = false;
+            }
+        }
+
+        public static void ClearQueues()
+        {
+            routeQueue.Clear();
+            SimRequestLookup.Clear();
+        }
+        #endregion
 
         public static int ManhattanDistance(Point a, Point b)
         {

@@ -218,6 +218,23 @@ namespace TopDownEditor
         public ShopSpawner shopSpawner;
 
         /// <summary>
+        /// The upgrades this level gives (first, then second), leaving out NONE.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public List<RepUpgradeType> repUpgradeEffects
+        {
+            get
+            {
+                List<RepUpgradeType> effects = new List<RepUpgradeType>();
+                if (firstUpgrade != RepUpgradeType.NONE)
+                    effects.Add(firstUpgrade);
+                if (secondUpgrade != RepUpgradeType.NONE)
+                    effects.Add(secondUpgrade);
+                return effects;
+            }
+        }
+
+        /// <summary>
         /// A parameterless constructor is kept so XmlSerializer can create instances.
         /// </summary>
         public RepUpgrade() { }

@@ -288,7 +288,7 @@ namespace TopDownEditor {
                 return;
             }
 
-            Color rectColor = AIEditorStateEditTree.GetBehaviourRectColor(behaviour.BaseData);
+            Color rectColor = AIEditorStateEditTree.GetBehaviourRectColor(behaviour.BaseData, behaviour == DebuggingTree.Root);
 
             if (DebuggingTree.ShowActiveBehaviour == behaviour) {
                 rectColor = Color.Red;

@@ -22,7 +22,15 @@ namespace TopDownEditor
 	}
 	public class NPCAttribute : Attribute
 	{
+		/// <summary>
+		/// True when -1, no sim, is a valid value.
+		/// </summary>
+		public readonly bool AllowNone;
 
+		public NPCAttribute(bool allowNone = false)
+		{
+			AllowNone = allowNone;
+		}
 	}
 	public class BookAttribute : Attribute
 	{

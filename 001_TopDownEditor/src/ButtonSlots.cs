@@ -993,6 +993,25 @@ namespace TopDownEditor
             return (AbilityType)result;
         }
 
+        /// <summary>
+        /// The face button of a gamepad hotbar slot, as Keybindings binds them: HOTBAR_1 X,
+        /// HOTBAR_2 Y, HOTBAR_3 B.
+        /// </summary>
+        internal static Buttons HotbarButton(MappingLookup lookup)
+        {
+            return lookup == MappingLookup.HOTBAR_2 ? Buttons.Y : lookup == MappingLookup.HOTBAR_3 ? Buttons.B : Buttons.X;
+        }
+
+        public void SetNewMapping(MappingLookup lookup, SlotMappingBase slotToMap)
+        {
+            SetNewMapping(HotbarButton(lookup), slotToMap);
+        }
+
+        internal void ActivateSlot(MappingLookup lookup, bool CanToggleOnOff)
+        {
+            ActivateSlot(HotbarButton(lookup), CanToggleOnOff);
+        }
+
         public void SetNewMapping(Buttons button, SlotMappingBase slotToMap)
         {
             if (slotToMap == null)

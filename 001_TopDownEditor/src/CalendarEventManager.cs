@@ -64,5 +64,16 @@ namespace TopDownEditor
 			Season = int.Parse(split[1]);
 			EventName = split[2];
 		}
+		/// <summary>The name of the level it takes place in; empty for an unknown level.</summary>
+		internal string GetLocationInfo()
+		{
+			return Enum.IsDefined(typeof(LevelLookup), LevelID) ? TextManager.Get((LevelLookup)LevelID) : "";
+		}
+		/// <summary>The same event: same day, season, type, level, name and description.</summary>
+		internal bool Matches(CalendarEvent other)
+		{
+			return other != null && Day == other.Day && Season == other.Season && calendarEventType == other.calendarEventType
+				&& LevelID == other.LevelID && EventName == other.EventName && Description == other.Description;
+		}
 	}
 }

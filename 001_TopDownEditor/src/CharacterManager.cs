@@ -415,15 +415,18 @@ namespace TopDownEditor
 			animationStates.Add((AnimationState)int.Parse(split[0]), new AnimationInfo(int.Parse(split[1]), int.Parse(split[2]), int.Parse(split[3]), split[4] == "H"));
 		}
 
-		internal void AddNewState(AnimationState state)
+		internal void AddNewState(AnimationState state, int startFrame = -1)
 		{
             if (!animationStates.ContainsKey(state))
 			{
-				int startFrame = 0;
-				// A new state starts on the same frame as UP_IDLE when that state exists, else on
-				// frame 0.
-				if (animationStates.ContainsKey(AnimationState.UP_IDLE))
-					startFrame = animationStates[AnimationState.UP_IDLE].StartFrame;
+				// A new state starts on the frame given, else on the same frame as UP_IDLE when
+				// that state exists, else on frame 0.
+				if (startFrame == -1)
+				{
+					startFrame = 0;
+					if (animationStates.ContainsKey(AnimationState.UP_IDLE))
+						startFrame = animationStates[AnimationState.UP_IDLE].StartFrame;
+				}
                 animationStates.Add(state, new AnimationInfo(startFrame, 0, 10, false));
             }
 		}
@@ -511,6 +514,17 @@ namespace TopDownEditor
 		/// Left null until the first keyframe is added; WriteToFile never saves it.
 		/// </summary>
 		public Dictionary<int, string> AudioKeyFrames;
+
+		/// <summary>
+		/// The frames where the action lands (a hit), as absolute frame numbers. AllCharacters.txt
+		/// keeps none in this version, so the list stays empty.
+		/// </summary>
+		public List<CriticalFrame> CriticalData = new List<CriticalFrame>();
+
+		public class CriticalFrame
+		{
+			public int Frame;
+		}
 
 		public AnimationInfo(int start, int totalFrames, int speed, bool hori)
 		{

@@ -213,6 +213,18 @@ namespace TopDownEditor
         [TooltipAttribute("Adjusts the anvil hit leniency")]
         [CounterAttribute(-5, 5)]
         public int AnvilHitAdjust;
+
+        [TooltipAttribute("Adjusts the attack animation speed")]
+        [CounterAttribute(-5, 5)]
+        public int AnimSpeed;
+
+        [TooltipAttribute("Adjusts the damage dealt")]
+        [CounterAttribute(-5, 5)]
+        public int Damage;
+
+        [TooltipAttribute("Adjusts the stamina recovery")]
+        [CounterAttribute(-5, 5)]
+        public int StaminaRecovery;
     }
 
     public class IntelligenceAffectedStats

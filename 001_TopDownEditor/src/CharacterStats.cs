@@ -882,6 +882,15 @@ namespace TopDownEditor
 			return GetStat(StatType.VIRILITY, age, 0, modifier);
 		}
 
+		/// <summary>
+		/// The status screen's form: hasVirilityTrait tells whether the character carries the
+		/// Virility trait, whose bonus TemporaryModifier already adds, so the stat is the same.
+		/// </summary>
+		internal int GetVirility(int age, bool hasVirilityTrait)
+		{
+			return GetVirility(age);
+		}
+
 		internal int GetPlayerAccuracy()
 		{
 			// Spirit effect is passed as null, so it comes from the linked sim if there is one and

@@ -97,7 +97,7 @@ namespace TopDownEditor
                         sim.BrainOrders.PushToTop<SimOrder_GoToPoint>(null);
 
                         SimOrder_GoToPoint so = sim.BrainOrders.Get<SimOrder_GoToPoint>();
-                        so.SetEndPoint(new Point(sim.StartPosition.X + BaseGame.randgenerator.Next(-50, 50), sim.StartPosition.Y + BaseGame.randgenerator.Next(-50, 50)));
+                        so.SetStartPoint(new Point(sim.StartPosition.X + BaseGame.randgenerator.Next(-50, 50), sim.StartPosition.Y + BaseGame.randgenerator.Next(-50, 50)));
                     }
                     else if (sim.BrainOrders.IsTop<SimOrder_Idle>())
                     {

@@ -79,7 +79,7 @@ namespace TopDownEditor
                 {
                     // Only the shop's name goes here; the price is drawn separately from ShopCost
                     // in Draw, so SetShopToBuy must be called to set it.
-                    newChoice.IntroText = "The shop " + GameStatePlayGame.saveData.GetShopForSign(GameStatePlayGame.player.ObjToInteract.HomeID).Name + " is valued at ";
+                    newChoice.IntroText = "The shop " + GameStatePlayGame.saveData.GetShopForHomeID(GameStatePlayGame.player.ObjToInteract.HomeID).Name + " is valued at ";
                     newChoice.ShowBrassCount = true;
                     newChoice.ChoiceText = "Would you like to buy it?";
                 }
@@ -167,7 +167,7 @@ namespace TopDownEditor
         private void DrawItemsForBuying(BaseGame game)
         {
             Point draw = new Point(400, 220);
-            Shop mainToBuy = GameStatePlayGame.saveData.GetShopForSign(shopToBuyID);
+            Shop mainToBuy = GameStatePlayGame.saveData.GetShopForHomeID(shopToBuyID);
             ShopType typeOfShop = mainToBuy.typeOfShop;
             switch (typeOfShop)
             {
@@ -358,7 +358,7 @@ namespace TopDownEditor
                             return;
                         }
 
-                        Shop mainToBuy = GameStatePlayGame.saveData.GetShopForSign(this.shopToBuyID);
+                        Shop mainToBuy = GameStatePlayGame.saveData.GetShopForHomeID(this.shopToBuyID);
                         // Goods stores are prepared for sale before the ownership lists change,
                         // since their current stock is what the player receives.
                         if (mainToBuy.typeOfShop == ShopType.GoodsStore)
@@ -471,7 +471,7 @@ namespace TopDownEditor
                         if (sData.currentlyServingOrder != null)
                         {
                             SoundManager.PlaySound("AcceptOrder");
-                            Shop ss = GameStatePlayGame.saveData.GetShopForSign(sData.ShopID);
+                            Shop ss = GameStatePlayGame.saveData.GetShopForHomeID(sData.ShopID);
                             // The order is added to the shop's list before it is marked accepted
                             // and the customer intent cleared, so the intent is gone only after
                             // the order is kept.
@@ -487,7 +487,7 @@ namespace TopDownEditor
                         if (sData.currentlyServingOrder != null)
                         {
                             SoundManager.PlaySound("AcceptOrder");
-                            Shop ss = GameStatePlayGame.saveData.GetShopForSign(sData.ShopID);
+                            Shop ss = GameStatePlayGame.saveData.GetShopForHomeID(sData.ShopID);
                             // Unlike an accepted order, a trade is only flagged; it isn't added to
                             // the shop's orders and the intent isn't cleared here.
                             ss.ShopData.currentlyServingOrder.Accepted = true;
@@ -524,7 +524,7 @@ namespace TopDownEditor
         internal void SetShopToBuy(int homeID)
         {            
             shopToBuyID = homeID;
-            ShopCost = GameStatePlayGame.saveData.GetShopForSign(homeID).ShopPrice;
+            ShopCost = GameStatePlayGame.saveData.GetShopForHomeID(homeID).ShopPrice;
         }
 
         private string GetFirstShopDescription(ShopType typeOfShop)

@@ -16,7 +16,7 @@ namespace TopDownEditor
         public CollisionObject(CollisionObject fabbedObject)
         {
             Copy(fabbedObject);
-            collisionComp = new MonoProtoFramework.Component_Collision();
+            collisionComp = new Component_Collision();
             // The collision box covers the whole copied Location, relative to its top-left corner.
             collisionComp.relativeCollision = new Rectangle(0, 0, Location.Width, Location.Height);
         }

@@ -30,15 +30,33 @@ namespace TopDownEditor
 		LockMouseMode mouseMode = LockMouseMode.NONE;
 		Rectangle currentTilePositionForEditing;
 
+		/// <summary>
+		/// The tile-to-shape list being edited (collision or water) and its name on the panel.
+		/// </summary>
+		TileToRectangleList tileList;
+		string listName;
+
+		/// <summary>
+		/// allowNewShapes lets + add a shape to the list.
+		/// </summary>
+		public void Setup(int tile, TileToRectangleList list, string name, bool allowNewShapes)
+		{
+			tileList = list;
+			listName = name;
+			this.allowNewShapes = allowNewShapes;
+			Setup(tile);
+		}
+		bool allowNewShapes;
+
 		public void Setup(int tile)
 		{
 			CurrentTile = tile;
 			if (CurrentTile != -1)
 			{
 				// A tile with no entry shows -1, drawn as NONE.
-				if (AutoCollisionList.TileToCollisionDictionary.ContainsKey(CurrentTile))
+				if (tileList.TileToRectangleDictionary.ContainsKey(CurrentTile))
 				{
-					SetCollisionTile(AutoCollisionList.TileToCollisionDictionary[CurrentTile]);
+					SetCollisionTile(tileList.TileToRectangleDictionary[CurrentTile]);
 				}
 				else
 					SetCollisionTile(-1);
@@ -48,6 +66,15 @@ namespace TopDownEditor
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.Down, KeyBindingType.DOWN, 0.2), TryMoveDown);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemComma, KeyBindingType.DOWN, 0.2), TryMoveDownDictionary);
 			BaseGame.inputManager.AddKeyAction(new KeyBinding(Keys.OemPeriod, KeyBindingType.DOWN, 0.2), TryMoveUpDictionary);
+		}
+
+		/// <summary>
+		/// Switches the open picker to another tile, showing that tile's collision.
+		/// </summary>
+		public void SetTileToCollision(int tile)
+		{
+			CurrentTile = tile;
+			SetCollisionTile(tileList.TileToRectangleDictionary.ContainsKey(tile) ? tileList.TileToRectangleDictionary[tile] : -1);
 		}
 
 		internal void Cleanup()
@@ -66,10 +93,10 @@ namespace TopDownEditor
 		/// </summary>
 		private void TryMoveUpDictionary()
 		{
-			if (AutoCollisionList.TileToCollisionDictionary.Count == 0)
+			if (tileList.TileToRectangleDictionary.Count == 0)
 				return;
 			bool returnNext = false;
-			foreach (var kvp in AutoCollisionList.TileToCollisionDictionary)
+			foreach (var kvp in tileList.TileToRectangleDictionary)
 			{
 				if (returnNext)
 				{
@@ -81,8 +108,8 @@ namespace TopDownEditor
 					returnNext = true;
 			}
 
-			CurrentTile = AutoCollisionList.TileToCollisionDictionary.First().Key;
-			SetCollisionTile(AutoCollisionList.TileToCollisionDictionary.First().Value);
+			CurrentTile = tileList.TileToRectangleDictionary.First().Key;
+			SetCollisionTile(tileList.TileToRectangleDictionary.First().Value);
 		}
 
 		private void SetCollisionTile(int newtile)
@@ -90,8 +117,8 @@ namespace TopDownEditor
 			CollisionForTile = newtile;
 			// Values 0 to BASIC_COLLISION_TILE_COUNT are built-in shapes; only higher values have
 			// an editable rectangle.
-			if (CollisionForTile > AutoCollisionList.BASIC_COLLISION_TILE_COUNT)
-				currentTilePositionForEditing = AutoCollisionList.GetCollisionRectangle(CollisionForTile);
+			if (CollisionForTile > tileList.BASIC_COLLISION_TILE_COUNT)
+				currentTilePositionForEditing = tileList.GetCollisionRectangleWithHorribleOffset(CollisionForTile).Rectangle;
 		}
 
 		/// <summary>
@@ -100,10 +127,10 @@ namespace TopDownEditor
 		/// </summary>
 		private void TryMoveDownDictionary()
 		{
-			if (AutoCollisionList.TileToCollisionDictionary.Count==0)
+			if (tileList.TileToRectangleDictionary.Count==0)
 				return;
 			KeyValuePair<int, int> lastPair = new KeyValuePair<int, int>(-1, -1);
-			foreach (var kvp in AutoCollisionList.TileToCollisionDictionary)
+			foreach (var kvp in tileList.TileToRectangleDictionary)
 			{
 				if (kvp.Key == CurrentTile)
 				{
@@ -117,8 +144,8 @@ namespace TopDownEditor
 				lastPair = kvp;
 			}
 
-			CurrentTile = AutoCollisionList.TileToCollisionDictionary.Last().Key;
-			SetCollisionTile(AutoCollisionList.TileToCollisionDictionary.Last().Value);
+			CurrentTile = tileList.TileToRectangleDictionary.Last().Key;
+			SetCollisionTile(tileList.TileToRectangleDictionary.Last().Value);
 		}
 
 		private void TryMoveUp()
@@ -129,20 +156,20 @@ namespace TopDownEditor
 				CurrentTile++;
 				if (CurrentTile > BaseGame.allSprites.expandedSprites.Count - 1)
 					CurrentTile = 0;
-				if (AutoCollisionList.TileToCollisionDictionary.ContainsKey(CurrentTile))
-					SetCollisionTile(AutoCollisionList.TileToCollisionDictionary[CurrentTile]);
+				if (tileList.TileToRectangleDictionary.ContainsKey(CurrentTile))
+					SetCollisionTile(tileList.TileToRectangleDictionary[CurrentTile]);
 			}
 			else if (BaseGame.mouseInput.MousePosition.Intersects(CollisionPosition))
 			{
 				// Shape index runs from -1, meaning none, to MaxCount and wraps at both ends.
 				CollisionForTile++;
-				if (CollisionForTile > AutoCollisionList.MaxCount)
+				if (CollisionForTile > tileList.MaxCount)
 				{
 					SetCollisionTile(-1);
 				}
 			}
-			if (CollisionForTile > AutoCollisionList.BASIC_COLLISION_TILE_COUNT)
-				currentTilePositionForEditing = AutoCollisionList.GetCollisionRectangle(CollisionForTile);
+			if (CollisionForTile > tileList.BASIC_COLLISION_TILE_COUNT)
+				currentTilePositionForEditing = tileList.GetCollisionRectangleWithHorribleOffset(CollisionForTile).Rectangle;
 		}
 
 		private void TryMoveDown()
@@ -152,19 +179,19 @@ namespace TopDownEditor
 				CurrentTile--;
 				if (CurrentTile < 0)
 					CurrentTile = BaseGame.allSprites.expandedSprites.Count - 1;
-				if (AutoCollisionList.TileToCollisionDictionary.ContainsKey(CurrentTile))
-					SetCollisionTile(AutoCollisionList.TileToCollisionDictionary[CurrentTile]);
+				if (tileList.TileToRectangleDictionary.ContainsKey(CurrentTile))
+					SetCollisionTile(tileList.TileToRectangleDictionary[CurrentTile]);
 			}
 			else if (BaseGame.mouseInput.MousePosition.Intersects(CollisionPosition))
 			{
 				CollisionForTile--;
 				if (CollisionForTile < -1)
 				{
-					SetCollisionTile(AutoCollisionList.MaxCount);
+					SetCollisionTile(tileList.MaxCount);
 				}
 			}
-			if (CollisionForTile > AutoCollisionList.BASIC_COLLISION_TILE_COUNT)
-				currentTilePositionForEditing = AutoCollisionList.GetCollisionRectangle(CollisionForTile);
+			if (CollisionForTile > tileList.BASIC_COLLISION_TILE_COUNT)
+				currentTilePositionForEditing = tileList.GetCollisionRectangleWithHorribleOffset(CollisionForTile).Rectangle;
 		}
 
 		public void Update()
@@ -197,15 +224,15 @@ namespace TopDownEditor
 			if (BaseGame.WasKeyPressed(Keys.Enter))
 				AcceptButton();
 
-			if (BaseGame.WasKeyPressed(Keys.OemPlus))
+			if (BaseGame.WasKeyPressed(Keys.OemPlus) && allowNewShapes)
 			{
-				AutoCollisionList.CollisionRectangleList.Add(new Rectangle(8, 8, 16, 16));
+				tileList.RectangleList.Add(new TileToRectangleList.TileRectangle(new Rectangle(8, 8, 16, 16), false));
 				// The new rectangle is the last one in the list, so its index is Count +
 				// BASIC_COLLISION_TILE_COUNT; with 5 built-ins and 1 rectangle that is 6.
-				SetCollisionTile(AutoCollisionList.CollisionRectangleList.Count + AutoCollisionList.BASIC_COLLISION_TILE_COUNT);
+				SetCollisionTile(tileList.RectangleList.Count + tileList.BASIC_COLLISION_TILE_COUNT);
 			}
 
-			if (CollisionForTile > AutoCollisionList.BASIC_COLLISION_TILE_COUNT)
+			if (CollisionForTile > tileList.BASIC_COLLISION_TILE_COUNT)
 			{
 				// The panel shows a 32 by 32 tile at 128 pixels, so each tile unit is 4 screen
 				// pixels.
@@ -290,19 +317,25 @@ namespace TopDownEditor
 		{
 			// The edited rectangle is written back to the shared list only when it differs from
 			// the stored copy.
-			if (CollisionForTile > AutoCollisionList.BASIC_COLLISION_TILE_COUNT && AutoCollisionList.CollisionRectangleList[CollisionForTile - AutoCollisionList.BASIC_COLLISION_TILE_COUNT - 1] != currentTilePositionForEditing)
-				AutoCollisionList.CollisionRectangleList[CollisionForTile - AutoCollisionList.BASIC_COLLISION_TILE_COUNT - 1] = currentTilePositionForEditing;
+			if (CollisionForTile > tileList.BASIC_COLLISION_TILE_COUNT && tileList.RectangleList[CollisionForTile - tileList.BASIC_COLLISION_TILE_COUNT - 1].Rectangle != currentTilePositionForEditing)
+				tileList.RectangleList[CollisionForTile - tileList.BASIC_COLLISION_TILE_COUNT - 1] = new TileToRectangleList.TileRectangle(currentTilePositionForEditing, tileList.RectangleList[CollisionForTile - tileList.BASIC_COLLISION_TILE_COUNT - 1].Inverse);
 
-			AutoCollisionList.SetCollisionForTile(CurrentTile, CollisionForTile);
-			// Saved after the collision is reapplied so the file holds what the editor now uses.
-			GameStateGameModeEditor.ApplyAutoCollision();
-			AutoCollisionList.SaveList();
+			tileList.SetCollisionForTile(CurrentTile, CollisionForTile);
+			// The map's collision is read from AutoCollisionList, which loads the same file as
+			// the collision list, so it is reloaded once the list is saved and then reapplied.
+			tileList.SaveList();
+			if (tileList == TileInfo.CollisionList)
+			{
+				AutoCollisionList.LoadAutoCollisionList();
+				GameStateGameModeEditor.ApplyAutoCollision();
+			}
 		}
 
 
 		public void DrawOverlay(BaseGame game)
 		{
 			game.DrawColoredRectangle(PanelArea, Color.White);
+			game.DrawString(listName, new Vector2(PanelArea.X + 10, PanelArea.Y + 5), Color.Black);
 
 			game.DrawColoredRectangle(closeButton, closeButton.Intersects(BaseGame.mouseInput.MousePosition)?Color.Red:Color.PaleVioletRed);
 
@@ -321,13 +354,13 @@ namespace TopDownEditor
 
 			if (CollisionForTile != -1)
 			{
-				if (CollisionForTile > AutoCollisionList.BASIC_COLLISION_TILE_COUNT)
+				if (CollisionForTile > tileList.BASIC_COLLISION_TILE_COUNT)
 				{
 					Rectangle targetRectangle = new Rectangle(CollisionPosition.Location + currentTilePositionForEditing.Location * new Point(4), currentTilePositionForEditing.Size * new Point(4));
 					game.DrawColoredRectangle(targetRectangle, Color.Red * 0.4f);
 				}
 				else
-					DrawCollisionForTile(game, CollisionPosition, CollisionForTile, 4);
+					DrawCollisionForTile(game, tileList, CollisionPosition, CollisionForTile, 4);
 				game.DrawString(CollisionForTile.ToString(), new Vector2(CollisionPosition.Center.X, CollisionPosition.Bottom + 8), Color.Black, true);
 			}
 			else
@@ -342,30 +375,47 @@ namespace TopDownEditor
 			{
 				game.DrawRectOutline(Color.Purple, ResultPosition, 1f);
 				game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(CurrentTile), ResultPosition, Color.White);
-				if (CollisionForTile > AutoCollisionList.BASIC_COLLISION_TILE_COUNT)
+				if (CollisionForTile > tileList.BASIC_COLLISION_TILE_COUNT)
 				{
 					Rectangle targetRectangle = new Rectangle(ResultPosition.Location + currentTilePositionForEditing.Location * new Point(4), currentTilePositionForEditing.Size * new Point(4));
 					game.DrawColoredRectangle(targetRectangle, Color.Red * 0.4f);
 				}
 				else
-					DrawCollisionForTile(game, ResultPosition, CollisionForTile, 4);
+					DrawCollisionForTile(game, tileList, ResultPosition, CollisionForTile, 4);
 			}
 			// Apply appears only when the tile's entry or the stored rectangle differs from what
 			// is being edited.
-			if (!AutoCollisionList.TileToCollisionDictionary.ContainsKey(CurrentTile) || 
-					AutoCollisionList.TileToCollisionDictionary[CurrentTile] != CollisionForTile ||
-					(CollisionForTile > AutoCollisionList.BASIC_COLLISION_TILE_COUNT && AutoCollisionList.CollisionRectangleList[CollisionForTile - AutoCollisionList.BASIC_COLLISION_TILE_COUNT-1] != currentTilePositionForEditing))
+			if (!tileList.TileToRectangleDictionary.ContainsKey(CurrentTile) || 
+					tileList.TileToRectangleDictionary[CurrentTile] != CollisionForTile ||
+					(CollisionForTile > tileList.BASIC_COLLISION_TILE_COUNT && tileList.RectangleList[CollisionForTile - tileList.BASIC_COLLISION_TILE_COUNT-1].Rectangle != currentTilePositionForEditing))
             {
 				game.DrawColoredRectangle(setButton, setButton.Intersects(BaseGame.mouseInput.MousePosition)?Color.Green: Color.LightGreen);
 				game.DrawString("Apply", setButton.Center.ToVector2(), Color.Black, true);
 			}
 			
-			if(AutoCollisionList.TileToCollisionDictionary.ContainsKey(CurrentTile))
+			if(tileList.TileToRectangleDictionary.ContainsKey(CurrentTile))
             {
 				// Shows the tile's one-based place among all tiles that have an entry.
-				game.DrawString((GetCollisionIndex(CurrentTile)+1) + "/" + AutoCollisionList.TileToCollisionDictionary.Count, new Vector2(PanelArea.Center.X, PanelArea.Bottom-30), Color.Black);
+				game.DrawString((GetCollisionIndex(CurrentTile)+1) + "/" + tileList.TileToRectangleDictionary.Count, new Vector2(PanelArea.Center.X, PanelArea.Bottom-30), Color.Black);
 			}
 		}
+
+        /// <summary>
+        /// Codes above the list's built-in ones are its rectangles; the built-in codes draw as for
+        /// collision.
+        /// </summary>
+        public static void DrawCollisionForTile(BaseGame game, TileToRectangleList list, Rectangle location, int tileCollision, int sizeIncrease)
+        {
+            if (tileCollision > list.BASIC_COLLISION_TILE_COUNT)
+            {
+                Rectangle rect = list.GetCollisionRectangleWithHorribleOffset(tileCollision).Rectangle;
+                game.DrawColoredRectangle(new Rectangle(location.Location + rect.Location * new Point(sizeIncrease), rect.Size * new Point(sizeIncrease)), Color.Red * 0.4f);
+            }
+            else
+            {
+                DrawCollisionForTile(game, location, tileCollision, sizeIncrease);
+            }
+        }
 
         public static void DrawCollisionForTile(BaseGame game, Rectangle location, int tileCollision, int sizeIncrease)
         {
@@ -398,7 +448,7 @@ namespace TopDownEditor
 		private int GetCollisionIndex(int currentTile)
 		{
 			int i = 0;
-			foreach(var kvp in AutoCollisionList.TileToCollisionDictionary)
+			foreach(var kvp in tileList.TileToRectangleDictionary)
             {
 				if (kvp.Key == currentTile)
 					return i;

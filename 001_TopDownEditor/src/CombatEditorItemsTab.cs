@@ -25,7 +25,7 @@ namespace TopDownEditor
         {
             ItemsArray = CombatData.ItemData.Keys.Select(i => i.ToString()).ToArray();
             // Opens on the first key of ItemData, so it throws when ItemData is empty.
-            SetItemLookup(ItemsArray[0].ToEnum<ItemLookup>());
+            SetItemLookup(ItemsArray[0].ConvertTo<ItemLookup>());
         }
 
         public override void Update()

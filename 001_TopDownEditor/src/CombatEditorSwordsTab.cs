@@ -32,7 +32,7 @@ namespace TopDownEditor
 			ItemsArray = CombatData.SwordData.Keys.Select(i => i.ToString()).ToArray();
 
 			// Opens on the first sword key, so the constructor throws when SwordData is empty.
-			SetItemLookup(ItemsArray[0].ToEnum<ItemLookup>());
+			SetItemLookup(ItemsArray[0].ConvertTo<ItemLookup>());
 		}
 
 		public override void Update()

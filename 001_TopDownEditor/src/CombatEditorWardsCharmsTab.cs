@@ -22,7 +22,7 @@ namespace TopDownEditor
 			ItemsArray = CombatData.WardsCharmsData.Keys.Select(i => i.ToString()).ToArray();
 			// Opens on the first ward or charm key, so the constructor throws when WardsCharmsData
 			// is empty.
-			SetItemLookup(ItemsArray[0].ToEnum<ItemLookup>());
+			SetItemLookup(ItemsArray[0].ConvertTo<ItemLookup>());
 		}
 
 		public override void Update()

@@ -979,7 +979,7 @@ namespace TopDownEditor
             HoldLastFrame = holdLastFrame;
         }
 
-        internal void SetPermanentOverrideState(AnimationState newState, bool looping, bool holdLastFrame, bool reverseAnim)
+        internal void SetPermanentOverrideState(AnimationState newState, bool looping, bool holdLastFrame = false, bool reverseAnim = false)
         {
             PermanentOverrideAnimState = newState;
             SetState(newState, looping);

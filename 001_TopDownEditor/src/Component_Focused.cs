@@ -82,7 +82,7 @@ namespace TopDownEditor
                 // check for mouse proximity
                 bool interact = SlotMappingLight.CanUseDarkLight && GameStatePlayGame.player.HasLanternAndDarklightOn() && _parent.IsOnScreen() && BaseGame.LastUsedController
                     ? GameStatePlayGame.player.IsLanternFocusedAtPoint(_parent.Location.Center.ToVector2(), false)
-                    : GameStatePlayGame.player.IsLanternIntersecting(this) && InteractableObject.OnFocusPoint;
+                    : GameStatePlayGame.player.IsLanternIntersecting(_parent) && InteractableObject.OnFocusPoint;
                 // The ternary binds looser than &&, so all four light conditions choose the
                 // focused-point test; if any fails, the intersect-and-focus-point test is used
                 // instead.

@@ -29,11 +29,11 @@ namespace TopDownEditor
                 {
                     if (interact.Open)
                     {
-                        game.DrawSprite(OpenSprite, interact.Location.Location + Offset.Location - new Point(100, 0), 1);
+                        UI_Helpers.DrawExpandedSprite(game, OpenSprite, interact.Location.Location + Offset.Location - new Point(100, 0), flipHorizontally: true);
                     }
                     else
                     {
-                        game.DrawSprite(ClosedSprite, interact.Location.Location + Offset.Location, 1);
+                        UI_Helpers.DrawExpandedSprite(game, ClosedSprite, interact.Location.Location + Offset.Location, flipHorizontally: true);
                     }
 
                     return;
@@ -42,11 +42,11 @@ namespace TopDownEditor
                 {
                     if (interact.Open)
                     {
-                        game.DrawSprite(OpenSprite, interact.Location.Location + Offset.Location, 1);
+                        UI_Helpers.DrawExpandedSprite(game, OpenSprite, interact.Location.Location + Offset.Location, flipHorizontally: true);
                     }
                     else
                     {
-                        game.DrawSprite(ClosedSprite, interact.Location.Location + Offset.Location, 1);
+                        UI_Helpers.DrawExpandedSprite(game, ClosedSprite, interact.Location.Location + Offset.Location, flipHorizontally: true);
                     }
 
                     return;
@@ -65,7 +65,7 @@ namespace TopDownEditor
                 lerp = Math.Min(lerp + 0.2f, 1);
                 if (OpenSprite != -1)
                 {
-                    game.DrawSprite(OpenSprite, interact.Location.Location + Offset.Location, interact.Flip);
+                    UI_Helpers.DrawExpandedSprite(game, OpenSprite, interact.Location.Location + Offset.Location, flipHorizontally: interact.Flip != 0);
                 }
             }
             else
@@ -82,7 +82,7 @@ namespace TopDownEditor
             if (OpenSprite != 2405 || interact.Open)
                 if (OpenSprite != -1)
                 {
-                    game.DrawSprite(OpenSprite, interact.Location.Location + Offset.Location, interact.Flip);
+                    UI_Helpers.DrawExpandedSprite(game, OpenSprite, interact.Location.Location + Offset.Location, flipHorizontally: interact.Flip != 0);
                 }
 
             {

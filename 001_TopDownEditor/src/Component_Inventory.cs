@@ -85,15 +85,60 @@ namespace TopDownEditor
         }
 
         /// <summary>
+        /// The carried items the filter takes (of the star rating, unless it is -1), with the larders'
+        /// items and, with includeLiquids, the carried liquids, grouped by ID (and star rating, with
+        /// splitRatings) and sorted by name.
+        /// </summary>
+        internal List<PickupableObject> GetGroupedItemsForCategory(FilterForItems filter, int starRating = -1, List<NewLarder> additionalStockToInclude = null, bool includeLiquids = false, bool splitRatings = false)
+        {
+            List<PickupableObject> filtered = pickups.FindAll(item => MatchesFilter(item, filter, includeLiquids) && (starRating == -1 || item.StarRating == starRating));
+            if (additionalStockToInclude != null)
+            {
+                foreach (NewLarder larder in additionalStockToInclude)
+                    filtered.AddRange(larder.GetPileOfPickups(filter).FindAll(item => starRating == -1 || item.StarRating == starRating));
+            }
+            if (includeLiquids)
+            {
+                foreach (ItemContainer container in Containers)
+                {
+                    int liquidID = container.GetContentItemID();
+                    if (liquidID != -1 && MatchesFilter(liquidID, filter, true) && (starRating == -1 || container.ContentStarRating == starRating))
+                    {
+                        PickupableObject liquid = LootManager.GetNewPickupableBasedOnID(liquidID, container.ContentStarRating);
+                        liquid.bottle = new SlotMappingBottle(container);
+                        filtered.Add(liquid);
+                    }
+                }
+            }
+            foreach (PickupableObject item in filtered)
+                item.Count = 1;
+
+            HideUndiscoveredTraitItems(filtered);
+            filtered.Sort((setA, setB) => { return setA.UniqueID != setB.UniqueID ? setA.UniqueID.CompareTo(setB.UniqueID) : setA.StarRating.CompareTo(setB.StarRating); });
+            GroupItems(filtered, splitRatings);
+            filtered.Sort((setA, setB) => { return setA.Name.CompareTo(setB.Name); });
+            return filtered;
+        }
+
+        /// <summary>
+        /// The item box's form: splitRatings keeps each star rating of an item a stack of its own;
+        /// starRating -1 takes every rating.
+        /// </summary>
+        internal List<PickupableObject> GetGroupedItemsForCategory(FilterForItems filter, bool splitRatings, int starRating = -1)
+        {
+            return GetGroupedItemsForCategory(filter, starRating, null, false, splitRatings);
+        }
+
+        /// <summary>
         /// The list must already be sorted by UniqueID, since only neighbouring entries are merged;
         /// e.g. IDs 4,4,4,7 become 4 (Count 3), 7 (Count 1).
         /// </summary>
-        private void GroupItems(List<PickupableObject> filtered)
+        private void GroupItems(List<PickupableObject> filtered, bool splitRatings = false)
         {
             // set counts based on type
             for (int i = 0; i < filtered.Count; i++)
             {
-                if (filtered.Count > i + 1 && filtered[i].UniqueID == filtered[i + 1].UniqueID)
+                if (filtered.Count > i + 1 && filtered[i].UniqueID == filtered[i + 1].UniqueID && (!splitRatings || filtered[i].StarRating == filtered[i + 1].StarRating))
                 {
                     filtered.RemoveAt(i + 1);
                     filtered[i].Count++;
@@ -188,7 +233,18 @@ namespace TopDownEditor
         /// filteredList is cleared and refilled each call, so any indexes into it held from before
         /// are stale afterwards.
         /// </summary>
-        internal List<PickupableObject> UpdateFilteredList(FilterForGift filter, bool IncludeLiquids)
+        /// <summary>
+        /// filteredList for an item filter: the carried items it takes (and, with includeLiquids,
+        /// the carried liquids), grouped by ID.
+        /// </summary>
+        internal List<PickupableObject> UpdateFilteredList(FilterForItems filter, bool includeLiquids = false)
+        {
+            filteredList.Clear();
+            filteredList.AddRange(GetGroupedItemsForCategory(filter, -1, null, includeLiquids));
+            return filteredList;
+        }
+
+        internal List<PickupableObject> UpdateFilteredList(FilterForGift filter, bool IncludeLiquids = false)
         {
             filteredList.Clear();
             for (int i = 0; i < pickups.Count; i++)
@@ -206,7 +262,7 @@ namespace TopDownEditor
                 {
                     // Each filled bottle of honey, milk or water becomes a new pickup tied to its
                     // slot, so these entries are not in pickups.
-                    List<SlotMappingBottle>bottleMappings = GameStatePlayGame.player.buttonSlots.GetFilledBottles();
+                    IEnumerable<SlotMappingBottle>bottleMappings = GameStatePlayGame.player.buttonSlots.GetFilledBottles();
                     foreach (SlotMappingBottle slot in bottleMappings)
                     {
                         if (slot.contents == BottleContent.HONEY)
@@ -549,6 +605,11 @@ namespace TopDownEditor
         /// Takes one item of the ID at the rating from the inventory, or, when none is carried,
         /// from the larder given.
         /// </summary>
+        internal bool RemoveOneItemOfID(int uniqueID, int starRating)
+        {
+            return RemoveOneItemOfIDAtRating(uniqueID, starRating);
+        }
+
         internal bool RemoveOneItemOfIDAtRating(int uniqueID, int starRating, NewLarder larder = null)
         {
             PickupableObject pickup = GetItemIfPresent(uniqueID, starRating);
@@ -567,6 +628,11 @@ namespace TopDownEditor
         internal PickupableObject GetPickupForTool(ToolLevellingType type)
         {
             return pickups.Find(pickup => pickup.GetToolLevellingType() == type);
+        }
+
+        internal void GivePlayerItemIfNotAcquired(ItemLookup item)
+        {
+            GivePlayerItemIfNotAcquired((int)item);
         }
 
         internal void GivePlayerItemIfNotAcquired(int uniqueID)

@@ -741,7 +741,7 @@ namespace TopDownEditor
             {
                 // Only living NPCs at Love rating count, and the talking-heads character is never
                 // included.
-                if (kvp.Value is ScriptSim_NPC npc && npc.Opinion.CurrentRating == FriendshipRating.Love && !npc.IsDead() && npc.UniqueID != (int)Character.TalkingHeads)
+                if (kvp.Value is ScriptSim_NPC npc && npc.Opinion.CurrentRating == FriendshipRating.Love && !npc.IsDead() && npc.UniqueID != (int)NPCLookup.TalkingHeads)
                 {
                     foreach (var region in regions)
                     {

@@ -105,6 +105,13 @@ namespace TopDownEditor
                 nextframe--;
             }
 
+            // An always-on light neither follows the dark nor burns down.
+            if (AlwaysOn)
+            {
+                lightRadius = startRadius;
+                return;
+            }
+
             // Night lights follow darkness only and skip the burn-down below.
             if (StayOnDuringNight)
             {
@@ -147,8 +154,10 @@ namespace TopDownEditor
                 GameStatePlayGame.AddLightSource(new Rectangle(
                     lightCentre.X - currentRadius / 2,
                     lightCentre.Y - currentRadius / 2, 
-                    currentRadius, currentRadius), Color.Yellow);
-
+                    currentRadius, currentRadius), lightColor * intensity);
+            }
+            if (lightRadius > 0 || SpriteWhenNoLight)
+            {
                 if (DrawFlame)
                 {
                     // The flame sprite index is the fixed base plus the current frame.
@@ -169,6 +178,46 @@ namespace TopDownEditor
         {
             duration = DURATION;
             lightRadius = radius;
+        }
+
+        /// <summary>
+        /// The sound a light can be given in the editor, such as a fire's crackle.
+        /// </summary>
+        public enum Sounds { None, Fire, Candle, Max }
+
+        /// <summary>
+        /// Lit whatever the time and never burning down.
+        /// </summary>
+        public bool AlwaysOn;
+        /// <summary>
+        /// The flame sprite shows while the light is out too.
+        /// </summary>
+        public bool SpriteWhenNoLight;
+        public float intensity = 1f;
+        public LightSource.Shapes shape = LightSource.Shapes.Circle;
+        public Sounds sound = Sounds.None;
+
+        public bool IsOn
+        {
+            get { return lightRadius > 0; }
+        }
+
+        /// <summary>
+        /// How many frames the flame sprite animates through.
+        /// </summary>
+        public int spriteAnimFrames
+        {
+            get { return animationFrames; }
+            set { animationFrames = value; }
+        }
+
+        /// <summary>
+        /// The first frame of the flame drawn while lit, -1 for no flame.
+        /// </summary>
+        public int spriteWhenLightIsOn
+        {
+            get { return DrawFlame ? spriteIdx : -1; }
+            set { DrawFlame = value != -1; spriteIdx = value; }
         }
     }
 }

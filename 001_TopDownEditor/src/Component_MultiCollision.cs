@@ -30,7 +30,7 @@ namespace TopDownEditor
                 this.relativeCollisions.Add(new Rectangle(existing.relativeCollisions[index].Location, existing.relativeCollisions[index].Size));
                 this.collisions.Add(new Rectangle(existing.collisions[index].Location, existing.collisions[index].Size));
             }
-            this.maxoffset = existing.maxoffset;
+            this.maxHeight = existing.maxHeight;
         }
 
         /// <summary>

@@ -37,9 +37,15 @@ namespace TopDownEditor {
 
         }
 
+        /// <summary>
+        /// The preset the spawn was made from; a blank one when made without.
+        /// </summary>
+        public SpawnPreset PresetInfo = new SpawnPreset();
+
         public Component_Spawn(InteractableObject parent, SpawnPreset preset)
             : this(parent)
         {
+            PresetInfo = preset;
             this.Pond = preset.Pond;
             MAX_SPAWN = preset.SpawnCount;
             MAIN_SPAWN = preset.MainSpawn;
@@ -147,6 +153,25 @@ namespace TopDownEditor {
             return (GameStatePlayGame.TimeOfDay >= SPAWN_HOUR_START_OTHER || !(GameStatePlayGame.TimeOfDay > SPAWN_HOUR_END_OTHER));
 
         }
+        /// <summary>
+        /// Adds the fish the spawn can give: with currentTimeOnly just the one for this hour,
+        /// otherwise every one it has. A spawn that is not a pond adds none.
+        /// </summary>
+        internal void GetViableFish(List<int> fishIDs, bool currentTimeOnly)
+        {
+            if (!Pond)
+            {
+                return;
+            }
+            foreach (int id in currentTimeOnly ? new int[] { GetFishType() } : new int[] { MAIN_SPAWN, OTHER_SPAWN, RAIN_SPAWN })
+            {
+                if (id >= 0)
+                {
+                    fishIDs.Add(id);
+                }
+            }
+        }
+
         internal void Reset()
         {
             spawned.Clear();

@@ -23,6 +23,14 @@ namespace TopDownEditor
             }
         }
         public int ItemToSell { get { return shopItemID; } }
+
+        /// <summary>
+        /// The name of what the stall sells, empty when it sells nothing.
+        /// </summary>
+        internal string GetItemName()
+        {
+            return LootManager.FullItemLookup.TryGetValue(ItemToSell, out PickupableObject item) ? item.Name : "";
+        }
         public bool HasParent
         {
             get
@@ -450,7 +458,7 @@ namespace TopDownEditor
             return StringCache.GetItemTag(LootManager.FullItemLookup[shopItemID].UniqueID);
         }
 
-        internal void SetPet(int inPetID, int petPrice)
+        internal void SetPet(int inPetID, int petPrice = -1)
         {
             //Need to let previous pet know it's not for sale anymore
             if (this.petID != -1 && this.petID != inPetID)

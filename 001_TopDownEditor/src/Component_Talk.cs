@@ -65,9 +65,13 @@ namespace TopDownEditor
             AddDialogue(textToAdd,duration);
         }
 
-        internal void AddDialogue(string textToAdd, double duration = 2.0)
+        /// <summary>
+        /// Queues the line and returns how long it shows, in seconds.
+        /// </summary>
+        internal double AddDialogue(string textToAdd, double duration = 2.0)
         {
             QueuedDialogue.Add(new Subtitle(textToAdd, duration, Color.Gold, Color.Black));
+            return duration;
         }
 
         public void Draw(BaseGame game)

@@ -169,7 +169,7 @@ namespace TopDownEditor
                         realDirection.Normalize();
                         // Next(60) / 10 is integer division, so the speed is a whole number from 6
                         // to 11.
-                        potentialpickup.Throw(realDirection, 6 + BaseGame.randgenerator.Next(60) / 10, -32);
+                        potentialpickup.Throw(realDirection, 6 + BaseGame.randgenerator.Next(60) / 10);
                     }
 
                     

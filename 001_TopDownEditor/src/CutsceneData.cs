@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using MonoProtoFramework;
 using System.IO;
 using System.Xml;
-using static MonoProtoFramework.NewSprites.AnimInfo;
 using TopDownEditor.NewUI;
 
 namespace TopDownEditor

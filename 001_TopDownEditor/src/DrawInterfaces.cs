@@ -45,5 +45,6 @@ namespace TopDownEditor
 
         void Draw(BaseGame game);
         bool IsOnScreen();
+        MonoProtoFramework.NewSprites.PaletteSwapInstance PaletteSwapInstance() => null;
     }
 }

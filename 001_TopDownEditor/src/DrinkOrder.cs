@@ -6,6 +6,14 @@ namespace TopDownEditor
 		/// This holds a reference to the ordering sim.
 		/// </summary>
 		public SimOrder_Tavern orderer;
-		public int DrinkType;
+		public DrinkType DrinkType;
+	}
+
+	/// <summary>
+	/// What a tavern guest asks for.
+	/// </summary>
+	public enum DrinkType
+	{
+		Beginners
 	}
 }

@@ -1442,7 +1442,7 @@ namespace TopDownEditor
             UndoOperationGameObject undoOperationDeleteGameObject = new UndoOperationGameObject(GameObjectOperation.REMOVE, selectedobjects);
             GameStateGameModeEditor.undoManager.PushToStack(undoOperationDeleteGameObject);
          }
-         GameStateGameModeEditor.currentMap.RemovePrefabObject(selectedobjects);
+         selectedobjects.ForEach(GameStateGameModeEditor.currentMap.RemovePrefabObject);
          RefreshCountStats();
          selectedobjects.Clear();
          ClearSelection();
@@ -1546,7 +1546,7 @@ namespace TopDownEditor
          foreach (IPrefab prefab in undoOperationGameObject.objects)
          {
             // Objects no longer on the map, for example ones deleted after the move, are skipped.
-            if (GameStateGameModeEditor.currentMap.PrefabObjects.Contains(prefab))
+            if (GameStateGameModeEditor.currentMap.PrefabObjects.Contains(prefab as PrefabObject))
             {
                prefab.AdjustLocation(undoOperationGameObject.deltaMoveChange);
             }

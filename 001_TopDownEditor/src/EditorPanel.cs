@@ -19,6 +19,8 @@ namespace TopDownEditor
 
         public static int PANEL_BUTTON_SIZE = 40;
 
+        public static Color PANEL_COLOR = Color.DarkSlateGray;
+
         private bool ShowingPanel = true;
 
         GUIControlButton hideShowButton;
@@ -34,6 +36,11 @@ namespace TopDownEditor
 
         public PanelGameObjectBrowser gameObjectBrowserPanel;
         public PanelSelectedGameObject selectedObjectPanel;
+        /// <summary>
+        /// Shown in place of selectedObjectPanel while DisplayMultiSelect says so.
+        /// </summary>
+        public PanelMultiSelect multiSelectionPanel;
+        private bool showingMultiSelect;
 
         public PanelTileBrush brushPanel;
 
@@ -62,7 +69,7 @@ namespace TopDownEditor
             return (BaseGame.GameWindowWidth-10);
         }
 
-        public EditorPanel()
+        public EditorPanel(EditorGameObjectState gameObjectState)
         {
             // The 10-px offset leaves room for the hide/show strip at the panel's left edge.
             int panelStartX = BaseGame.GameWindowWidth - PANEL_WIDTH + 10;
@@ -93,6 +100,8 @@ namespace TopDownEditor
             miscPanel = new PanelMisc(panelStartX, PanelBase.PanelHeaderHeight*11, null);
             
             tileInfoPanel = new PanelTileInfo(panelStartX, PanelBase.PanelHeaderHeight * 12);
+
+            multiSelectionPanel = new PanelMultiSelect(panelStartX, PanelBase.PanelHeaderHeight * 13, gameObjectState);
 
             activePanels = new List<PanelBase>();
 
@@ -125,6 +134,7 @@ namespace TopDownEditor
             tileInfoPanel.AdjustStartX(panelStartX);
             tileSelectorPanel.AdjustStartX(panelStartX);
             timeOfDayPanel.AdjustStartX(panelStartX);
+            multiSelectionPanel.AdjustStartX(panelStartX);
 
             // The strip runs down the middle third of the window height, just left of the panel.
             hideRect = new Rectangle(BaseGame.GameWindowWidth - PANEL_WIDTH, BaseGame.GameWindowHeight / 3, 10, BaseGame.GameWindowHeight / 3);
@@ -148,7 +158,7 @@ namespace TopDownEditor
                 activePanels.Clear();
                 activePanels.Add(generalPanel);
                 activePanels.Add(gameObjectBrowserPanel);
-                activePanels.Add(selectedObjectPanel);
+                activePanels.Add(showingMultiSelect ? (PanelBase)multiSelectionPanel : selectedObjectPanel);
                 generalPanel.ShowGameObjectChoice();
             }
             else if (generalPanel.editModeChoice.CurrentOption == "AI")
@@ -270,7 +280,7 @@ namespace TopDownEditor
         {
             if (ShowingPanel)
             {
-                game.DrawColoredRectangle(panelRect, Color.DarkSlateGray);
+                game.DrawColoredRectangle(panelRect, PANEL_COLOR);
                 
                 for(int i = 0; i < activePanels.Count; ++i)
                 {
@@ -279,6 +289,39 @@ namespace TopDownEditor
             }
 
             hideShowButton.Draw(game, null);
+        }
+
+        /// <summary>
+        /// Swaps the selection panel in for the selected object panel (or back) in the current
+        /// layout.
+        /// </summary>
+        internal void DisplayMultiSelect(bool show)
+        {
+            showingMultiSelect = show;
+            int idx = activePanels.IndexOf(show ? (PanelBase)selectedObjectPanel : multiSelectionPanel);
+            if (idx != -1)
+            {
+                activePanels[idx] = show ? (PanelBase)multiSelectionPanel : selectedObjectPanel;
+            }
+            if (show)
+            {
+                multiSelectionPanel.Init();
+            }
+        }
+
+        /// <summary>
+        /// Re-reads the selection into whichever selection panel is showing.
+        /// </summary>
+        internal void RefreshSelectedPanel()
+        {
+            if (showingMultiSelect)
+            {
+                multiSelectionPanel.Refresh();
+            }
+            else
+            {
+                selectedObjectPanel.RefreshInfo();
+            }
         }
 
         internal void UpdatePaintChoice(PaintDrawingType type)

@@ -101,7 +101,7 @@ namespace TopDownEditor
         /// starts at column tileX, so cells left of that column are never checked. If nothing is
         /// found, the result stays (0, 0), which cannot be told apart from a hit on the first tile.
         /// </summary>
-        public Point FindNearestNoCollisionTile(int x, int y, int layerDepth)
+        public Point FindNearestNoCollisionTile(int x, int y, int layerDepth = 0)
         {
             var res = new Point();
             // Integer division, so x = 70 with a 32-pixel tile gives column 2. Negative inputs are
@@ -117,7 +117,7 @@ namespace TopDownEditor
             {
                 for (int xi = tileX; xi < GameStateGameModeEditor.currentMap.MapWidth; xi++)
                 {
-                    if (TopDownMap.layerDepthCollision[yi,xi,layerDepth] == -1)
+                    if (GameStateGameModeEditor.currentMap.layerDepthCollision[yi,xi,layerDepth] == -1)
                     {
                         res.X = xi  * GameStateGameModeEditor.currentMap.actualTileSize;
                         res.Y = yi * GameStateGameModeEditor.currentMap.actualTileSize;
@@ -303,7 +303,7 @@ namespace TopDownEditor
                             }
                             else
                             {
-                                GameStateGameModeEditor.editingPanel.tileBrushPanel.SelectBrushFromTileIfFound(tileToSelect);
+                                GameStateGameModeEditor.editingPanel.brushPanel.SelectBrushFromTileIfFound(tileToSelect);
                             }
                         }
                     }
@@ -688,11 +688,11 @@ namespace TopDownEditor
             }
             else
             {
-                if (GameStateGameModeEditor.editingPanel.tileBrushPanel.selectedBrushIdx != -1)
+                if (GameStateGameModeEditor.editingPanel.brushPanel.selectedBrushIdx != -1)
                 {
                     if (GameStateGameModeEditor.paintDrawingType == PaintDrawingType.Rectangle || GameStateGameModeEditor.paintDrawingType == PaintDrawingType.Brush)
                     {
-                        return BaseGame.allSprites.tileRects[GameStateGameModeEditor.editingPanel.tileBrushPanel.selectedBrushIdx].GetTile(tilePos);
+                        return BaseGame.allSprites.tileRects[GameStateGameModeEditor.editingPanel.brushPanel.selectedBrushIdx].GetTile(tilePos);
                     }
                 }
             }
@@ -932,7 +932,7 @@ namespace TopDownEditor
             {
                 for (int j = 0; j < GameStateGameModeEditor.currentMap.MapWidth; j++)
                 {
-                    if (GameStateGameModeEditor.currentMap.grid[i, j, CurrentLayer].tileID != -1 && BaseGame.allSprites.tileRects[GameStateGameModeEditor.editingPanel.tileBrushPanel.selectedBrushIdx].IsTileIn(GameStateGameModeEditor.currentMap.grid[i, j, CurrentLayer].tileID))
+                    if (GameStateGameModeEditor.currentMap.grid[i, j, CurrentLayer].tileID != -1 && BaseGame.allSprites.tileRects[GameStateGameModeEditor.editingPanel.brushPanel.selectedBrushIdx].IsTileIn(GameStateGameModeEditor.currentMap.grid[i, j, CurrentLayer].tileID))
                     {
                         this.previewgrid[i, j] = GameStateGameModeEditor.currentMap.grid[i, j, CurrentLayer].tileID;
                     }
@@ -1627,7 +1627,7 @@ namespace TopDownEditor
                             }
                             else if (this.IsBrushMode())
                             {
-                                GameStateGameModeEditor.editingPanel.tileBrushPanel.SelectBrushIdx(this.brushPanel.SelectedBrush);
+                                GameStateGameModeEditor.editingPanel.brushPanel.SelectBrushIdx(this.brushPanel.SelectedBrush);
                             }
                             tileSelectPanel.LeavingPanel();
                         }

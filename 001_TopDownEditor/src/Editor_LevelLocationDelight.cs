@@ -24,7 +24,7 @@ namespace TopDownEditor
             SetupColumnFiltering();
 
             fullDataList = new List<RowValue>();
-            List<DatePlace> locations = DatePlaceManager.GetAllDateLocations();
+            IEnumerable<DatePlace> locations = DatePlaceManager.GetAllDateLocations();
             foreach (DatePlace dp in locations)
             {
                 fullDataList.Add(new PlaceValue(dp));

@@ -262,7 +262,7 @@ namespace TopDownEditor
                         {
                             // stats is a default ShopStat, so star rows show rep against empty
                             // shop stats.
-                            int repval = GameStatePlayGame.shopBalance.GetRep((SatisfactionColumn)jj, ii, stats);
+                            int repval = GameStatePlayGame.shopBalance.GetRep((SatisfactionColumn)jj, ii, stats, 0, false);
                             game.DrawString($"{repval} rep", new Vector2(150 + (jj * 200), currentRect.Y + 16), Color.White);
                         }
                         else

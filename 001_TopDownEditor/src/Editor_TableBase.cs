@@ -215,10 +215,10 @@ namespace TopDownEditor {
 							// With Ctrl held, the change applies to the hovered row and every row
 							// below it in the current filtered and sorted order.
 							for (int i = itemIDAtMouse; i < filteredList.Count; i++) {
-								int val = filteredList[i].AdjustValue(columns[currentColumn].type, change);
+								filteredList[i].AdjustValue(columns[currentColumn].type, change);
 							}
 						} else {
-							int value = filteredList[itemIDAtMouse].AdjustValue(columns[currentColumn].type, change);
+							filteredList[itemIDAtMouse].AdjustValue(columns[currentColumn].type, change);
 						}
 
 					}
@@ -228,10 +228,10 @@ namespace TopDownEditor {
 
 						if (BaseGame.IsCtrlDown()) {
 							for (int i = itemIDAtMouse; i < filteredList.Count; i++) {
-								int value = filteredList[i].AdjustValue(columns[currentColumn].type, change);
+								filteredList[i].AdjustValue(columns[currentColumn].type, change);
 							}
 						} else {
-							int value = filteredList[itemIDAtMouse].AdjustValue(columns[currentColumn].type, change);
+							filteredList[itemIDAtMouse].AdjustValue(columns[currentColumn].type, change);
 						}
 					}
 
@@ -572,13 +572,13 @@ namespace TopDownEditor {
 					GUIControlSlider slider = null;
 					FloatCounterAttribute floatAttrib = UtilityFunctions.TryGetAttribute<FloatCounterAttribute>(field, true);
 					if (floatAttrib != null) {
-						Debug.FloatVariable var = floatAttrib.GetFloatVariable(field, target);
+						MonoProtoFramework.Debug.FloatVariable var = floatAttrib.GetFloatVariable(field, target);
 						var.Text = "{0}";
 						slider = BaseGame.CreateSliderForDebug(field, target, var);
 					} else {
 						CounterAttribute intAttrib = UtilityFunctions.TryGetAttribute<CounterAttribute>(field, true);
 						if (intAttrib != null) {
-							Debug.IntVariable var = intAttrib.GetIntVariable(field, target);
+							MonoProtoFramework.Debug.IntVariable var = intAttrib.GetIntVariable(field, target);
 							var.Text = "{0}";
 							slider = BaseGame.CreateSliderForDebug(field, target, var);
 						}

@@ -7,6 +7,16 @@ using System.Xml.Serialization;
 namespace TopDownEditor
 {
     /// <summary>
+    /// A worker's mood, from exhausted up to normal; the number in each name is its value.
+    /// </summary>
+    public enum EmployeeMood
+    {
+        _0Exhausted,
+        _1Tired,
+        _2Normal
+    }
+
+    /// <summary>
     /// Per-NPC shop-work state held in the NPC's save data: stamina, mood, experience and the
     /// per-shop skill counters raised on each level-up.
     /// </summary>
@@ -221,12 +231,49 @@ namespace TopDownEditor
             }
         }
 
+        /// <summary>
+        /// Setting it gives the NPC a Worker first if they have never worked.
+        /// </summary>
         [XmlIgnore]
         public double CurrentStamina
         {
             get
             {
                 return LinkedNPC.saveData.workerSetup.CurrentStamina;
+            }
+            set
+            {
+                if (LinkedNPC == null)
+                    return;
+                if (LinkedNPC.saveData.workerSetup == null)
+                    LinkedNPC.saveData.workerSetup = new Worker();
+                LinkedNPC.saveData.workerSetup.CurrentStamina = value;
+            }
+        }
+
+        /// <summary>
+        /// The shared stamina cap of every worker.
+        /// </summary>
+        internal double GetMaxStamina()
+        {
+            return Worker.MaxStamina;
+        }
+
+        /// <summary>
+        /// The name of the linked sim's body in CharacterManager.CharacterLookup, used to draw its
+        /// portrait; empty when no sim is linked.
+        /// </summary>
+        [XmlIgnore]
+        public string CharacterBody
+        {
+            get
+            {
+                ScriptSimBase sim;
+                if (SimManager.PermanentSimLookup.TryGetValue(UID, out sim) && sim.AnimComp != null && sim.AnimComp.CharInfoCount > 0)
+                {
+                    return sim.AnimComp.GetAnimInfo(0).Name;
+                }
+                return "";
             }
         }
 
@@ -645,7 +692,7 @@ namespace TopDownEditor
             {
                 if (SimManager.PermanentSimLookup[UID] is ScriptSim_NPC)
                 {
-                    return ((ScriptSim_NPC)SimManager.PermanentSimLookup[UID]).saveData.HasItemTraitActive(trait) || ((ScriptSim_NPC)SimManager.PermanentSimLookup[UID]).HasPermanentTrait(trait);
+                    return ((ScriptSim_NPC)SimManager.PermanentSimLookup[UID]).saveData.HasItemTraitActive(trait) || ((ScriptSim_NPC)SimManager.PermanentSimLookup[UID]).GetTraits().Contains((int)trait);
                 }
             }
             return false;

@@ -698,7 +698,8 @@ namespace TopDownEditor
         Dandy_Leon,
         Witch_Hunter,
         Ghost_Trader,
-        MonsterShadow
+        MonsterShadow,
+        TalkingHeads
     }
 
     public enum NPCReaction

@@ -42,6 +42,19 @@ namespace TopDownEditor
             events.Clear();
         }
 
+        /// <summary>
+        /// GetEventCount for the type, after which the type's counts start again from nothing.
+        /// </summary>
+        internal int GetEventCountAndClear(EventType eventType)
+        {
+            int count = GetEventCount(eventType);
+            foreach (Tuple<EventType, int> key in eventCount.Keys.Where(k => k.Item1 == eventType).ToList())
+            {
+                eventCount.Remove(key);
+            }
+            return count;
+        }
+
         internal int ContainsEvent(EventType type)
         {
             for (int i = 0; i < events.Count; ++i)

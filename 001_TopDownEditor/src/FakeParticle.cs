@@ -23,7 +23,7 @@ namespace TopDownEditor
         bool loop;
         public bool Finished = false;
 
-        public FakeParticle(int sprite, int frameTotal, int frames_per_frame, Point loc, Vector2 move, bool expanded, bool loop = false)
+        public FakeParticle(int sprite, int frameTotal, int frames_per_frame, Point loc, Vector2 move, bool expanded = false, bool loop = false)
         {
             startSprite = sprite;
             totalFrames = frameTotal;

@@ -17,6 +17,28 @@ namespace TopDownEditor
         public string Text = "";
 
         /// <summary>
+        /// The first item the favour's task asks for, -1 when it asks for none.
+        /// </summary>
+        public int ItemID
+        {
+            get { return GetFirstItemRequest()?.UID ?? -1; }
+        }
+
+        /// <summary>
+        /// How many of ItemID are asked for.
+        /// </summary>
+        public int Quantity
+        {
+            get { return GetFirstItemRequest()?.Count ?? 1; }
+        }
+
+        private ItemRequest GetFirstItemRequest()
+        {
+            NoticeboardRequestTask request = Task as NoticeboardRequestTask;
+            return request?.requests.Find(wanted => wanted is ItemRequest) as ItemRequest;
+        }
+
+        /// <summary>
         /// A villager request built from one of that villager's favour triggers.
         /// </summary>
         public Favour(int requestingNPC)

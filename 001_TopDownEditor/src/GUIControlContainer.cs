@@ -175,6 +175,11 @@ namespace TopDownEditor
             return CreateDropdown(name, values, value?.ToString(), width);
         }
 
+        public GUIControlDropdown CreateEnumDropdown<T>(string name, T value, int width = 250) where T : struct, IConvertible
+        {
+            return CreateEnumDropdown<T>(name, (T?)value, width);
+        }
+
         /// <summary>
         /// If the initial choice is null, empty or not found, the dropdown falls back to the first
         /// value.
@@ -185,8 +190,8 @@ namespace TopDownEditor
 
             if (!string.IsNullOrEmpty(initialChoice))
             {
-                int idx;
-                if (values.TryGetIndexOf(initialChoice, out idx))
+                int idx = System.Array.IndexOf(values, initialChoice);
+                if (idx != -1)
                 {
                     initialChoiceIndex = idx;
                 }

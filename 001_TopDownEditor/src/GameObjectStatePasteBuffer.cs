@@ -90,7 +90,7 @@ namespace TopDownEditor
 					IPrefab copy = obj.CreateCopy(false);
 					createdPrefabs.Add(copy);
 					createdPrefabs[createdPrefabs.Count - 1].AdjustLocation(posOffset - offset);
-					state.AddNewPrefabObject(copy, false);
+					state.AddNewPrefabObject(copy, false, false);
 				}
 			}
 			if( PanelMisc.SelectsTiles())

@@ -10,6 +10,10 @@ namespace TopDownEditor
     public class GameObject_Fish : ScriptableGameObject
     {
         public bool FishHooked = false;
+        /// <summary>
+        /// An owl is after this fish.
+        /// </summary>
+        public bool OwlTarget = false;
         public bool FishOutOfWater = false;
         private static int FramesToFade = 10;
         private int holdCount = 0;

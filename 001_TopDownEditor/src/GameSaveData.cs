@@ -297,6 +297,15 @@ namespace TopDownEditor
             this.SavedShops.Add(newshop);
         }
 
+        /// <summary>
+        /// The in-game date for time-stamped save names, in the _Y, _S and _D form Load looks for.
+        /// </summary>
+        private static string GetSaveTime()
+        {
+            IngameTime now = new IngameTime();
+            return string.Format("Y{0}_S{1}_D{2}", now.Year, now.Season, now.Day);
+        }
+
         internal static void SetSaveName(string newSaveName)
         {
             SaveName = newSaveName;
@@ -552,7 +561,7 @@ namespace TopDownEditor
             GameSaveData.SaveName = filename.Replace(".xml", "").Replace(BaseGame.SavePath + "\\", "");
             if (!File.Exists(filename))
             {
-                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.RIGHT, 2.0, FadeSetting.None, TextStyleEnum.Outlined, null));
+                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.RIGHT, 2.0, false, TextStyles.Get(TextStyleEnum.Outlined).Inner, null));
                 gameSaveData = new GameSaveData();
             }
             else
@@ -599,7 +608,7 @@ namespace TopDownEditor
 
             if (!File.Exists(filename))
             {
-                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.RIGHT, 2.0, FadeSetting.None, TextStyleEnum.Outlined, null));
+                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.RIGHT, 2.0, false, TextStyles.Get(TextStyleEnum.Outlined).Inner, null));
                 // A missing file yields a new default save rather than null.
                 gameSaveData = new GameSaveData();
             }
@@ -927,6 +936,19 @@ namespace TopDownEditor
             }
         }
 
+        /// <summary>Whether a shop already employs a worker of the name.</summary>
+        internal bool HiredInAnotherShop(string workerName)
+        {
+            for (int i = 0; i < this.SavedShops.Count; i++)
+            {
+                if (this.SavedShops[i].Workers.Exists(worker => worker.Name == workerName))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         internal void RemoveWorkerFromAllShops(int uID)
         {
             for (int i = 0; i < this.SavedShops.Count; i++)
@@ -937,6 +959,33 @@ namespace TopDownEditor
                     this.SavedShops[i].Workers.Remove(worker);
                 }
             }
+        }
+
+        /// <summary>
+        /// How many tasks a region's noticeboard is given at each refresh.
+        /// </summary>
+        public const int NOTICEBOARD_TASKS_PER_REGION = 3;
+
+        /// <summary>
+        /// New tasks for the region's noticeboard, each from a different trigger unless the
+        /// trigger allows repeats, and for different characters; fewer when the triggers run out.
+        /// </summary>
+        private static List<NoticeboardTask> CreateTasksForRegion(int region)
+        {
+            List<NoticeboardTask> tasks = new List<NoticeboardTask>();
+            HashSet<int> charactersUsed = new HashSet<int>();
+            HashSet<int> triggersUsed = new HashSet<int>();
+            for (int i = 0; i < NOTICEBOARD_TASKS_PER_REGION; i++)
+            {
+                NoticeboardTask task = NoticeboardTaskManager.GetTask(region, charactersUsed, triggersUsed);
+                if (task == null)
+                {
+                    break;
+                }
+                charactersUsed.Add(task.TaskGiverID);
+                tasks.Add(task);
+            }
+            return tasks;
         }
 
         internal void RefreshNoticeboardTasks()

@@ -492,7 +492,7 @@ namespace TopDownEditor
             // index 0.
             if (BaseGame.allSprites.tileRects.Count > 0)
             {
-                editingPanel.tileBrushPanel.selectedBrushIdx = 0;
+                editingPanel.brushPanel.selectedBrushIdx = 0;
             }
         }
 

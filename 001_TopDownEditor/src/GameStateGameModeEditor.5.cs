@@ -462,11 +462,11 @@ namespace TopDownEditor
                             {
                                 if (BaseGame.WasButtonPressed_Old(Buttons.DPadLeft) || BaseGame.WasKeyPressed_Old(Keys.OemComma))
                                 {
-                                    editingPanel.tileBrushPanel.LeftButton_Clicked(null);
+                                    editingPanel.brushPanel.LeftButton_Clicked(null);
                                 }
                                 if (BaseGame.WasButtonPressed_Old(Buttons.DPadRight) || BaseGame.WasKeyPressed_Old(Keys.OemPeriod))
                                 {
-                                    editingPanel.tileBrushPanel.RightButton_Clicked(null);
+                                    editingPanel.brushPanel.RightButton_Clicked(null);
                                 }
                             }
                             if (IsInTileEditingMode())
@@ -579,7 +579,7 @@ namespace TopDownEditor
                 {
                     BaseGame.ShowMouseCursor = false;
                 }
-                editingPanel.tileBrushPanel.UpdateHeaderText();
+                editingPanel.brushPanel.UpdateHeaderText();
                 return;
             }
         }

@@ -47,9 +47,9 @@ namespace TopDownEditor
 
 			//overall game setup
 			GameStatePlayGame.Overview = OverviewMapSelector.LoadMapOverview("World");
-			GameStatePlayGame.Overview.LoadLevel(GetCurrentMapID(), true);
+			GameStatePlayGame.Overview.SelectMap(GetCurrentMapID(), true);
 			previewGame.EditorStart();
-			previewGame.Setup(PlayerPosition, GameStatePlayGame.Overview);
+			previewGame.Setup(PlayerPosition, GameStatePlayGame.Overview.mouseoverMap.AssociatedMap, GameStatePlayGame.Overview);
 
 			if (oldSeason != 5)
 				GameStatePlayGame.SetSeason(oldSeason);
@@ -109,9 +109,9 @@ namespace TopDownEditor
 
 			//overall game setup
 			GameStatePlayGame.Overview = OverviewMapSelector.LoadMapOverview("World");
-			GameStatePlayGame.Overview.LoadLevel(GetCurrentMapID(), true);
+			GameStatePlayGame.Overview.SelectMap(GetCurrentMapID(), true);
 			previewGame.EditorStart();
-			previewGame.Setup(PlayerPosition, GameStatePlayGame.Overview);
+			previewGame.Setup(PlayerPosition, GameStatePlayGame.Overview.mouseoverMap.AssociatedMap, GameStatePlayGame.Overview);
 			// This is the one setup step StartPreviewLoadSave does not do, because it loads a save
 			// instead.
 			previewGame.SetupForLevel();
@@ -640,7 +640,7 @@ namespace TopDownEditor
 			{
 				if (!WaterPickerMode || !waterPickerPanel.IsUsingMouse())
 				{
-					if (!gameObjectBrushSystem.IsPanelUsingMouse()) BaseGame.CheckMouseWheelZoom();
+					if (!gameObjectBrushSystem.IsUsingMouse()) BaseGame.CheckMouseWheelZoom();
 				}
 			}
 
@@ -731,7 +731,7 @@ namespace TopDownEditor
 			return newNote;
 		}
 
-		static public void CreateUndoState(int layer, bool treatAsTileMode)
+		static public void CreateUndoState(int layer, bool treatAsTileMode = false)
 		{
 			UndoOperationGrid toAdd = CreateUndoGrid(layer, treatAsTileMode);
 			undoManager.PushToStack(toAdd);
@@ -785,7 +785,7 @@ namespace TopDownEditor
 
 			// The action is applied before it is popped, since LastActionToUndo reads the top of
 			// the stack.
-			UndoThisAction(undoManager.LastActionToUndo);
+			UndoThisAction(undoManager.LastActionToUndo, false);
 			undoManager.PopLastAction();
 		}
 	}

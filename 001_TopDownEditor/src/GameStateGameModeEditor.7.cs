@@ -159,7 +159,7 @@ namespace TopDownEditor
         {
             foreach (DevelopmentNote note in undoOperationMoveDevNote.notes)
             {
-                note.AdjustLocation(undoOperationMoveDevNote.deltaMoveChange);
+                note.AdjustLocation(undoOperationMoveDevNote.deltaMoveChange.X, undoOperationMoveDevNote.deltaMoveChange.Y);
             }
         }
 
@@ -808,7 +808,7 @@ namespace TopDownEditor
             {
                 for (int i = Math.Max(0, leftOnscreenTileX); i < currentMap.MapWidth && i <= rightOnscreenTileX; i++)
                 {
-                    if (TopDownMap.layerDepthCollision[j, i, layerDepth] != -1)
+                    if (currentMap.layerDepthCollision[j, i, layerDepth] != -1)
                     {
                         Rectangle drawRect = new Rectangle(i * currentMap.actualTileSize,
                                                            j * currentMap.actualTileSize,
@@ -816,9 +816,8 @@ namespace TopDownEditor
                                                            currentMap.actualTileSize);
 
                         CollisionPicker.DrawCollisionForTile(game,
-                                                             TileInfo.CollisionList,
                                                              drawRect, 
-                                                             TopDownMap.layerDepthCollision[j, i, layerDepth],
+                                                             currentMap.layerDepthCollision[j, i, layerDepth],
                                                              2);
                     }
                 }

@@ -61,6 +61,7 @@ namespace TopDownEditor
         static EditPrefabAudioPanel editPrefabAudioPanel = new EditPrefabAudioPanel();
 
         public static LootTableEditor lootTableEditor = new LootTableEditor();
+        public static PotionMakingEditor potionmakingEditor = new PotionMakingEditor();
 
 		static PrefabPicker prefabPickerPanel = new PrefabPicker();
 		public static bool EditingNotesMode = false;
@@ -441,6 +442,17 @@ namespace TopDownEditor
 					yplaceholderpos += 20;
 				}
 			}
+		}
+
+		// Rows and columns inside the extents GetOnscreenExtents found are drawn.
+		public bool IsHeightOnscreen(int y)
+		{
+			return y >= topOnscreenTileY && y <= bottomOnscreenTileY;
+		}
+
+		public bool IsWidthOnscreen(int x)
+		{
+			return x >= leftOnscreenTileX && x <= rightOnscreenTileX;
 		}
 
 		public bool ShouldDrawLayer(int layer)

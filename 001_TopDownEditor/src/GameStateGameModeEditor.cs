@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Graphics;
 using static MonoProtoFramework.BaseGame;
 using static MonoProtoFramework.UtilityFunctions;
 using static MonoProtoFramework.Command;
-using static MonoProtoFramework.GameStateTimeMachineOld;
 using Microsoft.Xna.Framework.Input.Touch;
 using Debugger = System.Diagnostics.Debugger;
 using System.IO;
@@ -140,6 +139,17 @@ namespace TopDownEditor
         {
             currentMap = null;
         }
+
+        /// <summary>
+        /// The editor opens straight on the level last worked on; the map overview (false) starts
+        /// on the world overview.
+        /// </summary>
+        private bool openLastLevel;
+
+        public GameStateGameModeEditor(bool openLastLevel) : this()
+        {
+            this.openLastLevel = openLastLevel;
+        }
         public override void Initialise(BaseGame game)
         {
             base.Initialise(game);
@@ -189,7 +199,7 @@ namespace TopDownEditor
             editorgameObjectState = new EditorGameObjectState();
             editorAIState = new EditorAIState();
             editorTileState = new EditorTileState();
-            gameObjectBrushSystem = new GameObjectBrushSystem(editorgameObjectState);
+            gameObjectBrushSystem = new GameObjectBrushSystem();
             //TILE RULES
             TileRules = TileRuleSet.LoadRuleSet("TileRules.xml");
 
@@ -199,6 +209,8 @@ namespace TopDownEditor
             // reflects the current values.
             SetEditMode(editMode);
             SetPaintDrawingType(paintDrawingType);
+            if (openLastLevel)
+                currentOverview.LoadLastLevel();
 
             if (Environment.UserName.Contains("devuser") == false)
             {
@@ -791,7 +803,7 @@ namespace TopDownEditor
         }
         internal static void GoToHeatLevelEditor(int uniqueID)
         {
-            HeatLevelPoint gotothispoint = HeatLevelManager.GetHeatPoint(uniqueID);
+            int gotothispoint = HeatLevelManager.GetHeatPoint(uniqueID);
             CurrentSpecialEditorModeOverride = new HeatLevelEditorMode();
         }
 

@@ -73,9 +73,9 @@ public class GameStateGraphicTDETest : GameStateBase
 
 	private Editor_TableBase testTable;
 
-	private EasingGraph easingCool = new EasingGraph(boolValue: true);
+	private EasingGraph easingCool = new EasingGraph(true);
 
-	private EasingGraph easingHot = new EasingGraph(boolValue: false);
+	private EasingGraph easingHot = new EasingGraph(false);
 
 	private ToolUpgrade tool = new ToolUpgrade(2, 0);
 
@@ -197,7 +197,7 @@ public class GameStateGraphicTDETest : GameStateBase
 			durability = 35
 		}, LootManager.GetMasterItemEntryFromUID(245));
 			
-		ratings.SetValues(35, 40, 30, 50, debugMode: true);
+		ratings.SetValues(35, 40, 30, 50, true);
 
 		for (int j = 0; j < 20; j++)
 		{
@@ -441,7 +441,7 @@ public class GameStateGraphicTDETest : GameStateBase
 				// components.
 				Vector2 ang = BaseGame.mouseInput.MousePosition.Location.ToVector2() - BaseGame.GameWindowRect.Center.ToVector2();
 				ang.Normalize();
-				projectiles.Add(new Projectile2D(new Rectangle(BaseGame.GameWindowRect.Center - new Point(8), new Point(16)), ang, 1.0, null, 5719, 30));
+				projectiles.Add(new Projectile2D(new Rectangle(BaseGame.GameWindowRect.Center - new Point(8), new Point(16)), ang, 1.0, null));
 			}
 			break;
 		case GameStateGraphicTDETest.GraphicTest.Box:
@@ -473,8 +473,8 @@ public class GameStateGraphicTDETest : GameStateBase
 			pengine.Update(gameTime);
 			break;
 		case GameStateGraphicTDETest.GraphicTest.Easing:
-			easingCool.Update(isPlaying: true);
-			easingHot.Update(isPlaying: true);
+			easingCool.Update(true);
+			easingHot.Update(true);
 			break;
 		case GameStateGraphicTDETest.GraphicTest.AnimHitbox:
 			ahbe.Update();
@@ -656,9 +656,11 @@ public class GameStateGraphicTDETest : GameStateBase
 			break;
 		case GameStateGraphicTDETest.GraphicTest.TintTests:
 			colorPicker.Draw(game, TextStyleEnum.LABEL);
-			PlayerEntity.HUD_RADIAL_SELECTED.Update(new Rectangle(100, 200, 128, 128), null, colorPicker.GetColor());
+			PlayerEntity.HUD_RADIAL_SELECTED.Color = colorPicker.GetColor();
+			PlayerEntity.HUD_RADIAL_SELECTED.Update(new Rectangle(100, 200, 128, 128));
 			PlayerEntity.HUD_RADIAL_SELECTED.Draw(null, null, null, null);
-			PlayerEntity.HUD_RADIAL_UNSELECTED.Update(new Rectangle(100, 400, 128, 128), null, colorPicker.GetColor());
+			PlayerEntity.HUD_RADIAL_UNSELECTED.Color = colorPicker.GetColor();
+			PlayerEntity.HUD_RADIAL_UNSELECTED.Update(new Rectangle(100, 400, 128, 128));
 			PlayerEntity.HUD_RADIAL_UNSELECTED.Draw(null, null, null, null);
 			break;
 		case GameStateGraphicTDETest.GraphicTest.Particles:
@@ -778,7 +780,7 @@ public class GameStateGraphicTDETest : GameStateBase
 			TextEditor.DrawOverlay(game);
 			return;
 		}
-		DrawControls(game);
+		base.DrawOverlay(game);
 		game.DrawString("Current mode " + currentTest, new Vector2(50f, 2f), Color.White, GlobalFonts.GUIFontSmall);
 		if (currentTest == GameStateGraphicTDETest.GraphicTest.RotatedSprite)
 		{

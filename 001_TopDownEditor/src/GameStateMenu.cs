@@ -19,6 +19,20 @@ namespace TopDownEditor
         bool skiptogame = false;
         int INITIAL_CHOICE = 0;
 
+        /// <summary>
+        /// The save files in the save folder; with namesOnly just their names, without folder or
+        /// extension, as the save lists show them.
+        /// </summary>
+        internal static string[] GetSaveList(bool namesOnly)
+        {
+            if (!System.IO.Directory.Exists(BaseGame.SavePath))
+            {
+                return new string[0];
+            }
+            string[] files = System.IO.Directory.GetFiles(BaseGame.SavePath, "*.xml");
+            return namesOnly ? System.Array.ConvertAll(files, System.IO.Path.GetFileNameWithoutExtension) : files;
+        }
+
         public GameStateMenu(BaseGame game)
         {
             this.game = game;

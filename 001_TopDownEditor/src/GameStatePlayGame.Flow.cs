@@ -231,6 +231,16 @@ namespace TopDownEditor
             player.SetPlayerMode(PlayerMode.NoPlayerControl);
         }
 
+        /// <summary>
+        /// As StartCutscene(name); fadeIn reveals the scene from black over a second.
+        /// </summary>
+        internal static void StartCutscene(string cutsceneName, bool fadeIn)
+        {
+            StartCutscene(cutsceneName);
+            if (fadeIn)
+                FadeIn(1, Color.Black);
+        }
+
         internal static void StartWeddingCutscene(int partnerCharacterID)
         {
             CutsceneThing.Init();

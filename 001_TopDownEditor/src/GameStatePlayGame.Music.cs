@@ -201,7 +201,7 @@ namespace TopDownEditor
             }
         }
 
-        private static void FadeContainer(NAudioContainer container, float target, OnEndVolumeZero onZero)
+        internal static void FadeContainer(NAudioContainer container, float target, OnEndVolumeZero onZero)
         {
             musicFades[container] = new MusicFade() { Target = target, OnZero = onZero };
         }

@@ -105,7 +105,10 @@ namespace TopDownEditor
         #region Constants
         public static int DAYS_IN_WEEK = 7;
         public static int DAYS_IN_YEAR { get { return DAYS_IN_SEASON * SEASONS_IN_YEAR; } }
-        public static float DEFENCE_SHAKE_DURATION = 0.2f;
+        /// <summary>
+        /// Frames a hit shakes the screen for (about 0.2 seconds); also its shake in pixels.
+        /// </summary>
+        public static int DEFENCE_SHAKE_DURATION = 12;
         /// <summary>
         /// How near, in pixels, the player must be for a sim's status text to show.
         /// </summary>

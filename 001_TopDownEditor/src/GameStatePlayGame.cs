@@ -472,6 +472,12 @@ namespace TopDownEditor
             StartFadeOut = (double)BaseGame.gametime.TotalGameTime.TotalSeconds;
         }
 
+        internal static void FadeOut(double timeToFade, Color colorToFadeTo)
+        {
+            FadeColor = colorToFadeTo;
+            FadeOut(timeToFade);
+        }
+
         internal static void FadeIn(double timeToReveal, Color colorToFadeFrom)
         {
             TimeToFadeIn = timeToReveal;
@@ -663,6 +669,12 @@ namespace TopDownEditor
         /// are loaded before the player is placed. In demo mode the position comes from the
         /// DEMO_START marker.
         /// </summary>
+        /// <summary>Setup on the map already loaded (currentMap).</summary>
+        internal void Setup(Rectangle playerPosition, OverviewMapSelector currentOverview)
+        {
+            Setup(playerPosition, currentMap, currentOverview);
+        }
+
         internal void Setup(Rectangle playerPosition, TopDownMap map, OverviewMapSelector currentOverview)
         {
             BaseGame.SessionLog.SetCurrentActivity("PlayerMode:FreeMove");
@@ -755,6 +767,7 @@ namespace TopDownEditor
             PotionManager.LoadMixerEffects();
             CharacterManager.LoadCharacterAnims();            
             AutoCollisionList.LoadAutoCollisionList();
+            TileInfo.LoadTileInfo();
             LoadGameManagers();
         }
 
@@ -1467,11 +1480,11 @@ namespace TopDownEditor
                     // 22:00.
                     if (HourChanged && IsDark())
                     {
-                        SimManager.SpawnNightStuff();
+                        SimManager.SpawnNightStuff(false);
                     }
                     else if (HourChanged && !IsDark())
                     {
-                        SimManager.SpawnDayStuff();
+                        SimManager.SpawnDayStuff(false);
                     }
 
                     player.ResetPickup();
@@ -1480,6 +1493,7 @@ namespace TopDownEditor
                     player.Update();
                     if (!DisableAI)
                     {
+                        AStar.Update();
                         // When a sim is selected and SelectedSimUpdateOnly is set, only that sim
                         // updates. All other sims freeze.
                         if (!SelectedSimUpdateOnly || selectedSim == null)
@@ -1750,7 +1764,7 @@ namespace TopDownEditor
             });
         }
 
-        internal static void AddDebris(Rectangle projectilePosition, float rotation, int spriteIdx, bool centreOrigin)
+        internal static void AddDebris(Rectangle projectilePosition, float rotation, int spriteIdx, bool centreOrigin = false)
         {
             currentMap.AddDebris(projectilePosition, rotation, spriteIdx, centreOrigin);
         }
@@ -1794,16 +1808,17 @@ namespace TopDownEditor
         /// <summary>
         /// Advances the clock by one hour and runs the hourly rules in a fixed order: rain roll,
         /// new-day setup, bedtime checks, ambient swap, then the midnight wrap. It does nothing
-        /// when the time is fixed, or in demo mode until the house blockage has been lifted.
+        /// when the time is fixed, or in demo mode until the house blockage has been lifted, unless
+        /// forced (a scene skipping time forward).
         /// </summary>
-        internal static void AddHour()
+        internal static void AddHour(bool force = false)
         {    
-            if (FixedTimeOfDay)
+            if (FixedTimeOfDay && !force)
             {
                 return;
             }
 
-            if (!CanLeaveHouse && DemoMode)
+            if (!CanLeaveHouse && DemoMode && !force)
             {
                 return;
             }
@@ -1958,6 +1973,14 @@ namespace TopDownEditor
 
         public static PickupableObject CheckForNearbyAvailableObject(Rectangle location, int range, PickupType type)
         {
+            return CheckForNearbyAvailableObject(location, range, t => t == type);
+        }
+
+        /// <summary>
+        /// The first edible pickup within range whose type passes the check.
+        /// </summary>
+        public static PickupableObject CheckForNearbyAvailableObject(Rectangle location, int range, PreferredTypeCheck preferredType)
+        {
             if (DrawDebug)
             {
                 Checks.Add(new Rectangle(location.X - range, location.Y - range, range * 2, range * 2));
@@ -1968,7 +1991,7 @@ namespace TopDownEditor
                 if (currentMap.DynamicGameObjects[i] is PickupableObject)
                 {
                     PickupableObject pickup = currentMap.DynamicGameObjects[i] as PickupableObject;
-                    if (pickup.pickupType == type && pickup.CanSomeoneEat && Math.Abs(location.X - currentMap.DynamicGameObjects[i].Location.X) < range && Math.Abs(location.Y - currentMap.DynamicGameObjects[i].Location.Y) < range && !currentMap.DoesPositionHaveCollision(currentMap.DynamicGameObjects[i].Location.Location, 0))
+                    if (preferredType(pickup.pickupType) && pickup.CanSomeoneEat && Math.Abs(location.X - currentMap.DynamicGameObjects[i].Location.X) < range && Math.Abs(location.Y - currentMap.DynamicGameObjects[i].Location.Y) < range && !currentMap.DoesPositionHaveCollision(currentMap.DynamicGameObjects[i].Location.Location, 0))
                     {
                         return pickup;
                     }
@@ -2031,6 +2054,50 @@ namespace TopDownEditor
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// A free bed of the sim's home, null when there is none.
+        /// </summary>
+        internal static InteractableObject FindSleepPoint(ScriptSimBase sim)
+        {
+            return currentMap.GameObjects.OfType<InteractableObject>().FirstOrDefault(bed => bed.type == InteractType.Bed && !bed.Occupied && bed.HomeID == sim.AssociatedHome);
+        }
+
+        /// <summary>
+        /// A marker of the type for the home (or for no home, HomeID -1) that no other sim holds,
+        /// null when there is none.
+        /// </summary>
+        private static ScriptObject_LevelMarker FindFreeMarker(MarkerType type, int homeID, ScriptSimBase sim, Func<ScriptObject_LevelMarker, bool> matches = null)
+        {
+            return currentMap.GameObjects.OfType<ScriptObject_LevelMarker>().FirstOrDefault(marker => marker.typeOfMarker == type && marker.Active
+                && (marker.HomeID == homeID || marker.HomeID == -1) && (!marker.Occupied || marker.IsSimOccupying(sim)) && (matches == null || matches(marker)));
+        }
+
+        /// <summary>
+        /// A free work marker of the sim's home of the work type, which a marker keeps in
+        /// CustomData (-1 for General).
+        /// </summary>
+        internal static ScriptObject_LevelMarker FindWorkPoint(ScriptSimBase sim, WorkMarkerType workType = WorkMarkerType.General)
+        {
+            return FindFreeMarker(MarkerType.WORK, sim.AssociatedHome, sim, marker => (marker.CustomData == -1 ? WorkMarkerType.General : (WorkMarkerType)marker.CustomData) == workType);
+        }
+
+        /// <summary>
+        /// A free eating marker of the home (an inn's or a tavern's HomeID).
+        /// </summary>
+        internal static ScriptObject_LevelMarker FindEatPoint(int homeID)
+        {
+            return FindFreeMarker(MarkerType.EATING, homeID, null);
+        }
+
+        /// <summary>
+        /// An eating marker of the sim's home: a free one with onlyFree, else any.
+        /// </summary>
+        internal static ScriptObject_LevelMarker FindEatPoint(ScriptSimBase sim, bool onlyFree)
+        {
+            return onlyFree ? FindFreeMarker(MarkerType.EATING, sim.AssociatedHome, sim)
+                : currentMap.GameObjects.OfType<ScriptObject_LevelMarker>().FirstOrDefault(marker => marker.typeOfMarker == MarkerType.EATING && (marker.HomeID == sim.AssociatedHome || marker.HomeID == -1));
         }
 
         internal static InteractableObject FindRandomLightNearby()
@@ -2196,6 +2263,23 @@ namespace TopDownEditor
             }
         }
 
+        /// <summary>
+        /// The level change that scenes and scripts ask for: with no marker the player arrives at
+        /// destinationPosition (pixels; Point.Zero keeps the level's default), and showArrivalBanner
+        /// names the level on arrival. This version draws its one level wipe whatever the transition,
+        /// and does not act on fromLevelExit, exitDirection or instant.
+        /// </summary>
+        internal static void PrepareToLoadMap(string destinationLevel, string destinationMarker, Point destinationPosition, bool showArrivalBanner, bool fromLevelExit, Renderer.Transitions transition = Renderer.Transitions.WIPE_LEFT_TO_RIGHT, int exitDirection = -1, bool instant = false)
+        {
+            PrepareToLoadMap(destinationLevel, destinationMarker);
+            if (newmap != null && string.IsNullOrEmpty(destinationMarker) && destinationPosition != Point.Zero)
+            {
+                gamemarker = destinationPosition;
+            }
+            hideArrivalBanner = !showArrivalBanner;
+        }
+
+        private static bool hideArrivalBanner;
         internal static TopDownMap newmap;
         internal static Point gamemarker;
         /// <summary>
@@ -2207,7 +2291,9 @@ namespace TopDownEditor
         {
             if (BaseGame.gametime.TotalGameTime.TotalSeconds > transitionStart + TIME_TO_COVER_LEVEL + TIME_TO_REVEAL_LEVEL)
             {
-                ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Entering...", currentMap.MapName + "!");
+                if (!hideArrivalBanner)
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral, "Entering...", currentMap.MapName + "!");
+                hideArrivalBanner = false;
                 levelTransitioning = false;
             }
             else if (BaseGame.gametime.TotalGameTime.TotalSeconds > transitionStart + TIME_TO_COVER_LEVEL)
@@ -2948,13 +3034,22 @@ namespace TopDownEditor
                 return timeOfDay + "am";
             }
         }
+
+        /// <summary>
+        /// The same label with the minutes after the hour: 13 and "00" give "1:00pm".
+        /// </summary>
+        internal static string GetTimeOfDayString(int timeOfDay, string minutes)
+        {
+            string label = GetTimeOfDayString(timeOfDay);
+            return label.Insert(label.EndsWith("m") ? label.Length - 2 : label.Length, ":" + minutes);
+        }
         #endregion
 
         /// <summary>
         /// Returns whether anything was hit. Fishing skips sims. The player is only hit when
         /// exclude is set, so attacks with no attacking sim never hit the player.
         /// </summary>
-        internal bool CheckForHits(Rectangle weaponPosition, Vector2 attackDirection, ScriptSimBase exclude, bool causeDamage, bool fishing)
+        internal bool CheckForHits(Rectangle weaponPosition, Vector2 attackDirection, ScriptSimBase exclude, bool causeDamage, bool fishing = false)
         {
             bool something = false;
             if (!fishing)

@@ -119,7 +119,7 @@ using System.Diagnostics;namespace TopDownEditor{
                             }
                             if (GameStatePlayGame.ShowingOptions)
                             {
-                                GameStatePlayGame.optionsScreen.Update();
+                                GameStatePlayGame.optionsScreen.Update(game);
                             }
                             else
                             {
@@ -307,17 +307,17 @@ using System.Diagnostics;namespace TopDownEditor{
                 // decides whether the wave hint or the F1 hint appears.
                 if (controls.Count > 0)
                 {
-                    game.DrawStyledString("F2 to " + (WaveSequenceActive ? "Pause" : "Start") + " wave sequence", new Vector2(300, 10), Styles.white, TextAlignment.Top_Left);
+                    game.DrawStyledString("F2 to " + (WaveSequenceActive ? "Pause" : "Start") + " wave sequence", new Vector2(300, 10), TextStyleEnum.WHITE, TextAlignment.Top_Left);
                 } else
                 {
-                    game.DrawStyledString("F1 to access debug controls", new Vector2(300, 10), Styles.white, TextAlignment.Top_Left);
+                    game.DrawStyledString("F1 to access debug controls", new Vector2(300, 10), TextStyleEnum.WHITE, TextAlignment.Top_Left);
                 }
-                game.DrawStyledString("Death tally " + deathTally, new Vector2(10, 120), Styles.white, TextAlignment.Top_Left);
-                game.DrawStyledString("Enemy count " + EnemyCount, new Vector2(10, 160), Styles.white, TextAlignment.Top_Left);
+                game.DrawStyledString("Death tally " + deathTally, new Vector2(10, 120), TextStyleEnum.WHITE, TextAlignment.Top_Left);
+                game.DrawStyledString("Enemy count " + EnemyCount, new Vector2(10, 160), TextStyleEnum.WHITE, TextAlignment.Top_Left);
                 // The countdown is shown only while one is running.
                 if (WaveSequenceActive && WaveCountdown > 0)
                 {
-                    game.DrawStyledString("New wave in " + WaveCountdown, BaseGame.GameWindowRect.Center.ToVector2() - new Vector2(0, 100), Styles.white, TextAlignment.Center);
+                    game.DrawStyledString("New wave in " + WaveCountdown, BaseGame.GameWindowRect.Center.ToVector2() - new Vector2(0, 100), TextStyleEnum.WHITE, TextAlignment.Center);
                 }
             }
             if (GameStatePlayGame.DrawUI)

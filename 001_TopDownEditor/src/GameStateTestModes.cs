@@ -101,11 +101,11 @@ namespace TopDownEditor
             blacky.AddStock(Shop.StockType.Shelf, 237, 5);
 
             // The variable is reused for the level 2 apothecary, which gets one shelf item per
-            // EMERALD recipe.
+            // branded-cure recipe.
             blacky = GameStatePlayGame.saveData.GetShopTypeInLevel(ShopType.Apothecary, 2);
             for (int i = 0; i < GameStatePlayGame.ApothRecipeManager.apothRecipes.Count; i++)
             {
-                if (GameStatePlayGame.ApothRecipeManager.apothRecipes[i].resultType == RecipeResultType.EMERALD)
+                if (GameStatePlayGame.ApothRecipeManager.apothRecipes[i].resultType == ApothResult.BrandedCure)
                 {
                     blacky.AddStock(Shop.StockType.Shelf, GameStatePlayGame.ApothRecipeManager.apothRecipes[i].ItemID, 1);
                 }
@@ -430,7 +430,7 @@ namespace TopDownEditor
 
                 case TestModes.NEW_UI:
                     var rootTest = new UIRoot(Program.ActiveGame, UIRoot.Types.Abstract, true);
-                    var inventory = new UI_ObjectGrid(rootTest, new Point(156), new Point(5, 5), UIPickupableObject.Features.None) { HAlign = UIElementBase.HAligns.Left, VAlign = UIElementBase.VAligns.Top };
+                    var inventory = new UI_ObjectGrid(rootTest, new Point(156), new Point(5, 5), UIPickupableObject.Features.None, null, new List<PickupableObject>()) { HAlign = UIElementBase.HAligns.Left, VAlign = UIElementBase.VAligns.Top };
                     BaseGame.uiManager.AddRoot(rootTest, true);
                     break;
 
@@ -560,7 +560,7 @@ namespace TopDownEditor
                     break;
                 case TestModes.LARDER:
                     GameStatePlayGame.player.InteractAvailable(new InteractableObject() { type = InteractType.Pantry});
-                    GameStatePlayGame.player.PrepForPantryScreen();
+                    GameStatePlayGame.player.PrepForPantryScreen(-1);
                     break;
                 default:
                     break;

@@ -246,6 +246,8 @@ namespace TopDownEditor
         /// The step the task is on; 0 before the first step.
         /// </summary>
         public int CurrentTaskStep;
+        /// <summary>The CurrentTaskStep before the first step.</summary>
+        internal const int Step_Undecided = 0;
         /// <summary>
         /// Sequence tasks: the ID of the tree that made them. Other tasks: any ID their owner gives.
         /// </summary>

@@ -79,6 +79,11 @@ namespace TopDownEditor
 
         public int GathererNPCID = -1;
 
+        /// <summary>
+        /// The chosen place to gather at, an index into the gather balance's locations.
+        /// </summary>
+        public int GatherLocation;
+
         public int CurrentDuration = 0;
 
         public int CurrentHealth = 3;
@@ -218,26 +223,26 @@ namespace TopDownEditor
         /// <summary>
         /// A region takes priority over a combat area; any unmatched input falls back to VALE.
         /// </summary>
-        public static GatherLocation GetLocation(RegionRep? region, CombatDungeonType? combat)
+        public static TopDownEditor.GatherLocation GetLocation(RegionRep? region, CombatDungeonType? combat)
         {
             if (region.HasValue)
             {
                 switch (region.Value)
                 {
                     case RegionRep.VALE:
-                        return GatherLocation.VALE;
+                        return TopDownEditor.GatherLocation.VALE;
                     case RegionRep.SUMMERDOWN:
-                        return GatherLocation.SUMMERDOWN;
+                        return TopDownEditor.GatherLocation.SUMMERDOWN;
                     case RegionRep.MELLOWFIELDS:
-                        return GatherLocation.MELLOWFIELD;
+                        return TopDownEditor.GatherLocation.MELLOWFIELD;
                     case RegionRep.WOEMARSH:
-                        return GatherLocation.WOEMARSH;
+                        return TopDownEditor.GatherLocation.WOEMARSH;
                     case RegionRep.TIRNANOG:
-                        return GatherLocation.TNN;
+                        return TopDownEditor.GatherLocation.TNN;
                     case RegionRep.EVERGREEN:
-                        return GatherLocation.EVERGREEN;
+                        return TopDownEditor.GatherLocation.EVERGREEN;
                     case RegionRep.VOIDE:
-                        return GatherLocation.VOIDE;
+                        return TopDownEditor.GatherLocation.VOIDE;
                 }
             }
 
@@ -246,15 +251,15 @@ namespace TopDownEditor
                 switch (combat.Value)
                 {
                     case CombatDungeonType.Simplewood:
-                        return GatherLocation.SIMPLEWOOD;
+                        return TopDownEditor.GatherLocation.SIMPLEWOOD;
                     case CombatDungeonType.Midwood:
-                        return GatherLocation.MIDWOOD;
+                        return TopDownEditor.GatherLocation.MIDWOOD;
                     case CombatDungeonType.Toughwood:
-                        return GatherLocation.TOUGHWOOD;
+                        return TopDownEditor.GatherLocation.TOUGHWOOD;
                 }
             }
 
-            return GatherLocation.VALE;
+            return TopDownEditor.GatherLocation.VALE;
         }
 
         // Advance the trip, if appropriate, and return whether or not the adventurer has returned
@@ -461,13 +466,13 @@ namespace TopDownEditor
         {
             ScriptSim_NPC sim = SimManager.PermanentSimLookup[this.GathererNPCID] as ScriptSim_NPC;
 
-            GatherLocation location = GetLocation(this.RegionEnum, this.CombatEnum);
+            TopDownEditor.GatherLocation location = GetLocation(this.RegionEnum, this.CombatEnum);
 
             switch (location)
             {
-                case GatherLocation.SIMPLEWOOD:
-                case GatherLocation.MIDWOOD:
-                case GatherLocation.TOUGHWOOD:
+                case TopDownEditor.GatherLocation.SIMPLEWOOD:
+                case TopDownEditor.GatherLocation.MIDWOOD:
+                case TopDownEditor.GatherLocation.TOUGHWOOD:
                     {
                         // Combat results come from the combat generator; GatheredItems is not
                         // filled for combat trips.

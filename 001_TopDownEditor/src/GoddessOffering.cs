@@ -112,6 +112,11 @@ namespace TopDownEditor
         /// </summary>
         internal void GoddessDaySetup()
         {
+            for (int goddess = 0; goddess < PreviousValues.Length; goddess++)
+            {
+                PreviousValues[goddess] = GetGoddessSegmentCount((Goddess)goddess);
+            }
+            PointsSpentThisWeek = 0;
             CurrentWeekGoddessesOffered.Clear();
             Segments_Aurore = 0;
             Segments_Hyalis = 0;
@@ -405,6 +410,51 @@ namespace TopDownEditor
                 default:
                     return "TBI";
             }
+        }
+
+        /// <summary>
+        /// Each goddess's standing before the last Goddess Day reset, by Goddess value.
+        /// </summary>
+        public int[] PreviousValues = new int[6];
+        public int PointsSpentThisWeek;
+
+        /// <summary>
+        /// Grace left to spend: one for each item offered this week, less the points given.
+        /// </summary>
+        public int CurrentWeeklyPoints
+        {
+            get { return Math.Max(0, CurrentOfferings.Count(offering => offering.UID != -1) - PointsSpentThisWeek); }
+        }
+
+        /// <summary>
+        /// Spends a point of grace raising the goddess's standing by one, up to POINT_CAP.
+        /// </summary>
+        internal void ApplyPointToGoddess(Goddess goddess)
+        {
+            SetPoints((int)goddess, GetGoddessSegmentCount(goddess) + 1);
+            PointsSpentThisWeek++;
+        }
+
+        internal static string GetFirstBoonText(Goddess goddess) { return GetEffectText(goddess, GoddessEffect.BOON1, false); }
+        internal static string GetSecondBoonText(Goddess goddess) { return GetEffectText(goddess, GoddessEffect.BOON2, false); }
+        internal static string GetThirdBoonText(Goddess goddess) { return GetEffectText(goddess, GoddessEffect.BOON3, false); }
+        internal static string GetBlessingText(Goddess goddess) { return GetEffectText(goddess, GoddessEffect.BLESSING, false); }
+        internal static string GetFirstJinxText(Goddess goddess) { return GetEffectText(goddess, GoddessEffect.JINX1, false); }
+        internal static string GetSecondJinxText(Goddess goddess) { return GetEffectText(goddess, GoddessEffect.JINX2, false); }
+        internal static string GetThirdJinxText(Goddess goddess) { return GetEffectText(goddess, GoddessEffect.JINX3, false); }
+        internal static string GetCurseText(Goddess goddess) { return GetEffectText(goddess, GoddessEffect.CURSE, false); }
+
+        /// <summary>
+        /// The goddess's name, from the "GoddessName" text for her when there is one.
+        /// </summary>
+        internal static string GetGoddess(Goddess goddess)
+        {
+            return TextManager.DoesTextExist("GoddessName" + goddess) ? GetTagText("GoddessName", goddess) : goddess.ToString();
+        }
+
+        internal static string GetGoddessDescription(Goddess goddess)
+        {
+            return TextManager.DoesTextExist("GoddessDescription" + goddess) ? GetTagText("GoddessDescription", goddess) : "";
         }
 
         /// <summary>

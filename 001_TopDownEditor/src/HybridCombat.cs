@@ -637,9 +637,9 @@ namespace TopDownEditor
             playerStart = 32 * 3 * 4 + 6;
             playerStartY = 190;
 
-            GameStatePlayGame.player.DrawOrbs(game, GameStatePlayGame.player.health, GameStatePlayGame.player.MAX_HEALTH, TextureLookup.Heart_EMPTY, TextureLookup.Heart_FULL, new Point(50, 15));
+            GameStatePlayGame.player.DrawOrbs(game, GameStatePlayGame.player.health, GameStatePlayGame.player.MAX_HEALTH, BaseGame.GetBackgroundTextureIndex("Heart_EMPTY"), BaseGame.GetBackgroundTextureIndex("Heart_FULL"), new Point(50, 15));
 
-            GameStatePlayGame.player.DrawOrbs(game, playerStamina, GameStatePlayGame.player.MAX_STAMINA, TextureLookup.Stamina_Icon_Empty, TextureLookup.Stamina_Icon, new Point(50, BaseGame.GameWindowHeight - 90));
+            GameStatePlayGame.player.DrawOrbs(game, playerStamina, GameStatePlayGame.player.MAX_STAMINA, BaseGame.GetBackgroundTextureIndex("Stamina_Icon_Empty"), BaseGame.GetBackgroundTextureIndex("Stamina_Icon"), new Point(50, BaseGame.GameWindowHeight - 90));
 
             if (blockDuration != -1)
             {

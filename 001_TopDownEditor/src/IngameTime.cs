@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using MonoProtoFramework;
 
 namespace TopDownEditor
 {

@@ -15,7 +15,7 @@ namespace TopDownEditor
     /// and sims walk to its nav point. Components are made in Init from the type: a stall for
     /// plinths, a growable for farm plots, a gate for gates, a spawn for ponds and hives.
     /// </summary>
-    public class InteractableObject : ScriptableGameObject
+    public class InteractableObject : ScriptableGameObject, IBubbleHelp
     {
         /// <summary>
         /// Bees fill a hive up to this; sims collect honey from it.
@@ -38,7 +38,6 @@ namespace TopDownEditor
         public static bool OnFocusPoint;
 
         public InteractType type;
-        public int HomeID = -1;
         public List<SpriteForObject> ObjectSprites = new List<SpriteForObject>();
         public bool ExpandedSprite;
         public bool UseSpriteAlpha;
@@ -106,7 +105,12 @@ namespace TopDownEditor
         /// How high the object floats above its place, drawn as an upward offset.
         /// </summary>
         [XmlIgnore]
-        protected float height;
+        protected internal float height;
+        /// <summary>
+        /// Which of ObjectSprites is drawn: a goddess statue's 0 is undiscovered, 1 discovered,
+        /// 2 given today's offering (the last one present stands in for a missing one).
+        /// </summary>
+        private int spriteState;
 
         private ScriptSimBase occupier;
         private int hoursSinceRefresh;
@@ -244,6 +248,13 @@ namespace TopDownEditor
                 case InteractType.HengeStone:
                     focusComp = new Component_Focused(this);
                     break;
+                case InteractType.OfferingPlinth:
+                    if (IsGoddessStatue() && GameStatePlayGame.saveData != null)
+                    {
+                        PlayerSavedData psd = GameStatePlayGame.saveData.PlayerData;
+                        spriteState = !psd.GoddessStatuePlacesVisited.Contains(GameStatePlayGame.GetCurrentMapID()) ? 0 : (psd.MadeOffering && GameStatePlayGame.IsGoddessDay() ? 2 : 1);
+                    }
+                    break;
                 case InteractType.PLANT:
                     // The family's kynseed tree grows from its plant once it has been planted.
                     if (GameStatePlayGame.saveData != null && GameStatePlayGame.saveData.PlayerData.KynseedPlanted)
@@ -361,7 +372,7 @@ namespace TopDownEditor
             }
             else if (ObjectSprites.Count > 0)
             {
-                Sprite sprite = ObjectSprites[0].GetSprite(ExpandedSprite);
+                Sprite sprite = ObjectSprites[Math.Min(spriteState, ObjectSprites.Count - 1)].GetSprite(ExpandedSprite);
                 if (sprite != null)
                 {
                     Rectangle dest = new Rectangle(Location.X, Location.Y - (int)height, Location.Width, Location.Height);
@@ -603,6 +614,59 @@ namespace TopDownEditor
                 return null;
             }
             return GameStatePlayGame.saveData.GetShopForHomeID(HomeID);
+        }
+
+        /// <summary>
+        /// The help bubble's text keys are "Bubble_{type}_Name" and "_Desc"; types without a
+        /// name text get no bubble.
+        /// </summary>
+        public string GetBubbleKey()
+        {
+            return "Bubble_" + type;
+        }
+
+        public bool HasBubbleHelp()
+        {
+            return TextManager.DoesTextExist(GetBubbleKey() + "_Name");
+        }
+
+        public string GetBubbleName()
+        {
+            return HasBubbleHelp() ? TextManager.Get(GetBubbleKey() + "_Name") : "";
+        }
+
+        public string GetBubbleDescription()
+        {
+            return TextManager.DoesTextExist(GetBubbleKey() + "_Desc") ? TextManager.Get(GetBubbleKey() + "_Desc") : "";
+        }
+
+        public Rectangle GetBubbleLocation()
+        {
+            return Location;
+        }
+
+        /// <summary>
+        /// A shop's ledger, opened to see its accounts.
+        /// </summary>
+        internal bool IsLedger()
+        {
+            return type == InteractType.BlacksmithLedger || type == InteractType.GoodStoreLedger || type == InteractType.ApothecaryLedger;
+        }
+
+        /// <summary>
+        /// A goddess statue the player has just found wakes up (its discovered sprite).
+        /// </summary>
+        internal void SetDiscovered()
+        {
+            spriteState = Math.Max(spriteState, 1);
+        }
+
+        /// <summary>
+        /// A goddess statue shows the offering given to it today.
+        /// </summary>
+        internal void SetGivenOffering()
+        {
+            spriteState = 2;
         }
 
         internal bool IsPlayerOwned()

@@ -78,7 +78,9 @@ namespace TopDownEditor
 		{
 			if (CheckValidElementAndComponent())
 			{
-				currentlyWorkingOn.DrawableElements[activeElementIDX].components[activeComponentIDX].SetSprite(newsprite);
+				ComboSpriteComponent component = currentlyWorkingOn.DrawableElements[activeElementIDX].components[activeComponentIDX];
+				component.SpriteIdx = newsprite;
+				component.AdjustSizeToSprite();
 			}
 		}
 
@@ -622,7 +624,7 @@ namespace TopDownEditor
 			{
 				currentlyWorkingOn.DrawableElements[activeElementIDX].collisionComp = new Component_Collision();
 			}
-			collisionEditor.Setup(currentlyWorkingOn.DrawableElements[activeElementIDX]);
+			collisionEditor.Setup(new InteriorElementCollisionObject(currentlyWorkingOn.DrawableElements[activeElementIDX]), false);
 			editMode = InteriorEditMode.COLLISION;
 		}
 
@@ -650,6 +652,38 @@ namespace TopDownEditor
 			COLLISION = 0,
 			COMPONENT = 1,
 			TILES = 2
+		}
+	}
+
+	/// <summary>
+	/// Stands in for an interior element so the collision panel can edit the element's collision
+	/// component: it is drawn as the element, at the place the panel puts it.
+	/// </summary>
+	class InteriorElementCollisionObject : ScriptableGameObject
+	{
+		InteriorComponent element;
+
+		public InteriorElementCollisionObject(InteriorComponent element)
+		{
+			this.element = element;
+			collisionComp = element.collisionComp;
+			Location = element.Location;
+		}
+
+		public override void Draw(BaseGame game)
+		{
+			element.SetActualPosition(Location.Location);
+			element.Draw(game);
+		}
+
+		internal override string GetObjectInfo()
+		{
+			return "Interior Element";
+		}
+
+		internal override bool HasSecondThing()
+		{
+			return false;
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using MonoProtoFramework;
@@ -51,7 +52,7 @@ namespace TopDownEditor
         /// </summary>
         public override bool IsActive(Component_Growable growable = null)
         {
-            List<ScriptSimBase> followers = GameStatePlayGame.player.followPointController.GetFollowers();
+            List<ScriptSimBase> followers = GameStatePlayGame.player.followPointController.GetFollowers().ToList();
 
             // Returns on the first follower that matches; no followers, or an unknown type, gives
             // false.

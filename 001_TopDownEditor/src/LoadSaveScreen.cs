@@ -170,7 +170,7 @@ namespace TopDownEditor {
         internal void Draw(BaseGame game)
         {
             //Draw Parchment Back
-            GameStatePlayGame.PARCHMENT_TEXTURE.DrawFullScreen();
+            game.DrawBackgroundTexture(GameStatePlayGame.PARCHMENT_TEXTURE, BaseGame.GameWindowRect, Color.White);
 
             int boxY = 120;
 
@@ -216,7 +216,7 @@ namespace TopDownEditor {
                     game.DrawStyledString(SavedInfo[j].LevelName != "Briar" ? SavedInfo[j].LevelName : "Willowdown Farm",
                         new Vector2(savedBox.X + 80, y += 25), TextStyleEnum.MediumTextIndicator, TextAlignment.LEFT);
                 }
-                game.DrawStyledString(SavedInfo[j].Day.PrettyDate() + " Day of " + GameStatePlayGame.ConvertSeasonToName(SavedInfo[j].Season) + ", Year " + SavedInfo[j].Year,
+                game.DrawStyledString(StringCache.GetOrdinal(SavedInfo[j].Day) + " Day of " + GameStatePlayGame.ConvertSeasonToName(SavedInfo[j].Season) + ", Year " + SavedInfo[j].Year,
                     new Vector2(savedBox.X + 80, y += 25), TextStyleEnum.MediumTextIndicator, TextAlignment.LEFT);
 
                 // Warns only when the save is older than the latest version and the latest update
@@ -224,7 +224,7 @@ namespace TopDownEditor {
                 if (SavedInfo[j].SaveVersion < GameSaveData.LATEST_SAVE_VERSION && !GameSaveData.IsLatestSaveVersionUpdateSafe)
                 {
                     game.DrawStringInBox("Warning Old Save Detected That May Have Issues", new Vector2(savedBox.X + 45, savedBox.Bottom - 25), Color.White,
-                        Color.DarkRed, DrawStringInBoxEnum.BOTTOMLEFT);
+                        Color.DarkRed);
                 }
 
                 //No choices currently pending
@@ -324,7 +324,7 @@ namespace TopDownEditor {
                     game.DrawStyledString(SavedInfo[selectedID].LevelName != "Briar" ? SavedInfo[selectedID].LevelName : "Willowdown Farm",
                         new Vector2(BaseGame.GameWindowWidth / 3, BaseGame.GameWindowHeight / 3 + 20), TextStyleEnum.MediumTextIndicator, TextAlignment.LEFT);
                 }
-                game.DrawStyledString(SavedInfo[selectedID].Day.PrettyDate() + " Day of " + GameStatePlayGame.ConvertSeasonToName(SavedInfo[selectedID].Season) + ", Year " + SavedInfo[selectedID].Year,
+                game.DrawStyledString(StringCache.GetOrdinal(SavedInfo[selectedID].Day) + " Day of " + GameStatePlayGame.ConvertSeasonToName(SavedInfo[selectedID].Season) + ", Year " + SavedInfo[selectedID].Year,
                     new Vector2(BaseGame.GameWindowWidth / 3, BaseGame.GameWindowHeight / 3 + 50), TextStyleEnum.MediumTextIndicator, TextAlignment.LEFT);
                 if (activeAnim != null)
                 {

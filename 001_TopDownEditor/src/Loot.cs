@@ -443,6 +443,21 @@ namespace TopDownEditor
         }
 
         /// <summary>
+        /// A new blank item, in the game's items or the hidden ones; returns its ID.
+        /// </summary>
+        internal static int AddNewItem(bool inGame)
+        {
+            AddNewItem();
+            PickupableObject item = FullItemList[FullItemList.Count - 1];
+            if (!inGame)
+            {
+                EAItems.Remove(item);
+                OtherItems.Add(item);
+            }
+            return item.UniqueID;
+        }
+
+        /// <summary>
         /// Takes the item out of use. Its ID stays taken, so the IDs after it keep theirs; it is
         /// saved among the hidden items.
         /// </summary>

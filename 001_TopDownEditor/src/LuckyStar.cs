@@ -478,7 +478,7 @@ namespace TopDownEditor
                 // 16 px.
                 if (detectFirst && detectSecond)
                 {
-                    route = AStar.CalculateRouteAStar(current, destination);
+                    route = AStar.CalculateRouteAStar(current, destination, false);
                     if (route != null)
                         SetNextTarget();
                 }

@@ -249,6 +249,9 @@ namespace TopDownEditor
 
 	public abstract class UI_ScreenBase
 	{
+		/// <summary>The build version shown on the menus and recorded in saves and bug reports.</summary>
+		public const string VERSION_NUMBER = "1.0.0";
+
 		protected PlayerEntity _parent;
 		public bool Finished;
 		protected bool buttonDownOnUI = false;

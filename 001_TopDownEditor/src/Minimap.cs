@@ -17,6 +17,24 @@ namespace TopDownEditor
         public void SetMap(TopDownMap inMap)
         {
             map = inMap;
+            ChangedMap = true;
+            ClearContents = true;
+        }
+
+        /// <summary>
+        /// A tile changed: the minimap target is redrawn over its old contents.
+        /// </summary>
+        public void MapChanged()
+        {
+            ChangedMap = true;
+        }
+
+        /// <summary>
+        /// True while the minimap is being dragged or the mouse is over it.
+        /// </summary>
+        public bool IsUsingMouse()
+        {
+            return mouseDownInArea || BaseGame.mouseInput.MousePosition.Intersects(maparea);
         }
 
         /// <summary>
@@ -32,7 +50,7 @@ namespace TopDownEditor
 
             if (map != GameStateGameModeEditor.currentMap)
             {
-                map = GameStateGameModeEditor.currentMap;
+                SetMap(GameStateGameModeEditor.currentMap);
             }
 
             if (map != null)
@@ -96,6 +114,22 @@ namespace TopDownEditor
         {
             if (map != null)
             {
+                // The tiles come from the minimap target, which DrawChangedMap redraws only when
+                // the map has changed.
+                game.DrawBackgroundTexture(BaseGame.minimap, new Rectangle(xStart, yStart, BaseGame.minimap.Width, BaseGame.minimap.Height), BaseGame.minimap.Bounds, Color.White);
+                game.DrawRectOutline(Color.Red, currentArea, 1);
+                game.DrawRectOutline(Color.Black, maparea, 1);
+            }
+        }
+
+        /// <summary>
+        /// Draws the map into the minimap target (set by the caller) at one pixel per tile.
+        /// </summary>
+        public void DrawChangedMap(BaseGame game)
+        {
+            int xStart = 0, yStart = 0;
+            if (map != null)
+            {
                 // Only every second tile is sampled, and each is drawn as a 2x2 block. This keeps
                 // one pixel per tile while halving the number of draw calls.
                 for (int y = 0; y < map.MapHeight; y += 2)
@@ -127,13 +161,17 @@ namespace TopDownEditor
                         }
                     }
                 }
-
-                game.DrawRectOutline(Color.Red, currentArea, 1);
-                game.DrawRectOutline(Color.Black, maparea, 1);
             }
+            ChangedMap = false;
         }
 
         TopDownMap map;
+
+        /// <summary>
+        /// ChangedMap asks for the target to be redrawn, ClearContents for it to be cleared first.
+        /// </summary>
+        public bool ChangedMap = true;
+        public bool ClearContents = true;
 
         Rectangle currentArea;
 

@@ -39,7 +39,7 @@ namespace TopDownEditor
         public int playerLayerDepth;
         public int playerLayer;
         public bool MovedThisFrame { get; private set; }
-        public int SpeedBoost;
+        public float SpeedBoost;
         private PlayerEntity parent;
         List<Point> routeAsListForDebug = new List<Point>();
 
@@ -55,13 +55,17 @@ namespace TopDownEditor
         /// </summary>
         public bool TempIgnoreGroundCollision;
         /// <summary>
+        /// Holds the entity where it stands: it takes no steps towards its destination.
+        /// </summary>
+        public bool IsMovementPaused;
+        /// <summary>
         /// Moves at the base speed whatever the ground.
         /// </summary>
         public bool IgnoreSpeedAdjustment;
         /// <summary>
-        /// A speed used instead of the normal one while above 0.
+        /// A speed used instead of the normal one while set and above 0.
         /// </summary>
-        public float FixedMoveSpeed;
+        public float? FixedMoveSpeed;
         /// <summary>
         /// How far the position moved over the last frame.
         /// </summary>
@@ -322,6 +326,10 @@ namespace TopDownEditor
         /// </summary>
         internal void ProcessMoveTowardsDestination(Point destination)
         {
+            if (IsMovementPaused)
+            {
+                return;
+            }
             // The target is Collision's top-left corner, not Location or Centre.
             if (Collision.X == destination.X && Collision.Y == destination.Y)
             {
@@ -509,7 +517,7 @@ namespace TopDownEditor
             // The terrain factor comes from the tile under Location. Entities that ignore ground
             // collision always move at the base speed plus the boost.
             if (FixedMoveSpeed > 0)
-                return FixedMoveSpeed;
+                return FixedMoveSpeed.Value;
             return ((NormalSpeed + SpeedBoost) * (IgnoreGroundCollision || IgnoreSpeedAdjustment ? 1 : GameStatePlayGame.GetSpeedFactorForLocation(Location)));
 
         }
@@ -1323,8 +1331,10 @@ namespace TopDownEditor
         /// <summary>
         /// Keeps the float position, and keeps the fraction lost to the int Location in remainder.
         /// ProcessMove adds it back so slow movement still builds up over frames.
+        /// resetVelocity makes a teleport count as no velocity; movedThisFrame false places it
+        /// without it counting as a move this frame.
         /// </summary>
-        internal void SetPosition(float x, float y, bool ignorecamera = false)
+        internal void SetPosition(float x, float y, bool ignorecamera = false, bool resetVelocity = false, bool movedThisFrame = true)
         {
             this.Position.X = x;
             this.Position.Y = y;
@@ -1341,13 +1351,22 @@ namespace TopDownEditor
             {
                 BaseGame.camera.SetNewMidPoint(Location.Center.X + CameraOffset.X, Location.Center.Y + CameraOffset.Y);
             }
-            MovedThisFrame = true;
+            if (resetVelocity)
+            {
+                lastPosition = Position;
+            }
+            MovedThisFrame = movedThisFrame;
         }
 
         /// <summary>
         /// Snaps to a whole-pixel rectangle and clears the remainder. Centre and Collision are not
         /// recalculated until the next Update.
         /// </summary>
+        internal void SetPosition(Point position, bool ignorecamera = false)
+        {
+            SetPosition(position.X, position.Y, ignorecamera);
+        }
+
         internal void SetPosition(Rectangle playerPosition)
         {
             Location = playerPosition;

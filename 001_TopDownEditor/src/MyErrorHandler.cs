@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -24,6 +26,10 @@ namespace TopDownEditor
 
         public MyErrorHandler()
         {
+            // MonoGame's DesktopGL platform deletes the GL contexts of a disposed game during the
+            // next game's frames, after the display they belonged to has closed, which crashes:
+            // the crashed game's contexts are dropped instead.
+            ((IList)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null))?.Clear();
             graphics = new GraphicsDeviceManager(this);
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;

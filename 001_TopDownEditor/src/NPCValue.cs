@@ -46,7 +46,7 @@ namespace TopDownEditor
         {
             switch (colType)
             {
-                case ColumnType.SpawnRegion: return ((RegionRep)SimManager.PermanentSimLookup[UID].EditorGetAssociatedRegion()).ToString();
+                case ColumnType.SpawnRegion: return ((RegionRep)((ScriptSim_NPC)SimManager.PermanentSimLookup[UID]).EditorGetAssociatedRegion()).ToString();
                 case ColumnType.Trait_1: return NPCInfoManager.GetTraitName(SimManager.PermanentSimLookup[UID].NPCInfoPreset, 0);
                 case ColumnType.Trait_2: return NPCInfoManager.GetTraitName(SimManager.PermanentSimLookup[UID].NPCInfoPreset, 1);
                 case ColumnType.Trait_3: return NPCInfoManager.GetTraitName(SimManager.PermanentSimLookup[UID].NPCInfoPreset, 2);

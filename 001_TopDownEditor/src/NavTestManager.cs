@@ -356,7 +356,7 @@ namespace TopDownEditor
                 // the scenario.
                 possessedSim.DisableAI = true;
                 possessedSim.moveComp.Update();
-                possessedSim.moveComp.PlayerMoveUpdate(1.0f);
+                possessedSim.moveComp.PlayerMoveUpdate();
                 possessedSim.ClearDestination();
                 BaseGame.camera.SetNewMidPoint((int)possessedSim.moveComp.Centre.X, (int)possessedSim.moveComp.Centre.Y);
             }
@@ -535,7 +535,7 @@ namespace TopDownEditor
             ScriptSimBase sim = SimManager.CreateSim(CreationString);
             // The selected actor is drawn at 0.9 alpha and the others at 0.6, so the current one
             // stands out.
-            sim.AnimComp.EditorDraw(game, game.ConvertToScreenSpace(new Rectangle(StartLoc, sim.moveComp.Location.Size)), Color.White * (selected ? 0.9f : 0.6f));
+            sim.AnimComp.EditorDraw(game, game.ConvertToScreenSpace(new Rectangle(StartLoc, sim.moveComp.Location.Size)), Color.White * (selected ? 0.9f : 0.6f), 0);
         }
 
         internal void SetCharacter(int permsimID)

@@ -295,7 +295,7 @@ namespace TopDownEditor
         /// <summary>
         /// With no rating given, the lowest-rated item is removed.
         /// </summary>
-        internal bool RemoveOneItem(int uniqueId, int? starRating)
+        internal bool RemoveOneItem(int uniqueId, int? starRating = null)
         {
             ItemStack stack = FindExistingStack(uniqueId);
 

@@ -24,6 +24,20 @@ namespace TopDownEditor
             /// </summary>
             public int ManDistance;
 
+            /// <summary>
+            /// The cost so far plus the estimate to the goal.
+            /// </summary>
+            public int TotalDistance
+            {
+                get { return FromStartToHere + ManDistance; }
+            }
+
+            /// <summary>
+            /// Numbers nodes in the order they are made, to tell apart nodes of equal cost.
+            /// </summary>
+            public readonly int lookupUniqueID = nextLookupUniqueID++;
+            private static int nextLookupUniqueID;
+
 
             /// <summary>
             /// Incomplete Node with no distance to goal (usefull for storing starting point)

@@ -75,7 +75,7 @@ namespace TopDownEditor
                     // Each plot is reset before it gets the seed, so what it held before is
                     // cleared.
                     list[i].growable.Reset();
-                    list[i].growable.GiveItem(po);
+                    list[i].growable.GiveItem(po, -1);
                 }
             }
         }

@@ -42,7 +42,7 @@ public class NoticeboardMakeFriendTask : NoticeboardTask
         // rather than failing.
         if (SimManager.PermanentSimLookup.TryGetValue(SimID, out ScriptSimBase sim))
         {
-            if (sim.Opinion.CurrentRating >= Component_Opinion.OpinionRating.LIKES)
+            if (sim.Opinion.CurrentRating >= FriendshipRating.Like)
             {
                 Completed = true;
             }

@@ -78,17 +78,17 @@ namespace TopDownEditor
         
         internal void GiveReward(int taskGiverID, NoticeboardTask task)
         {
-            var root = Screens.MailboxOwners.RootIfInList();
+            var root = NewUI.Screens.MailboxOwners.RootIfInList();
             switch (rewardType)
             {
                 case RewardType.Money:
-                    NewUI.GenericReward.Create(real: true, root: root).AddItem(842, 0, amount);
+                    NewUI.GenericReward.Create(true, root).AddItem(842, 0, amount);
                     break;
                 case RewardType.MoneyPerStarRating:
                     // With no gifted item on record, counted as one star; for example amount 10 at
                     // three stars pays 30.
                     int starRating = task.GiftedItemStarRating == -1 ? 1 : task.GiftedItemStarRating;
-                    NewUI.GenericReward.Create(real: true, root: root).AddItem(842, 0, amount * starRating);
+                    NewUI.GenericReward.Create(true, root).AddItem(842, 0, amount * starRating);
                     break;
                 case RewardType.MoneyScaledByUnknownGiftedItems:
                     int totalValue = 0;
@@ -120,7 +120,7 @@ namespace TopDownEditor
                     // not one of those above.
                     if (totalValue > 0)
                     {
-                        NewUI.GenericReward.Create(real: true, root: root).AddItem(842, 0, totalValue);
+                        NewUI.GenericReward.Create(true, root).AddItem(842, 0, totalValue);
                     }
                     
                     break;
@@ -134,7 +134,7 @@ namespace TopDownEditor
                         int oldHappy = SimManager.PermanentSimLookup[taskGiverID].saveData.HappinessCumulative;
                         SimManager.PermanentSimLookup[taskGiverID].Opinion.AddReaction(OpinionType.HAPPY, 1, false, false, amount);
                         if (SimManager.PermanentSimLookup[taskGiverID] is ScriptSim_NPC sim)
-                            NewUI.GenericReward.Create(real: true, root: root).AddFriendship(sim, oldHappy);
+                            NewUI.GenericReward.Create(true, root).AddFriendship(sim, oldHappy);
                     }
                     break;
                 case RewardType.FriendshipHome:
@@ -155,7 +155,7 @@ namespace TopDownEditor
                     GameStatePlayGame.saveData.AcquireCodeForSecretBox(SimManager.PermanentSimLookup[taskGiverID].AssociatedHome);
                     GameStatePlayGame.saveData.AcquireCodeForSecretBox(SimManager.PermanentSimLookup[taskGiverID].AssociatedHome);
                     GameStatePlayGame.saveData.AcquireCodeForSecretBox(SimManager.PermanentSimLookup[taskGiverID].AssociatedHome);
-                    NewUI.GenericReward.Create(real: true, root: root).AddSecretCode(SimManager.PermanentSimLookup[taskGiverID], GameStatePlayGame.saveData.SavedSecretBoxes[SimManager.PermanentSimLookup[taskGiverID].AssociatedHome].NumbersFound);
+                    NewUI.GenericReward.Create(true, root).AddSecretCode(SimManager.PermanentSimLookup[taskGiverID], GameStatePlayGame.saveData.SavedSecretBoxes[SimManager.PermanentSimLookup[taskGiverID].AssociatedHome].NumbersFound);
                     break;
                 case RewardType.EventGameModifier:
                     // A modifier with no source type is applied as regional.

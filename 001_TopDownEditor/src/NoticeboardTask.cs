@@ -166,6 +166,17 @@ namespace TopDownEditor
             return Vector2.Zero;
         }
 
+        /// <summary>
+        /// The postbox of the sim's home, Vector2.Zero when the sim or the postbox is missing.
+        /// </summary>
+        protected Vector2 GetTargetBasedOnNPCID(int simID)
+        {
+            ScriptSimBase target = SimManager.GetSimFromPermOrTempLists(simID);
+            if (target == null) return Vector2.Zero;
+            InteractableObject postbox = GameStatePlayGame.FindInteractableOfTypeForHomeID(InteractType.Postbox, target.AssociatedHome);
+            return postbox == null ? Vector2.Zero : postbox.GetNavPoint().ToVector2();
+        }
+
 
 		internal virtual bool UseInternalGetDisplayDescription()
 		{

@@ -463,10 +463,10 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Picks the task giver. Family members, the player's children and the named relatives are
-        /// never offered as givers.
+        /// Picks the task giver. Family members (this version has no separate father or grandfather
+        /// characters) and the player's children are never offered as givers.
         /// </summary>
-        internal bool AreConditionsMet(int region, HashSet<int> charactersUsed, bool failOnConditionNotMet)
+        internal bool AreConditionsMet(int region, HashSet<int> charactersUsed, bool failOnConditionNotMet = true)
         {
             List<int> grabbedCharacters = SimManager.GrabHavenCharacters(region);
             //Remove certain characters
@@ -475,7 +475,7 @@ namespace TopDownEditor
                 var sim = SimManager.GetSimFromPermOrTempLists(grabbedCharacters[i]);
                 if (sim != null)
                 {
-                    if (sim.UniqueID == (int)CharacterLookup.Daddy || sim.UniqueID == (int)CharacterLookup.Grandpa || sim.IsPlayerFamily())
+                    if (sim.IsPlayerFamily())
                     {
                         grabbedCharacters.RemoveAt(i);
                     }

@@ -31,11 +31,13 @@ namespace TopDownEditor
 
         /// <summary>
         /// Starting one frame back puts the first bubble-frame step a frame sooner. The randomiser
-        /// is only stored here and exposed to callers.
+        /// is only stored here and exposed to callers. An aftereffect makes it last that many
+        /// more times as long.
         /// </summary>
-        public OpinionReaction(OpinionType inType)
+        public OpinionReaction(OpinionType inType, int aftereffect = 0)
         {
             type = inType;
+            duration += duration * aftereffect;
 
             startframe = GameStatePlayGame.Counter - 1;
             frameRandomiser = BaseGame.randgenerator.Next(int.MaxValue);

@@ -249,6 +249,11 @@ namespace TopDownEditor
             }
         }
 
+        public void SetSim(TopDownMap map)
+        {
+            SetSim(map.MapName);
+        }
+
         public void SetSim(string mapName)
         {
             // Sims is replaced even when no file exists, leaving an empty list for a map without a
@@ -383,6 +388,33 @@ namespace TopDownEditor
                     writer.WriteLine(sim.ToString());
                 }
             }
+        }
+
+        /// <summary>
+        /// Marks each sim green (HasRequirements) when every marker it needs is found on the map.
+        /// </summary>
+        internal void CheckSimRequirements()
+        {
+            Dictionary<PrefabObject, ScriptableGameObject> pool = GameStateGameModeEditor.currentMap.GetPotentialRequirementsAndPrefabs();
+            SimRequirementsFound = false;
+            foreach (ScriptSimBase sim in Sims)
+            {
+                sim.HasRequirements = !sim.GetRequiredMarkers(pool).ContainsValue(null);
+                SimRequirementsFound |= !sim.HasRequirements;
+            }
+        }
+
+        /// <summary>
+        /// Set by CheckSimRequirements when a sim on the map is missing a marker it needs.
+        /// </summary>
+        internal bool SimRequirementsFound;
+
+        /// <summary>
+        /// Every sim of the map being edited, filtered or not.
+        /// </summary>
+        internal List<ScriptSimBase> SimsInCurrentLevel
+        {
+            get { return Sims; }
         }
 
         internal void AdjustSimLocation(int xChange, int yChange)

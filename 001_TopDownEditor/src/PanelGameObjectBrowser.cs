@@ -20,6 +20,10 @@ namespace TopDownEditor {
     bool IncludeLevelExits = true, IncludeMarkers = true, IncludePickups = true;
     bool IncludeInteracts = true, IncludeInteriors = true, IncludeDestructibles = true;
     bool IncludePlaceables = true, IncludeCollision = true, IncludeCombo = true;
+    /// <summary>
+    /// The filter groupings follow; it has no toggle of its own.
+    /// </summary>
+    bool IncludeGroupings = true;
     int FilteredObjectOffsetIdx;
     string NameFilter = "";
     int gameObjectCount;
@@ -364,6 +368,9 @@ namespace TopDownEditor {
     /// An object is excluded when any disabled category matches its type, so an object that fits
     /// more than one category needs all of its categories enabled to be shown.
     /// </summary>
+    public bool IsGroupingIncludedType() {
+      return IncludeGroupings;
+    }
     public bool IsIncludedType(ScriptableGameObject tocheck) {
       if (!IncludeLevelExits)
         if (tocheck is ScriptObject_LevelExit)

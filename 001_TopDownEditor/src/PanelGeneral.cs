@@ -39,6 +39,8 @@ namespace TopDownEditor
         public GUIControlButton toggleGridButton;
         public GUIControlButton saveButton;
         public GUIControlButton returnToOverviewButton;
+        public GUIControlButton sequenceButton;
+        public GUIControlButton settingsButton;
 
         public GUIControlButton toggleNotesButton;
         public GUIControlButton toggleGameObjectsButton;
@@ -92,6 +94,10 @@ namespace TopDownEditor
                 Rectangle(xoffset + 5 * CONTROL_HEIGHT, thirdLine, CONTROL_HEIGHT, CONTROL_HEIGHT), "Toggle Collision");
             returnToOverviewButton = new GUIControlButton(GUIControlBase.WORLD, new
                 Rectangle(xoffset + 6 * CONTROL_HEIGHT, thirdLine, CONTROL_HEIGHT, CONTROL_HEIGHT), "Back to Overview");
+            sequenceButton = new GUIControlButton(GUIControlBase.LOOP, new
+                Rectangle(xoffset + 7 * CONTROL_HEIGHT, thirdLine, CONTROL_HEIGHT, CONTROL_HEIGHT), "Sequences");
+            settingsButton = new GUIControlButton(GUIControlBase.SETTINGS, new
+                Rectangle(xoffset + 8 * CONTROL_HEIGHT, thirdLine, CONTROL_HEIGHT, CONTROL_HEIGHT), "Play Settings");
 
             // objectModeChoice is left out on purpose; ShowGameObjectChoice swaps it in for
             // paintModeChoice.
@@ -106,6 +112,8 @@ namespace TopDownEditor
             UIControls.Add(toggleCollisionButton);
             UIControls.Add(saveButton);
             UIControls.Add(returnToOverviewButton);
+            UIControls.Add(sequenceButton);
+            UIControls.Add(settingsButton);
         }
 
         /// <summary>
@@ -137,6 +145,8 @@ namespace TopDownEditor
             toggleGameObjectsButton.UpdateLocation(xoffset + 4 * CONTROL_WIDTH_WITH_MARGIN, bottom);
             toggleCollisionButton.UpdateLocation(xoffset + 5 * CONTROL_WIDTH_WITH_MARGIN, bottom);
             returnToOverviewButton.UpdateLocation(xoffset + 6 * CONTROL_WIDTH_WITH_MARGIN, bottom);
+            sequenceButton.UpdateLocation(xoffset + 7 * CONTROL_WIDTH_WITH_MARGIN, bottom);
+            settingsButton.UpdateLocation(xoffset + 8 * CONTROL_WIDTH_WITH_MARGIN, bottom);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace TopDownEditor
             {
                 for (int i = 0; i < this.gameObjectState.selectedobjects.Count; i++)
                 {
-                    this.gameObjectState.selectedobjects[i].SetHomeID(GameStateGameModeEditor.currentOverview.GetHomeIDOnMap(HomeDropdown.CurrentOption));
+                    this.gameObjectState.selectedobjects[i].SetHomeID(GameStateGameModeEditor.currentOverview.GetHomeIDOnMap(HomeDropdown.Index));
                 }
             }
         }

@@ -55,6 +55,15 @@ namespace TopDownEditor
 
         GUIControlButton resetToDefaultButton;
         public Action GoToLevel;
+        /// <summary>
+        /// Told whenever an object is selected into the panel.
+        /// </summary>
+        public Action SelectedGameObject;
+        /// <summary>
+        /// Set while the panel edits a member of a grouping, which the grouping editor removes
+        /// itself, so the panel shows no Delete button.
+        /// </summary>
+        public bool InGroupEditing;
         public PanelSelectedGameObject(int x, int y) : base(x, y, "Selected Object")
         {
             LevelNameDropdown = new GUIControlDropdown(new Rectangle(0, 0, EditorPanel.CONTROL_WIDTH, 25), "Level Name", GameStateGameModeEditor.currentOverview.GetListOfLevels(), 0);
@@ -411,6 +420,15 @@ namespace TopDownEditor
             }
         }
 
+        /// <summary>
+        /// The item chosen in the item picker becomes the selected pickup's stand-in item.
+        /// </summary>
+        internal void SetPickup(int itemID)
+        {
+            StandinPickupIDCounter.SetValue(itemID);
+            PickupID_Changed();
+        }
+
         private void BookID_Changed()
         {
             if (prefabGameObject != null)
@@ -437,7 +455,8 @@ namespace TopDownEditor
 
         private void LootTableCounter_ClickedText()
         {
-            GameStateGameModeEditor.GoToLootTableEditor(LootTableCounter.CounterValue);
+            // The table shown when the editor is left becomes this object's table.
+            GameStateGameModeEditor.GoToLootTableEditor(LootTableCounter.CounterValue, idx => { LootTableCounter.SetValue(idx); LootTableCounter_Changed(); });
         }
 
         private void InitialRefreshCounter_Changed()
@@ -489,6 +508,17 @@ namespace TopDownEditor
                 {
                     interactableObj.Message = newname;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Sets the selected sign's text index (its CustomData), as picked in the sign preview.
+        /// </summary>
+        internal void ChangeTextCounter(int textIndex)
+        {
+            if (prefabGameObject != null)
+            {
+                prefabGameObject.CustomData = textIndex;
             }
         }
 
@@ -834,9 +864,9 @@ namespace TopDownEditor
         /// Edits go to the object stored in PrefabsForDrawing under this PrefabID, so every
         /// placement that uses the same prefab sees the change.
         /// </summary>
-        public void SetSelectedPrefab(PrefabObject objectToSelect)
+        public void SetSelectedPrefab(IPrefab objectToSelect)
         {
-            SelectedPrefab = objectToSelect;
+            SelectedPrefab = objectToSelect as PrefabObject;
             if (SelectedPrefab != null)
             {
                 SetSelectedGameObject(GameStateGameModeEditor.EditorPrefabManager.PrefabsForDrawing[SelectedPrefab.PrefabID].fabbedObject);
@@ -845,6 +875,14 @@ namespace TopDownEditor
             {
                 SetSelectedGameObject(null);
             }
+        }
+
+        /// <summary>
+        /// Re-reads the selected object's values into the controls, after an undo changed them.
+        /// </summary>
+        internal void RefreshInfo()
+        {
+            SetSelectedGameObject(prefabGameObject);
         }
 
         /// <summary>
@@ -862,7 +900,8 @@ namespace TopDownEditor
 
             if (prefabGameObject != null)
             {
-                UIControls.Add(DeleteButton);
+                SelectedGameObject?.Invoke();
+                if (!InGroupEditing) UIControls.Add(DeleteButton);
                 // The prefab-only buttons need SelectedPrefab. An object selected without a prefab
                 // still gets Delete and Name.
                 if(SelectedPrefab != null)
@@ -1112,7 +1151,7 @@ namespace TopDownEditor
             base.Draw(game);
             if (SelectedPrefab != null)
             {
-                game.DrawSmallString(GameStateGameModeEditor.EditorPrefabManager.PrefabUseCount[SelectedPrefab.PrefabID] + " uses in level", new Vector2(ChangePrefabButton.Location.Right + 5, ChangePrefabButton.Location.Y + 5), Color.White);
+                game.DrawSmallString(GameStateGameModeEditor.EditorPrefabManager.GetUsesOfPrefabInLevel(SelectedPrefab.PrefabID, GameStateGameModeEditor.GetCurrentMapID()) + " uses in level", new Vector2(ChangePrefabButton.Location.Right + 5, ChangePrefabButton.Location.Y + 5), Color.White);
             }
         }
     }

@@ -88,6 +88,17 @@ namespace TopDownEditor
             }
         }
 
+        /// <summary>
+        /// Shows the values of the map just loaded: its interior flag and the light colours.
+        /// </summary>
+        internal void UpdateValuesBasedOnLevel()
+        {
+            Interior = GameStateGameModeEditor.currentMap.InteriorMap;
+            interiorCheckbox.Checked = Interior;
+            nightColorPicker.SetColor(GameStatePlayGame.Night);
+            dayColorPicker.SetColor(GameStatePlayGame.Midday);
+        }
+
         internal void SaveTimeOfDay(string mapName)
         {
             // Overwrites any existing file. Three lines: night colour, day colour, then "Interior"

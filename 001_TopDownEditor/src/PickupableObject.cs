@@ -474,6 +474,21 @@ namespace TopDownEditor
         }
 
         /// <summary>
+        /// The inventory icon at the rectangle's size, centred on its location (the UI passes a
+        /// slot's centre).
+        /// </summary>
+        public void Draw(BaseGame game, Rectangle centredOn, Color? color = null)
+        {
+            Sprite sprite = BaseGame.allSprites.GetExpandedSprite(spriteIdx);
+            game.DrawSprite(sprite, new Rectangle(centredOn.Location - new Point(centredOn.Width / 2, centredOn.Height / 2), centredOn.Size), color ?? Color.White);
+        }
+
+        public void Draw(BaseGame game, Rectangle centredOn)
+        {
+            Draw(game, centredOn, Color.White);
+        }
+
+        /// <summary>
         /// The inventory icon at its world scale, with its top left at the position.
         /// </summary>
         public void DrawInventorySprite(BaseGame game, Point position)
@@ -549,6 +564,19 @@ namespace TopDownEditor
         /// <summary>
         /// Same item, and for bottles the same contents.
         /// </summary>
+        /// <summary>
+        /// True for the item of the id, or for a bottle holding the contents the id stands for.
+        /// </summary>
+        public bool IdOrBottleContentsEqual(int uniqueID)
+        {
+            if (UniqueID == uniqueID)
+            {
+                return true;
+            }
+            BottleContent? content = ItemContainer.GetBottleContentFromUniqueId(uniqueID);
+            return content != null && bottle != null && bottle.contents == content.Value;
+        }
+
         public bool IdOrBottleContentsEqual(PickupableObject other)
         {
             if (other == null || UniqueID != other.UniqueID)

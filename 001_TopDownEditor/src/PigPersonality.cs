@@ -51,7 +51,7 @@ namespace TopDownEditor
                 return;
             }
 
-            if (GameStatePlayGame.player.PlayingMusic && sim.IsPlayerVisible(300))
+            if (GameStatePlayGame.player.PlayingMusic == MusicPlayingType.LuteSleep && sim.IsPlayerVisible(300))
             {
                 ForcedSleepTimeRemaining = 2;
                 // Unlike the base class, this returns at once, so sleep is pushed on the next

@@ -6,7 +6,7 @@ namespace TopDownEditor
 {
     /// <summary>
     /// A prop that loops through Frames consecutive sprites starting at SpriteIdx in
-    /// expandedSprites.
+    /// expandedSprites, or in the plain sprites when IsExpanded is off.
     /// </summary>
     public class PlaceableAnimatedObject : ScriptableGameObject
     {
@@ -18,6 +18,34 @@ namespace TopDownEditor
         /// Frames shown before moving to the next one.
         /// </summary>
         private int CountTillNextFrame = 10;
+        /// <summary>
+        /// How opaque the object is drawn, 1 for fully.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public float Alpha = 1f;
+        /// <summary>
+        /// The frames come from the expanded sprite list rather than the plain one.
+        /// </summary>
+        public bool IsExpanded = true;
+        /// <summary>
+        /// Water ripples drawn over the object, for animated water.
+        /// </summary>
+        public Component_Water waterComp;
+        /// <summary>
+        /// Only this many pixels from the top are drawn, -1 for all.
+        /// </summary>
+        private int heightCutoff = -1;
+
+        public bool IsWater
+        {
+            get { return waterComp != null; }
+        }
+
+        internal void SetHeightCutoff(int height)
+        {
+            heightCutoff = height;
+        }
+
         public PlaceableAnimatedObject()
         {
             Drawable = true;
@@ -32,6 +60,12 @@ namespace TopDownEditor
             CurrentSprite = SpriteIdx;
             AnimSpeed = existing.AnimSpeed;
             Frames = existing.Frames;
+            IsExpanded = existing.IsExpanded;
+            if (existing.waterComp != null)
+            {
+                waterComp = new Component_Water();
+                waterComp.Init(this, SpriteIdx);
+            }
         }
 
         public override bool EquivalentTo(object obj)
@@ -69,7 +103,7 @@ namespace TopDownEditor
         {
             
             // The out-of-range check stops a bad index from drawing anything.
-            if (CurrentSprite >= 0 && CurrentSprite < BaseGame.allSprites.expandedSprites.Count)
+            if (CurrentSprite >= 0 && CurrentSprite < (IsExpanded ? BaseGame.allSprites.expandedSprites.Count : BaseGame.allSprites.sprites.Count))
             {
                 // In the editor, with a map open and no movement preview, Draw advances the
                 // animation itself.
@@ -79,12 +113,23 @@ namespace TopDownEditor
                 }
 
 
-                game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(CurrentSprite), Location, Color.White, HorizontalFlip);
+                Sprite sprite = IsExpanded ? BaseGame.allSprites.GetExpandedSprite(CurrentSprite) : BaseGame.allSprites.sprites[CurrentSprite];
+                Rectangle destination = Location;
+                if (heightCutoff >= 0 && heightCutoff < Location.Height)
+                {
+                    // The same share of the source is cut as of the drawn height
+                    Sprite cut = new Sprite(new Rectangle(sprite.sourcerect.X, sprite.sourcerect.Y, sprite.sourcerect.Width, sprite.sourcerect.Height * heightCutoff / Location.Height), sprite.SourceImageIndex) { OverallImageIndex = sprite.OverallImageIndex };
+                    sprite = cut;
+                    destination.Height = heightCutoff;
+                }
+                game.DrawSprite(sprite, destination, Color.White * Alpha, HorizontalFlip);
             }
+            waterComp?.Draw(game);
         }
 
         public override void Update()
         {
+            waterComp?.Update();
             CountTillNextFrame--;
             if(CountTillNextFrame <= 0)
             {

@@ -96,7 +96,7 @@ namespace TopDownEditor
         Vector2 inflateBy = flicker * maxFlicker * lightSize.Size.ToVector2() / 2;
         lightSize.Inflate((int)-inflateBy.X, (int)-inflateBy.Y);
       }
-      GameStatePlayGame.AddNewLightSource(lightSize, lightColor * intensity, Shape, lightGroup);
+      GameStatePlayGame.AddNewLightSource(new LightSource(lightSize, lightColor * intensity, Shape, lightGroup));
     }
 
 

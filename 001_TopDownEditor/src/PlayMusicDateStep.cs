@@ -3,7 +3,6 @@ using MonoProtoFramework.GUI;
 using Steamworks;
 using System.Xml.Serialization;
 using TopDownEditor.NewUI;
-using static TopDownEditor.NotificationManager;
 
 
 namespace TopDownEditor

@@ -45,7 +45,7 @@ namespace TopDownEditor
         private SimplePickupableObject simpleobjToPickup = null;
         ScriptSimBase targettedsim = null;
         internal bool SomethingToInteract = false;
-        public bool PlayingMusic = false;
+        public MusicPlayingType PlayingMusic = MusicPlayingType.None;
         InteractableObject objToInteract;
         internal InteractableObject sleepingObj = null;
         public SkillData skillData = new SkillData();
@@ -366,6 +366,15 @@ namespace TopDownEditor
         }
 
         /// <summary>
+        /// The callers all pass activeOnly as true: the trait of the buff in effect. The player's buff is
+        /// the one source of traits here, so both values ask the same.
+        /// </summary>
+        internal bool HasActiveTrait(ItemTrait trait, bool activeOnly)
+        {
+            return HasActiveTrait(trait);
+        }
+
+        /// <summary>
         /// Whether the player's buff carries Virility, the trait the status screen marks.
         /// </summary>
         internal bool HasTrait
@@ -411,7 +420,8 @@ namespace TopDownEditor
             return GameStatePlayGame.saveData.PlayerData.KnownInfo.TryGetValue(simID, out known) && known.Contains(info);
         }
 
-        internal void AddKnownInfo(ScriptSim_NPC sim, InfoType info)
+        /// <param name="silently">Passed by scripted introductions; the info is added the same way (no notice is shown either way).</param>
+        internal void AddKnownInfo(ScriptSim_NPC sim, InfoType info, bool silently = false)
         {
             if (sim == null)
                 return;
@@ -902,16 +912,16 @@ namespace TopDownEditor
 
         /// <summary>
         /// The sim says the key's lines to the player: its whole group, or one line when single.
-        /// whenRootsClosed waits until other screens close.
+        /// whenRootsClosed waits until other screens close. Returns the conversation begun.
         /// </summary>
-        internal void TalkToPlayer(ScriptSimBase sim, string key, bool single = false, bool addHistory = false, bool whenRootsClosed = false,
+        internal NewUI.DialogueConversation TalkToPlayer(ScriptSimBase sim, string key, bool single = false, bool addHistory = false, bool whenRootsClosed = false,
             bool delayIfSecondRoot = true, NewUI.DialogueBox.Colors color = NewUI.DialogueBox.Colors.Neutral)
         {
             NewUI.DialogueConversation.Modes mode = single ? NewUI.DialogueConversation.Modes.Single : NewUI.DialogueConversation.Modes.WholeGroup;
             if (whenRootsClosed)
-                NewUI.DialogueConversation.BeginWhenRootsClosed(sim, mode, key, addHistory, color);
+                return NewUI.DialogueConversation.BeginWhenRootsClosed(sim, mode, key, addHistory, color);
             else
-                NewUI.DialogueConversation.Begin(sim, mode, key, delayIfSecondRoot: delayIfSecondRoot);
+                return NewUI.DialogueConversation.Begin(sim, mode, key, delayIfSecondRoot: delayIfSecondRoot);
         }
 
         /// <summary>
@@ -1154,7 +1164,7 @@ namespace TopDownEditor
             }
         }
 
-        private void AddReminder(KeyValuePair<string, List<string>> item)
+        private void AddReminder(KeyValuePair<string, List<Text>> item)
         {
             string item_key = item.Key.Replace("Reminder", "");
             item_key = item_key.Replace("_PC", "");
@@ -1271,7 +1281,8 @@ namespace TopDownEditor
             }
         }
 
-        internal void SetPlayerMode(PlayerMode newmode)
+        /// <param name="force">Passed by screens that set the mode themselves; the mode is set the same way either way.</param>
+        internal void SetPlayerMode(PlayerMode newmode, bool force = false)
         {
             if (playerMode == PlayerMode.HidingInObject)
             {
@@ -1815,6 +1826,16 @@ namespace TopDownEditor
         /// GetRecipeResultSprite uses into RecipeManager.recipes, so recipe items must keep
         /// consecutive ids after that item.
         /// </summary>
+        /// <summary>
+        /// The known recipes that are in the set (inSet) or not in it: the oven takes the baked
+        /// recipes and the stove the others.
+        /// </summary>
+        internal void PopulateKnownRecipes(List<int> knownrecipes, HashSet<int> recipes, bool inSet)
+        {
+            PopulateKnownRecipes(knownrecipes);
+            knownrecipes.RemoveAll(recipe => recipes.Contains(recipe) != inSet);
+        }
+
         internal void PopulateKnownRecipes(List<int> knownrecipes)
 		{
             knownrecipes.Clear();
@@ -2076,7 +2097,8 @@ namespace TopDownEditor
             ui_Book.ResolutionChange();
         }
 
-        internal void ReactToUse(PickupableObject associatedObject)
+        /// <param name="inCombat">True when eaten at a combat campfire; the reaction is the same.</param>
+        internal void ReactToUse(PickupableObject associatedObject, bool inCombat = false)
         {
             if (associatedObject.trait == ItemTraitType.INSOMNIA)
             {
@@ -2549,6 +2571,21 @@ namespace TopDownEditor
         {
             SoundManager.PlaySound("PickUp");
             ActionComponent.ActivatePickup(pickup);
+        }
+
+        /// <summary>
+        /// An item given by a scene, reward or game goes into the inventory (onto a slot with mapToSlot).
+        /// showItemFound holds it up in a banner that any key dismisses, unless suppressItemFound.
+        /// </summary>
+        public void TakePickup(PickupableObject pickup, bool showItemFound, bool suppressItemFound = false, bool mapToSlot = false)
+        {
+            StoreObject(pickup, mapToSlot, suppressItemFound);
+            if (showItemFound && !suppressItemFound)
+            {
+                SoundManager.PlaySound("PickUp");
+                ScreenBannerManager.SetupTextToDisplay(BannerType.Large, "Item Found!", pickup.Name + "\n\n" + pickup.Description, -1, pickup.spriteIdx);
+                SetPlayerMode(PlayerMode.AnyKeyDismissRead);
+            }
         }
 
         internal void StartAlchemist()

@@ -85,6 +85,23 @@ namespace TopDownEditor
                 HappinessCumulative = ((int)CurrentRating + 1 - (int)FriendshipRating.Neutral) * RATING_WIDTH - RATING_WIDTH / 2;
         }
 
+        /// <summary>
+        /// Lowers the score to the start of the rating below, down to Hatred.
+        /// </summary>
+        internal void DropRating()
+        {
+            if (CurrentRating > FriendshipRating.Hatred)
+                HappinessCumulative = ((int)CurrentRating - 1 - (int)FriendshipRating.Neutral) * RATING_WIDTH - RATING_WIDTH / 2;
+        }
+
+        /// <summary>
+        /// Adds the amount (negative to take) to the score.
+        /// </summary>
+        internal void AdjustRating(int amount)
+        {
+            HappinessCumulative += amount;
+        }
+
         internal List<OpinionReaction> GetOpinions()
 
         {
@@ -188,6 +205,52 @@ namespace TopDownEditor
                 GameStatePlayGame.player.eventsController.Add(EventType.NEGATIVE, 0);
             }
 
+        }
+
+        /// <summary>
+        /// A reaction whose score change is scaled: a pleased type adds 20 and a displeased one
+        /// takes 20, extraHappinessReward is added to that, and the sum is multiplied. Eating and
+        /// petting keep their once-per-day limit on HAPPY; other sources have none. An aftereffect
+        /// keeps the bubble up that many more times as long.
+        /// </summary>
+        internal void AddReaction(OpinionType intype, float multiplier, bool eating = false, bool petting = false, int extraHappinessReward = 0, int aftereffect = 0)
+        {
+            if (intype == OpinionType.HAPPY && (eating || petting))
+            {
+                if ((eating ? LastEatingHappinessDay : LastPettingHappinessDay) == GameStatePlayGame.CURRENT_DAY)
+                    return;
+                if (eating)
+                    LastEatingHappinessDay = GameStatePlayGame.CURRENT_DAY;
+                else
+                    LastPettingHappinessDay = GameStatePlayGame.CURRENT_DAY;
+            }
+
+            ActiveOpinions.Add(new OpinionReaction(intype, aftereffect));
+            int change = extraHappinessReward;
+            switch (intype)
+            {
+                case OpinionType.HAPPY:
+                case OpinionType.ADORING:
+                case OpinionType.AMUSED:
+                case OpinionType.OK:
+                case OpinionType.PLAY_BABY:
+                    change += 20;
+                    break;
+                case OpinionType.SAD:
+                case OpinionType.ANGRY:
+                case OpinionType.ANNOYED:
+                case OpinionType.DISGUSTED:
+                case OpinionType.SCARED:
+                case OpinionType.UNHAPPY_BABY:
+                    change -= 20;
+                    break;
+            }
+            change = (int)(change * multiplier);
+            HappinessCumulative += change;
+            if (change > 0)
+                GameStatePlayGame.player.eventsController.Add(EventType.POSITIVE, 0);
+            else if (change < 0)
+                GameStatePlayGame.player.eventsController.Add(EventType.NEGATIVE, 0);
         }
 
         internal bool IsHappyWithPlayer()

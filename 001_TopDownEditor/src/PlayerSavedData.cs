@@ -80,6 +80,12 @@ namespace TopDownEditor
 
 		public List<GiftMail> giftMails = new List<GiftMail>();
 
+		/// <summary>Bags of items waiting for the player, handed over front first by UI_Sack.</summary>
+		public List<Stock> sack = new List<Stock>();
+
+		/// <summary>The spouse's routine for each day of the week, edited in the housekeeping book.</summary>
+		public SimRoutine[] SpouseWeekRoutine = { new SimRoutine(), new SimRoutine(), new SimRoutine(), new SimRoutine(), new SimRoutine(), new SimRoutine(), new SimRoutine() };
+
 		public List<CalendarEvent> KnownEvents = new List<CalendarEvent>();
 
 		public List<MapNode> MapNodes = new List<MapNode>();
@@ -91,6 +97,8 @@ namespace TopDownEditor
 		public HashSet<int> PickedUpBooks = new HashSet<int>();
 
 		public HashSet<int> AcquiredSkills = new HashSet<int>();
+
+		public List<SkillProgress> SkillProgresses = new List<SkillProgress>();
 
 		public HashSet<int> FairweatherItems = new HashSet<int>();
 
@@ -541,6 +549,53 @@ namespace TopDownEditor
 		internal bool HasSkill(SkillID skillID)
 		{
 			return AcquiredSkills.Contains((int)skillID);
+		}
+
+		/// <summary>The progress of each skill tree's master towards their next skill, made the first time it is asked for.</summary>
+		internal SkillProgress FindMatchForSkillProgress(int skillTreeID)
+		{
+			SkillProgress progress = SkillProgresses.Find(p => p.SkillID == skillTreeID);
+			if (progress == null)
+			{
+				progress = new SkillProgress() { SkillID = skillTreeID };
+				SkillProgresses.Add(progress);
+			}
+			return progress;
+		}
+
+		/// <summary>The tree's first skill line the player does not have yet; null when they have them all.</summary>
+		internal SkillLine FindNextSkillToComplete(int skillTreeID)
+		{
+			SkillTree tree;
+			if (SkillTreeManager.SkillTreesLookup == null || !SkillTreeManager.SkillTreesLookup.TryGetValue(skillTreeID, out tree))
+			{
+				return null;
+			}
+			return tree.skillLines.Find(line => !line.HasSkill());
+		}
+
+		/// <summary>The reward of the skill the tree's progress is towards (its next skill), -1 when none is left.</summary>
+		internal int GetSkillProgressReward(int skillTreeID)
+		{
+			SkillLine next = FindNextSkillToComplete(skillTreeID);
+			return next != null ? next.RewardUID : -1;
+		}
+
+		/// <summary>
+		/// The text group told when that skill is learned: the master's name, "SKILL_" and the
+		/// reward, as the first skills' groups are the name and "FIRST_SKILL".
+		/// </summary>
+		internal string GetSkillTag(int skillTreeID)
+		{
+			SkillTree tree;
+			string name = SkillTreeManager.SkillTreesLookup != null && SkillTreeManager.SkillTreesLookup.TryGetValue(skillTreeID, out tree) ? tree.Name : "";
+			return name + "SKILL_" + GetSkillProgressReward(skillTreeID);
+		}
+
+		/// <summary>Forgets the items given towards the tree's next skill, once it is learned.</summary>
+		internal void ClearSkillProgress(int skillTreeID)
+		{
+			SkillProgresses.RemoveAll(p => p.SkillID == skillTreeID);
 		}
 
 		internal void StartGather(GatherInfo gatherInfo)

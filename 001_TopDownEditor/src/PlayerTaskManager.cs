@@ -46,7 +46,8 @@ namespace TopDownEditor
             TaskRotaForDaysInSeason.Add(new TaskRotaDay(new List<int>() { 0, 1, 2, 9 }));
         }
 
-        internal void Update(EventList eventsInCurrentFrame)
+        /// <param name="immediate">True when a screen calls this right after adding an event, outside the game update; the tasks update the same way.</param>
+        internal void Update(EventList eventsInCurrentFrame, bool immediate = false)
         {
             for (int i = 0; i < GameTasks.Count; i++)
             {
@@ -299,6 +300,14 @@ namespace TopDownEditor
             return false;
         }
 
+        /// <summary>
+        /// Whether a task of the type is held, for the target when one is given (-1 for any).
+        /// </summary>
+        internal bool HasTask(TaskType type, int targetID = -1)
+        {
+            return GameTasks.Exists(task => task.taskType == type && (targetID == -1 || task.TargetID == targetID));
+        }
+
         #region Active, story, sequence, date and marriage tasks
         /// <summary>
         /// Indices of the active and story tasks in GameTasks, kept for saving by PrepForSave.
@@ -412,6 +421,14 @@ namespace TopDownEditor
         internal GameTask GetTask(TaskType type)
         {
             return GameTasks.Find(task => task.taskType == type);
+        }
+
+        /// <summary>
+        /// The noticeboard task made from the trigger, null when there is none.
+        /// </summary>
+        internal GameTask GetTask(NoticeboardTaskTrigger trigger)
+        {
+            return GameTasks.Find(task => task.noticeboardTask != null && task.noticeboardTask.TriggerUID == trigger.UID);
         }
 
         internal int GetActiveTasksOfType(TaskType type)

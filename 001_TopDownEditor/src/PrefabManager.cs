@@ -10,8 +10,8 @@ namespace TopDownEditor
 	using MonoProtoFramework;
 
     /// <summary>
-    /// Keeps a prefab list, an ID lookup used while drawing, and per-ID placement counts for the
-    /// current map. The editor and the game each have one (PrefabObject.ManagerToLinkTo).
+    /// Keeps a prefab list, an ID lookup used while drawing, and per-ID placement counts for each
+    /// level. The editor and the game each have one (PrefabObject.ManagerToLinkTo).
     /// </summary>
     public class PrefabManager
     {
@@ -21,7 +21,10 @@ namespace TopDownEditor
         static XmlSerializer deserializer = new XmlSerializer(typeof(List<Prefab>));
 
         public Dictionary<int, Prefab> PrefabsForDrawing = new Dictionary<int, Prefab>();
-        public Dictionary<int, int> PrefabUseCount = new Dictionary<int, int>();
+        /// <summary>
+        /// Placement counts by prefab ID, then by level ID: PrefabUseCount[prefabID][levelID].
+        /// </summary>
+        public Dictionary<int, Dictionary<int, int>> PrefabUseCount = new Dictionary<int, Dictionary<int, int>>();
 
         public List<Prefab> AllPrefabs;
 
@@ -145,11 +148,19 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// How many times the prefab is placed, as last counted.
+        /// How many times the prefab is placed over all levels, as last counted.
         /// </summary>
         internal int GetAllUsesOfPrefab(int prefabID)
         {
-            return PrefabUseCount.TryGetValue(prefabID, out int uses) ? uses : 0;
+            return PrefabUseCount.TryGetValue(prefabID, out Dictionary<int, int> uses) ? uses.Values.Sum() : 0;
+        }
+
+        /// <summary>
+        /// How many times the prefab is placed in one level, as last counted.
+        /// </summary>
+        internal int GetUsesOfPrefabInLevel(int prefabID, int levelID)
+        {
+            return PrefabUseCount.TryGetValue(prefabID, out Dictionary<int, int> uses) && uses.TryGetValue(levelID, out int count) ? count : 0;
         }
 
         /// <summary>
@@ -208,18 +219,30 @@ namespace TopDownEditor
             BaseGame.AddBanner("Merged " + added + " prefabs");
         }
 
-        internal void GenerateUseCountFromMap(List<PrefabObject> prefabObjects)
+        /// <summary>
+        /// Counts the open editor map's placements under its level.
+        /// </summary>
+        internal void GenerateUseCountFromMap(IEnumerable<IPrefab> prefabObjects)
         {
-            // Counts only the given placements; IDs with no placements get no entry rather than
-            // zero.
-            PrefabUseCount.Clear();
-            for (int i = 0; i < prefabObjects.Count; ++i)
+            GenerateUseCountFromMap(prefabObjects, GameStateGameModeEditor.GetCurrentMapID());
+        }
+
+        internal void GenerateUseCountFromMap(IEnumerable<IPrefab> prefabObjects, int levelID)
+        {
+            // The level's old counts are replaced by the given placements; a level with no
+            // placements of an ID gets no entry rather than zero.
+            foreach (Dictionary<int, int> levelCounts in PrefabUseCount.Values)
             {
-                if (PrefabUseCount.ContainsKey(prefabObjects[i].PrefabID) == false)
+                levelCounts.Remove(levelID);
+            }
+            foreach (IPrefab prefab in prefabObjects)
+            {
+                if (PrefabUseCount.ContainsKey(prefab.PrefabID) == false)
                 {
-                    PrefabUseCount.Add(prefabObjects[i].PrefabID, 0);
+                    PrefabUseCount.Add(prefab.PrefabID, new Dictionary<int, int>());
                 }
-                PrefabUseCount[prefabObjects[i].PrefabID]++;
+                PrefabUseCount[prefab.PrefabID].TryGetValue(levelID, out int count);
+                PrefabUseCount[prefab.PrefabID][levelID] = count + 1;
             }
         }
     }
@@ -316,9 +339,9 @@ namespace TopDownEditor
                 scriptableobjcopy.HorizontalFlip = prefabData.HorizontalFlip;
                 scriptableobjcopy.CustomData = prefabData.CustomData;
                 scriptableobjcopy.drawLayer = (DrawLayer)prefabData.Layer;
-                if (scriptableobjcopy is InteractableObject && prefabData.HomeID != -1)
+                if (prefabData.HomeID != -1)
                 {
-                    (scriptableobjcopy as InteractableObject).HomeID = prefabData.HomeID;
+                    scriptableobjcopy.HomeID = prefabData.HomeID;
                 }
 
                 // A zero Size means the placement keeps the template's own size.

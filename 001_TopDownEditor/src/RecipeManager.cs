@@ -63,6 +63,20 @@ namespace TopDownEditor
             }
             return LootManager.GetNewPickupableBasedOnID(found.result);
 		}
+		/// <summary>
+		/// The same by item IDs (a mould and an ore): the recipe needing the most ingredients wins;
+		/// IDs are not used up (see CraftableRecipe.Contains(List&lt;int&gt;)).
+		/// </summary>
+		public static PickupableObject CheckForMix(List<int> itemIDs)
+		{
+			CraftableRecipe found = null;
+			foreach (CraftableRecipe recipe in recipes)
+			{
+				if (recipe.Contains(itemIDs) && (found == null || recipe.ItemsForComboCount > found.ItemsForComboCount))
+					found = recipe;
+			}
+			return found == null ? null : LootManager.GetNewPickupableBasedOnID(found.result);
+		}
         private static CraftableRecipe GetHighestCombo(List<PickupableObject> inPot)
         {
             CraftableRecipe found = null;

@@ -22,7 +22,17 @@ namespace TopDownEditor {
             Drawable = true;
         }
 
+        /// <summary>
+        /// The sprites and tile stamps the interior is built from, placed relative to it. They are
+        /// kept in their own text format (InteriorComponent.Save), not in the prefab XML.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public System.Collections.Generic.List<InteriorComponent> DrawableElements = new System.Collections.Generic.List<InteriorComponent>();
+
         public ScriptObject_Interior(ScriptObject_Interior existing) {
+            foreach (InteriorComponent element in existing.DrawableElements) {
+                DrawableElements.Add(new InteriorComponent(element));
+            }
             DestinationLevel = existing.DestinationLevel;
             // The copy shares the same loaded map as the source.
             linkedMap = existing.linkedMap;
@@ -37,6 +47,69 @@ namespace TopDownEditor {
         public override void Init() {
             base.Init();
             SetDestinationLevel(this.DestinationLevel);
+            foreach (InteriorComponent element in DrawableElements) {
+                element.SetActualPosition(Location.Location);
+            }
+        }
+
+        /// <summary>
+        /// Sets the interior up, giving it a home unless homeID is -1.
+        /// </summary>
+        internal void Init(int homeID) {
+            Init();
+            if (homeID != -1) {
+                HomeID = homeID;
+            }
+        }
+
+        /// <summary>
+        /// Moves each element's pieces so none sits left of or above the element's own position.
+        /// </summary>
+        internal void AdjustToPositiveRelativePositions() {
+            foreach (InteriorComponent element in DrawableElements) {
+                element.AdjustToPositiveRelativePositions();
+            }
+        }
+
+        /// <summary>
+        /// Swaps placeholder tiles in the elements' stamps for the tiles that replace them.
+        /// </summary>
+        internal void FixPlaceholder(System.Collections.Generic.Dictionary<int, int> placeholderToCurrentTiles) {
+            foreach (InteriorComponent element in DrawableElements) {
+                int[,] tiles = element.tileComponent?.tileCollection;
+                for (int x = 0; tiles != null && x < tiles.GetLength(0); x++) {
+                    for (int y = 0; y < tiles.GetLength(1); y++) {
+                        if (placeholderToCurrentTiles.TryGetValue(tiles[x, y], out int current)) {
+                            tiles[x, y] = current;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// True when an element's stamp uses a placeholder or dead tile. Each tile used is counted
+        /// in tileAnalysis under level -1, the interiors.
+        /// </summary>
+        internal bool CheckForPlaceholderOrDead(System.Collections.Generic.Dictionary<int, int> placeholderToCurrentTiles, System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, int>> tileAnalysis) {
+            bool found = false;
+            foreach (InteriorComponent element in DrawableElements) {
+                int[,] tiles = element.tileComponent?.tileCollection;
+                for (int x = 0; tiles != null && x < tiles.GetLength(0); x++) {
+                    for (int y = 0; y < tiles.GetLength(1); y++) {
+                        int tile = tiles[x, y];
+                        if (tile < 0) {
+                            continue;
+                        }
+                        if (!tileAnalysis.ContainsKey(tile)) {
+                            tileAnalysis.Add(tile, new System.Collections.Generic.Dictionary<int, int>());
+                        }
+                        tileAnalysis[tile][-1] = (tileAnalysis[tile].TryGetValue(-1, out int count) ? count : 0) + 1;
+                        found |= placeholderToCurrentTiles.ContainsKey(tile) || BaseGame.allSprites.GetExpandedSprite(tile).Dead;
+                    }
+                }
+            }
+            return found;
         }
 
         public override bool EquivalentTo(object obj) {
@@ -75,6 +148,36 @@ namespace TopDownEditor {
             }
             if (linkedMap != null) {
                 linkedMap.DrawLayeredMap(game, this, Location.Location);
+            }
+            foreach (InteriorComponent element in DrawableElements) {
+                element.Draw(game);
+            }
+        }
+
+        /// <summary>
+        /// The interior editor's view: the elements on the given layers drawn at drawPosition, the
+        /// others faded when alphaNonActive, the active component outlined and, with collision, the
+        /// elements' collision boxes.
+        /// </summary>
+        internal void Draw(BaseGame game, Point drawPosition, int activeElement, int activeComponent, System.Collections.Generic.List<DrawLayer> layers, bool alphaNonActive, bool collision) {
+            for (int i = 0; i < DrawableElements.Count; i++) {
+                InteriorComponent element = DrawableElements[i];
+                if (!layers.Contains(element.layer)) {
+                    continue;
+                }
+                element.SetActualPosition(drawPosition);
+                if (alphaNonActive && i != activeElement) {
+                    element.DrawAlpha(game);
+                } else {
+                    element.Draw(game);
+                }
+                if (i == activeElement && activeComponent >= 0 && activeComponent < element.components.Count) {
+                    game.DrawRectOutline(Color.Gold, element.components[activeComponent].ActualLocation, 1);
+                }
+                if (collision && element.collisionComp != null) {
+                    element.collisionComp.Init(element.Location.Location);
+                    game.DrawColoredRectangle(element.collisionComp.collision, Color.Red * 0.4f);
+                }
             }
         }
 

@@ -28,6 +28,38 @@ namespace TopDownEditor
             Copy(existing);
         }
 
+        /// <summary>
+        /// The sim using the marker, null when it is free.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public ScriptSimBase Occupant;
+
+        public bool Occupied
+        {
+            get { return Occupant != null; }
+        }
+
+        /// <summary>
+        /// Takes the marker for the sim, or frees it with null.
+        /// </summary>
+        internal void Occupy(ScriptSimBase sim)
+        {
+            Occupant = sim;
+        }
+
+        internal bool IsSimOccupying(ScriptSimBase sim)
+        {
+            return sim != null && Occupant == sim;
+        }
+
+        /// <summary>
+        /// Which way a sim at the marker faces: left when the marker is flipped, else right.
+        /// </summary>
+        internal Vector2 GetFacingDirection()
+        {
+            return HorizontalFlip ? new Vector2(-1, 0) : new Vector2(1, 0);
+        }
+
         internal override bool ShouldSave()
         {
             return false;

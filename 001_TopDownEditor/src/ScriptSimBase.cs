@@ -60,7 +60,7 @@ namespace TopDownEditor
     /// Shared base for every sim: movement, animation, hunger, food traits, hits, death and
     /// floating.
     /// </summary>
-    public abstract class ScriptSimBase : IDraw, ISpatialHashObject
+    public abstract class ScriptSimBase : IDraw, ISpatialHashObject, TopDownEditor.NewUI.Screens.IBubbleHelp
     {
         private static double FLOAT_DURATION = 4.0;
         private static int MIN_FLOAT = 57;
@@ -1103,7 +1103,10 @@ namespace TopDownEditor
             return 2;
         }
 
-        internal void ReactToEating(PickupableObject nearestFood)
+        /// <summary>
+        /// showEffects plays the eating sound and particles; eatenUnaided (the sim's own meal) records no FED event for the player.
+        /// </summary>
+        internal void ReactToEating(PickupableObject nearestFood, bool showEffects = true, bool eatenUnaided = false)
         {
             // Favoured food gives 10 fullness and a happy reaction; other food gives 5 and a sad
             // one.
@@ -1122,13 +1125,30 @@ namespace TopDownEditor
                 SummaryInfo = "Doesn't want food";
             // The fed event carries this sim's index in PermanentSims, which is -1 if the sim is
             // not listed.
-            GameStatePlayGame.player.eventsController.Add(EventType.FED, SimManager.PermanentSims.IndexOf(this));
+            if (!eatenUnaided)
+                GameStatePlayGame.player.eventsController.Add(EventType.FED, SimManager.PermanentSims.IndexOf(this));
 
             ReactToTrait(nearestFood.DetermineTrait());
 
+            if (!showEffects)
+                return;
             SoundManager.PlaySound("EatSomething");
             GameStatePlayGame.pengine.AddEmitter(new ParticleEmitter(this.moveComp.Centre, new Vector2(0, -1), 0.5f, 20, 90, 90,
                     10, Color.White, 200, true, false, 0));
+        }
+
+        /// <summary>
+        /// Whether the item trait is active on the sim (see SimSaveData.HasItemTraitActive).
+        /// </summary>
+        internal bool HasItemTrait(ItemTrait trait)
+        {
+            return saveData.HasItemTraitActive(trait);
+        }
+
+        /// <summary>Whether the sim has the Virility trait active, as PlayerEntity.HasTrait tells for the player.</summary>
+        internal bool HasTrait
+        {
+            get { return HasItemTrait(ItemTrait.Virility); }
         }
 
         protected virtual int GetTypeID()
@@ -1301,6 +1321,22 @@ namespace TopDownEditor
             get { return Name; }
         }
 
+        /// <summary>What the sim is doing now, in a word, shown under its name (the pet whistle).</summary>
+        internal string GetStatus()
+        {
+            return Dead ? "Dead" : Sleeping ? "Sleeping" : Eating ? "Eating" : Working ? "Working" : Hungry ? "Hungry" : "Idle";
+        }
+
+        /// <summary>The name with the last word first ("Pott Bramble" for "Bramble Pott"), for sorting by surname.</summary>
+        public string ReverseName
+        {
+            get
+            {
+                int space = Name == null ? -1 : Name.LastIndexOf(' ');
+                return space < 0 ? Name : Name.Substring(space + 1) + " " + Name.Substring(0, space);
+            }
+        }
+
         public LifeStages LifeStage
         {
             get
@@ -1333,6 +1369,35 @@ namespace TopDownEditor
         internal virtual string GetTypeName()
         {
             return "Sim";
+        }
+
+        /// <summary>
+        /// The help bubble's text keys are "Bubble_{type name}_Name" and "_Desc", as for
+        /// interactable objects; sims without a name text get no bubble.
+        /// </summary>
+        public string GetBubbleKey()
+        {
+            return "Bubble_" + GetTypeName();
+        }
+
+        public bool HasBubbleHelp()
+        {
+            return TextManager.DoesTextExist(GetBubbleKey() + "_Name");
+        }
+
+        public string GetBubbleName()
+        {
+            return HasBubbleHelp() ? TextManager.Get(GetBubbleKey() + "_Name") : "";
+        }
+
+        public string GetBubbleDescription()
+        {
+            return TextManager.DoesTextExist(GetBubbleKey() + "_Desc") ? TextManager.Get(GetBubbleKey() + "_Desc") : "";
+        }
+
+        public Rectangle GetBubbleLocation()
+        {
+            return moveComp.Location;
         }
 
         internal virtual string GetDialogueBoxName()
@@ -1422,6 +1487,37 @@ namespace TopDownEditor
         internal virtual void ReactToFollow()
         {
             Opinion.AddReaction(OpinionType.FOLLOW);
+        }
+
+        /// <summary>
+        /// A sim near the player when something happens shows how it feels about it; its opinion
+        /// of the player is left as it is.
+        /// </summary>
+        internal void ReactToEvent(ReactionTrigger trigger, int sourceUID)
+        {
+            Opinion.AddReaction(trigger == ReactionTrigger.POOP || trigger == ReactionTrigger.FART ? OpinionType.DISGUSTED : OpinionType.ANGRY, 0f);
+        }
+
+        /// <summary>
+        /// Takes the last routine override the save holds for this sim, or none.
+        /// </summary>
+        internal void CheckForRoutineOverride()
+        {
+            SimRoutineOverride found = GameStatePlayGame.saveData.simRoutineOverrides.LastOrDefault(o => o.SimID == UniqueID);
+            OverrideRoutine = found?.GetRoutine();
+        }
+
+        /// <summary>
+        /// Sets the order for this hour from the override routine, or else the sim's own; forced,
+        /// the orders it has are dropped first.
+        /// </summary>
+        internal void UpdateOrders(bool force)
+        {
+            if (force)
+            {
+                BrainOrders.ClearAndCleanup();
+            }
+            (OverrideRoutine ?? routine)?.SetBrainOrder(this);
         }
 
         /// <summary>
@@ -1677,9 +1773,9 @@ namespace TopDownEditor
             return Vector2.Distance(moveComp.Position, point) < distance;
         }
 
-        internal bool IsMoveCompCloseEnough(ScriptSimBase other, float distance)
+        internal bool IsMoveCompCloseEnough(MovementComponent other, float distance)
         {
-            return Vector2.Distance(moveComp.Centre, other.moveComp.Centre) < distance;
+            return Vector2.Distance(moveComp.Centre, other.Centre) < distance;
         }
 
         /// <summary>

@@ -180,11 +180,6 @@ namespace TopDownEditor
             return saveData.PermTraits;
         }
 
-        internal bool HasItemTrait(ItemTrait trait)
-        {
-            return saveData.HasItemTraitActive(trait);
-        }
-
         internal void SetActiveTraitEffect(TraitEffect effect)
         {
             saveData.CurrentBuff = effect;

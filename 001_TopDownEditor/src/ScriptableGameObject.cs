@@ -26,10 +26,10 @@ namespace TopDownEditor
         public bool Drawable;
         public bool Updateable;
         public bool IsFlower;
-        public MonoProtoFramework.ItemTraitType trait = MonoProtoFramework.ItemTraitType.NONE;
+        public ItemTraitType trait = ItemTraitType.NONE;
         public int TraitProbability = 100;
         public bool CanSink = true;
-        public MonoProtoFramework.DrawLayer drawLayer = MonoProtoFramework.DrawLayer.PLAYER;
+        public DrawLayer drawLayer = DrawLayer.PLAYER;
         private bool hittable;
         /// <summary>
         /// Runtime state such as water, flip and components is not serialised; it is rebuilt after
@@ -43,10 +43,10 @@ namespace TopDownEditor
         public Rectangle Location;
 
         [XmlIgnore]
-        public MonoProtoFramework.Component_Flower flowerComp;
+        public Component_Flower flowerComp;
         [XmlIgnore]
-        public MonoProtoFramework.Component_InteractPoint interactComp;
-        public MonoProtoFramework.Component_Collision collisionComp;
+        public Component_InteractPoint interactComp;
+        public Component_Collision collisionComp;
 
         /// <summary>
         /// A start time of -1 means that motion is inactive. AtRest depends on all three being -1.
@@ -119,6 +119,11 @@ namespace TopDownEditor
         [XmlIgnore]
         public int CustomData = -1;
 
+        /// <summary>
+        /// The home the object belongs to, -1 for none.
+        /// </summary>
+        public int HomeID = -1;
+
         [XmlIgnore]
         public Component_Light light;
         public Component_Audio audioComponent;
@@ -169,6 +174,24 @@ namespace TopDownEditor
             Draw(game);
         }
 
+        /// <summary>
+        /// Sends a thrown object back the way it came.
+        /// </summary>
+        internal void ReverseThrowDirection()
+        {
+            moveDirection = -moveDirection;
+        }
+
+        /// <summary>
+        /// Starts a thrown object's flight again from where it is, as if freshly thrown.
+        /// </summary>
+        internal void RestartThrowFromHere()
+        {
+            startThrowTime = MonoProtoFramework.BaseGame.gametime.TotalGameTime.TotalSeconds;
+            startX = Location.X;
+            startY = Location.Y;
+        }
+
         public virtual void HandleNewDay(int levelID)
         {
             ReactToDayChange();
@@ -202,7 +225,7 @@ namespace TopDownEditor
             drawLayer = existing.drawLayer;
             if (existing.collisionComp != null)
             {
-                collisionComp = new MonoProtoFramework.Component_Collision(existing.collisionComp);
+                collisionComp = new Component_Collision(existing.collisionComp);
             }
             CustomData = existing.CustomData;
             audioComponent = existing.audioComponent != null ? new Component_Audio(existing.audioComponent) : null;
@@ -218,6 +241,15 @@ namespace TopDownEditor
             SetupComponents();
             InternalID = AllocatedIDs;
             AllocatedIDs++;
+        }
+
+        /// <summary>
+        /// Initialises the object with a placement's custom data (-1 for none).
+        /// </summary>
+        public void Init(int customData)
+        {
+            CustomData = customData;
+            Init();
         }
 
         public virtual bool EquivalentTo(object obj)
@@ -237,7 +269,7 @@ namespace TopDownEditor
         {
             if (IsFlower)
             {
-                flowerComp = new MonoProtoFramework.Component_Flower();
+                flowerComp = new Component_Flower();
             }
             if (collisionComp != null)
             {
@@ -278,15 +310,15 @@ namespace TopDownEditor
             Location.Height = height > 0 ? height : 1;
         }
 
-        public void BounceAround()
+        public void BounceAround(float strength = 1f)
         {
             //FALL/BOUNCE/RANDOM_LOCATION(s)
             startBounceTime = MonoProtoFramework.BaseGame.gametime.TotalGameTime.TotalSeconds;
             startY = Location.Y;
             startX = Location.X;
             drop = false;
-            // Horizontal drift is from -100 to 99 pixels over the whole bounce.
-            xChange = MonoProtoFramework.BaseGame.randgenerator.Next(-100, 100);
+            // Horizontal drift is from -100 to 99 pixels over the whole bounce, times strength.
+            xChange = (int)(MonoProtoFramework.BaseGame.randgenerator.Next(-100, 100) * strength);
         }
 
         internal void ClearMomentum()

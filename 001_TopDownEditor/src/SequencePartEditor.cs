@@ -164,13 +164,13 @@ namespace TopDownEditor
             switch (currentActionToAdd)
             {
                 case ScriptedActionType.SAY_LINE:
-                    return new ScriptedActionCharacterSayLine(5, "TextID");
+                    return new ScriptedActionCharacterSayLine((NPCLookup)5, "TextID");
                 case ScriptedActionType.CLEAR_LINES:
-                    return new ScriptedActionClearCharacterLines(5);
+                    return new ScriptedActionClearCharacterLines((NPCLookup)5);
                 case ScriptedActionType.ADD_EVENT:
                     return new ScriptedActionAddCalendarEvent(1, 2, "EventName", 0, CalendarEventType.DRUIDA_DAY);
                 case ScriptedActionType.ADD_TASK:
-                    return new ScriptedActionAddTask(TaskType.BUY_BUCKET, 1);
+                    return new ScriptedActionAddTask(TaskType.BUY_BUCKET, 1, false);
                 case ScriptedActionType.REMOVE_TASK:
                     return new ScriptedActionRemoveTask(0);
                 case ScriptedActionType.CHANGE_MONEY:
@@ -184,7 +184,7 @@ namespace TopDownEditor
                 case ScriptedActionType.STOP_SEQUENCE:
                     return new ScriptedActionStopSequence(0);
                 case ScriptedActionType.ADD_SEQUENCE_TASK:
-                    return new ScriptedActionAddSequenceTask("Task", "Desc", 1);
+                    return new ScriptedActionAddSequenceTask("Task", "Desc", 1, false);
                 case ScriptedActionType.COMPLETE_SEQUENCE_TASK:
                     return new ScriptedActionCompleteSequenceTask("Sequence Task Name");
                 case ScriptedActionType.COMPLETE_TASK:

@@ -101,7 +101,7 @@ namespace TopDownEditor
                         SimOrder_GoToPoint orderGoToPoint = sim.BrainOrders.Get<SimOrder_GoToPoint>();
                         // The target is within -50 to 49 on each axis of the start position,
                         // because Next's upper bound is exclusive.
-                        orderGoToPoint.SetEndPoint(
+                        orderGoToPoint.SetStartPoint(
                             new Point(
                             sim.StartPosition.X + BaseGame.randgenerator.Next(-50, 50),
                             sim.StartPosition.Y + BaseGame.randgenerator.Next(-50, 50)));

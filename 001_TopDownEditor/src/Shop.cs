@@ -193,7 +193,7 @@ namespace TopDownEditor
             return shopTransaction;
         }
 
-        internal void ProcessTransaction(ShopTransaction shopTransaction, int CustomerID)
+        internal void ProcessTransaction(ShopTransaction shopTransaction, int CustomerID = -1)
         {
             // Only player-owned shops record transactions. For any other shop the whole call does
             // nothing, including the brass, reputation and ledger updates.
@@ -1872,7 +1872,7 @@ namespace TopDownEditor
         {
             ScriptSim_NPC npc = SimManager.CreateSimForShop(this, SimManager.RandomGender(), ScriptedBehaviours.GoodStoreCustomer, false, null, false) as ScriptSim_NPC;
             SimOrder_GoodStoreCustomer simOrder = new SimOrder_GoodStoreCustomer(this);
-            simOrder.Init(npc);
+            simOrder.Init(npc, null);
             List<InteractableObject> podiumsToBrowse = this.FindPodiumsToBrowse(simOrder.firstChoiceLootTable, false);
             // Only the last podium in the browse list is kept. FindPodiumsToBrowse puts random
             // picks at the front, so the favourite podium, when it was added, is the one that
@@ -2118,7 +2118,7 @@ namespace TopDownEditor
             }
         }
 
-        internal void OnEnterLevel(bool leavingLedger)
+        internal void OnEnterLevel(bool leavingLedger = false)
         {
             forge = null;
             if (this.typeOfShop == ShopType.Inn)
@@ -2906,6 +2906,14 @@ namespace TopDownEditor
                     this.Larder_Materials.TryToAddOneItem(uid, starRating);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Stock without a list named goes with the materials.
+        /// </summary>
+        internal void AddStock(int uid, int starRating = 1)
+        {
+            AddStock(StockType.Material, uid, starRating);
         }
 
         internal bool UseOneStockItem(int itemid, int starrating)

@@ -81,7 +81,7 @@ namespace TopDownEditor
                 }
             }
         }
-        internal ShopSpawner CreateCopy(ShopSpawner copyto)
+        internal ShopSpawner CreateCopy(ShopSpawner copyto = null)
         {
             // When copyto is given, the copy is merged into it. Spawners with matching behaviours
             // have their settings overwritten and new behaviours are appended, so nothing is ever

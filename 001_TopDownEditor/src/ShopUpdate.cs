@@ -285,7 +285,7 @@ namespace TopDownEditor
             if (shop != null)
             {
                 OpenShop(shop);
-                ScriptSim_NPC newshopper = SimManager.CreateSimForShop(shop, SimManager.RandomGender(), ScriptedBehaviours.GoodStoreCustomer) as ScriptSim_NPC;
+                ScriptSim_NPC newshopper = SimManager.CreateSimForShop(shop, SimManager.RandomGender(), ScriptedBehaviours.GoodStoreCustomer, false, null, false) as ScriptSim_NPC;
                 // The shopper is only pointed at the plinth the player is currently interacting
                 // with. Otherwise a banner is shown but the shopper is still added, with no target
                 // set.

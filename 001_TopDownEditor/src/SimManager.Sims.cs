@@ -139,6 +139,11 @@ namespace TopDownEditor
             return GetNPCsFromRegion(region, true).Where(npc => !npc.IsPlayerFamily() && !IsSpecialSecretCharacter(npc)).Select(npc => npc.UniqueID).ToList();
         }
 
+        internal static List<int> GrabHavenCharacters(int region)
+        {
+            return GrabHavenCharacters((RegionRep)region);
+        }
+
         /// <summary>
         /// A random living NPC from outside the region, as a visitor to it; index is where it is in
         /// the NPC list, and -1 with an ID of -1 when there is none. Children come only with
@@ -254,6 +259,11 @@ namespace TopDownEditor
             sim.Active = level == GameStatePlayGame.GetCurrentMapID();
         }
 
+        internal static void SetSimToLevel(ScriptSimBase sim, LevelLookup level)
+        {
+            SetSimToLevel(sim, (int)level);
+        }
+
         /// <summary>
         /// The sims' saved data goes into the save, by ID.
         /// </summary>
@@ -332,7 +342,15 @@ namespace TopDownEditor
         /// </summary>
         internal static ScriptSim_NPC CreateScriptedNPC(Point location, ScriptedBehaviours behaviour, Gender gender, int characterID = -1)
         {
-            ScriptSim_NPC npc = CommonCreate(null, location, behaviour, gender);
+            return CreateScriptedNPC(location, behaviour, gender, null, characterID);
+        }
+
+        /// <summary>
+        /// A visitor with the behaviour, drawn as the character given (a random adult of the gender when null).
+        /// </summary>
+        internal static ScriptSim_NPC CreateScriptedNPC(Point location, ScriptedBehaviours behaviour, Gender gender, CharacterInfo character, int characterID = -1)
+        {
+            ScriptSim_NPC npc = CommonCreate(character, location, behaviour, gender);
             if (characterID != -1)
             {
                 SetupNPCBasedOnExisting(npc, characterID);
@@ -392,6 +410,24 @@ namespace TopDownEditor
             if (addToWorld)
             {
                 AddTemporarySim(npc);
+            }
+            return npc;
+        }
+
+        /// <summary>
+        /// A customer of the shop who comes from the region: one of the region's villagers when
+        /// it has any, else a random visitor. The caller adds it to the world.
+        /// </summary>
+        internal static ScriptSimBase CreateSimForShop(Shop shop, Gender gender, ScriptedBehaviours behaviour, bool special, RegionRep? fromRegion)
+        {
+            ScriptSim_NPC npc = (ScriptSim_NPC)CreateSimForShop(shop, gender, behaviour, special, null, false);
+            if (fromRegion != null)
+            {
+                List<int> locals = GrabHavenCharacters(fromRegion.Value);
+                if (locals.Count > 0)
+                {
+                    SetupNPCBasedOnExisting(npc, locals[BaseGame.randgenerator.Next(locals.Count)]);
+                }
             }
             return npc;
         }

@@ -124,7 +124,7 @@ namespace TopDownEditor
 
 					// get dialogue
 					string key = (int)sim.Opinion.CurrentRating >= (int)FriendshipRating.Friendly ? "AnnualDance_Gift_LikesPlayer" : "AnnualDance_Gift_DislikesPlayer";
-					Text text = TextManager.GetLinesByKey(key, "", new ReplacementVariablePair[0])[0];
+					Text text = TextManager.GetLinesByKey(key, "")[0];
 					double waitTime = sim.talkComponent.AddDialogue(text, 2);
 
 					TextManager.AddRecentLookup(key, text);

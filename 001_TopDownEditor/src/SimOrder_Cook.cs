@@ -196,7 +196,7 @@ namespace TopDownEditor
         private int GetSpeedToCook()
         {
             ScriptSim_NPC npc = sim as ScriptSim_NPC;
-            return 200 - npc.stats.GetSpeed(npc.GetCurrentAge()) *2;
+            return 200 - npc.stats.GetSpeed(npc.GetCurrentAge(), npc.GetSpiritEffect(StatType.SPEED)) *2;
         }
 
         private double GetPercentDone()

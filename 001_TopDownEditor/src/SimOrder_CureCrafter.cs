@@ -173,7 +173,7 @@ namespace TopDownEditor
                 // argument, which picks the machine below.
                 craftingMats = 
                     sim.visitingShop.GrabCraftingMaterialsFromStock(
-                        this.npc.stats.GetIntelligence(this.npc.GetCurrentAge()),
+                        this.npc.stats.GetIntelligence(this.npc.GetCurrentAge(), this.npc.GetSpiritEffect(StatType.INTELLIGENCE)),
                         sim.visitingShop.ShopData.currentlyServingOrder.AilmentID,
                         out makingthis,
                         out this.craftingProcess 
@@ -303,7 +303,7 @@ namespace TopDownEditor
                 
                 MonoProtoFramework.UI_Helpers.DrawItemBeingMade(game, 
                     new Point(sim.moveComp.Location.Center.X,
-                    sim.moveComp.Location.Y - 55), makingthis.GetInGameSprite(), GetPercentDone());
+                    sim.moveComp.Location.Y - 55), makingthis.GetInGameSprite(), (float)GetPercentDone());
             }
         }
 

@@ -23,7 +23,7 @@ namespace TopDownEditor
         {
             base.Init(sim, inObject);
 
-            CircleRegion = LevelRegionManager.GetRegion(LevelLookup.Worshipshire, "WORSHIPCIRCLE");
+            CircleRegion = LevelRegionManager.GetRegion((int)LevelLookup.Worshipshire, "WORSHIPCIRCLE");
             Participants.Add(sim);
             UpdateParticipants();
         }

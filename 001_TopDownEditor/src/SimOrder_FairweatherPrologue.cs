@@ -136,9 +136,11 @@ namespace TopDownEditor
                             anim.Update(null);
                             // StartFrame plus CurrentFrame gives the absolute frame index that the
                             // critical frame is stored as. The frame-changed test makes the
-                            // hit-stop and shake fire once, not on every tick spent on that frame.
+                            // hit-stop and shake fire once, not on every tick spent on that frame. An
+                            // animation with no critical frame marked has neither.
                             int diff = anim.StartFrame + anim.CurrentFrame;
-                            if (frame != anim.CurrentFrame && diff == sim.AnimComp.GetAnimInfo(AnimationState.LEFT_EXCITED).CriticalData[0].Frame)
+                            var critical = sim.AnimComp.GetAnimInfo(AnimationState.LEFT_EXCITED).CriticalData;
+                            if (frame != anim.CurrentFrame && critical.Count > 0 && diff == critical[0].Frame)
                             {
                                 BaseGame.HitStop(5);
                                 BaseGame.camera.Shake(4f);
@@ -739,8 +741,8 @@ namespace TopDownEditor
                 // The light grows 12 units per key frame and is capped at 128 from frame 11. It is
                 // added twice with the same rect and colour.
                 int addSize = Math.Min(ksanimframe * 12, 128);
-                GameStatePlayGame.AddNewLightSource(new Rectangle(lp.X - addSize, lp.Y - addSize + 16, addSize * 2, addSize * 2), new Color(255, 255, 128), LightSource.Shapes.Circle, LightSource.LightGroup.Exterior);
-                GameStatePlayGame.AddNewLightSource(new Rectangle(lp.X - addSize, lp.Y - addSize + 16, addSize * 2, addSize * 2), new Color(255, 255, 128), LightSource.Shapes.Circle, LightSource.LightGroup.Exterior);
+                GameStatePlayGame.AddNewLightSource(new LightSource(new Rectangle(lp.X - addSize, lp.Y - addSize + 16, addSize * 2, addSize * 2), new Color(255, 255, 128), LightSource.Shapes.Circle, LightSource.LightGroup.Exterior));
+                GameStatePlayGame.AddNewLightSource(new LightSource(new Rectangle(lp.X - addSize, lp.Y - addSize + 16, addSize * 2, addSize * 2), new Color(255, 255, 128), LightSource.Shapes.Circle, LightSource.LightGroup.Exterior));
                 UI_Helpers.DrawCenteredExpandedSpriteAndGetDrawnSize(game, 14759 + ksanimframe, lp);
             }
         }

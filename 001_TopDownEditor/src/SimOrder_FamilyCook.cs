@@ -202,7 +202,7 @@ namespace TopDownEditor
         private int GetSpeedToCook()
         {
             ScriptSim_NPC npc = sim as ScriptSim_NPC;
-            return 2000 - npc.stats.GetSpeed(npc.GetCurrentAge()) * 2;
+            return 2000 - npc.stats.GetSpeed(npc.GetCurrentAge(), npc.GetSpiritEffect(StatType.SPEED)) * 2;
         }
 
         private double GetPercentDone()

@@ -28,7 +28,7 @@ namespace TopDownEditor
 		{
 			base.Init(sim, inObject);
 
-			followSpot = GameStatePlayGame.player.AssignFollowSpot(sim);
+			followSpot = GameStatePlayGame.player.followPointController.AssignFollowSpot(sim);
 			// This subscription is held for as long as the order lives; cleanup shown here
 			// releases the follow spot but not this handler.
 			GameStatePlayGame.player.ThrownObject += PlayerObjectThrown;
@@ -93,7 +93,7 @@ namespace TopDownEditor
 						(int)GameStatePlayGame.player.MovementComp.Centre.Y + followSpot.RelativeOffset.Y);
 				}
 
-				digPoint = GameStatePlayGame.FindDigPointNearby(GameStatePlayGame.player.MovementComp.Centre);
+				digPoint = GameStatePlayGame.FindDigPointNearby(GameStatePlayGame.player.MovementComp.Centre, 400);
 
 
 				digSpotState = digPoint != null ? DogDigSpotState.Found : DogDigSpotState.None;
@@ -105,7 +105,7 @@ namespace TopDownEditor
 			if (followSpot == null || GameStatePlayGame.currentMap.DoesPositionHaveCollision(GameStatePlayGame.player.MovementComp.Centre.ToPoint() + followSpot.RelativeOffset))
 			{
 				GameStatePlayGame.player.RemoveFollowSpot(sim);
-				followSpot = GameStatePlayGame.player.AssignFollowSpot(sim);
+				followSpot = GameStatePlayGame.player.followPointController.AssignFollowSpot(sim);
 			}
 
 			// Speed boost grows with distance: 3.5 beyond 500, 2.5 beyond 300, and close by it
@@ -192,7 +192,7 @@ namespace TopDownEditor
 			}
 			else
 			{
-				var o = GameStatePlayGame.FindPickupableNearby(GameStatePlayGame.player.MovementComp.Centre);
+				var o = GameStatePlayGame.FindPickupableNearby(GameStatePlayGame.player.MovementComp.Centre, 400);
 				if (o != null)
 				{
 					// Balls are left alone; any other nearby pickup draws the dog over to bark at

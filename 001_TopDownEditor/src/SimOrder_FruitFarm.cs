@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using System.Collections.Generic;
+using System.Linq;
 using TopDownEditor.NewUI;
 using TopDownEditor.NewUI.Overlays;
 using TopDownEditor.NewUI.Screens;
@@ -42,7 +43,7 @@ namespace TopDownEditor
 					if (this.gardenPoints[this.Current].type == InteractType.TreeShake && this.gardenPoints[this.Current].CanTreeShake())
 					{
 						int lootTable = this.gardenPoints[this.Current].GetLootTable(true);
-						this.ToStore.AddRange(LootManager.GetLoot(0, 0, lootTable, false, 0));
+						this.ToStore.AddRange(LootManager.GetLoot(0, 0, lootTable, false, 0).OfType<PickupableObject>());
 						this.gardenPoints[this.Current].ClearCollectablesFromTree();
 						// Each tree is dropped once harvested or found unusable, so the loop
 						// always shrinks the list and ends.

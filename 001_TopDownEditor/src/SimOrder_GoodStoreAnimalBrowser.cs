@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using TopDownEditor.NewUI.Overlays;
 using BaseGameUI = MonoProtoFramework.UI_Helpers;
-using PlayerInfo = MonoProtoFramework.PlayerInfo;
 using BaseGameMP = MonoProtoFramework.BaseGame;
 using SpriteTypes = MonoProtoFramework.NewSprites.SpriteTypes;
 

@@ -400,7 +400,7 @@ namespace TopDownEditor
                     // The base cost uses the stall's quality, and the paid price is first adjusted
                     // by the shop's charm. The last argument is true when the item is in this
                     // customer's preferred table.
-                    int reputationForItem = Editor_PriceSatisfaction.GetReputationForPrice(LootManager.GetItemCost(myOrder.ItemID, podiums[0].stall.quality), shop.ConvertPriceForCharm(myOrder.Price), podiums[0].stall.quality, shop.shopStats,
+                    int reputationForItem = Editor_PriceSatisfaction.GetReputationForPrice(LootManager.FullItemLookup[myOrder.ItemID].GetRewardPriceBasedOnRating(podiums[0].stall.quality), shop.ConvertPriceForCharm(myOrder.Price), podiums[0].stall.quality, shop.shopStats,
                     shop.GetServiceEffect(), LootManager.LootTables[firstChoiceLootTable].ContainsItemID(myOrder.ItemID));
 
                     // The stored rep is scaled by the shop's specialisation boost. The floating

@@ -98,7 +98,7 @@ namespace TopDownEditor
 				if (this.sim.IsPlayerVisible(300f, false))
 				{
 					GameStatePlayGame.player.MovementComp.TurnToFaceObject(this.sim.moveComp.Centre);
-					GameStatePlayGame.player.TalkToPlayer(this.sim, "GoodStoreOutro", true, false, true, false, DialogueBox.Colors.Neutral, false);
+					GameStatePlayGame.player.TalkToPlayer(this.sim, "GoodStoreOutro", true, false, true, false, DialogueBox.Colors.Neutral);
 					this.sim.SetStopByPlayerTarget(true);
 					Shop shopForHomeID = GameStatePlayGame.saveData.GetShopForHomeID(this.sim.AssociatedHome);
 					if (shopForHomeID != null)

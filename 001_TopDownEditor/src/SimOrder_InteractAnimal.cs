@@ -1,3 +1,4 @@
+using MonoProtoFramework;
 using MonoProtoFramework.Entity;
 using System;
 using System.Collections.Generic;

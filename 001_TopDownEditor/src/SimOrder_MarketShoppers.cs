@@ -100,7 +100,7 @@ namespace TopDownEditor
                                 if (BaseGame.randgenerator.Next(100 + linkedData.AUCTION_PRICE * 300) == 0)
                                 {
                                     sim.talkComponent.AddDialogue(TextManager.GiveMeRandomTextFromGroup("Auction_BidRaise", true, ""), 0.8);
-                                    linkedData.RaisedBid(sim.Name, sim.moveComp.Location.Center, Spent);
+                                    linkedData.RaisedBid(sim.Name, sim.moveComp.Location.Center, Spent, sim);
                                 }
                             }
                         }

@@ -112,6 +112,19 @@ namespace TopDownEditor
 
             sleepCount = 500;
         }
+
+        /// <summary>
+        /// Starts the sleep over: the sleep point is left and looked for again, and the sim wakes.
+        /// </summary>
+        internal void ResetSleepForCutscene()
+        {
+            if (sleepPoint != null && sim.Sleeping)
+            {
+                sleepPoint.LeftItem(sim);
+            }
+            sleepPoint = null;
+            Cleanup();
+        }
     }
 
     public class SimOrder_Sleep : SimOrder

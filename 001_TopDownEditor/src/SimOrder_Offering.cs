@@ -1,6 +1,7 @@
 using MonoProtoFramework;
 using Microsoft.Xna.Framework;
 using System;
+using TopDownEditor.NewUI;
 using TopDownEditor.NewUI.Overlays;
 using TopDownEditor.NewUI.Screens;
 

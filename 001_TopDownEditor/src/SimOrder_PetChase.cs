@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using MonoProtoFramework;
 using MonoProtoFramework.Entity;
 using System;
 using System.Collections.Generic;

@@ -248,7 +248,7 @@ namespace TopDownEditor
                     {
                         break;
                     }
-                    ScreenBannerManager.SetupTextToDisplay(BannerType.Large, TextManager.Get("MovementInstructionsTitle"), TextManager.GiveMeTextFromSingleLineGroup("MovementInstructions", null), -1, -1, -1, overridecutscenestate: true);         // Or show text and flag up that the player needs to move
+                    ScreenBannerManager.SetupTextToDisplay(BannerType.Large, TextManager.Get("MovementInstructionsTitle"), TextManager.GiveMeTextFromSingleLineGroup("MovementInstructions", null), -1, -1, -1);         // Or show text and flag up that the player needs to move
                     pottTaskState = PottTaskState.ON_TRIGGER;
                     break;
 

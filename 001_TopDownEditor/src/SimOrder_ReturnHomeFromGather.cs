@@ -26,7 +26,7 @@ namespace TopDownEditor
             // Also true before any move if no rack was found.
             if (sim.HasReachedDestination())
             {
-                List<PickupableObject> list = sim.saveData.GatheredItems;
+                List<Stock> list = sim.saveData.GatheredItems;
 
                 GameStatePlayGame.saveData.ClearNPCRoutineOverride(sim.UniqueID, NPCRoutineOverride.ReturnFromGather);
                 // Removes SimOrder_ReturnHome by type, not this order type.

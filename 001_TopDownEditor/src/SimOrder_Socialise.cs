@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using System;
 using System.Collections.Generic;
+using TopDownEditor.NewUI.Screens;
 namespace TopDownEditor
 {
     /// <summary>

@@ -307,6 +307,17 @@ namespace TopDownEditor
         /// <summary>The order's steps, for orders that run as a sequence of states.</summary>
         public MonoProtoFramework.Entity.SimpleStateMachine StateMachine;
         private Dictionary<string, string> cachedLines;
+        private string cachedGroup = "";
+
+        /// <summary>
+        /// The tag last asked of GetCachedLine; setting it to "" forgets the cached lines, so new
+        /// ones are picked.
+        /// </summary>
+        protected string CachedGroup
+        {
+            get { return cachedGroup; }
+            set { cachedGroup = value; if (string.IsNullOrEmpty(value)) cachedLines?.Clear(); }
+        }
 
         /// <summary>
         /// The text for tag, picked once per order, so the sim repeats the same line.
@@ -316,6 +327,7 @@ namespace TopDownEditor
             if (cachedLines == null)
                 cachedLines = new Dictionary<string, string>();
             string line;
+            cachedGroup = tag;
             if (!cachedLines.TryGetValue(tag, out line))
             {
                 line = TextManager.GiveMeText(tag);

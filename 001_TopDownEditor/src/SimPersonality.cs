@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 
 namespace TopDownEditor
@@ -80,49 +82,18 @@ namespace TopDownEditor
                 HandleHunger();
                 return;
             }
-            // Narcolepsy lasts for NarcoEffectCount updates (5000 from ActivateNarcolepsy), not
-            // game hours.
-            if (NarcoEffectCount > 0)
-            {
-                NarcoEffectCount--;
-                if (NarcoEffectCount == 0)
-                    Narcoleptic = false;
-            }
-            // Next(500)==1 is a 1 in 500 chance per update of dropping into narco sleep.
-            if (Narcoleptic && BaseGame.randgenerator.Next(500) == 1)
-            {
-                sim.BrainOrders.PushToTop<SimOrder_NarcoSleep>();
-            }
+            HandleNarcolepsy();
             // Forced sleep counts down in game hours, not updates, and blocks every other
             // behaviour until it reaches zero.
             if (ForcedSleepTimeRemaining > 0)
             {
-                if (!sim.BrainOrders.IsTop<SimOrder_Sleep>())
-                {
-                    sim.ClearDestination();
-                    sim.BrainOrders.PushToTop<SimOrder_Sleep>();
-                    if (sim is ScriptSim_NPC && sim.IsOnScreen())
-                        SoundManager.PlaySound("Yawn");
-                    sim.SummaryInfo = "Forced Sleep";
-                }
-                // SummaryInfo is only rewritten on an hour change, so "Forced Sleep" stays shown
-                // between hours.
-                if (GameStatePlayGame.HourChanged)
-                {
-                    ForcedSleepTimeRemaining--;
-                    if (ForcedSleepTimeRemaining == 0 && sim.FullnessLevel<5)
-                        sim.SummaryInfo = "Hungry";
-                    else
-                        sim.SummaryInfo = "Idle";
-                }
-
-
+                HandleForceSleep();
                 return;
             }
 
             // Music keeps re-arming forced sleep at 2 hours each update while the player is within
             // 300, so sleep only starts counting down once the music stops or the player leaves.
-            if (GameStatePlayGame.player.PlayingMusic && sim.IsPlayerVisible(300))
+            if (GameStatePlayGame.player.PlayingMusic == MusicPlayingType.LuteSleep && sim.IsPlayerVisible(300))
                 ForcedSleepTimeRemaining = 2;
 
             if (sim.BrainOrders.IsTop<SimOrder_NarcoSleep>())
@@ -307,6 +278,169 @@ namespace TopDownEditor
                 }
             }
         }
+
+        /// <summary>
+        /// Narcolepsy lasts for NarcoEffectCount updates (5000 from ActivateNarcolepsy), not game
+        /// hours; while it lasts there is a 1 in 500 chance per update of dropping into narco sleep.
+        /// </summary>
+        protected void HandleNarcolepsy()
+        {
+            if (NarcoEffectCount > 0)
+            {
+                NarcoEffectCount--;
+                if (NarcoEffectCount == 0)
+                    Narcoleptic = false;
+            }
+            // Next(500)==1 is a 1 in 500 chance per update of dropping into narco sleep.
+            if (Narcoleptic && BaseGame.randgenerator.Next(500) == 1)
+            {
+                sim.BrainOrders.PushToTop<SimOrder_NarcoSleep>();
+            }
+        }
+
+        /// <summary>
+        /// Keeps the sim asleep while ForcedSleepTimeRemaining lasts, counting it down each game
+        /// hour.
+        /// </summary>
+        protected void HandleForceSleep()
+        {
+            if (!sim.BrainOrders.IsTop<SimOrder_Sleep>())
+            {
+                sim.ClearDestination();
+                sim.BrainOrders.PushToTop<SimOrder_Sleep>();
+                if (sim is ScriptSim_NPC && sim.IsOnScreen())
+                    SoundManager.PlaySound("Yawn");
+                sim.SummaryInfo = "Forced Sleep";
+            }
+            // SummaryInfo is only rewritten on an hour change, so "Forced Sleep" stays shown
+            // between hours.
+            if (GameStatePlayGame.HourChanged)
+            {
+                ForcedSleepTimeRemaining--;
+                if (ForcedSleepTimeRemaining == 0 && sim.FullnessLevel<5)
+                    sim.SummaryInfo = "Hungry";
+                else
+                    sim.SummaryInfo = "Idle";
+            }
+        }
+
+        /// <summary>
+        /// Sends an animal to relieve itself (the order drops its poop), then clears the expected
+        /// hour and the urgency; under laxative the urgency stays at 9 and the effect usually
+        /// carries on. The map keeps its droppings as plain areas, so collectable and poopType
+        /// are not kept.
+        /// </summary>
+        protected void HandleToilet(bool collectable, BottleContent poopType)
+        {
+            if (!sim.BrainOrders.IsTop<SimOrder_Poop>())
+            {
+                sim.SummaryInfo = "Needs loo";
+                sim.BrainOrders.PushToTop<SimOrder_Poop>();
+                sim.expectedToiletHour = -1;
+                expectedToiletHour = -1;
+                if (ToiletUrgency >= 10)
+                {
+                    ToiletUrgency = UnderLaxativeEffect ? 9 : 0;
+                    UnderLaxativeEffect = BaseGame.randgenerator.Next(100) < 95;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The shared update of pets. Following, staying, forced sleep and night sleep come first,
+        /// as for the other animals. Otherwise, once the running order lets pet AI interrupt it (or
+        /// there is none), the pet follows a player carrying something it likes (its food, or one
+        /// of fetchItems), and else starts its next activity picked by weight.
+        /// </summary>
+        protected void PetSharedUpdate(WeightedChoice<PetActivityType> activityChoice, List<ItemLookup> fetchItems)
+        {
+            HandleNarcolepsy();
+            if (toldToFollow || sim.BrainOrders.IsTopOrder(SimActivity.STAY))
+            {
+                HandleHunger();
+                return;
+            }
+            if (ForcedSleepTimeRemaining > 0)
+            {
+                HandleForceSleep();
+                return;
+            }
+            if (GameStatePlayGame.player.PlayingMusic == MusicPlayingType.LuteSleep && sim.IsPlayerVisible(300))
+            {
+                ForcedSleepTimeRemaining = 2;
+                return;
+            }
+            if (GameStatePlayGame.TimeOfDay >= sim.SleepTime && (sim.RiseTime < sim.SleepTime || GameStatePlayGame.TimeOfDay < sim.RiseTime))
+            {
+                if (!sim.BrainOrders.IsTop<SimOrder_Sleep>())
+                {
+                    sim.ClearDestination();
+                    sim.BrainOrders.PushToTop<SimOrder_Sleep>();
+                }
+                return;
+            }
+            if (sim.BrainOrders.IsTop<SimOrder_Sleep>())
+            {
+                sim.BrainOrders.RemoveAndCleanup<SimOrder_Sleep>();
+                return;
+            }
+            if (sim.FullnessLevel < 5 && ChasesFood)
+            {
+                HandleHunger();
+                return;
+            }
+
+            SimOrder top = sim.BrainOrders.GetTop();
+            if (top != null && !top.PetAICanInterrupt())
+                return;
+
+            PickupableObject held = GameStatePlayGame.player.ActionComponent.objInHands;
+            if ((IsPlayerCarryingSomethingILike() || (fetchItems != null && held != null && fetchItems.Contains(held.GetItemLookup()))) && sim.IsPlayerVisible(400))
+            {
+                if (!sim.BrainOrders.IsTop<SimOrder_FollowObjectILike>())
+                    sim.BrainOrders.PushTopOrder(new SimOrder_FollowObjectILike());
+                return;
+            }
+            if (top != null)
+                return;
+
+            bool onCurrentMap = sim.CurrentLevel == GameStatePlayGame.GetCurrentMapID();
+            PetActivityType activity = activityChoice.Choose();
+            switch (activity)
+            {
+                case PetActivityType.InterestPoint:
+                    if (onCurrentMap && GameStatePlayGame.currentMap.MapInterestPoints.Count > 0)
+                        sim.BrainOrders.PushTopOrder(new SimOrder_WanderToInterestPoint(GameStatePlayGame.currentMap.MapInterestPoints.GetRandomItem(), BaseGame.randgenerator.Next(2, 6), TopDownMap.ACTUAL_TILE_SIZE * 2));
+                    break;
+                case PetActivityType.ScareAnimal:
+                case PetActivityType.ChaseAnimal:
+                    bool scare = activity == PetActivityType.ScareAnimal;
+                    List<AnimalType> types = scare ? GetPetScareAnimalTypes() : GetPetChaseAnimalTypes();
+                    List<ScriptSimBase> targets = SimManager.GetAllActiveSims().FindAll(other => other != sim && other.CurrentLevel == sim.CurrentLevel
+                        && other is ScriptSim_Animal animal && types.Contains(animal.animalType) && Vector2.Distance(other.moveComp.Centre, sim.moveComp.Centre) < 500
+                        && (other.BrainOrders.GetTop() == null || other.BrainOrders.GetTop().PetAICanInterrupt()));
+                    if (targets.Count > 0)
+                        sim.BrainOrders.PushTopOrder(scare ? (SimOrder)new SimOrder_ScareSim(targets.GetRandomItem()) : new SimOrder_PetChase(true, targets.GetRandomItem()));
+                    break;
+                case PetActivityType.TempSleep:
+                    sim.BrainOrders.PushTopOrder(new SimOrder_PetSleep(PET_SLEEP_REGION, BaseGame.randgenerator.Next(1, 3)));
+                    break;
+                case PetActivityType.WatchFish:
+                    GameObject_Fish fish = onCurrentMap ? GameStatePlayGame.currentMap.DynamicGameObjects.OfType<GameObject_Fish>()
+                        .OrderBy(f => Vector2.Distance(f.Location.Center.ToVector2(), sim.moveComp.Centre)).FirstOrDefault() : null;
+                    if (fish != null && Vector2.Distance(fish.Location.Center.ToVector2(), sim.moveComp.Centre) < 600)
+                        sim.BrainOrders.PushTopOrder(new SimOrder_WatchFish(fish));
+                    break;
+                default:
+                    sim.BrainOrders.PushTopOrder(new SimOrder_IdleForSeconds(BaseGame.randgenerator.Next(3, 9)));
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Pets take a nap in a level region whose name holds this.
+        /// </summary>
+        public const string PET_SLEEP_REGION = "Sleep";
 
         /// <summary>
         /// Shared hunger logic: nearby food first, then a spill, then following a player carrying

@@ -7,7 +7,6 @@ using TopDownEditor.NewUI;
 using TopDownEditor.NewUI.Screens;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using static TopDownEditor.BehaviourTreeNode;
 using Microsoft.Win32;
 using TopDownEditor.Combat;
 using Newtonsoft.Json;
@@ -201,7 +200,7 @@ namespace TopDownEditor
             /// context. Otherwise, adding a line drops every queued unimportant line, so at most
             /// one unimportant line is ever pending, and it is the newest.
             /// </summary>
-            public void AddLineToSay(string key, TextType type, bool important, int lineID = -1, TextContextType contextType = TextContextType.General)
+            public void AddLineToSay(string key, TextType type, bool important = false, int lineID = -1, TextContextType contextType = TextContextType.General)
             {
                 if (HasLine(key))
                 {

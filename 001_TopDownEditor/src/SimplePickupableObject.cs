@@ -17,6 +17,10 @@ namespace TopDownEditor
         [XmlIgnore]
         public int PickupID = -1;
         public int StandinForObjectID;
+        /// <summary>
+        /// The rating of the item picked up, 1 to 5.
+        /// </summary>
+        public int StarRating = 1;
         private Point highlightPoint;
         private int highlightSize = 12;
         private double pulseOffset = 0.2;
@@ -40,6 +44,14 @@ namespace TopDownEditor
             Setup();
         }
 
+        /// <summary>
+        /// The item the pickup stands in for.
+        /// </summary>
+        public ItemLookup item
+        {
+            get { return (ItemLookup)StandinForObjectID; }
+        }
+
         private void Setup()
         {
             this.Updateable = true;
@@ -50,6 +62,7 @@ namespace TopDownEditor
         {
             Copy(existing);
             this.StandinForObjectID = existing.StandinForObjectID;
+            this.StarRating = existing.StarRating;
             Setup();
         }
 

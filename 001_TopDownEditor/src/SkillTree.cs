@@ -70,6 +70,41 @@ namespace TopDownEditor {
 			Name = SimManager.PermanentSimLookup[CharacterID].Name;
 		}
 
+		/// <summary>Moves the highlight up or down the skill lines, stopping at the ends.</summary>
+		internal void MoveHighlightUp() {
+			if(currentHighlight > 0) currentHighlight--;
+		}
+
+		internal void MoveHighlightDown() {
+			if(currentHighlight < skillLines.Count - 1) currentHighlight++;
+		}
+
+		/// <summary>Plays the master's idle animation.</summary>
+		internal void Update() {
+			anim?.Update();
+		}
+
+		/// <summary>
+		/// The master, then one row per skill line: the items it asks for and its reward. The
+		/// highlighted row is outlined, and the first line not yet had shakes by
+		/// ShakeSkillToComplete pixels while it is being completed.
+		/// </summary>
+		internal void Draw(BaseGame game) {
+			anim?.Draw(game, new Microsoft.Xna.Framework.Rectangle(120, 160, 128, 128), Microsoft.Xna.Framework.Color.White);
+			int toComplete = skillLines.FindIndex(line => !line.HasSkill());
+			for(int i = 0; i < skillLines.Count; i++) {
+				int shake = i == toComplete && ShakeSkillToComplete > 0 ? BaseGame.randgenerator.Next(-ShakeSkillToComplete, ShakeSkillToComplete + 1) : 0;
+				int y = 160 + i * 90;
+				for(int j = 0; j < skillLines[i].ItemIDs.Count; j++) {
+					UI_Skill.DrawItem(game, skillLines[i].ItemIDs[j], 340 + j * 100 + shake, y + 40);
+				}
+				UI_Skill.DrawItem(game, skillLines[i].RewardUID, 340 + skillLines[i].ItemIDs.Count * 100 + 60 + shake, y + 40);
+				if(i == currentHighlight) {
+					game.DrawRectOutline(Microsoft.Xna.Framework.Color.Gold, new Microsoft.Xna.Framework.Rectangle(280, y, (skillLines[i].ItemIDs.Count + 1) * 100 + 80, 80), 2);
+				}
+			}
+		}
+
 		internal bool HasSkills() {
 			for(int i = 0; i < skillLines.Count; i++) {
 				if(!skillLines[i].HasSkill()) {

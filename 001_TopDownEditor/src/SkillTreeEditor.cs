@@ -80,7 +80,7 @@ namespace TopDownEditor
                     // GivesSkill, so each case gets its own picker.
                     if (selectedLine.GivesSkill == false)
                     {
-                        helperEditor = new ItemPicker(selectedLine.RewardUID, PickedItem);
+                        helperEditor = new ItemPicker(selectedLine.RewardUID, PickedItem, PickupType.MAX);
                     }
                     else
                     {
@@ -109,7 +109,7 @@ namespace TopDownEditor
             {
                 if (BaseGame.mouseInput.mouseLeftClickedOnScreen)
                 {
-                    helperEditor = new ItemPicker(selectedLine.ItemIDs[selectedItemToChange], PickedItem);
+                    helperEditor = new ItemPicker(selectedLine.ItemIDs[selectedItemToChange], PickedItem, PickupType.MAX);
                 }
 
                 // At least one item is always kept, so a line never ends up with no requirement.

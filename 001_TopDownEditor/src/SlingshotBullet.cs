@@ -15,6 +15,12 @@ namespace TopDownEditor
 
         private MonoProtoFramework.NewSprites.NewSprite sprite;
 
+        /// <summary>
+        /// This version's throw carries the bullet's height in its Location, so it keeps none of
+        /// its own above it.
+        /// </summary>
+        private const float height = 0f;
+
         private bool hit;
         private int life;
         private float alpha;
@@ -54,13 +60,13 @@ namespace TopDownEditor
 
             PlayerEntity player = GameStatePlayGame.player;
             // Only one hit is counted per bullet, and only while it is still moving.
-            if (!hit && throwSpeed > 0f)
+            if (!hit && Thrown)
             {
                 // A 6x6 box around the centre, shifted down by twice the height, so the hit test
                 // follows where the sprite is drawn.
                 Rectangle temp = new Rectangle(Location.Center.X - 3, Location.Center.Y - 3 + 2 * (int)height, 6, 6);
                 
-                if (player.parent.CheckForHits(temp, player.MovementComp.Centre, null, 0, false, this.attackId, false, true))
+                if (player.parent.CheckForHits(temp, player.MovementComp.Centre, null, false, false))
                 {
                     // The first hit only arms XP gaining on the mapping; tool XP is awarded from
                     // the next hit onwards.
@@ -75,7 +81,7 @@ namespace TopDownEditor
 
                     // Clearing the travelled distance before reversing lets the bounce fly a fresh
                     // throw distance.
-                    throwLaunchedProjectileDistance = 0;
+                    RestartThrowFromHere();
                     this.ReverseThrowDirection();
 
                     SoundManager.PlayTracked("SlingshotHit", Location.Center.ToVector2());

@@ -91,11 +91,12 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// The star rating of the contents, 1 when they have none.
+        /// The star rating of the contents, 1 when they have none; set on the container.
         /// </summary>
         internal int StarRating
         {
             get { return container != null && DoesContentHaveStarRating() ? container.ContentStarRating : 1; }
+            set { if (container != null) container.ContentStarRating = value; }
         }
 
         internal bool DoesContentHaveStarRating()

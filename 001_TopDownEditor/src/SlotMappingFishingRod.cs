@@ -735,7 +735,7 @@ namespace TopDownEditor
 		{
 			if (RightTriggerDownStart != -1)
 			{
-				parent.PlayingMusic = true;
+				parent.PlayingMusic = MusicPlayingType.LuteSleep;
 
 				if (sound == null)
 					sound = SoundManager.PlayLoopingSound("LuteMusic");
@@ -760,7 +760,7 @@ namespace TopDownEditor
 				sound = null;
 			}
 			// This clears the flag on the shared player, not on the parent passed in.
-			GameStatePlayGame.player.PlayingMusic = false;
+			GameStatePlayGame.player.PlayingMusic = MusicPlayingType.None;
 		}
 	}
 

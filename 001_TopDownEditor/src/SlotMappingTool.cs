@@ -218,7 +218,7 @@ namespace TopDownEditor
                         // timestamp drives how long the XP bar shows.
                         if (parent.parent.DigAtLocation())
                         {
-                            GameStatePlayGame.player.skillData.Explorer.GainXP(1);
+                            GameStatePlayGame.player.skillData.Explorer.GainXP(1, "");
                             XPBarStart = BaseGame.gametime.TotalGameTime.TotalSeconds;
                         }
                     }

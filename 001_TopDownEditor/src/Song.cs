@@ -92,7 +92,7 @@ namespace TopDownEditor {
 					GameStatePlayGame.tempMusic.actionOnZeroVolume = OnEndVolumeZero.StartQueued;
 					GameStatePlayGame.FadeTempMusicAndResumeLevelMusic();
 				} else {
-					SoundManager.FadeOutSound(currentMusic, 1, OnEndVolumeZero.StartQueued);
+					GameStatePlayGame.FadeContainer(currentMusic, 0, OnEndVolumeZero.StartQueued);
 				}
 				ActiveMusicName = "";
 				currentMusic = null;

@@ -14,6 +14,10 @@ namespace TopDownEditor
         public int MainSpawn;
         public int RainSpawn;
         public int OtherSpawn;
+        /// <summary>
+        /// The kind of place the preset spawns at.
+        /// </summary>
+        public SpawnCircumstance spawnCircumstance = SpawnCircumstance.Any;
 
         /// <summary>
         /// Default fields keep Pond false and spawn indices 0 unless set by an initializer.
@@ -24,7 +28,9 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Reads a line in the form ToString writes: Name|Pond|SpawnCount|MainSpawn|RainSpawn|OtherSpawn.
+        /// Reads a line in the form ToString writes:
+        /// Name|Pond|SpawnCount|MainSpawn|RainSpawn|OtherSpawn|Circumstance. Without the last field
+        /// a pond preset is for a pond and any other for anywhere.
         /// </summary>
         public SpawnPreset(string line)
         {
@@ -35,11 +41,12 @@ namespace TopDownEditor
             MainSpawn = int.Parse(split[3]);
             RainSpawn = int.Parse(split[4]);
             OtherSpawn = int.Parse(split[5]);
+            spawnCircumstance = split.Length > 6 ? (SpawnCircumstance)int.Parse(split[6]) : (Pond ? SpawnCircumstance.Pond : SpawnCircumstance.Any);
         }
 
         public override string ToString()
         {
-            return string.Join("|", Name, Pond, SpawnCount, MainSpawn, RainSpawn, OtherSpawn);
+            return string.Join("|", Name, Pond, SpawnCount, MainSpawn, RainSpawn, OtherSpawn, (int)spawnCircumstance);
         }
     }
 
@@ -77,6 +84,7 @@ namespace TopDownEditor
                     Pond = false,
                     SpawnCount = 5,
                     Name = "Bees",
+                    spawnCircumstance = SpawnCircumstance.BeeHive,
                 }); 
                 Presets.Add(new SpawnPreset()
                 {
@@ -86,6 +94,7 @@ namespace TopDownEditor
                     MainSpawn = 34,
                     OtherSpawn = 91,
                     Name = "LargePond",
+                    spawnCircumstance = SpawnCircumstance.Pond,
                 }); 
                 Presets.Add(new SpawnPreset()
                 {
@@ -95,6 +104,7 @@ namespace TopDownEditor
                     MainSpawn = 89,
                     OtherSpawn = 91,
                     Name = "MediumPond",
+                    spawnCircumstance = SpawnCircumstance.Pond,
                 }); 
                 Presets.Add(new SpawnPreset()
                 {
@@ -104,6 +114,7 @@ namespace TopDownEditor
                     MainSpawn = 85,
                     OtherSpawn = 91,
                     Name = "SmallPond",
+                    spawnCircumstance = SpawnCircumstance.Pond,
                 });
             }
         }

@@ -135,7 +135,7 @@ namespace TopDownEditor
         /// <summary>
         /// Adds every remaining star already finished, skipping the animation.
         /// </summary>
-        internal void FillRemainingStars(bool clearOther)
+        internal void FillRemainingStars(bool clearOther = true)
         {
             while (animatedStars.Count < 5)
             {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace TopDownEditor
 {
 	/// <summary>
@@ -15,14 +17,14 @@ namespace TopDownEditor
 
 		}
 
-		public Stock(int id, int rating, int count)
+		public Stock(int id, int rating, int count = 1)
 		{
 			UID = id;
 			StarRating = rating;
 			Count = count;
 		}
 
-		public Stock(ItemLookup id, int rating, int count)
+		public Stock(ItemLookup id, int rating, int count = 1)
 		{
 			UID = (int)id;
 			StarRating = rating;
@@ -80,6 +82,68 @@ namespace TopDownEditor
 		{
 			UID = 0;
 			Count = 0;
+		}
+
+		/// <summary>
+		/// The catalogue entry of the item, not a new one.
+		/// </summary>
+		internal PickupableObject GetLookupItem()
+		{
+			return LootManager.FullItemLookup[UID];
+		}
+
+		/// <summary>
+		/// Gives the player Count items of the stock, and empties it.
+		/// </summary>
+		internal void AddPickupsToPlayer()
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				GameStatePlayGame.player.Inventory.Add(GetItem(), true);
+			}
+			Clear();
+		}
+
+		/// <summary>
+		/// Takes Count items of the stock from the player, as many as they have at its rating.
+		/// </summary>
+		internal void TakePickupsFromPlayer()
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				if (!GameStatePlayGame.player.Inventory.RemoveOneItemOfIDAtRating(UID, StarRating))
+				{
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Merges stocks of the same item and rating, drops empty ones, and orders the rest by item
+		/// and then best rating first.
+		/// </summary>
+		internal static void CompactAndOrderListOfStock(List<Stock> stocks)
+		{
+			List<Stock> compacted = new List<Stock>();
+			foreach (Stock stock in stocks)
+			{
+				if (stock.Count <= 0)
+				{
+					continue;
+				}
+				Stock same = compacted.Find(held => held.UID == stock.UID && held.StarRating == stock.StarRating);
+				if (same != null)
+				{
+					same.Count += stock.Count;
+				}
+				else
+				{
+					compacted.Add(new Stock(stock.UID, stock.StarRating, stock.Count));
+				}
+			}
+			compacted.Sort((a, b) => a.UID != b.UID ? a.UID.CompareTo(b.UID) : b.StarRating.CompareTo(a.StarRating));
+			stocks.Clear();
+			stocks.AddRange(compacted);
 		}
 	}
 }

@@ -565,7 +565,7 @@ namespace TopDownEditor
                     // Test-zone key bindings are removed while the panel owns input and restored
                     // by InitKeys when it finishes.
                     CleanupKeys();
-                    GameStateGameModeEditor.editPrefabCollisionPanel.Setup(editingObject);
+                    GameStateGameModeEditor.editPrefabCollisionPanel.Setup(editingObject, false);
                 }
             }
         }
@@ -794,7 +794,7 @@ namespace TopDownEditor
                 currentCharacter.animationStates.Clear();
                 foreach(KeyValuePair<AnimationState, AnimationInfo> kvp in aging.GetSecondCharacter().animationStates)
                 {
-                    currentCharacter.animationStates.Add(kvp.Key, new AnimationInfo(kvp.Value));
+                    currentCharacter.animationStates.Add(kvp.Key, new AnimationInfo(kvp.Value.StartFrame, kvp.Value.TotalFrameCount, kvp.Value.AnimationSpeed, kvp.Value.HorizontalFlip));
                     // Second-character start frames are shifted back by 12 for idle states and 24
                     // for all others, on the assumption that the frames sit at that fixed distance
                     // in the sprite list; e.g. a walk starting at 500 becomes 476.

@@ -152,10 +152,19 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Writes the file's keys and lines back, in the "key |= text" form it is read in.
+        /// Writes the file's keys and lines back, in the "key |= text" form it is read in. Without a
+        /// file name every loaded text file is written.
         /// </summary>
-        public static void SaveText(string fileName)
+        public static void SaveText(string fileName = null)
         {
+            if (fileName == null)
+            {
+                foreach (string file in KeysForFile.Keys.ToList())
+                {
+                    SaveText(file);
+                }
+                return;
+            }
             if (!KeysForFile.ContainsKey(fileName))
             {
                 return;

@@ -1320,7 +1320,7 @@ namespace TopDownEditor
         {
             for (int rowID = 0; rowID < cutsceneData.rows.Count; rowID++)
             {
-                List<KeyEvent> events = cutsceneData.rows[rowID].associatedData.GetKeyEvents();
+                IEnumerable<KeyEvent> events = cutsceneData.rows[rowID].associatedData.GetKeyEvents();
                 foreach (KeyEvent key in events)
                 {
                     // Each event's Scale receives the raw percentage; 100 means unchanged.
@@ -1337,7 +1337,7 @@ namespace TopDownEditor
             cutsceneData.Duration += framecount;
             for (int rowID = 0; rowID < cutsceneData.rows.Count; rowID++)
             {
-                List<KeyEvent> events = cutsceneData.rows[rowID].associatedData.GetKeyEvents();
+                IEnumerable<KeyEvent> events = cutsceneData.rows[rowID].associatedData.GetKeyEvents();
                 foreach (KeyEvent key in events)
                 {
                     // Every event moves later by framecount. The duration grows by the same amount
@@ -2077,11 +2077,11 @@ namespace TopDownEditor
 
                 if (rowOffset > 0)
                 {
-                    UI_Helpers.DrawSpriteIsMouseOver(game, UI_ButtonID.JournalUp, new Point(80, tb.Location.Y + 10));
+                    UI_Helpers.DrawSpriteIsMouseOver(game, 6205, new Point(80, tb.Location.Y + 10));
                 }
                 if (rowOffset < cutsceneData.rows.Count - ONSCREEN_ROWS && cutsceneData.rows.Count > ONSCREEN_ROWS)
                 {
-                    UI_Helpers.DrawSpriteIsMouseOver(game, UI_ButtonID.JournalDown, new Point(80, tb.Location.Bottom - 40));
+                    UI_Helpers.DrawSpriteIsMouseOver(game, 6206, new Point(80, tb.Location.Bottom - 40));
                 }
 
                 game.DrawLine(Color.Black, new Vector2(pointstart.X, pointstart.Y), new Vector2(END_ON_SCREEN_VIEW, pointstart.Y));

@@ -336,7 +336,7 @@ namespace TopDownEditor
         }
         private static bool IsFuneralCutscene()
         {
-            int value = GameStatePlayGame.CutsceneThing.GetCutsceneID();
+            CutsceneID value = GameStatePlayGame.CutsceneThing.GetCutsceneID();
             return value == CutsceneID.NPCFuneralOutlane
                 || value == CutsceneID.NPCFuneralBurialGrounds
                 || value == CutsceneID.NPCFuneralFestfield;

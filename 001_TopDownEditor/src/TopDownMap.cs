@@ -673,9 +673,15 @@ namespace TopDownEditor
         #endregion
 
         #region Prefabs
-        internal void RemovePrefabObject(PrefabObject toRemove)
+        /// <summary>
+        /// The map holds single placements, so a grouping is added and removed as its members.
+        /// </summary>
+        internal void RemovePrefabObject(IPrefab toRemove)
         {
-            PrefabObjects.Remove(toRemove);
+            foreach (PrefabObject prefab in toRemove.GetPrefabs())
+            {
+                PrefabObjects.Remove(prefab);
+            }
         }
 
         internal void ChangeAllPrefabs(int prefabID, int uniqueID)
@@ -1134,9 +1140,9 @@ namespace TopDownEditor
         /// Adding through this overload re-sorts the list, which changes the indices used as pickup
         /// IDs. The other overload appends without sorting.
         /// </summary>
-        internal void AddPrefabObject(PrefabObject newGameObject)
+        internal void AddPrefabObject(IPrefab newGameObject)
         {
-            PrefabObjects.Add(newGameObject);
+            PrefabObjects.AddRange(newGameObject.GetPrefabs());
             SortPrefabObjects();
         }
 

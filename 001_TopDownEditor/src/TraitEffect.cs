@@ -74,6 +74,27 @@ namespace TopDownEditor
             return details != null && details.itemTraits.Contains(trait);
         }
 
+        /// <summary>
+        /// The buff's traits, one a line, each named only once the player has learned it
+        /// (PlayerData.KnownItemTraits) and shown as "?" before.
+        /// </summary>
+        internal string GetKnownInfo()
+        {
+            if (details == null)
+            {
+                details = ItemTraitManager.GetTraitInfoForItem(PickupID);
+            }
+            List<string> lines = new List<string>();
+            if (details != null)
+            {
+                foreach (ItemTrait trait in details.itemTraits)
+                {
+                    lines.Add(GameStatePlayGame.saveData.PlayerData.KnownItemTraits.Contains((int)trait) ? trait.ToString() : "?");
+                }
+            }
+            return string.Join("\n", lines);
+        }
+
         internal override bool HasTrait(ItemTrait trait)
         {
 

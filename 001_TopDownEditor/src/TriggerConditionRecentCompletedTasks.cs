@@ -1,13 +1,11 @@
 using MonoProtoFramework;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace TopDownEditor
 {
     public partial class TriggerConditionRecentCompletedTasks : TriggerConditionBase
     {
-        /// <summary>
-        /// Only the text and fields of this type appear here. The IsConditionMet required by the
-        /// base class is declared in another part of the partial class.
-        /// </summary>
         [Counter(0, 10000)]
         public int Quantity = 1;
 
@@ -17,6 +15,15 @@ namespace TopDownEditor
         internal override string GetDisplayInfo()
         {
             return $"Completed {QuantityComparison} {Quantity} tasks of type {triggerTaskType} recently";
+        }
+
+        /// <summary>
+        /// The completed tasks still held are the recent ones: the day's end clears them.
+        /// </summary>
+        internal override bool IsConditionMet(int region, List<int> charactersToFilter)
+        {
+            int completed = GameStatePlayGame.player.ptm.GameTasks.Count(task => task.noticeboardTask != null && task.noticeboardTask.GetTaskType() == triggerTaskType && task.IsCompleted);
+            return ComparisonCheck(QuantityComparison, Quantity, completed);
         }
     }
 }

@@ -36,6 +36,8 @@ namespace TopDownEditor
         SoundEffectInstance ambientSound;
         SoundEffectInstance playerActionSound;
         public int Sharpness;
+        /// <summary>The sharpness rating shown (with its sound) once the second pass ends.</summary>
+        StarRatingWindow stars;
 
         //grindstone pic
         int grindstoneFrame;

@@ -184,7 +184,7 @@ namespace TopDownEditor
         {
             npcInteract = simInteract;
 
-            shop = GameStatePlayGame.saveData.GetShopForSign(simInteract.AssociatedHome);
+            shop = GameStatePlayGame.saveData.GetShopForHomeID(simInteract.AssociatedHome);
             if (shop != null)
             {
                 // Nulling shop also stops the NPC's list from being rebuilt from the shop's loot
@@ -269,7 +269,7 @@ namespace TopDownEditor
                     if (Component_Inventory.MatchesFilter(sellinglist[highlight], FilterForItems.APOTH_RESULTS) && 
                         GameStatePlayGame.saveData.OwnsShopOfType(ShopType.Apothecary))
                     {
-                        if (GameStatePlayGame.ApothRecipeManager.GetCureQuality(sellinglist[highlight].UniqueID) == Quality.NEUTRAL)
+                        if (GameStatePlayGame.ApothRecipeManager.GetCureQuality(sellinglist[highlight].UniqueID) == ApothResult.BrandedCure)
                         {
                             if (!GameStatePlayGame.saveData.PlayerData.KnownRecipes.Contains(sellinglist[highlight].UniqueID))
                             {

@@ -15,6 +15,16 @@ namespace TopDownEditor
     /// </summary>
     public class UI_ChatSystem : UI_ScreenBase
     {
+        /// <summary>Run once when the chat closes, e.g. to hand over a prize won in the chat.</summary>
+        private Action QueuedCleanupActions;
+
+        public override void Cleanup()
+        {
+            base.Cleanup();
+            QueuedCleanupActions?.Invoke();
+            QueuedCleanupActions = null;
+        }
+
         /// <summary>
         /// Chat option choices
         /// </summary>

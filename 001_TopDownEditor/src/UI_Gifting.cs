@@ -220,9 +220,9 @@ namespace TopDownEditor
                 box.currentCategoryList.Insert(0, new PickupableObject { UniqueID = -1 }); //hack for the sell nothing option
             }
 
-            // Storage types need this for InitForUse, Update and Draw; it may be null for other
-            // objects.
-            RelevantStorage = interact.GetRelevantStorage();
+            // Storage types need this for InitForUse, Update and Draw. This screen keeps the old
+            // flat larder; the storage objects' own NewLarders are shown by the NewUI storage screen.
+            RelevantStorage = GameStatePlayGame.saveData.PlayerData.larder ?? (GameStatePlayGame.saveData.PlayerData.larder = new Larder());
         }
 
         internal override void ResolutionChange()
@@ -364,7 +364,7 @@ namespace TopDownEditor
 
                             // Remembers the price per item ID for this shop so the next sale of
                             // that item starts from it.
-                            var shop = GameStatePlayGame.saveData.GetShopForSign(interactableObject.HomeID);
+                            var shop = GameStatePlayGame.saveData.GetShopForHomeID(interactableObject.HomeID);
                             if (shop != null)
                             {
                                 if (!shop.LastSetPrice.ContainsKey(sellingItem))
@@ -456,7 +456,7 @@ namespace TopDownEditor
         private void AdjustPriceBasedOnSelectedItem(int itemID)
         {
             // Leaves the price unchanged when no shop is found for this sign.
-            var shop = GameStatePlayGame.saveData.GetShopForSign(interactableObject.HomeID);
+            var shop = GameStatePlayGame.saveData.GetShopForHomeID(interactableObject.HomeID);
             if (shop != null)
             {
                 if (shop.LastSetPrice.ContainsKey(itemID))
@@ -670,7 +670,7 @@ namespace TopDownEditor
             {
                 if (itemPreviewPanel == null)
                 {
-                    itemPreviewPanel = new UIItemPreviewPanel(null, new Point(20, 100))
+                    itemPreviewPanel = new UIItemPreviewPanel(null, new Point(20, 100), null, UIItemPreviewPanel.Modes.Generic)
                     {
                         HAlign = UIElementBase.HAligns.LEFT,
                         VAlign = UIElementBase.VAligns.TOP

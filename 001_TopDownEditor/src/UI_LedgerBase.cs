@@ -191,7 +191,7 @@ namespace TopDownEditor {
 			} 
 			// The shop's info is refreshed on every selection, even when the same shop is picked
 			// again, so the ledger never shows figures from before the screen opened.
-			currentShop.RefreshShopInfo();
+			currentShop.RefreshShopInfo(false);
 
 			selectedRep = (int)GameStatePlayGame.Overview.GetRegionForLevel(currentShop.LevelID);
 			workerIdx = 0;
@@ -258,7 +258,7 @@ namespace TopDownEditor {
 
 			// Cleanup runs OnEnterLevel on the shop, which needs currentShop to be set. That is
 			// the case once InitForUse has selected a shop.
-			currentShop.OnEnterLevel();
+			currentShop.OnEnterLevel(true);
 		}
 
 		/// <summary>
@@ -1598,7 +1598,7 @@ namespace TopDownEditor {
 				// Debug helper: adds 100 reputation and refreshes so new rep-gated stock appears.
 				if (currentShop != null && selectedRep != -1 && selectedRep < 10) {
 					currentShop.ShopReputation += 100;
-					currentShop.RefreshShopInfo();
+					currentShop.RefreshShopInfo(false);
 					PrepForShopType();
 				}
 			}
@@ -1607,7 +1607,7 @@ namespace TopDownEditor {
 		internal override void DebugSub() {
 			if (state == LedgerState.STAFF && !forHireStaff) {
 				if (currentShop.Workers.Count > 0 && workerIdx != -1 && workerIdx < currentShop.Workers.Count) {
-					currentShop.Workers[workerIdx].AdjustStamina(-2, currentShop);
+					currentShop.Workers[workerIdx].AdjustEnergy(-2, currentShop);
 				}
 			}
 		}
@@ -2201,7 +2201,7 @@ namespace TopDownEditor {
 			}
 			
 			game.DrawStyledString( worker.Name, UIPositionManager.Ledger_SelectedWorkerName.OnScreenPosition.ToVector2(), TextStyleEnum.TODO11, GUI.TextAlignment.TOP_LEFT );
-			DrawBar( game, worker.CurrentStamina, worker.GetStamina(), 6552, UIPositionManager.Ledger_SelectedWorkerStaminaBar.OnScreenPosition);
+			DrawBar( game, (int)worker.CurrentStamina, worker.GetStamina(), 6552, UIPositionManager.Ledger_SelectedWorkerStaminaBar.OnScreenPosition);
 			DrawBar( game, worker.GetXPTowardsLevel(), worker.GetXPForNextLevelTotal(), 6553, UIPositionManager.Ledger_SelectedWorkerXPBar.OnScreenPosition);
 			game.DrawStyledString( "Stamina", UIPositionManager.Ledger_SelectedWorkerStamina.OnScreenPosition.ToVector2(), TextStyleEnum.TODO11, GUI.TextAlignment.TOP_LEFT );
 			game.DrawStyledString( "Shop Skill " + worker.GetXPLevel(), UIPositionManager.Ledger_SelectedWorkerXP.OnScreenPosition.ToVector2(), TextStyleEnum.TODO11, GUI.TextAlignment.TOP_LEFT );

@@ -10,6 +10,15 @@ namespace TopDownEditor
     public class UI_Map : UI_ScreenBase
     {
         internal List<MapNode> mapNodes = new List<MapNode>();
+        /// <summary>
+        /// The overview whose places the map shows, and the screen point the world map's nodes
+        /// are drawn from (each at half its position), level with the local map's grid.
+        /// </summary>
+        internal OverviewMapSelector associatedOverview;
+        internal Point worldMapOffset = new Point(180, 80);
+        /// <summary>The world map is shown; LocalMapOptionAvailable lets the player switch to the local map.</summary>
+        internal bool ShowWorldMap;
+        internal bool LocalMapOptionAvailable = true;
 
         public UI_Map(PlayerEntity parent) : base(parent)
         {
@@ -22,6 +31,11 @@ namespace TopDownEditor
             mapNodes[1].Links.Add(mapNodes[2]);
             mapNodes[1].Links.Add(mapNodes[0]);
             mapNodes[2].Links.Add(mapNodes[1]);
+        }
+
+        public UI_Map(PlayerEntity parent, OverviewMapSelector overview) : this(parent)
+        {
+            associatedOverview = overview;
         }
 
         internal override void Update()
@@ -54,6 +68,28 @@ namespace TopDownEditor
 
         internal override void ResolutionChange()
         {
+        }
+
+        /// <summary>The name of the place with the map ID, in a box by the mouse.</summary>
+        internal void DrawLocationInfoBox(BaseGame game, int mapID)
+        {
+            MapNode node = mapNodes.Find(m => m.MapID == mapID);
+            if (node != null)
+            {
+                game.DrawStringInBox(node.Name, BaseGame.mouseInput.MousePosition.Location.ToVector2() + new Vector2(24, 0));
+            }
+        }
+
+        /// <summary>How to close the map, at the bottom of the screen.</summary>
+        internal void DrawControls(BaseGame game)
+        {
+            UI_Helpers.DrawControlIndicator(game, BaseGame.LastUsedController ? "B" : "RMB", "Close", new Point(BaseGame.CameraWindowRect.Width - 200, BaseGame.CameraWindowRect.Height - 60));
+        }
+
+        /// <summary>The map's title at the top of the screen.</summary>
+        internal void DrawHeader(BaseGame game)
+        {
+            game.DrawOutlinedString(ShowWorldMap ? "World Map" : "Local Map", new Vector2(worldMapOffset.X, 10), Color.Gold, Color.Black, GlobalFonts.HeadingsFont);
         }
 
         /// <summary>

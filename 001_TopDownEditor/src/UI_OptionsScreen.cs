@@ -488,11 +488,11 @@ namespace TopDownEditor
         {
             if (GameStatePlayGame.ambient != null)
             {
-                GameStatePlayGame.ambient.SetVolume((float)ambientvolumeVariable.Value / 100f);
+                GameStatePlayGame.ambient.Volume = (float)ambientvolumeVariable.Value / 100f;
             }
             if (GameStatePlayGame.nightAmbient != null)
             {
-                GameStatePlayGame.nightAmbient.SetVolume((float)ambientvolumeVariable.Value / 100f);
+                GameStatePlayGame.nightAmbient.Volume = (float)ambientvolumeVariable.Value / 100f;
             }
             if (GameStatePlayGame.mineAmbient != null)
             {
@@ -875,6 +875,12 @@ namespace TopDownEditor
                 DrawVersion(game);
             }
             UI_OptionsScreen.DebugTrackMode(game);
+        }
+
+        /// <summary>The build's version, in the bottom right corner of the main page.</summary>
+        private void DrawVersion(BaseGame game)
+        {
+            game.DrawStyledString("v" + VERSION_NUMBER, new Vector2(BaseGame.GameWindowWidth - 10, BaseGame.GameWindowHeight - 30), TextStyleEnum.BIG_TEXT, TextAlignment.RIGHT, null, 0, 1f);
         }
 
         /// <summary>

@@ -227,7 +227,7 @@ namespace TopDownEditor
             //draw the split section
             lootstart = BaseGame.GameWindowWidth / 2;
             lootheight += 100;
-            UI_Helpers.DrawSprite(game, 6329, new Point(lootstart-36, lootheight), 0);
+            UI_Helpers.DrawSprite(game, 6329, new Point(lootstart-36, lootheight));
             lootheight += 40;
 
             // The reward icon is only shown for prizes that are items, not for skills.

@@ -402,9 +402,10 @@ namespace TopDownEditor
         int DrawHeading(BaseGame game, string text, Rectangle box, StatusSection section)
         {
 
-            int bgbg = (int)NinePatches.MENU_BIG_BROWN_BG;
-            int bgbgselect = (int)NinePatches.MENU_BIG_BROWN_BG_SELECT;
-            int mouseover = (int)NinePatches.MENU_BIG_BROWN_BG_HOVER;
+            // The big brown heading boxes, the same sprites the mailbox headings use.
+            int bgbg = 7616;
+            int bgbgselect = 7625;
+            int mouseover = 7634;
 
             // The nine-patch enum seems to hold three variants per tab, so tab n uses base + 3n
             // (0, 3, 6).

@@ -258,7 +258,7 @@ namespace TopDownEditor
         /// </summary>
         internal void TestAllVirilityCombosForWheel()
         {
-            npc = SimManager.PermanentSimLookup[SimPermanentList.BAKER_JONATHAN] as ScriptSim_NPC;
+            npc = SimManager.PermanentSims.Find(s => s is ScriptSim_NPC) as ScriptSim_NPC;
             for (int j = 2; j < 41; j = j + 1)
             {
                 var results = GetBaseResults();

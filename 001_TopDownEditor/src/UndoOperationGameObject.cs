@@ -11,14 +11,14 @@ namespace TopDownEditor
         public GameObjectOperation op;
         public bool movingSecondObject = false;
 
-        public List<PrefabObject> objects = new List<PrefabObject>();
+        public List<IPrefab> objects = new List<IPrefab>();
 
         /// <summary>
         /// Offset applied by a move; stays zero for operations that are not moves.
         /// </summary>
         public Point deltaMoveChange = Point.Zero;
 
-        public UndoOperationGameObject(GameObjectOperation inop, List<PrefabObject> inObjects) : base()
+        public UndoOperationGameObject(GameObjectOperation inop, IEnumerable<IPrefab> inObjects) : base()
         {
             op = inop;
             // The list is copied into this operation, though the objects themselves are shared
@@ -26,7 +26,7 @@ namespace TopDownEditor
             this.objects.AddRange(inObjects);
         }
 
-        public UndoOperationGameObject(GameObjectOperation inop, List<PrefabObject> inObjects, Point movement, bool secondThing) : base()
+        public UndoOperationGameObject(GameObjectOperation inop, IEnumerable<IPrefab> inObjects, Point movement, bool secondThing) : base()
         {
             op = inop;
             this.objects.AddRange(inObjects);

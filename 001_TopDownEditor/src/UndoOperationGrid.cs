@@ -18,8 +18,14 @@ namespace TopDownEditor
 
         public int Layer;
 
-        public UndoOperationGrid(int height, int width) : base()
+        /// <summary>
+        /// Restore the tiles whatever the editing mode at undo time.
+        /// </summary>
+        public bool Force;
+
+        public UndoOperationGrid(int height, int width, bool force = false) : base()
         {
+            Force = force;
             undogrid = new int[height, width];
             for (int y = 0; y < undogrid.GetLength(0); y++)
             {

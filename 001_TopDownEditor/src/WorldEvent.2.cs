@@ -83,6 +83,10 @@ namespace TopDownEditor
         public int Position;
 
         public int PlayerBetOn;
+        /// <summary>
+        /// The odds shown on the betting screen ("Odds to 1"), 2 to 5.
+        /// </summary>
+        public int Odds;
 
         /// <summary>
         /// Removes the chosen prize from the pool it was given, so the same list handed to each
@@ -94,6 +98,8 @@ namespace TopDownEditor
             ItemLookup il = prizePool[random.Next(prizePool.Count)];
             prizePool.Remove(il);
             Prize = (int)il;
+            // From the shared generator, so the seeded race random draws the same prizes as before.
+            Odds = BaseGame.randgenerator.Next(2, 6);
 
             // A position of -1 means the race has not ended yet. Draw treats 0 as "did not
             // finish".

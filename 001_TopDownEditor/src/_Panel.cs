@@ -13,9 +13,41 @@ namespace TopDownEditor
         GUIControlButton AdjustPositionButton;
         GUIControlButton ReturnToSavedVersionButton;
         GUIControlCounter XAdjustCounter, YAdjustCounter;
+        GUIControlCheckbox SelectGameObjectsCheckbox, SelectTilesCheckbox;
+        GUIControlDropdown ShopSpecialisationDropdown;
+
+        private static bool selectsGameObjects = true;
+        private static bool selectsTiles = false;
+
+        /// <summary>
+        /// The specialisation shop signs are previewed with in the editor.
+        /// </summary>
+        public static ShopSpecialisation EditorShopSpecialisation = ShopSpecialisation.None;
+
+        /// <summary>
+        /// Whether area selection, copy and paste take the game objects in the area.
+        /// </summary>
+        public static bool SelectsGameObjects()
+        {
+            return selectsGameObjects;
+        }
+
+        /// <summary>
+        /// Whether area selection, copy and paste take the tiles in the area.
+        /// </summary>
+        public static bool SelectsTiles()
+        {
+            return selectsTiles;
+        }
+
+        /// <summary>
+        /// Prefab ID of the object under the mouse in game-object mode.
+        /// </summary>
+        public static int MouseOverToSelectPrefab = -1;
 
         public Minimap map;
         public int PlaceholderTilesTotal = 0;
+        public int ResizedObjects = 0;
 
         public PanelMisc(int x, int y, string Name)
             : base(x, y, "Misc")
@@ -36,6 +68,16 @@ namespace TopDownEditor
             UIControls.Add(YAdjustCounter);
             UIControls.Add(ReturnToSavedVersionButton);
 
+            SelectGameObjectsCheckbox = new GUIControlCheckbox(new Rectangle(x + 10, y, 180, 25), "Select Objects", selectsGameObjects, false);
+            SelectGameObjectsCheckbox.CheckedChanged += value => selectsGameObjects = value;
+            SelectTilesCheckbox = new GUIControlCheckbox(new Rectangle(x + 10, y, 180, 25), "Select Tiles", selectsTiles, false);
+            SelectTilesCheckbox.CheckedChanged += value => selectsTiles = value;
+            ShopSpecialisationDropdown = new GUIControlDropdown(new Rectangle(x + 10, y, 180, 30), "Shop Specialisation", Enum.GetNames(typeof(ShopSpecialisation)));
+            ShopSpecialisationDropdown.ChangedIndex += i => EditorShopSpecialisation = (ShopSpecialisation)i;
+            UIControls.Add(SelectGameObjectsCheckbox);
+            UIControls.Add(SelectTilesCheckbox);
+            UIControls.Add(ShopSpecialisationDropdown);
+
             map = new Minimap();
             IsExpanded = false;
         }
@@ -47,7 +89,7 @@ namespace TopDownEditor
 
         void AdjustPositionButton_Clicked(object sender)
         {
-            GameStateGameModeEditor.AdjustMapPosition(XAdjustCounter.CounterValue, YAdjustCounter.CounterValue);
+            GameStateGameModeEditor.AdjustMapPosition(XAdjustCounter.CounterValue, YAdjustCounter.CounterValue, new Point(GameStateGameModeEditor.currentMap.MapWidth, GameStateGameModeEditor.currentMap.MapHeight));
         }
 
         public override void Draw(BaseGame game)
@@ -57,7 +99,7 @@ namespace TopDownEditor
             // The minimap follows the button's current location, so it moves whenever ChangeYStart
             // relayouts the panel; Update uses the same position.
             map.Draw(game, AdjustPositionButton.Location.X + 5, AdjustPositionButton.Location.Bottom + 5);
-            game.DrawSmallString("Placeholder Tiles Total " + PlaceholderTilesTotal.ToString(), new Vector2((float)AdjustPositionButton.Location.X + 5, (float)AdjustPositionButton.Location.Y), Color.White);
+            game.DrawSmallString("Placeholder Tiles Total " + PlaceholderTilesTotal.ToString() + "  Resized Objects " + ResizedObjects, new Vector2((float)AdjustPositionButton.Location.X + 5, (float)AdjustPositionButton.Location.Y), Color.White);
             // With an empty undo stack a red notice replaces the count.
             if (GameStateGameModeEditor.undoManager.UndoCount > 0)
                 game.DrawSmallString("Undo stack is " + GameStateGameModeEditor.undoManager.UndoCount.ToString(), new Vector2((float)AdjustPositionButton.Location.X + 5, (float)AdjustPositionButton.Location.Y - 25), Color.White);
@@ -83,7 +125,10 @@ namespace TopDownEditor
         {
             // Controls are chained top to bottom, each placed at the previous one's Bottom; this
             // order must match the vertical order expected under the header.
-            XAdjustCounter.UpdateLocation(HeaderButton.Location.X, HeaderButton.Location.Bottom);
+            SelectGameObjectsCheckbox.UpdateLocation(HeaderButton.Location.X, HeaderButton.Location.Bottom);
+            SelectTilesCheckbox.UpdateLocation(HeaderButton.Location.X, SelectGameObjectsCheckbox.Location.Bottom);
+            ShopSpecialisationDropdown.UpdateLocation(HeaderButton.Location.X, SelectTilesCheckbox.Location.Bottom);
+            XAdjustCounter.UpdateLocation(HeaderButton.Location.X, ShopSpecialisationDropdown.Location.Bottom);
             YAdjustCounter.UpdateLocation(HeaderButton.Location.X, XAdjustCounter.Location.Bottom);
             AdjustPositionButton.UpdateLocation(HeaderButton.Location.X, YAdjustCounter.Location.Bottom);
             ReturnToSavedVersionButton.UpdateLocation(HeaderButton.Location.X, AdjustPositionButton.Location.Bottom);
@@ -149,7 +194,7 @@ namespace TopDownEditor
                 // The creature dropdown is only in the list for creatures, but the type check
                 // still guards the cast if the event fires for another sim.
                 if (simObject is ScriptSim_Creature)
-                    ((ScriptSim_Creature)simObject).typeOfCreature = (MonoProtoFramework.CreatureType)CreatureTypeDropdown.Index;
+                    ((ScriptSim_Creature)simObject).typeOfCreature = (CreatureType)CreatureTypeDropdown.Index;
             }
         }
 
@@ -165,7 +210,7 @@ namespace TopDownEditor
             if (simObject != null)
             {
                 if (simObject is ScriptSim_Animal)
-                    ((ScriptSim_Animal)simObject).animalType = (MonoProtoFramework.AnimalType)AnimalTypeDropdown.Index;
+                    ((ScriptSim_Animal)simObject).animalType = (AnimalType)AnimalTypeDropdown.Index;
             }
         }
 

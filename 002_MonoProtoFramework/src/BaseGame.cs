@@ -732,6 +732,20 @@ namespace MonoProtoFramework
             SetAndApplyWindowDimensions(GameWindowWidth, GameWindowHeight, false);
         }
 
+        public void SetFullScreen(bool fullScreen)
+        {
+            if (graphics.IsFullScreen != fullScreen)
+            {
+                ToggleFullscreen();
+            }
+        }
+
+        public void SetVsyncMode(bool vsync)
+        {
+            graphics.SynchronizeWithVerticalRetrace = vsync;
+            graphics.ApplyChanges();
+        }
+
         private void SetAndApplyWindowDimensions(int width, int height, bool ResetScreenPosition)
         {
             Trace.WriteLine("Set dimensions to " + width + " by " + height);
@@ -753,6 +767,27 @@ namespace MonoProtoFramework
             if (ChangedResolution != null)
                 ChangedResolution();
         }
+        /// <summary>How the game picture is to fill a window of another shape, as last set by SetResolution.</summary>
+        public static ScalingModes Scaling = ScalingModes.Fit;
+
+        /// <summary>
+        /// Sizes the window to the preset (the display's own size for MATCH_DEFAULT). showBorder
+        /// gives it a frame, useMinWindowSizeLimit keeps it no smaller than the 640x360 the UI is
+        /// laid out on, and useFullscreen makes it fill the display.
+        /// </summary>
+        public void SetResolution(ResolutionPresets preset, bool showBorder = true, bool useMinWindowSizeLimit = true, bool useFullscreen = false, ScalingModes scaling = ScalingModes.Fit)
+        {
+            Point size = preset.MatchesDisplay ? new Point(GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Width, GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Height) : preset.Size;
+            if (useMinWindowSizeLimit)
+            {
+                size = new Point(Math.Max(size.X, 640), Math.Max(size.Y, 360));
+            }
+            Window.IsBorderless = !showBorder;
+            graphics.IsFullScreen = useFullscreen;
+            Scaling = scaling;
+            SetAndApplyWindowDimensions(size.X, size.Y, false);
+        }
+
         public void SetResolution(int selectedResolution, bool ResetScreenPosition)
         {
             // Indices 0 to 6 map to fixed sizes, and 2 is the default 960x540. Any other index is

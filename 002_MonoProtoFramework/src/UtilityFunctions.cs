@@ -89,6 +89,47 @@ namespace MonoProtoFramework
 			double roll = Math.Pow(BaseGame.randgenerator.NextDouble(), 1.0 / bias);
 			return Math.Min(max, min + (int)(roll * (max - min + 1)));
 		}
+
+		/// <summary>One item of the list picked at random (from rng, or BaseGame.randgenerator when none is given); the default value when the list is empty.</summary>
+		public static T GetRandomItem<T>(this List<T> list, Random rng = null)
+		{
+			if (list.Count == 0) return default(T);
+			return list[(rng ?? BaseGame.randgenerator).Next(list.Count)];
+		}
+
+		/// <summary>
+		/// Puts the items in a random order in place (from rng, or BaseGame.randgenerator when none is
+		/// given). Taking an IList, it is picked before LINQ's Shuffle, which leaves the list as it is.
+		/// </summary>
+		public static void Shuffle<T>(this IList<T> list, Random rng = null)
+		{
+			Random random = rng ?? BaseGame.randgenerator;
+			for (int i = list.Count - 1; i > 0; i--)
+			{
+				int j = random.Next(i + 1);
+				T swap = list[i];
+				list[i] = list[j];
+				list[j] = swap;
+			}
+		}
+
+		/// <summary>
+		/// Adds the value to the collection held under the key, making the collection first when
+		/// there is none; false when the collection already holds it.
+		/// </summary>
+		public static bool TryAddToDictionaryCollection<TKey, TCollection, TValue>(this Dictionary<TKey, TCollection> dictionary, TKey key, TValue value)
+			where TCollection : ICollection<TValue>, new()
+		{
+			if (!dictionary.TryGetValue(key, out TCollection collection))
+			{
+				collection = new TCollection();
+				dictionary.Add(key, collection);
+			}
+			if (collection.Contains(value))
+				return false;
+			collection.Add(value);
+			return true;
+		}
 		#endregion
 
 		#region Parsing
@@ -102,6 +143,34 @@ namespace MonoProtoFramework
 		public static bool TryParseInt(string input, out int result)
 		{
 			return int.TryParse(input, NumberStyles.Integer, BaseGame.parsingCulture, out result);
+		}
+
+		/// <summary>
+		/// The value as T: itself, an enum from its name or number, or through Convert (text read with
+		/// parsingCulture); null gives default(T). useDefaultOnFail gives default(T) where it would throw.
+		/// </summary>
+		public static T ConvertTo<T>(this object value, bool useDefaultOnFail = false)
+		{
+			try
+			{
+				if (value is T same)
+					return same;
+				if (value == null)
+					return default(T);
+				Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+				if (type.IsEnum)
+					return (T)Enum.Parse(type, value.ToString(), true);
+				return (T)Convert.ChangeType(value, type, BaseGame.parsingCulture);
+			}
+			catch when (useDefaultOnFail)
+			{
+				return default(T);
+			}
+		}
+
+		public static byte ParseByte(this string input)
+		{
+			return byte.Parse(input.Trim(), BaseGame.parsingCulture);
 		}
 
 		public static float ParseFloat(this string input)

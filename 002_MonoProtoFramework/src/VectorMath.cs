@@ -18,7 +18,7 @@ namespace MonoProtoFramework
         /// The angle of a vector in degrees; with positiveOnly the result is in 0..360,
         /// otherwise in -180..180.
         /// </summary>
-        public static float GetAngleForVectorInDegrees(Vector2 vector, bool positiveOnly = true)
+        public static float GetAngleForVectorInDegrees(this Vector2 vector, bool positiveOnly = true)
         {
             float degrees = MathHelper.ToDegrees((float)Math.Atan2(vector.Y, vector.X));
             if (positiveOnly && degrees < 0)
@@ -39,7 +39,7 @@ namespace MonoProtoFramework
         /// <summary>
         /// The angle in radians of the line from one point to another.
         /// </summary>
-        public static float AngleBetween(Vector2 from, Vector2 to)
+        public static float AngleBetween(this Vector2 from, Vector2 to)
         {
             return (float)Math.Atan2(to.Y - from.Y, to.X - from.X);
         }
@@ -57,7 +57,7 @@ namespace MonoProtoFramework
         /// (target - current) * speed by friction (1 takes it at once), is held between minSpeed
         /// and maxSpeed, and is added to the value.
         /// </summary>
-        public static Vector2 VelocityMove(Vector2 current, Vector2 target, ref Vector2 velocity, float speed = 0.1f, float friction = 1f, float maxSpeed = float.MaxValue, float minSpeed = 0)
+        public static Vector2 VelocityMove(this Vector2 current, Vector2 target, ref Vector2 velocity, float speed = 0.1f, float friction = 1f, float maxSpeed = float.MaxValue, float minSpeed = 0)
         {
             velocity = Vector2.Lerp(velocity, (target - current) * speed, friction);
             float length = velocity.Length();
@@ -108,7 +108,7 @@ namespace MonoProtoFramework
             return true;
         }
 
-        public static Point RoundToPoint(Vector2 vector)
+        public static Point RoundToPoint(this Vector2 vector)
         {
             return new Point((int)Math.Round(vector.X), (int)Math.Round(vector.Y));
         }

@@ -6,7 +6,7 @@ namespace TopDownEditor.AI
     using System.Linq;
     using MonoProtoFramework;
     using Newtonsoft.Json;
-    using Vector2 = MonoProtoFramework.Vector2Struct;
+    using Vector2 = Microsoft.Xna.Framework.Vector2;
 
     /// <summary>
     /// Holds every tree definition found in the AI folder, keyed by Name. They are loaded once in

@@ -5,9 +5,9 @@ namespace TopDownEditor.AI
     using System.IO;
     using MonoProtoFramework;
     using TopDownEditor.AIEditor;
-    using Vector2 = MonoProtoFramework.Vector2Struct;
-    using Point = MonoProtoFramework.Point;
-    using Rectangle = MonoProtoFramework.Rectangle;
+    using Vector2 = Microsoft.Xna.Framework.Vector2;
+    using Point = Microsoft.Xna.Framework.Point;
+    using Rectangle = Microsoft.Xna.Framework.Rectangle;
 
     /// <summary>
     /// A serialised tree definition. GUID gets a new value on construction, and deserialisation

@@ -4,7 +4,7 @@ namespace TopDownEditor.AI
     using Microsoft.Xna.Framework;
     using MonoProtoFramework;
     using Newtonsoft.Json;
-    using Vector2 = MonoProtoFramework.Vector2Struct;
+    using Vector2 = Microsoft.Xna.Framework.Vector2;
 
     [BehaviourCategory(BehaviourCategoryType.Condition)]
     [EditorTooltip("MISSING.")]

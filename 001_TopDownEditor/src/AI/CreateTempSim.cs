@@ -131,8 +131,7 @@ namespace TopDownEditor.AI
                 sim = SimManager.CreateSim(string.Format("{0} Name:{1}|{2},{3}|None", Data.SimType, Data.SimName, spawnPoint.X, spawnPoint.Y));
             else if (Data.CreateSimType == CreateSimType.RandomNPC)
                 sim = SimManager.CommonCreate(null, spawnPoint, ScriptedBehaviours.None, 
-                    (Gender)(BaseGame.randgenerator.Next(0, 2) == 0 ? 0 : 1), 
-                    null, -1); 
+                    (Gender)(BaseGame.randgenerator.Next(0, 2) == 0 ? 0 : 1)); 
 
             // If CreateSimType is neither Manual nor RandomNPC, sim is still null and this line
             // throws.

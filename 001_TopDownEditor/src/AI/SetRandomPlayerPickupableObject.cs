@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using MonoProtoFramework;
 using System.Collections.Generic;
 using TopDownEditor.Editor;
 

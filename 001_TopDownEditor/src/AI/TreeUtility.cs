@@ -4,10 +4,9 @@ namespace TopDownEditor.AI
     using Steamworks;
     using TopDownEditor.AIEditor;
     using TopDownEditor.Editor;
-    using Logger = MonoProtoFramework.Logger;
-    using Rectangle = MonoProtoFramework.Rectangle;
-    using Vector2 = MonoProtoFramework.Vector2Struct;
-    using Vector4 = MonoProtoFramework.Vector4Struct;
+    using Rectangle = Microsoft.Xna.Framework.Rectangle;
+    using Vector2 = Microsoft.Xna.Framework.Vector2;
+    using Vector4 = Microsoft.Xna.Framework.Vector4;
 
     /// <summary>
     /// Shared helpers for behaviours, used to compare values and to find regions and sims.

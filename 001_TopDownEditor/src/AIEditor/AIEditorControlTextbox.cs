@@ -52,7 +52,7 @@ namespace TopDownEditor.AIEditor
 						Editor_AI.specialEditInProgress = new AskYesNoQuestionEditorMode("Create new tag called " + val + "?", delegate
 						{
 							SetupTextEditor(val, true);
-						});
+						}, null);
 					}
 				};
 			}

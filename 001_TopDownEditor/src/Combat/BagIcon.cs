@@ -165,7 +165,7 @@ namespace TopDownEditor.Combat
 		{
 			// Closing the bag without having entered the Item state cancels the held item.
 			if (combat.Player.State != Character.States.Item)
-				combat.Player.CancelItem();
+				combat.Player.CancelItem(false);
 			
 			if (!playedCloseSound)
 			{

@@ -22,7 +22,7 @@ namespace TopDownEditor.Combat
         /// Base capacity is 70 and no shadow sprite name is passed; the elite flag only swaps
         /// entity type, sprite group, ability items and health bar style.
         /// </summary>
-        public Banshee(Combat combat, CharacterNode.Locations location, bool elite) : base(Categories.Character, elite ? CombatEntityType.EliteBanshee : CombatEntityType.Banshee, combat, location, 70, null)
+        public Banshee(Combat combat, CharacterNode.Locations location, bool elite = false) : base(Categories.Character, elite ? CombatEntityType.EliteBanshee : CombatEntityType.Banshee, combat, location, 70, null)
         {
             this.elite = elite;
             config.DeathType = DeathTypes.BounceBack;

@@ -85,7 +85,7 @@ namespace TopDownEditor.Combat
 
         void Leave()
         {
-            Combat.Player.Leave(Player.LeaveDirections.Right);
+            Combat.Player.Leave(TopDownEditor.Combat.Player.LeaveDirections.Right);
             UIManagerBase.Instance.RequestCloseRoot();
         }
 

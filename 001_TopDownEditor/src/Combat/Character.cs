@@ -29,6 +29,8 @@ namespace TopDownEditor.Combat
 
         const int ParryStunFrames = 60;
         const int ParryNoCounterFrames = 15;
+        /// <summary>Frames in one second of combat.</summary>
+        public const int SECOND_SPEED = BaseGame.TargetFps;
 
         public Categories Category { get; private set; }
         /// <summary>
@@ -1700,7 +1702,7 @@ namespace TopDownEditor.Combat
         {
             HP -= damage;
 
-            damageNumbers.Set(wasBlocked, damage, Position + new Vector2(0, 10), wasCrit);
+            damageNumbers.Set(wasBlocked, damage, Position + new Vector2(0, 10), wasCrit, false);
 
             // Critical hits skip the regular hit sound because Hit plays the critical sound.
             if (damage > 0 && !wasCrit) PlayHitSound(type, hitPitch);
@@ -1716,7 +1718,7 @@ namespace TopDownEditor.Combat
             {
                 if (Player)
                 {
-                    Combat.CritStop(this, byChar);
+                    Combat.CritStop(this, byChar, null);
                     GameStatePlayGame.StopMusic();
                     if (hitStop) BaseGame.HitStop(30);
                 }

@@ -331,7 +331,7 @@ class Combat
         {
             GameStatePlayGame.ClearMusicID();
 
-            GameStatePlayGame.HandlePlayerLevelExit(GameStatePlayGame.Overview.MapLookup[GameStatePlayGame.GetCurrentMapID()].LevelLinks[0], true);
+            GameStatePlayGame.HandlePlayerLevelExit(GameStatePlayGame.Overview.MapLookup[GameStatePlayGame.GetCurrentMapID()].LevelLinks[0]);
             Renderer.Instance.InstantMaxTransitionLerp();
 
         GameStatePlayGame.SaveAfterLevelLoaded = true;

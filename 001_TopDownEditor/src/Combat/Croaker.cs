@@ -153,7 +153,7 @@ namespace TopDownEditor.Combat
                             // released before the tongue reaches the mouth.
                             if (lerp < 0.95f)
                             {
-                                owner.Combat.Player.HitForNothing();
+                                owner.Combat.Player.HitForNothing(CombatWeaponTypes.None);
                                 owner.Combat.Player.Position = position + new Vector2(-96, 0);
                             }
                         }
@@ -349,7 +349,7 @@ namespace TopDownEditor.Combat
                     // the player's node.
                     if (this.Combat.Player.HasCroakerSlime)
                     {
-                        SetMove(this.Combat.CombatAIManager.GetMove(this, targetNodes, bypass: true));
+                        SetMove(this.Combat.CombatAIManager.GetMove(this, targetNodes, mustProvideTarget: false));
                         if (Move != null)
                         {
                             TargetNode = this.Combat.Player.Node;

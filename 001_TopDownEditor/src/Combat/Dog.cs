@@ -81,12 +81,12 @@ namespace TopDownEditor.Combat
                         case Character.SubStates.GoToTarget:
                             // While the player is leaving, the dog chases the player and never
                             // switches to barking.
-                            if (this.Combat.Player.LeaveDirection != Player.LeaveDirections.None)
+                            if (this.Combat.Player.LeaveDirection != TopDownEditor.Combat.Player.LeaveDirections.None)
                                 target = this.Combat.Player.Position;
 
                             this.groundPosition += VectorMath.Move(VectorMath.AngleBetween(this.groundPosition, target), (float)this.speed);
                             
-                            if (this.Combat.Player.LeaveDirection == Player.LeaveDirections.None && Vector2.Distance(this.groundPosition, target) < this.speed)
+                            if (this.Combat.Player.LeaveDirection == TopDownEditor.Combat.Player.LeaveDirections.None && Vector2.Distance(this.groundPosition, target) < this.speed)
                                 base.SetSubState(Character.SubStates.Action, false);
                             break;
 

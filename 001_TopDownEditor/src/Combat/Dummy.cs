@@ -9,7 +9,7 @@ namespace TopDownEditor.Combat
     {
         bool rangedTarget, createdObstacles;
 
-        public Dummy(Combat combat, CharacterNode.Locations location, bool rangedTarget)
+        public Dummy(Combat combat, CharacterNode.Locations location, bool rangedTarget = false)
             : base(Categories.Character, CombatEntityType.Dummy, combat, location, 50, "shadow_hob_0")
         {
             SpriteGroup = "Combat/Characters/Dummy";

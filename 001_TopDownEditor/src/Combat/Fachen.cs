@@ -215,7 +215,7 @@ namespace TopDownEditor.Combat
         private int springBunionLastHitBounce = 0;
         private float springBunionLerp = 0f;
 
-        public Fachen(Combat combat, CharacterNode.Locations location, bool elite)
+        public Fachen(Combat combat, CharacterNode.Locations location, bool elite = false)
             : base(Categories.Character, 
                   elite ? CombatEntityType.EliteFachen : CombatEntityType.Fachen, 
                   combat, 

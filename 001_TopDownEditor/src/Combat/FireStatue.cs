@@ -150,7 +150,7 @@ namespace TopDownEditor.Combat
                 {
                     for (var x = 0; x < 5; x++)
                     {
-                        this.Effect.Particle(this, new Vector2(0, -64), this.SpriteGroup, "particles", 3, 5, y, x);
+                        Effect.Particle(this, new Vector2(0, -64), this.SpriteGroup, "particles", 3, 5, y, x);
 
                     }
                 }
@@ -215,7 +215,7 @@ namespace TopDownEditor.Combat
                     if (this.Sprite.AnimationHitFrame(4))
                     {
                         var xOffset = new Vector2(-12, -36);
-                        this.Effect.StartEffect("firestatue_blast", this.Position + xOffset + new Vector2(-32, -32), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true);
+                        Effect.StartEffect("firestatue_blast", this.Position + xOffset + new Vector2(-32, -32), NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true);
                         var tempItem = this.SpawnAndThrow(Item.CombatItems.FireStatueBall, target, xOffset +  new Vector2(0, 32)) as FireStatueBall;
                         // Colour is taken from the current move, the same check DoMove used to
                         // count blue shots.

@@ -18,7 +18,7 @@ namespace TopDownEditor.Combat
         int thornySmashCount;
         int frontTurrets;
 
-        public ForestHag(Combat combat, CharacterNode.Locations location, bool elite) : base(Categories.Character, elite ? CombatEntityType.EliteForestHag : CombatEntityType.ForestHag, combat, location, 57, "shadow_hag_0")
+        public ForestHag(Combat combat, CharacterNode.Locations location, bool elite = false) : base(Categories.Character, elite ? CombatEntityType.EliteForestHag : CombatEntityType.ForestHag, combat, location, 57, "shadow_hag_0")
         {
             this.config.DeathType = Character.DeathTypes.BounceBack;
             this.config.Weight = Character.Weights.Light;
@@ -242,7 +242,7 @@ namespace TopDownEditor.Combat
                         if (this.thornySmash.Sprite.AnimationHitFrame(2))
                         {
                             //Deal damage
-                            this.TargetNode.GetCharacterAtNode(true)?.Hit(this.Move, this.ApplyAbility());
+                            this.TargetNode.GetCharacterAtNode(true)?.Hit(this.Move, this.ApplyAbility(), CombatWeaponTypes.Blunt);
                         }
                         if (this.thornySmash.Sprite.AnimationEnded())
                         {

@@ -28,8 +28,8 @@ namespace TopDownEditor.Combat
         /// </summary>
         SoundEffectInstance swingLoop = null;
 
-        public NightHag(Combat combat, CharacterNode.Locations location, bool elite)
-            : base(Character.Categories.Character, elite ? Character.CombatEntityType.HagNightElite : Character.CombatEntityType.HagNightMob, combat, location, 70, "shadow_barghest_0")
+        public NightHag(Combat combat, CharacterNode.Locations location, bool elite = false)
+            : base(Character.Categories.Character, elite ? CombatEntityType.EliteNightHag : CombatEntityType.NightHag, combat, location, 70, "shadow_barghest_0")
         {
             config.DeathType = Character.DeathTypes.BounceBack;
             config.Weight = Character.Weights.Medium;

@@ -27,7 +27,7 @@ namespace TopDownEditor.Combat
         /// The base constructor receives 37 and a shadow sprite name; 37 is passed through as
         /// given.
         /// </summary>
-        public Nob(Combat combat, CharacterNode.Locations location, bool elite) : base(Categories.Character, elite ? CombatEntityType.NobElite : CombatEntityType.Nob, combat, location, 37, "shadow_nob_0")
+        public Nob(Combat combat, CharacterNode.Locations location, bool elite = false) : base(Categories.Character, elite ? CombatEntityType.NobElite : CombatEntityType.Nob, combat, location, 37, "shadow_nob_0")
         {
             this.elite = elite;
 
@@ -371,7 +371,7 @@ namespace TopDownEditor.Combat
                             // A character still moving into it is passed by.
                             if (owner.TargetNode.GetCharacterAtNode(true)?.ReachedNode(owner.TargetNode) ?? false)
                             {
-                                CombatHitTypes hit = owner.TargetNode.GetCharacterAtNode(true).Hit(move, owner.ApplyAbility(move, owner.TargetNode));
+                                CombatHitTypes hit = owner.TargetNode.GetCharacterAtNode(true).Hit(move, owner.ApplyAbility(move, owner.TargetNode), CombatWeaponTypes.Blunt);
                                 // None means the hit was taken unblocked and gets the stronger
                                 // shake. Every other result gets a hit stop.
                                 if (hit == CombatHitTypes.None)
@@ -474,7 +474,7 @@ namespace TopDownEditor.Combat
                         {
                             if (state == AxeStates.Parried)
                             {
-                                owner.Hit(move, owner.ApplyAbility(move, owner.Node));
+                                owner.Hit(move, owner.ApplyAbility(move, owner.Node), CombatWeaponTypes.Blunt);
 
                                 BaseGame.camera.Shake(4f);
                                 SoundManager.PlaySound("Combat_Sword_Hit");

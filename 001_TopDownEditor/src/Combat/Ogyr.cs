@@ -8,7 +8,7 @@ namespace TopDownEditor.Combat
 {
     internal class Ogyr : Character
     {
-        public Ogyr(Combat combat, CharacterNode.Locations location, bool elite) :
+        public Ogyr(Combat combat, CharacterNode.Locations location, bool elite = false) :
             base(Categories.Character, elite ? CombatEntityType.EliteOgyr : CombatEntityType.Ogyr, combat, location, 56,
                 "shadow_barghest_0")
         {

@@ -104,7 +104,7 @@ namespace TopDownEditor.Combat
             // before the state switch.
             switch (Combat.Player.LeaveDirection)
             {
-                case Player.LeaveDirections.Enter:
+                case TopDownEditor.Combat.Player.LeaveDirections.Enter:
                     SetState(States.Custom, SubStates.Return);
                     // Keeps the pet at least 64 pixels behind the player while they enter the
                     // room.
@@ -128,9 +128,9 @@ namespace TopDownEditor.Combat
                         Stamina = -0.25f;
                     }
                     break;
-                case Player.LeaveDirections.Win:
-                case Player.LeaveDirections.Lose:
-                case Player.LeaveDirections.Item:
+                case TopDownEditor.Combat.Player.LeaveDirections.Win:
+                case TopDownEditor.Combat.Player.LeaveDirections.Lose:
+                case TopDownEditor.Combat.Player.LeaveDirections.Item:
                     // A fresh upward kick is given only from Idle, so a pet already in the air
                     // keeps its current arc.
                     if (State == States.Idle)

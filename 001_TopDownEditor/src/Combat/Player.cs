@@ -302,7 +302,7 @@ namespace TopDownEditor.Combat {
             // the new room.
             Combat.LoadNextRoom(LeaveDirection, true);
             if (mode == Combat.Modes.Normal) {
-                Position = new Vector2(Combat.CurrentRoom.RoomType == RoomArchetype.Types.BattleAlly ? 0 : 0, Combat.GetNode(CharacterNode.Locations.PlayerMiddle).Position(this, false).Y);
+                Position = new Vector2(Combat.CurrentRoom.RoomType == CombatRoomType.RescueRoom ? 0 : 0, Combat.GetNode(CharacterNode.Locations.PlayerMiddle).Position(this, false).Y);
                 LeaveDirection = LeaveDirections.Enter;
             } else {
                 Position = GameStatePlayGame.player.MovementComp.Location.Location.ToVector2();
@@ -689,7 +689,7 @@ namespace TopDownEditor.Combat {
                     // The bag flies in an arc between the player and its resting spot. The arc
                     // peaks 96 px up at lerp 0.5.
                     drawPointB.Y -= (int)(Math.Sin(backpackLerp * Math.PI) * 96);
-                    backpack.Update(drawPointB, null);
+                    backpack.Update(drawPointB.ToVector2(), null);
                     // The frame lerp is negative for the first half of the flight and reaches 1 at
                     // rest, so the bounce animation plays only on landing.
                     backpack.Animation.SetFrameLerp((backpackLerp - 0.5f) * 2, backpack, false);
@@ -1128,7 +1128,8 @@ namespace TopDownEditor.Combat {
             Up = 2,
             Right = 3,
             Left = 4,
-            FromWorldPosition = 5
+            FromWorldPosition = 5,
+            Win, Lose, Item
         }
     }
 }

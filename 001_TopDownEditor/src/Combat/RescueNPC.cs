@@ -57,12 +57,12 @@ namespace TopDownEditor.Combat
                 if (Sim.moveComp.Location.Y < 240)
                 {
                     Sim.moveComp.ProcessMoveSim(ref diffX, ref diffY);
-                    Sim.AnimComp.SetState(AnimationState.DOWN_WALK);
+                    Sim.AnimComp.SetState(AnimationState.DOWN_WALK, true);
                 }
                 else
                 {
                     //idle n' end the combat battle
-                    Sim.AnimComp.SetState(AnimationState.DOWN_IDLE);
+                    Sim.AnimComp.SetState(AnimationState.DOWN_IDLE, true);
                     // The Finished flag is set only by the dialogue's end action, so this branch
                     // can run again on later frames until that happens.
                     if (!Finished)

@@ -225,7 +225,7 @@ namespace TopDownEditor.Combat
                         this.SetSubState(SubStates.GoToTarget);
                         this.DepleteStamina(1);
                         this.bigRollSound = SoundManager.PlayTracked("Combat_Spriggan_SpringStrike_Transform", this.Position);
-                        this.Effect.StartEffect("player_forward", this.Position + new Vector2(0, -48), NewSprite.Origins.BottomCenter, SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING, true);
+                        Effect.StartEffect("player_forward", this.Position + new Vector2(0, -48), NewSprite.Origins.BottomCenter, SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING, true);
                     }
                     break;
                 case SubStates.GoToTarget:
@@ -350,7 +350,7 @@ namespace TopDownEditor.Combat
                             rollHit = false;
                             rollVelocity = -6;
                             rollVelocityY = 0;
-                            this.Effect.StartEffect("player_forward", this.Position + new Vector2(0, -48), NewSprite.Origins.BottomCenter, SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING, true);
+                            Effect.StartEffect("player_forward", this.Position + new Vector2(0, -48), NewSprite.Origins.BottomCenter, SpriteEffects.FlipHorizontally, 0, DrawLayer.FLYING, true);
 
                             SoundManager.PlayTracked("Combat_Spriggan_Launch", Position, 1, 0.5f);
 

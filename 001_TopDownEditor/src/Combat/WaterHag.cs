@@ -32,7 +32,7 @@ namespace TopDownEditor.Combat
         /// The value 54 is passed straight to the base constructor. Elite and normal versions
         /// differ only in entity type, palette and health bar.
         /// </summary>
-        public WaterHag(Combat combat, CharacterNode.Locations location, bool elite) : base(Categories.Character, elite ? Character.CombatEntityType.EliteWaterHag : Character.CombatEntityType.WaterHag, combat, location, 54)
+        public WaterHag(Combat combat, CharacterNode.Locations location, bool elite = false) : base(Categories.Character, elite ? CombatEntityType.EliteWaterHag : CombatEntityType.WaterHag, combat, location, 54)
         {
             config.DeathType = DeathTypes.BounceBack;
             config.Weight = Weights.Medium;

@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using MonoProtoFramework;
 using MonoProtoFramework.NewUI;
 using System;
 using TopDownEditor.NewUI;
@@ -138,7 +139,7 @@ namespace TopDownEditor.Combat
 		{
 			// Switching is accepted only while the player is Waiting, so clicks and key presses
 			// mid-action are dropped without sound.
-			if (this.combat.Player.State == Character.CharacterStates.Waiting)
+			if (this.combat.Player.State == Character.States.Idle)
 			{
 				this.toggle = !this.toggle;
 				// changeWeapon falls 0.05 per Update, so Toggling stays true for 20 updates after

@@ -23,6 +23,7 @@ namespace MonoProtoFramework
         public GUIControlCheckbox avoidOverlapCheckbox = new GUIControlCheckbox(new Rectangle(100, 125, 180, 25), "Avoid overlap", true, false);
         public GUIControlCheckbox placeAfterMoveCheckbox = new GUIControlCheckbox(new Rectangle(100, 150, 180, 25), "Place After Move", false, false);
         public GUIControlCheckbox horiFlipCheckbox = new GUIControlCheckbox(new Rectangle(100, 175, 180, 25), "Horizontal Flip", false, false);
+        public GUIControlCheckbox showTestPlayersCheckbox;
 
         /// <summary>
         /// Place count starts at 1 and ranges from 1 to 50.
@@ -42,6 +43,16 @@ namespace MonoProtoFramework
         public IntVariable placeMoveDistanceVar;
 
         public GUIControlDropdown tagFilterDropdown;
+
+        /// <summary>
+        /// Saved brush templates, sprite brush columns (SPRITE_BRUSH_WIDTH apart, as many as the
+        /// counter says) and the picker the combo brush maker refreshes (this panel's picker).
+        /// </summary>
+        public const int SPRITE_BRUSH_WIDTH = 200;
+        public GUIControlDropdown brushTemplateChoice = new GUIControlDropdown(new Rectangle(100, 50, 180, 25), "Brush", new string[0]);
+        public List<GameObjectSpriteBrushPanel> SpriteBrushes = new List<GameObjectSpriteBrushPanel>();
+        public GUIControlCounter spriteBrushCounter = new GUIControlCounter(new Rectangle(100, 75, 180, 25), "Sprite brushes", 1, 1, 10);
+        public static SpritePicker comboSpritePicker;
 
         private List<GUIControlBase> UIControls = new List<GUIControlBase>();
 
@@ -73,8 +84,10 @@ namespace MonoProtoFramework
             placeMoveDistanceVar = new IntVariable(5, 1, 500, 1, "Place move distance {0}");
             placeMoveDistanceSlider = new GUIControlSlider(new Rectangle(100, placementSpeedSlider.Location.Bottom, 130, 25), 20, "Place move distance", placeMoveDistanceVar);
 
+            showTestPlayersCheckbox = new GUIControlCheckbox(new Rectangle(100, placeMoveDistanceSlider.Location.Bottom, 180, 25), "Show Test Players", false, false);
+
             // Tag names are read once here, so tags added later will not appear in the dropdown.
-            tagFilterDropdown = new GUIControlDropdown(new Rectangle(100, placeMoveDistanceSlider.Location.Bottom, 130, 25), "Tag", BaseGame.allSprites.GetTagNamesForDropdown(), 0);
+            tagFilterDropdown = new GUIControlDropdown(new Rectangle(100, showTestPlayersCheckbox.Location.Bottom, 130, 25), "Tag", BaseGame.allSprites.GetTagNamesForDropdown(), 0);
 
             UIControls.Add(avoidSameObjectsOnlyCheckbox);
             UIControls.Add(avoidOverlapCheckbox);
@@ -85,12 +98,28 @@ namespace MonoProtoFramework
             UIControls.Add(closenessRadiusSlider);
             UIControls.Add(placementSpeedSlider);
             UIControls.Add(placeMoveDistanceSlider);
+            UIControls.Add(showTestPlayersCheckbox);
             UIControls.Add(tagFilterDropdown);
 
             // The sprite picker is placed 5 pixels below the last control, so the dropdown must
             // stay last in UIControls.
             spritePicker.Setup(new Point(100, UIControls[UIControls.Count - 1].Location.Bottom + 5));
+            comboSpritePicker = spritePicker;
 
+            spriteBrushCounter.ChangedIndex += SpriteBrushCountChanged;
+            SpriteBrushCountChanged();
+        }
+
+        /// <summary>
+        /// SpriteBrushes grows or shrinks to the counter's value, each new column to the right of
+        /// the panel.
+        /// </summary>
+        private void SpriteBrushCountChanged()
+        {
+            while (SpriteBrushes.Count < spriteBrushCounter.CounterValue)
+                SpriteBrushes.Add(new GameObjectSpriteBrushPanel(panelRect.Right + SpriteBrushes.Count * SPRITE_BRUSH_WIDTH, panelRect.Y));
+            while (SpriteBrushes.Count > spriteBrushCounter.CounterValue)
+                SpriteBrushes.RemoveAt(SpriteBrushes.Count - 1);
         }
 
         internal void DrawOverlay(BaseGame game)

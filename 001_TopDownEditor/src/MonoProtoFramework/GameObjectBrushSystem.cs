@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using TopDownEditor;
 
 namespace MonoProtoFramework
 {
@@ -18,11 +19,12 @@ namespace MonoProtoFramework
         /// </summary>
         private static int RadiusChangeRate = 3;
 
-        enum BrushMode { ADD, REMOVE_CURRENT, REMOVE_ANY }
         bool DisplayGameObjectBrushPanel;
         GameObjectBrushPanel brushSettingsPanel = new GameObjectBrushPanel();
 
         private BrushMode brushMode;
+        public BrushMode BrushSystemMode => brushMode;
+        public bool ShowTestPlayers => brushSettingsPanel.showTestPlayersCheckbox.Checked;
 
         List<TopDownEditor.PrefabObject> buttonDownCollection = new List<TopDownEditor.PrefabObject>();
         private Point mousePos;
@@ -207,7 +209,7 @@ namespace MonoProtoFramework
                             addedObject.HorizontalFlip = brushSettingsPanel.horiFlipCheckbox.Checked;
                             addedObject.ResetSize();
                             buttonDownCollection.Add(addedObject);
-                            GameStateGameModeEditor.AddNewGameObject(addedObject, false, false);
+                            GameStateGameModeEditor.editorgameObjectState.AddNewPrefabObject(addedObject, false, false);
                         }
                     }
                     // Fresh positions are rolled right after placing, so the next repeat does not

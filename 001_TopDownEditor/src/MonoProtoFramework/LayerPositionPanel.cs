@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework.GUI;
+using TopDownEditor;
 
 namespace MonoProtoFramework
 {

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework.GUI;
 using System;
 using System.Collections.Generic;
+using TopDownEditor;
 
 namespace MonoProtoFramework
 {

@@ -14,7 +14,7 @@ namespace MonoProtoFramework
     /// out of the current table, a per-item chance slider, and five sliders for the odds of one to
     /// five items dropping.
     /// </summary>
-    public class LootTableEditor
+    internal class LootTableEditor : TopDownEditor.EditorMode
     {
         private static int START_Y = 160;
         private static int WIDTH_PER_ITEM = 70;
@@ -36,8 +36,6 @@ namespace MonoProtoFramework
         private GUIControlButton nameeditButton = new GUIControlButton(new Rectangle(350, 115, 40, 25), "Edit", TextLocation.MiddleMiddle);
 
         private GameStateEnterName enterName = new GameStateEnterName();
-
-        public bool Finished = false;
 
         /// <summary>
         /// Told the table shown when the editor is left with Exit.
@@ -179,7 +177,7 @@ namespace MonoProtoFramework
         /// While a name is being entered, only the name prompt is updated. The early return keeps
         /// keys typed into the name from also driving the grid, table switching or exit.
         /// </summary>
-        internal void Update()
+        public override void Update()
         {
             if (editMode == EditMode.EDIT_NAME)
             {
@@ -316,7 +314,7 @@ namespace MonoProtoFramework
 
         private int SelectedItemIdx = -1;
 
-        internal void DrawOverlay(BaseGame game)
+        internal override void DrawOverlay(BaseGame game)
         {
             // Clears the whole window to white before anything else is drawn over it.
             game.DrawColoredRectangle(BaseGame.GameWindowRect, Color.White);

@@ -392,7 +392,7 @@ namespace MonoProtoFramework
                 if (this.SelectedPrefab != null && this.PrefabsList[index1].UniqueID == this.SelectedPrefab.PrefabID)
                     game.DrawString("SELECTED", new Vector2(300f, (float)num1), Color.Gold, false);
                 if (TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabUseCount.ContainsKey(this.PrefabsList[index1].UniqueID))
-                    game.DrawString(TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabUseCount[this.PrefabsList[index1].UniqueID].ToString() + " uses", new Vector2(400f, (float)num1), Color.White, false);
+                    game.DrawString(TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.GetAllUsesOfPrefab(this.PrefabsList[index1].UniqueID).ToString() + " uses", new Vector2(400f, (float)num1), Color.White, false);
                 if (this.PrefabsList[index1].fabbedObject.collisionComp != null)
                 {
                     game.DrawColoredRectangle(new Rectangle(20, num1, 20, 20), Color.Red);

@@ -192,7 +192,7 @@ namespace TopDownEditor.NewUI
             int withoutAvatarWidth = !avatar ? 48 : 0;
             UIEmpty uie = new UIEmpty(nineSlice, new Rectangle(63 - withoutAvatarWidth, 19, 300 + withoutAvatarWidth, (16 * lines) + 3)) { ScissorChildren = true };
             label = new UILabel(uie, null, new Rectangle(2, 3, Offset.Width - 70 + withoutAvatarWidth, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, lines, UILabel.WriteStyles.Auto, TextStyleEnum.BlackHaeretReduced, false, true) { LineHeight = 16, SpaceParagraphs = false }.Align(Aligns.TopLeft) as UILabel;
-            label.TypeWriteSound = typeWriteSound;
+            label.TypeWriteSound = typeWriteSound ? "UI_Dialogue_Type" : null;
             simName = new UILabel(nineSlice, name, new Point(avatar ? 65 : 24, 4), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.NoTypeWrite, TextStyleEnum.GreyLock, true, null, true) { SolidBackground = new Color(243, 234, 216) };
             simName.DoNotQueue = true;
             if (avatarId != null && avatarId >= 0)
@@ -270,7 +270,8 @@ namespace TopDownEditor.NewUI
             // step reports true.
             for (int i = 0; i < skipLines; i++)
             {
-                if (label.ProgressTypewriter())
+                label.ProgressTypewriter();
+                if (label.TypeWrittenAllText)
                 {
                     return true;
                 }

@@ -110,7 +110,7 @@ namespace TopDownEditor.NewUI
                         // Refresh the label and bar only while unfinished; after the last step the
                         // counter reads zero and the bar shows the full new happiness.
                         label.SetText(Text());
-                        heartBar.SetHappinessOffset(-difference);
+                        heartBar.SetHappinessOffset(-difference, true);
                     }
                     if (difference == 0)
                     {

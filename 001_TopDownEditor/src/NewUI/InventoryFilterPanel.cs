@@ -36,7 +36,7 @@ namespace TopDownEditor.NewUI
             if ( mode == FilterPanelModes.RecipeTraits )
             {
                 panels.Add(new UINineSlice(this, UINineSlice.Types.Inventory_Properties, new Rectangle(0, 0, 320, 64), UINineSlice.Modes.Contour, false).AddShadow(false).Align(Aligns.Centre) as UINineSlice);
-                new NineSliceTitle(panels[0], new Point(0, itemOffsetY), TextManager.Get("UI_Inventory_FilterTraits"));
+                new NineSliceTitle(panels[0], new Point(0, itemOffsetY), TextManager.Get("UI_Inventory_FilterTraits"), false);
                 itemOffsetY += 24;
                 AddTraitFilter(panels[0], new Point(0, itemOffsetY));
 

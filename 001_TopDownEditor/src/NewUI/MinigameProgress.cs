@@ -128,7 +128,7 @@ namespace TopDownEditor.NewUI
         /// Always builds a Cooking popup without a progress element; the Blacksmith path needs the
         /// constructor called with one.
         /// </summary>
-        public static void PopUp(Types type, States state, string key)
+        public static void PopUp(Types type, States state, string key = null)
         {
             SoundManager.Play("UI_Accept", 1, 0, 0);
             var root = UIManagerBase.Instance.AddNewRoot(false, false, true, UIRoot.SoundSets.DefaultSounds);

@@ -68,7 +68,7 @@ namespace TopDownEditor.NewUI
                         // Every root, including the pause menu, is closed before the restart, so
                         // no UI survives into the new game state.
                         UIManagerBase.Instance.RequestCloseAllRoots();
-                        GameStatePlayGame.RestartGame(gameState);
+                        GameStatePlayGame.RestartGame();
                     }, "UI_Cancel", new Action(UIManagerBase.Instance.RequestCloseRoot), (UIRoot.ClickOutsideActions)1, true, UINineSlice.Types.Message_Generic, null, null);
                 });
                 mainListbox.AddButton(TextManager.Get("UI_Pause_ToDesktop"), delegate

@@ -256,7 +256,7 @@ namespace TopDownEditor.NewUI {
 		public void DisplayPlayerBrass() {
 			BrassDisplay.CreateNormalPosition(Root);
 		}
-		public static PopUpBoxPrefab PopUpTextInput(string text, string defaultName, ScriptSimBase sim, int width, string button, Action<string> buttonAction, bool canCancel, UIRoot.ClickOutsideActions clickOutside = UIRoot.ClickOutsideActions.Close, bool afterCurrentRootsClose = false) {
+		public static PopUpBoxPrefab PopUpTextInput(string text, string defaultName, ScriptSimBase sim, int width, string button, Action<string> buttonAction, bool canCancel = false, UIRoot.ClickOutsideActions clickOutside = UIRoot.ClickOutsideActions.Close, bool afterCurrentRootsClose = false) {
 			UIRoot root = afterCurrentRootsClose ? UIManagerBase.Instance.AddNewRootAfterCurrentRootsCleared() : UIManagerBase.Instance.AddNewRoot();
 			root.ClickOutsideAction = UIRoot.ClickOutsideActions.Close;
 			// The whole box is raised 32, and the hint row is raised by the same amount through

@@ -288,7 +288,7 @@ namespace TopDownEditor.NewUI
             }
             return false;
         }
-        public void TurnToPage(BookPage page, int frameFrequency)
+        public void TurnToPage(BookPage page, int frameFrequency = 3)
         {
             // This only queues the target. Update performs the turns one by one.
             flickPageFrameFrequency = frameFrequency;

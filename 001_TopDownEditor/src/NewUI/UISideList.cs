@@ -40,7 +40,7 @@ namespace TopDownEditor.NewUI
         /// defaultState must index into values, because the selected label reads it at once.
         /// setAction isn't called for the starting value.
         /// </summary>
-        public UISideList(UIElementBase parent, string label, List<string> values, Point offset, int width, int defaultState, System.Action<int> setAction, Styles style, int buttonSize = 128, bool canWrap = true) : base(parent, new Rectangle(offset.X, offset.Y, width, 16))
+        public UISideList(UIElementBase parent, string label, List<string> values, Point offset, int width, int defaultState, System.Action<int> setAction, Styles style = Styles.Default, int buttonSize = 128, bool canWrap = true) : base(parent, new Rectangle(offset.X, offset.Y, width, 16))
         {
             this.style = style;
             this.canWrap = canWrap;

@@ -31,7 +31,7 @@ namespace TopDownEditor.NewUI
             this.Label = new UILabel(this, "", new Rectangle(0, 0, width - 4, 14 * linesOf16 + 4), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Normal, TextStyleEnum.GrayWhite, false, true) { ScissorChildren = true, LineHeight = 14 };
 
             this.Selectable = true;
-            this.AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.Select, mouseClick: UIFeature_Pressable.MouseClicks.LeftDown, action: this.Expand));
+            this.AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.Select, mouseClick: UIFeature_Pressable.MouseClicks.LeftDown, clicked: this.Expand));
             this.ShowCursorForMouse = true;
         }
 

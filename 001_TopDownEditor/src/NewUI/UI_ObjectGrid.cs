@@ -571,9 +571,9 @@ namespace TopDownEditor.NewUI
         {
             if (!BaseGame.LastUsedController)
                 return;
-            SlotMappingBase mapX = GameStatePlayGame.player.buttonSlots.X_Mapping.slotMapping;
-            SlotMappingBase mapY = GameStatePlayGame.player.buttonSlots.Y_Mapping.slotMapping;
-            SlotMappingBase mapB = GameStatePlayGame.player.buttonSlots.B_Mapping.slotMapping;
+            SlotMappingBase mapX = GameStatePlayGame.player.buttonSlots.X_Mapping?.slotMapping;
+            SlotMappingBase mapY = GameStatePlayGame.player.buttonSlots.Y_Mapping?.slotMapping;
+            SlotMappingBase mapB = GameStatePlayGame.player.buttonSlots.B_Mapping?.slotMapping;
             SlotMappingBase map = GameStatePlayGame.player.buttonSlots.GetOrCreateMapping(obj);
             if (mapX == null || GameStatePlayGame.player.buttonSlots.X_Mapping.slotMapping.GetType() == map?.GetType())
                 GameStatePlayGame.player.buttonSlots.SetNewMapping(MappingLookup.HOTBAR_1, map);
@@ -736,7 +736,7 @@ namespace TopDownEditor.NewUI
                                 }
                                 else
                                 {
-                                    containerItemCount += GameStatePlayGame.player.Inventory.GetEmptyContainerCount(pickup.PickupableObject.UniqueID);
+                                    containerItemCount += GameStatePlayGame.player.Inventory.GetEmptyContainerCount(pickup.PickupableObject.UniqueID, null);
                                 }
                                 pickup.PickupableObject.Count = containerItemCount;
                             } else

@@ -188,7 +188,7 @@ namespace TopDownEditor.Weather
             int mapID = GameStatePlayGame.GetCurrentMapID();
             // Briar ambience also plays on the intro map, but only while no UI root is shown or
             // queued and no script is running.
-            briar.SetTargetVolume(mapID == GameStatePlayGame.BRIARID || (mapID == GameStatePlayGame.INTROMAPID && !NewUI.UIManagerBase.Instance.HasCurrentRootOrRootToAdd && GameStatePlayGame.scriptManager.currentScript == null) ? 1 : 0);
+            briar.SetTargetVolume(mapID == GameStatePlayGame.BRIARID || (mapID == GameStatePlayGame.INTROMAPID && !MonoProtoFramework.NewUI.UIManagerBase.Instance.HasCurrentRootOrRootToAdd && GameStatePlayGame.scriptManager.currentScript == null) ? 1 : 0);
             evergreen.SetTargetVolume(mapID == GameStatePlayGame.EVERGREENID ? 1 : 0);
             tirNaNog.SetTargetVolume(mapID == GameStatePlayGame.TIRNANOGID ? 1 : 0);
             tirNaNog.SetPitch(GameStatePlayGame.Weather.NogFogValue / 2);

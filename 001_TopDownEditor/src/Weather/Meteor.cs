@@ -51,7 +51,7 @@ namespace TopDownEditor.Weather
             }
             // One in three is drawn before the ground, which also quiets its sound and dims its
             // sparkles.
-            drawLayer = (BaseGame.randgenerator.Next(3) == 0) ? BaseGameEntity.DrawLayer.BEFORE_GROUND : BaseGameEntity.DrawLayer.AFTER_GROUND;
+            drawLayer = (BaseGame.randgenerator.Next(3) == 0) ? DrawLayer.BELOWGROUND : DrawLayer.FLYING;
             // x ranges -1.2 to -0.61 and y 1.2 to 1.79 per substep, so the meteor always heads
             // down and left; e.g. Next(60)=30 gives (-0.9, 1.5).
             velocity = new Vector2(-12 + BaseGame.randgenerator.Next(60) / 10f, 12 + BaseGame.randgenerator.Next(60) / 10f) / 10f;
@@ -64,7 +64,7 @@ namespace TopDownEditor.Weather
             }
 
             sound = SoundManager.PlayTracked("VoideMeteor", Vector2.Zero, 1f);
-            if (drawLayer == BaseGameEntity.DrawLayer.BEFORE_GROUND) // if it's behind the ground, it's quieter
+            if (drawLayer == DrawLayer.BELOWGROUND) // if it's behind the ground, it's quieter
             {
                 sound.Volume = .5f;
             }                 
@@ -76,7 +76,7 @@ namespace TopDownEditor.Weather
         /// </summary>
         public override void Update()
         {
-            bool atWater = drawLayer == BaseGameEntity.DrawLayer.BEFORE_GROUND; //draw layer is before ground == closer to water
+            bool atWater = drawLayer == DrawLayer.BELOWGROUND; //draw layer is before ground == closer to water
             for (int i = 0; i < 10; i++)
             {
                 // Before-ground meteors take only five of the ten steps, so they travel half as
@@ -105,7 +105,7 @@ namespace TopDownEditor.Weather
                         // expire at different times.
                         sprite.SetAnimation("Particles", "sparkle_ore", false, true, (5 + BaseGame.randgenerator.Next(10)));
                         sprite.Color = Color.White * (.5f + (BaseGame.randgenerator.Next(50) / 100f));
-                        if (drawLayer == BaseGameEntity.DrawLayer.BEFORE_GROUND)
+                        if (drawLayer == DrawLayer.BELOWGROUND)
                         {
                             sprite.Color *= .75f;
                         }

@@ -294,7 +294,7 @@ namespace TopDownEditor.Weather
             else
             {
                 // Blend advances over the first hour after a change: 30 minutes in gives 0.5.
-                float ratio = MathHelper.Clamp(GameStatePlayGame.GetMinutesPassed() / 60f, 0, 1);
+                float ratio = MathHelper.Clamp((float)(GameStatePlayGame.GetMinutesPassed() / 60f), 0, 1);
                 float darkness =  MathHelper.Lerp(Darknesses[candidate2], Darknesses[candidate1], ratio);
 
                 if (GameStatePlayGame.GetCurrentMapID() == GameStatePlayGame.TIRNANOGID)

@@ -678,14 +678,14 @@ namespace TopDownEditor.Weather
                         // Rain inside an interior is hidden at once. Outside, it ramps up by 0.15
                         // a frame to a cap of 0.15 + RainValue. An instant snap uses a lower 0.15
                         // + 0.6 * RainValue.
-                        interiorFade = camera.Contains(position) && GameStatePlayGame.IsInInteriorMask(new((int)position.X - 16, (int)position.Y - (rainSprite.SpriteFrame.Frame.Height * 2) + 8, 32 + rainSprite.SpriteFrame.Frame.Width, 32 + rainSprite.SpriteFrame.Frame.Height), Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.NearScreen)
+                        interiorFade = camera.Contains(position) && GameStatePlayGame.IsInInteriorMask(new Rectangle((int)position.X - 16, (int)position.Y - (rainSprite.SpriteFrame.Frame.Height * 2) + 8, 32 + rainSprite.SpriteFrame.Frame.Width, 32 + rainSprite.SpriteFrame.Frame.Height), Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.NearScreen)
                             ? 0
                             : instantSnap ? 0.15f + (weather.RainValue * 0.6f) : Math.Min(interiorFade + 0.15f, 0.15f + weather.RainValue);
                     }
                     break;
                 case Types.Snow:
                     // Snow fades out by 0.5 a frame and in by 0.3, always between 0 and 1.
-                    interiorFade = camera.Contains(position) && GameStatePlayGame.IsInInteriorMask(new((int)position.X - 16, (int)position.Y - 16, 32, 32), Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.NearScreen)
+                    interiorFade = camera.Contains(position) && GameStatePlayGame.IsInInteriorMask(new Rectangle((int)position.X - 16, (int)position.Y - 16, 32, 32), Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.NearScreen)
                         ? instantSnap ? 0 : Math.Max(interiorFade - 0.5f, 0)
                         : instantSnap ? 1 : Math.Min(interiorFade + 0.3f, 1);
                     break;
@@ -817,7 +817,7 @@ namespace TopDownEditor.Weather
 
         public static void StaticDraw()
         {
-            if (GameStatePlayGame.currentMap.WeatherMode != LevelMgr.WeatherModes.OUTDOOR
+            if (GameStatePlayGame.currentMap.WeatherMode != WeatherSim.WeatherModes.Normal
                 || !anyRainActive)
                 return;
 

@@ -1394,7 +1394,7 @@ namespace TopDownEditor.Weather
             return value;
         }
 
-        public Vector2 WindPower(Vector2 atPosition) => Gust.WindPower(atPosition);
+        public Vector2 WindPower(Vector2 atPosition) => Gust.WindPower(atPosition, false);
 
         StringBuilder debugStringBuilder;
 

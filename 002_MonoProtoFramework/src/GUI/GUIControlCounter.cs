@@ -166,5 +166,13 @@ namespace MonoProtoFramework.GUI
         {
             this.name = name;
         }
+
+        /// <summary>
+        /// Raises ChangedIndex by hand, since SetValue does not.
+        /// </summary>
+        public void IndexChangeEvent()
+        {
+            ChangedIndex?.Invoke();
+        }
     }
 }

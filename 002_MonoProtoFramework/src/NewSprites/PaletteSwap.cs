@@ -136,6 +136,11 @@ namespace MonoProtoFramework.NewSprites
             return PaletteSwapperManager.GetCollectionRowsLength(Name, collection);
         }
 
+        public int GetCollectionRowsLength(string collection)
+        {
+            return GetCollectionRowsLength(PaletteSwapperManager.GetCollections(Name).FindIndex(c => c.Name == collection));
+        }
+
         /// <summary>
         /// The texture with this swap's colours put in.
         /// </summary>

@@ -245,7 +245,7 @@ namespace MonoProtoFramework
             RestartSpriteBatch(true);
         }
 
-        public static void RestartSpriteBatch_CookingSquish(Rectangle source, Texture2D texture, Vector2 knifePosition, float squish, bool cameraTransform)
+        public static void RestartSpriteBatch_CookingSquish(Rectangle source, Texture2D texture, float knifePosition, float squish, bool cameraTransform)
         {
             RestartSpriteBatch(cameraTransform);
         }

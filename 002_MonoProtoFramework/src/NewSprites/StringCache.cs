@@ -39,7 +39,7 @@ namespace MonoProtoFramework
             return value;
         }
 
-        public static string Get(int value)
+        public static string Get(this int value)
         {
             return Cached("int", value, () => value.ToString(BaseGame.parsingCulture));
         }

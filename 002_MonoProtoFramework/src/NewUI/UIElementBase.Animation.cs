@@ -255,6 +255,7 @@ namespace MonoProtoFramework.NewUI
         int shakeFrames;
         ShakeModes shakeMode;
         float bounceAmount, bounceSpeed, bounceProgress = 1f;
+        Vector2 bounceDirection = new Vector2(0, -1);
         Point shakeOffset;
 
         /// <summary>Extra offset the shake and bounce give the element this frame.</summary>
@@ -273,9 +274,18 @@ namespace MonoProtoFramework.NewUI
         /// <summary>Makes the element hop up by amount × 4 pixels and land again.</summary>
         public UIElementBase Bounce(float amount = 1f, float speed = 1f)
         {
+            bounceDirection = new Vector2(0, -1);
             bounceAmount = amount;
             bounceSpeed = speed <= 0 ? 1f : speed;
             bounceProgress = 0f;
+            return this;
+        }
+
+        /// <summary>Makes the element jolt along direction by direction × amount × 4 pixels and come back.</summary>
+        public UIElementBase Bounce(Vector2 direction, float amount = 1f)
+        {
+            Bounce(amount);
+            bounceDirection = direction;
             return this;
         }
 
@@ -300,7 +310,9 @@ namespace MonoProtoFramework.NewUI
             if (bounceProgress < 1f)
             {
                 bounceProgress = Math.Min(1f, bounceProgress + bounceSpeed / 20f);
-                offset.Y -= (int)Math.Round(Math.Sin(bounceProgress * Math.PI) * bounceAmount * 4);
+                float lift = (float)Math.Sin(bounceProgress * Math.PI) * bounceAmount * 4;
+                offset.X += (int)Math.Round(bounceDirection.X * lift);
+                offset.Y += (int)Math.Round(bounceDirection.Y * lift);
             }
             shakeOffset = offset;
         }

@@ -133,6 +133,8 @@ namespace MonoProtoFramework.NewUI
             public string Plain = "";
             public int Width;
             public bool Empty;
+            /// <summary>The last line of its paragraph.</summary>
+            public bool ParagraphEnd;
         }
 
         public UILabel(UIElementBase parent, string text, Point offset, TextHAlignments align = TextHAlignments.Left, TextVAlignments vAlign = TextVAlignments.Top, int maxLines = int.MaxValue, WriteStyles writeStyle = WriteStyles.Normal, TextStyleEnum style = TextStyleEnum.Default, bool bold = false, bool? wrap = null, bool sizeToSprites = false, bool drawShadow = false)
@@ -249,7 +251,7 @@ namespace MonoProtoFramework.NewUI
             {
                 List<KeyValuePair<string, Color?>> words = ParseTags(paragraph);
                 Line line = new Line();
-                if (words.Count == 0) { line.Empty = true; lines.Add(line); continue; }
+                if (words.Count == 0) { line.Empty = true; line.ParagraphEnd = true; lines.Add(line); continue; }
                 foreach (KeyValuePair<string, Color?> word in words)
                 {
                     string candidate = line.Plain + word.Key;
@@ -270,6 +272,7 @@ namespace MonoProtoFramework.NewUI
                     }
                 }
                 FinishLine(font, line);
+                line.ParagraphEnd = true;
                 lines.Add(line);
             }
 
@@ -356,14 +359,14 @@ namespace MonoProtoFramework.NewUI
             }
         }
 
-        /// <summary>Lines of the whole text with their widths in UI pixels.</summary>
-        public List<KeyValuePair<string, int>> MainTextLines
+        /// <summary>Lines of the whole text, each with whether it ends its paragraph.</summary>
+        public List<KeyValuePair<string, bool>> MainTextLines
         {
             get
             {
                 Layout();
-                List<KeyValuePair<string, int>> list = new List<KeyValuePair<string, int>>();
-                foreach (Line line in lines) list.Add(new KeyValuePair<string, int>(line.Plain, line.Width));
+                List<KeyValuePair<string, bool>> list = new List<KeyValuePair<string, bool>>();
+                foreach (Line line in lines) list.Add(new KeyValuePair<string, bool>(line.Plain, line.ParagraphEnd));
                 return list;
             }
         }

@@ -148,7 +148,7 @@ namespace MonoProtoFramework.NewUI
         public bool HasCurrentRootOrRootToAdd { get { return roots.Count > 0 || closing.Count > 0; } }
         /// <summary>A modal root is open.</summary>
         public bool IsUIActive { get { return roots.Count > 0; } }
-        public IEnumerable<UIRoot> Roots { get { return roots; } }
+        public IReadOnlyList<UIRoot> Roots { get { return roots; } }
         public IEnumerable<UIRoot> Overlays { get { return overlays; } }
         public bool IsOverlay(UIRoot root) { return overlays.Contains(root); }
         /// <summary>Some open root stops game time.</summary>

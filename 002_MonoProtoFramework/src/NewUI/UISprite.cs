@@ -57,6 +57,11 @@ namespace MonoProtoFramework.NewUI
             SetSprite(spriteId, type);
         }
 
+        public UISprite(UIElementBase parent, int spriteId, Point offset, SpriteTypes type = default(SpriteTypes)) : this(parent, offset)
+        {
+            SetSprite(spriteId, type);
+        }
+
         public Color Color { get { return tint; } set { tint = value; } }
 
         /// <summary>Name of a pad button's sprite in the "UI/Buttons" group.</summary>
@@ -108,6 +113,12 @@ namespace MonoProtoFramework.NewUI
             Sprite.SetAnimation(group, name, loop, frameLength, forceRestart);
             UpdateAutoSize();
             return this;
+        }
+
+        /// <summary>Plays an animation of the sprite's own group.</summary>
+        public UISprite SetAnimation(string name, bool loop = true, int? frameLength = null)
+        {
+            return SetAnimation(group, name, loop, frameLength);
         }
 
         public UISprite SetAnimation(string group, string name, bool loop, bool forceRestart, int? specifiedOffset = null)

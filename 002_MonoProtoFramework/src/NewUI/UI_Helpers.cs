@@ -285,9 +285,9 @@ namespace MonoProtoFramework
 
         public static bool DrawMiniBoxIsMouseOver(BaseGame game, string text, Point location) { return DrawMiniBox(game, text, location).MouseOver; }
 
-        public static UIDrawnArea DrawCenteredMiniBox(BaseGame game, string text, Point center, bool selected = false)
+        public static UIDrawnArea DrawCenteredMiniBox(BaseGame game, string text, Point center, bool selected = false, TextStyleEnum style = TextStyleEnum.White)
         {
-            return Box(game, text, BoxAround(text, center, true), selected ? BoxSelectedColor : BoxColor, TextStyleEnum.White);
+            return Box(game, text, BoxAround(text, center, true, style), selected ? BoxSelectedColor : BoxColor, style);
         }
 
         public static bool DrawCenteredMiniBoxIsMouseOver(BaseGame game, string text, Point center) { return DrawCenteredMiniBox(game, text, center).MouseOver; }
@@ -498,6 +498,16 @@ namespace MonoProtoFramework
         public static bool DrawNewControlIndicatorIsMouseOver(BaseGame game, string text, Keys key, Point location)
         {
             return ControlIndicator(game, null, key.ToString(), text, location, false, 0, 1f).MouseOver;
+        }
+
+        public static UIDrawnArea DrawNewControlIndicator(BaseGame game, string text, int buttonSprite, Point location)
+        {
+            return DrawNewControlIndicator(game, text, GetSprite(buttonSprite), location);
+        }
+
+        public static bool DrawNewControlIndicatorIsMouseOver(BaseGame game, string text, string key, Point location)
+        {
+            return ControlIndicator(game, null, key, text, location, false, 0, 1f).MouseOver;
         }
 
         #endregion

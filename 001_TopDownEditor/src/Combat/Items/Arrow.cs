@@ -212,7 +212,7 @@ namespace TopDownEditor.Combat.Items
                         case ArrowType.Lightning:
                             if (BaseGame.randgenerator.Next(3) == 0)
                             {
-                                Effect.StartEffect("arrow_lightning", groundPosition + new Vector2(0, passTarget ? heightMultiplier - heightOffset : 0), MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true, p_h: 1 + BaseGame.randgenerator.Next(4));
+                                Effect.StartEffect("arrow_lightning", groundPosition + new Vector2(0, passTarget ? heightMultiplier - heightOffset : 0), MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, SpriteEffects.None, 0, DrawLayer.FLYING, true, frameLength: 1 + BaseGame.randgenerator.Next(4));
                             }
                             break;
                     }
@@ -375,7 +375,7 @@ namespace TopDownEditor.Combat.Items
                     offset *= 20;
                 }
 
-                Effect.StartEffect("arrow_lightning", start + offset, MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, effect, 0, DrawLayer.FLYING, true, p_h: 1 + BaseGame.randgenerator.Next(3));
+                Effect.StartEffect("arrow_lightning", start + offset, MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter, effect, 0, DrawLayer.FLYING, true, frameLength: 1 + BaseGame.randgenerator.Next(3));
             }
 
             CombatAbilityResults playerResults = CombatStatsManager.GetPlayerBowDamage(Node);

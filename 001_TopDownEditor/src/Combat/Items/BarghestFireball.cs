@@ -70,7 +70,7 @@ namespace TopDownEditor.Combat.Items
                             Effect.StartEffect("bomb_ground_explosion", Position + VectorMath.Move(MathHelper.ToRadians(i), 8 * 3), NewSprite.Origins.BottomCenter, layer: DrawLayer.FLYING);
                         }
                     }
-                    Effect.StartEffect("bomb_explosion", Position + new Vector2(0, -8 * 3), NewSprite.Origins.MiddleCenter, repeat_num: 10, layer: DrawLayer.FLYING);
+                    Effect.StartEffect("bomb_explosion", Position + new Vector2(0, -8 * 3), NewSprite.Origins.MiddleCenter, frameLength: 10, layer: DrawLayer.FLYING);
                     Node.Hit(Move, ApplyAbility(), CombatWeaponTypes.Explosion, Owner, this);
                     Deactivate();
                 }

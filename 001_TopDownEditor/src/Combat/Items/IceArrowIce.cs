@@ -64,7 +64,7 @@ namespace TopDownEditor.Combat.Items
                 // what was on screen.
                 foreach (SpriteIDraw s in additionalSprites)
                 {
-                    Entities.Effect.Particle(null, s.sprite.drawPosition, "UI_Apothecary", s.sprite.SpriteFrame.Name, 1, 1);
+                    Effect.Particle(null, s.sprite.drawPosition, "UI_Apothecary", s.sprite.SpriteFrame.Name, 1, 1, 0, 0);
                 }
                 Deactivate();
                 return;

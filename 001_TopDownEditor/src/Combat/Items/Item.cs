@@ -11,6 +11,8 @@ namespace TopDownEditor.Combat.Items
 	{
 		protected const int LobbedItemHeight = 128;
 		protected const int LobbedItemSpeed = 8;
+		/// <summary>Frames in one second of combat.</summary>
+		protected const int SECOND_SPEED = BaseGame.TargetFps;
 
 		protected const string SpriteGroup = "Combat/Items";
 

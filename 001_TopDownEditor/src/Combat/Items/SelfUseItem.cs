@@ -40,12 +40,12 @@ namespace TopDownEditor.Combat.Items
                         {
                             // The heal number is shown once, on the first frame, with the planned
                             // amount rather than the amount actually healed.
-                            this.Owner.DamageNumbers.Set(false, healAmount, this.Position + new Vector2(0, 10));
+                            this.Owner.DamageNumbers.Set(false, healAmount, this.Position + new Vector2(0, 10), false, true);
                         }
 
                         if (this.Frames < healAmount && this.Owner.HP < this.Owner.Stats.Health)
                         {
-                            this.Owner.Heal();
+                            this.Owner.Heal(1);
                         }
                         else
                         {

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.NewSprites;
 using System;
-using static TopDownEditor.Character;
+using static TopDownEditor.Combat.Character;
 
 namespace TopDownEditor.Combat.Pets
 {

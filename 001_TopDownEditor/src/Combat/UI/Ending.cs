@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TopDownEditor.NewUI;
+using static MonoProtoFramework.NewUI.UIElementBase.Aligns;
 
 namespace TopDownEditor.Combat.UI
 {

@@ -231,7 +231,7 @@ namespace TopDownEditor.Combat.UI
                     // Star 0 is never searched here, unlike in Load.
                     for (int star = 5; star > 0; star--)
                     {
-                        foreach (PickupableObject item in GameStatePlayGame.player.Inventory.GetGroupedItemsForCategory(Filter(i), star, resetAttempts: true))
+                        foreach (PickupableObject item in GameStatePlayGame.player.Inventory.GetGroupedItemsForCategory(Filter(i), star))
                         {
                             // When vorpalSwordInSlot1 is set and item 1000 is owned, slot 0
                             // considers only that item.

@@ -38,7 +38,7 @@ namespace TopDownEditor.Combat.UI
         {
             weapon = weaponOrNullForGrandmaster;
             new UISprite(this, SpriteGroup, "weapon");
-            new UIPickupableObject(this, weapon, UIPickupableObject.Features.None)
+            new UIPickupableObject(this, weapon, UIPickupableObject.Features.None, null)
             {
                 TrackExperience = true,
                 DrawQuantity = UIPickupableObject.NumberModes.None,

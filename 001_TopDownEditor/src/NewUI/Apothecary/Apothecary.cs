@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using MonoProtoFramework;
 using TopDownEditor.NewUI.Inventory;
+// Tiers are star ratings one to five, the values of the grid's star filters.
+using Tier = TopDownEditor.NewUI.UI_ObjectGrid.StarFilters;
 
 namespace TopDownEditor.NewUI.Apothecary
 {

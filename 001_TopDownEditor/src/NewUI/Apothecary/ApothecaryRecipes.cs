@@ -714,7 +714,7 @@ namespace TopDownEditor.NewUI.Apothecary
 
 					foreach (ApothRecipeSetup apothRecipe in GameStatePlayGame.ApothRecipeManager.apothRecipes)
 					{
-						if (apothRecipe.resultType == Recipe.TYPE.APOTHECARY)
+						if (apothRecipe.resultType == ApothResult.BrandedCure)
 						{
 							dict[PickupType.MADE_POWDER].Add(apothRecipe.CreateCraftableRecipe());
 						}

@@ -118,7 +118,7 @@ namespace TopDownEditor.NewUI.Blacksmith
             // The picker gets its own root above the dialogue, so closing it leaves the
             // conversation open.
             UIRoot inventoryroom = Manager.AddNewRoot(false, true, true);
-            inventory = UI_ObjectGrid.CreateInNineSlice(inventoryroom, 6, 3, (obj, inRing) => Clicked(obj, inRing, true), new Point(0, -8), Aligns.MiddleCenter);
+            inventory = UI_ObjectGrid.CreateInNineSlice(inventoryroom, 6, 3, (obj, inRing) => Clicked(obj, inRing, true), new Point(0, -8), Aligns.MiddleCenter, new List<PickupableObject>());
             inventory.RestrictAccess = true;
 
             MiniCentralItemInfo miniInfo = new MiniCentralItemInfo(inventory.Parent, new Point(0, -16), false);
@@ -186,7 +186,7 @@ namespace TopDownEditor.NewUI.Blacksmith
             //gray out incorrect items
             if (shopdata.CurrentCustomerRequest == CustomerRequest.PICKUP_ORDER)
             {
-                foreach (Inventory.UIPickupableObject uio in inventory.Contents)
+                foreach (UIPickupableObject uio in inventory.Contents)
                 {
                     if (order.ItemID != uio.PickupableObject.UniqueID)
                     {

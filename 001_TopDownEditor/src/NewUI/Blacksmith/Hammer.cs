@@ -479,7 +479,7 @@ namespace TopDownEditor.NewUI.Blacksmith
                     {
                         valid.Hit( Hits.Perfect );
                         anvil?.Shake( 0.6f, 0 );
-                        bar.Shake( 0.1f, 1 );
+                        bar.Shake( 0.1f, ShakeModes.X );
 
                         addedLabel.SetText( TextManager.Get( "UI_Blacksmith_Perfect" ), false );
                         addedLabel.OverrideInnerColor = Slider.GREEN;
@@ -493,7 +493,7 @@ namespace TopDownEditor.NewUI.Blacksmith
                     {
                         valid.Hit( Hits.Good );
                         anvil?.Shake( 0.7f, 0 );
-                        bar.Shake( 0.1f, 1 );
+                        bar.Shake( 0.1f, ShakeModes.X );
 
                         addedLabel.SetText( TextManager.Get( "UI_Blacksmith_Good" ), false );
                         addedLabel.OverrideInnerColor = Slider.YELLOW;
@@ -507,7 +507,7 @@ namespace TopDownEditor.NewUI.Blacksmith
                     {
                         valid.Hit( Hits.Ok );
                         anvil?.Shake( 0.8f, 0 );
-                        bar.Shake( 0.3f, 1 );
+                        bar.Shake( 0.3f, ShakeModes.X );
 
                         addedLabel.SetText( TextManager.Get( "UI_Blacksmith_OK" ), false );
                         addedLabel.OverrideInnerColor = Slider.ORANGE;
@@ -528,8 +528,8 @@ namespace TopDownEditor.NewUI.Blacksmith
             blacksmith.Durability -= 10;
             SoundManager.Play( "MinigameAnvilMiss" );
             // The shake is strongest when the miss count stands at 3.
-            hammer.Shake( blacksmith.Misses == 3 ? 1 : 0.5f, 1 );
-            bar.Shake( blacksmith.Misses == 3 ? 1 : 0.5f, 1 );
+            hammer.Shake( blacksmith.Misses == 3 ? 1 : 0.5f, ShakeModes.X );
+            bar.Shake( blacksmith.Misses == 3 ? 1 : 0.5f, ShakeModes.X );
             // The bar sprites switch to their cracked variant when the miss count is 2.
             if ( blacksmith.Misses == 2 )
             {

@@ -184,18 +184,18 @@ namespace TopDownEditor.NewUI.Cooking
             // quarters, and anything else into final left and right pieces.
             if (quarterableBase)
             {
-				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.LeftHalf));
-				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.RightHalf));
+				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.LeftHalf), null, false);
+				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.RightHalf), null, false);
 			}
 			else if(part == Parts.LeftHalf || part == Parts.RightHalf)
             {
-				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.LeftQuarter));
-				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.RightQuarter));
+				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.LeftQuarter), null, false);
+				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.RightQuarter), null, false);
 			}
 			else
             {
-				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.Left));
-				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.Right));
+				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.Left), null, false);
+				board.DropChoppable(new AngledChoppable(board, ingredient, position, Parts.Right), null, false);
 			}
 
 			board.AngledChoppables.Remove(this);

@@ -14,7 +14,7 @@ namespace TopDownEditor.NewUI.Cooking
         private SandTimer timer;
         IngredientsShelf shelf;
 
-        public ChopToPot(UIElementBase parent, List<PickupableObject> ingredients, SimplePot.Types simplePotType, bool withTimer) : base(parent, false)
+        public ChopToPot(UIElementBase parent, List<PickupableObject> ingredients, SimplePot.Types simplePotType, bool withTimer = false) : base(parent, false)
         {
             var scene = SandTimer.CreateShelf(this);
             CookingManager.AddBaseSprite(this);

@@ -177,7 +177,7 @@ namespace TopDownEditor.NewUI.Cooking
                 this.ingredient = ingredient;
                 Choppables.Add(new Choppable(
                     this, ingredient.PickupableObject, 0, 1, SimplePot, Pot,
-                    Choppables.Count));
+                    Choppables.Count, null));
                 BringChildToTop(Knife);
                 State = States.Chopping;
                 shelf.DisableSelection();

@@ -269,7 +269,7 @@ namespace TopDownEditor.NewUI.Cooking
                                 {
                                     case KnifeMoves.Initial:
                                         targetKnifePos = midPoint;
-                                        if (Root.ActionDownOnly(ActionMappingLookup.UI_ACCEPT))
+                                        if (Root.ActionDownOnly(UIManagerBase.Actions.Accept))
                                         {
                                             KnifeMove = KnifeMoves.Moving;
                                         }
@@ -321,7 +321,7 @@ namespace TopDownEditor.NewUI.Cooking
                                         }
                                         // Drop is raised toward a floor of 32, not 0, so the blade
                                         // hovers just above the board during the run.
-                                        if (choppableHitLastDown && Board.Choppables[0].Ingredient.UniqueID == (int)ItemTypes.FISH)
+                                        if (choppableHitLastDown && Component_Inventory.MatchesFilter(Board.Choppables[0].Ingredient, FilterForItems.FISH, false))
                                         {
                                             Drop = Math.Max(Drop - 4f, 32);
                                         }

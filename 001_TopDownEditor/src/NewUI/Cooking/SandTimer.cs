@@ -48,7 +48,7 @@ namespace TopDownEditor.NewUI.Cooking
         /// </summary>
         public bool Finished { get { return firstUse && beginFilling && value >= 1; } }
 
-        public SandTimer(UIElementBase shelf, int xOffset, float fullness, float maxSeconds, PickupableObject pickupable, bool clickToStart = false)
+        public SandTimer(UIElementBase shelf, int xOffset, float fullness, float maxSeconds, PickupableObject pickupable = null, bool clickToStart = false)
             :base(shelf, new Rectangle(xOffset, -20, 44, 88))
         {
             this.Align(Aligns.Center);

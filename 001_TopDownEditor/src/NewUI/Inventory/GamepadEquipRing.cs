@@ -94,7 +94,7 @@ namespace TopDownEditor.NewUI.Inventory
 			// Assigns the item's slot mapping to the button, creating the mapping if none exists,
 			// then makes that slot active.
 			GameStatePlayGame.player.buttonSlots.SetNewMapping(button, GameStatePlayGame.player.buttonSlots.GetOrCreateMapping(icon.PickupableObject));
-			GameStatePlayGame.player.buttonSlots.ActivateSlot(button);
+			GameStatePlayGame.player.buttonSlots.ActivateSlot(button, false);
 			// The close request is held off by ReadyToCloseB until the shake ends.
 			base.Manager.RequestCloseRoot();
 		}

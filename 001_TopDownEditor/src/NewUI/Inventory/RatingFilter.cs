@@ -37,7 +37,7 @@ namespace TopDownEditor.NewUI.Inventory
 
 				// With i = -1 this area sits at x 25, just left of the first star at x 37.
 				UIElementBase hover = new UIEmpty(this, new Rectangle(37 + i * 12, 5, 12, 12));
-				starHovers[i + 1] = hover.AddFeature(new UIFeature_Pressable(hover, null, null,
+				starHovers[i + 1] = hover.AddFeature(new UIFeature_Pressable(hover, UIFeature_Pressable.Actions.None, null,
 					UIFeature_Pressable.MouseClicks.Left, UIFeature_Pressable.ActiveModes.Showing, false), true) as UIFeature_Pressable;
 				new UISprite(hover, SpriteGroup, "star_outline", new Point(0, 0));
 

@@ -173,7 +173,7 @@ namespace TopDownEditor.NewUI.Inventory
         /// against. The type parameter is not used here. A null list keeps the previous
         /// requirements.
         /// </summary>
-        public void SetCraftButtonCookingSprite(PickupType type, List<int> ingredientsRequired)
+        public void SetCraftButtonCookingSprite(PickupType type, List<int> ingredientsRequired = null)
 		{
             if(ingredientsRequired != null)
             {

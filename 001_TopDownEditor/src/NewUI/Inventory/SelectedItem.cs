@@ -119,7 +119,7 @@ internal class SelectedItem : UIElementBase
     /// Returns true in every case. Undoes the temporary removal and graying done in
     /// TransferObjects.
     /// </summary>
-    public bool ReturnObject(UIPickupableObject sendNullForThisParameter, bool inRing)
+    public bool ReturnObject(UIPickupableObject sendNullForThisParameter = null, bool inRing = false)
     {
         if (sourceObject == null || PickupableObject == null)
         {

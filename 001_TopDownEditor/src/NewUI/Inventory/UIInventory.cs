@@ -1141,7 +1141,7 @@ namespace TopDownEditor.NewUI.Inventory
                 // Gamepad holds bind to the X button and PC holds to slot 0. Uses the hovered
                 // item, not obj.
                 GameStatePlayGame.player.buttonSlots.SetNewMapping(Buttons.X,
-                    GameStatePlayGame.player.buttonSlots.GetOrCreateMapping(ObjectGrid.Hovered.PickupableObject), true);
+                    GameStatePlayGame.player.buttonSlots.GetOrCreateMapping(ObjectGrid.Hovered.PickupableObject));
             }
             else
             {

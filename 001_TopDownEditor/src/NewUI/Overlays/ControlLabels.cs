@@ -82,8 +82,8 @@ namespace TopDownEditor.NewUI.Overlays
                 Offset.Location = new Point(-8, -112);
             else
                 Offset.Location = new Point(-8, -8);
-            SlotMappingRef nonCombatMapping = GameStatePlayGame.saveData.PlayerData.SavedSlots.ActiveNonCombatMapping;
-            SlotMappingBase nonCombatMap = nonCombatMapping.slotMapping;
+            SlotMappingBase nonCombatMapping = GameStatePlayGame.saveData.PlayerData.SavedSlots.ActiveNonCombatMapping;
+            SlotMappingBase nonCombatMap = nonCombatMapping?.slotMapping;
             PlayerEntity player = GameStatePlayGame.player;
             Component_Action actions = player.ActionComponent;
             // With no slot item active, a loose object in hand still supplies trigger and bumper
@@ -103,9 +103,9 @@ namespace TopDownEditor.NewUI.Overlays
                 MappingLookup itemLookup = MappingLookup.HOTBAR_1;
                 if (BaseGame.LastUsedController)
                 {
-                    if (player.buttonSlots.ActiveNonCombatMapping.slotMapping == player.buttonSlots.Y_Mapping.slotMapping)
+                    if (player.buttonSlots.ActiveNonCombatMapping?.slotMapping == player.buttonSlots.Y_Mapping?.slotMapping)
                         itemLookup = MappingLookup.HOTBAR_2;
-                    else if (player.buttonSlots.ActiveNonCombatMapping.slotMapping == player.buttonSlots.B_Mapping.slotMapping)
+                    else if (player.buttonSlots.ActiveNonCombatMapping?.slotMapping == player.buttonSlots.B_Mapping?.slotMapping)
                         itemLookup = MappingLookup.HOTBAR_3;
                 }
                 else

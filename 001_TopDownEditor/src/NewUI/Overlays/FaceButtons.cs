@@ -194,13 +194,13 @@ namespace TopDownEditor.NewUI.Overlays
                 switch (Lookup)
                 {
                     case MappingLookup.HOTBAR_2:
-                        GameStatePlayGame.player.buttonSlots.Y_Mapping.slotMapping = null;
+                        GameStatePlayGame.player.buttonSlots.Y_Mapping = null;
                         break;
                     case MappingLookup.HOTBAR_1:
-                        GameStatePlayGame.player.buttonSlots.X_Mapping.slotMapping = null;
+                        GameStatePlayGame.player.buttonSlots.X_Mapping = null;
                         break;
                     case MappingLookup.HOTBAR_3:
-                        GameStatePlayGame.player.buttonSlots.B_Mapping.slotMapping = null;
+                        GameStatePlayGame.player.buttonSlots.B_Mapping = null;
                         break;
                 }
             }
@@ -213,11 +213,11 @@ namespace TopDownEditor.NewUI.Overlays
                 switch (Lookup)
                 {
                     case MappingLookup.HOTBAR_2:
-                        return GameStatePlayGame.player.buttonSlots.Y_Mapping.slotMapping;
+                        return GameStatePlayGame.player.buttonSlots.Y_Mapping?.slotMapping;
                     case MappingLookup.HOTBAR_1:
-                        return GameStatePlayGame.player.buttonSlots.X_Mapping.slotMapping;
+                        return GameStatePlayGame.player.buttonSlots.X_Mapping?.slotMapping;
                     case MappingLookup.HOTBAR_3:
-                        return GameStatePlayGame.player.buttonSlots.B_Mapping.slotMapping;
+                        return GameStatePlayGame.player.buttonSlots.B_Mapping?.slotMapping;
                 }
                 return null;
             }

@@ -97,8 +97,8 @@ namespace TopDownEditor.NewUI.Overlays
                 }
                 else
                 {
-                    GameStatePlayGame.player.buttonSlots.SetNewMapping(faceButton.Lookup, GameStatePlayGame.player.buttonSlots.GetOrCreateMapping(pickupableObject), true);
-                    GameStatePlayGame.player.buttonSlots.ActivateSlot(faceButton.Lookup, false, true);
+                    GameStatePlayGame.player.buttonSlots.SetNewMapping(faceButton.Lookup, GameStatePlayGame.player.buttonSlots.GetOrCreateMapping(pickupableObject));
+                    GameStatePlayGame.player.buttonSlots.ActivateSlot(faceButton.Lookup, false);
                 }
 
                 Manager.RequestCloseRoot();

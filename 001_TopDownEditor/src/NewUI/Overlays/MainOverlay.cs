@@ -132,7 +132,7 @@ namespace TopDownEditor.NewUI.Overlays
             // The NPC lookup is repeated until it succeeds, then cached.
             if (pott == null)
             {
-                pott = SimManager.TryGettingNPC(NPCLookup.Pott);
+                pott = SimManager.TryGettingNPC((int)NPCLookup.Pott);
             }
             if (pott != null)
             {

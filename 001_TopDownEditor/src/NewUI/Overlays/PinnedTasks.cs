@@ -129,7 +129,7 @@ namespace TopDownEditor.NewUI.Overlays
             var row = GetRow(index);
             row.Key.Parent.Visible = true;
             row.Key.Parent.Offset.Y = spacer;
-            string txt = task.CurrentTaskStep != TaskStepState.Step_Undecided ? task.GetCurrentStepDescription() : task.GetFormattedDisplayText();
+            string txt = task.CurrentTaskStep != GameTask.Step_Undecided ? task.GetCurrentStepDescription() : task.GetFormattedDisplayText();
 
             if (task.noticeboardTask != null)
             {

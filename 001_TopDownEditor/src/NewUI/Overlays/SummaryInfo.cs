@@ -621,7 +621,7 @@ namespace TopDownEditor.NewUI.Overlays
             else if (p.SomethingToInteract)
             {
                 position = new Vector2(p.ObjToInteract.Location.Center.X, p.ObjToInteract.Location.Location.Y);
-                position.Y -= (int)p.ObjToInteract.Height;
+                position.Y -= (int)p.ObjToInteract.height;
                 position.Y += p.ObjToInteract.AdditionalTargetArrowOffset;
                 switch (p.ObjToInteract.type)
                 {

@@ -55,7 +55,7 @@ namespace TopDownEditor.NewUI.Overlays
       this.sim = sim;
       if (sim != null)
       {
-        this.name = new UILabel((UIElementBase) this, sim.DisplayName, Point.Zero, UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.DontRecalculate, TextStyleEnum.LABEL_DARK, false, new int?(), true)
+        this.name = new UILabel((UIElementBase) this, sim.DisplayName, Point.Zero, UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.DontRecalculate, TextStyleEnum.LABEL_DARK, false, null, true)
         {
           DrawAtWorldPosition = true,
           DoNotQueue = true,
@@ -99,7 +99,7 @@ namespace TopDownEditor.NewUI.Overlays
       };
       this.itemDisplaySprite.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
       this.itemDisplayObject = new List<UISprite>();
-      this.number = new UILabel((UIElementBase) this, "", Point.Zero, UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.DontRecalculate, TextStyleEnum.LABEL_DARK, false, new int?(), true);
+      this.number = new UILabel((UIElementBase) this, "", Point.Zero, UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.DontRecalculate, TextStyleEnum.LABEL_DARK, false, null, true);
       this.number.DrawAtWorldPosition = true;
       this.number.DoNotQueue = true;
       this.number.Visible = false;

@@ -54,7 +54,7 @@ namespace TopDownEditor.NewUI.Prefabs
                 box.Manager.RequestCloseRoot();
                 // The arguments -1, 0, 1 empty the plinth: an item index of -1, quality 0 and
                 // quantity 1.
-                stall.SetShopPlinth(-1, 0, 1);
+                stall.SetShopPlinth(-1, 0, 1, 1);
             };
         }
 

@@ -135,7 +135,7 @@ namespace TopDownEditor.NewUI.Screens
 
                 currentTimer = (int)(seconds * 60);
 
-                conversation.AddOption("UI_Auction_Bid", Bid);
+                conversation.AddOption("UI_Auction_Bid", Bid, DialogueConversation.OptionButtons.Accept);
                 // Leaving puts the player back in free movement before closing, undoing the
                 // Bidding mode set by the constructor.
                 conversation.AddOption("UI_Leave", () => { GameStatePlayGame.player.SetPlayerMode(PlayerMode.FreeMove, false); Manager.RequestCloseRoot(); }, DialogueConversation.OptionButtons.Cancel);
@@ -163,7 +163,7 @@ namespace TopDownEditor.NewUI.Screens
             // another animal; otherwise the brass display shakes.
             if (CanBuyMoreFromEvent() && GameStatePlayGame.player.BrassCount >= data.AUCTION_PRICE + 1)
             {
-                data.RaisedBid(GameStatePlayGame.player.Name, GameStatePlayGame.player.MovementComp.Location.Center);
+                data.RaisedBid(GameStatePlayGame.player.Name, GameStatePlayGame.player.MovementComp.Location.Center, null, null);
             }
             else
             {

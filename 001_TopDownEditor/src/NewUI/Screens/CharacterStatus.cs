@@ -20,7 +20,7 @@ namespace TopDownEditor.NewUI.Screens
 
 		public static void Open(PlayerEntity player, ScriptSim_NPC sim = null, bool delayIfSecondRoot = true)
 		{
-			UIManager instance = UIManager.Instance;
+			UIManagerBase instance = UIManager.Instance;
 			UIRoot uiRoot = instance.AddNewRoot(false, true, delayIfSecondRoot, UIRoot.SoundSets.Open, null);
 			CharacterStatus characterStatus = new CharacterStatus(uiRoot, new Rectangle(-128, 15, 340, 320), player).Align(UIElementBase.Aligns.Middle_Center) as CharacterStatus;
 			if (sim != null)
@@ -70,7 +70,7 @@ namespace TopDownEditor.NewUI.Screens
 			{
 				if (selectedRow != null)
 				{
-					ScriptSim_NPC sim = this.selectedRow.Sim;
+					ScriptSim_NPC sim = this.selectedRow.Sim as ScriptSim_NPC;
 					if (sim != null)
 					{
 						ChatHistory.Open(sim.UniqueID);

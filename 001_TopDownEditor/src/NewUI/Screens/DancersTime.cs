@@ -28,7 +28,7 @@ namespace TopDownEditor.NewUI.Screens
             var content = new UIEmpty(null, new Rectangle(0, 0, 156, 42));
             var text = new UILabel(content, TextManager.Get("UI_MusicBox_SetYears")).AlignTopCenter();
             // Index 5 is "0", and the index minus 5 gives the offset.
-            list = new UISideList(content, null, new List<string>() { "-5", "-4", "-3", "-2", "-1", "0", "+1", "+2", "+3", "+4", "+5"}, new Point(0, 24), 80, 5, ChangeTime).AlignTopCenter() as UISideList;
+            list = new UISideList(content, null, new List<string>() { "-5", "-4", "-3", "-2", "-1", "0", "+1", "+2", "+3", "+4", "+5"}, new Point(0, 24), 80, 5, ChangeTime).Align(Aligns.TopCenter) as UISideList;
             box = new PopUpBoxPrefab(Root, content, "UI_Accept", () => Set(list), "UI_Cancel", Manager.RequestCloseRoot);
             ChangeTime(list.Value);
         }

@@ -458,7 +458,7 @@ namespace TopDownEditor.NewUI.Screens
                     default:
                         // Items with no case here (Clock, Mirror, and others) are not added to the
                         // inventory; they are only announced in a popup.
-                        PopupTextMessage.OpenNewItem(fakeObject);
+                        PopupTextMessage.OpenNewItem(fakeObject, NewItemTypes.Item);
                         break;
                 }
             }

@@ -229,14 +229,14 @@ namespace TopDownEditor.NewUI.Screens
 			// many slots as the preset; every preset shown holds eight entries.
 			for (int i = 0; i < Presets[(PresetNames)preset].Length; i++)
 			{
-				rota.slots [i].Set (Presets [(PresetNames)preset] [i]);
+				rota.slots [i].Set (Presets [(PresetNames)preset] [i], 0);
 			}
 
 			// Each slot is then set again by its own TimeSlot, which must be a valid index into
 			// the preset array (0 to 7 for the presets shown).
 			foreach (var slot in rota.slots)
 			{
-				slot.Set (Presets [(PresetNames)preset] [slot.TimeSlot]);
+				slot.Set (Presets [(PresetNames)preset] [slot.TimeSlot], 0);
 			}
 		}
 

@@ -132,7 +132,7 @@ namespace TopDownEditor.NewUI.Screens
 		}
 		void AddText(float start, string frame, string language, Corners corner)
 		{
-			sprites.Add(new FadeSprite(this, start, frame,1f, language, corner));
+			sprites.Add(new FadeSprite(this, start, frame,1f, language, (UIDefinitions.Corners)corner));
 		}
 
 		protected override void Update()

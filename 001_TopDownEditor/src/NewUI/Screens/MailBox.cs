@@ -149,7 +149,7 @@ namespace TopDownEditor.NewUI.Screens
                 this.uiMail = uiMail;
                 Mail = mail;
 
-                threeSlice = new ThreeSlice(this, "UI/ThreeSlice", "list_item", new Point(8, 1), Offset.Width - 8, null, 0, centered: false, vertical: false, TextStyleEnum.ParchmentBiggerStart, leftSide: true);
+                threeSlice = new ThreeSlice(this, "UI/ThreeSlice", "list_item", new Point(8, 1), Offset.Width - 8, null, 0, vertical: false, textStyle: TextStyleEnum.ParchmentBiggerStart);
                 var title = new UILabel(this, "", new Rectangle(16, 3, Offset.Width - 16, 0), UILabel.TextHAlignments.Left, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Standard, TextStyleEnum.ParchmentBigger) { TruncateWithEllipsis = true };
                 title.SetText(mail.Title);
                 pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.Space)) as UIFeature_Pressable;

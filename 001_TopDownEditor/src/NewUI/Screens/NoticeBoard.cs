@@ -74,7 +74,7 @@ namespace TopDownEditor.NewUI.Screens
             foreach (var item in tasks)
             {
                 if (item != null)
-                    new NoticeBoardNote(panel, new Point(i % 4 * 145, 16 + (int)(i / 4f) * 140), item, r);
+                    new NoticeBoardNote(panel, new Point(i % 4 * 145, 16 + (int)(i / 4f) * 140), item, r, false);
                 i++;
             }
 

@@ -206,7 +206,7 @@ namespace TopDownEditor.NewUI.Screens
             decimal total = 0;
             for (int i = 0; i < quantity.Count; i++)
             {
-                total += LootManager.FullItemLookup[item].GetDecimalOrderCostBasedOnRating(i+1) * quantity[i];
+                total += (decimal)(LootManager.FullItemLookup[item].GetDecimalOrderCostBasedOnRating(i+1) * quantity[i]);
             }
 
             

@@ -43,7 +43,7 @@ namespace TopDownEditor.NewUI.Screens {
             target.Y = o;
             break;
           }
-          if(banners[i].banner == null || banners[i].banner.Visible) o += banners[i].Parent.LowestChildBottom(0) + 2;
+          if(banners[i].banner == null || banners[i].banner.Visible) o += banners[i].Parent.LowestChildBottom() + 2;
         }
 
         // The first frame snaps to the target so a new banner does not slide in from 0. After that
@@ -119,7 +119,7 @@ namespace TopDownEditor.NewUI.Screens {
       if(banners.Count > 0) banners[banners.Count-1].OnClose += onClose;
     }
 
-    public static void OpenGeneric(string heading, string text, double duration, GenericTypes type, bool dontRefeshIfDuplicate) {
+    public static void OpenGeneric(string heading, string text, double duration = 2.0, GenericTypes type = GenericTypes.Blue, bool dontRefeshIfDuplicate = false) {
       if(TestExistingBanner(heading, text, duration, dontRefeshIfDuplicate)) return;
 
       // Newlines are flattened because the banner holds a single line of body text.

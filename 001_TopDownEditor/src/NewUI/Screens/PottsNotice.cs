@@ -29,7 +29,7 @@ internal static class PottsNotice
 
 		UIElementBase box = new UINineSlice(root, UINineSlice.Types.Paper_Potts, new Rectangle(0, 0, 320, 0), UINineSliceBase.Modes.Scale, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Center);
 		
-		(new UILabel(box, TextManager.Get("UI_PottNotice_Title", null), Point.Zero, UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.Program, false, 12, true)).Align(UIElementBase.Aligns.Top);
+		(new UILabel(box, TextManager.Get("UI_PottNotice_Title", null), Point.Zero, UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.Program, false, null, true)).Align(UIElementBase.Aligns.Top);
 		new ThreeSlice(box, "UI/ThreeSlice", "underline_potts", new Point(0, 44), 220, null, 0, false, true, TextStyleEnum.HeaderWhiteScaled2x, true, false, null).Align(UIElementBase.Aligns.Top);
 
 		int listY = 56;

@@ -74,7 +74,7 @@ namespace TopDownEditor.NewUI.Screens
          grid.SetInventoryFilter(filters[tabs.CurrentPanelKey]);
          if (sideTabs != null)
          {
-            Inventory.UIInventory.SetSideTabs(sideTabs, Inventory.UIInventory.Filters[tabs.CurrentPanelKey], grid);
+            Inventory.UIInventory.SetSideTabs(sideTabs, Inventory.UIInventory.Filters[tabs.CurrentPanelKey], grid, null);
          }
       }
    }

@@ -294,7 +294,7 @@ namespace TopDownEditor.NewUI.Screens {
 			}
 			// The transfer screen gets its own root and is built once, on first use, then reused.
 			if (itemTransfer == null)
-				itemTransfer = new SkillItemTransfer(new UIRoot(game, UIRoot.Types.Normal, true), canGift);
+				itemTransfer = new SkillItemTransfer(new UIRoot(game, UIRoot.Types.Normal, true), canGift, null);
 			itemTransfer.Open(slot, requiredItems, bannerBase, canGift);
 		}
 	}

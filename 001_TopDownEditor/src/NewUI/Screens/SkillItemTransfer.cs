@@ -48,7 +48,7 @@ namespace TopDownEditor.NewUI.Screens
             grid = new UI_ObjectGrid(centreEmpty, new Point(16, 32), new Point(5, 1), UIPickupableObject.Features.Pressable,
                 ClickAction, FilterForItems.ANY_NOT_BOOK_NEWUI).Align(Aligns.TopLeft) as UI_ObjectGrid;
 
-            info = new MiniCentralItemInfo(centreEmpty, new Point(0, 12)).Align(Aligns.Center) as MiniCentralItemInfo;
+            info = new MiniCentralItemInfo(centreEmpty, new Point(0, 12), false).Align(Aligns.Center) as MiniCentralItemInfo;
             info.ObjectGrid = grid;
 
             new ThreeSlice(centreEmpty, "UI/ThreeSlice", "diary_pinned", new Point(0, 16), centreEmpty.Offset.Width - 32,
@@ -315,7 +315,7 @@ namespace TopDownEditor.NewUI.Screens
 
             grid.Disabled = UIElementBase.DisabledValues.None;
             UIManagerBase.Instance.AddRoot(Root, false);
-            Root.AnimateRootDrop(true);
+            Root.AnimateRootDrop();
             Root.ClickOutsideAction = UIRoot.ClickOutsideActions.FlashAndDrop;
             // This call can already find the skill complete and start closing straight away.
             UpdateQuantityLabels(true, task);

@@ -17,7 +17,7 @@ namespace TopDownEditor.NewUI.Screens
 		/// Opens the price/quantity popup on a new root. With afterRootsClose the root is added
 		/// only after the current roots are cleared, otherwise it stacks on top of them.
 		/// </summary>
-		public static void Open(InteractableObject stall, int item, int starRating, bool showQuantity, bool afterRootsClose)
+		public static void Open(InteractableObject stall, int item, int starRating, bool showQuantity, bool afterRootsClose = false)
 		{
 			if (afterRootsClose)
 			{

@@ -237,7 +237,7 @@ namespace TopDownEditor.NewUI.Screens
 			GameStatePlayGame.saveData.UpdateShopAccounting();
 			
 			if (GameStatePlayGame.player.Age >= ScriptSim_NPC.AdultChange)
-				GameStatePlayGame.SetPlayerCharacter(GameStatePlayGame.player.PlayerGender == MonoProtoFramework.Gender.Male ? 117 : 118);
+				GameStatePlayGame.SetPlayerCharacter(GameStatePlayGame.player.PlayerGender == Gender.Male ? 117 : 118);
 												
 			// When the discount covered everything, no years remain to animate and the popup
 			// closes at once.

@@ -183,7 +183,7 @@ namespace TopDownEditor.NewUI.Screens
         static void OpenAssign()
         {
             UIManagerBase.Instance.RequestCloseRoot();
-            AssignSpecialisations.Open();
+            AssignSpecialisations.Open(null);
         }
 
         static void OpenBuy()

@@ -55,7 +55,7 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 				previous.nineslice.SetType(nineslice.TypeId);
 			}
 
-			if(nineslice.TypeId != UINineSlice.Types.Paper_Decorated)
+			if(nineslice.TypeId != (int)UINineSlice.Types.Paper_Decorated)
 			{
 				nineslice.SetType(UINineSlice.Types.Paper_Decorated);
 			}
@@ -95,7 +95,7 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 				previous.nineslice.SetType(nineslice.TypeId);
 			}
 
-			if(nineslice.TypeId != UINineSlice.Types.Paper_Central)
+			if(nineslice.TypeId != (int)UINineSlice.Types.Paper_Central)
 			{
 				nineslice.SetType(UINineSlice.Types.Paper_Central);
 			}

@@ -50,7 +50,7 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 			new UISprite(this, GROUP, index == 1 ? "bowl_b" : (index == 0 ? "bowl_a" : "bowl_c"), new Point(0, -12)).Align(Aligns.center).LockCustomColor = Color.Black * 0.5f;
 			bowlSprite = (UISprite)new UISprite(this, GROUP, index == 1 ? "bowl_b" : (index == 0 ? "bowl_a" : "bowl_c"), new Point(0, -14)).Align(Aligns.center);
 			ItemBox = new ItemBox(this, new Point(Offset.Width / 2, 0), FilterForItems.GODDESS_BOON_LIKE_NEWUI, tempRemovalList);
-            ItemBox.UIPickupableObject.MaximiseStars(false);
+            ItemBox.UIPickupableObject.MaximiseStars();
 
 			if(acceptOffering)
 			{

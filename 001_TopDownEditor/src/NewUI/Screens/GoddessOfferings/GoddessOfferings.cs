@@ -148,11 +148,11 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
                     int offering = GameStatePlayGame.saveData.PlayerData.offeringData.GetGoddessSegmentCount(goddess);
                     if (offering > 0)
                     {
-                        desc.SetBoon(goddess, offering);
+                        desc.SetBoon(goddess, offering, null);
                     }
                     else if (offering < 0)
                     {
-                        desc.SetJinx(goddess, -offering);
+                        desc.SetJinx(goddess, -offering, null);
                     }
 
                     if (offering != 0)

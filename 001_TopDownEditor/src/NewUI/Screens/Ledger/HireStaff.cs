@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static MonoProtoFramework.NewUI.UIRoot;
-using RectangleHelper = MonoProtoFramework.RectangleHelper;
 
 namespace TopDownEditor.NewUI.Screens.Ledger
 {
@@ -348,8 +347,8 @@ namespace TopDownEditor.NewUI.Screens.Ledger
                     pay.SetText($"{LabelHelper.BRASS}{employee.Wage}/{TextManager.Get("UI_hour")}");
 
                     energyBar.Set(
-                        Math.Min(employee.CurrentStamina, Worker.MaxStamina),
-                        Worker.MaxStamina);
+                        (float)Math.Min(employee.CurrentStamina, Worker.MaxStamina),
+                        (float)Worker.MaxStamina);
 
                     // The level bar runs from 0 to 5.
                     levelBar.Set(employee.GetXPLevel(), 5);

@@ -172,7 +172,7 @@ namespace TopDownEditor.NewUI.Screens.Title
             // The selection root is added back as it was, not rebuilt, so the selected side and
             // colours stay.
             Manager.AddRoot(Root, false);
-            Root.AnimateRootDrop(false);
+            Root.AnimateRootDrop();
             banner.AnimateIn(AnimationTypes.FadeSlideDown, 1, 1);
         }
     }

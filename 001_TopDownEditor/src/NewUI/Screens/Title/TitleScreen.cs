@@ -363,7 +363,7 @@ namespace TopDownEditor.NewUI.Screens.Title {
 
                 float cos = (float)Math.Cos(Root.Frames * 0.02f);
 
-                Vector2 swayOffset = -frame.Offset;
+                Vector2 swayOffset = -frame.Offset.ToVector2();
 
                 // draw the logo on scroll
                 float timeModified = logoTime - i * 0.2f;
