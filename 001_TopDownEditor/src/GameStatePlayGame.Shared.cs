@@ -63,6 +63,8 @@ namespace TopDownEditor
             balance = BalanceSetup.Load();
             shopBalance = Balance_Shops.Load();
             ApothAilmentManager.Load();
+            ItemRatingManager.Load();
+            ItemTraitManager.Load();
             ApothRecipeManager.LoadApothRecipes();
             ContextDialogueManager.Load();
             animationHitboxes = AnimationHitBoxEditor.LoadAnimHitboxData();

@@ -746,9 +746,9 @@ namespace TopDownEditor
         public static void LoadData(PrefabManager prefabManager, OverviewMapSelector overview, GameStateBase loadingState)
         {
             Overview = overview;
-            BaseGame.allSprites = SpriteList.LoadList(BaseGame.DataPath + "\\AllSpritesList");
+            BaseGame.allSprites = SpriteList.LoadList(Path.Combine(BaseGame.DataPath, "AllSpritesList"));
             BaseGame.allSprites.Setup();
-            BaseGame.comboSpriteData = ComboSpriteData.Load(BaseGame.DataPath + "\\ComboSpriteData");
+            BaseGame.comboSpriteData = ComboSpriteData.Load(Path.Combine(BaseGame.DataPath, "ComboSpriteData"));
             SoundManager.LoadEvents();
 
             TextManager.LoadText();

@@ -627,17 +627,17 @@ namespace TopDownEditor
 
         public bool HasBubbleHelp()
         {
-            return TextManager.DoesTextExist(GetBubbleKey() + "_Name");
+            return BubbleHelp.HasText(GetBubbleKey());
         }
 
         public string GetBubbleName()
         {
-            return HasBubbleHelp() ? TextManager.Get(GetBubbleKey() + "_Name") : "";
+            return BubbleHelp.GetName(GetBubbleKey());
         }
 
         public string GetBubbleDescription()
         {
-            return TextManager.DoesTextExist(GetBubbleKey() + "_Desc") ? TextManager.Get(GetBubbleKey() + "_Desc") : "";
+            return BubbleHelp.GetDescription(GetBubbleKey());
         }
 
         public Rectangle GetBubbleLocation()

@@ -433,13 +433,7 @@ namespace TopDownEditor
         internal static int CopyToNewItem(int lootIdx, bool inGame)
         {
             AddNewItem(lootIdx);
-            PickupableObject copy = FullItemList[FullItemList.Count - 1];
-            if (!inGame)
-            {
-                EAItems.Remove(copy);
-                OtherItems.Add(copy);
-            }
-            return copy.UniqueID;
+            return PlaceLastAddedItem(inGame);
         }
 
         /// <summary>
@@ -448,6 +442,14 @@ namespace TopDownEditor
         internal static int AddNewItem(bool inGame)
         {
             AddNewItem();
+            return PlaceLastAddedItem(inGame);
+        }
+
+        /// <summary>
+        /// Moves the item just added to the hidden ones unless it is for the game; returns its ID.
+        /// </summary>
+        private static int PlaceLastAddedItem(bool inGame)
+        {
             PickupableObject item = FullItemList[FullItemList.Count - 1];
             if (!inGame)
             {

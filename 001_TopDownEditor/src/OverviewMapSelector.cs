@@ -157,7 +157,7 @@ namespace TopDownEditor
             }
         }
 
-        public static string MapPath { get { return BaseGame.DataPath + @"\Maps"; } }
+        public static string MapPath { get { return Path.Combine(BaseGame.DataPath, "Maps"); } }
 
         /// <summary>
         /// Link mode and name entry each take all input for the frame and return early, so nothing

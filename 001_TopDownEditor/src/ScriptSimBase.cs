@@ -1382,17 +1382,17 @@ namespace TopDownEditor
 
         public bool HasBubbleHelp()
         {
-            return TextManager.DoesTextExist(GetBubbleKey() + "_Name");
+            return TopDownEditor.NewUI.Screens.BubbleHelp.HasText(GetBubbleKey());
         }
 
         public string GetBubbleName()
         {
-            return HasBubbleHelp() ? TextManager.Get(GetBubbleKey() + "_Name") : "";
+            return TopDownEditor.NewUI.Screens.BubbleHelp.GetName(GetBubbleKey());
         }
 
         public string GetBubbleDescription()
         {
-            return TextManager.DoesTextExist(GetBubbleKey() + "_Desc") ? TextManager.Get(GetBubbleKey() + "_Desc") : "";
+            return TopDownEditor.NewUI.Screens.BubbleHelp.GetDescription(GetBubbleKey());
         }
 
         public Rectangle GetBubbleLocation()

@@ -541,14 +541,7 @@ namespace MonoProtoFramework
 		{
 			for (int i = 0; i < this.TileStamps.Count; i++)
 			{
-				foreach (int tile in this.TileStamps[i].tileCollection)
-				{
-					if (tile != -1 && GetExpandedSprite(tile) != null && GetExpandedSprite(tile).IsPlaceholder())
-					{
-						BaseGame.RecordError("Tile stamp " + i + " uses placeholder tile " + tile);
-						break;
-					}
-				}
+				RecordFirstPlaceholderTile("Tile stamp " + i, this.TileStamps[i].tileCollection.Cast<int>());
 			}
 		}
 
@@ -559,13 +552,18 @@ namespace MonoProtoFramework
 		{
 			for (int i = 0; i < this.tileRects.Count; i++)
 			{
-				foreach (int tile in this.tileRects[i].sprites)
+				RecordFirstPlaceholderTile("Tile brush " + i, this.tileRects[i].sprites);
+			}
+		}
+
+		private void RecordFirstPlaceholderTile(string holder, IEnumerable<int> tiles)
+		{
+			foreach (int tile in tiles)
+			{
+				if (tile != -1 && GetExpandedSprite(tile) != null && GetExpandedSprite(tile).IsPlaceholder())
 				{
-					if (tile != -1 && GetExpandedSprite(tile) != null && GetExpandedSprite(tile).IsPlaceholder())
-					{
-						BaseGame.RecordError("Tile brush " + i + " uses placeholder tile " + tile);
-						break;
-					}
+					BaseGame.RecordError(holder + " uses placeholder tile " + tile);
+					break;
 				}
 			}
 		}

@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
+using System.Linq;
 
 namespace MonoProtoFramework.GUI
 {
@@ -17,6 +18,11 @@ namespace MonoProtoFramework.GUI
         public Action<string> NameChanged;
 
         public int TextLimit = 100;
+
+        /// <summary>
+        /// A whole-number box keeps only digits, after a leading minus, as it is typed.
+        /// </summary>
+        private bool numbersOnly;
 
         public Action RightClicked;
 
@@ -36,6 +42,7 @@ namespace MonoProtoFramework.GUI
         {
             controlRect = loc;
             name = text;
+            this.numbersOnly = numbersOnly;
             namelocation = new Vector2();
             UpdateLocation(loc.X, loc.Y);
         }
@@ -92,6 +99,11 @@ namespace MonoProtoFramework.GUI
             else if (enterNameMode)
             {
                 enterName.Update(TextLimit);
+                if (numbersOnly)
+                {
+                    string typed = enterName.currentName;
+                    enterName.currentName = typed.StartsWith("-") ? "-" + new string(typed.Substring(1).Where(char.IsDigit).ToArray()) : new string(typed.Where(char.IsDigit).ToArray());
+                }
                 if (enterName.ReadyToGo)
                 {
                     // NameChanged runs before SetName, so a handler reading name still sees the
