@@ -156,6 +156,7 @@ namespace TopDownEditor
             game.ChangedResolution += ChangedResolution;
             BaseGame.ErrorDetected = ErrorDetected;
             SetupDebugMenuItemsAndCommands();
+            LoadEditorConfig();
             profilingAssistance.REPORT_TIMING(ReportSection.START, ReportSection.CALCULATE_OVERVIEW_MAPS);
             currentOverview = OverviewMapSelector.LoadMapOverview("World");
             GameStatePlayGame.LoadData(EditorPrefabManager, currentOverview, this);
@@ -170,6 +171,7 @@ namespace TopDownEditor
             // The preview player is built after GameStatePlayGame.LoadData and is then set as
             // GameStatePlayGame.player. Play code that runs inside the editor reads it from there.
             previewGame.Initialise(game);
+            previewGame.EditorStart();
             previewPlayer = new PlayerEntity(previewGame);
             uiManager.ForceClose();
             GameStatePlayGame.player = previewPlayer;

@@ -579,7 +579,7 @@ namespace TopDownEditor
 
         private static string GetFilePath()
         {
-            return System.IO.Path.Combine("..\\EditorConfig.ini");
+            return System.IO.Path.Combine("..", "EditorConfig.ini");
         }
 
         public static EditorConfig LoadConfig()

@@ -128,8 +128,9 @@ namespace MonoProtoFramework.NewUI
 
         #region Construction and hierarchy
 
+        /// <summary>Made with no rectangle, the element fills its parent (a screen fills its root).</summary>
         public UIElementBase(UIElementBase parent, bool selectable = true)
-            : this(parent, Rectangle.Empty, selectable)
+            : this(parent, parent == null ? Rectangle.Empty : new Rectangle(Point.Zero, parent.Offset.Size), selectable)
         {
         }
 
