@@ -506,7 +506,7 @@ namespace MonoProtoFramework
 
             if (EnableDebug)                        //if debugmanager is active
             {
-                if (!IsInputtingText
+                if (!IsInputtingText && !Command.Active
                     && WasKeyPressed(Keys.P, true))                //and performs basic debugmanager functionality
                 {
                     paused = !paused;                                 //toggle whether the game is paused
@@ -2115,12 +2115,13 @@ namespace MonoProtoFramework
         /// <returns>true if it's just been released this frame</returns>
         public static bool WasKeyPressed(Keys key, bool alwaysgettruth = false)
         {
-            if (!alwaysgettruth && DebugMenuActive)
+            if (!alwaysgettruth && (DebugMenuActive || Command.Active))
                 return false;
 
             // Fires on the frame a key goes from down to up, so it triggers on release, not on
             // press. IsKeyJustDown is the press-edge check. It returns false while the debug menu
-            // is open unless alwaysgettruth is set, so game keys do not act behind the menu.
+            // or the command console is open unless alwaysgettruth is set, so game keys do not
+            // act behind them.
             return mPreKeys.IsKeyDown(key) && mKeys.IsKeyUp(key);
         }
 

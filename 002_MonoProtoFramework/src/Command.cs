@@ -116,8 +116,8 @@ namespace MonoProtoFramework
 				//Toggle console display.
 				Active = !Active;
 			}
-			//Also press F1 to toggle console.
-			if(BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.F1, false))
+			//Also press F1 to toggle console; read past the hold-back of the open console, to close it.
+			if(BaseGame.WasKeyPressed(Microsoft.Xna.Framework.Input.Keys.F1, Active))
 			{
 				Active = !Active;
 			}

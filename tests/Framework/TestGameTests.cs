@@ -99,9 +99,12 @@ namespace Tests.Framework
 
                 string output = string.Join("\n", StaticField<System.Collections.Generic.List<string>>(typeof(Command), "s_output"));
                 Assert.Contains("collectGarbage", output);
+                Assert.False(Field<bool>(driver.Game, "paused"));
 
                 driver.Press(Keys.Escape);
                 Assert.False(Command.Active);
+                driver.Press(Keys.P);
+                Assert.True(Field<bool>(driver.Game, "paused"));
             }
         }
 
