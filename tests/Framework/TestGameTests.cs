@@ -53,6 +53,9 @@ namespace Tests.Framework
             {
                 driver.Press(Keys.F12);
                 Assert.True(BaseGame.DebugMenuActive);
+                // The open menu takes its own keys: Down moves the highlight.
+                driver.Press(Keys.Down);
+                Assert.Equal(1, Field<int>(BaseGame.debugmenu, "highlightedoption"));
                 driver.Press(Keys.F12);
                 Assert.False(BaseGame.DebugMenuActive);
 

@@ -35,7 +35,7 @@ namespace MonoProtoFramework.Debug
 
         public void Update(GameTime gametime)
         {
-            if (BaseGame.WasKeyPressed(Keys.Back))
+            if (BaseGame.WasKeyPressed(Keys.Back, true))
             {
                 menuItems[highlightedoption].Selected = false;
                 // Backspace closes the highlighted section if it is open; the selection stays on
@@ -46,7 +46,7 @@ namespace MonoProtoFramework.Debug
                 menuItems[highlightedoption].Selected = true;
             }
 
-            if (BaseGame.WasKeyPressed(Keys.Enter))
+            if (BaseGame.WasKeyPressed(Keys.Enter, true))
             {
                 menuItems[highlightedoption].InterpretRight();
             }
@@ -81,7 +81,7 @@ namespace MonoProtoFramework.Debug
 
 
             bool hold = false;
-            if (BaseGame.IsKeyDown(Keys.Up) || BaseGame.IsKeyDown(Keys.Down) || BaseGame.IsKeyDown(Keys.Left) || BaseGame.IsKeyDown(Keys.Right) ||
+            if (BaseGame.IsKeyDown(Keys.Up, true) || BaseGame.IsKeyDown(Keys.Down, true) || BaseGame.IsKeyDown(Keys.Left, true) || BaseGame.IsKeyDown(Keys.Right, true) ||
                 BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp) ||
                 BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadRight) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadLeft))
             {
@@ -148,7 +148,7 @@ namespace MonoProtoFramework.Debug
 
 		private void ReactToKeyHeld()
 		{
-            if (BaseGame.IsKeyDown(Keys.Up) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp))
+            if (BaseGame.IsKeyDown(Keys.Up, true) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadUp))
             {
                 // The item gets the key first; it returns false when it does not consume it, and
                 // then the highlight moves and wraps at either end.
@@ -167,7 +167,7 @@ namespace MonoProtoFramework.Debug
                 }
 
             }
-            else if (BaseGame.IsKeyDown(Keys.Down) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown))
+            else if (BaseGame.IsKeyDown(Keys.Down, true) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadDown))
             {
                 if (!menuItems[highlightedoption].InterpretDown())
                 {
@@ -183,11 +183,11 @@ namespace MonoProtoFramework.Debug
                     menuItems[highlightedoption].Selected = true;
                 }
             }
-            else if (BaseGame.IsKeyDown(Keys.Left) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadLeft))
+            else if (BaseGame.IsKeyDown(Keys.Left, true) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadLeft))
             {
                 menuItems[highlightedoption].InterpretLeft();
             }
-            else if (BaseGame.IsKeyDown(Keys.Right) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadRight))
+            else if (BaseGame.IsKeyDown(Keys.Right, true) || BaseGame.currentGamePadState.IsButtonDown(Buttons.DPadRight))
             {
                 menuItems[highlightedoption].InterpretRight();
             }
@@ -195,7 +195,7 @@ namespace MonoProtoFramework.Debug
 
         private void ReactToKeyPressedQuick()
         {
-            if (BaseGame.WasKeyPressed(Keys.Up) || BaseGame.WasButtonPressed(Buttons.DPadUp))
+            if (BaseGame.WasKeyPressed(Keys.Up, true) || BaseGame.WasButtonPressed(Buttons.DPadUp))
             {
                 if (!menuItems[highlightedoption].InterpretUp())
                 {
@@ -212,7 +212,7 @@ namespace MonoProtoFramework.Debug
                 }
 
             }
-            else if (BaseGame.WasKeyPressed(Keys.Down) || BaseGame.WasButtonPressed(Buttons.DPadDown))
+            else if (BaseGame.WasKeyPressed(Keys.Down, true) || BaseGame.WasButtonPressed(Buttons.DPadDown))
             {
                 if (!menuItems[highlightedoption].InterpretDown())
                 {
@@ -230,11 +230,11 @@ namespace MonoProtoFramework.Debug
                     menuItems[highlightedoption].Selected = true;
                 }
             }
-            else if (BaseGame.WasKeyPressed(Keys.Left) || BaseGame.WasButtonPressed(Buttons.DPadLeft))
+            else if (BaseGame.WasKeyPressed(Keys.Left, true) || BaseGame.WasButtonPressed(Buttons.DPadLeft))
             {
                 menuItems[highlightedoption].InterpretLeft();
             }
-            else if (BaseGame.WasKeyPressed(Keys.Right) || BaseGame.WasButtonPressed(Buttons.DPadRight))
+            else if (BaseGame.WasKeyPressed(Keys.Right, true) || BaseGame.WasButtonPressed(Buttons.DPadRight))
             {
                 menuItems[highlightedoption].InterpretRight();
             }
