@@ -58,7 +58,9 @@ namespace TopDownEditor
         private void UITestButton_Clicked(object sender)
         {
             // The UI test and the editor use the same resolution mode, but with the flag set
-            // differently.
+            // differently. The test screen runs in a window of that size: full screen keeps the
+            // screen-sized window, where a back buffer of another size is not stretched to fit.
+            game.SetFullScreen(false);
             game.SetResolution((int)ResolutionModes.Plenty, true);
             GameStateUITest gs = new GameStateUITest();
             game.SetGameState(gs);
