@@ -1,4 +1,3 @@
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
@@ -17,33 +16,41 @@ namespace Tests.GameProgram
     public class UITestTests
     {
         /// <summary>
-        /// The button's handler opens the test screen at 1280x920; a click halfway down the scroll
-        /// bar's track scrolls it halfway, so the markers drawn beside it move up.
+        /// The button opens the test screen in a 1280x920 window; a click on the dropdown lists its
+        /// options and a click on the fifth picks it; a click halfway down the scroll bar's track
+        /// scrolls it halfway, so the markers drawn beside it move up.
         /// </summary>
         [Fact]
-        public void MenuOpensTheUITestAndItsScrollBarScrolls()
+        public void MenuOpensTheUITestWhoseDropdownAndScrollBarAnswerTheMouse()
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
                 driver.Frames(3);
+                // The menu is full screen, where the mouse is read in display pixels and scaled to
+                // the game's size.
                 GameStateBase menu = Field<GameStateBase>(driver.Game, "currentGameState");
-                menu.GetType().GetMethod("UITestButton_Clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { null });
-                driver.Frames(3);
+                Point button = Field<GUIControlButton>(menu, "uiTestButton").Location.Center;
+                DisplayMode display = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
+                driver.Click(new Point(button.X * display.Width / BaseGame.GameWindowWidth, button.Y * display.Height / BaseGame.GameWindowHeight));
 
                 GameStateUITest uiTest = Assert.IsType<GameStateUITest>(Field<GameStateBase>(driver.Game, "currentGameState"));
-                Assert.Equal(new Point(1280, 920), new Point(BaseGame.GameWindowWidth, BaseGame.GameWindowHeight));
+                Assert.False(BaseGame.IsFullScreen());
+                Assert.Equal(new Point(1280, 920), driver.Game.Window.ClientBounds.Size);
+
+                // The options are 25 pixel rows under the box (440,10 150x25): Option5 is 135 to 160.
+                GUIControlDropdown dropdown = Field<GUIControlDropdown>(uiTest, "dropdown");
+                Assert.Equal("Option1", dropdown.CurrentOption);
+                driver.Click(new Point(500, 22));
+                Assert.True(dropdown.ShowingDropdown);
+                driver.Click(new Point(500, 147));
+                Assert.Equal("Option5", dropdown.CurrentOption);
+
+                // The track runs from 10 to 390 once the screen has updated it.
                 GUIControlScrollBar scrollbar = Field<GUIControlScrollBar>(uiTest, "scrollbar");
                 Assert.Equal(0, scrollbar.OffsetPixels);
-
-                // The menu made the game full screen, where the mouse is read in display pixels and
-                // scaled to the game's size: the click at game point (410, 200) is given in display
-                // pixels. The track runs from 10 to 390 once the screen has updated it.
-                DisplayMode display = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
-                driver.Click(new Point(410 * display.Width / BaseGame.GameWindowWidth, 200 * display.Height / BaseGame.GameWindowHeight));
-
+                driver.Click(new Point(410, 200));
                 Assert.InRange(scrollbar.PercentScrolled, 0.45f, 0.55f);
                 Assert.True(scrollbar.OffsetPixels < -400);
-                Assert.IsType<GameStateUITest>(Field<GameStateBase>(driver.Game, "currentGameState"));
             }
         }
     }
