@@ -168,7 +168,7 @@ namespace TopDownEditor
             {
                 if (!toiletlevels.Contains(levelID))
                 {
-                    BaseGame.AddBanner("Toilet on level that has none " + overview.MapLookup[levelID].LevelName + " ID " + levelID, Color.Red);
+                    BaseGame.AddBanner("Toilet on level that has none " + overview.GetSelectableMap(levelID)?.LevelName + " ID " + levelID, Color.Red);
                 }
             }
         }
