@@ -136,6 +136,7 @@ namespace TopDownEditor
 
             // The map overview passes a plain 3 to SetResolution where the other handlers pass a
             // ResolutionModes value.
+            game.SetFullScreen(false);
             game.SetResolution(3, false);
             // The overview and the editor both open GameStateGameModeEditor, telling each other
             // apart only by the flag passed.
