@@ -23,7 +23,6 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
-                Directory.CreateDirectory("Data/Maps");
                 driver.Frames(3);
                 driver.Press(Keys.M);
 
