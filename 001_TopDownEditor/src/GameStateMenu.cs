@@ -78,6 +78,7 @@ namespace TopDownEditor
 
         private void LoadEditor_Clicked(object sender)
         {
+            game.SetFullScreen(false);
             game.SetResolution((int)ResolutionModes.Plenty, false);
             GameStateBase gs = new GameStateGameModeEditor(true);
             game.SetGameState(gs);

@@ -2442,7 +2442,7 @@ namespace TopDownEditor
         /// </summary>
         public override void DrawLighting(BaseGame game, int lightGroup)
         {
-            if (currentMap.InteriorMap)
+            if (IsInterior)
             {
                 game.DrawColoredRectangle(BaseGame.GameWindowRect, Color.Black * 0.9f);
             }

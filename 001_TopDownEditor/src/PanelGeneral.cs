@@ -52,9 +52,9 @@ namespace TopDownEditor
             // Each label pairs with the icon rectangle at the same index, so the string array and
             // the icon list must keep the same length and order.
             editModeChoice = new GUIControlMultiChoiceLarge(new Rectangle(x, y,
-                EditorPanel.PANEL_WIDTH, CONTROL_HEIGHT), "Edit Mode", new string[] { "Place Tiles", "Remove Tiles", "Edit Collision", "Remove Collision",
+                EditorPanel.PANEL_WIDTH, CONTROL_HEIGHT), "Edit Mode", new string[] { "Place Tiles", "Remove Tiles", "Edit Collision",
                     "Game Objects", "AI", "Notes", "Preview" }, new List<Rectangle> { GUIControlBase.LAYERS, GUIControlBase.LAYERS_2,
-                GUIControlBase.COLLISION, GUIControlBase.COLLISION, GUIControlBase.GAMEPAD, GUIControlBase.GAMEPAD, GUIControlBase.NOTES, GUIControlBase.STAR }, 0, CONTROL_HEIGHT, CONTROL_HEIGHT, false, Color.Aqua);
+                GUIControlBase.COLLISION, GUIControlBase.GAMEPAD, GUIControlBase.GAMEPAD, GUIControlBase.NOTES, GUIControlBase.STAR }, 0, CONTROL_HEIGHT, CONTROL_HEIGHT, false, Color.Aqua);
             paintModeChoice = new GUIControlMultiChoiceLarge(new Rectangle(x, y + CONTROL_HEIGHT_WITH_MARGIN,
                 EditorPanel.PANEL_WIDTH, CONTROL_HEIGHT), "Paint Mode", new string[] { "Freedraw", "Drag Rectangle", "Brush", "Fill", "Stamp",
                     "RandomStamp", "Select" }, new List<Rectangle> { GUIControlBase.PENCIL, GUIControlBase.RECTANGLE, GUIControlBase.BRUSH,

@@ -166,7 +166,7 @@ namespace TopDownEditor
             // the scan above, so this must run after the loop.
             foreach(int levelID in GameStatePlayGame.ToiletLevels)
             {
-                if (!toiletlevels.Contains(levelID))
+                if (!toiletlevels.Contains(levelID) && overview.MapLookup.ContainsKey(levelID))
                 {
                     BaseGame.AddBanner("Toilet on level that has none " + overview.MapLookup[levelID].LevelName + " ID " + levelID, Color.Red);
                 }
