@@ -74,6 +74,7 @@ namespace TopDownEditor
 			BaseGame.ShowMouseCursor = false;
 
 			BaseGame.CanAccessSpriteListEditor = false;
+			MainOverlay.Open();
 			MainOverlay.NewGame();
 
 			previewGame.LoadSaveAndStart(save);
@@ -137,6 +138,7 @@ namespace TopDownEditor
 			BaseGame.ShowMouseCursor = false;
 
 			BaseGame.CanAccessSpriteListEditor = false;
+			MainOverlay.Open();
 			MainOverlay.NewGame();
 
 			Console.WriteLine(Start.ElapsedMilliseconds + " to start preview game");
