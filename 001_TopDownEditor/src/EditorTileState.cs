@@ -67,7 +67,7 @@ namespace TopDownEditor
         public static int currentMouseTileX;
         public static int currentMouseTileY;
 
-        public PlaceholderTileList placeholderTileList;
+        public PlaceholderTileList placeholderTileList = new PlaceholderTileList();
         /// <summary>
         /// 0 to -5 is an absolute weight. -6, -7 and -8 are relative modes that
         /// GetNavWeightingToSet resolves per cell against the current nav value. EditingUpdate sets

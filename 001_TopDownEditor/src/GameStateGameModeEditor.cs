@@ -201,6 +201,7 @@ namespace TopDownEditor
             editorgameObjectState = new EditorGameObjectState();
             editorAIState = new EditorAIState();
             editorTileState = new EditorTileState();
+            editorTileState.placeholderTileList.LoadPlaceholderToCurrentList();
             gameObjectBrushSystem = new GameObjectBrushSystem();
             //TILE RULES
             TileRules = TileRuleSet.LoadRuleSet("TileRules.xml");

@@ -10,9 +10,8 @@ namespace TopDownEditor
         public Dictionary<int, int> PlaceholderToCurrentTiles;
         public void SavePlaceholderToCurrentList()
         {
-            // The file sits one folder above the working directory; Combine with one argument
-            // returns it unchanged.
-            string realFile = Path.Combine("..\\PlaceholderToCurrent.txt");
+            // The file sits one folder above the working directory.
+            string realFile = Path.Combine("..", "PlaceholderToCurrent.txt");
             using (StreamWriter write = new StreamWriter(realFile))
             {
                 foreach (KeyValuePair<int, int> key in this.PlaceholderToCurrentTiles)
@@ -28,7 +27,7 @@ namespace TopDownEditor
             // Always starts from a new, empty dictionary, so a missing file gives only entries
             // built from the images.
             PlaceholderToCurrentTiles = new Dictionary<int, int>();
-            string realFile = Path.Combine("..\\PlaceholderToCurrent.txt");
+            string realFile = Path.Combine("..", "PlaceholderToCurrent.txt");
             if (File.Exists(realFile))
             {
                 using (StreamReader reader = new StreamReader(realFile))
