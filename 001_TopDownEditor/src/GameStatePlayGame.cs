@@ -1570,12 +1570,12 @@ namespace TopDownEditor
                 int soundIdx = -1;
                 for (int i = 0; i < BaseGame.soundeffects.Count; ++i)
                 {
-                    if (BaseGame.soundeffects[i].FilePath.Contains("\\farmambient."))
+                    if (BaseGame.soundeffects[i].FilePath.Contains(Path.DirectorySeparatorChar + "farmambient."))
                     {
                         soundIdx = i;
                         ambient = BaseGame.soundeffects[soundIdx].SFX.CreateInstance();
                     }
-                    if (BaseGame.soundeffects[i].FilePath.Contains("\\farmambientnight."))
+                    if (BaseGame.soundeffects[i].FilePath.Contains(Path.DirectorySeparatorChar + "farmambientnight."))
                     {
                         soundIdx = i;
                         nightAmbient = BaseGame.soundeffects[soundIdx].SFX.CreateInstance();
@@ -2442,7 +2442,7 @@ namespace TopDownEditor
         /// </summary>
         public override void DrawLighting(BaseGame game, int lightGroup)
         {
-            if (currentMap.InteriorMap)
+            if (IsInterior)
             {
                 game.DrawColoredRectangle(BaseGame.GameWindowRect, Color.Black * 0.9f);
             }
