@@ -634,6 +634,7 @@ namespace TopDownEditor
 
             CURRENT_DAY = 1;
             TimeOfDay = 10;
+            saveData = new GameSaveData();
 
             FadeInStart = -1;
             game.ChangedResolution += ChangedResolution;
@@ -1570,12 +1571,12 @@ namespace TopDownEditor
                 int soundIdx = -1;
                 for (int i = 0; i < BaseGame.soundeffects.Count; ++i)
                 {
-                    if (BaseGame.soundeffects[i].FilePath.Contains("\\farmambient."))
+                    if (BaseGame.soundeffects[i].FilePath.Contains(Path.DirectorySeparatorChar + "farmambient."))
                     {
                         soundIdx = i;
                         ambient = BaseGame.soundeffects[soundIdx].SFX.CreateInstance();
                     }
-                    if (BaseGame.soundeffects[i].FilePath.Contains("\\farmambientnight."))
+                    if (BaseGame.soundeffects[i].FilePath.Contains(Path.DirectorySeparatorChar + "farmambientnight."))
                     {
                         soundIdx = i;
                         nightAmbient = BaseGame.soundeffects[soundIdx].SFX.CreateInstance();
