@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using MonoProtoFramework;
+using TopDownEditor;
+using Xunit;
+using static Tests.GameDriver;
+
+namespace Tests.GameProgram
+{
+    /// <summary>
+    /// The demo as Game1 starts it without debug: Willowdown Farm, the intro, the fade-in script,
+    /// the player's wake-up, the end screen and its restart.
+    /// </summary>
+    [Collection("Games")]
+    public class DemoTests
+    {
+        [Fact]
+        public void DemoPlaysFromIntroToItsEndScreenAndRestarts()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), false, () => new Game1()))
+            {
+                driver.Frames(3);
+                GameStatePlayGame play = Assert.IsType<GameStatePlayGame>(Field<GameStateBase>(driver.Game, "currentGameState"));
+                Assert.Equal("Willowdown Farm", GameStatePlayGame.currentMap.MapName);
+                Assert.True(GameStatePlayGame.HousePreventionActive);
+
+                // The first key shows the intro text, the second starts the fade-in script.
+                driver.Press(Keys.Space);
+                Assert.True(Field<bool>(play, "DemoIntroTextShown"));
+                driver.Press(Keys.Space);
+                Assert.False(GameStatePlayGame.scriptManager.NoScriptRunning);
+
+                // Once the script has faded in, the player wakes and walks.
+                driver.Frames(240);
+                Assert.True(GameStatePlayGame.scriptManager.NoScriptRunning);
+                Assert.False(Field<bool>(play, "DemoScreenEntry"));
+                Assert.False(GameStatePlayGame.player.sleeping);
+                Point start = GameStatePlayGame.player.MovementComp.Location.Location;
+                List<Keys> keys = StaticField<List<Keys>>(typeof(Keyboard), "_keys");
+                keys.Add(Keys.D);
+                driver.Frames(30);
+                keys.Clear();
+                driver.Frames(2);
+                Assert.True(GameStatePlayGame.player.MovementComp.Location.X > start.X);
+
+                // The debug menu's jump to the end, then Enter on the end screen restarts the demo.
+                typeof(GameStatePlayGame).GetMethod("JumpToDemoEnd", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(play, null);
+                driver.Frames(2);
+                Assert.True(GameStatePlayGame.DemoEndScreen);
+                driver.Press(Keys.Enter);
+                Assert.False(GameStatePlayGame.DemoEndScreen);
+                Assert.True(Field<bool>(play, "DemoScreenEntry"));
+                // Back asleep on the DEMO_START marker, 50 px right of and 20 px below where he woke.
+                Assert.Equal(start + new Point(50, 20), GameStatePlayGame.player.MovementComp.Location.Location);
+            }
+        }
+    }
+}
