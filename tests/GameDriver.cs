@@ -148,6 +148,10 @@ namespace Tests
         {
             keys?.Clear();
             Game?.Dispose();
+            // The game shuts MonoGame's audio down but leaves it marked as started, so the next
+            // game in this process would find no sound device; marked as not started, it starts again.
+            FieldInfo audioState = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            audioState.SetValue(null, Enum.ToObject(audioState.FieldType, 0));
             Directory.SetCurrentDirectory(previousFolder);
             Directory.Delete(root, true);
         }
