@@ -634,6 +634,7 @@ namespace TopDownEditor
 
             CURRENT_DAY = 1;
             TimeOfDay = 10;
+            saveData = new GameSaveData();
 
             FadeInStart = -1;
             game.ChangedResolution += ChangedResolution;
