@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using TopDownEditor;
@@ -26,10 +24,6 @@ namespace Tests.GameProgram
         [Fact]
         public void EditsSavesAndLoadsALevelAndPreviewsIt()
         {
-            // MonoGame starts its sound once a process, and a game disposed before this one (an
-            // earlier test) shut it down: it is marked unstarted so that this game starts it again.
-            FieldInfo soundState = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
-            soundState.SetValue(null, System.Enum.ToObject(soundState.FieldType, 0));
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
                 List<Keys> held = StaticField<List<Keys>>(typeof(Keyboard), "_keys");
