@@ -146,11 +146,13 @@ namespace TopDownEditor
 
 		void ReturnFromPreviewGame(BaseGame game)
 		{
+			game.SetResolution((int)ResolutionModes.Plenty, false);
 			Renderer.Instance.AdjustRenderTargets(Renderer.ScalingModes.Expand);
 			PreviewingPlayerMovement = false;
 			// Shutdown runs before the editor state below is rebuilt, so anything the preview left
 			// behind is replaced by the refreshes that follow.
 			previewGame.EditorPreviewShutdown();
+			BaseGame.uiManager.ForceClose();
 
 			SeasonSpriteManager.GetSeason = null;
 

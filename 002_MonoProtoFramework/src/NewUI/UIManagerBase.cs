@@ -262,7 +262,7 @@ namespace MonoProtoFramework.NewUI
             }
             else
             {
-                overlays.Add(root);
+                if (!overlays.Contains(root)) overlays.Add(root);
                 overlays.Sort((a, b) => a.OverlayLayer.CompareTo(b.OverlayLayer));
             }
         }
@@ -298,11 +298,16 @@ namespace MonoProtoFramework.NewUI
             foreach (UIRoot root in roots.ToArray()) RequestCloseRoot(root);
         }
 
-        /// <summary>Closes every modal root at once, without animations.</summary>
+        /// <summary>
+        /// Closes every modal root at once, without animations, and takes the overlays off
+        /// (marked for destruction; their owners' Open adds them again).
+        /// </summary>
         public void ForceClose()
         {
             foreach (UIRoot root in roots.ToArray()) FinishClose(root);
             closing.Clear();
+            foreach (UIRoot overlay in overlays) overlay.ReadyToDestroy = true;
+            overlays.Clear();
         }
 
         void FinishClose(UIRoot root)
