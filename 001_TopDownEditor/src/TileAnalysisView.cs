@@ -22,8 +22,7 @@ namespace TopDownEditor
                 sortedData.Add(new Tuple<int, Dictionary<int, int>>(pair.Key, pair.Value));
             }
 
-            // Placeholder and dead tiles sort first, then by total uses descending; the sort also
-            // fills tilecountlookup, which DrawOverlay reads without checking.
+            // Placeholder and dead tiles sort first, then by total uses descending.
             sortedData = sortedData.OrderByDescending(i => i.Item1 != -1 && (BaseGame.GetTexture(BaseGame.allSprites.GetExpandedSprite(i.Item1).OverallImageIndex).FilePath.Contains("Placeholder") || BaseGame.allSprites.GetExpandedSprite(i.Item1).Dead)).ThenByDescending(i => GetTileCount(i.Item1, i.Item2)).ToList();
 
             DrawInWorld = false;
@@ -47,7 +46,7 @@ namespace TopDownEditor
             }
         }
         /// <summary>
-        /// Filled only by GetTileCount during the constructor's sort.
+        /// Filled by GetTileCount.
         /// </summary>
         Dictionary<int, int> tilecountlookup = new Dictionary<int, int>();
 
@@ -79,7 +78,7 @@ namespace TopDownEditor
                         game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(pair.Item1), rect, Color.White);
                     }
 
-                    game.DrawSmallString(tilecountlookup[pair.Item1]+"x", new Vector2(rect.Center.X, rect.Bottom + 5), Color.White, true);
+                    game.DrawSmallString(GetTileCount(pair.Item1, pair.Item2)+"x", new Vector2(rect.Center.X, rect.Bottom + 5), Color.White, true);
 
                     if (pair.Item1 != -1 && BaseGame.GetTexture(BaseGame.allSprites.GetExpandedSprite(pair.Item1).OverallImageIndex).FilePath.Contains("Placeholder"))
                     {
@@ -90,7 +89,7 @@ namespace TopDownEditor
                             game.DrawRectOutline(Color.Red, rect, GameStateGameModeEditor.editorTileState.placeholderTileList.PlaceholderToCurrentTiles[pair.Item1] == -1?3:8);
                             // Total counts only placeholders present in the mapping and visible in
                             // this pass, since the loop stops below the window.
-                            total += tilecountlookup[pair.Item1];
+                            total += GetTileCount(pair.Item1, pair.Item2);
                         }
                         else
                         {
