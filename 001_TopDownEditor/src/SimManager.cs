@@ -38,12 +38,13 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Reads one sim definition per line from "&lt;MapName&gt;_SIM.txt" in the map folder. If
-        /// the file is missing, nothing is loaded and no error is raised.
+        /// Reads one sim definition per line from "&lt;MapName&gt;_SIM.txt" in the map folder (the
+        /// editor's map when no level is being played). If the file is missing, nothing is loaded
+        /// and no error is raised.
         /// </summary>
         public static void LoadSims()
         {
-            string filePath = Path.Combine(OverviewMapSelector.MapPath, GameStatePlayGame.currentMap.MapName + "_SIM" + ".txt");
+            string filePath = Path.Combine(OverviewMapSelector.MapPath, (GameStatePlayGame.currentMap ?? GameStateGameModeEditor.currentMap).MapName + "_SIM" + ".txt");
 
             if (File.Exists(filePath))
             {
