@@ -65,6 +65,9 @@ namespace TopDownEditor
             ApothAilmentManager.Load();
             ItemRatingManager.Load();
             ItemTraitManager.Load();
+            SkillTreeManager.LoadSkillTrees();
+            NoticeboardTaskManager.LoadTriggers();
+            PriceData.LoadPriceData();
             ApothRecipeManager.LoadApothRecipes();
             ContextDialogueManager.Load();
             animationHitboxes = AnimationHitBoxEditor.LoadAnimHitboxData();

@@ -190,7 +190,12 @@ namespace TopDownEditor
 
         public override void Update()
         {
-            ExitModeCheck();
+            // The filter takes typing all the time, so Escape is read here: ExitModeCheck ignores
+            // it while text is being input.
+            if (BaseGame.WasKeyPressed_Old(Microsoft.Xna.Framework.Input.Keys.Escape))
+            {
+                Finished = true;
+            }
 
             // Typing goes into the filter only while Ctrl is up, so Ctrl+S saves without typing an
             // "s".
@@ -368,6 +373,12 @@ namespace TopDownEditor
                 }
             }
 
+        }
+
+        internal override void Cleanup()
+        {
+            base.Cleanup();
+            BaseGame.IsInputtingText = false;
         }
 
         private void DrawPriceLookup(BaseGame game, Vector2 startpos, int itemID, int setting, int defaultPrice)

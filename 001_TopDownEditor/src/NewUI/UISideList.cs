@@ -16,7 +16,7 @@ namespace TopDownEditor.NewUI
     internal class UISideList : UIElementBase
     {
         UISideList.Styles style;
-        string SpriteGroup;
+        string SpriteGroup = "UI/SideList";
 
         MonoProtoFramework.NewUI.UILabel label, selectedLabel;
         MonoProtoFramework.NewUI.UIFeature_Pressable pressable;
@@ -53,7 +53,6 @@ namespace TopDownEditor.NewUI
 
             if (style == Styles.Paper)
             {
-                // The Default style leaves SpriteGroup null.
                 SpriteGroup = "UI/SideList/Paper";
             }
 
