@@ -55,10 +55,10 @@ namespace TopDownEditor
 
         private void CheckFilesForImport()
         {
-            // Both folders are scanned recursively; an absent folder makes Directory.GetFiles
-            // throw while the mode is being built.
-            GenerateFilesList("D:\\Art To Import", filesToImport);
-            GenerateFilesList("C:\\Users\\Developer\\source\\repos\\protoTest\\Sprites\\Raw", existingfiles);
+            // Both folders, one folder above the working folder, are scanned recursively; an
+            // absent folder makes Directory.GetFiles throw while the mode is being built.
+            GenerateFilesList(System.IO.Path.Combine("..", "Art To Import"), filesToImport);
+            GenerateFilesList(System.IO.Path.Combine("..", "Sprites", "Raw"), existingfiles);
         }
 
         private void GenerateFilesList(string filepath, List<FileToImport> filelist)
