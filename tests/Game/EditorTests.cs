@@ -21,7 +21,7 @@ namespace Tests.GameProgram
         /// <summary>
         /// Each editing mode shows its panel; a tile painted from the tile panel and a marker placed
         /// from the object panel are saved with Ctrl+S and are there when the editor is opened
-        /// again; the preview walks the player and ends.
+        /// again; the preview walks the player and ends; console commands open their editors.
         /// </summary>
         [Fact]
         public void EditsSavesAndLoadsALevelAndPreviewsIt()
@@ -82,8 +82,12 @@ namespace Tests.GameProgram
                 Assert.Equal(1, Enumerable.Range(0, loaded.LayerCount).Sum(loaded.GetTileCount));
                 Assert.IsType<ScriptObject_LevelMarker>(Assert.Single(loaded.PrefabObjects).GetGameObject());
 
-                // F7 starts the preview, where D walks the player right; F7 ends it.
+                // F7 starts the preview, with the HUD open, where D walks the player right; F7
+                // ends it: the editor's window size is back and the HUD is closed.
                 driver.Press(Keys.F7);
+                Assert.Equal(960, BaseGame.GameWindowWidth);
+                int overlays = BaseGame.uiManager.Overlays.Count();
+                Assert.NotEqual(0, overlays);
                 Assert.True(StaticField<bool>(typeof(GameStateGameModeEditor), "PreviewingPlayerMovement"));
                 float startX = GameStatePlayGame.player.MovementComp.Position.X;
                 held.Add(Keys.D);
@@ -92,6 +96,31 @@ namespace Tests.GameProgram
                 Assert.True(GameStatePlayGame.player.MovementComp.Position.X > startX);
                 driver.Press(Keys.F7);
                 Assert.False(StaticField<bool>(typeof(GameStateGameModeEditor), "PreviewingPlayerMovement"));
+                Assert.Equal(new Point(1280, 920), new Point(BaseGame.GameWindowWidth, BaseGame.GameWindowHeight));
+                Assert.Empty(BaseGame.uiManager.Overlays);
+                Assert.Empty(BaseGame.uiManager.Roots);
+
+                // A second preview opens the HUD once again, not twice.
+                driver.Press(Keys.F7);
+                Assert.Equal(overlays, BaseGame.uiManager.Overlays.Count());
+                driver.Press(Keys.F7);
+                Assert.Empty(BaseGame.uiManager.Overlays);
+
+                // Commands typed into the console (backquote) open their editors, which draw, and
+                // Escape closes each back to the level editor.
+                FieldInfo editorMode = typeof(GameStateGameModeEditor).GetField("CurrentSpecialEditorModeOverride", BindingFlags.NonPublic | BindingFlags.Static);
+                var commands = new (string, System.Type)[] { ("GenerateTileUsageStats", typeof(TileAnalysisView)), ("TestHeadVariant", typeof(TestHeadVariant)),
+                    ("ViewerLayeredAnimInfo", typeof(ViewerLayeredAnimInfo)) };
+                foreach ((string command, System.Type editor) in commands)
+                {
+                    driver.Press(Keys.OemTilde);
+                    driver.Type(command);
+                    driver.Press(Keys.Enter);
+                    driver.Frames(5);
+                    Assert.IsType(editor, editorMode.GetValue(null));
+                    driver.Press(Keys.Escape);
+                    Assert.Null(editorMode.GetValue(null));
+                }
             }
         }
     }
