@@ -152,6 +152,8 @@ namespace Tests
             // game in this process would find no sound device; marked as not started, it starts again.
             FieldInfo audioState = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
             audioState.SetValue(null, Enum.ToObject(audioState.FieldType, 0));
+            // Volume ramps left running are timed by the disposed game's clock.
+            StaticField<System.Collections.IList>(typeof(MonoProtoFramework.SoundManager), "ControlledSounds").Clear();
             Directory.SetCurrentDirectory(previousFolder);
             Directory.Delete(root, true);
         }
