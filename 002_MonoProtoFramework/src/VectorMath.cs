@@ -15,13 +15,13 @@ namespace MonoProtoFramework
         }
 
         /// <summary>
-        /// The angle of a vector in degrees; with positiveOnly the result is in 0..360,
-        /// otherwise in -180..180.
+        /// The angle of a vector in degrees, in 0..360. Callers pass the flag either way and all
+        /// read the same range (the direction sectors compare against 135, 225 and 315).
         /// </summary>
         public static float GetAngleForVectorInDegrees(this Vector2 vector, bool positiveOnly = true)
         {
             float degrees = MathHelper.ToDegrees((float)Math.Atan2(vector.Y, vector.X));
-            if (positiveOnly && degrees < 0)
+            if (degrees < 0)
                 degrees += 360f;
             return degrees;
         }
