@@ -781,14 +781,16 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Writing 0 makes the tile solid at the player's depth. Writing -1 clears it, which also
-        /// lets the player leave the house and lets time run in demo mode.
+        /// Writing 0 makes the tile solid at the player's depth and holds time in demo mode again.
+        /// Writing -1 clears it, which also lets the player leave the house and lets time run in
+        /// demo mode.
         /// </summary>
         public static void ToggleBlockage(bool enable)
         {
             if (enable)
             {
                 currentMap.layerDepthCollision[locationToBlock.Y, locationToBlock.X, player.MovementComp.playerLayerDepth] = 0;
+                CanLeaveHouse = false;
             }
             else
             {
@@ -1091,6 +1093,8 @@ namespace TopDownEditor
             BaseGame.EnableBlur = false;
             ScriptSim_NPC.ResetNPCStates();
             showOptions = false;
+            StartSleepSequence = -1;
+            RememberedGameObjectsPerLevel.Clear();
             GameRestart = true;
         }
 
