@@ -2204,7 +2204,7 @@ namespace MonoProtoFramework
 
         public static StickDirection GetDirectionFromVectorInverseY(Vector2 vector)
         {
-            float degrees = VectorMath.GetAngleForVectorInDegrees(vector, false);
+            float degrees = VectorMath.GetAngleForVectorInDegrees(vector);
             // 90-degree sectors centered on the axes; a boundary angle such as 45 or 135 belongs
             // to the sector that starts there. GetDirectionFromVector is identical except that UP
             // and DOWN are swapped.
@@ -2221,7 +2221,7 @@ namespace MonoProtoFramework
 
         public static StickDirection GetDirectionFromVector(Vector2 vector)
         {
-            float degrees = VectorMath.GetAngleForVectorInDegrees(vector,false);
+            float degrees = VectorMath.GetAngleForVectorInDegrees(vector);
             if (degrees >= 135 && degrees < 225)
                 return StickDirection.LEFT;
             if (degrees >= 315 || degrees < 45)
