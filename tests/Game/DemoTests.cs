@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -11,7 +12,8 @@ namespace Tests.GameProgram
 {
     /// <summary>
     /// The demo as Game1 starts it without debug: Willowdown Farm, the intro, the fade-in script,
-    /// the player's wake-up, the end screen and its restart.
+    /// the player's wake-up, the Father's intro and the days it lets pass, the end screen and its
+    /// restart.
     /// </summary>
     [Collection("Games")]
     public class DemoTests
@@ -45,6 +47,22 @@ namespace Tests.GameProgram
                 driver.Frames(2);
                 Assert.True(GameStatePlayGame.player.MovementComp.Location.X > start.X);
 
+                // The Father's intro: he is talked to, the rod he drops is picked up (its banner
+                // dismissed), then a fish of the pond in hand near him lifts the blockage and the
+                // clock runs into day 2.
+                ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
+                father.SetText();
+                driver.Frames(2);
+                GameStatePlayGame.player.HandleSimplePickupableObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<SimplePickupableObject>().Single());
+                driver.Press(Keys.E);
+                Assert.True(GameStatePlayGame.player.buttonSlots.HasItem("Fishing Rod"));
+                GameStatePlayGame.player.HandlePickupObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<GameObject_Fish>().First().ConvertToPickup());
+                Assert.True(GameStatePlayGame.player.IsHolding("Fish"));
+                for (int i = 0; i < 600 && GameStatePlayGame.CURRENT_DAY == 1; i++)
+                    driver.Frames(1);
+                Assert.False(GameStatePlayGame.HousePreventionActive);
+                Assert.Equal(2, GameStatePlayGame.CURRENT_DAY);
+
                 // The debug menu's jump to the end, then Enter on the end screen restarts the demo.
                 typeof(GameStatePlayGame).GetMethod("JumpToDemoEnd", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(play, null);
                 driver.Frames(2);
@@ -54,6 +72,14 @@ namespace Tests.GameProgram
                 Assert.True(Field<bool>(play, "DemoScreenEntry"));
                 // Back asleep on the DEMO_START marker, 50 px right of and 20 px below where he woke.
                 Assert.Equal(start + new Point(50, 20), GameStatePlayGame.player.MovementComp.Location.Location);
+                // Woken again, the pond has its fish again and the clock stands still until his
+                // intro is done again.
+                driver.Press(Keys.Space);
+                driver.Press(Keys.Space);
+                driver.Frames(240);
+                Assert.False(Field<bool>(play, "DemoScreenEntry"));
+                Assert.Equal(10, GameStatePlayGame.TimeOfDay);
+                Assert.Contains(GameStatePlayGame.currentMap.DynamicGameObjects, gameObject => gameObject is GameObject_Fish);
             }
         }
     }
