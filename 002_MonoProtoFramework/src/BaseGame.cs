@@ -178,6 +178,7 @@ namespace MonoProtoFramework
         private static int windSimulatedFrame = -1;          //the UpdateFrames value at which SimulateWind last ran
 
         private static bool spriteListEditorMode = false;
+        private static Vector4 viewBeforeSpriteListEditor;          //camera midpoint, zoom and rotation when the sprite list editor opened
         private static bool comboSpriteEditorMode = false;
         public static bool returningFromEditorMode = false;         //set to true when the player is no longer in the editor
 
@@ -948,17 +949,21 @@ namespace MonoProtoFramework
         {
             // Entering copies the background color into the editor and forces the cursor visible.
             // Leaving takes the editor's color back as BackgroundColor, so a color changed in the
-            // editor stays in effect.
+            // editor stays in effect, and puts back the camera view kept on entering.
             spriteListEditorMode = !spriteListEditorMode;
             if (spriteListEditorMode)
             {
                 spriteListEditor.Backcolor = BackgroundColor;
                 ShowMouseCursor = true;
+                viewBeforeSpriteListEditor = new Vector4(camera.MidPoint, camera.Zoom, camera.Rotation);
                 camera.ResetToScreenSize();
                 spriteListEditor.MoveCameraToCurrentSprite();
             }
             else
             {
+                camera.MidPoint = new Vector2(viewBeforeSpriteListEditor.X, viewBeforeSpriteListEditor.Y);
+                camera.Zoom = viewBeforeSpriteListEditor.Z;
+                camera.Rotation = viewBeforeSpriteListEditor.W;
                 returningFromEditorMode = true;
                 BackgroundColor = spriteListEditor.Backcolor;
                 mouseInput.ResetMouseCursorState();

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
@@ -63,10 +64,13 @@ namespace Tests.Framework
                 Assert.True(Field<bool>(driver.Game, "paused"));
                 driver.Press(Keys.P);
 
+                Vector2 view = BaseGame.camera.MidPoint;
                 driver.Press(Keys.F11);
                 Assert.True(BaseGame.IsInSpriteEditorMode());
                 driver.Press(Keys.F11);
                 Assert.False(BaseGame.IsInSpriteEditorMode());
+                // Leaving the sprite list editor gives back the view it was opened over.
+                Assert.Equal(view, BaseGame.camera.MidPoint);
 
                 driver.Press(Keys.LeftShift, Keys.F11);
                 Assert.True(StaticField<bool>(typeof(BaseGame), "comboSpriteEditorMode"));
