@@ -581,7 +581,14 @@ namespace MonoProtoFramework
 
                 Command.Update(mKeys);
                 if (DebugMenuActive)
+                {
                     debugmenu.Update(gameTime);
+                    // An item that closed the menu (Enter, Right) has used its key: the hold-back
+                    // ends with the menu, so the key's edge is spent here, or the game state would
+                    // read it too later this frame.
+                    if (!DebugMenuActive)
+                        mPreKeys = mKeys;
+                }
                 //always update the debug info in case someone wants to change something
                 debugmanager.Update(gameTime);
                 currentGameState.UpdateDebug(gameTime);

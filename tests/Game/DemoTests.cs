@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
+using MonoProtoFramework.Debug;
 using TopDownEditor;
 using Xunit;
 using static Tests.GameDriver;
@@ -11,9 +11,9 @@ using static Tests.GameDriver;
 namespace Tests.GameProgram
 {
     /// <summary>
-    /// The demo as Game1 starts it without debug: Willowdown Farm, the intro, the fade-in script,
-    /// the player's wake-up, the Father's intro and the days it lets pass, the end screen and its
-    /// restart.
+    /// The demo as Game1's menu loads it with debug on (D): Willowdown Farm, the intro, the fade-in
+    /// script, the player's wake-up, the Father's intro and the days it lets pass, the debug menu's
+    /// jump to the end screen and its restart.
     /// </summary>
     [Collection("Games")]
     public class DemoTests
@@ -21,9 +21,10 @@ namespace Tests.GameProgram
         [Fact]
         public void DemoPlaysFromIntroToItsEndScreenAndRestarts()
         {
-            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), false, () => new Game1()))
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
                 driver.Frames(3);
+                driver.Press(Keys.D);
                 GameStatePlayGame play = Assert.IsType<GameStatePlayGame>(Field<GameStateBase>(driver.Game, "currentGameState"));
                 Assert.Equal("Willowdown Farm", GameStatePlayGame.currentMap.MapName);
                 Assert.True(GameStatePlayGame.HousePreventionActive);
@@ -63,9 +64,16 @@ namespace Tests.GameProgram
                 Assert.False(GameStatePlayGame.HousePreventionActive);
                 Assert.Equal(2, GameStatePlayGame.CURRENT_DAY);
 
-                // The debug menu's jump to the end, then Enter on the end screen restarts the demo.
-                typeof(GameStatePlayGame).GetMethod("JumpToDemoEnd", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(play, null);
-                driver.Frames(2);
+                // The debug menu's jump to the end (F12, down to "Skips ->", Enter opens it, Enter on
+                // its first item): the Enter that closes the menu does not also restart the demo.
+                // Then Enter on the end screen restarts it.
+                driver.Press(Keys.F12);
+                int skips = Field<List<MenuItem>>(BaseGame.debugmenu, "menuItems").FindIndex(item => item.Name == "Skips ->");
+                for (int i = 0; i < skips; i++)
+                    driver.Press(Keys.Down);
+                driver.Press(Keys.Enter);
+                driver.Press(Keys.Enter);
+                Assert.False(BaseGame.DebugMenuActive);
                 Assert.True(GameStatePlayGame.DemoEndScreen);
                 driver.Press(Keys.Enter);
                 Assert.False(GameStatePlayGame.DemoEndScreen);
