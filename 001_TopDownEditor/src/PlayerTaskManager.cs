@@ -22,8 +22,8 @@ namespace TopDownEditor
         private List<TaskRotaDay> TaskRotaForDaysInSeason = new List<TaskRotaDay>();
         public PlayerTaskManager()
         {
-            // One entry per day, indexed directly by CURRENT_DAY, so there are days 0 to 19 only;
-            // a later day is out of range in AddEverydayTasks.
+            // One entry per day of the season (DAYS_IN_SEASON, 20); CURRENT_DAY runs from 1, so
+            // AddEverydayTasks reads its day at CURRENT_DAY - 1.
             TaskRotaForDaysInSeason.Add(new TaskRotaDay(new List<int>() { 0, 1, 2, 8 }));
             TaskRotaForDaysInSeason.Add(new TaskRotaDay(new List<int>() { 0, 1, 2, 5 }));
             TaskRotaForDaysInSeason.Add(new TaskRotaDay(new List<int>() { 0, 1, 2, 7 }));
@@ -162,7 +162,7 @@ namespace TopDownEditor
         private void AddEverydayTasks()
         {
             // add the rest of the tasks to the everyday based on the mappings generated
-            foreach (int i in TaskRotaForDaysInSeason[GameStatePlayGame.CURRENT_DAY].taskIds)
+            foreach (int i in TaskRotaForDaysInSeason[GameStatePlayGame.CURRENT_DAY - 1].taskIds)
             {
                 AddTask(new GameTask(i, 1));
             }
