@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.Debug;
+using MonoProtoFramework.GUI;
 using TopDownEditor;
 using Xunit;
 using static Tests.GameDriver;
@@ -18,6 +19,16 @@ namespace Tests.GameProgram
     [Collection("Games")]
     public class DemoTests
     {
+        /// <summary>
+        /// No red "not found" banner or text: each sound event, the combo sprites and the lines
+        /// reached so far are in the game's data.
+        /// </summary>
+        private static void AssertNoDataMissing()
+        {
+            Assert.DoesNotContain(StaticField<List<GUIControlBanner>>(typeof(BaseGame), "Banners"), banner => Field<string>(banner, "DisplayText").ToLowerInvariant().Contains("not found"));
+            Assert.DoesNotContain(StaticField<List<MovingText>>(typeof(BaseGame), "temptextlist"), text => Field<string>(text, "text").ToLowerInvariant().Contains("not found"));
+        }
+
         [Fact]
         public void DemoPlaysFromIntroToItsEndScreenAndRestarts()
         {
@@ -28,6 +39,7 @@ namespace Tests.GameProgram
                 GameStatePlayGame play = Assert.IsType<GameStatePlayGame>(Field<GameStateBase>(driver.Game, "currentGameState"));
                 Assert.Equal("Willowdown Farm", GameStatePlayGame.currentMap.MapName);
                 Assert.True(GameStatePlayGame.HousePreventionActive);
+                AssertNoDataMissing();
 
                 // The first key shows the intro text, the second starts the fade-in script.
                 driver.Press(Keys.Space);
@@ -47,6 +59,7 @@ namespace Tests.GameProgram
                 keys.Clear();
                 driver.Frames(2);
                 Assert.True(GameStatePlayGame.player.MovementComp.Location.X > start.X);
+                AssertNoDataMissing();
 
                 // The Father's intro: he is talked to, the rod he drops is picked up (its banner
                 // dismissed), then a fish of the pond in hand near him lifts the blockage and the
@@ -59,10 +72,16 @@ namespace Tests.GameProgram
                 Assert.True(GameStatePlayGame.player.buttonSlots.HasItem("Fishing Rod"));
                 GameStatePlayGame.player.HandlePickupObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<GameObject_Fish>().First().ConvertToPickup());
                 Assert.True(GameStatePlayGame.player.IsHolding("Fish"));
+                AssertNoDataMissing();
                 for (int i = 0; i < 600 && GameStatePlayGame.CURRENT_DAY == 1; i++)
                     driver.Frames(1);
                 Assert.False(GameStatePlayGame.HousePreventionActive);
                 Assert.Equal(2, GameStatePlayGame.CURRENT_DAY);
+                // Talked to after his intro: the task reward, the day's task and his general line.
+                for (int i = 0; i < 3; i++)
+                    father.SetText();
+                driver.Frames(1);
+                AssertNoDataMissing();
 
                 // The debug menu's jump to the end (F12, down to "Skips ->", Enter opens it, Enter on
                 // its first item): the Enter that closes the menu does not also restart the demo.
@@ -78,6 +97,7 @@ namespace Tests.GameProgram
                 driver.Press(Keys.Enter);
                 Assert.False(GameStatePlayGame.DemoEndScreen);
                 Assert.True(Field<bool>(play, "DemoScreenEntry"));
+                AssertNoDataMissing();
                 // Back asleep on the DEMO_START marker, 50 px right of and 20 px below where he woke.
                 Assert.Equal(start + new Point(50, 20), GameStatePlayGame.player.MovementComp.Location.Location);
                 // Woken again, the pond has its fish again and the clock stands still until his

@@ -27,6 +27,17 @@ namespace Tests.GameProgram
             }
         }
 
+        [Fact]
+        public void StartsTheDemoAtOnceWithoutDebug()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), false, () => new Game1()))
+            {
+                driver.Frames(3);
+                Assert.IsType<GameStatePlayGame>(Field<GameStateBase>(driver.Game, "currentGameState"));
+                Assert.Equal("Willowdown Farm", GameStatePlayGame.currentMap.MapName);
+            }
+        }
+
         /// <summary>
         /// Program.Main as it runs: the game throws at its start (its Graphics folder is missing),
         /// and the error screen opens with the message and closes on a key.
