@@ -99,13 +99,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// Clicks the left button at a point of the game window. The X server takes the pointer
-        /// events a moment later, so each step waits, frame by frame, until the game sees it.
+        /// Clicks the left button at a point of the game window. The pointer is put there through
+        /// MonoGame, since the window here may miss the X server's motion events and then learns
+        /// the position only from the press, one frame too late for the game's world position;
+        /// the button goes through the X server, which takes it a moment later, so each step
+        /// waits, frame by frame, until the game sees it.
         /// </summary>
         public void Click(Point inWindow)
         {
-            Rectangle bounds = Game.Window.ClientBounds;
-            XDoTool("mousemove", (bounds.X + inWindow.X).ToString(), (bounds.Y + inWindow.Y).ToString());
+            Mouse.SetPosition(inWindow.X, inWindow.Y);
             FramesUntil(() => Mouse.GetState().Position == inWindow);
             XDoTool("mousedown", "1");
             FramesUntil(() => Mouse.GetState().LeftButton == ButtonState.Pressed);
