@@ -124,13 +124,14 @@ namespace TopDownEditor.AI
         /// </summary>
         public virtual BehaviourStatus Update()
         {
-            this.Status = this.Run();
+            BehaviourStatus status = this.Run();
+            this.Status = status;
             if (this.Status != BehaviourStatus.InProgress)
             {
                 this.Stop();
             }
 
-            return this.Status;
+            return status;
         }
 
         public virtual void Reset()
