@@ -17,12 +17,10 @@ namespace TopDownEditor.AI
 
 		public Type BindToType(string assemblyName, string typeName)
 		{
-			// Type.GetType on an unknown name returns null, so the next line throws a
-			// NullReferenceException rather than the message below.
 			var type = Type.GetType(typeName);
 
-			if (type.BaseType != typeof(BaseBehaviourData))
-				throw new Exception("Tried to load invalid behaviour data type " + type.FullName);
+			if (type == null || type.BaseType != typeof(BaseBehaviourData))
+				throw new Exception("Tried to load invalid behaviour data type " + (type != null ? type.FullName : typeName));
 
 			return type;
 		}
