@@ -19,8 +19,8 @@ namespace TopDownEditor.AI
 
         public override BehaviourStatus Run()
         {
-            // The presence check looks only in this tree's own table.
-            if (!this.Tree.State.Variables.ContainsKey(this.Data.VariableName))
+            // The presence check uses the shared table when SharedVariable is set, else this tree's own table.
+            if (!TreeVariableManager.HasVariable(this.Tree, this.Data.VariableName, this.Data.SharedVariable))
             {
                 //Fail unless we should succeed when missing.
                 if (!this.Data.TrueWhenMissing)
