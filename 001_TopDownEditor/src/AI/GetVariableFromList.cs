@@ -63,6 +63,10 @@ namespace TopDownEditor.AI
 
             // List indexing throws ArgumentOutOfRangeException outside 0 to Count - 1, so the
             // chosen index must be in range. For example, with 3 items Mode.End reads index 2.
+            if (index < 0 || index >= list.Count)
+            {
+                return BehaviourStatus.Failure;
+            }
             T value = list[index];
             // The item is read before removal, so value still holds it afterwards. With 3 items
             // and RemoveFromList, 2 remain.
