@@ -85,8 +85,15 @@ namespace TopDownEditor.AIEditor
 			{
 				string[] parts = Control.Name.Split(',');
 
-				// Text that is not valid "x,y" throws here, because there is no catch.
-				Field.Value = new Point() { X = int.Parse(parts[0]), Y = int.Parse(parts[1]) };
+				// Text that is not valid "x,y" leaves the field with its old value.
+				try
+				{
+					Field.Value = new Point() { X = int.Parse(parts[0]), Y = int.Parse(parts[1]) };
+				}
+				catch
+				{
+					BaseGame.AddBanner("Cannot create valid point with text");
+				}
 			}
 			else if (typeof(T) == typeof(Rectangle))
 			{
