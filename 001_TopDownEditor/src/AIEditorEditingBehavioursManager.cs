@@ -470,7 +470,7 @@ namespace TopDownEditor
                 control.LabelControl.Draw(game);
                 control.Control.Draw(game);
 
-                drawPosition.Y = control.Control.Location.Y + control.Control.GetHeight();
+                drawPosition.Y = Math.Max(drawPosition.Y, control.Control.Location.Y + control.Control.GetHeight());
             }
 
             if (EditingBehaviours.Count == 1 && FirstBehaviour.Data is IEditorChildren && FirstBehaviour.Data.Children.Count > 0)
