@@ -144,11 +144,15 @@ namespace TopDownEditor
 
             if (Editor.Mode == AIEditorMode.AI)
             {
-                // Dictionary.Add throws if a tree with this name already exists.
+                // A name that is already taken adds nothing, as Dictionary.Add would throw.
+                if (BehaviourTreeBuilder.BehaviourTrees.ContainsKey(newTree.Name))
+                    return;
                 BehaviourTreeBuilder.BehaviourTrees.Add(newTree.Name, newTree);
             }
             else if (Editor.Mode == AIEditorMode.ScriptedEvents)
             {
+                if (ScriptedEventManager.ScriptedEventTreeData.ContainsKey(newTree.Name))
+                    return;
                 ScriptedEventManager.ScriptedEventTreeData.Add(newTree.Name, newTree);
             }
 
