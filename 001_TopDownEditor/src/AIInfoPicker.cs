@@ -172,9 +172,9 @@ namespace TopDownEditor
                             break;
                         case InfoEdit.BIRTHDATE:
                             // The birthdate picker draws days around x 450 and seasons around x
-                            // 800, so x 650 tells which column was clicked; both share
-                            // mouseOverEditIdx.
-                            if (BaseGame.mouseInput.MousePosition.X > 650)
+                            // 800; day hit boxes end before x 710, so x 710 tells which column
+                            // was clicked; both share mouseOverEditIdx.
+                            if (BaseGame.mouseInput.MousePosition.X >= 710)
                             {
                                 // Rows are zero based but Day and Season are stored from 1, so the
                                 // first row stores 1.
