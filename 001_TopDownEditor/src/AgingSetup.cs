@@ -68,7 +68,7 @@ namespace TopDownEditor {
 		}
 
 		internal int GetGen1SimUniqueId() {
-			if (Adult != null) {
+			if (AdultID != -1 && Adult != null) {
 				if (Gen1SimNameToId.ContainsKey(Adult.Name)) {
 					return Gen1SimNameToId[Adult.Name];
 				}
