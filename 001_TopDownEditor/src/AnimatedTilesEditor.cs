@@ -93,13 +93,13 @@ namespace TopDownEditor {
 			if (BaseGame.WasKeyPressed_Old(Keys.F3, false)) {
 				convertUsingOffset = !convertUsingOffset;
 			}
-			if (BaseGame.WasKeyPressed_Old(Keys.N, false)) {
-				// N repeats the last tile of the last set; it throws if there are no sets.
+			if (BaseGame.WasKeyPressed_Old(Keys.N, false) && sets.Count > 0) {
+				// N repeats the last tile of the last set; it does nothing if there are no sets.
 				sets[sets.Count - 1].animatedTileSequence.Add(sets[sets.Count - 1].animatedTileSequence[sets[sets.Count - 1].animatedTileSequence.Count - 1]);
 			}
-			if (BaseGame.WasKeyPressed_Old(Keys.OemPlus, false)) {
-				// Plus clones the previous set as a starting point; it throws when fewer than one
-				// set exists.
+			if (BaseGame.WasKeyPressed_Old(Keys.OemPlus, false) && sets.Count > 0) {
+				// Plus clones the previous set as a starting point; it does nothing when fewer than
+				// one set exists.
 				sets.Add(new AnimatedTileSet());
 				sets[sets.Count - 1].animatedTileSequence = new List<int>();
 				sets[sets.Count - 1].animatedTileSequence.AddRange(sets[sets.Count - 2].animatedTileSequence);
