@@ -243,9 +243,8 @@ namespace TopDownEditor
             int framesCount = this.currentAnimComponent.GetFrames(currentAnimState);
             if (framesCount > 0)
             {
-                // Clamped by framesCount, so the result can reach firstFrame + framesCount, one
-                // past the last frame.
-                firstFrame += Math.Min(framesCount, this.AnimFrame);
+                // Clamped by framesCount - 1, so the result stays within the animation's frames.
+                firstFrame += Math.Min(framesCount - 1, this.AnimFrame);
             }
 
             return firstFrame;
@@ -267,10 +266,10 @@ namespace TopDownEditor
             {
                 this.AnimFrame = 0;
             }
-            // The frame is clamped to TotalFrameCount itself rather than TotalFrameCount-1.
+            // The frame is clamped to the last frame, TotalFrameCount-1.
             if (this.AnimFrame >= this.currentAnim.TotalFrameCount)
             {
-                this.AnimFrame = this.currentAnim.TotalFrameCount;
+                this.AnimFrame = Math.Max(0, this.currentAnim.TotalFrameCount - 1);
             }
         }
 
