@@ -270,7 +270,7 @@ namespace TopDownEditor
             CompetitionResult playerResult = new CompetitionResult(null, PlayerScore, CurrentPlayerEntries);
             Results.Add(playerResult);
 
-            Results.Sort((x, y) => y.Score.CompareTo(x.Score));
+            Results.Sort((x, y) => x.Score != y.Score ? y.Score.CompareTo(x.Score) : y.IsPlayer.CompareTo(x.IsPlayer));
 
             PlayerResult = Results.IndexOf(playerResult) + 1;
 
@@ -439,7 +439,14 @@ namespace TopDownEditor
                 {
                     if (winCompTask.CompetitionType == CompetitionType && winCompTask.DefeatSimID != -1)
                     {
-                        CompetitionCompetitor competitor = new CompetitionCompetitor(SimManager.PermanentSimLookup[winCompTask.DefeatSimID] as ScriptSim_NPC, this);
+                        ScriptSim_NPC taskSim = SimManager.PermanentSimLookup[winCompTask.DefeatSimID] as ScriptSim_NPC;
+                        if (CurrentCompetitors.Any(c => c.Sim == taskSim))
+                        {
+                            continue;
+                        }
+
+                        sims.Remove(taskSim);
+                        CompetitionCompetitor competitor = new CompetitionCompetitor(taskSim, this);
                         CurrentCompetitors.Add(competitor);
                         RandomCompetitors.Add(competitor);
                         randomCount--;
@@ -491,7 +498,7 @@ namespace TopDownEditor
 
         /// <summary>
         /// Builds three entries whose score equals the target. A target of 18 or more uses three
-        /// distinct items, and 8 to 17 uses one item repeated. The variety bonus is taken off
+        /// distinct items, and any lower target uses one item repeated. The variety bonus is taken off
         /// first, and the remainder is spread as stars capped at 5. For example, a target of 20
         /// becomes 20 - 15 = 5, which gives stars 2, 2 and 1, and scores 5 + 15 = 20.
         /// </summary>
@@ -505,7 +512,7 @@ namespace TopDownEditor
             {
                 variety = 3;
             }
-            else if (targetScore >= 8)
+            else
             {
                 variety = 1;
             }
