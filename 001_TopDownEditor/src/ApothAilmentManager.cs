@@ -167,9 +167,9 @@ namespace TopDownEditor
             var tabsplit = copiedstring.Split('\t');
             // Maladies use 36 cells per block.
             var totalPerSplit = 36;
-            // A block is read only when at least one more cell follows it. With 73 cells, blocks
+            // A block is read only when all of its cells exist. With 73 cells, blocks
             // start at 0 and 36.
-            for (int i = 0; i < tabsplit.Length - totalPerSplit; i += totalPerSplit)
+            for (int i = 0; i < tabsplit.Length - (totalPerSplit - 1); i += totalPerSplit)
             {
                 Malady symptom = new Malady();
                 SetupAilmentFromTabs(tabsplit, symptom, i, totalPerSplit);
@@ -205,7 +205,7 @@ namespace TopDownEditor
         /// </summary>
         private void SetupAilmentFromTabs(string[] tabsplit, AilmentBase symptom, int startindex, int totalPerSplit)
         {
-            symptom.Tag = tabsplit[startindex].Replace("\n", "");
+            symptom.Tag = tabsplit[startindex].Replace("\r", "").Replace("\n", "");
             int symptomcounter = -1;
             int npccommentcounter = 0;
             // The display name entry is created, or overwritten with the tag.
