@@ -43,6 +43,10 @@ namespace TopDownEditor
                 }
             }
             GenerateAllCombos();
+            if (GameStatePlayGame.ApothAilmentManager.AilmentLookup.TryGetValue(selectedid, out var firstAilment))
+            {
+                EvaluateCombos(firstAilment);
+            }
         }
 
         /// <summary>
