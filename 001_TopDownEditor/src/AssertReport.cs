@@ -62,12 +62,11 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Only asserts already sent are filtered out. An identical assert still waiting is pushed
-        /// a second time.
+        /// Asserts already sent, or identical ones still waiting, are filtered out.
         /// </summary>
         public static void LogAssert(string assert)
         {
-            if (!ReportedAsserts.Contains(assert))
+            if (!ReportedAsserts.Contains(assert) && !AssertsToReport.Contains(assert))
             {
                 AssertsToReport.Push(assert);
             }
