@@ -72,6 +72,7 @@ namespace TopDownEditor
                 OpinionAdjust(OpinionPenaltyPerDayNoInteract);
             }
             InteractedThisDay = false;
+            PlayedThisDay = false;
 
             // Happy and unhappy effects are judged after the day's penalty has been applied.
             if (IsHappy())
