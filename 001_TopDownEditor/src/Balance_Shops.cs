@@ -129,6 +129,8 @@ namespace TopDownEditor
             {
                 newManager = new Balance_Shops();
                 newManager.InitialData();
+                newManager.SetupAilmentBalance();
+                newManager.SetupRegionUnlockOrder();
             }
             else
             {
@@ -144,8 +146,7 @@ namespace TopDownEditor
                     newManager.SetupAilmentBalance();
                 }
                 // regionUnlockOrder is XmlIgnore, so it is not in the file and must be rebuilt on
-                // every load. A fresh instance made when no file exists skips this call, and its
-                // list stays empty.
+                // every load. A fresh instance made when no file exists gets the same call above.
                 newManager.SetupRegionUnlockOrder();
             }
             return newManager;
@@ -687,9 +688,9 @@ namespace TopDownEditor
             // Turns the pasted sheet into a flat list of cells by treating line breaks and tabs
             // alike. Parsing then depends only on cell order. A "Rank N" cell opens a level, an
             // ore or mould name opens a row, and the next four cells are the spring, summer,
-            // autumn and winter frequencies. Carriage returns from Windows clipboards are not
-            // stripped, so a cell such as "Common\r" maps to frequency 0.
-            string[] choices = GameStateEnterName.clipboardThing.GetClipboardContents().Replace('\n','\t').Split('\t');
+            // autumn and winter frequencies. Carriage returns from Windows clipboards are
+            // stripped first.
+            string[] choices = GameStateEnterName.clipboardThing.GetClipboardContents().Replace("\r", "").Replace('\n','\t').Split('\t');
             // Both lists are cleared before parsing, so a paste without valid rows leaves them
             // empty. Save then writes that empty state to disk.
             bsOreBalance.Clear();
