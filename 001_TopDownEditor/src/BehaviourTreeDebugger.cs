@@ -131,6 +131,7 @@ namespace TopDownEditor {
             }
             if (tree.BaseData.GUID == DebugTreeOnNextRun) {
                 DebugTreeOnNextRun = null;
+                Debug(tree);
             }
         }
 
