@@ -137,7 +137,7 @@ namespace TopDownEditor
 
         public int GetSeasonsSinceDate()
         {
-            var ageYears = GetCurrentAgeAsOfToday();
+            var ageYears = GameStatePlayGame.CURRENT_YEAR - year;
             
             // Assumes four seasons per year, and does not read SEASONS_IN_YEAR.
             return  ageYears*4 + (GameStatePlayGame.CURRENT_SEASON-season);
