@@ -35,6 +35,8 @@ namespace TopDownEditor
                 Wander();
             }
             LingeringAtInterestPointTime--;
+            if (LingeringAtInterestPointTime < 1)
+                CurrentInterestPoint = null;
 
             if (!sim.BrainOrders.IsTop<SimOrder_RandomWander>())
             {
