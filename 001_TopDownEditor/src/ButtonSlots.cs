@@ -239,13 +239,18 @@ namespace TopDownEditor
                     {
                         // Removing the active mapping goes through the player's action cleanup
                         // first, then RemoveCurrentActiveMapping.
-                        if (ActiveNonCombatMapping == AllNonCombatMappings[i])
+                        if (ActiveNonCombatMapping == AllNonCombatMappings[i] && !combatMode)
                         {
                             GameStatePlayGame.player.ActionComponent.Cleanup();
                             RemoveCurrentActiveMapping();
                         }
                         else 
                         {
+                            if (ActiveNonCombatMapping == AllNonCombatMappings[i])
+                            {
+                                ActiveNonCombatMapping.CleanUp();
+                                ActiveNonCombatMapping = null;
+                            }
                             if (X_Mapping == AllNonCombatMappings[i])
                             {
                                 X_Mapping = null;
