@@ -32,8 +32,8 @@ namespace TopDownEditor
             {
                 game.DrawColoredRectangle(Location, Color.Yellow * 0.5f);
 
-                // Unlike Update, this reads the player with no null check.
-                if (GameStatePlayGame.player.MovementComp.Location.Intersects(Location))
+                // Like Update, this checks that a player exists before reading it.
+                if (GameStatePlayGame.player != null && GameStatePlayGame.player.MovementComp.Location.Intersects(Location))
                 {
                     game.DrawRectOutline(Color.Red, Location);
                 }
