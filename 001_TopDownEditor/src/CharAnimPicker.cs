@@ -30,7 +30,11 @@ namespace TopDownEditor
         {
             // Selecting needs a press seen after Reset, so the click that opened the picker cannot
             // choose straight away.
-            if (BaseGame.WasKeyPressed_Old(Keys.Escape, false) || (mousedownonscreen && BaseGame.mouseInput.mouseLeftClickedOnScreen && mouseoverInfo != null))
+            if (BaseGame.WasKeyPressed_Old(Keys.Escape, false))
+            {
+                Finished = true;
+            }
+            else if (mousedownonscreen && BaseGame.mouseInput.mouseLeftClickedOnScreen && mouseoverInfo != null)
             {
                 sim.AnimComp = new Component_Animation(mouseoverInfo);
                 sim.SetupBasedOnCharacterInfo();
