@@ -507,7 +507,8 @@ namespace TopDownEditor.Combat.AI
 			}
 			case CombatTargetType.AllItems:
 			{
-				List<CharacterNode> possibleTargetNodesForEnemyItem2 = this.GetPossibleTargetNodesForEnemyItem(character);
+				List<CharacterNode> possibleTargetNodesForEnemyItem2 = new List<CharacterNode>(this.GetPossibleTargetNodesForEnemyItem(character));
+				CombatAIManager._tempNodeList.Clear();
 				// Only valid when all three obstacle slots are free, which only the left and right
 				// slots can see.
 				if (possibleTargetNodesForEnemyItem2.Count == 3)
