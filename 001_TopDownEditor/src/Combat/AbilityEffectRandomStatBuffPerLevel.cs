@@ -36,13 +36,17 @@ namespace TopDownEditor.Combat
                 return;
             }
             // The filter is judged from the source's side: a player source skips player targets
-            // unless Target is Ally, and a non-player source treats players as enemies and other
-            // non-players as allies.
+            // unless Target is Ally and skips non-player targets when Target is Ally, and a
+            // non-player source treats players as enemies and other non-players as allies.
             if (Target != TargetType.Any)
             {
                 if (source is Player)
                 {
                     if (target is Player && Target != TargetType.Ally)
+                    {
+                        return;
+                    }
+                    if (!(target is Player) && Target == TargetType.Ally)
                     {
                         return;
                     }
@@ -72,7 +76,7 @@ namespace TopDownEditor.Combat
                 return;
             }
 
-            results.BuffApplied = CombatBuffType.StaminaUp;
+            results.BuffApplied = BuffType;
             // The buff always lasts 5 and draws one random entry from PossibleStatChanges, so that
             // list must not be empty.
             CombatBuffManager.AddBuffToCharacter(new CombatBuffStats(target, buffType: BuffType, 
