@@ -552,7 +552,7 @@ namespace TopDownEditor.Combat
 					// The frame is chosen from the grid cell of the position, so neighbouring
 					// cells get consecutive frames.
 					int i = (int)(p.X / 16) + (int)(p.Y / 16);
-					v.Value.sprite.SetAnimationFrame(i % v.Value.sprite.Animation.TotalFrames);
+					v.Value.sprite.SetAnimationFrame(((i % v.Value.sprite.Animation.TotalFrames) + v.Value.sprite.Animation.TotalFrames) % v.Value.sprite.Animation.TotalFrames);
 					v.Value.sprite.SetOrigin(new Vector2(v.Value.sprite.SpriteFrame.SourceSize.X / 2, v.Value.sprite.SpriteFrame.SourceSize.Y * 0.9f));
 					v.Value.sprite.SetPosition(p);
 					foreach (var node in Combat.Instance.allNodes)
