@@ -143,7 +143,7 @@ namespace TopDownEditor.Combat
                 {
                     // While lighting, the volume follows animation progress; frame 6 of 12 gives
                     // 0.5.
-                    audioLoop.Volume = MathHelper.Clamp((float)Sprite.Animation.CurrentFrame / Sprite.Animation.TotalFrames, 0, 1);
+                    audioLoop.Volume = fullyLit ? 1f : MathHelper.Clamp((float)Sprite.Animation.CurrentFrame / Sprite.Animation.TotalFrames, 0, 1);
                 }
             }
 
