@@ -301,7 +301,7 @@ namespace TopDownEditor.Combat
         public void ClearOverlaySprite()
         {
             spriteOverlayGroup = null;
-            sprite_overlay.UnsetAnimation();
+            sprite_overlay?.UnsetAnimation();
         }
 
         public void SetMove(CombatMoveData newMove)
