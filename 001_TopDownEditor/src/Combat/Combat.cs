@@ -1325,7 +1325,7 @@ class Combat
         foreach (CharacterNode node in playerNodes)
             if (node.Location == nodeLocation)
                 foreach (Character opp in opponents)
-                    if (opp.TargetNode == node && Player.ReachedTarget)
+                    if (opp.TargetNode == node && opp.ReachedTarget)
                         return opp;
 
         return null;
