@@ -184,8 +184,7 @@ namespace TopDownEditor.Combat
                 return;
             }
 
-            // Recorded as StaminaUp whatever BuffType is.
-            results.BuffApplied = CombatBuffType.StaminaUp;
+            results.BuffApplied = BuffType;
             // Stat buffs from moves always last 5 seconds.
             CombatBuffManager.AddBuffToCharacter(new CombatBuffStats(target, 5.0f, this.StatChanges, BuffType));
         }
@@ -238,6 +237,10 @@ namespace TopDownEditor.Combat
                             return;
                         }
                     }
+                    else if (Target == TargetType.Ally)
+                    {
+                        return;
+                    }
                 }
                 else
                 {
@@ -271,7 +274,7 @@ namespace TopDownEditor.Combat
                 return;
             }
 
-            results.BuffApplied = CombatBuffType.StaminaUp;
+            results.BuffApplied = BuffType;
             // Stats come from the current difficulty level, and the buff lasts 5 seconds.
             CombatBuffManager.AddBuffToCharacter(new CombatBuffStats(target, 5.0f, this.StatChanges.GetStats(difficultyLevel), BuffType));
         }
