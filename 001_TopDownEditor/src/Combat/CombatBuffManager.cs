@@ -148,10 +148,10 @@ namespace TopDownEditor.Combat
 				CombatBuffAbysstoneCharm abysstoneCharm = GetBuff<CombatBuffAbysstoneCharm>(buff.Character);
 				if (abysstoneCharm != null)
 				{
-					// Abysstone charm: the new debuff's duration comes from the charm's own
-					// Duration, not the incoming one, cut by BuffAmount percent. Example: charm
-					// Duration 10 and BuffAmount 30 gives 10 - 10 * 0.3 = 7 seconds.
-					buff.Duration = abysstoneCharm.Duration - abysstoneCharm.Duration * (abysstoneCharm.BuffAmount / 100f);
+					// Abysstone charm: the new debuff's own duration is cut by the charm's
+					// BuffAmount percent. Example: debuff Duration 10 and BuffAmount 30 gives
+					// 10 - 10 * 0.3 = 7 seconds.
+					buff.Duration = buff.Duration - buff.Duration * (abysstoneCharm.BuffAmount / 100f);
 				}
 				// The list is rented from GlobalObjectPool by GetAllBuffs and goes back to the
 				// pool below, so it must not be kept after the Return call.
