@@ -467,9 +467,9 @@ namespace TopDownEditor.Combat
                 quantity = _rng.Next(dropRange.Min, dropRange.Max + 1);
             }
 
-            // This check needs ItemType to have a value, because .Value is read without a guard.
+            // This check only applies to drops that have an ItemType.
             // Perk 01 takes priority over 02, so at most one extra item is added.
-            if (GameStatePlayGame.IsEvening())
+            if (GameStatePlayGame.IsEvening() && randomItem.ItemType.HasValue)
             {
                 if (GameStatePlayGame.saveData.HasShopSpecialisationActive(ShopSpecialisation.ExoticCures))
                 {
