@@ -183,8 +183,8 @@ namespace TopDownEditor.Combat
             TutorialOverlay tutorial = new TutorialOverlay(tutorialRoot);
             // Node and player positions are halved to place labels in overlay coordinates. The
             // same scaling is used for every label in this method.
-            tutorial.AddControlLabel(combat.GetNode(CharacterNode.Locations.OpponentLeft).BasePosition.ToPoint() / new Point(2), "UI_Mapping_COMBAT_ENEMY_TOP", CombatActions.OppLeft, InputIcon.Alts.None);
-            tutorial.AddControlLabel(combat.GetNode(CharacterNode.Locations.OpponentTop).BasePosition.ToPoint() / new Point(2), "UI_Mapping_COMBAT_ENEMY_LEFT", CombatActions.OppTop, InputIcon.Alts.None);
+            tutorial.AddControlLabel(combat.GetNode(CharacterNode.Locations.OpponentLeft).BasePosition.ToPoint() / new Point(2), "UI_Mapping_COMBAT_ENEMY_LEFT", CombatActions.OppLeft, InputIcon.Alts.None);
+            tutorial.AddControlLabel(combat.GetNode(CharacterNode.Locations.OpponentTop).BasePosition.ToPoint() / new Point(2), "UI_Mapping_COMBAT_ENEMY_TOP", CombatActions.OppTop, InputIcon.Alts.None);
             tutorial.AddControlLabel(combat.GetNode(CharacterNode.Locations.OpponentBottom).BasePosition.ToPoint() / new Point(2), "UI_Mapping_COMBAT_ENEMY_BOTTOM", CombatActions.OppBottom, InputIcon.Alts.None);
             
             Point above = combat.Player.PositionAboveHead.ToPoint() / new Point(2);
