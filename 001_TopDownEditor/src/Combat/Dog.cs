@@ -98,13 +98,13 @@ namespace TopDownEditor.Combat
                             {
                                 // Stamina drops by about 1/300 per frame.
                                 DepleteStamina(0.0033333334f);
-                                var node = this.Target.GetCharacterAtNode(true);
+                                var node = this.Target == null ? null : this.Target.GetCharacterAtNode(true);
                                 if (node != null)
                                     node.Fear(0x14);
                                 // Barking continues while the target node holds a living
                                 // character; otherwise stamina is cleared so the dog returns on
                                 // the next frame.
-                                if (this.Target.GetCharacterAtNode(true) != null && this.Target.GetCharacterAtNode(true).HP > 0)
+                                if (this.Target != null && this.Target.GetCharacterAtNode(true) != null && this.Target.GetCharacterAtNode(true).HP > 0)
                                     break;
                                 this.Stamina = 0f;
                                 break;
