@@ -81,13 +81,13 @@ namespace TopDownEditor.Combat
 
             // During the melee-obstacles tutorial step, the obstacle node is refilled with a
             // practice block whenever it is empty. The block is placed on the target's obstacle
-            // node, but the emptiness check uses the dummy's own obstacle node.
+            // node, and the emptiness check uses that same node.
             if(this.Combat.Tutorial.State.type == CombatTutorial.TutorialState.Types.MeleeObstacles)
             {
-                CharacterNode node = this.Node.GetObstacleNode();
+                CharacterNode node = TargetNode.GetObstacleNode();
                 if(node.Item == null)
                 {
-                    var item = Item.Get(this, Move, TargetNode.GetObstacleNode(), Item.CombatItems.TutorialBlock);
+                    var item = Item.Get(this, Move, node, Item.CombatItems.TutorialBlock);
                     item.LandOnNode();
                 }
             }
