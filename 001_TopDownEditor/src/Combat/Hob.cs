@@ -215,6 +215,7 @@ namespace TopDownEditor.Combat
                 if (this.Sprite.AnimationHitFrame(2))
                 {
                     this.Sprite.SetAnimation(this.SpriteGroup, "hob_flurry");
+                    this.flurryCount = 0;
                 }
             }
             else
