@@ -233,10 +233,12 @@ namespace TopDownEditor.Combat.Items
                             Character closestOpponent = Combat.Instance.GetClosestOpponent(groundPosition);
                             // A position hit earlier in the same launch chain is skipped, which
                             // ends this frame's movement.
-                            if (locationsHit.Contains(closestOpponent.Node.Location))
+                            if (closestOpponent != null && locationsHit.Contains(closestOpponent.Node.Location))
                             {
                                 break;
                             }
+
+                            hit = false;
 
                             // Moves the arrow onto the struck opponent's node so effects and
                             // reflection work from there.
