@@ -114,7 +114,7 @@ namespace TopDownEditor.Combat.Items
                     targetHeight = -ProtectTarget.Height * 2 - 32;
                     targetPosition = ProtectTarget.Position + new Vector2(0, 8);
 
-                    if (Vector2.Distance(Position, ProtectTarget.Position) < 1f)
+                    if (Vector2.Distance(Position, targetPosition) < 1f)
                     {
                         state = States.Idle;
                         velocity = Vector2.Zero;
