@@ -690,7 +690,7 @@ namespace TopDownEditor.Combat.Items
 								}
 								else
 								{
-									height = -distance;
+									height = MathHelper.Lerp(-startHeightOffset, -endHeightOffset, ratio);
 								}
 
 								// Is it outside of bounds
