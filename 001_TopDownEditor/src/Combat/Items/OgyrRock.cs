@@ -51,7 +51,7 @@ namespace TopDownEditor.Combat.Items
                 switch (result.Value)
                 {
                     case CombatHitTypes.Hit:
-                    case CombatHitTypes.Miss:
+                    case CombatHitTypes.Block:
                         SoundManager.PlaySound("Combat_Hit", 0.5f);
                         SoundManager.PlaySound("Combat_Lob_Stone_Hit");
                         this.Deactivate();
