@@ -38,7 +38,8 @@ namespace TopDownEditor.Combat.Items
                 this.painFrames++;
 
                 // Inflict explosion damage
-                CombatHitTypes? result = this.Node.GetCharacterAtNode(true)?.Hit(this.Move, this.ApplyAbility(), CombatWeaponTypes.Explosion, null, this);
+                var victim = this.Node.GetCharacterAtNode(true);
+                CombatHitTypes? result = (victim?.EntityType == CombatEntityType.Spriggan || victim?.EntityType == CombatEntityType.SprigganBig) ? null : victim?.Hit(this.Move, this.ApplyAbility(), CombatWeaponTypes.Explosion, null, this);
 
                 // If inflict explosion damage hit, then end the explosion
                 if (result != CombatHitTypes.Miss && result.HasValue)
@@ -66,6 +67,7 @@ namespace TopDownEditor.Combat.Items
                 if (FramesLanded >= 240)
                 {
                     this.exploding = true;
+                    this.Sprite.SetAnimation(SpriteGroup, "spriggan_bomb_explode", false);
                     return;
                 }
 
@@ -133,12 +135,12 @@ namespace TopDownEditor.Combat.Items
             {
                 // Inflict explosion damage
                 this.Node.GetCharacterAtNode(true)?.Hit(this.Move, this.ApplyAbility(), CombatWeaponTypes.Explosion, null, this);
+            }
 
-                // Return the temporarily stored node char back to null so we don't break other things
-                if (this.Node != null)
-                {
-                    this.Node.TempCharacter = null;
-                }
+            // Return the temporarily stored node char back to null so we don't break other things
+            if (this.Node != null)
+            {
+                this.Node.TempCharacter = null;
             }
 
             // The animation is cleared so only the explosion effect shows while the pain frames
