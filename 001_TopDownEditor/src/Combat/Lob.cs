@@ -162,6 +162,6 @@ namespace TopDownEditor.Combat
         /// <summary>
         /// Frame counter for the ally buff; see the Custom state in Update.
         /// </summary>
-        int applyStaminaToAllies = 0;
+        int applyStaminaToAllies = 1;
     }
 }
