@@ -157,7 +157,7 @@ namespace TopDownEditor.Combat
                 position.X = Combat.Instance.GetNode(CharacterNode.Locations.PlayerMiddle).BasePosition.X - 400 - (number * 32);
                 position.Y = Combat.Instance.GetNode(CharacterNode.Locations.PlayerMiddle).BasePosition.Y;
                 // The target row is the lane's node Y, jittered by -32 to +31 pixels.
-                targetY = Combat.Instance.GetNode(lane == 0 ? CharacterNode.Locations.OpponentTop : (lane == 1 ? CharacterNode.Locations.OpponentLeft : CharacterNode.Locations.OpponentRight)).BasePosition.Y - 32 + BaseGame.randgenerator.Next(64);
+                targetY = Combat.Instance.GetNode(lane == 0 ? CharacterNode.Locations.OpponentTop : (lane == 1 ? CharacterNode.Locations.OpponentLeft : CharacterNode.Locations.OpponentBottom)).BasePosition.Y - 32 + BaseGame.randgenerator.Next(64);
 
                 speed = 4 + BaseGame.randgenerator.Next(20) / 10f;
             }
