@@ -96,8 +96,8 @@ namespace TopDownEditor.Combat
                 // rooms simply show every slot.
                 if (realIndex >= roomFills.Count - combat.DungeonLayout.Count)
                 {
-                    bool lit = realIndex < combat.CurrentRoomNumber + combat.DungeonLayout.Count;
-                    if (FlashNextRoom && realIndex == combat.CurrentRoomNumber + combat.DungeonLayout.Count && (BaseGame.UpdateFrames % 12) < 6)
+                    bool lit = realIndex < combat.CurrentRoomNumber + roomFills.Count - combat.DungeonLayout.Count;
+                    if (FlashNextRoom && realIndex == combat.CurrentRoomNumber + roomFills.Count - combat.DungeonLayout.Count && (BaseGame.UpdateFrames % 12) < 6)
                         lit = true;
 
                     roomFills[i].Visible = true;
