@@ -184,7 +184,8 @@ namespace TopDownEditor.Combat
 
                 // Horizontal speed is capped at 40 times one frame's push. Example: wind 0.5 with
                 // influence 0.05 adds 0.025 per frame, up to 1.0.
-                this.velocity.X = MathHelper.Clamp(this.velocity.X + windForce * windInfluence, -Math.Abs(windForce * 40f * windInfluence), Math.Abs(windForce * 40f * windInfluence));
+                if (this.windInfluence != 0f)
+                    this.velocity.X = MathHelper.Clamp(this.velocity.X + windForce * windInfluence, -Math.Abs(windForce * 40f * windInfluence), Math.Abs(windForce * 40f * windInfluence));
 
                 // Constant upward pull, capped at 1 pixel per frame upward.
                 this.velocity.Y = Math.Max(this.velocity.Y - 0.01f, -1f);
