@@ -385,7 +385,7 @@ namespace TopDownEditor.Combat
 					{
 						// Damage dealt to the dummy is carried back to the real opponent 15 frames
 						// after it returns.
-						int difference = dummy.Stats.Health - dummy.HP;
+						int difference = opponent.HP - dummy.HP;
 						if(difference > 0)
 						{
 							opponent.Hit(new CombatMoveData(), new CombatAbilityResults() { Damage = difference}, CombatWeaponTypes.Magic);
