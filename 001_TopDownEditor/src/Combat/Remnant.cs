@@ -312,8 +312,8 @@ namespace TopDownEditor.Combat
 					{
 						DepleteStamina(1f);
 
-						// Setting the same sub-state again resets StateCounter; the frame checks
-						// at 50 and 80 below count from the smash, not from the start of Action.
+						// Setting the same sub-state again leaves StateCounter running, so the frame
+						// checks at 50 and 80 below count from the start of Action.
 						SetSubState(SubStates.Action);
 						hew.Smash();
 					}
