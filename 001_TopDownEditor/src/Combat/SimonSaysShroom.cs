@@ -236,12 +236,15 @@ namespace TopDownEditor.Combat
                     break;
 
                 case Modes.AcceptInput:
-                    // Any mismatch against the sequence so far fails at once; extra hits beyond
-                    // sequence length are checked too, since indexing only stops at
-                    // playerSequence.Count.
+                    // Any mismatch against the sequence so far fails at once. Hits beyond the
+                    // sequence length (a multi-target combo can add two in one frame) are dropped,
+                    // so indexing stops at sequence.Count.
+                    if (playerSequence.Count > sequence.Count)
+                        playerSequence.RemoveRange(sequence.Count, playerSequence.Count - sequence.Count);
                     for (int i = 0; i < playerSequence.Count;i++)
                         if (playerSequence[i] != sequence[i])
                         {
+                            playerSequence.RemoveRange(i, playerSequence.Count - i);
                             StateCounter = 0;
                             mode = Modes.Lose;
                             break;
