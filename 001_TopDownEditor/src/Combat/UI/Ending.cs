@@ -288,7 +288,7 @@ namespace TopDownEditor.Combat.UI
 
 					// Death stamp
 					// if we died and used our last chance, offset the stamps
-					if (chancesUsed == Ending.SIMPLEWOOD_MAX_CHANCES)
+					if (stamps.Count > 0 && chancesUsed >= stamps.Count)
 					{
 						if (Root.Frames > 140 && Root.Frames < 200)
 						{
@@ -305,7 +305,7 @@ namespace TopDownEditor.Combat.UI
 						if (Root.Frames == 200)
 						{
 							// - replace stamp with a "Death" stamp
-							new UISprite(this, SpriteGroup, "death", stamps[2].Offset.Location).Align(Center).AnimateIn(AnimationTypes.SpinInFastScaleUpLockScale);
+							new UISprite(this, SpriteGroup, "death", stamps[stamps.Count / 2].Offset.Location).Align(Center).AnimateIn(AnimationTypes.SpinInFastScaleUpLockScale);
 
 							// - hide the other stamps
 							foreach (var stamp in stamps)
