@@ -19,6 +19,7 @@ namespace TopDownEditor.Combat.UI
 		private List<UILabel> completionLabels;
 		private List<UISprite> sprites;
 		private int lastCompletion;
+		private List<int> lastCompletions;
 		private int flash;
 
 		public Task(UIElementBase parent, GameTask task, int y)
@@ -29,6 +30,7 @@ namespace TopDownEditor.Combat.UI
 			this.lastCompletion = -1;
 			completionLabels = new List<UILabel>();
 			sprites = new List<UISprite>();
+			lastCompletions = new List<int>();
 
 			int y2 = 0;
 
@@ -66,6 +68,7 @@ namespace TopDownEditor.Combat.UI
 					UIElementBase foreArea = new UISprite(this, SpriteGroup, "enemy_fore_task", new Point(0, y2)).Align(Aligns.TopCenter);
 					completionLabels.Add(new UILabel(foreArea, "", new Point(0, 38), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Immediate, TextStyleEnum.BoldTextBlack, false).Align(Aligns.TopLeft) as UILabel);
 					sprites.Add(avatarSprite);
+					lastCompletions.Add(-1);
 
 					// Each row is 58 px tall. For example, three kill items give a height of 174.
 					y2 += 58;
@@ -90,9 +93,9 @@ namespace TopDownEditor.Combat.UI
 						// Clearing SolidColor before checking the count ends the previous flash.
 						sprites[i].Sprite.SolidColor = false;
 						KillEnemiesTaskItem item = kill.Items[i];
-						if(lastCompletion != item.Remaining)
+						if(lastCompletions[i] != item.Remaining)
 						{
-							lastCompletion = item.Remaining;
+							lastCompletions[i] = item.Remaining;
 							// Shows the number defeated over the total. For example, Max 5 with
 							// Remaining 2 gives "3/5".
 							completionLabels[i].SetText(string.Format("{0}/{1}", item.Max - item.Remaining, item.Max), false);
