@@ -110,6 +110,7 @@ namespace TopDownEditor.Combat
 			this.toggle = false;
 			if (a == null)
 			{
+				this.weaponA.PickupableObject = new PickupableObject();
 				this.weaponA.Disabled = UIElementBase.DisabledValues.Empty;
 				this.toggle = true;
 			}
@@ -120,6 +121,7 @@ namespace TopDownEditor.Combat
 			}
 			if (b == null)
 			{
+				this.weaponB.PickupableObject = new PickupableObject();
 				this.weaponB.Disabled = UIElementBase.DisabledValues.Empty;
 			}
 			else
