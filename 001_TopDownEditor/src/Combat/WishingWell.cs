@@ -85,9 +85,9 @@ namespace TopDownEditor.Combat
             box = DialogueConversation.Begin(null, DialogueConversation.Modes.CustomSingle, "UI_Combat_Minigame_Well", null, null, true);
             // The three buttons map to the three cost tiers, and the cost is shown as the option
             // text.
-            box.AddOption("UI_BrassNumber", () => { MakeWish(CombatData.WishingWellValue.Low); }, DialogueConversation.OptionButtons.Accept, false, StringCache.Get(COST_LOW), false);
-            box.AddOption("UI_BrassNumber", () => { MakeWish(CombatData.WishingWellValue.Medium); }, DialogueConversation.OptionButtons.AltAccept, false, StringCache.Get(COST_MED), false);
-            box.AddOption("UI_BrassNumber", () => { MakeWish(CombatData.WishingWellValue.High); }, DialogueConversation.OptionButtons.Other, false, StringCache.Get(COST_HIGH), false);
+            box.AddOption("UI_BrassNumber", () => { MakeWish(CombatData.WishingWellValue.Low); }, DialogueConversation.OptionButtons.Accept, GameStatePlayGame.player.BrassCount < COST_LOW, StringCache.Get(COST_LOW), false);
+            box.AddOption("UI_BrassNumber", () => { MakeWish(CombatData.WishingWellValue.Medium); }, DialogueConversation.OptionButtons.AltAccept, GameStatePlayGame.player.BrassCount < COST_MED, StringCache.Get(COST_MED), false);
+            box.AddOption("UI_BrassNumber", () => { MakeWish(CombatData.WishingWellValue.High); }, DialogueConversation.OptionButtons.Other, GameStatePlayGame.player.BrassCount < COST_HIGH, StringCache.Get(COST_HIGH), false);
             box.AddOption("UI_Skip", Cancel, DialogueConversation.OptionButtons.Cancel, false);
             box.Root.IsPausingTime = false;
             NewUI.BrassDisplay.CreateTopMiddle(box.Root);
@@ -108,9 +108,9 @@ namespace TopDownEditor.Combat
                 return;
             }
 
-            // The chosen tier's cost is handed to ChangeBrass as a positive number; how it is
-            // taken off is not shown here.
-            GameStatePlayGame.player.ChangeBrass(value == CombatData.WishingWellValue.High ? COST_HIGH : value == CombatData.WishingWellValue.Medium ? COST_MED : COST_LOW);
+            // The chosen tier's cost is handed to ChangeBrass as a negative change, so it is
+            // taken off the player's brass.
+            GameStatePlayGame.player.ChangeBrass(-(value == CombatData.WishingWellValue.High ? COST_HIGH : value == CombatData.WishingWellValue.Medium ? COST_MED : COST_LOW));
 
             drop = CombatGenerator.WishingWellReward(value);
 
