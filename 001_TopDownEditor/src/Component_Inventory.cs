@@ -213,7 +213,13 @@ namespace TopDownEditor
                     if (filteredList[removeIdx].Count == 1)
                         filteredList.RemoveAt(removeIdx);
                     else
-                        filteredList[removeIdx].Count--;
+                    {
+                        int remaining = filteredList[removeIdx].Count - 1;
+                        PickupableObject next = GetItemOfID(filteredList[removeIdx].UniqueID);
+                        if (next != null)
+                            filteredList[removeIdx] = next;
+                        filteredList[removeIdx].Count = remaining;
+                    }
                 }
                 else
                 {
