@@ -700,7 +700,7 @@ namespace TopDownEditor
                 for (int j = 0; j < Math.Min(max, offsetAdjust / divider); j++)
                 {
                     var randomOff = -1 + random.Next(200) / 100f;
-                    randomOff = randomOff / j * .6f;
+                    randomOff = j == 0 ? 0 : randomOff / j * .6f;
 
                     var offset = new Vector2(-8 + random.Next(8) * 2, 0);
 
