@@ -115,7 +115,7 @@ namespace TopDownEditor
                         dripCounter[i] = 0.0f;
 
                         // Spreads the drop by up to W pixels either side of the drip point.
-                        Vector2 offsetWidthReduced = new Vector2(-drips[i].W + BaseGame.randgenerator.Next((int)drips[i].W * 2), 0.0f);
+                        Vector2 offsetWidthReduced = new Vector2(-Math.Abs(drips[i].W) + BaseGame.randgenerator.Next((int)Math.Abs(drips[i].W) * 2), 0.0f);
                         bool isDownwards = drips[i].W > 0;
 
                         Vector2 dropPosition;
