@@ -92,7 +92,7 @@ namespace TopDownEditor
                 }
                 else
                 {
-                    if (shopItemID != -1 || petID != -1)
+                    if (HasItemToSell)
                     {
                         // Buying a pet is refused once the player already owns 3 or more dogs,
                         // whatever kind of animal is on sale.
