@@ -255,6 +255,10 @@ namespace TopDownEditor
                 file.WriteLine("SmoothCameraFollow=" + (SmoothCameraFollow ? "true" : "false"));
                 file.WriteLine("VSync=" + (VSync ? "true" : "false"));
                 file.WriteLine("ShowTooltips=" + (ShowTooltips ? "true" : "false"));
+                if (!BaseGame.ShowPauseNotice)
+                    file.WriteLine("NoPauseNotice");
+                if (AutosaveLog)
+                    file.WriteLine("AutosaveLog");
 
                 SaveSetting("Input_SwitchThumbsticks", SwitchThumbsticks, file);
                 SaveSetting("Accessibility_ReduceFlashing", Accessibility_ReduceFlashing, file);
