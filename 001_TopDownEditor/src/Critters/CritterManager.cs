@@ -32,8 +32,8 @@ namespace TopDownEditor.Critters
 			// Add in a lot of spawn points.
 			for(int x = 0; x < GameStatePlayGame.currentMap.PixelWidth; x += PointRadius * 2)
 			{
-				// Both loops use PixelWidth, so the grid is square and sized by the map width.
-				for(int y = 0; y < GameStatePlayGame.currentMap.PixelWidth; y += PointRadius * 2)
+				// The grid covers the map's full width and height.
+				for(int y = 0; y < GameStatePlayGame.currentMap.PixelHeight; y += PointRadius * 2)
 				{
 					// Roughly one grid cell in four gets a spawn point, and only inside the cloud
 					// boundary.
