@@ -87,9 +87,12 @@ namespace TopDownEditor
 
 		internal bool HasMaterials(Shop shop)
 		{
-			// This returns null when the item has no recipe or the recipe has no ORE ingredient,
-			// so the UniqueID access would then throw.
+			// This returns null when the item has no recipe or the recipe has no ORE ingredient.
 			PickupableObject instance = GetRawMaterialInstance(ItemID);
+			if (instance == null)
+			{
+				return false;
+			}
 			// The player's inventory is checked first, then the shop larder.
 			if (GameStatePlayGame.player.Inventory.ContainsItemOfID(instance.UniqueID))
 			{
@@ -102,6 +105,10 @@ namespace TopDownEditor
 		internal bool HasMaterialsInShop(Shop shop)
 		{
 			PickupableObject instance = GetRawMaterialInstance(ItemID);
+			if (instance == null)
+			{
+				return false;
+			}
 			return (shop.Larder_Materials.CountItems(instance.UniqueID) > 0);
 		}
 
