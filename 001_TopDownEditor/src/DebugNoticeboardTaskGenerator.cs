@@ -69,9 +69,9 @@ namespace TopDownEditor
             }
             else if (BaseGame.mouseInput.GetScrollWheelDifference() > 0)
             {
-                // Scrolling up steps the giver ID forward while it is below the count of permanent
-                // sims, so with 5 sims it can reach 5.
-                if (task.TaskGiverID < SimManager.PermanentSims.Count)
+                // Scrolling up steps the giver ID forward while it is below the last permanent
+                // sim ID, so with 5 sims it can reach 4.
+                if (task.TaskGiverID < SimManager.PermanentSims.Count - 1)
                 {
                     task.TaskGiverID++;
                 }
