@@ -18,6 +18,7 @@ namespace TopDownEditor
         Component_Gate gate;
         LockMouseMode mouseMode = LockMouseMode.NONE;
         bool lastgameinfomode;
+        Point originalLocation;
         GUIControlButton setOpenSprite = new GUIControlButton(new Rectangle(10,10,150,30),"Set Open Sprite",TextAlignment.Center);
         GUIControlButton setClosedSprite = new GUIControlButton(new Rectangle(200,10, 150, 30), "Set Closed Sprite", TextAlignment.Center);
 
@@ -29,6 +30,7 @@ namespace TopDownEditor
             }
             
             objectToEdit = prefabGameObject;
+            originalLocation = prefabGameObject.Location.Location;
             IsMainViewVisible = false;
             lastgameinfomode = GameStateGameModeEditor.ShowDebugGameInfoStuff;
             GameStateGameModeEditor.ShowDebugGameInfoStuff = false;
@@ -97,6 +99,8 @@ namespace TopDownEditor
         {
             Finished = false;
             GameStateGameModeEditor.ShowDebugGameInfoStuff = lastgameinfomode;
+            if (objectToEdit != null)
+                objectToEdit.Location.Location = originalLocation;
             objectToEdit = null;
         }
 
