@@ -13,10 +13,12 @@ namespace TopDownEditor
     class EditPrefabLightPanel : EditorMode
     {
         ScriptableGameObject objectToEdit;
+        Point originalObjectLocation;
 
         internal void Setup(ScriptableGameObject prefabGameObject)
         {
             objectToEdit = prefabGameObject;
+            originalObjectLocation = prefabGameObject.Location.Location;
             Finished = false;
             IsMainViewVisible = false;
             // The debug-info flag is saved here so Cleanup can put it back as it was.
@@ -59,6 +61,8 @@ namespace TopDownEditor
             BaseGame.inputManager.RemoveKeyAction(0, Microsoft.Xna.Framework.Input.Keys.NumPad6, new Action(TryResizeSelectedUp));
             Finished = false;
             GameStateGameModeEditor.ShowDebugGameInfoStuff = lastgameinfomode;
+            GameStateGameModeEditor.returnFromSpriteEditorAction -= ChosenSpriteForLight;
+            objectToEdit.UpdateLocation(originalObjectLocation);
             objectToEdit = null;
             BaseGame.mouseInput.SetMouseCursorState(MouseCursorState.Point);
         }
@@ -187,8 +191,9 @@ namespace TopDownEditor
                 }
                     
 
-                // The handler is added with +=, so each F3 press adds one more subscription.
+                // Any earlier subscription of this handler is removed before it is added again.
                 // ChosenSpriteForLight clears every one of them by assigning null.
+                GameStateGameModeEditor.returnFromSpriteEditorAction -= ChosenSpriteForLight;
                 GameStateGameModeEditor.returnFromSpriteEditorAction += ChosenSpriteForLight;
             }
             // mouseMode locks a drag to whichever action started it. Once a position drag starts,
