@@ -407,9 +407,9 @@ namespace TopDownEditor
       }
 
       /// <summary>
-      /// Keyboard and D-pad nudge. The undo entry is pushed before the move, and its delta is
-      /// overwritten below for grid-aligned objects because they move a whole tile rather than the
-      /// requested step.
+      /// Keyboard and D-pad nudge. The undo entries are pushed before the move, and the delta of
+      /// the grid-aligned objects' entry is overwritten below because they move a whole tile rather
+      /// than the requested step.
       /// </summary>
       private void AdjustSelectedObjectsPosition(Point change)
       {
@@ -418,8 +418,9 @@ namespace TopDownEditor
             return;
          }
 
-         UndoOperationGameObject undo = new UndoOperationGameObject(GameObjectOperation.MOVE, selectedobjects, change * new Point(-1), moveSecondThing);
-         GameStateGameModeEditor.undoManager.PushToStack(undo);
+         UndoOperationGameObject undo = new UndoOperationGameObject(GameObjectOperation.MOVE, selectedobjects.FindAll(p => !p.IsGridAligned), change * new Point(-1), moveSecondThing);
+         UndoOperationGameObject gridUndo = new UndoOperationGameObject(GameObjectOperation.MOVE, selectedobjects.FindAll(p => p.IsGridAligned), change * new Point(-1), moveSecondThing);
+         GameStateGameModeEditor.undoManager.PushToStack(new UndoOperationCombo(new List<UndoOperationBase>() { undo, gridUndo }));
 
          // Clearing gridchange keeps a nudge from reusing leftover accumulation from an earlier
          // drag.
@@ -433,10 +434,10 @@ namespace TopDownEditor
                // of each axis. Example with tile 32 and change (0,2): they move (0,32) and the
                // undo delta becomes (0,-32).
                AdjustSelectedLocation(prefab, change.X > 0 ? GameStateGameModeEditor.currentMap.actualTileSize : change.X < 0 ? -GameStateGameModeEditor.currentMap.actualTileSize : 0, change.Y > 0 ? GameStateGameModeEditor.currentMap.actualTileSize : change.Y < 0 ? -GameStateGameModeEditor.currentMap.actualTileSize : 0, true, false);
-               undo.deltaMoveChange.X = change.X > 0 ? GameStateGameModeEditor.currentMap.actualTileSize : change.X < 0 ? -GameStateGameModeEditor.currentMap.actualTileSize : 0;
-               undo.deltaMoveChange.Y = change.Y > 0 ? GameStateGameModeEditor.currentMap.actualTileSize : change.Y < 0 ? -GameStateGameModeEditor.currentMap.actualTileSize : 0;
+               gridUndo.deltaMoveChange.X = change.X > 0 ? GameStateGameModeEditor.currentMap.actualTileSize : change.X < 0 ? -GameStateGameModeEditor.currentMap.actualTileSize : 0;
+               gridUndo.deltaMoveChange.Y = change.Y > 0 ? GameStateGameModeEditor.currentMap.actualTileSize : change.Y < 0 ? -GameStateGameModeEditor.currentMap.actualTileSize : 0;
 
-               undo.deltaMoveChange *= new Point(-1);
+               gridUndo.deltaMoveChange *= new Point(-1);
             }
             else
             {
