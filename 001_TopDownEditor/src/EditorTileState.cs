@@ -410,9 +410,10 @@ namespace TopDownEditor
                         {
                             for (var j = selectedArea.Y / GameStateGameModeEditor.currentMap.actualTileSize; j < selectedArea.Bottom / GameStateGameModeEditor.currentMap.actualTileSize; j++)
                             {
-                                // Only negative targets are skipped here, so the delta cannot send
-                                // writes above or left of the map.
-                                if (j + delta.Y >= 0 && i + delta.X >= 0)
+                                // Targets outside the map are skipped here, so the delta cannot
+                                // send writes off the map.
+                                if (j + delta.Y >= 0 && i + delta.X >= 0 &&
+                                    j + delta.Y < GameStateGameModeEditor.currentMap.MapHeight && i + delta.X < GameStateGameModeEditor.currentMap.MapWidth)
                                 {
                                     previewgrid[j + delta.Y, i + delta.X] = GameStateGameModeEditor.currentMap.grid[j, i, CurrentLayer].tileID;
                                 }
@@ -513,7 +514,7 @@ namespace TopDownEditor
                                         }
                                         else
                                         {
-                                            if (j < GameStateGameModeEditor.currentMap.MapHeight && (i + k) < GameStateGameModeEditor.currentMap.MapWidth)
+                                            if ((j + offsetY) < GameStateGameModeEditor.currentMap.MapHeight && (i + k) < GameStateGameModeEditor.currentMap.MapWidth)
                                                 previewgrid[j + offsetY, (i + k)] = GameStateGameModeEditor.currentMap.grid[j, i, CurrentLayer].tileID;
                                         }
                                     }
@@ -543,7 +544,7 @@ namespace TopDownEditor
                                     }
                                     else
                                     {
-                                        if (j < GameStateGameModeEditor.currentMap.MapHeight &&
+                                        if ((j + offsetY) < GameStateGameModeEditor.currentMap.MapHeight &&
                                             (i + offsetX) < GameStateGameModeEditor.currentMap.MapWidth)
                                             previewgrid[j + offsetY, (i + offsetX)] =
                                                 GameStateGameModeEditor.currentMap.grid[j, i, CurrentLayer].tileID;
@@ -612,11 +613,11 @@ namespace TopDownEditor
                 int startY = currentMouseTileY > startingmousetileY ? startingmousetileY : currentMouseTileY;
                 int endY = currentMouseTileY > startingmousetileY ? currentMouseTileY : startingmousetileY;
 
-                // Only the far edges are clamped to the map. startX and startY come from tracked
-                // mouse tiles.
-                for (int y = startY; (y <= endY) && y < GameStateGameModeEditor.currentMap.MapHeight; y++)
+                // The loops are clamped to the map on every side. startX and startY come from
+                // tracked mouse tiles and still decide the edge pieces.
+                for (int y = Math.Max(0, startY); (y <= endY) && y < GameStateGameModeEditor.currentMap.MapHeight; y++)
                 {
-                    for (int x = startX; (x <= endX) && x < GameStateGameModeEditor.currentMap.MapWidth; x++)
+                    for (int x = Math.Max(0, startX); (x <= endX) && x < GameStateGameModeEditor.currentMap.MapWidth; x++)
                     {
                         int tileToPlace = GetTileToPlace(TilePosition.TopLeft, x, y);
                         if (x == startX)
@@ -751,9 +752,9 @@ namespace TopDownEditor
         private void HandleMouseDrawingStamp()
         {
             ClearPreviewGrid();
-            // Both bounds checks read currentMouseTileX. The stamp index must be set and inside
-            // the stamp list.
-            if (currentMouseTileX >= 0 && currentMouseTileX >= 0 && CurrentStampIdx != -1 && BaseGame.allSprites.TileStamps.Count > CurrentStampIdx)
+            // The mouse tile must not be left of or above the map. The stamp index must be set
+            // and inside the stamp list.
+            if (currentMouseTileX >= 0 && currentMouseTileY >= 0 && CurrentStampIdx != -1 && BaseGame.allSprites.TileStamps.Count > CurrentStampIdx)
             {
                 for (int i = currentMouseTileX; i < currentMouseTileX + BaseGame.allSprites.TileStamps[CurrentStampIdx].Width; i++)
                 {
@@ -795,7 +796,7 @@ namespace TopDownEditor
         /// </summary>
         private void HandleMouseDrawingRandomStamp()
         {
-            if (currentMouseTileX >= 0 && currentMouseTileX >= 0 && currentMouseTileX < GameStateGameModeEditor.currentMap.MapWidth && currentMouseTileY < GameStateGameModeEditor.currentMap.MapHeight && previewgrid[currentMouseTileY, currentMouseTileX] < 0
+            if (currentMouseTileX >= 0 && currentMouseTileY >= 0 && currentMouseTileX < GameStateGameModeEditor.currentMap.MapWidth && currentMouseTileY < GameStateGameModeEditor.currentMap.MapHeight && previewgrid[currentMouseTileY, currentMouseTileX] < 0
                 && CurrentStampIdx != -1 && BaseGame.allSprites.TileStamps.Count > CurrentStampIdx)
             {
                 var tileStampIdx = -1;
@@ -836,7 +837,7 @@ namespace TopDownEditor
                 {
                     for (var j = 0; j < previewgrid.GetLength(1); j++)
                     {
-                        if (TopDownMap.navDepthCollision[i, j, CurrentLayer] == tileNavType)
+                        if (TopDownMap.navDepthCollision[i, j, 0] == tileNavType)
                         {
                             previewgrid[i, j] = tileNavType == INVALID_TILE ? 0 : -1;
                         }
@@ -1372,7 +1373,7 @@ namespace TopDownEditor
                 {
                     for (int j = 0; j < this.copiedTiles.GetLength(1); j++)
                     {
-                        if (this.copiedTiles[i, j] != null)
+                        if (this.copiedTiles[i, j] != null && GameStateGameModeEditor.currentMap.IsTileInBounds(i + currentMouseTileX, j + currentMouseTileY))
                         {
                             GameStateGameModeEditor.currentMap.grid[j + currentMouseTileY, i + currentMouseTileX, CurrentLayer].tileID = this.copiedTiles[i, j].tileID;
                             ReactToTileChange(new Point(i + currentMouseTileX, j + currentMouseTileY));
