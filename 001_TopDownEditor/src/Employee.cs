@@ -342,7 +342,7 @@ namespace TopDownEditor
             }
             else
                 rate = 1;
-            rate = (int)((rate / 100f) * (1f + GetIntelligenceXPModifier()));
+            rate = (int)(rate * (1f + GetIntelligenceXPModifier()));
             return rate;
         }
 
