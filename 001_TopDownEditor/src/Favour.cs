@@ -55,15 +55,21 @@ namespace TopDownEditor
             List<NoticeboardTaskTrigger> triggers = NoticeboardTaskManager.GetFavourTriggers(NPCID);
 
             NoticeboardTaskTrigger trigger = null;
-            // Retries random triggers until one yields a task; this only ends if some trigger can
-            // produce one.
+            // Tries each trigger at most once, in random order, until one yields a task.
+            List<NoticeboardTaskTrigger> candidates = new List<NoticeboardTaskTrigger>(triggers);
             do
             {
-                trigger = triggers.GetRandomItem(BaseGame.randgenerator);
+                trigger = candidates.GetRandomItem(BaseGame.randgenerator);
+                candidates.Remove(trigger);
                 Task = trigger.CreateTask(npc.GetAssociatedRegion(), npc.UniqueID);
             }
             //Honestly, there could be none possible and it'd be better to not give a favour
-            while (Task == null);
+            while (Task == null && candidates.Count > 0);
+
+            if (Task == null)
+            {
+                return;
+            }
             
             if (string.IsNullOrEmpty(trigger.Description))
             {
