@@ -320,8 +320,8 @@ namespace TopDownEditor
         {
             if (shopType == ShopType.ANY)
             {
-                // For ANY this counts every shop in the list, not just the ones the player owns.
-                return (this.SavedShops.Count > 0);
+                // For ANY this counts only shops in the list that the player owns.
+                return this.SavedShops.Any(s => this.PlayerData.ShopsOwned.Contains(s.HomeID));
             }
 
             for (int i = 0; i < this.SavedShops.Count; i++)
@@ -750,15 +750,14 @@ namespace TopDownEditor
 
         private void AdjustStatsForSaving()
         {
-            // Pop and harvest counts are added to the saved totals and the live counters are
-            // cleared, so they are not counted twice on the next save. The other counters are
-            // added without clearing, so every save adds the live count again.
+            // Each count is added to its saved total and the live counter is cleared, so it is
+            // not counted twice on the next save.
             this.pigsPopped = GameStatePlayGame.player.eventsController.GetEventCountAndClear(EventType.POP) + this.pigsPopped;
             this.cropsGathered = GameStatePlayGame.player.eventsController.GetEventCountAndClear(EventType.HARVEST) + this.cropsGathered;
-            this.lateNights = GameStatePlayGame.player.eventsController.GetEventCount(EventType.LATE_NIGHT) + this.lateNights;
-            this.happyfeelings = GameStatePlayGame.player.eventsController.GetEventCount(EventType.POSITIVE) + this.happyfeelings;
-            this.sadfeelings = GameStatePlayGame.player.eventsController.GetEventCount(EventType.NEGATIVE) + this.sadfeelings;
-            this.tasksCompleted = GameStatePlayGame.player.eventsController.GetEventCount(EventType.COMPLETED_TASK) + this.tasksCompleted;
+            this.lateNights = GameStatePlayGame.player.eventsController.GetEventCountAndClear(EventType.LATE_NIGHT) + this.lateNights;
+            this.happyfeelings = GameStatePlayGame.player.eventsController.GetEventCountAndClear(EventType.POSITIVE) + this.happyfeelings;
+            this.sadfeelings = GameStatePlayGame.player.eventsController.GetEventCountAndClear(EventType.NEGATIVE) + this.sadfeelings;
+            this.tasksCompleted = GameStatePlayGame.player.eventsController.GetEventCountAndClear(EventType.COMPLETED_TASK) + this.tasksCompleted;
         }
 
         internal int GetCropsGathered()
@@ -1017,10 +1016,9 @@ namespace TopDownEditor
                 for (int i = 0; i < count; i++)
                 {
                     // A dungeon type with no triggers left, or fewer triggers than requested,
-                    // yields fewer tasks and no error. This lookup would throw a
-                    // KeyNotFoundException if that dungeon type had no triggers at all, because
-                    // entries are created only for types that have some.
-                    if (triggersLookup[dungeonType].Count == 0)
+                    // yields fewer tasks and no error. Entries are created only for types that
+                    // have some triggers, so a missing entry counts as none left.
+                    if (!triggersLookup.ContainsKey(dungeonType) || triggersLookup[dungeonType].Count == 0)
                     {
                         break;
                     }
