@@ -91,8 +91,7 @@ namespace TopDownEditor
             int errors = 0;
             if (!currentOverview.eAItemChecklist.EAItemsPerLevel.ContainsKey(currentMap.MapName))
             {
-                if (currentMap.Hidden)
-                    return;
+                return;
             }
             // Finding duplicates inside the current map fills dataHash. The second loop then
             // reports ids from other levels that clash with any id seen here.
