@@ -729,6 +729,8 @@ namespace TopDownEditor
                 if (BaseGame.WasKeyPressed_Old(Keys.Escape))
                 {
                     PanelLight.ClearSelectedLight();
+                    mouseMode = LockMouseMode.NONE;
+                    return;
                 }
                 // An active scale lock keeps scaling even after the mouse leaves the light, and a
                 // movement lock blocks scaling. Without these, the lock could flip between modes
