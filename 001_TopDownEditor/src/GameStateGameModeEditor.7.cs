@@ -64,13 +64,13 @@ namespace TopDownEditor
             {
                 UndoNavChange(op as UndoOperationNavGrid);
             }
-            else if (undoManager.LastActionToUndo is UndoOperationLayerChange)
+            else if (op is UndoOperationLayerChange)
             {
-                UndoLayerChange(undoManager.LastActionToUndo as UndoOperationLayerChange);
+                UndoLayerChange(op as UndoOperationLayerChange);
             }
-            else if (undoManager.LastActionToUndo is UndoOperationReplaceGameObject)
+            else if (op is UndoOperationReplaceGameObject)
             {
-                UndoReplace(undoManager.LastActionToUndo as UndoOperationReplaceGameObject);
+                UndoReplace(op as UndoOperationReplaceGameObject);
             }
         }
 
