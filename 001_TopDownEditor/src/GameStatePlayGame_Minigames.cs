@@ -223,7 +223,7 @@ namespace TopDownEditor
         public void Update(int uid)
         {
             // Actions run once, then ActionsDone blocks repeats until UndoActions clears it.
-            if (condition == null || (condition.IsConditionMet() && !condition.RecheckConditionMet))
+            if (condition == null || condition.IsConditionMet())
             {
                 if (!ActionsDone)
                 {
