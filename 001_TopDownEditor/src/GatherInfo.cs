@@ -701,9 +701,9 @@ namespace TopDownEditor
                 return $"{SimManager.PermanentSimLookup[this.GathererNPCID].Name} - {this.CombatEnum.Value} - {this.CurrentDuration}/{this.TotalDuration}";
             }
 
-            // Used when neither a region nor a combat area is set; TotalDuration still throws in
+            // Used when neither a region nor a combat area is set; no total duration is known in
             // that case.
-            return $"Unknown - {this.CurrentDuration}/{this.TotalDuration}";
+            return $"Unknown - {this.CurrentDuration}/?";
         }
     }
 }
