@@ -692,8 +692,8 @@ namespace TopDownEditor
 
 		public List<GenerationsSimData> GetNPCsNearlyReadyForEmptyHouse()
 		{
-			// A child qualifies when they are at least 1 year short of ScriptSim_NPC.AdultChange.
-			// Children closer to adulthood than that are skipped.
+			// A child qualifies when they are at most 1 year short of ScriptSim_NPC.AdultChange.
+			// Children further from adulthood than that are skipped.
 			int age = 1;
 
 			List<GenerationsSimData> npcs = new List<GenerationsSimData>();
@@ -727,7 +727,7 @@ namespace TopDownEditor
 				}
 
 				int ageDiff = ScriptSim_NPC.AdultChange - data.CurrentAge;
-				if (ageDiff < age)
+				if (ageDiff > age)
 				{
 					continue;
 				}
