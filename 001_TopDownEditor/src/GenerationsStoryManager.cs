@@ -1747,10 +1747,9 @@ namespace TopDownEditor
 
                             if (currentStoryStep.StepType == GenerationsStoryStepType.Start)
                             {
-                                // The noticeboard task is posted when Start completes. At that
-                                // point TaskID is still empty unless a task was assigned earlier,
-                                // so in that case GetStoryTaskData depends on the single-task
-                                // rule.
+                                // The noticeboard task is posted when Start completes, so the
+                                // story task is assigned here before it is looked up.
+                                AssignStoryTask(simData);
                                 var taskData = GetStoryTaskData(simData);
 
                                 if (taskData != null)
@@ -1807,7 +1806,7 @@ namespace TopDownEditor
                                     GameStatePlayGame.player.ptm.AddTask(task, false, false, true);
                                 }
                             }
-                            else if (currentStoryStep.StepType == GenerationsStoryStepType.End)
+                            else if (currentStoryStep.StepType == GenerationsStoryStepType.End || currentStoryStep.StepType == GenerationsStoryStepType.TaskComplete)
                             {
                                 GameTask task = GetGameTask(simData);
                                 if (task != null)
