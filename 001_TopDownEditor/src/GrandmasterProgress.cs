@@ -131,7 +131,7 @@ namespace TopDownEditor
 			}
 			else
 			{
-				this.StoredRepPerShop[shopid] = this.GetRepTarget() - this.CumulativeRep - this.GetTotalShopRep();
+				this.StoredRepPerShop[shopid] += this.GetRepTarget() - this.CumulativeRep - this.GetTotalShopRep();
 			}
 		}
 
