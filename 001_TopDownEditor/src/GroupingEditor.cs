@@ -240,6 +240,7 @@ namespace TopDownEditor
                     groupingToEdit.groupedObjects.Insert(newIndex, objectToMove);
 
                     objectToDrag = newIndex;
+                    objectSelected = newIndex;
                 }
 
                 // The drag ends only when the left button is released, and that is checked after
