@@ -59,7 +59,7 @@ namespace TopDownEditor
 				int offsetY = groupedObjects[i].Location.Bottom - Location.Y - TopOfMistY;
 				if (offsetY > 0)
 				{
-					groupedObjects[i].DrawPartial(game, MistHeight);
+					groupedObjects[i].DrawPartial(game, Math.Min(offsetY, MistHeight));
 				}
 				else
 				{
