@@ -74,9 +74,11 @@ namespace TopDownEditor
             if(interact != null)
             {
                 // draw the interact itself
+                Point worldPos = interact.Location.Location;
                 interact.Location.Location = drawPos;
                 interact.DrawEditor(game);
                 game.DrawFocusLine(interact.GetNavPoint().X, interact.GetNavPoint().Y, Color.Black, 2);
+                interact.Location.Location = worldPos;
 
             }
         }
