@@ -1,5 +1,6 @@
 using MonoProtoFramework;
 using System;
+using System.Linq;
 
 namespace TopDownEditor
 {
@@ -31,6 +32,8 @@ namespace TopDownEditor
             if (!sim.BrainOrders.IsTop<SimOrder_WanderToInterestPoint>())
             {
                 ScriptObject_LevelMarker nextPoint;
+                if (FilterByCustomData != null && !GameStatePlayGame.currentMap.MapInterestPoints.Any(p => p.CustomData == FilterByCustomData.Value))
+                    return;
                 do
                 {
                     // With a single point the loop would spin forever trying to avoid the current
@@ -41,7 +44,7 @@ namespace TopDownEditor
                         break;
                     }
                     // Picks again until the point differs from the current one and passes the
-                    // filter; if no point passes, this loop never ends.
+                    // filter; the check above makes sure at least one point passes it.
                     nextPoint = GameStatePlayGame.currentMap.MapInterestPoints[BaseGame.randgenerator.Next(GameStatePlayGame.currentMap.MapInterestPoints.Count)];
                 } while (nextPoint == CurrentInterestPoint || (FilterByCustomData != null && nextPoint.CustomData != FilterByCustomData.Value));
 
