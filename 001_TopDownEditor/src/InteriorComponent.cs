@@ -53,6 +53,7 @@ namespace TopDownEditor
             tileComponentRelativePosition = UtilityFunctions.ParsePoint(param[2], ',');
 
             DrawTilesIdx = UtilityFunctions.ParseInt(param[3]);
+            UID = ScriptableGameObject.GetNewID();
         }
         public InteriorComponent(InteriorComponent existing)
         {
@@ -78,6 +79,7 @@ namespace TopDownEditor
                 collisionComp = new Component_Collision(existing.collisionComp);
             }
             tileComponentRelativePosition = existing.tileComponentRelativePosition;
+            DrawTilesIdx = existing.DrawTilesIdx;
             if(existing.tileComponent != null)
                 tileComponent = new TileStamp(existing.tileComponent);
             // Each copy gets a fresh ID. GetAddress must be distinct even for copies that are
