@@ -96,7 +96,7 @@ namespace TopDownEditor
 
 		private void LayerChanged(int newvalue)
 		{
-			if (activeElementIDX != -1)
+			if (activeElementIDX != -1 && activeElementIDX < currentlyWorkingOn.DrawableElements.Count)
 			{
 				currentlyWorkingOn.DrawableElements[activeElementIDX].layer = ConvertDropdownLayerToDrawLayer();
 			}
@@ -424,7 +424,7 @@ namespace TopDownEditor
 			}
 
 			
-			if (activeElementIDX != -1 && game.DrawStringInBox("Collision", new Vector2(1200, 40), Color.Black, Color.White, Color.Gold,5, GlobalFonts.EditorFont))
+			if (activeElementIDX != -1 && currentlyWorkingOn.DrawableElements.Count > activeElementIDX && game.DrawStringInBox("Collision", new Vector2(1200, 40), Color.Black, Color.White, Color.Gold,5, GlobalFonts.EditorFont))
 			{
 				if (BaseGame.mouseInput.mouseLeftClickedOnScreen)
 				{
@@ -432,7 +432,7 @@ namespace TopDownEditor
 				}
 			}
 
-			if (activeElementIDX != -1 && game.DrawStringInBox("Tile", new Vector2(1300, 40), Color.Black, Color.White, Color.Gold,5, GlobalFonts.EditorFont))
+			if (activeElementIDX != -1 && currentlyWorkingOn.DrawableElements.Count > activeElementIDX && game.DrawStringInBox("Tile", new Vector2(1300, 40), Color.Black, Color.White, Color.Gold,5, GlobalFonts.EditorFont))
 			{
 				if (BaseGame.mouseInput.mouseLeftClickedOnScreen)
 				{
