@@ -324,6 +324,7 @@ namespace TopDownEditor
 				}
 			}
 			// The sprite is drawn only if the UniqueID is still present in the lookup.
+			mouseOverAccept = false;
 			if (lootIdx != -1 && LootManager.FullItemLookup.ContainsKey(lootIdx))
 			{
 				game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(LootManager.GetMasterItemEntryFromUID(lootIdx).spriteIdx), new Rectangle(10, 10, 64, 64), Color.White);
