@@ -163,13 +163,15 @@ namespace TopDownEditor
                 // lookup fails.
                 if (Component_Inventory.MatchesFilter(LootManager.FullItemLookup[itemUID], itemFilter))
                 {
-                    // An item with no rating info yet offers all four slots, even slots whose
-                    // condition is null.
+                    // An item with no rating info yet offers every slot whose condition is set.
                     if (GameStatePlayGame.saveData.PlayerData.GetItemRatingInfo(itemUID) == null)
                     {
                         for (int k = 1; k <= 4; k++)
                         {
-                            validItemInfo.Add(new Point(itemUID, k));
+                            if ((k == 1 ? itemRatingConditions[i].firstCondition : k == 2 ? itemRatingConditions[i].secondCondition : k == 3 ? itemRatingConditions[i].thirdCondition : itemRatingConditions[i].fourthCondition) != null)
+                            {
+                                validItemInfo.Add(new Point(itemUID, k));
+                            }
                         }
                     }
                     else
