@@ -28,7 +28,7 @@ namespace TopDownEditor
 
         /// <summary>
         /// count must be at least 2, or anglePerObject divides by zero. With 10 slots, each slot is
-        /// 180/9 = 20 degrees, so the first and last slots sit at 0 and 180.
+        /// 180/9 = 20 degrees.
         /// </summary>
         public ItemWheel(int count)
         {
@@ -110,8 +110,7 @@ namespace TopDownEditor
 
         internal void Draw(BaseGame game, List<PickupableObject> itemsToShow, bool showCost, bool showSellPrice)
         {
-            // This is how far the wheel sits between two slot boundaries. It shifts every drawn
-            // slot back by that amount.
+            // This is how far the wheel sits between two slot boundaries.
             float ConversionToNice90DegSpace = slotRotationOffset % anglePerObject;
             // Picks the item that lands in the leftmost drawn slot, about half the display count
             // before the current whole slot. The result can be negative, and those slots are
@@ -129,7 +128,7 @@ namespace TopDownEditor
                     break;
                 }
                 // 180 is because we're drawing a half circle
-                float actualAngle = (i*anglePerObject) - ConversionToNice90DegSpace;
+                float actualAngle = (itemIdx * anglePerObject) - slotRotationOffset + 90;
                 
                 // Slots more than half a slot outside 0 to 180 degrees are not drawn.
                 if(actualAngle < -anglePerObject/2 || actualAngle> 180+ anglePerObject/2)
