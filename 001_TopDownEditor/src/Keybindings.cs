@@ -279,7 +279,8 @@ namespace TopDownEditor {
         public bool WasMappingPressedExcludingThumbstick(MappingLookup lookup) {
             return BindingLookup.ContainsKey(lookup) && 
                 (BindingLookup[lookup].WasPressed() && 
-                (!BaseGame.IsThumbstickDirection(BindingLookup[lookup].mappedButton) || !BindingLookup[lookup].WasButtonPressed()));
+                (!BaseGame.IsThumbstickDirection(BindingLookup[lookup].mappedButton) || !BindingLookup[lookup].WasButtonPressed() ||
+                (BindingLookup[lookup].alternativeMappedButton != Buttons.None && BaseGame.WasButtonPressed(BindingLookup[lookup].alternativeMappedButton))));
         }
         
         /// <summary>
