@@ -290,7 +290,7 @@ namespace TopDownEditor {
                 }
 
                 var trashCan = UI_Helpers.DrawMiniBox(game, "Delete", new Point(savedBox.Right + 20, savedBox.Center.Y - 30));
-                if (trashCan.Intersects(BaseGame.mouseInput.MousePosition))
+                if (!AskYesNoQuestion.HasQuestion() && trashCan.Intersects(BaseGame.mouseInput.MousePosition))
                 {
                     UI_Helpers.DrawMiniBox(game, "Delete", new Point(savedBox.Right + 20, savedBox.Center.Y - 30), true);
                     hoveredDelete = j;
