@@ -725,6 +725,7 @@ namespace TopDownEditor
                 if(!LootPositions.Contains(lootidx))
                 {
                     LootPositions.Add(lootidx);
+                    LootDropChances.Add(1);
                 }
             }
         }
@@ -733,13 +734,24 @@ namespace TopDownEditor
         {
             string[] lineSplits = line.Split('|');
             string[] lootInts = lineSplits[0].Split(',');
+            List<int> skippedPositions = new List<int>();
+            int itemPos = 0;
             foreach(string item in lootInts)
             {
+                if(string.IsNullOrWhiteSpace(item))
+                {
+                    continue;
+                }
                 int itemID = int.Parse( item );
                 if(itemID < LootManager.FullItemList.Count)
                 {
                     LootPositions.Add(itemID);
                 }
+                else
+                {
+                    skippedPositions.Add(itemPos);
+                }
+                ++itemPos;
             }
 
             if(lineSplits.Length > 1)
@@ -777,7 +789,7 @@ namespace TopDownEditor
                 string[] lootDropChances = lineSplits[3].Split(',');
                 for (int q = 0; q < lootDropChances.Length; ++q)
                 {
-                    if(!string.IsNullOrWhiteSpace(lootDropChances[q]))
+                    if(!string.IsNullOrWhiteSpace(lootDropChances[q]) && !skippedPositions.Contains(q))
                     {
                         int dropChance = int.Parse(lootDropChances[q]);
                         LootDropChances.Add(dropChance);
@@ -928,6 +940,10 @@ namespace TopDownEditor
         {
             List<ScriptableGameObject> drops = new List<ScriptableGameObject>();
             
+            if(LootPositions.Count == 0)
+            {
+                return drops;
+            }
             int quantToDrop = GetQuantityOfDrops();
 
             for(int i = 0; i < quantToDrop; ++i)
