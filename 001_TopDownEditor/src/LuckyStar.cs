@@ -455,7 +455,7 @@ namespace TopDownEditor
                 {
                     target = position + new Vector2(-1000, -1000) + new Vector2(BaseGame.randgenerator.Next(2000), BaseGame.randgenerator.Next(2000));
                     Rectangle detectRect = new Rectangle((int)target.X - 32, (int)target.Y - 32, 64, 64);
-                    if (!(GameStatePlayGame.IsInInteriorMask(detectRect, Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.All, false) || GameStatePlayGame.currentMap.IsNavigable(target.ToPoint())))
+                    if (!(GameStatePlayGame.IsInInteriorMask(detectRect, Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.All, false) || !GameStatePlayGame.currentMap.IsNavigable(target.ToPoint())))
                         break;
                     doubler++;
                 }
