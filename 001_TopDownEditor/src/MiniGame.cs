@@ -573,7 +573,7 @@ namespace TopDownEditor {
                     if (GivesExtraThrow)
                     {
                         GameStatePlayGame.player.ActionComponent.GiveExtraMinigameThrow();
-                        MiniGame.CanExtraThrow = true;
+                        MiniGame.CanExtraThrow = false;
                     }
                 }
                 return PointsWorth;
