@@ -77,7 +77,7 @@ namespace TopDownEditor
                 {
                     mouseDownInArea = false;
                 }
-                else
+                else if (map != null)
                 {
                     // The offset is removed here so the clamp and the camera maths work in tile
                     // units. It is added back at the end so the red outline draws in screen space.
