@@ -369,6 +369,7 @@ namespace MonoProtoFramework
                             // A result of 0 means there is no existing item to attach the recipe
                             // to. A made-food item and a matching recipe item are created, and
                             // both files are saved at once.
+                            var existingRecipe = (potentialNewRecipes[0].result != 0) ? TopDownEditor.RecipeManager.FindRecipe(potentialNewRecipes[0].GetResultName()) : null;
                             if (potentialNewRecipes[0].result == 0)
                             { // need to create a new item because we don't have one to replace this recipe
                                 var pickupable = TopDownEditor.LootManager.FullItemLookup[TopDownEditor.LootManager.AddNewItem(true)];
@@ -396,7 +397,11 @@ namespace MonoProtoFramework
                                 TopDownEditor.TextManager.SaveText("Text_EN_HiddenPickups");
                             }
 
-                            TopDownEditor.RecipeManager.recipes.Add(potentialNewRecipes[0]);
+                            int existingIdx = (existingRecipe != null) ? TopDownEditor.RecipeManager.recipes.IndexOf(existingRecipe) : -1;
+                            if (existingIdx != -1)
+                                TopDownEditor.RecipeManager.recipes[existingIdx] = potentialNewRecipes[0];
+                            else
+                                TopDownEditor.RecipeManager.recipes.Add(potentialNewRecipes[0]);
                         }
                         else if (mouseoverReplaceIngredients)
                         {
@@ -553,7 +558,7 @@ namespace MonoProtoFramework
                         TopDownEditor.PickupableObject item = filteredList[actualidx];
                         Rectangle itemrect = new Rectangle(pos.X, pos.Y, ITEM_SIZE, ITEM_SIZE);
 
-                        bool isSelected = (TopDownEditor.RecipeManager.filteredRecipes.Count > CurrentRecipeComboIdx) && (TopDownEditor.RecipeManager.filteredRecipes[CurrentRecipeComboIdx].ContainsItemID(filteredList[actualidx].UniqueID));
+                        bool isSelected = (CurrentRecipeComboIdx >= 0) && (TopDownEditor.RecipeManager.filteredRecipes.Count > CurrentRecipeComboIdx) && (TopDownEditor.RecipeManager.filteredRecipes[CurrentRecipeComboIdx].ContainsItemID(filteredList[actualidx].UniqueID));
                         // Green means the item is in the current recipe, orange means it is in
                         // EAItems, and red means neither.
                         game.DrawRectOutline(isSelected ? Color.Green : (TopDownEditor.LootManager.EAItems.Contains(TopDownEditor.LootManager.FullItemLookup[filteredList[actualidx].UniqueID])) ? Color.Orange : Color.Red, itemrect, 5);
@@ -599,9 +604,9 @@ namespace MonoProtoFramework
                         break;
                 }
 
-                // Guards against an index past the end of the list, for example when there are no
+                // Guards against an index outside the list, for example -1 when there are no
                 // recipes.
-                if (CurrentRecipeComboIdx < TopDownEditor.RecipeManager.filteredRecipes.Count)
+                if (CurrentRecipeComboIdx >= 0 && CurrentRecipeComboIdx < TopDownEditor.RecipeManager.filteredRecipes.Count)
                 {
                         // Shows the position within the filtered list, with the index in the full
                         // recipe list in brackets.
