@@ -71,7 +71,8 @@ namespace MonoProtoFramework
             }
             // Changing the tag list always resets the selection to its first sprite.
             CurrentFilteredIdx = 0;
-            SetSpriteIdx(FilteredSpriteList[CurrentFilteredIdx]);
+            if (FilteredSpriteList.Count > 0)
+                SetSpriteIdx(FilteredSpriteList[CurrentFilteredIdx]);
         }
         private void PlacementSpeedChanged()
         {
@@ -126,7 +127,8 @@ namespace MonoProtoFramework
             {
                 CurrentFilteredIdx = 0;
             }
-            SetSpriteIdx(FilteredSpriteList[CurrentFilteredIdx]);
+            if (FilteredSpriteList.Count > 0)
+                SetSpriteIdx(FilteredSpriteList[CurrentFilteredIdx]);
         }
 
         private void SpriteDown()
@@ -142,7 +144,8 @@ namespace MonoProtoFramework
             {
                 CurrentFilteredIdx = FilteredSpriteList.Count - 1;
             }
-            SetSpriteIdx(FilteredSpriteList[CurrentFilteredIdx]);
+            if (FilteredSpriteList.Count > 0)
+                SetSpriteIdx(FilteredSpriteList[CurrentFilteredIdx]);
         }
 
         public void DecreaseRadius()
@@ -196,7 +199,7 @@ namespace MonoProtoFramework
                     // add the preview
                     foreach (PreviewObject p in previewrects)
                     {
-                        if (GotValidSpot) 
+                        if (p.Valid) 
                         {
                             TopDownEditor.PlaceableObject pobj = new TopDownEditor.PlaceableObject();
                             pobj.SpriteIdx = brushSettingsPanel.CurrentSpriteIdx;
@@ -365,8 +368,8 @@ namespace MonoProtoFramework
             // returned with GotValidSpot left false. When overlap avoidance is off, the first try
             // is always accepted.
             int tries = 20;
-            // GotValidSpot keeps the result of the most recent search only. PaintPlaceable reads
-            // it for every preview, so all previews are placed or skipped together.
+            // GotValidSpot keeps the result of the most recent search only. GenerateNewPosition
+            // copies it into each preview's Valid flag, which PaintPlaceable reads.
             GotValidSpot = false;
             Point placeAt = Point.Zero;
             for (; tries > 0; --tries)
