@@ -152,7 +152,7 @@ namespace MonoProtoFramework
         {
             TopDownEditor.LootManager.AddNewLootTable();
 
-            CurrentLootTableIdx = TopDownEditor.LootManager.LootTables.Count - 1;
+            SetTable(TopDownEditor.LootManager.LootTables.Count - 1);
         }
 
         void ReturnToEditorButton_Clicked(object sender)
