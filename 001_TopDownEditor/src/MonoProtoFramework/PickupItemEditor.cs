@@ -462,8 +462,9 @@ namespace MonoProtoFramework
         private void InGameSpriteeditButton_RightClicked()
         {
             PickupableObject masterItemEntryFromUID = LootManager.GetMasterItemEntryFromUID(lootIdx);
-            // No null check, unlike the left-click handlers. It needs a selected item.
-            masterItemEntryFromUID.inGameSpriteIdx = -1;
+            // Does nothing when no item is selected.
+            if (masterItemEntryFromUID != null)
+                masterItemEntryFromUID.inGameSpriteIdx = -1;
         }
 
         private void ChosenSprite(int newIdx)
@@ -500,15 +501,21 @@ namespace MonoProtoFramework
 
         private void DescriptioneditButton_Clicked(object sender)
         {
+            // Does nothing when no item is selected.
+            PickupableObject masterItemEntryFromUID = LootManager.GetMasterItemEntryFromUID(lootIdx);
+            if (masterItemEntryFromUID == null)
+                return;
             editMode = PickupItemEditor.EditMode.EDIT_DESCRIPTION;
-            // No null check here. It needs a valid selection.
-            enterName.EnterMode(LootManager.GetMasterItemEntryFromUID(lootIdx).DisplayDescription);
+            enterName.EnterMode(masterItemEntryFromUID.DisplayDescription);
         }
 
         private void NameeditButton_Clicked(object sender)
         {
+            PickupableObject masterItemEntryFromUID = LootManager.GetMasterItemEntryFromUID(lootIdx);
+            if (masterItemEntryFromUID == null)
+                return;
             editMode = PickupItemEditor.EditMode.EDIT_NAME;
-            enterName.EnterMode(LootManager.GetMasterItemEntryFromUID(lootIdx).DisplayName);
+            enterName.EnterMode(masterItemEntryFromUID.DisplayName);
         }
 
         private void ChangedCarryable()
