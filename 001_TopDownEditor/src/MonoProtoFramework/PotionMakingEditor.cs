@@ -106,6 +106,7 @@ namespace MonoProtoFramework
             if(minVariable.Value > maxVariable.Value)
             {
                 minVariable.Value = maxVariable.Value;
+                selectedIngredientEffect.MinEffectiveness = minVariable.Value;
             }
         }
 
@@ -118,6 +119,7 @@ namespace MonoProtoFramework
             if (minVariable.Value > maxVariable.Value)
             {
                 maxVariable.Value = minVariable.Value;
+                selectedIngredientEffect.MaxEffectiveness = maxVariable.Value;
             }
         }
 
