@@ -131,6 +131,8 @@ namespace MonoProtoFramework
         {
             this.PopulatePrefabList();
             this.onscreenIDStart = 0;
+            this.mouseSelectedIdx = -1;
+            this.mouseHoverIdx = -1;
         }
 
         /// <summary>
