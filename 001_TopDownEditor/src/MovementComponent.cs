@@ -487,7 +487,7 @@ namespace TopDownEditor
             
             if (Collision.X > destination.X)
             {
-                Change.X -= Math.Max(actualMoveSpeed, destination.X - Collision.X);
+                Change.X -= Math.Min(actualMoveSpeed, Collision.X - destination.X);
             }
             else if (Collision.X < destination.X)
             {
@@ -496,7 +496,7 @@ namespace TopDownEditor
 
             if (Collision.Y > destination.Y)
             {
-                Change.Y -= Math.Max(actualMoveSpeed, destination.Y - Collision.Y);
+                Change.Y -= Math.Min(actualMoveSpeed, Collision.Y - destination.Y);
             }
             else if (Collision.Y < destination.Y)
             {
@@ -943,9 +943,9 @@ namespace TopDownEditor
                         }
                         else if (playerXchange < 0)
                         {
-                            // When moving left, this gives a positive value that replaces the
-                            // negative step.
-                            playerXchange = Collision.Left - limitedPlayerChange.X - remainder.X;
+                            // When moving left, this gives a negative step that ends flush with
+                            // the blocker.
+                            playerXchange = limitedPlayerChange.X - Collision.Left - remainder.X;
                         }
                     }
                     if (limitedPlayerChange.Y != -1)
@@ -957,7 +957,7 @@ namespace TopDownEditor
 
                         else if (playerYchange < 0)
                         {
-                            playerYchange = Collision.Top - limitedPlayerChange.Y - remainder.Y;
+                            playerYchange = limitedPlayerChange.Y - Collision.Top - remainder.Y;
                         }
                     }
 
@@ -1037,8 +1037,8 @@ namespace TopDownEditor
             int topleftrow = movement.X / GameStatePlayGame.currentMap.actualTileSize;
             int topleftcol = movement.Y / GameStatePlayGame.currentMap.actualTileSize;
 
-            int bottomrightrow = movement.Right / GameStatePlayGame.currentMap.actualTileSize;
-            int bottomrightcol = movement.Bottom / GameStatePlayGame.currentMap.actualTileSize;
+            int bottomrightrow = Math.Min(movement.Right / GameStatePlayGame.currentMap.actualTileSize, GameStatePlayGame.currentMap.MapWidth - 1);
+            int bottomrightcol = Math.Min(movement.Bottom / GameStatePlayGame.currentMap.actualTileSize, GameStatePlayGame.currentMap.MapHeight - 1);
             for (int x = topleftrow; x <= bottomrightrow; x++)
             {
                 for (int y = topleftcol; y <= bottomrightcol; y++)
