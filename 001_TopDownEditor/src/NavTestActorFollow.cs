@@ -96,8 +96,12 @@ namespace TopDownEditor
         {
             base.SetupSimForScenario(sim, sims);
             sim.SetCurrentScriptedBehaviour(ScriptedBehaviours.Scripted, false);
-            // sims[followID] throws if the scenario has fewer than followID + 1 sims, and a sim
+            // No follow order is given if the scenario has fewer than followID + 1 sims, and a sim
             // may be set to follow itself.
+            if (followID >= sims.Count)
+            {
+                return;
+            }
             SimOrder_FollowSim simOrder_FollowSim = new SimOrder_FollowSim(sims[followID]);
             sim.BrainOrders.SetTopOrder(simOrder_FollowSim);
         }
