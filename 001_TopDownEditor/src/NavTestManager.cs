@@ -65,6 +65,7 @@ namespace TopDownEditor
             // This always resets the selection to the first scenario and replaces the list in
             // memory. When it is reached through F5, unsaved edits are dropped.
             activeScenario = 0;
+            currentSim = 0;
             string filename = GetFilename();
 
             if (System.IO.File.Exists(filename))
