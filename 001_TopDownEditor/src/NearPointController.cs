@@ -137,8 +137,8 @@ namespace TopDownEditor
 
         /// <summary>
         /// Keeps the follower's current slot while it is usable. Otherwise it frees that slot
-        /// before looking for a new one. A follower's own slot counts as occupied here, so a
-        /// follower is never handed back the slot it holds.
+        /// before looking for a new one. A follower's own slot is checked for collision only, so a
+        /// follower keeps the slot it holds until that slot becomes blocked.
         /// </summary>
         internal FollowPoint GetNavigableFollowSpot(ScriptSimBase follower)
         {
@@ -146,7 +146,7 @@ namespace TopDownEditor
             {
                 if (FollowPoints[i].assignedFollower == follower)
                 {
-                    if (CanPointBeUsed(i))
+                    if (!GameStatePlayGame.currentMap.DoesPositionHaveCollision(associatedMoveComp.Centre.ToPoint() + FollowPoints[i].RelativeOffset))
                     {
                         return FollowPoints[i];
                     }
