@@ -318,21 +318,31 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Calls GetStack, so even a count changes currentPage and can add a new empty stack to the
-        /// page.
+        /// Sums the matching stacks on the item's page without changing currentPage or the stacks.
         /// </summary>
         internal int CountItems(int uniqueId, int? starRating = null)
         {
-            ItemStack stack = GetStack(uniqueId, false);
-            if (stack == null)
+            string page = GetPageForItem(uniqueId);
+            if (page == null)
                 return 0;
 
-            if (starRating.HasValue)
+            int total = 0;
+            foreach (ItemStack stack in stacks[page].Stacks)
             {
-                // Ratings run from 1 to 5; other values throw.
-                return stack.Count[starRating.Value - 1];
+                if (stack.UniqueID != uniqueId)
+                    continue;
+
+                if (starRating.HasValue)
+                {
+                    // Ratings run from 1 to 5; other values throw.
+                    total += stack.Count[starRating.Value - 1];
+                }
+                else
+                {
+                    total += stack.TotalCount;
+                }
             }
-            return stack.TotalCount;
+            return total;
         }
 
         internal bool IsCompletelyEmpty()
@@ -408,6 +418,9 @@ namespace TopDownEditor
             if (stack == null)
             {
                 // This branch also covers the case where no page matches the item.
+                if (string.IsNullOrEmpty(overridePage) && currentPage == null)
+                    return 0;
+
                 if (CurrentStackList.Count < NewUniqueStockCount)
                 {
                     return 100;
