@@ -66,12 +66,12 @@ namespace TopDownEditor.NewUI.Apothecary
             
             // The drop tint is the plain mean of the material icon colours. Red plus blue gives
             // (0.5, 0, 0.5).
-            Vector3 sum = colors[0];
+            Vector3 sum = colors.Count > 0 ? colors[0] : dropColor.ToVector3();
 
             for (int i = 1; i < colors.Count; i++)
                 sum += colors[i];
 
-            sum /= colors.Count;
+            sum /= Math.Max(colors.Count, 1);
 
             this.dropColor = new Color(sum);
             bowl.SetLiquidColor(dropColor);
