@@ -154,6 +154,7 @@ namespace TopDownEditor.NewUI.Apothecary {
                             angle = VectorMath.AngleBetween(Vector2.Zero, input);
                         } else {
                             UpdateRest();
+                            return;
                         }
                     }
                     else {
