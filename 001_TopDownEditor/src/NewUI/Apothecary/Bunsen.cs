@@ -147,7 +147,7 @@ namespace TopDownEditor.NewUI.Apothecary
             flameSprite.Sprite.CurrentSliceX = (int)flameFrame;
             // Bounce starts at 2 on ignition and drops by one per tick, shifting the parts up 2
             // then 1 pixel for a jolt.
-            bunsenSprite.Offset.Location = new Point(0, 4 - bounce);
+            bunsenSprite.Offset.Location = new Point(0, 16 - bounce);
             flameSprite.Offset.Location = new Point(0, -64 - bounce);
             handle.Offset.Location = new Point(0, 24 - bounce);
             if (bounce > 0)
@@ -213,7 +213,7 @@ namespace TopDownEditor.NewUI.Apothecary
             sound.Pitch += (((lit && HotFlame) ? 0.5f : 0) - sound.Pitch) * 0.4f;
             frames++;
             // Flips the flame every 4 frames for a cheap shimmer.
-            flameSprite.Sprite.SpriteEffect = ((frames % 8) < 4) ? SpriteEffects.FlipVertically : SpriteEffects.None;
+            flameSprite.Sprite.SpriteEffect = ((frames % 8) < 4) ? SpriteEffects.FlipHorizontally : SpriteEffects.None;
         }
 
         /// <summary>
