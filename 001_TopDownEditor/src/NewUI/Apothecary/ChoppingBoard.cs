@@ -316,7 +316,6 @@ namespace TopDownEditor.NewUI.Apothecary
 			if (anyFinished)
 			{
 				behindChopperPanel.children.RemoveAll((UIElementBase i) => i.GetType() == typeof(IngredientPiece) && ((IngredientPiece)i).Finished);
-				InfrontChopperPanel.children.RemoveAll((UIElementBase i) => i.GetType() == typeof(IngredientPiece) && !((IngredientPiece)i).Finished);
 			}
 			// Runs only when something moved, so RemoveAll is not paid every frame. After this
 			// each piece sits only in the panel matching its Infront flag.
