@@ -155,7 +155,7 @@ namespace TopDownEditor.NewUI.Apothecary
                         grind = 0f;
                         lastGrind = 0;
                     }
-                    triggerGrind = Math.Max(triggerGrind, trigger);
+                    triggerGrind = Math.Max(triggerGrind, fixer.Interactive ? trigger : 0f);
                 }
 
 
