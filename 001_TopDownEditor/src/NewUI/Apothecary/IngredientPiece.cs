@@ -46,10 +46,10 @@ namespace TopDownEditor.NewUI.Apothecary
       this.forCooking = forCooking;
 
       string spriteGroup = Ingredient.SpriteGroups[type];
-      // A non-null gibs name makes the piece behave as meat from here on, even though type and the
-      // sprite group were taken from the argument.
+      // A non-null gibs name makes the piece behave as meat from here on, even though the sprite
+      // group was taken from the argument.
       if (gibsSprite != null)
-        type = Ingredient.Types.Meat;
+        type = this.type = Ingredient.Types.Meat;
 
       switch (type)
       {
