@@ -400,7 +400,10 @@ namespace TopDownEditor.NewUI.Apothecary
 						if(Root.Frames > 10)
 						{
 							SoundManager.Play("ApothecaryMortarStomp", 1, 0);
-							pestleGrind = SoundManager.PlayLoopingSound("ApothecaryMortarLoop");
+							if(GrindingMode)
+							{
+								pestleGrind = SoundManager.PlayLoopingSound("ApothecaryMortarLoop");
+							}
 						}
 						// Only a landing after enough grinding, with ballUp at 1 or more, flattens
 						// a lump.
