@@ -70,7 +70,7 @@ namespace TopDownEditor.NewUI.Apothecary
             cauldronSprite = new UISprite(cauldronBase, "UI_Apothecary", "cauldron").Align(Aligns.TopCenter);
             contents = new UIEmpty(cauldronBase, new Point(0, 40)).Align(Aligns.TopCenter);
             front = new UISprite(cauldronBase, "UI_Apothecary", "cauldron_front") { DrawLate = true }.Align(Aligns.TopCenter);
-            fire = new Fire(this, new Point(16, 68), false).Align(Aligns.TopCenter) as Fire;
+            fire = new Fire(this, new Point(16, 68), false, controlHandle).Align(Aligns.TopCenter) as Fire;
 
             int iceLength = 11;
             ice = new Ice[iceLength];
