@@ -158,6 +158,11 @@ namespace TopDownEditor.NewUI.Apothecary
                 offset += velocity;
                 offset = draggable.ClampVectorToLimits(offset);
 
+                if (draggable.State != UIFeature_Draggable.States.Released)
+                {
+                    draggable.Element.Offset.Location = offset.ToPoint();
+                }
+
 				foreach (var glyph in glyphs)
 				{
 					glyph.Active = true;
