@@ -35,6 +35,7 @@ namespace TopDownEditor.NewUI.Apothecary
             label.VAlign = VAligns.Center;
             AnimateIn(AnimationTypes.Float);
             this.idealOffset = idealOffset.ToVector2();
+            offset = startOffset.ToVector2();
         }
 
 
