@@ -110,7 +110,10 @@ namespace TopDownEditor.NewUI.Blacksmith
 
 
             if (sprite.Sprite.AnimationEnded())
+            {
                 sprite.Destroy();
+                Destroy();
+            }
         }
     }
 }
