@@ -48,8 +48,8 @@ namespace TopDownEditor.NewUI.Blacksmith
                 }
             }
 
-            // Uses Shop without the null check above, so a null shop throws here.
-            if (!blacksmith.Shop.IsPlayerOwned() && GameStatePlayGame.saveData.PlayerData.SmithingTutorialCompleted)
+            // Shows brass only when there is a shop and the player does not own it.
+            if (blacksmith.Shop != null && !blacksmith.Shop.IsPlayerOwned() && GameStatePlayGame.saveData.PlayerData.SmithingTutorialCompleted)
                 BrassDisplay.CreateTopMiddle(Root);
         }
 
@@ -72,7 +72,7 @@ namespace TopDownEditor.NewUI.Blacksmith
             // The apprentice fee applies only at shops the player does not own, and only after the
             // tutorial. This code treats ApprenticeCost as a negative change, so the affordability
             // check adds it to BrassCount.
-            if (!shop.IsPlayerOwned() && GameStatePlayGame.saveData.PlayerData.SmithingTutorialCompleted)
+            if (shop != null && !shop.IsPlayerOwned() && GameStatePlayGame.saveData.PlayerData.SmithingTutorialCompleted)
             {
                 if (GameStatePlayGame.player.BrassCount + GameStatePlayGame.balance.ApprenticeCost < 0)
                 {
@@ -84,7 +84,7 @@ namespace TopDownEditor.NewUI.Blacksmith
 
             // In an owned shop the ore comes out of the shop's Larder_Materials; otherwise it
             // comes from the default source, matched by ID and star rating.
-            if (shop.IsPlayerOwned())
+            if (shop != null && shop.IsPlayerOwned())
                 GameStatePlayGame.player.Inventory.RemoveOneItemOfIDAtRating(blacksmith.Ore.UniqueID, blacksmith.Ore.StarRating, blacksmith.Shop.Larder_Materials);
             else
                 GameStatePlayGame.player.Inventory.RemoveOneItemOfIDAtRating(blacksmith.Ore.UniqueID, blacksmith.Ore.StarRating);
