@@ -99,7 +99,7 @@ namespace TopDownEditor.NewUI.Blacksmith
 			}
 			else
 			{
-				bar = new UISprite(this, SPRITEGROUP, mode == CoolOrHeat.Modes.Cool ? "bar_cool_long" : "bar_cool_long");
+				bar = new UISprite(this, SPRITEGROUP, mode == CoolOrHeat.Modes.Cool ? "bar_cool_long" : "bar_heat_long");
 			}
 
 			// The slider takes the chosen bar sprite's height, so longer bars give a taller
