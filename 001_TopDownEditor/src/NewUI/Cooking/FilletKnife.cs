@@ -255,7 +255,7 @@ namespace TopDownEditor.NewUI.Cooking
                 {
                     case ChoppingBoard.States.Waiting:
                         targetKnifePos = midPoint;
-                        Drop += HalfMaxDrop - Drop * 0.1f;
+                        Drop += (HalfMaxDrop - Drop) * 0.1f;
                         break;
                     case ChoppingBoard.States.Swiping:
                         Drop += (0 - Drop) * 0.1f;
@@ -368,8 +368,7 @@ namespace TopDownEditor.NewUI.Cooking
                 KnifePosY += (targetKnifePosY - KnifePosY) * 0.5f;
             }
 
-            // The Waiting-state update can push Drop outside 0..MaxDrop, so it is clamped before
-            // any Drop == MaxDrop test.
+            // Drop is clamped to 0..MaxDrop before any Drop == MaxDrop test.
             Drop = MathHelper.Clamp(Drop, 0, MaxDrop);
             // impacted limits the thud and the angled chop to one per press.
             if (Down && !impacted && Drop == MaxDrop)
