@@ -135,7 +135,7 @@ namespace TopDownEditor.NewUI.Cooking
             float bottomFrame = MathHelper.Lerp(0, fullness, ClampedValue);
 
             sandTop.Sprite.Animation.SetFrameLerp(topFrame, sandTop.Sprite);
-            sandBottom.Sprite.Animation.SetFrameLerp(bottomFrame, sandTop.Sprite);
+            sandBottom.Sprite.Animation.SetFrameLerp(bottomFrame, sandBottom.Sprite);
         }
 
         /// <summary>
