@@ -81,13 +81,13 @@ namespace TopDownEditor.NewUI
             public override float SortValue(string key)
             {
                 int x = key.ParseInt();
-                return data[x].Value;
+                return x < data.Count ? data[x].Value : 0;
             }
 
             public override string SortString(string key)
             {
                 int x = key.ParseInt();
-                return data[x].StringValue;
+                return x < data.Count ? data[x].StringValue : null;
             }
 
             public void SetTargetOffset(int targetOffset)
@@ -268,7 +268,7 @@ namespace TopDownEditor.NewUI
                                         default:
                                             // A null number or an unknown id leaves the name blank
                                             // and StringValue null.
-                                            if (LootManager.FullItemLookup.ContainsKey(number.Value))
+                                            if (number != null && LootManager.FullItemLookup.ContainsKey(number.Value))
                                             {
                                                 var item = LootManager.FullItemLookup[number.Value];
 
