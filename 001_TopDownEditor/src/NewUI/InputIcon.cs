@@ -414,6 +414,20 @@ namespace TopDownEditor.NewUI
 				// left, neutral and right follow the sprite's offset.
 				spriteButton.SetSprite("UI/Buttons", LeftStick_Horizontal[(int)Math.Round((double)((1f + x) / 2f * 2f))]);
 				break;
+			case Alts.LeftStickCircle:
+				x = time * 0.5f - (float)Math.PI;
+				if (x >= (float)Math.PI)
+				{
+					Finished = true;
+				}
+				// Each quarter turn of the phase picks the matching pushed sprite, in the order
+				// right, down, left, up, while the offset traces the same circle.
+				spriteButton.SetSprite("UI/Buttons", LeftStick_Circle[((int)Math.Round((double)(x / ((float)Math.PI / 2f))) % 4 + 4) % 4]);
+				y = (float)Math.Sin(x);
+				x = (float)Math.Cos(x);
+				Offset.X = originalOffset.X + (int)Math.Round((double)(x * 4f));
+				Offset.Y = originalOffset.Y + (int)Math.Round((double)(y * 4f));
+				break;
 			case Alts.RightStickCircle:
 				x = time * 0.5f - (float)Math.PI;
 				if (x >= (float)Math.PI)
