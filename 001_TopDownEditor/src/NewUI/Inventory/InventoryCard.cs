@@ -144,8 +144,6 @@ namespace TopDownEditor.NewUI.Inventory
 			{
 				State = States.Off;
 				tempList.Clear();
-				tempList.AddRange(inventory.SelectableItemList.items);
-				tempList.AddRange(inventory.SelectableItemList.itemsEggAndFlour);
 				// Counts the matching selected items, then subtracts each box for the same item up
 				// to and including this one. Zero or more means this box is covered. With two
 				// boxes for one item and one selected, the first gives 1 - 1 = 0 and is checked,
@@ -153,11 +151,13 @@ namespace TopDownEditor.NewUI.Inventory
 				int numberOfSelected = 0;
 				if (inventory.SelectableItemList != null)
 				{
+					tempList.AddRange(inventory.SelectableItemList.items);
+					tempList.AddRange(inventory.SelectableItemList.itemsEggAndFlour);
 					if (PickupableObject != null)
 					{
 						foreach (SelectedItem item in tempList)
 						{
-							if (item.PickupableObject?.PickupableObject.UniqueID == PickupableObject.UniqueID)
+							if (item.PickupableObject?.PickupableObject?.UniqueID == PickupableObject.UniqueID)
 							{
 								numberOfSelected++;
 							}
