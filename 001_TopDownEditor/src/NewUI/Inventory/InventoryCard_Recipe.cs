@@ -109,7 +109,7 @@ namespace TopDownEditor.NewUI.Inventory
 
 
             //Move the name down if it only renders 1 line
-            if (nameLabel.MainTextLines.Count == 1)
+            if (nameLabel != null && nameLabel.MainTextLines.Count == 1)
             {
                 // Shifting a single-line name down by 7 roughly centres it in the space a two-line
                 // name would fill.
@@ -130,7 +130,7 @@ namespace TopDownEditor.NewUI.Inventory
 
                 foreach (SelectedItem item in inventory.SelectableItemList.items)
                 {
-                    if (item.PickupableObject != null)
+                    if (item.PickupableObject?.PickupableObject != null)
                         mix.ItemsList.Add(item.PickupableObject.PickupableObject.UniqueID);
                 }
 
