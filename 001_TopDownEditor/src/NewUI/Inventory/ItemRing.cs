@@ -230,10 +230,12 @@ namespace TopDownEditor.NewUI.Inventory {
         }
 
         private void Dragged(UIPickupableObject obj) {
+            // Closing runs ReadyToCloseB at once, which clears this.grid.
+            UI_ObjectGrid grid = this.grid;
             Manager.RequestCloseRoot();
 
-            if (grid.BeginDrag != null) {
-                grid.BeginDrag(baseItem.PickupableObject);
+            if (grid != null && grid.BeginDrag != null) {
+                grid.BeginDrag(obj.PickupableObject);
             }
         }
 
