@@ -238,12 +238,14 @@ namespace TopDownEditor.NewUI.Inventory
                     () =>
                     {
                         AnnualCompetition comp = AnnualCompetitionManager.GetActiveCompetition();
+                        List<SelectedItem> entrySlots = new List<SelectedItem>(items);
+                        entrySlots.AddRange(itemsEggAndFlour);
 
-                        for (int i = 0; i < items.Count; i++)
+                        for (int i = 0; i < entrySlots.Count; i++)
                         {
-                            if (items[i].PickupableObject != null)
+                            if (entrySlots[i].PickupableObject != null)
                             {
-                                PickupableObject entry = items[i].PickupableObject.PickupableObject;
+                                PickupableObject entry = entrySlots[i].PickupableObject.PickupableObject;
                                 comp.CurrentPlayerEntries.Add(entry);
                                 // Removal matches both ID and star rating, so only the exact
                                 // entered copy is taken.
