@@ -90,13 +90,19 @@ internal class SelectedItem : UIElementBase
     }
 
     /// <summary>
-    /// Sets the slot directly without touching stack counts; no source stack is kept, so
-    /// ReturnObject does nothing for this item.
+    /// Sets the slot directly; the removal and graying of an item placed by TransferObjects are
+    /// undone first. No source stack is kept for the new item, so ReturnObject does nothing for it.
     /// </summary>
     public void SetPickupableObject(PickupableObject obj, bool animate = true)
     {
         if (PickupableObject != null)
         {
+            if (sourceObject != null)
+            {
+                AdjustFakeCountOfStacks(PickupableObject.PickupableObject.UniqueID, PickupableObject.PickupableObject.StarRating, 1);
+                sourceObject.OverrideGrayscale = false;
+                sourceObject = null;
+            }
             PickupableObject.Destroy();
         }
         if (obj == null)
@@ -154,7 +160,7 @@ internal class SelectedItem : UIElementBase
             if (objectLanded)
             {
                 // Lands the icon one pixel lower while the slot is pressed, as press feedback.
-                PickupableObject.Offset.Y = ((pressable.State == UIFeature_Pressable.States.Pressed) ? 1 : 0);
+                PickupableObject.Offset.Y = offsetItemIcon.Y + ((pressable.State == UIFeature_Pressable.States.Pressed) ? 1 : 0);
             }
         }
     }
