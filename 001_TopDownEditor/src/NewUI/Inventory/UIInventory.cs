@@ -403,11 +403,15 @@ namespace TopDownEditor.NewUI.Inventory
                         case FilterForItems.MADE_SANDWICH: SelectableItemList.SetCraftButtonCookingSprite(PickupType.MADE_SANDWICH); break;
                         default: SelectableItemList.SetCraftButtonCookingSprite(PickupType.MADE_PIES); break;
                     }
-                    // Entries already submitted are placed back into the slots; more entries than
-                    // slots would index past the list.
+                    // Entries already submitted are placed back into the slots; entries past the
+                    // regular slots came from the bowl, egg in its first slot and wheat in its second.
                     for (int i = 0; i < activeCompetition.CurrentPlayerEntries.Count; i++)
                     {
-                        SelectableItemList.items[i].SetPickupableObject(activeCompetition.CurrentPlayerEntries[i]);
+                        PickupableObject entry = activeCompetition.CurrentPlayerEntries[i];
+                        if (i < SelectableItemList.items.Count)
+                            SelectableItemList.items[i].SetPickupableObject(entry);
+                        else
+                            SelectableItemList.itemsEggAndFlour[entry.UniqueID == (int)PickupType.INGR_EGG ? 0 : 1].SetPickupableObject(entry);
                     }
                     miniCentralItemInfo = new MiniCentralItemInfo(this, new Point(0, -12), false).Align(Aligns.BottomRight) as MiniCentralItemInfo;
                     UI_ControlHint Close = new UI_ControlHint(Root, Corners.BottomLeft, "UI_Exit", UIManagerBase.Actions.Cancel, null);
@@ -495,7 +499,7 @@ namespace TopDownEditor.NewUI.Inventory
             for (topTab = 0; topTab < topTabs.Count; topTab++)
             {
                 string key = topTabs.GetKey(topTab);
-                for (sideTab = 0; sideTab < sideTabs.Count; sideTab++)
+                for (sideTab = 0; sideTab < Filters[key].Count; sideTab++)
                 {
                     // Each probe replaces the grid's live filter, so by the end of the search the
                     // grid shows whichever tab was tested last; the found and not-found branches
