@@ -240,6 +240,18 @@ internal class UIItemPreviewPanel : UIElementBase
                     {
                         labelTraits[l].SetText("");
                     }
+                    labelTraits[0].AnimateIn(AnimationTypes.MoveY, 3f, 0.25f, -5f);
+                    for (int m = 0; m < brackets.Count; m++)
+                    {
+                        if (m < 2)
+                        {
+                            brackets[m].AnimateIn(AnimationTypes.MoveX, 3f, (m % 2 == 0) ? 1 : (-1), (m / 2 - 1) * 5);
+                        }
+                        else
+                        {
+                            brackets[m].AnimateOut(AnimationTypes.MoveX, 3f, (m % 2 == 0) ? (-1) : 1);
+                        }
+                    }
                 }
                 else
                 {
