@@ -47,10 +47,10 @@ namespace TopDownEditor.NewUI
         {
             this.progressElement = progressElement;
             this.purpose = purpose;
-            // These keys are measured untranslated, while the label below draws the translated
-            // text, so the width tracks the key string's length.
+            // These keys are measured translated, as the label below draws them, so the width
+            // tracks the drawn text's length.
             var stageString = state == States.Complete ? "UI_MinigameProgress_Complete" : "UI_MinigameProgress_StageClear";
-            var width = (int)(GlobalFonts.CleanPixelFontNative.MeasureString(stageString).X);
+            var width = (int)(GlobalFonts.CleanPixelFontNative.MeasureString(TextManager.Get(stageString)).X);
             // With no substitute the plain text is fetched; substitute2 is only used alongside
             // substitute.
             var keyString = key == null ? null : (substitute == null ? TextManager.Get(key) : TextManager.GetSub(key, substitute, substitute2));
