@@ -256,6 +256,11 @@ namespace TopDownEditor.NewUI
                 {
                     StatType stat = statType;
 
+                    if (!names.ContainsKey(stat))
+                    {
+                        continue;
+                    }
+
                     names[stat].Visible = true;
                     perms[stat].Visible = false;
                     pluses[stat].Visible = false;
