@@ -342,10 +342,10 @@ namespace TopDownEditor.NewUI.Overlays
 
         public void UpdateDandelion()
         {
-            // With the setting off, the whole clock element is hidden, including the clockwork.
+            // With the setting off, the dandelion head is hidden.
             if (!Settings.DandelionClock)
             {
-                base.Visible = false;
+                dandelionBase.Visible = false;
                 return;
             }
             // The clock counts as active while any seed is not Finished; once all are, the head
