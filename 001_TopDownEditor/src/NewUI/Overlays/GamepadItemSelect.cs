@@ -81,6 +81,13 @@ namespace TopDownEditor.NewUI.Overlays
 
         protected override void Update()
         {
+            if (rings.Count == 0)
+            {
+                if (!GameStatePlayGame.keybindings.IsMappingDown(faceButton.Lookup) && Manager.AwaitCloseRoots == 0)
+                    Manager.RequestCloseRoot();
+                return;
+            }
+
             // Releasing the held button commits the choice. Checking AwaitCloseRoots keeps a close
             // that is already pending from committing a second time.
             if (!GameStatePlayGame.keybindings.IsMappingDown(faceButton.Lookup) && Manager.AwaitCloseRoots == 0)
