@@ -581,6 +581,9 @@ namespace TopDownEditor.NewUI.Overlays
                 // Eases 10% toward the target each frame.
                 pushAway += (localPushAway - pushAway) * 0.1f;
 
+                mainLabel.WorldPosition += pushAway;
+                titleLabel.WorldPosition += pushAway;
+
                 if (start != Offset) UpdatePosition();
             }
         }
