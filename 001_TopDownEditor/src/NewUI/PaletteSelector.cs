@@ -109,10 +109,10 @@ namespace TopDownEditor.NewUI
                 hover = -1;
             }
 
-            // A click with no hover would set Value to -1.
+            // A click with no hover keeps the current Value.
             if (pressableClick.ClickedThisFrame)
             {
-                Value = hover;
+                Value = hover >= 0 ? hover : Value;
 
                 SoundManager.PlaySound("UI-ButtonUp");
             }
