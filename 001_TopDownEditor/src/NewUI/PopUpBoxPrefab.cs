@@ -89,7 +89,7 @@ namespace TopDownEditor.NewUI {
 
 		void InitBackground(UIRoot.ClickOutsideActions clickOutside, UINineSlice.Types type) {
 			Root.ClickOutsideAction = clickOutside;
-			backgroundElement = new UINineSlice(this, UINineSlice.Types.Message_Generic, new Rectangle(0, 0, 32, 32));
+			backgroundElement = new UINineSlice(this, type, new Rectangle(0, 0, 32, 32));
 			backgroundElement.HAlign = HAligns.Center;
 			backgroundElement.VAlign = VAligns.Center;
 			backgroundElement.AddShadow();
