@@ -45,10 +45,10 @@ namespace TopDownEditor.NewUI.Prefabs
                 Screens.StallQuantityCost.Open(obj, stall.ItemToSell, stall.quality, false);
             }, UIManagerBase.Actions.Start, 96);
 
-            UI_ControlHint back = new UI_ControlHint(box.Root, UIRoot.Corners.BottomRight, "UI_Back", UIManagerBase.Actions.Select);
+            UI_ControlHint back = new UI_ControlHint(box.Root, UIRoot.Corners.BottomRight, "UI_Back", UIManagerBase.Actions.Back);
             back.Activated += box.Manager.RequestCloseRoot;
 
-            UI_ControlHint clear = new UI_ControlHint(box.Root, UIRoot.Corners.BottomRight, "UI_GoodsStore_ClearPlinth", UIManagerBase.Actions.Back);
+            UI_ControlHint clear = new UI_ControlHint(box.Root, UIRoot.Corners.BottomRight, "UI_GoodsStore_ClearPlinth", UIManagerBase.Actions.Select);
             clear.Activated += delegate 
             {
                 box.Manager.RequestCloseRoot();
