@@ -90,12 +90,13 @@ namespace TopDownEditor.NewUI
             #region Public Methods
 
             /// <summary>
-            /// Hides the star and allows Drop to animate again. The frame counter is left as it is.
+            /// Hides the star and allows Drop to animate again. The frame counter starts over.
             /// </summary>
             public void Reset()
             {
                 starSprite.Visible = false;
                 active = false;
+                count = 0;
             }
 
             /// <summary>
