@@ -85,8 +85,8 @@ namespace TopDownEditor.NewUI.Screens
 
 			this.mode = mode;
 
-			// Only adopt mode can be cancelled; successor mode offers no close button or
-			// click-outside, forcing a choice.
+			// Adopt mode can always be cancelled; successor mode offers no close button or
+			// click-outside unless there are no candidates, forcing a choice.
 			if (mode == Modes.Adopt)
             {
 				UI_ControlHint cancelBtn =
@@ -122,6 +122,13 @@ namespace TopDownEditor.NewUI.Screens
 				else
                 {
 					BaseGame.AddBanner("No children available", Color.Red);
+					if (mode == Modes.Successor)
+					{
+						UI_ControlHint cancelBtn =
+							new UI_ControlHint(Root, UIRoot.Corners.TopLeft, "UI_Cancel", UIManagerBase.Actions.Close);
+						(cancelBtn as UIElementBase).Activated += Root.Manager.RequestCloseRoot;
+						Root.ClickOutsideAction = UIRoot.ClickOutsideActions.Close;
+					}
                 }
             }
 
