@@ -52,6 +52,7 @@ namespace TopDownEditor.NewUI.Screens
             // later null checks allow for that.
             if (data == null)
             {
+                GameStatePlayGame.player.SetPlayerMode(PlayerMode.FreeMove, false);
                 Manager.RequestCloseRoot();
             }
 
