@@ -55,9 +55,9 @@ namespace TopDownEditor.NewUI.Screens
                 }
                 else
                 {
-                    // A group key with no entries is retried with the sim's name as a prefix; sim
-                    // is dereferenced here, so this path expects the sim to still exist.
-                    if (groupCount == 0)
+                    // A group key with no entries is retried with the sim's name as a prefix
+                    // when the sim still exists.
+                    if (groupCount == 0 && sim != null)
                     {
                         key = sim.Name + key;
                         groupCount = TextManager.GetGroupCount(key);
