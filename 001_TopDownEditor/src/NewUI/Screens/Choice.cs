@@ -41,7 +41,14 @@ namespace TopDownEditor.NewUI.Screens
 				createBrass = true;
 				// The throwing game costs a fixed 5 brass, which matches the cost shown by
 				// StringCache.Get(5) above.
-				action = new Action(() => { UIManagerBase.Instance.RequestCloseRoot(); GameStatePlayGame.player.ChangeBrass(-5); GameStatePlayGame.player.PlayMinigame(); });
+				action = new Action(() => {
+					UIManagerBase.Instance.RequestCloseRoot();
+					if (GameStatePlayGame.player.BrassCount < 5)
+					{
+						ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseError, TextManager.Get("NOT_ENOUGH_BRASS_ERROR"), "", 2.0, -1, -1, true);
+						return;
+					}
+					GameStatePlayGame.player.ChangeBrass(-5); GameStatePlayGame.player.PlayMinigame(); });
 				break;
 
 				// Trades and orders use a dialogue with the customer instead of the pop-up, so
