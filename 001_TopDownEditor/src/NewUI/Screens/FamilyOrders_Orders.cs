@@ -190,9 +190,9 @@ namespace TopDownEditor.NewUI.Screens
 			UIRoot me = Manager.AddNewRoot (false, true);
 			me.CloseOnCancel = UIRoot.CloseStyles.CloseRoot;
 			me.ClickOutsideAction = UIRoot.ClickOutsideActions.CloseRoot;
-			// Panel height grows by 36 per pair of buttons; with an odd count the integer division
-			// drops the last row, e.g. 7 presets give 20 + 3 * 36 = 128.
-			UIElementBase parent = new UINineSlice (me, UINineSlice.Types.Inventory, new Rectangle (0, 0, 280, 20 + presets.Count / 2 * 36)).Align (Aligns.Center);
+			// Panel height grows by 36 per pair of buttons; an odd count rounds up to a full row,
+			// e.g. 7 presets give 20 + 4 * 36 = 164.
+			UIElementBase parent = new UINineSlice (me, UINineSlice.Types.Inventory, new Rectangle (0, 0, 280, 20 + (presets.Count + 1) / 2 * 36)).Align (Aligns.Center);
 
 			ElementList toList = new ElementList(parent, new Point (0,0), 192, 4);
 
