@@ -305,7 +305,7 @@ namespace TopDownEditor.NewUI.Screens
         /// </summary>
         private bool HasGivenEnoughItems( PickupableObject obj )
         {
-            if ( task.Key.IsCompleted || ( task.Key.noticeboardTask != null && task.Key.noticeboardTask.Completed ) )
+            if ( task.Key != null && ( task.Key.IsCompleted || ( task.Key.noticeboardTask != null && task.Key.noticeboardTask.Completed ) ) )
             {
                 return true;
             }
