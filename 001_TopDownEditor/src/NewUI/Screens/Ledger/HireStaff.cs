@@ -86,6 +86,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
                         1, 999, "UI_Confirm", (v) =>
                     {
                         block.employee.Wage = v;
+                        block.SetSim(block.employee);
                     });
 
                 UINumberInput input = popupBox.FindChildRecursive(typeof(UINumberInput)) as UINumberInput;
