@@ -111,10 +111,10 @@ namespace TopDownEditor.NewUI.Screens
 
             currentHeight += noticeTextLabel.RenderedHeight + 2;
 
-            new ThreeSlice(nineSlice, "UI/ThreeSlice", titleType, new Point(0,currentHeight), nineSlice.Offset.Width-24, null, 0, false, true, TextStyleEnum.Title, true, false).Align(Aligns.Top);
+            UIElementBase titleStrip = new ThreeSlice(nineSlice, "UI/ThreeSlice", titleType, new Point(0,currentHeight), nineSlice.Offset.Width-24, null, 0, false, true, TextStyleEnum.Title, true, false).Align(Aligns.Top);
 
             // Vertical space taken by the title strip, placed at the height before this step.
-            currentHeight += 8;
+            currentHeight += titleStrip.Offset.Height;
 
             if (fullSize)
             {
