@@ -52,8 +52,8 @@ namespace TopDownEditor.NewUI.Screens
             {
                 var cancelHint = new UI_ControlHint(Root, UIRoot.Corners.BottomLeft, "UI_Cancel", UIManagerBase.Actions.Cancel);
                 cancelHint.Activated += Manager.RequestCloseRoot;
-                // The refund runs after any close while renaming is required, so closing by the
-                // cancel hint refunds the nut when the refund flag is set.
+                // The refund runs after any close without an accepted name while renaming is
+                // required, so closing by the cancel hint refunds the nut when the refund flag is set.
                 Root.AfterClose += Closed;
             }
         }
@@ -79,6 +79,7 @@ namespace TopDownEditor.NewUI.Screens
         private void Accept()
         {
             GameStatePlayGame.saveData.PlayerData.SetAnimalName(pet.UniqueID, nameEntry.Text);
+            refundNutIfCancelled = false;
             Manager.RequestCloseRoot();
         }
 
