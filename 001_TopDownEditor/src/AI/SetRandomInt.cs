@@ -24,8 +24,8 @@ namespace TopDownEditor.AI
             // Min 1 and Max 3 gives 1, 2 or 3. MaxValue must be at least MinValue and below
             // int.MaxValue, or Next throws.
             int newValue = BaseGame.randgenerator.Next(this.Data.MinValue, this.Data.MaxValue + 1);
-            // The check looks only in this tree's own table. A set variable keeps its old number.
-            if (this.Data.CheckIfAlreadySet && this.Tree.State.Variables.ContainsKey(this.Data.VariableName))
+            // The check looks in the table SharedVariable picks. A set variable keeps its old number.
+            if (this.Data.CheckIfAlreadySet && TreeVariableManager.HasVariable(this.Tree, this.Data.VariableName, this.Data.SharedVariable))
             {
                 //Pass
                 return BehaviourStatus.Success;

@@ -21,9 +21,9 @@ namespace TopDownEditor.AI
 
         public override BehaviourStatus Run()
         {
-            // CheckIfAlreadySet keeps a chosen item between runs. The check looks only in this
-            // tree's own table.
-            if (this.Data.CheckIfAlreadySet && this.Tree.State.Variables.ContainsKey(this.Data.VariableName))
+            // CheckIfAlreadySet keeps a chosen item between runs. The check looks in the
+            // table SharedVariable picks.
+            if (this.Data.CheckIfAlreadySet && TreeVariableManager.HasVariable(this.Tree, this.Data.VariableName, this.Data.SharedVariable))
             {
                 //Pass
                 return BehaviourStatus.Success;

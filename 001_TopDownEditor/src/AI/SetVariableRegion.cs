@@ -20,9 +20,9 @@ namespace TopDownEditor.AI
 
         public override BehaviourStatus Run()
         {
-            // CheckIfAlreadySet makes this a one-time lookup. The check looks only in this tree's
-            // own table.
-            if (this.Data.CheckIfAlreadySet && this.Tree.State.Variables.ContainsKey(this.Data.VariableName))
+            // CheckIfAlreadySet makes this a one-time lookup. The check looks in the table
+            // SharedVariable picks.
+            if (this.Data.CheckIfAlreadySet && TreeVariableManager.HasVariable(this.Tree, this.Data.VariableName, this.Data.SharedVariable))
             {
                 return BehaviourStatus.Success;
             }
