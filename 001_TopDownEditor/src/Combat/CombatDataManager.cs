@@ -29,9 +29,9 @@ namespace TopDownEditor.Combat
 
 			// Only direct subclasses of CombatAbilityEffect are accepted; deeper subclasses are
 			// refused too.
-			if (type.BaseType != typeof(CombatAbilityEffect))
+			if (type == null || type.BaseType != typeof(CombatAbilityEffect))
 			{
-				throw new Exception("Tried to load invalid data type " + type.FullName);
+				throw new Exception("Tried to load invalid data type " + (type != null ? type.FullName : typeName));
 			}
 
 			return type;
