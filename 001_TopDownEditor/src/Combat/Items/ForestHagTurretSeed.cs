@@ -37,12 +37,12 @@ namespace TopDownEditor.Combat.Items
             CombatHitTypes? hit = Node.GetCharacterAtNode()?.Hit(Move, ApplyAbility(), CombatWeaponTypes.None, null, this);
             if (hit.HasValue)
             {
-                // A block or any other result not listed keeps the seed active. A miss or a hit
+                // A miss or any other result not listed keeps the seed flying. A block or a hit
                 // removes it, and a parry sends it back at the caster.
                 switch (hit.Value)
                 {
-                    case CombatHitTypes.Miss:
                     case CombatHitTypes.Hit:
+                    case CombatHitTypes.Block:
                         SoundManager.PlaySound("Combat_PlantTurret_Hit");
                         Deactivate();
                         break;
