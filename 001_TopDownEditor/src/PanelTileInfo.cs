@@ -54,6 +54,11 @@ namespace TopDownEditor
             {
                 throw new Exception("mismatch of layer counts");
             }
+            // Off the map there is no cell to read, and the panel shows no details there.
+            if (!GameStateGameModeEditor.currentMap.IsTileInBounds(EditorTileState.currentMouseTileX, EditorTileState.currentMouseTileY))
+            {
+                return;
+            }
             for (int i = 0; i < Layers.Count; i++)
             {
                 // Tile mode checks tile ids per layer, collision mode checks collision by each
