@@ -133,7 +133,10 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 
                 // Otherwise show the raw material, counting what the player carries plus what is
                 // in the shop's materials larder.
-                int rawMatId = CustomerOrder.GetRawMaterialInstance(order.ItemID).UniqueID;
+                PickupableObject rawMat = CustomerOrder.GetRawMaterialInstance(order.ItemID);
+                if (rawMat == null)
+                    return;
+                int rawMatId = rawMat.UniqueID;
                 int invCount = GameStatePlayGame.player.Inventory.GetItemIDCount(rawMatId) +
                     shop.Larder_Materials.CountItems(rawMatId);
                 UIPickupableObject rawMatObject = new UIPickupableObject(new UISprite(this, "UI/Ledger", "itemring", new Point(-1, 1)).Align(Aligns.TopRight),
