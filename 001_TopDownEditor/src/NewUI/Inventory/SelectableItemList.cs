@@ -478,7 +478,7 @@ namespace TopDownEditor.NewUI.Inventory
 				ApothCustomMix mix = new ApothCustomMix();
 				foreach (SelectedItem item in items)
 				{
-					if (item.PickupableObject != null)
+					if (item.PickupableObject?.PickupableObject != null)
 						mix.ItemsList.Add(item.PickupableObject.PickupableObject.UniqueID);
 				}
 
