@@ -45,6 +45,7 @@ namespace TopDownEditor
         public PanelTileBrush brushPanel;
 
         public PanelTimeOfDay timeOfDayPanel;
+        public PanelLight lightPanel;
 
         public PanelTileInfo tileInfoPanel;
 
@@ -93,6 +94,7 @@ namespace TopDownEditor
             brushPanel = new PanelTileBrush(panelStartX, PanelBase.PanelHeaderHeight*7);
 
             timeOfDayPanel = new PanelTimeOfDay(panelStartX, PanelBase.PanelHeaderHeight * 8);
+            lightPanel = new PanelLight(panelStartX, PanelBase.PanelHeaderHeight * 14);
 
             AIPanel = new PanelAIConfig(panelStartX, PanelBase.PanelHeaderHeight * 9);
             SelectedAIPanel = new PanelSelectedAI(panelStartX, PanelBase.PanelHeaderHeight * 10);
@@ -134,6 +136,7 @@ namespace TopDownEditor
             tileInfoPanel.AdjustStartX(panelStartX);
             tileSelectorPanel.AdjustStartX(panelStartX);
             timeOfDayPanel.AdjustStartX(panelStartX);
+            lightPanel.AdjustStartX(panelStartX);
             multiSelectionPanel.AdjustStartX(panelStartX);
 
             // The strip runs down the middle third of the window height, just left of the panel.
@@ -181,6 +184,7 @@ namespace TopDownEditor
                 activePanels.Clear();
                 activePanels.Add(generalPanel);
                 activePanels.Add(timeOfDayPanel);
+                activePanels.Add(lightPanel);
             }
             else if(generalPanel.editModeChoice.CurrentOption == "Place Tiles")
             {
