@@ -110,5 +110,68 @@ namespace Tests.GameProgram
                 Assert.Contains(GameStatePlayGame.currentMap.DynamicGameObjects, gameObject => gameObject is GameObject_Fish);
             }
         }
+
+        /// <summary>
+        /// The player walks into the map's bottom edge and into a wall: put on the bottom edge with
+        /// S held, his step down looks at no tile row past the map (it threw
+        /// IndexOutOfRangeException) and he stays on the map's last row; put 3 px right of a fully
+        /// blocked cell with A held, he ends flush against it and never moves back right.
+        /// </summary>
+        [Fact]
+        public void PlayerWalksIntoTheMapsBottomEdgeAndFlushAgainstAWall()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                try
+                {
+                    driver.Frames(3);
+                    driver.Press(Keys.D);
+                    driver.Press(Keys.Space);
+                    driver.Press(Keys.Space);
+                    driver.Frames(240);
+                    Assert.False(GameStatePlayGame.player.sleeping);
+                    TopDownMap map = GameStatePlayGame.currentMap;
+                    MovementComponent movement = GameStatePlayGame.player.MovementComp;
+                    int size = map.actualTileSize;
+                    List<Keys> keys = StaticField<List<Keys>>(typeof(Keyboard), "_keys");
+
+                    movement.SetPosition(movement.Location.X, map.MapHeight * size - movement.Location.Height);
+                    keys.Add(Keys.S);
+                    driver.Frames(10);
+                    keys.Clear();
+                    driver.Frames(2);
+                    Assert.Equal(map.MapHeight * size, movement.Location.Bottom);
+
+                    // A free cell with a fully blocked one left of it and no object's collision
+                    // near; the footprint is put in the middle of its row, 3 px right of the wall.
+                    int depth = movement.playerLayerDepth;
+                    Point cell = (from y in Enumerable.Range(0, map.MapHeight)
+                                  from x in Enumerable.Range(1, map.MapWidth - 1)
+                                  where map.layerDepthCollision[y, x - 1, depth] == 0 && map.layerDepthCollision[y, x, depth] == -1
+                                      && !map.GameObjects.Any(obj => obj.collisionComp != null && obj.collisionComp.collision.Intersects(new Rectangle((x - 1) * size, y * size, 2 * size, size)))
+                                  select new Point(x, y)).First();
+                    Rectangle foot = movement.RelativeCollision;
+                    movement.SetPosition(cell.X * size + 3 - foot.X, cell.Y * size + (size - foot.Height) / 2 - foot.Y);
+                    int left = movement.Collision.Left;
+                    keys.Add(Keys.A);
+                    for (int i = 0; i < 20; i++)
+                    {
+                        driver.Frames(1);
+                        Assert.True(movement.Collision.Left <= left, $"stepped back right from {left} to {movement.Collision.Left}");
+                        left = movement.Collision.Left;
+                    }
+                    keys.Clear();
+                    driver.Frames(2);
+                    Assert.Equal(cell.X * size, movement.Collision.Left);
+                }
+                finally
+                {
+                    // The level's objects stay remembered in a static list that only the game's
+                    // own restart clears; cleared, the next game in this process makes its own
+                    // (and its pond spawns fish again).
+                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                }
+            }
+        }
     }
 }
