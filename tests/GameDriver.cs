@@ -124,7 +124,7 @@ namespace Tests
             while (!seen() && waited.Elapsed < TimeSpan.FromSeconds(5));
         }
 
-        private static void XDoTool(params string[] arguments)
+        public static void XDoTool(params string[] arguments)
         {
             using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
                 process.WaitForExit();

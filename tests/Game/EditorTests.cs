@@ -21,6 +21,11 @@ namespace Tests.GameProgram
         /// Each editing mode shows its panel; a tile painted from the tile panel and a marker placed
         /// from the object panel are saved with Ctrl+S and are there when the editor is opened
         /// again; the preview walks the player and ends; console commands open their editors.
+        /// Edge cases of the tools do nothing rather than fail: a tile pasted with the pointer
+        /// below the map (then back on it), the object brush stepped onto a tag no sprite has and through that empty
+        /// list, a tree name added twice in the tree editor, a set repeated or cloned in the
+        /// Animated Tiles Editor (F12 menu) when there are no sets, and a light let go of with
+        /// Escape while it is held in Preview mode.
         /// </summary>
         [Fact]
         public void EditsSavesAndLoadsALevelAndPreviewsIt()
@@ -116,6 +121,98 @@ namespace Tests.GameProgram
                     driver.Press(Keys.Escape);
                     Assert.Null(editorMode.GetValue(null));
                 }
+
+                // A painted tile is picked with Alt+click and copied; Ctrl+V with the pointer in
+                // the margin below the map (End) pastes nothing.
+                driver.Press(Keys.Home);
+                driver.Press(Keys.LeftControl, Keys.D1);
+                driver.Click(GameStateGameModeEditor.editingPanel.tileSelectorPanel.destRects[1].Center);
+                driver.Click(new Point(300, 300));
+                int tiles = Enumerable.Range(0, loaded.LayerCount).Sum(loaded.GetTileCount);
+                held.Add(Keys.LeftAlt);
+                driver.Click(new Point(300, 300));
+                held.Clear();
+                driver.Press(Keys.LeftControl, Keys.C);
+                driver.Press(Keys.End);
+                Mouse.SetPosition(300, 912);
+                driver.Frames(5);
+                driver.Press(Keys.LeftControl, Keys.V);
+                Assert.Equal(tiles, Enumerable.Range(0, loaded.LayerCount).Sum(loaded.GetTileCount));
+
+                // B turns the object brush on; Shift+period steps the tag list back onto its last
+                // tag, which no sprite has, and period (a held key repeats only each 0.2 s) and
+                // comma step through its empty sprite list; B turns the brush off, and F puts back
+                // the free-hand paint type that B also changed.
+                Mouse.SetPosition(500, 400);
+                driver.Frames(5);
+                driver.Press(Keys.Home);
+                driver.Press(Keys.LeftControl, Keys.D4);
+                driver.Press(Keys.B);
+                Assert.True(GameStateGameModeEditor.GameObjectBrushMode);
+                driver.Press(Keys.LeftShift, Keys.OemPeriod);
+                driver.Frames(20);
+                driver.Press(Keys.OemPeriod);
+                driver.Press(Keys.OemComma);
+                driver.Press(Keys.B);
+                Assert.False(GameStateGameModeEditor.GameObjectBrushMode);
+                driver.Press(Keys.F);
+                Assert.Equal(TopDownEditor.PaintDrawingType.FreeHand, GameStateGameModeEditor.paintDrawingType);
+
+                // tree_editor opens the tree editor; a name typed into New Tree Name and Add Tree
+                // clicked twice adds one tree.
+                driver.Press(Keys.OemTilde);
+                driver.Type("tree");
+                driver.Press(Keys.LeftShift, Keys.OemMinus);
+                driver.Type("editor");
+                driver.Press(Keys.Enter);
+                driver.Frames(5);
+                AIEditorStateChooseTree chooser = (AIEditorStateChooseTree)Assert.IsType<Editor_AI>(editorMode.GetValue(null)).States[AIEditorStateType.ChooseTree];
+                driver.Click(chooser.AddTreeTextBox.Location.Center);
+                driver.Type("twice");
+                driver.Press(Keys.Enter);
+                driver.Click(chooser.AddTreeButton.Location.Center);
+                driver.Click(chooser.AddTreeButton.Location.Center);
+                Assert.Single(chooser.Options, o => o.Name == "twice");
+                Assert.Contains("twice", ScriptedEventManager.ScriptedEventTreeData.Keys);
+                driver.Press(Keys.Escape);
+                Assert.Null(editorMode.GetValue(null));
+
+                // F12, Down to Editor Debug, Right into it, Down to Animated Tiles Editor and
+                // Right open it; with no sets, N and plus do nothing.
+                driver.Press(Keys.F12);
+                IList items = Field<IList>(BaseGame.debugmenu, "menuItems");
+                MonoProtoFramework.Debug.MenuItem section = items.Cast<MonoProtoFramework.Debug.MenuItem>().First(i => i.Name == "Editor Debug ->");
+                for (int i = 0; i < items.Count && !section.Selected; i++)
+                    driver.Press(Keys.Down);
+                driver.Press(Keys.Right);
+                IList entries = Field<IList>(section, "menusubsections");
+                MonoProtoFramework.Debug.MenuItem animatedTiles = entries.Cast<MonoProtoFramework.Debug.MenuItem>().First(i => i.Name == "Animated Tiles Editor");
+                for (int i = 0; i < entries.Count && !animatedTiles.Selected; i++)
+                    driver.Press(Keys.Down);
+                driver.Press(Keys.Right);
+                Assert.IsType<AnimatedTilesEditor>(editorMode.GetValue(null));
+                driver.Press(Keys.N);
+                driver.Press(Keys.OemPlus);
+                driver.Press(Keys.Escape);
+                Assert.Null(editorMode.GetValue(null));
+
+                // Ctrl+7 is Preview: Ctrl+click adds a light there, selected in the light panel;
+                // Escape while the light is held down clears the selection and the hold.
+                driver.Press(Keys.LeftControl, Keys.D7);
+                int lights = loaded.Lights.Count;
+                held.Add(Keys.LeftControl);
+                driver.Click(new Point(400, 450));
+                held.Clear();
+                Assert.Equal(lights + 1, loaded.Lights.Count);
+                Assert.NotNull(PanelLight.selectedLight);
+                Mouse.SetPosition(460, 510);
+                driver.Frames(5);
+                XDoTool("mousedown", "1");
+                for (int i = 0; i < 100 && Mouse.GetState().LeftButton != ButtonState.Pressed; i++)
+                    driver.Frames(1);
+                driver.Press(Keys.Escape);
+                Assert.Null(PanelLight.selectedLight);
+                XDoTool("mouseup", "1");
             }
         }
     }
