@@ -118,6 +118,26 @@ internal class UIItemPreviewPanel : UIElementBase
     }
 
     /// <summary>
+    /// Animates in the first label alone with its bracket pair; pairs beyond index 1 are sent out.
+    /// </summary>
+    private void AnimateInSingleLabel()
+    {
+        labelTraits[0].AnimateIn(AnimationTypes.MoveY, 3f, 0.25f, -5f);
+        for (int m = 0; m < brackets.Count; m++)
+        {
+            if (m < 2)
+            {
+                // Delay (m / 2 - 1) * 5 is -5 for the first pair, so it starts without waiting.
+                brackets[m].AnimateIn(AnimationTypes.MoveX, 3f, (m % 2 == 0) ? 1 : (-1), (m / 2 - 1) * 5);
+            }
+            else
+            {
+                brackets[m].AnimateOut(AnimationTypes.MoveX, 3f, (m % 2 == 0) ? (-1) : 1);
+            }
+        }
+    }
+
+    /// <summary>
     /// A null object behaves like ClearObject. The override, when given, replaces the panel's
     /// generic mode for this call only.
     /// </summary>
@@ -199,22 +219,7 @@ internal class UIItemPreviewPanel : UIElementBase
                     {
                         labelTraits[n].SetText("");
                     }
-                    labelTraits[0].AnimateIn(AnimationTypes.MoveY, 3f, 0.25f, -5f);
-                    // Only the first bracket pair belongs to the single label; pairs beyond index
-                    // 1 are sent out.
-                    for (int m = 0; m < brackets.Count; m++)
-                    {
-                        if (m < 2)
-                        {
-                            // Delay (m / 2 - 1) * 5 is -5 for the first pair, so it starts without
-                            // waiting.
-                            brackets[m].AnimateIn(AnimationTypes.MoveX, 3f, (m % 2 == 0) ? 1 : (-1), (m / 2 - 1) * 5);
-                        }
-                        else
-                        {
-                            brackets[m].AnimateOut(AnimationTypes.MoveX, 3f, (m % 2 == 0) ? (-1) : 1);
-                        }
-                    }
+                    AnimateInSingleLabel();
                 }
                 else if (Component_Inventory.MatchesFilter(obj, FilterForItems.WEAPONS))
                 {
@@ -240,18 +245,7 @@ internal class UIItemPreviewPanel : UIElementBase
                     {
                         labelTraits[l].SetText("");
                     }
-                    labelTraits[0].AnimateIn(AnimationTypes.MoveY, 3f, 0.25f, -5f);
-                    for (int m = 0; m < brackets.Count; m++)
-                    {
-                        if (m < 2)
-                        {
-                            brackets[m].AnimateIn(AnimationTypes.MoveX, 3f, (m % 2 == 0) ? 1 : (-1), (m / 2 - 1) * 5);
-                        }
-                        else
-                        {
-                            brackets[m].AnimateOut(AnimationTypes.MoveX, 3f, (m % 2 == 0) ? (-1) : 1);
-                        }
-                    }
+                    AnimateInSingleLabel();
                 }
                 else
                 {
