@@ -55,15 +55,15 @@ namespace TopDownEditor.NewUI.Screens {
 
 		public void SetSkill(SkillSlot skill, bool showGiftInformation, string treeName) {
 			// Assumes the slot's tree id is in SkillTreesLookup; a missing key throws.
-			int simID = SkillTreeManager.SkillTreesLookup[skill.SkillTreeId].CharacterID;
+			int simID = skill == null ? 0 : SkillTreeManager.SkillTreesLookup[skill.SkillTreeId].CharacterID;
 
 			// set the sim, by default
 			sim.SetSim(simID);
-			sim.Visible = true;
+			sim.Visible = skill != null;
 			lockSprite.Visible = false;
 
 			// Character id 0 means the tree has no master.
-			if (simID == 0) {
+			if (skill != null && simID == 0) {
 				// THE EMPTY VESSEL TREE
 				title.SetText(treeName);
 				description.SetText(TextManager.Get("UI_Skills_NotImplemented"));
@@ -76,7 +76,7 @@ namespace TopDownEditor.NewUI.Screens {
 				extra.Visible = false;
 				description.SetText("");
 				title.SetText(treeName);
-			} else if (!GameStatePlayGame.player.KnowsInfo(InfoType.NAME, simID)) {
+			} else if (skill != null && !GameStatePlayGame.player.KnowsInfo(InfoType.NAME, simID)) {
 				// player has not talked to the sim yet
 				title.SetText(treeName);
 				description.SetText(TextManager.GiveMeRandomTextFromGroupWithSubstitution("UI_Skills_SeekMaster",
