@@ -84,6 +84,7 @@ namespace TopDownEditor.NewUI.Screens
         {
             Pickupable.Visible = false;
             Pickupable.PickupableObject = null;
+            ItemRequest = null;
             Quantity.Visible = false;
         }
 
@@ -93,7 +94,7 @@ namespace TopDownEditor.NewUI.Screens
         /// </summary>
         public bool UpdateQuantityLabels(ScriptSim_NPC sim = null, GameTask relatedTask = null)
         {
-            if (Pickupable.PickupableObject == null)
+            if (Pickupable.PickupableObject == null && ItemRequest == null)
             {
                 return true;
             }
