@@ -70,9 +70,10 @@ namespace TopDownEditor.NewUI.Screens
 
 			topTabsA.ChangeTab += () =>
 			{
-				// This assumes CurrentPanelId matches the array index. That holds when all tabs
-				// were added.
-				CurrentSkillCase = skillCases[topTabsA.CurrentPanelId];
+				// CurrentPanelId matches the array index when all tabs were added; a single
+				// tab uses the one filled slot.
+				int caseIndex = onlyTab ? System.Array.FindIndex(skillCases, c => c != null) : topTabsA.CurrentPanelId;
+				CurrentSkillCase = skillCases[caseIndex];
 				CurrentSkillCase.DisplaySkillInfo(true);
 			};
 
