@@ -21,12 +21,12 @@ namespace TopDownEditor.NewUI.Screens
 		{
 			UIElementBase left = new UINineSlice(this, UINineSlice.Types.Dialogue_Square, new Rectangle(-60, 0,72,72), UINineSliceBase.Modes.None, true,ScrollBar.Styles.Inventory).Align(Aligns.Center);
 			new UINineSlice(left, UINineSlice.Types.Paper_Border_Light, new Rectangle(9, 8, 54, 52), UINineSliceBase.Modes.None, true, ScrollBar.Styles.Inventory);
-			new UISim(left, 32, new Point(11, 10), true, UISim.Types.BigAvatar, UISim.Outlines.None, null, false, null);
+			new UISim(left, 31, new Point(11, 10), true, UISim.Types.BigAvatar, UISim.Outlines.None, null, false, null);
 			var leftButton = new UI_ControlHint(left, new Point(0, 66), "UI_Choose", UIManagerBase.Actions.LeftMouseButton, null, false, false, false, UIControlHintBase.Modes.Normal, UIControlHintBase.ButtonPosition.Left).Align(Aligns.Middle) as UI_ControlHint;
 
 			UIElementBase right = new UINineSlice(this, UINineSlice.Types.Dialogue_Square, new Rectangle(60, 0, 72, 72), UINineSliceBase.Modes.None, true,ScrollBar.Styles.Inventory).Align(Aligns.Center);
 			new UINineSlice(right, UINineSlice.Types.Paper_Border_Light, new Rectangle(9, 8, 54, 52), UINineSliceBase.Modes.None, true, ScrollBar.Styles.Inventory);
-			new UISim(right, 31, new Point(11, 10), true, UISim.Types.BigAvatar, UISim.Outlines.None, null, false, null);
+			new UISim(right, 32, new Point(11, 10), true, UISim.Types.BigAvatar, UISim.Outlines.None, null, false, null);
 			var rightButton = new UI_ControlHint(right, new Point(0, 66), "UI_Choose", UIManagerBase.Actions.RightMouseButton, null, false, false, false, UIControlHintBase.Modes.Normal, UIControlHintBase.ButtonPosition.Left).Align(Aligns.Middle) as UI_ControlHint;
 			leftButton.SetMinimumTextWidth(70);
 			rightButton.SetMinimumTextWidth(70);
