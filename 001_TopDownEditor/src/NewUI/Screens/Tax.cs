@@ -250,7 +250,7 @@ namespace TopDownEditor.NewUI.Screens
 			}
 			else
 			{
-				Manager.RequestCloseRoot();
+				End();
 			}
 		}
 		
