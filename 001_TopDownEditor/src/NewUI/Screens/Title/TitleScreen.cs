@@ -148,9 +148,8 @@ namespace TopDownEditor.NewUI.Screens.Title {
             newGame = AddButton(TextManager.Get("UI_Title_NewGame"), () => TitleScreens.DisplayNewGame(gameState));
             continueButton = AddButton(TextManager.Get("UI_Title_Continue"), () => SaveSlots.Continue(gameState));
             loadGame = AddButton(TextManager.Get("UI_Title_Load"), () => TitleScreens.DisplaySaveSlots(gameState));
-            AddButton(TextManager.Get("UI_Settings_Settings"), () => OptionsMenu.Options(true));
-            // This is never assigned, so after a language change ForceSelectElement gets null.
-            UIElementBase selected = null;
+            // After a language change the settings button is selected again.
+            UIElementBase selected = AddButton(TextManager.Get("UI_Settings_Settings"), () => OptionsMenu.Options(true));
             AddButton(TextManager.Get("UI_Exit"), DisplayExit);
 
             copyright.SetText(TextManager.Get("UI_Title_Copyright"));
@@ -264,6 +263,7 @@ namespace TopDownEditor.NewUI.Screens.Title {
         void PressedStart()
         {
             pressStart = true;
+            copyright.Visible = true;
 
             // show buttons
             for (int i = 0; i < buttonList.children.Count; i++)
