@@ -93,6 +93,10 @@ namespace TopDownEditor.NewUI.Screens
         {
             UIPickupableObject icon = obj;
             PickupableObject o = icon.PickupableObject;
+            if (o.Count <= 0)
+            {
+                return false;
+            }
             if (GameStatePlayGame.player.BrassCount < o.GetCost())
             {
                 icon.Shake(1f, ShakeModes.Linear);
