@@ -430,9 +430,10 @@ namespace TopDownEditor.NewUI.Screens
             // next GetEventsOnDate call receives them.
             temp_birthdays.Clear();
 
-            // Gives UI focus to the box for the shown day; selectedDate must be between 1 and 14,
-            // or this index throws.
-            Root.Select(dateBoxes[selectedDate - 1]);
+            // Gives UI focus to the box for the shown day; no box has focus while no day is
+            // chosen.
+            if (selectedDate > 0)
+                Root.Select(dateBoxes[selectedDate - 1]);
         }
 
         UICalendarEntry GetCalendarEntry(UIElementBase parent, int y)
