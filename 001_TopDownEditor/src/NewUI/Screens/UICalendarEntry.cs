@@ -81,7 +81,7 @@ namespace TopDownEditor.NewUI.Screens
             this.SetParent(null);
             this.BirthdaySim = null;
             this.CalendarEvent = null;
-            SelectableListItem.ClearSelectedActions();
+            SelectableListItem?.ClearSelectedActions();
         }
 
         /// <summary>
