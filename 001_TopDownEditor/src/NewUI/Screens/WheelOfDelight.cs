@@ -207,7 +207,7 @@ namespace TopDownEditor.NewUI.Screens
 				float num3 = GameStatePlayGame.keybindings.PrimaryThumbstick().X;
 				// The wheel returns to Idle only when the stick is centred, was centred last
 				// frame, and the wheel has eased back to the rest angle.
-				if (Math.Abs(num3) < 0.01f && Math.Abs(this.thumbstickLimit) < 0.01f && Math.Abs(this.rotation - num2) < 0.01f)
+				if (Math.Abs(num3) < 0.01f && Math.Abs(this.thumbstickLimit) < 0.01f && Math.Abs(this.rotation - this.baseRotation - num2) < 0.01f)
 				{
 					this.state = WheelOfDelight.States.Idle;
 				}
@@ -217,7 +217,7 @@ namespace TopDownEditor.NewUI.Screens
 					float num4 = this.rotation;
 					// Each frame the rotation eases 10% of the way toward the stick-driven target.
 					// The per-frame change becomes the velocity.
-					this.rotation += (-num3 + num2 - this.rotation) * 0.1f;
+					this.rotation += (this.baseRotation - num3 + num2 - this.rotation) * 0.1f;
 					this.velocity = this.rotation - num4;
 					if (this.velocity < 0f)
 					{
@@ -229,12 +229,12 @@ namespace TopDownEditor.NewUI.Screens
 					}
 					// Flicking the stick fast enough across zero launches a spin, with a random
 					// boost of up to 0.05 rad/frame in the direction of travel.
-					if (this.rotation >= 0f && this.velocity < -0.05f)
+					if (this.rotation - this.baseRotation >= 0f && this.velocity < -0.05f)
 					{
 						this.velocity -= (float)BaseGame.randgenerator.Next(250) / 1000f / 5f;
 						this.ActivateSpin();
 					}
-					if (this.rotation <= 0f && this.velocity > 0.05f)
+					if (this.rotation - this.baseRotation <= 0f && this.velocity > 0.05f)
 					{
 						this.velocity += (float)BaseGame.randgenerator.Next(250) / 1000f / 5f;
 						this.ActivateSpin();
