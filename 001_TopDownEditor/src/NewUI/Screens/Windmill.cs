@@ -72,7 +72,12 @@ namespace TopDownEditor.NewUI.Screens
             // ground down to zero stars has already become flour and is not returned.
             foreach (var item in centralWheat)
                 if (item.PickupableObject.StarRating > 0)
-                    GameStatePlayGame.player.Inventory.Add(item.PickupableObject);
+                    GameStatePlayGame.player.Inventory.Add(new PickupableObject(item.PickupableObject) { Count = 1 });
+            // Grain still flying to the stone goes back to the inventory, and flour still flying
+            // to its holder is added as if it had landed.
+            foreach (var flyer in flyers)
+                GameStatePlayGame.player.Inventory.Add(flyer.Obj.PickupableObject);
+            flyers.Clear();
         }
 
         private bool TransferToGrinder(UIPickupableObject obj, bool inRing)
