@@ -205,7 +205,7 @@ namespace TopDownEditor.NewUI
         protected override void Update()
         {
             if (direction == Directions.Vertical)
-                Offset.X = Parent.Offset.Right - DefaultWidth + originalOffset.X;
+                Offset.X = Parent.Offset.Width - DefaultWidth + originalOffset.X;
 
             base.Update();
         }
