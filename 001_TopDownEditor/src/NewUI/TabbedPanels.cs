@@ -77,8 +77,8 @@ namespace TopDownEditor.NewUI
                 UIManagerBase.Actions prev = UIManagerBase.Actions.UI_NAV_TAB_RIGHT;
                 if (style == Styles.Side)
                 {
-                    prev = UIManagerBase.Actions.UI_NAV_SECONDARY_TAB_UP;
-                    move = UIManagerBase.Actions.UI_NAV_SECONDARY_TAB_DOWN;
+                    move = UIManagerBase.Actions.UI_NAV_SECONDARY_TAB_UP;
+                    prev = UIManagerBase.Actions.UI_NAV_SECONDARY_TAB_DOWN;
                 }
 
                 // Both handlers fire only while this strip has local focus, and they fire on
@@ -725,6 +725,8 @@ namespace TopDownEditor.NewUI
                 // Sets the key directly, without calling SelectPanelOrTab, so no action, sound or
                 // ChangeTab event fires for the first tab.
                 currentPanel = key;
+                // Its action then runs on update, whatever mode the last selection used.
+                RunAction = RunActions.OnUpdate;
                 tab.SetLerp(1);
             }
 
@@ -765,6 +767,7 @@ namespace TopDownEditor.NewUI
 
             previousPanel = currentPanel;
             currentPanel = key;
+            RunAction = runAction;
 
             if (runAction == RunActions.Immediately)
             {
