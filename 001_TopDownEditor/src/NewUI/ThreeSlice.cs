@@ -79,6 +79,7 @@ namespace TopDownEditor.NewUI
                 this.Label = new UILabel(this, text, new Point(0, this.textOffsetY), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Center, int.MaxValue, UILabel.WriteStyles.Normal, this.textStyle, this.bold, null, true) { SolidBackground = this.textSolidBackground, DoNotQueue = this.doNotQueueText }.Align(Aligns.Center) as UILabel;
             } else {
                 this.Label.SetText(text);
+                this.Label.Visible = true;
                 this.Label.Offset.Width = this.Label.RenderedWidth;
             }
         }
@@ -97,8 +98,8 @@ namespace TopDownEditor.NewUI
             if (this.vertical) {
                 int height = this.frame.SourceSize.Y;
                 // Cap length is half the sprite; when the second half is mirrored the first cap is
-                // drawn at full sprite length and reused flipped.
-                int target = this.mirrorSecondHalf ? height : Math.Min(base.Position.Height / 2, (int)Math.Floor(height / 2f));
+                // drawn at all but the last row, which serves as the stretched middle, and reused flipped.
+                int target = this.mirrorSecondHalf ? height - 1 : Math.Min(base.Position.Height / 2, (int)Math.Floor(height / 2f));
 
                 this.frame.DrawPartial(new Rectangle(base.Position.Location * doubled, new Point(base.Position.Width, target)), color, new Rectangle(0, 0, this.frame.Frame.Width, target));
                 if (base.Position.Height > target * (this.mirrorSecondHalf ? 1 : 2)) {
