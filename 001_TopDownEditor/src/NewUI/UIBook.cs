@@ -262,8 +262,9 @@ namespace TopDownEditor.NewUI
         }
         public void TurnRightPage(bool andSetTabs)
         {
-            // The right page is CurrentLeftPageId + 1. This indexes past the end if the last
-            // spread has no right page.
+            // The right page is CurrentLeftPageId + 1. If the last spread has no right page
+            // there is nothing further to turn.
+            if (CurrentLeftPageId + 1 >= Pages.Count) return;
             TurnPage(Pages[CurrentLeftPageId + 1], andSetTabs);
         }
         public bool TurnPage(BookPage page, bool andUpdateTabs)
