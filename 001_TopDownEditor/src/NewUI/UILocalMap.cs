@@ -40,7 +40,7 @@ namespace TopDownEditor.NewUI
 		UISideList filter;
 		MapNode.ScaleAndOffset sao;
 		List<UIElementBase> homes, exits, dates, locations, allLabels, anglingMap;
-		int anglingMapIndex;
+		int anglingMapIndex = -1;
 
 		/// <summary>
 		/// A null mapNode gives a black screen titled as underground, with no labels and the filter
@@ -151,8 +151,8 @@ namespace TopDownEditor.NewUI
 
 				for (int i = 0; i < GameStatePlayGame.currentMap.CachedInteractableObjects.Count; i++)
 				{
-					if (GameStatePlayGame.HasFairweatherItem(FairweatherItemID.WoodenKey) && GameStatePlayGame.currentMap.CachedInteractableObjects[i].type == InteractType.Rootway)
-						locations.Add(AddIcon(GameStatePlayGame.currentMap.CachedInteractableObjects[i].Location.Center, Icons.Rootway));
+					if (!GameStatePlayGame.HasFairweatherItem(FairweatherItemID.WoodenKey) && GameStatePlayGame.currentMap.CachedInteractableObjects[i].type == InteractType.Rootway)
+						continue;
 					if (GameStatePlayGame.currentMap.CachedInteractableObjects[i].type == InteractType.WantedPoster)
 						locations.Add(AddIcon(GameStatePlayGame.currentMap.CachedInteractableObjects[i].Location.Center, Icons.Noticeboard));
 					if (GameStatePlayGame.currentMap.CachedInteractableObjects[i].type == InteractType.Rootway)
@@ -173,7 +173,7 @@ namespace TopDownEditor.NewUI
 
 				foreach (WorldEvent we in GameStatePlayGame.worldEventSystem.ActiveEvents)
 					if (GameStatePlayGame.IsCurrentMap(we.LocationID) && we.ShouldDrawOnMap())
-						AddIcon(we.GetLocation(), Icons.Apothecary, we.GetMapSprite().ToString());
+						locations.Add(AddIcon(we.GetLocation(), Icons.Apothecary, we.GetMapSprite().ToString()));
 
 				if (GameStatePlayGame.player.HasSkill(SkillID.Angling_Map))
 				{
@@ -197,8 +197,8 @@ namespace TopDownEditor.NewUI
 							if (iO.Spawn.PresetInfo.spawnCircumstance == SpawnCircumstance.Pond || iO.Spawn.PresetInfo.spawnCircumstance == SpawnCircumstance.Pool ||
 								iO.Spawn.PresetInfo.spawnCircumstance == SpawnCircumstance.River || iO.Spawn.PresetInfo.spawnCircumstance == SpawnCircumstance.Waterfall)
 							{
-								// The fish list is not cleared, so fish from earlier water spawns
-								// are carried into this spot's icons along with its own.
+								// The fish list is cleared so this spot's icons show only its own fish.
+								fish.Clear();
 								iO.Spawn.GetViableFish(fish, true);
 
 								int xOff = 0;
@@ -208,7 +208,7 @@ namespace TopDownEditor.NewUI
 									titleUIPO.LockCustomColor = Color.Black;
 									// Icons are centred on the spawn and spaced 180 units apart.
 									// With three fish the offsets are -180, 0 and 180.
-									titleUIPO.SetLocationAndOriginalLocation(iO.Location.Center + new Point((int)(((fish.Count - 1) * -0.5f + xOff) * (180)), 0));
+									titleUIPO.SetLocationAndOriginalLocation(iO.Location.Center + new Point((int)(((fish.Distinct().Count() - 1) * -0.5f + xOff) * (180)), 0));
 									anglingMap.Add(titleUIPO);
 
 									// Four copies behind each icon form an outline: three black
@@ -258,8 +258,7 @@ namespace TopDownEditor.NewUI
 			if (GameStatePlayGame.player.HasSkill(SkillID.Angling_Map))
 			{
 				// Angling takes the next index after the four fixed filters. Without the skill,
-				// anglingMapIndex stays 0, which is also the exits index; Update checks angling
-				// first, so index 0 then shows the angling list, which is empty.
+				// anglingMapIndex stays -1, which matches no filter.
 				anglingMapIndex = filters.Count;
 				filters.Add(TextManager.Get("SkillName_Angling_Map"));
 			}
