@@ -482,9 +482,6 @@ namespace TopDownEditor.NewUI {
 			if (Position.Y > 360)
 				return;
 
-			if (Color != null)
-				color = new Color (Color.Value.ToVector4 () * color.ToVector4 ());
-
 			var boxCenter = (Position.Location * Scale).ToVector2 ();
 			if (!doNotExpandSize)
 				boxCenter += (Position.Size / new Point (2)).ToVector2 ();
