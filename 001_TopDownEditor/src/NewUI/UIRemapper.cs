@@ -129,7 +129,7 @@ namespace TopDownEditor.NewUI
 								threeSlice.Selectable = threeSliceAlt == null;
 							}
 
-							if (a == 1)
+							if (a == 1 && threeSliceAlt != null)
 								threeSliceAlt.Disabled = DisabledValues.OnDisallowed;
 							break;
 					}
