@@ -206,6 +206,8 @@ namespace TopDownEditor.NewUI {
             }
             else {
                 playerSprite = false;
+                CurrentSim = null;
+                person = null;
                 int originalId = idOrZero;
                 // The local copy is redirected to 43 only for the lookup; this.idOrZero still
                 // holds SIBLING_YOUNG.
@@ -297,9 +299,9 @@ namespace TopDownEditor.NewUI {
             if(sim != null && sim.Name == "NPC" && sim.AnimComp.CharInfoCount > 1) {
                 villagerName = sim.AnimComp.GetAnimInfo(1).Name;
                 idOrZero = 0;
-                // Only exact dictionary names become Villager here; a suffixed name such as
-                // "MaleVillagerBody_1_x" keeps the trader or none special and is not trimmed.
-                if (Villagers.ContainsKey(villagerName)) {
+                // Exact dictionary names and names with one extra underscore suffix such as
+                // "MaleVillagerBody_1_x" become Villager here.
+                if (Villagers.ContainsKey(villagerName) || (villagerName.Contains("_") && Villagers.ContainsKey(villagerName.Substring(0, villagerName.LastIndexOf('_'))))) {
                     special = Specials.Villager;
                 }
             }
@@ -401,7 +403,13 @@ namespace TopDownEditor.NewUI {
                     }
                 }
                 else {
-                    // Without CurrentSim the id must be in PermanentSimLookup or this throws.
+                    // Without CurrentSim a negative id hides the sprite; any other id must be in
+                    // PermanentSimLookup or this throws.
+                    if (CurrentSim == null && idOrZero < 0) {
+                        UISprite.Visible = false;
+                        UISprite2.SetSprite((SpriteFrame)null);
+                        return;
+                    }
                     ScriptSimBase currentSim = CurrentSim ?? SimManager.PermanentSimLookup[idOrZero];
                     currentSim.HandleCharacterSprite();
                     UISprite.SetSprite(currentSim.GetDefaultSprite(), SpriteTypes.Expanded);
@@ -735,9 +743,8 @@ namespace TopDownEditor.NewUI {
                 else {
                     //Child
                     PlayerChild npcChild = ((ScriptSim_NPC)CurrentSim).child;
-                    // The child's palette gender is the opposite of its SimGender, matching the
-                    // sibling case.
-                    PlayerEntity.SetCustomPaletteSwap(UISprite.Sprite.PaletteSwap, CurrentSim.SimGender == Gender.Female ? Gender.Male : Gender.Female,
+                    // The child's palette gender is its own SimGender.
+                    PlayerEntity.SetCustomPaletteSwap(UISprite.Sprite.PaletteSwap, CurrentSim.SimGender,
                         CurrentSim.GetCurrentAge(), npcChild.HairColor, npcChild.SkinColor);
 
                 }
@@ -801,7 +808,8 @@ namespace TopDownEditor.NewUI {
                 GreyedOut = true;
             }
             else {
-                // Only the colour is reset; SolidColor set by an earlier grey-out is not cleared.
+                // The colour and any SolidColor set by an earlier grey-out are reset.
+                UISprite.Sprite.SolidColor = false;
                 UISprite.SetColor(Microsoft.Xna.Framework.Color.White);
                 GreyedOut = false;
             }
