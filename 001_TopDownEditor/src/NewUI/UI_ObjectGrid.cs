@@ -793,9 +793,10 @@ namespace TopDownEditor.NewUI
                             }
                             BottleContent? key = pickup.PickupableObject.bottle?.contents;
                             // Displayed count is stock minus pending removals (removalList entries
-                            // plus tempRemovals), counted across all star ratings. It can reach
-                            // zero, which hides the stars below.
-                            pickup.PickupableObject.Count = itemCount - CountTempRemovals(pickup.PickupableObject.UniqueID, null, key);
+                            // plus tempRemovals), counted at the same star ratings as the stock. It
+                            // can reach zero, which hides the stars below.
+                            pickup.PickupableObject.Count = itemCount - CountTempRemovals(pickup.PickupableObject.UniqueID,
+                                specificContents == null && StarFilter != StarFilters.All ? (int?)StarFilter : null, key);
                             break;
                     }
 
