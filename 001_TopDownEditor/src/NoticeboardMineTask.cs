@@ -51,9 +51,9 @@ public class NoticeboardMineTask : NoticeboardTask
 
         foreach (var item in Items)
         {
-            // Remaining is never clamped, so mining past the target drives it negative; Update
-            // only checks the sum is at most zero.
-            if (item.ItemType == itemLookup)
+            // Remaining stops at zero, so mining past the target does not offset other entries;
+            // Update only checks the sum is at most zero.
+            if (item.ItemType == itemLookup && item.Remaining > 0)
             {
                 item.Remaining--;
             }
