@@ -95,7 +95,7 @@ public class NoticeboardTinkererBlacksmithTask : NoticeboardTask
 
     internal override void Update()
     {
-        if(MonoProtoFramework.BaseGame.WasKeyPressed_Old(Microsoft.Xna.Framework.Input.Keys.B))
+        if(MonoProtoFramework.BaseGame.IsDebugEnabled && MonoProtoFramework.BaseGame.WasKeyPressed_Old(Microsoft.Xna.Framework.Input.Keys.B))
         {
             CurrentCount++;
         }
