@@ -30,6 +30,9 @@ namespace TopDownEditor
         public OverviewMap mouseoverMap;
         [XmlIgnore]
         public OverviewMap editingMap;
+        // Set while the selected area is dragged, so the right click that ends the drag does not
+        // also open its level.
+        bool movedEditingMap;
         public static bool StealthMode = false;
         /// <summary>
         /// One serializer is shared by both loading and saving.
@@ -246,7 +249,8 @@ namespace TopDownEditor
                 }
             }
 
-            if (BaseGame.mouseInput.mouseRightClicked || BaseGame.WasButtonPressed(Buttons.Y))
+            if ((BaseGame.mouseInput.mouseRightClicked && !movedEditingMap) ||
+                (BaseGame.WasButtonPressed(Buttons.Y) && (mouseoverMap == null || mouseoverMap != editingMap)))
             {
                 if (mouseoverMap != null)
                 {
@@ -271,6 +275,8 @@ namespace TopDownEditor
                     }
                 }
             }
+            if (BaseGame.mouseInput.mouseRightClicked)
+                movedEditingMap = false;
 
             if (editingMap != null)
             {
@@ -289,6 +295,7 @@ namespace TopDownEditor
                     {
 
                         
+                        movedEditingMap |= BaseGame.mouseInput.mouseRightPressed && BaseGame.mouseInput.GetPositionChange() != Vector2.Zero;
                         mouseoverMap.AdjustPosition(BaseGame.mouseInput.GetPositionChange());
                     }
                 }
@@ -517,7 +524,8 @@ namespace TopDownEditor
                     break; 
                 }
             }
-            LastLoadedMap = mouseoverMap.LevelName;
+            if (mouseoverMap != null)
+                LastLoadedMap = mouseoverMap.LevelName;
             Save();
         }
 
