@@ -139,9 +139,9 @@ namespace TopDownEditor
                 dynamicHeight += UIControls[simOffsetIdx + (i * 2)].GetHeight();
             }
 
-            // Contents height is capped at the scroll window; the uncapped total is what the
+            // Contents height is left uncapped here; the uncapped total is what the
             // scroll bar scrolls through.
-            total += Math.Min(dynamicHeight, MAX_PANEL_HEIGHT);
+            total += dynamicHeight;
 
             return total;
         }
