@@ -281,7 +281,7 @@ namespace TopDownEditor {
       if (IsExpanded) {
         // The scroll bar is only fed input while the mouse is over the clipped list area.
         if (this.scissorRect.Intersects(BaseGame.mouseInput.MousePosition)) {
-          this.scrollBar.Update(GetActualPanelContentsHeight(), MAX_PANEL_HEIGHT);
+          this.scrollBar.Update(GetActualPanelContentsHeight(), SCROLL_PANEL_HEIGHT);
         }
       }
     }
@@ -454,10 +454,11 @@ namespace TopDownEditor {
     }
 
     /// <summary>
-    /// True only when the mouse is between the header's bottom edge and MAX_PANEL_HEIGHT below it.
+    /// True only when the mouse is below the toggle strip and less than MAX_PANEL_HEIGHT below the
+    /// header's bottom edge.
     /// </summary>
     bool IsClickInPanel() {
-      if (BaseGame.mouseInput.MousePosition.Y > HeaderButton.Location.Bottom) {
+      if (BaseGame.mouseInput.MousePosition.Y > HeaderButton.Location.Bottom + BUTTON_SIZE) {
         if (BaseGame.mouseInput.MousePosition.Y < HeaderButton.Location.Bottom + MAX_PANEL_HEIGHT) {
           return true;
         }
