@@ -191,12 +191,15 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Has no duplicate check, so calling it twice puts collisionChoice in the list twice.
+        /// Skips the insert when collisionChoice is already in the list, so it is added at most once.
         /// ChangeYStart then pushes the button row down one row.
         /// </summary>
         internal void ShowCollisionChoice()
         {
-            UIControls.Insert(2, collisionChoice);
+            if (!UIControls.Contains(collisionChoice))
+            {
+                UIControls.Insert(2, collisionChoice);
+            }
             ChangeYStart();
         }
 
