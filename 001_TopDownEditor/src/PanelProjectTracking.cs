@@ -81,8 +81,7 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Unclipped height: the sum of every control in UIControls, including the header and all
-        /// three button columns.
+        /// Unclipped height: the sum of the note rows, measured by the edit button column only.
         /// </summary>
         private int GetActualPanelContentsHeight()
         {
@@ -91,7 +90,7 @@ namespace TopDownEditor
                 return HeaderButton.GetHeight();
             }
             int height = 0;
-            for (int i = 0; i < UIControls.Count; i++)
+            for (int i = 1; i <= FilteredDevNotes.Count; i++)
             {
                 height += UIControls[i].GetHeight();
             }
@@ -103,7 +102,7 @@ namespace TopDownEditor
             {
                 return HeaderButton.GetHeight();
             }
-            return Math.Min(GetActualPanelContentsHeight(), MAX_PANEL_HEIGHT);
+            return HeaderButton.GetHeight() + Math.Min(GetActualPanelContentsHeight(), MAX_PANEL_HEIGHT);
         }
 
         /// <summary>
