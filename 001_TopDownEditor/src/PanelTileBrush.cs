@@ -45,6 +45,8 @@ namespace TopDownEditor
 
         public void RightButton_Clicked(object sender)
         {
+            if (BaseGame.allSprites.tileRects.Count == 0)
+                return;
             // Wraps to the first brush after the last, e.g. with 4 brushes index 3 becomes 0.
             selectedBrushIdx++;
             if (selectedBrushIdx >= BaseGame.allSprites.tileRects.Count)
@@ -62,6 +64,8 @@ namespace TopDownEditor
 
         public void LeftButton_Clicked(object sender)
         {
+            if (BaseGame.allSprites.tileRects.Count == 0)
+                return;
             selectedBrushIdx--;
             // Wraps to the last brush before the first, e.g. with 4 brushes index 0 becomes 3.
             if (selectedBrushIdx < 0)
