@@ -245,9 +245,8 @@ namespace TopDownEditor
             {
                 panelHeight += UIControls[i].GetHeight();
             }
-            // Each sprite is counted at its tile height rather than row spacing, so this is an
-            // estimate, not the exact grid height. Empty destRects would throw here.
-            panelHeight += filteredSprites.Count * destRects[0].Height;
+            // The grid is counted as whole rows at row spacing.
+            panelHeight += (filteredSprites.Count + TilesPerRow - 1) / TilesPerRow * HeightSpacePerRow;
             return panelHeight;
         }
 
@@ -298,9 +297,10 @@ namespace TopDownEditor
 
         internal void SetSelectedTile(int tileID)
         {
-            // Clears the tags but does not refresh the list, so the search below runs over the
-            // previous filter.
+            // Clears the tags and refreshes the list, so the search below runs over all live
+            // sprites.
             enabledTags.Clear();
+            RefreshFilteredSprites();
             var found = false;
             for (int i = 0; i < filteredSprites.Count; i++)
             {
