@@ -58,7 +58,9 @@ namespace TopDownEditor
                 // update.
                 return;
             }
-            if (GameStatePlayGame.TimeOfDay >= SleepTime && (SIM_RISE_TIME<SleepTime || GameStatePlayGame.TimeOfDay < SIM_RISE_TIME))
+            if (SIM_RISE_TIME < SleepTime
+                ? (GameStatePlayGame.TimeOfDay >= SleepTime || GameStatePlayGame.TimeOfDay < SIM_RISE_TIME)
+                : (GameStatePlayGame.TimeOfDay >= SleepTime && GameStatePlayGame.TimeOfDay < SIM_RISE_TIME))
             {
                 if (!sim.BrainOrders.IsTop<SimOrder_Sleep>())
                 {
