@@ -33,6 +33,8 @@ namespace TopDownEditor
       intensity = existing.intensity;
       maxFlicker = existing.maxFlicker;
       lightSize = existing.lightSize;
+      Shape = existing.Shape;
+      lightGroup = existing.lightGroup;
     }
 
     /// <summary>
