@@ -3557,7 +3557,7 @@ namespace TopDownEditor
 
         /// <summary>
         /// Walks the list backwards so items can be removed. A spoiled item is swapped for item 16,
-        /// keeping its location. Then the remaining days of the item at the current index are
+        /// keeping its location. Otherwise the remaining days of the item at the current index are
         /// reduced.
         /// </summary>
         private void UpdateInventoryAging()
@@ -3572,6 +3572,7 @@ namespace TopDownEditor
                     Inventory.pickups.RemoveAt(i);
                     Inventory.Add(foulSmelly, true);
                     itemsGoingOff++;
+                    continue;
 				}
                 Inventory.pickups[i].DaysTillOff--;
             }
