@@ -98,7 +98,7 @@ namespace TopDownEditor
             IngredientCombos found = null;
             for (int i = 0; i < combos.Count; i++)
             {
-                if (combos[i].Contains(inPot))
+                if (combos[i].ItemsForComboCount > 0 && combos[i].Contains(inPot))
                 {
                     if (found == null || combos[i].ItemsForComboCount > found.ItemsForComboCount)
                         found = combos[i];
