@@ -121,7 +121,7 @@ namespace TopDownEditor
 
         /// <summary>
         /// The season and region percentages stack. Example: a cost of 40 with a season of 50%
-        /// gives 20, then a region of 150% gives 30. The cast truncates after each step.
+        /// gives 20, then a region of 150% gives 30. Integer division truncates after each step.
         /// </summary>
         internal int GetPriceForItem(int defaultPrice, int currentRegion)
         {
@@ -131,13 +131,13 @@ namespace TopDownEditor
             // adjustment.
             if (SeasonSpriteManager.CURRENT_SEASON > 0 && SeasonSpriteManager.CURRENT_SEASON < 5)
             {
-                finaleValue = (int)((defaultPrice / 100.0) * prices[SeasonSpriteManager.CURRENT_SEASON - 1]);
+                finaleValue = defaultPrice * prices[SeasonSpriteManager.CURRENT_SEASON - 1] / 100;
             }
             // A region maps to prices[currentRegion + 4]. An index at or past the end skips the
             // region adjustment, but a region below -4 would index out of range.
             if (prices.Length > currentRegion + 4)
             {
-                finaleValue = (int)((finaleValue / 100.0) * prices[currentRegion + 4]);
+                finaleValue = finaleValue * prices[currentRegion + 4] / 100;
             }
 
             return finaleValue;
