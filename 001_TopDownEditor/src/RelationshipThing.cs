@@ -276,7 +276,7 @@ namespace TopDownEditor
 				{
 					// After a drop below 0, the bar runs from 100 down to 100 + the deficit. 20 -
 					// 40 gives 100 falling toward 80.
-					intermediatepercent = 100 + (int)((double)count / (double)GetCurrentStageDuration() * (intermediatepercent + percentchange + 100));
+					intermediatepercent = 100 + (int)((double)count / (double)GetCurrentStageDuration() * (intermediatepercent + percentchange));
 				}
 			}
 			else if(stage > AnimStage.HeartsIntoNPCHeart)
