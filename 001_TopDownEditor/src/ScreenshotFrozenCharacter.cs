@@ -156,7 +156,7 @@ namespace TopDownEditor
             {
                 AnimFrameToHold = 0;
             }
-            else if (AnimFrameToHold > drawComponent.GetFirstCharacterInfo().animationStates[drawComponent.stateToUse].TotalFrameCount)
+            else if (drawComponent.GetFirstCharacterInfo().animationStates.ContainsKey(drawComponent.stateToUse) && AnimFrameToHold > drawComponent.GetFirstCharacterInfo().animationStates[drawComponent.stateToUse].TotalFrameCount)
             {
                 AnimFrameToHold = drawComponent.GetFirstCharacterInfo().animationStates[drawComponent.stateToUse].TotalFrameCount;
             }
