@@ -756,7 +756,7 @@ namespace TopDownEditor
             }
             if (!CutsceneMode)
             {
-                if (selectedCharacter != -1 )
+                if (selectedCharacter != -1 && CharactersToDraw.Count > selectedCharacter)
                 {
                     // Each press moves by 2 pixels, and the following line snaps the position down
                     // to even coordinates so characters stay on the 2x pixel grid. Holding Shift
