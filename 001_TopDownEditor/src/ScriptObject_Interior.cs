@@ -132,7 +132,7 @@ namespace TopDownEditor {
         public override void Update() {
             if (DestinationLevel != null && linkedMap == null) {
                 // The destination map is resolved lazily if it was not available at Init.
-                linkedMap = GameStateGameModeEditor.currentOverview.GetMap(DestinationLevel);
+                SetDestinationLevel(DestinationLevel);
             }
             // Drawn only while the player's collision overlaps this area; the last overlapping
             // interior this frame becomes the current one.
