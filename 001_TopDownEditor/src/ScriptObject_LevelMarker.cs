@@ -25,6 +25,7 @@ namespace TopDownEditor
         public ScriptObject_LevelMarker(ScriptObject_LevelMarker existing)
         {
             typeOfMarker = existing.typeOfMarker;
+            Active = existing.Active;
             Copy(existing);
         }
 
