@@ -304,7 +304,11 @@ namespace TopDownEditor
         public virtual void Update()
         {
             if (Dead)
+            {
+                if (FramesToShowHit > 0)
+                    FramesToShowHit--;
                 return;
+            }
 
             // While the player is choosing an interaction, the sim only turns to face the player
             // and animates.
@@ -983,6 +987,9 @@ namespace TopDownEditor
         /// </summary>
         private void HandleDeath()
         {
+            if (Dead)
+                return;
+
             Health = 0;
             Dead = true;
             talkComponent.ClearDialogue();
