@@ -652,13 +652,13 @@ namespace TopDownEditor
             }
             
             // State 0 runs after the appearance check above, so on the first update the list has
-            // already been filled once there. Adding again here without a Clear gives a second
-            // copy of each item.
+            // already been filled once there. It is cleared before being filled again here.
             if (scriptState == 0)
             {
                 // This forces the bucket back on sale on the first scripted update, even if the
                 // static flag was set by an earlier trader.
                 BoughtBucket = false;
+                list.Clear();
                 CreateLootList();
                 this.CanHitReact = false;
                 this.CanFollow = false;
