@@ -555,7 +555,9 @@ namespace TopDownEditor
 
         public void CheckIfLocationNowInWater()
         {
-            if (GameStatePlayGame.currentMap == null || Location.X < 0 || Location.Y < 0)
+            if (GameStatePlayGame.currentMap == null || Location.X < 0 || Location.Y < 0
+                || Location.Y / GameStatePlayGame.currentMap.actualTileSize >= GameStatePlayGame.currentMap.grid.GetLength(0)
+                || Location.X / GameStatePlayGame.currentMap.actualTileSize >= GameStatePlayGame.currentMap.grid.GetLength(1))
             {
                 return;
             }
