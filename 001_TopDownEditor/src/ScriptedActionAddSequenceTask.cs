@@ -19,9 +19,10 @@ namespace TopDownEditor
         public ScriptedActionAddSequenceTask(string line)
         {
             string[] data = line.Split(':');
-            // The text form is name id, description id and reward, in that order.
+            // The text form is name id, description id and reward, in that order. The space the
+            // save form writes before the reward's ':' is trimmed off the description id.
             this.TaskNameID = data[0];
-            this.TaskDescriptionID = data[1];
+            this.TaskDescriptionID = data[1].Trim();
             TaskReward = UtilityFunctions.ParseInt(data[2]);
         }
         public ScriptedActionAddSequenceTask(string tid, string descID, int reward, bool isstory)
