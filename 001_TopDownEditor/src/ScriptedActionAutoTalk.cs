@@ -24,7 +24,8 @@ namespace TopDownEditor
             // The person is read from position 1 and the talk key from position 2. Position 0 is
             // skipped.
             this.PersonID = UtilityFunctions.ParseInt(data[1]);
-            this.TalkID = data[2];
+            if (data.Length > 2)
+                this.TalkID = data[2];
         }
         public ScriptedActionAutoTalk(NPCLookup simID, string talkID)
         {
@@ -85,8 +86,8 @@ namespace TopDownEditor
 
         public override string GetSaveInfo()
         {
-            // The save form keeps only the person, not TalkID or NearBed.
-            return ID + ":" + PersonID;
+            // The save form keeps the person and TalkID, not NearBed.
+            return ID + ":" + PersonID + ":" + TalkID;
         }
     }
 }
