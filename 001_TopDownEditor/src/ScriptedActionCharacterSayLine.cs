@@ -71,9 +71,10 @@ namespace TopDownEditor
             {
                 tx.Append("!!!!!!!!!!!!!!!!!!!!! ERROR TEXT NOT FOUND !!!!!!!!!!!!!!!!!!!!!");
             }
-            // The NPC is looked up again here without a null check, so PersonID must resolve to an
-            // NPC for the details to build.
-            return "Have " + SimManager.TryGettingNPC(PersonID).Name + " say " + LineID + " which says\n" + tx;
+            // The NPC is looked up again here; when PersonID resolves to no NPC the raw id is shown
+            // in place of the name.
+            ScriptSim_NPC npc = SimManager.TryGettingNPC(PersonID);
+            return "Have " + (npc != null ? npc.Name : PersonID.ToString()) + " say " + LineID + " which says\n" + tx;
         }
     }
 }
