@@ -33,8 +33,9 @@ namespace TopDownEditor
 
         public override string GetDetails()
         {
-            // Unlike DoStuff, this has no null check, so CharacterID must resolve to an NPC.
-            return "Clear " + SimManager.TryGettingNPC(CharacterID).Name + " saying anything";
+            // Like DoStuff, this handles a CharacterID that does not resolve to an NPC.
+            ScriptSim_NPC npc = SimManager.TryGettingNPC(CharacterID);
+            return "Clear " + (npc != null ? npc.Name : CharacterID.ToString()) + " saying anything";
         }
 
         public override string GetSaveInfo()
