@@ -6,7 +6,7 @@ namespace TopDownEditor
     {
         public static new ScriptedActionType ID = ScriptedActionType.UNLOCK;
         /// <summary>
-        /// This is not read from the text form, so a loaded action keeps the first enum value.
+        /// This is read from the text form by its enum name.
         /// </summary>
         public UnlockAbilityType abilityThatUnlocks;
 
@@ -14,6 +14,7 @@ namespace TopDownEditor
         public ScriptedActionUnlock(string line)
         {
             string[] data = line.Split(':');            
+            abilityThatUnlocks = (UnlockAbilityType)System.Enum.Parse(typeof(UnlockAbilityType), data[0]);
         }
         public override void DoStuff(int uid)
         {
