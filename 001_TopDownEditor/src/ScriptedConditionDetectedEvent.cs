@@ -24,8 +24,9 @@ namespace TopDownEditor
         public ScriptedConditionDetectedEvent(string line)
         {
             string[] data = line.Split(':');
-            // Only ObjectID is read here. eventType keeps its default.
-            this.ObjectID = UtilityFunctions.ParseInt(data[0]);
+            // The event type comes first, then the ObjectID.
+            this.eventType = (EventType)UtilityFunctions.ParseInt(data[0]);
+            this.ObjectID = UtilityFunctions.ParseInt(data[1]);
         }
 
         public override string GetDetails()
