@@ -25,8 +25,10 @@ namespace TopDownEditor
         {
             string[] data = line.Split(':');
             PersonID = UtilityFunctions.ParseInt(data[0]);
-            // The comparison is not in the text form and stays Greater_Or_Equal_To.
+            // Without a comparison in the text form it stays Greater_Or_Equal_To.
             Rating = (FriendshipRating)UtilityFunctions.ParseInt(data[1]);
+            if (data.Length > 2)
+                Comparison = (ValueComparison)UtilityFunctions.ParseInt(data[2]);
         }
 
         public override string GetDetails()
@@ -45,8 +47,8 @@ namespace TopDownEditor
 
         internal override string GetSaveInfo()
         {
-            // The save form omits Comparison.
-            return ID + ":" + PersonID + ":" + ((int)Rating);
+            // Comparison is added only when it is not the default, so other saves keep their form.
+            return ID + ":" + PersonID + ":" + ((int)Rating) + (Comparison != ValueComparison.Greater_Or_Equal_To ? ":" + ((int)Comparison) : "");
         }       
         public override string GetError()
         {
