@@ -62,6 +62,10 @@ namespace TopDownEditor
             int offset = 20;
             int offsety = 40 + DisplayOffset;
             Tooltip = "";
+            if(BaseGame.mouseInput.mouseRightClickedOnScreen)
+            {
+                changethis = null;
+            }
             foreach (var item in SeasonTileManager.seasonTileLinks)
             {
                 // Rows scrolled above the top margin are skipped, but they still move the layout
@@ -192,7 +196,7 @@ namespace TopDownEditor
                     default:
                         break;
                 }
-                if (SeasonTileManager.seasonTileLinks.ContainsKey(tileBefore))
+                if (SeasonTileManager.seasonTileLinks.ContainsKey(tileBefore) && SeasonTileManager.seasonTileLinks[tileBefore] == changethis)
                 {
                     SeasonTileManager.seasonTileLinks.Remove(tileBefore);
                 }
