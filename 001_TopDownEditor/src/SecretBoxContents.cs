@@ -12,6 +12,7 @@ namespace TopDownEditor
     public BoxContentType boxContentType = BoxContentType.ITEMS;
 
     private int LoottableRecipeID = -1;
+    private bool recipeSwappedIn;
 
     public SecretBoxContents()
     {
@@ -32,6 +33,9 @@ namespace TopDownEditor
 
     internal string GetSaveString()
     {
+      // A box that ToString turned from ITEMS into a loot-table recipe is saved as its item.
+      if (recipeSwappedIn && boxContentType == BoxContentType.LOOTTABLERECIPE)
+        return String.Format("{0},{1},{2},{3},{4}", UID, itemID, starrating, count, ((int)BoxContentType.ITEMS));
       return String.Format("{0},{1},{2},{3},{4}", UID, itemID, starrating, count, ((int)boxContentType));
     }
 
@@ -49,7 +53,10 @@ namespace TopDownEditor
         {
           ChooseLootTableRecipe(56);
           if (LoottableRecipeID != -1)
+          {
             boxContentType = BoxContentType.LOOTTABLERECIPE;
+            recipeSwappedIn = true;
+          }
         }
       }
       else if (boxContentType == BoxContentType.LOOTTABLERECIPE)
