@@ -287,7 +287,7 @@ namespace TopDownEditor
 
         /// <summary>
         /// The scroll offset becomes the negative sum of the heights of all cards above the target.
-        /// This does not include the 20-pixel gap that DrawSequences adds between cards.
+        /// GetDisplayHeight already counts the 20-pixel gap that DrawSequences adds between cards.
         /// </summary>
         void JumpToSequence(int sequenceToViewIndex)
         {
