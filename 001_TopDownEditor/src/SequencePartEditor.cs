@@ -7,6 +7,7 @@ namespace TopDownEditor
     class SequencePartEditor
     {
         ScriptedStep stepToEdit;
+        ScriptedStep stepBeingDrawn;
         MiniScriptedSequence relatedSequence;
         EditorMode specialEditInProgress;
         public bool Finished;
@@ -87,6 +88,7 @@ namespace TopDownEditor
         /// <param name="ypos"></param>
         private int DrawStep(BaseGame game, ScriptedStep step, ref int ypos)
         {
+            stepBeingDrawn = step;
             DrawConditions(game, step, ref ypos);
             ypos += 10;
             DrawAddCondition(game, ypos);
@@ -106,10 +108,9 @@ namespace TopDownEditor
             {
                 if (CanEditStep && BaseGame.mouseInput.mouseLeftClickedOnScreen)
                 {
-                    // Adds to stepToEdit, the step set by SetEditingStep, even though Draw lays
-                    // out every step in the sequence. Every Add button therefore targets the same
-                    // step.
-                    stepToEdit.condition.Conditions.Add(CreateNewCondition());
+                    // Adds to the step currently being drawn, so each Add button targets the step
+                    // it sits under.
+                    stepBeingDrawn.condition.Conditions.Add(CreateNewCondition());
                 }
             }
         }
@@ -148,9 +149,8 @@ namespace TopDownEditor
             {
                 if (CanEditStep && BaseGame.mouseInput.mouseLeftClickedOnScreen)
                 {
-                    // Like Add Condition, this appends to stepToEdit whichever step's button was
-                    // clicked.
-                    stepToEdit.actions.Actions.Add(CreateNewAction());
+                    // Like Add Condition, this appends to the step whose button was clicked.
+                    stepBeingDrawn.actions.Actions.Add(CreateNewAction());
                 }
             }
         }
