@@ -44,7 +44,8 @@ namespace TopDownEditor
             }
 
             // If in nap time
-            if (GameStatePlayGame.TimeOfDay >= sim.SleepTime)
+            if (GameStatePlayGame.TimeOfDay >= sim.SleepTime
+                || (sim.RiseTime < sim.SleepTime && GameStatePlayGame.TimeOfDay < sim.RiseTime))
             {
                 // If logic is correctly wraps around midnight (sleep at 12pm and wake time 10am)
                 // or when is rise time isnt set
