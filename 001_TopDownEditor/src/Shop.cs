@@ -3448,8 +3448,8 @@ namespace TopDownEditor
         {
             // This reads the current counter worker and assumes one is on shift.
             int sum = GetCurrentWorker().GetIntelligence() + GetCurrentWorker().GetConstitution();
-            int dropPerSum = (int)(1f - (sum / 40f) * 0.05f);
-            return Math.Max(1, starRating * dropPerSum);
+            float dropPerSum = 1f - (sum / 40f) * 0.05f;
+            return Math.Max(1, (int)(starRating * dropPerSum));
         }
 
         private SimOrder_CureCrafter.CraftingProcess ConvertCureTypeToProcess(CureType correctCureType)
