@@ -25,6 +25,12 @@ namespace TopDownEditor
         /// </summary>
         bool playedExcitedForCurrent = false;
 
+        /// <summary>
+        /// Cleanup, which also runs when another order is pushed on top, stops listening for
+        /// throws; Update listens again when the order runs once more.
+        /// </summary>
+        bool listeningForThrows = false;
+
         public override void Init(ScriptSimBase sim, object inObject = null)
         {
             base.Init(sim, inObject);
@@ -34,6 +40,7 @@ namespace TopDownEditor
 
             // events for throwing objects
             GameStatePlayGame.player.ThrownObject += new Action<ScriptableGameObject>(PlayerObjectThrown);
+            listeningForThrows = true;
         }
 
         internal override void HandleLevelChange()
@@ -57,12 +64,20 @@ namespace TopDownEditor
         public override void Cleanup()
         {
             GameStatePlayGame.player.RemoveFollowSpot(sim);
+            GameStatePlayGame.player.ThrownObject -= new Action<ScriptableGameObject>(PlayerObjectThrown);
+            listeningForThrows = false;
 
             marker = null;
         }
 
         public override void Update()
         {
+            if (!listeningForThrows)
+            {
+                GameStatePlayGame.player.ThrownObject += new Action<ScriptableGameObject>(PlayerObjectThrown);
+                listeningForThrows = true;
+            }
+
             // if we haven't yet established a marker position, this is the priority and we're willing to change course
             if(marker == null || marker.Active == false || sim.IsPlayerVisible(500f) == false)
             {
