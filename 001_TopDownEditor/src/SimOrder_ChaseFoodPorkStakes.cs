@@ -50,8 +50,8 @@ namespace TopDownEditor
                 CountBeforeLeaveMode++;
                 if (CountBeforeLeaveMode > WAIT_BEFORE_EXIT_MODE)
                 {
-                    // The order removed here is SimOrder_ChaseFood, not this class.
-                    sim.BrainOrders.Remove<SimOrder_ChaseFood>();
+                    // The order removed here is this class.
+                    sim.BrainOrders.Remove<SimOrder_ChaseFoodPorkStakes>();
                 }
             }
 
