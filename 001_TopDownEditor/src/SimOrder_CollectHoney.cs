@@ -96,14 +96,17 @@ namespace TopDownEditor
                         }
                         break;
                     case CollectHoneyState.COLLECT_HONEY:
-                        // Collecting takes 100 frames, then takes 20 from the hive with no check
-                        // of its level.
+                        // Collecting takes 100 frames, then takes 20 from the hive once it holds
+                        // at least 20.
                         timeDoingAction--;
                         if (timeDoingAction <= 0)
                         {
                             timeDoingAction = 100;
-                            beehive.AlterCollectLevel(-20);
-                            state = CollectHoneyState.RETURN_TO_HOUSE;
+                            if (beehive.CollectLevel >= 20)
+                            {
+                                beehive.AlterCollectLevel(-20);
+                                state = CollectHoneyState.RETURN_TO_HOUSE;
+                            }
                         }
                         break;
                     case CollectHoneyState.RETURN_TO_HOUSE:
