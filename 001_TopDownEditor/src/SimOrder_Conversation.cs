@@ -133,8 +133,8 @@ namespace TopDownEditor
                     // Neither of these involved themas follow orders stand still and talk.
                     // If that's the only thig they can talk about, then they talk about nothing, and get removed from order.
                     sim.BrainOrders.RemoveAndCleanup<SimOrder_Conversation>(this);
-                    // The same instance (this) is passed for both sims.
-                    partner.sim.BrainOrders.RemoveAndCleanup<SimOrder_Conversation>(this);
+                    // Each sim's own instance is passed for its removal.
+                    partner.sim.BrainOrders.RemoveAndCleanup<SimOrder_Conversation>(partner);
                     return false;
                 }
             }
