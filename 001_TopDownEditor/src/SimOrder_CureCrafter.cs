@@ -132,6 +132,7 @@ namespace TopDownEditor
                 craftingcount = 0;
                 craftingMats = null;
                 makingthis = null;
+                resulttransaction = null;
                 craftingProcess = CraftingProcess.WAITING_FOR_CUSTOMER;
             }
         }
@@ -196,8 +197,9 @@ namespace TopDownEditor
                 // We couldn't even, because of missing materials!
                 if (craftingMats.Count == 0)
                 {
-                    // With no materials the worker goes home, and the prepared transaction stays
-                    // unused until it is replaced.
+                    // With no materials the worker goes home, and the prepared transaction is
+                    // discarded.
+                    resulttransaction = null;
                     sim.Destination = startingPosition;
                     craftingProcess = CraftingProcess.WAITING_FOR_CUSTOMER;
                 }
