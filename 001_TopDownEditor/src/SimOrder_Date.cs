@@ -75,7 +75,7 @@ namespace TopDownEditor
         {
             base.Draw(game);
 
-            if (dateTask.CurrentDateStep != null)
+            if (dateTask != null && dateTask.CurrentDateStep != null)
             {
                 dateTask.CurrentDateStep.Draw(game);
             }
@@ -275,7 +275,7 @@ namespace TopDownEditor
 
         private float GetDateEndModifier()
         {
-            if (dateTask.CurrentDateStep == null) return 1;
+            if (dateTask == null || dateTask.CurrentDateStep == null) return 1;
             // Sadness grows with the steps left, e.g. 5 steps with the step index at 2 gives
             // (5-2)*0.4 = 1.2. With no current step it is 1.
             return (dateTask.DateSequence.Count - dateTask.CurrentDateStep.CurrentStepInDate) * 0.4f;
