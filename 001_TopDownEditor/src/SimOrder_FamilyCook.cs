@@ -157,14 +157,23 @@ namespace TopDownEditor
                     }
                     if (cookingtimer > GetSpeedToCook())
                     {
-                        if (RecipeManager.CheckForMix(items) is PickupableObject result)
+                        PickupableObject result = RecipeManager.CheckForMix(items);
+                        if (result == null && items.Count == 1)
                         {
-                            items.Clear();
+                            result = items[0];
+                        }
+                        items.Clear();
+                        cookingtimer = 0;
+                        destination = null;
+                        ClearCookMarker();
+                        if (result != null)
+                        {
                             items.Add(result);
-                            cookingtimer = 0;
-                            destination = null;
-                            ClearCookMarker();
                             currentStage = CookingStage.PUT_ON_TABLE;
+                        }
+                        else
+                        {
+                            currentStage = CookingStage.COMPLETE;
                         }
                     }
                     break;
