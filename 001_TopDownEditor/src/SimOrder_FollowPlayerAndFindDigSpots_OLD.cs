@@ -23,15 +23,17 @@ namespace TopDownEditor
 		private ScriptObject_LevelMarker digPoint;
 		private bool playedExcitedForCurrent = false;
 		private DogDigSpotState digSpotState = DogDigSpotState.None;
+		private bool listeningForThrows = false;
 
 		public override void Init(ScriptSimBase sim, object inObject = null)
 		{
 			base.Init(sim, inObject);
 
 			followSpot = GameStatePlayGame.player.followPointController.AssignFollowSpot(sim);
-			// This subscription is held for as long as the order lives; cleanup shown here
-			// releases the follow spot but not this handler.
+			// Cleanup, which also runs when another order is pushed on top, releases the follow
+			// spot and this handler; Update subscribes again when the order runs once more.
 			GameStatePlayGame.player.ThrownObject += PlayerObjectThrown;
+			listeningForThrows = true;
 
 			sim.AnimComp.ClearTempAnimState();
 		}
@@ -76,12 +78,20 @@ namespace TopDownEditor
 		protected override void InternalCleanup()
 		{
 			GameStatePlayGame.player.RemoveFollowSpot(sim);
+			GameStatePlayGame.player.ThrownObject -= PlayerObjectThrown;
+			listeningForThrows = false;
 
 			digPoint = null;
 		}
 
 		public override void Update()
 		{
+			if (!listeningForThrows)
+			{
+				GameStatePlayGame.player.ThrownObject += PlayerObjectThrown;
+				listeningForThrows = true;
+			}
+
 			// A new search happens when there is no point, the point has gone inactive, or the
 			// player is more than 500 away; each search resets the state and the excited flag.
 			if (digPoint == null || !digPoint.Active || !sim.IsPlayerVisible(500))
