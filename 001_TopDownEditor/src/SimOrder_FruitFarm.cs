@@ -117,7 +117,7 @@ namespace TopDownEditor
 		}
 		/// <summary>
 		/// Stores items in order until the list is empty. With no target it uses the larder and its
-		/// overflow, a pantry retries through the larder, a scheduler goes straight to overflow,
+		/// overflow, a pantry uses the larder and then overflow, a scheduler goes straight to overflow,
 		/// and any other type stops and keeps the remaining items.
 		/// </summary>
 		private void PutGrabbedItemsInStore()
@@ -138,7 +138,8 @@ namespace TopDownEditor
 					{
 						if (!GameStatePlayGame.saveData.PlayerData.newLarder.TryToAddOneItem(this.ToStore[0]))
 						{
-							this.larder = GameStatePlayGame.FindInteractableOfTypeForHomeID(InteractType.Pantry, this.sim.AssociatedHome);
+							GameStatePlayGame.saveData.PlayerData.AddToLarderOverflow(this.ToStore[0]);
+							this.ToStore.RemoveAt(0);
 						}
 						else
 						{
