@@ -84,6 +84,7 @@ namespace TopDownEditor
 										if (!GameStatePlayGame.saveData.PlayerData.newLarder.TryToAddOneItem(this.ToStore[0]))
 										{
 											this.larder = GameStatePlayGame.FindInteractableOfTypeForHomeID(InteractType.Pantry, this.sim.AssociatedHome);
+											break;
 										}
 										else
 										{
