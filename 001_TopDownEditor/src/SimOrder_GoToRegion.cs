@@ -13,6 +13,7 @@ namespace TopDownEditor
 		public LevelRegion Region;
 		public SimOrder_GoToRegion(LevelRegion region)
 		{
+			this.Region = region;
 			this.sim.SetStopByPlayerTarget(false);
 			this.StateMachine.QueueState(new SimOrderState_MoveToDestination(this.sim, this, region.Bounds.Center));
 			this.StateMachine.QueueState(new SimOrderState_WaitForStoryTaskToComplete(this.sim, this));
