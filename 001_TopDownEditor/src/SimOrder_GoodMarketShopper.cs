@@ -39,8 +39,8 @@ namespace TopDownEditor
 
         public override void Update()
         {
-            //If our target is empty, then we need to find a new one
-            if (target == null || target.Occupied == false)
+            //If we have no target and aren't leaving or buying, then we need to find a new one
+            if (target == null && visitedCount >= 0)
             {
                 //If there's any live stalls
                 if (StallList.Count > 0)
