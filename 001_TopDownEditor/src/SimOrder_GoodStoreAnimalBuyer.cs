@@ -22,6 +22,7 @@ namespace TopDownEditor
         int pausecount = 100;
         InteractableObject podium;
         ScriptSim_Animal boughtAnimal;
+        bool interestFlagged;
 
         public override SimActivity GetActivity() { return SimActivity.SHOPPING; }
 
@@ -123,8 +124,9 @@ namespace TopDownEditor
                 if (Editor_PriceSatisfaction.WouldBuyItem(GameStatePlayGame.shopBalance.GetBaseCostForAnimal(SimManager.PermanentSimLookup[podium.stall.petID] as ScriptSim_Animal), shop.ConvertPriceForCharm(myOrder.Price)))
                 {
                     // Interest is flagged before queuing and removed again in ReactToChoiceEnd
-                    // only when the shop is player-owned.
+                    // when the shop is player-owned, otherwise when the customer leaves.
                     podium.stall.FlaggedInterest++;
+                    interestFlagged = true;
                     myOrder.Price = podium.stall.setPrice;
                     myOrder.ItemID = podium.stall.petID;
 
@@ -155,6 +157,12 @@ namespace TopDownEditor
 
         protected override void HandleCustomOnLeave()
         {           
+            if (interestFlagged && podium != null)
+            {
+                podium.stall.FlaggedInterest--;
+                interestFlagged = false;
+            }
+
             // boughtAnimal is set only after a successful purchase, so customers who leave
             // empty-handed remove nothing.
             if (boughtAnimal != null)
@@ -237,6 +245,7 @@ namespace TopDownEditor
                         GameStatePlayGame.saveData.PlayerData.RemoveAnimalID(podium.stall.petID);
                         podium.stall.RemoveOneItem();
                         podium.stall.FlaggedInterest--;
+                        interestFlagged = false;
                     }
                     // Actually update the shops intake (add reputation and flag for dialogue reaction)
                     shop.ProcessTransaction(new ShopTransaction() { Name = boughtAnimal.Name, rep = GameStatePlayGame.shopBalance.tradeInRep, item = myOrder.ItemID, price = myOrder.Price, quantity = -1, afterBarterPrice = myOrder.EndPrice }, myOrder.CustomerID);
