@@ -230,11 +230,14 @@ namespace TopDownEditor
                     break;
 
                 case TwigGrottoState.TESTY_WAIT: //Wait for player to get to gain Red mine key
-                    // While the player already holds a Red Mine Key this state never advances, so
-                    // the sequence waits here until that key is gone.
-                    if (GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove) && GameStatePlayGame.player.Inventory.GetItemIDCount(ItemLookup.Red_Mine_Key) == 0 && UIManagerBase.Instance.IsUIActive == false)
+                    // A Red Mine Key is given only if the player does not already hold one; the
+                    // sequence moves on either way.
+                    if (GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove) && UIManagerBase.Instance.IsUIActive == false)
                     {
-                        GameStatePlayGame.player.TakePickup(LootManager.GetNewPickupableBasedOnID(ItemLookup.Red_Mine_Key), true, false, true);
+                        if (GameStatePlayGame.player.Inventory.GetItemIDCount(ItemLookup.Red_Mine_Key) == 0)
+                        {
+                            GameStatePlayGame.player.TakePickup(LootManager.GetNewPickupableBasedOnID(ItemLookup.Red_Mine_Key), true, false, true);
+                        }
                         state = TwigGrottoState.INCRUMBLECHALK;
                     }
                     break;
