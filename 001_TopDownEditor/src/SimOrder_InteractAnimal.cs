@@ -105,7 +105,7 @@ namespace TopDownEditor
                 if(InteractionLines.Count <= 0)
                 {
                     sim.BrainOrders.RemoveAndCleanup(this);
-                    partner.sim.BrainOrders.RemoveAndCleanup(this);
+                    partner.sim.BrainOrders.RemoveAndCleanup(partner);
                     return false;
                 }
                 
@@ -151,7 +151,7 @@ namespace TopDownEditor
                 return;
 
             sim.BrainOrders.RemoveAndCleanup(this);
-            Partner.sim.BrainOrders.RemoveAndCleanup(this);
+            Partner.sim.BrainOrders.RemoveAndCleanup(Partner);
         }
 
         /// <summary>
