@@ -31,8 +31,11 @@ namespace TopDownEditor
             // Fills AssociatedLevel and hint as out values; a level of -1 means no date spot, and
             // Update then drops the order.
             triggerArea = DatePlaceManager.GetLocationForRegion((RegionRep)sim.GetAssociatedRegion(), out AssociatedLevel, out hint);
-            marriageTask.Hint = hint;
-            marriageTask.LevelToMeet = AssociatedLevel;
+            if (marriageTask != null)
+            {
+                marriageTask.Hint = hint;
+                marriageTask.LevelToMeet = AssociatedLevel;
+            }
             base.Init(sim, inObject);
             // Made after base.Init, so any state machine set up there is replaced.
             StateMachine = new SimpleStateMachine(true);
