@@ -209,6 +209,9 @@ namespace TopDownEditor
             sim.Eating = false;
             state = FoodState.CHECK_FOR_FOOD;
             activityTime = 100;
+            objectToHeadTo = null;
+            eaten = false;
+            nofoodavailable = false;
         }
     }
 }
