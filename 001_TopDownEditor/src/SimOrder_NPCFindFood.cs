@@ -122,6 +122,7 @@ namespace TopDownEditor {
 			sim.Eating = false;
 			state = FoodState.CHECK_FOR_FOOD;
 			activityTime = 100;
+			objectToHeadTo = null;
 		}
 	}
 }
