@@ -96,7 +96,7 @@ namespace TopDownEditor
                         // order is removed.
                         Cleanup();
 
-                        sim.BrainOrders.Remove<SimOrder_Sleep>();
+                        sim.BrainOrders.Remove<SimOrder_NPCSleep>();
                     }
                 }
                 else
@@ -108,6 +108,12 @@ namespace TopDownEditor
 
         public override void Cleanup()
         {
+            if (sleepPoint != null && sim.Sleeping)
+            {
+                sleepPoint.LeftItem(sim);
+                sleepPoint = null;
+            }
+
             sim.Sleeping = false;
 
             sleepCount = 500;
@@ -213,6 +219,7 @@ namespace TopDownEditor
                             sim.PermanentOverrideAnimState = AnimationState.MAX;
                             workPoint = null;
                             sim.Working = false;
+                            workCount = 1500;
 
                             sim.BrainOrders.Remove<SimOrder_Work>();
                         }
