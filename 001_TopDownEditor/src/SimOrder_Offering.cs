@@ -47,8 +47,8 @@ namespace TopDownEditor
                 offeringBowl = GameStatePlayGame.FindInteractableOfTypeForHomeIDOnFarm(InteractType.OfferingPlinth, sim.AssociatedHome);
             }
 
-            // A bowl at CollectLevel 1 counts as already done, with no item used.
-            if (offeringBowl != null && offeringBowl.CollectLevel == 1)
+            // A bowl at any nonzero CollectLevel counts as already done, with no item used.
+            if (offeringBowl != null && offeringBowl.CollectLevel != 0)
             {
                 completedOffering = true;
             }
