@@ -30,9 +30,9 @@ namespace TopDownEditor
 
         public override void Update()
         {
-            // Deactivates once either coordinate matches the exit, because both must differ to
-            // keep moving.
-            if (sim.moveComp.ActualCollision.X != currentDestination.X && sim.moveComp.ActualCollision.Y != currentDestination.Y)
+            // Deactivates once both coordinates match the exit, because either differing is
+            // enough to keep moving.
+            if (sim.moveComp.ActualCollision.X != currentDestination.X || sim.moveComp.ActualCollision.Y != currentDestination.Y)
             {
                 sim.Move(currentDestination.X, currentDestination.Y, SimMovementPathingType.Pathfinding);
             }
