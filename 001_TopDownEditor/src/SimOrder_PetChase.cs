@@ -47,8 +47,8 @@ namespace TopDownEditor
                     return;
                 }
                 // A pooled list. InternalCleanup gives it back, but only for the controller, and
-                // only if rent happened. An early Cancel above leaves it null when Return is
-                // called.
+                // only if rent happened. An early Cancel above leaves it null, and Return is
+                // then skipped.
                 InterestPoints = GlobalObjectPool<List<ScriptObject_LevelMarker>>.Rent();
                 InterestPoints.Clear();
                 InterestPoints.AddRange(GameStatePlayGame.currentMap.MapInterestPoints);
@@ -155,9 +155,10 @@ namespace TopDownEditor
             if (IsController)
             {
                 // The sim check avoids cancelling a target order that has already been cleaned up.
-                if (TargetOrder.sim != null)
+                if (TargetOrder != null && TargetOrder.sim != null)
                     TargetOrder.Cancel();
-                GlobalObjectPool.Return<List<ScriptObject_LevelMarker>>(InterestPoints);
+                if (InterestPoints != null)
+                    GlobalObjectPool.Return<List<ScriptObject_LevelMarker>>(InterestPoints);
             }
             sim.FullSpeedReset();
         }
