@@ -143,15 +143,15 @@ namespace TopDownEditor
             base.InternalCleanup();
             if (sim.IsPlayerFamily() && ToFeed.Count > 0)
             {
-                // Loops until every item is placed; if the larder is full and is not a Scheduler,
-                // nothing is removed.
+                // Loops until every item is placed; if the larder is full, the item goes to
+                // the larder overflow.
                 while (ToFeed.Count > 0)
                 {
                     if (GameStatePlayGame.saveData.PlayerData.newLarder.TryToAddOneItem(ToFeed[0]))
                     {
                         ToFeed.RemoveAt(0);
                     }
-                    else if (larder.type == InteractType.Scheduler)
+                    else
                     {
                         GameStatePlayGame.saveData.PlayerData.AddToLarderOverflow(ToFeed[0]);
                         ToFeed.RemoveAt(0);
