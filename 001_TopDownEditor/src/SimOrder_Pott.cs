@@ -39,7 +39,7 @@ namespace TopDownEditor
             // move takes place.
             if(LastDayMoved != GameStatePlayGame.CURRENT_DAY)
             {                
-                if (!sim.saveData.simChatData.HasLine("INTRO"))
+                if (locationsToAppear.Count > 0 && !sim.saveData.simChatData.HasLine("INTRO"))
                 {
                     // Steps round the markers in a cycle: with 3 markers, index 2 goes back to 0.
                     lastindex = lastindex < (locationsToAppear.Count - 1) ? lastindex + 1 : 0;
@@ -63,6 +63,8 @@ namespace TopDownEditor
                 }
                 // The starting index is random; with no markers, Next(0) returns 0.
                 lastindex = BaseGame.randgenerator.Next(locationsToAppear.Count);
+                if (locationsToAppear.Count > 0)
+                    AdjustToLevelLoad();
             }
 
             countTillSweep--;
