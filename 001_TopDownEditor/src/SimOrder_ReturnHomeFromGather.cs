@@ -29,8 +29,8 @@ namespace TopDownEditor
                 List<Stock> list = sim.saveData.GatheredItems;
 
                 GameStatePlayGame.saveData.ClearNPCRoutineOverride(sim.UniqueID, NPCRoutineOverride.ReturnFromGather);
-                // Removes SimOrder_ReturnHome by type, not this order type.
-                sim.BrainOrders.RemoveAndCleanup<SimOrder_ReturnHome>();
+                // Removes this order by type.
+                sim.BrainOrders.RemoveAndCleanup<SimOrder_ReturnHomeFromGather>();
             }
         }
 
