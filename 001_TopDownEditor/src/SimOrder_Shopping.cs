@@ -62,7 +62,9 @@ namespace TopDownEditor
             }
 
             // Rerolls until a non-blacksmith shop comes up. If every shop on the level is a
-            // blacksmith and it has been visited, this never exits.
+            // blacksmith and it has been visited, nothing is picked.
+            if (blacksmithVisited && !shops.Exists(s => s.typeOfShop != ShopType.Blacksmith))
+                return;
             while (shops[shop].typeOfShop == ShopType.Blacksmith && blacksmithVisited)
             {
                 shop = BaseGame.randgenerator.Next(shops.Count);
