@@ -76,6 +76,13 @@ namespace TopDownEditor {
 
 		public override void Update() {
 			if(drinkPoint == null) {
+				if(leavingTime) {
+					if(sim.HasReachedDestination()) {
+						SimManager.RemoveTemporarySim(sim);
+						sim.BrainOrders.RemoveAndCleanup<SimOrder_Tavern>(this);
+					}
+					return;
+				}
 				FindDrinkPoint();
 				if(drinkPoint == null) {
 					// With no free drink point, the guest leaves at once.
