@@ -29,9 +29,9 @@ namespace TopDownEditor
 
         public override void Update()
         {
-            // Uses && of two inequalities, so the sim is removed as soon as either its X or its Y
-            // matches the exit.
-            if (sim.moveComp.ActualCollision.X != currentDestination.X &&
+            // Uses || of two inequalities, so the sim is removed only once both its X and its Y
+            // match the exit.
+            if (sim.moveComp.ActualCollision.X != currentDestination.X ||
                 sim.moveComp.ActualCollision.Y != currentDestination.Y)
             {
                 sim.Move(currentDestination.X, currentDestination.Y, SimMovementPathingType.Pathfinding);
