@@ -41,9 +41,14 @@ namespace TopDownEditor
             Point intPoint = InterestPoint.Location.Location;
 
             _tempPoints.Clear();
-            // Loops until enough valid tiles are found; if the area has fewer walkable tiles than
-            // WanderPoints, this never ends unless a level transition starts.
-            while (_tempPoints.Count < WanderPoints)
+            Point centreTile = TopDownMap.ToTilePoint(intPoint);
+            bool anyValid = false;
+            for (int dy = -DistanceFromPoint; dy <= DistanceFromPoint && !anyValid; dy++)
+                for (int dx = -DistanceFromPoint; dx <= DistanceFromPoint && !anyValid; dx++)
+                    anyValid = TopDownMap.IsValidNavPosition(centreTile.Y + dy, centreTile.X + dx);
+            // Loops until enough valid tiles are found; it is skipped when no tile in the area is
+            // walkable.
+            while (anyValid && _tempPoints.Count < WanderPoints)
             {
                 // Tile offsets run from -DistanceFromPoint to +DistanceFromPoint inclusive,
                 // because Next's upper bound is exclusive.
