@@ -675,9 +675,9 @@ namespace TopDownEditor
 
         public override void Update()
         {
-            // Both axes must differ for the sim to move, so it stops as soon as it lines up on
-            // either one. Distance is not used.
-            if (sim.moveComp.Collision.X != currentDestination.X && sim.moveComp.Collision.Y != currentDestination.Y)
+            // The sim keeps moving until it matches the destination on both axes. Distance is not
+            // used.
+            if (sim.moveComp.Collision.X != currentDestination.X || sim.moveComp.Collision.Y != currentDestination.Y)
             {
                 sim.Move(currentDestination.X, currentDestination.Y);
             }
@@ -717,8 +717,8 @@ namespace TopDownEditor
 
         public override void Update()
         {
-            // As in GoToPoint, the sim stops once it matches either axis, then nudges the target
-            // by up to Distance minus 1 on each axis.
+            // The sim stops once it matches either axis, then nudges the target by up to Distance
+            // minus 1 on each axis.
             if (sim.moveComp.Collision.X != startWander.X && sim.moveComp.Collision.Y != startWander.Y)
             {
                 sim.Move(startWander.X, startWander.Y);
