@@ -65,8 +65,8 @@ namespace TopDownEditor
 			else if( BaseGame.mouseInput.GetScrollWheelDifference() < 0)
 			{
 				// Clamped to the last resident so scrolling can never start the list past the end;
-				// with no residents the result is -1.
-				simOffset = Math.Min(simOffset + 1, SimManager.PermanentSims.Count - 1);
+				// with no residents the result stays 0.
+				simOffset = Math.Max(Math.Min(simOffset + 1, SimManager.PermanentSims.Count - 1), 0);
 			}
 
 			if( BaseGame.mouseInput.mouseLeftClickedOnScreen && mouseoversim != -1)
@@ -154,6 +154,10 @@ namespace TopDownEditor
 
 		private void CopySelectedSimRoutineToDropdownCharacter()
 		{
+			if (SimManager.PermanentSimLookup[SimManager.GetCharacterID(characterdropdown.CurrentOption)].routine == null)
+			{
+				return;
+			}
 			for ( int i = 0; i < 24; ++ i)
 			{
 				// Copies activity values hour by hour, so later edits to either routine do not
@@ -182,7 +186,7 @@ namespace TopDownEditor
 				// mouseoversim.
 				game.DrawColoredRectangle(new Rectangle(5, ypos + 30, 30, 100), Color.Gold * 0.4f);
 			}
-			else if( BaseGame.mouseInput.MousePosition.Y >= ypos && BaseGame.mouseInput.MousePosition.Y < ypos + 90)
+			else if( BaseGame.mouseInput.MousePosition.X < BaseGame.GameWindowWidth - 400 && BaseGame.mouseInput.MousePosition.Y >= ypos && BaseGame.mouseInput.MousePosition.Y < ypos + 90)
 			{
 				game.DrawColoredRectangle(new Rectangle(5, ypos + 30, 30, 100), Color.White * 0.4f);
 				mouseoversim = simid;
