@@ -44,6 +44,10 @@ namespace TopDownEditor
         /// </summary>
         internal bool ContainsNecessaryItem(int itemID, int required_count)
         {
+            if (ItemsSupplied == null)
+            {
+                return false;
+            }
             for (int i = 0; i < ItemsSupplied.Count; i++)
             {
                 if (ItemsSupplied[i].ID == itemID && ItemsSupplied[i].Count >= required_count)
@@ -59,6 +63,10 @@ namespace TopDownEditor
         /// </summary>
         internal int GetProgressTowards(int itemID)
         {
+            if (ItemsSupplied == null)
+            {
+                return 0;
+            }
             for (int i = 0; i < ItemsSupplied.Count; i++)
             {
                 if (ItemsSupplied[i].ID == itemID)
