@@ -66,7 +66,7 @@ namespace TopDownEditor {
 				selected--;
 			}
 
-			if (BaseGame.WasKeyPressed_Old(Keys.Right) && selected < skinOrder.Count - 1) {
+			if (BaseGame.WasKeyPressed_Old(Keys.Right) && selected >= 1 && selected < skinOrder.Count - 1) {
 				var temp = skinOrder[selected + 1];
 				skinOrder[selected + 1] = skinOrder[selected];
 				skinOrder[selected] = temp;
