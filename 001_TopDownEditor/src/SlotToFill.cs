@@ -141,9 +141,10 @@ namespace TopDownEditor
             for (int i = 0; i < newlist.Count; i++)
             {
                 filteredItemList.Add(newlist[i]);
-                // This is overwritten on each pass, so only the last item's lowest rating is kept,
+                // Only the first item's lowest rating is kept, since that item is selected,
                 // and it stays 0 for an empty list.
-                rating = GameStatePlayGame.player.Inventory.GetLowestRatingOfItem(newlist[i].UniqueID);
+                if (i == 0)
+                    rating = GameStatePlayGame.player.Inventory.GetLowestRatingOfItem(newlist[i].UniqueID);
             }
 
             if (!allowAndSelectNull)
