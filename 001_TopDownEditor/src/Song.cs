@@ -37,7 +37,7 @@ namespace TopDownEditor {
 				if(StartTime + Duration < BaseGame.gametime.TotalGameTime.TotalSeconds) {
 					// Fades the temp music only if it is still this song's track, so music that
 					// has since replaced it keeps playing.
-					if(ActiveMusicName != "" && GameStatePlayGame.tempMusic != null && GameStatePlayGame.tempMusic.FileName == ActiveMusicName) {
+					if(ActiveMusicName != "" && GameStatePlayGame.tempMusic != null && GameStatePlayGame.tempMusic.FileName.Replace(".ogg", "") == ActiveMusicName) {
 						GameStatePlayGame.tempMusic.actionOnZeroVolume = OnEndVolumeZero.StopActive;
 						GameStatePlayGame.FadeTempMusicAndResumeLevelMusic();
 					}
