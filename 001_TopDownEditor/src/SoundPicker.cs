@@ -46,6 +46,7 @@ namespace TopDownEditor
 			soundList.Sort();
 			// IndexOf returns -1 for an unknown or null name, which leaves nothing selected.
 			sfxIdx = soundList.IndexOf(sfxName);
+			mouseOverAccept = false;
 
 
 		}
