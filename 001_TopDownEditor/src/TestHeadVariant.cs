@@ -143,21 +143,21 @@ namespace TopDownEditor
                     }
                 }
             }
-            if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.H))
+            if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.H) && CharacterManager.HeadPositionFrames.ContainsKey(currentFrame))
             {
                 CharacterManager.HeadPositionFrames[currentFrame].HorizontalFlip = !CharacterManager.HeadPositionFrames[currentFrame].HorizontalFlip;
             }
-            if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.F))
+            if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.F) && CharacterManager.HeadPositionFrames.ContainsKey(currentFrame))
             {
                 CharacterManager.HeadPositionFrames[currentFrame].DrawLast = !CharacterManager.HeadPositionFrames[currentFrame].DrawLast;
             }
-            if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.OemComma))
+            if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.OemComma) && CharacterManager.HeadPositionFrames.ContainsKey(currentFrame))
             {
                 // Head frame stays within 0..MAX_HEAD_FRAME; the comma key cannot go below 0.
                 CharacterManager.HeadPositionFrames[currentFrame].headFrame = Math.Max(0, 
                     CharacterManager.HeadPositionFrames[currentFrame].headFrame - 1);
             }
-            if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.OemPeriod))
+            if (MonoProtoFramework.BaseGame.WasKeyPressed_Old(Keys.OemPeriod) && CharacterManager.HeadPositionFrames.ContainsKey(currentFrame))
             {
                 CharacterManager.HeadPositionFrames[currentFrame].headFrame = Math.Min(MAX_HEAD_FRAME,
                     CharacterManager.HeadPositionFrames[currentFrame].headFrame + 1);
@@ -190,7 +190,7 @@ namespace TopDownEditor
             {
                 // mouseoverhead is set during DrawOverlay, so a click picks the head tile that was
                 // under the mouse in the last drawn frame.
-                if (mouseoverhead != -1)
+                if (mouseoverhead != -1 && CharacterManager.HeadPositionFrames.ContainsKey(currentFrame))
                 {
                     CharacterManager.HeadPositionFrames[currentFrame].headFrame = mouseoverhead;
                 }
@@ -314,7 +314,7 @@ namespace TopDownEditor
                     game.DrawRectOutline(Color.White, new Rectangle(start, drawnSize), 1);
                     mouseoverhead = i;
                 }
-                if (CharacterManager.HeadPositionFrames[currentFrame].headFrame == i)
+                if (CharacterManager.HeadPositionFrames.ContainsKey(currentFrame) && CharacterManager.HeadPositionFrames[currentFrame].headFrame == i)
                 {
                     game.DrawRectOutline(Color.Gold, new Rectangle(start, drawnSize), 1);
                 }
