@@ -104,7 +104,7 @@ namespace TopDownEditor
 
         private void PressRight()
         {
-            if(currentMode == TestZoneMode.EditOffset)
+            if(currentMode == TestZoneMode.EditOffset && currentAnim != null)
             {
                 currentAnim.AdjustOffset(1, 0);
             }
@@ -120,7 +120,7 @@ namespace TopDownEditor
         private void PressLeft()
         {
             
-            if (currentMode == TestZoneMode.EditOffset)
+            if (currentMode == TestZoneMode.EditOffset && currentAnim != null)
             {
                 currentAnim.AdjustOffset(-1, 0);
             }
@@ -418,7 +418,7 @@ namespace TopDownEditor
         private void CopyStateClicked(object sender)
         {
             CharacterInfo copyCharacter = CharacterManager.GetCharacter(copyCharacterDropdown.CurrentOption);
-            if (copyCharacter != null && copyCharacter.HasState(currentCharacterAnims[animIdx]))
+            if (copyCharacter != null && animIdx >= 0 && animIdx < currentCharacterAnims.Count && copyCharacter.HasState(currentCharacterAnims[animIdx]))
             {
                 AnimationInfo info = copyCharacter.TryGettingState(currentCharacterAnims[animIdx]);
                 if (info != null)
@@ -823,11 +823,11 @@ namespace TopDownEditor
             {
                 state = state == AnimPlayingState.PAUSE ? AnimPlayingState.PLAY : AnimPlayingState.PAUSE;
             }
-            if (BaseGame.WasKeyPressed_Old(Keys.Left))
+            if (BaseGame.WasKeyPressed_Old(Keys.Left) && currentAnim != null)
             {
                 currentAnim.FrameChange(-1);
             }
-            if (BaseGame.WasKeyPressed_Old(Keys.Right))
+            if (BaseGame.WasKeyPressed_Old(Keys.Right) && currentAnim != null)
             {
                 currentAnim.FrameChange(1);
             }
@@ -1050,7 +1050,7 @@ namespace TopDownEditor
                     if(BaseGame.mouseInput.mouseMiddleClicked)
                     {
                         CharacterInfo copyCharacter = CharacterManager.GetCharacter(copyCharacterDropdown.CurrentOption);
-                        if (copyCharacter != null && copyCharacter.HasState(currentCharacterAnims[animIdx]))
+                        if (copyCharacter != null && animIdx >= 0 && animIdx < currentCharacterAnims.Count && copyCharacter.HasState(currentCharacterAnims[animIdx]))
                         {
                             AnimationInfo info = copyCharacter.TryGettingState(currentCharacterAnims[animIdx]);
 
@@ -1515,7 +1515,7 @@ namespace TopDownEditor
                 }
             }
             game.DrawString(stateToDraw.ToString(), new Vector2(box.X + 5, box.Y + 3), textColor);
-            if (currentCharacterAnims.Contains(stateToDraw))
+            if (currentCharacterAnims.Contains(stateToDraw) && currentCharacter.animationStates[stateToDraw].StartFrame >= 0)
             {
                 Sprite first = BaseGame.allSprites.expandedSprites[currentCharacter.animationStates[stateToDraw].StartFrame];
                 game.DrawString(first.OverallImageIndex.ToString(), new Vector2(1f, box.Y + 3), textColor, GlobalFonts.GUIFontSmall);
