@@ -52,8 +52,8 @@ namespace TopDownEditor
         private TextEditorMode textEditorMode => (TextEditorMode)modeToggle.GetCurrentOption();
 
         /// <summary>
-        /// -1 means no line is hovered. The line index is set while drawing, so it can refer to a
-        /// tag other than selectedTag until the pointer settles.
+        /// -1 means no line is hovered. The line index is set while drawing, in the same pass that
+        /// sets selectedTag.
         /// </summary>
         private int selectedLine = -1;
         /// <summary>
@@ -156,7 +156,12 @@ namespace TopDownEditor
                 }
 
                 textFilter.Update();
+                int oldFilterType = filterType.CurrentIndex;
                 filterType.Update();
+                if (filterType.CurrentIndex != oldFilterType)
+                {
+                    RefreshTextList();
+                }
 
                 // Typing in the filter box stops other hotkeys (F, S, F2) from firing as typed
                 // letters. Scrolling is still allowed.
@@ -354,6 +359,10 @@ namespace TopDownEditor
 
             // Rebuilt every frame. If the pointer is over no tag group, selectedTag ends up empty.
             string newSelectedTag = "";
+            if (enterName == null)
+            {
+                selectedLine = -1;
+            }
 
             for (int i = lineoffset; i < tagsToDraw.Count; i++)
             {
