@@ -102,7 +102,7 @@ namespace TopDownEditor
 
             // Right click removes the shown entry from the slot under the mouse and steps the
             // index back so it stays within the shorter list.
-            if (BaseGame.mouseInput.mouseRightClickedOnScreen)
+            if (BaseGame.mouseInput.mouseRightClickedOnScreen && GameStateGameModeEditor.TileRules.GetTileRule(CurrentTile) != null)
             {
                 TileRule tileRule = GameStateGameModeEditor.TileRules.GetTileRule(CurrentTile);
                 if (BaseGame.mouseInput.MousePosition.Intersects(upTileRect) && tileRule.UpTiles.Count > UpTileIdx && UpTileIdx != -1)
@@ -135,19 +135,19 @@ namespace TopDownEditor
                 TileRule tileRule = GameStateGameModeEditor.TileRules.GetTileRule(CurrentTile);
                 if (BaseGame.mouseInput.MousePosition.Intersects(upTileRect))
                 {
-                    if (UpTileIdx < tileRule.UpTiles.Count - 1) UpTileIdx++;
+                    if (tileRule != null && UpTileIdx < tileRule.UpTiles.Count - 1) UpTileIdx++;
                 }
                 else if (BaseGame.mouseInput.MousePosition.Intersects(downTileRect))
                 {
-                    if (DownTileIdx < tileRule.DownTiles.Count - 1) DownTileIdx++;
+                    if (tileRule != null && DownTileIdx < tileRule.DownTiles.Count - 1) DownTileIdx++;
                 }
                 if (BaseGame.mouseInput.MousePosition.Intersects(leftTileRect))
                 {
-                    if (LeftTileIdx < tileRule.LeftTiles.Count - 1) LeftTileIdx++;
+                    if (tileRule != null && LeftTileIdx < tileRule.LeftTiles.Count - 1) LeftTileIdx++;
                 }
                 if (BaseGame.mouseInput.MousePosition.Intersects(rightTileRect))
                 {
-                    if (RightTileIdx < tileRule.RightTiles.Count - 1) RightTileIdx++;
+                    if (tileRule != null && RightTileIdx < tileRule.RightTiles.Count - 1) RightTileIdx++;
                 }
             }
             else if (BaseGame.WasKeyPressed_Old(Microsoft.Xna.Framework.Input.Keys.OemComma))
