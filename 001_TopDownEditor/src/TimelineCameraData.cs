@@ -44,8 +44,8 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Splits a covering event at startTime, but the new key always lasts 10 ticks; the passed
-        /// and computed duration are not used.
+        /// Splits a covering event at startTime; the new key takes the remaining span of the covering
+        /// event, or the passed duration otherwise.
         /// </summary>
         public override KeyEvent AddEvent(int startTime, int duration)
         {
@@ -59,7 +59,7 @@ namespace TopDownEditor
             // Position is read after the split, so the shortened event now ends at startTime and
             // the position follows from that cut.
             var position = keyEvents.Count > 0 ? this.GetCameraPosition(startTime) : MonoProtoFramework.BaseGame.camera.MidPoint.ToPoint();
-            CameraKeyEvent newKeyEvent = new CameraKeyEvent() { StartTick = startTime, Duration = 10, StartPosition = position, EndPosition = position };
+            CameraKeyEvent newKeyEvent = new CameraKeyEvent() { StartTick = startTime, Duration = duration, StartPosition = position, EndPosition = position };
 
             keyEvents.Add(newKeyEvent);
             return newKeyEvent;
