@@ -220,7 +220,7 @@ namespace TopDownEditor
             InsertFrameSlider = new GUIControlSlider(new Rectangle(1300, 315, 200, 25), 20, "Frames to Insert", InsertFrameVariable);
             InsertButton = new GUIControlButton(new Rectangle(1550, 315, 50, 20), "Apply", InsertFrames);
 
-            UseCameraPosition = new GUIControlCheckbox(new Rectangle(1300, 340, 200, 25), "Camera", cutsceneData.LeavePlayerAtPositionAfter, false, Color.White, SetLeavePlayerPosition);
+            UseCameraPosition = new GUIControlCheckbox(new Rectangle(1300, 340, 200, 25), "Camera", cutsceneData.LeavePlayerAtPositionAfter, false, Color.White);
             UseEffects = new GUIControlCheckbox(new Rectangle(1300, 365, 200, 25), "Effects", true, false, Color.White);
             ShowCharacters = new GUIControlCheckbox(new Rectangle(1300, 390, 200, 25), "Characters", true, false, Color.White);
             ShowProps = new GUIControlCheckbox(new Rectangle(1300, 415, 200, 25), "Props", true, false, Color.White);
