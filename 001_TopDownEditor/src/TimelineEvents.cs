@@ -305,7 +305,7 @@ namespace TopDownEditor
         /// playback has passed a previous event.
         /// </summary>
         CameraKeyEvent previousEvent;
-        int lastKnownTime = 0;
+        int lastKnownTime = -1;
 
         internal override void SetStartPosition(Point currentPositionToSet)
         {
@@ -675,7 +675,7 @@ namespace TopDownEditor
             {
                 var i = (time - this.StartTick) / this.Framerate;
                 // Looping wraps the index; Frames 4 at index 5 gives 1. Holding stops at index
-                // Frames, one beyond the last zero-based frame.
+                // Frames minus 1, the last zero-based frame.
                 if (!this.HoldLastFrame)
                 {
                     if (i >= this.Frames)
@@ -684,7 +684,7 @@ namespace TopDownEditor
                 else
                 {
                     if (i >= this.Frames)
-                        i = this.Frames;
+                        i = this.Frames - 1;
                 }
                 startValue += i;
             }
