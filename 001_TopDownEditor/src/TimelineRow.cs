@@ -124,8 +124,8 @@ namespace TopDownEditor
                     locked = !locked;
                 }
 
-                // While locked, the row ignores every click, key and drag for this frame,
-                // including the press that locked it.
+                // While locked, the row ignores every click, key and drag, including the press
+                // that locked it.
                 if (locked)
                 {
                     return false;
@@ -141,6 +141,10 @@ namespace TopDownEditor
                 {
                     selected = null;
                 }
+            }
+            if (locked)
+            {
+                return false;
             }
             if (MousePressedInRow)
             {
