@@ -290,13 +290,13 @@ namespace TopDownEditor
 
         /// <summary>
         /// Scans forward tick by tick from the current playing time for the next event start on
-        /// this row, up to the cutscene duration. The current tick counts, so an event starting now
-        /// is found. With andActionIt the playhead is set one tick before that start, so the next
+        /// this row, up to the cutscene duration. The scan begins after the current tick, so an
+        /// event starting now is not found again. With andActionIt the playhead is set one tick before that start, so the next
         /// advance lands exactly on it, and the wait for accept is released.
         /// </summary>
         private bool FindNextText(TimelineView timeline, TimelineRow row, bool andActionIt)
         {
-            int currentTime = timeline.playingTime;
+            int currentTime = timeline.playingTime + 1;
 
             while (true)
             {
