@@ -108,6 +108,8 @@ namespace TopDownEditor
             {
                 details = ItemTraitManager.GetTraitInfoForItem(PickupID);
             }
+            if (details == null)
+                return 0;
 
             // clamp between 1 to 5 to avoid runtime errors if ratings fall outside them somehow
             var tier = MathHelper.Clamp(StarRating, 1, 5);
@@ -257,6 +259,8 @@ namespace TopDownEditor
             {
                 details = ItemTraitManager.GetTraitInfoForItem(PickupID);
             }
+            if (details == null)
+                return;
             for (int i = 0; i < details.itemTraits.Count; i++)
             {
                 ItemTrait itemTrait = details.itemTraits[i];
