@@ -28,8 +28,8 @@ namespace TopDownEditor
                 List<ScriptSim_NPC> allnpcs = SimManager.GetNPCsFromRegion(rep, true);
 
                 // Picked NPCs are removed from the pool, so no NPC is added twice. The loop stops
-                // once Count is reached, counting IDs already present.
-                while (nt.SimIDs.Count < Count)
+                // once Count is reached, counting IDs already present, or once the pool is empty.
+                while (nt.SimIDs.Count < Count && allnpcs.Count > 0)
                 {
                     ScriptSim_NPC selectedNPC = allnpcs.GetRandomItem(BaseGame.randgenerator);
                     allnpcs.Remove(selectedNPC);
