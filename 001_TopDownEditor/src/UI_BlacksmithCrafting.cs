@@ -2242,7 +2242,7 @@ namespace TopDownEditor
             {
                 TutorialText = TextManager.GiveMeRandomTextFromGroup("BlacksmithApprenticeTutorial1");
             }
-            else if(GameStatePlayGame.saveData.PlayerData.BlacksmithApprentice && OreList.Count > 0 && MouldList.Count == 0)
+            else if(GameStatePlayGame.saveData.PlayerData.BlacksmithApprentice && OreList.Count > 0 && MouldList.All(m => m.Name == UNKNOWN_ITEM))
             {
                 MouldList.Add(LootManager.GetNewPickupableBasedOnID(ItemLookup.Sickle_Mould));
             }
