@@ -99,10 +99,10 @@ namespace TopDownEditor
 
             if (Mode == CalendarMode.TASK)
             {
-                if (BaseGame.WasKeyPressed(Keys.Enter, false) || BaseGame.WasButtonPressed(Buttons.A))
+                if ((BaseGame.WasKeyPressed(Keys.Enter, false) || BaseGame.WasButtonPressed(Buttons.A))
+                    && selectedTask >= 0 && selectedTask < GameStatePlayGame.player.ptm.GameTasks.Count)
                 {
-                    // Indexes GameTasks without a bounds check, so selectedTask must stay valid
-                    // for the current list.
+                    // Only reached when selectedTask is valid for the current list.
                     GameStatePlayGame.player.ptm.GameTasks[selectedTask].TogglePinned();
                     SoundManager.PlaySound("UITick");
 
