@@ -25,7 +25,7 @@ namespace TopDownEditor
         {
             // Escape, the Back button, B or a right click all close the screen. The hint only
             // shows "B" or "RMB".
-            if (BaseGame.WasKeyPressed(Keys.Escape, false) || BaseGame.WasButtonPressed(Buttons.Back) || BaseGame.WasKeyPressed(Keys.B, false) || BaseGame.mouseInput.mouseRightClickedOnScreen)
+            if (BaseGame.WasKeyPressed(Keys.Escape, false) || BaseGame.WasButtonPressed(Buttons.Back) || BaseGame.WasKeyPressed(Keys.B, false) || BaseGame.WasButtonPressed(Buttons.B) || BaseGame.mouseInput.mouseRightClickedOnScreen)
             {
                 Finished = true;
             }
