@@ -473,6 +473,10 @@ namespace TopDownEditor
                             {
                                 selectedRecipe = 0;
                             }
+                            else if (selectedRecipe > knownrecipes.Count - 1)
+                            {
+                                selectedRecipe = knownrecipes.Count - 1;
+                            }
                         }
                     }
                     break;
