@@ -260,7 +260,10 @@ namespace TopDownEditor
             int npcY = 30;
             bool foundWantedItem = false;
             int mouseOverNPC = -1;
-            game.DrawStyledString(GameStatePlayGame.Overview.HomeLookup[interactableObject.HomeID].Name, new Vector2(npcBox.Location.Center.X, npcY), TextStyleEnum.MiniInfoBold, TextAlignment.Center_Center);
+            if (GameStatePlayGame.Overview.HomeLookup.ContainsKey(interactableObject.HomeID))
+            {
+                game.DrawStyledString(GameStatePlayGame.Overview.HomeLookup[interactableObject.HomeID].Name, new Vector2(npcBox.Location.Center.X, npcY), TextStyleEnum.MiniInfoBold, TextAlignment.Center_Center);
+            }
             //Draw the NPC box
             for (int i = 0; i < npclist.Count; i++)
             {
