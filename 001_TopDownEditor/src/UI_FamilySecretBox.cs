@@ -20,6 +20,7 @@ namespace TopDownEditor
         private bool mouseOverExit;
         private bool mouseOverNext;
         private bool mouseOverPrevious;
+        private bool acceptFromMouse;
 
         /// <summary>
         /// Both codes hold one entry per dial; the loops and slot bounds go by
@@ -112,9 +113,9 @@ namespace TopDownEditor
         /// </summary>
         private void PressA()
         {
-            // Ignores every call unless accept went down this frame, so duplicate bindings or held
-            // keys can't claim or scramble twice.
-            if (!GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT))
+            // Ignores every call unless accept went down this frame or the unlock hint was clicked,
+            // so duplicate bindings or held keys can't claim or scramble twice.
+            if (!acceptFromMouse && !GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ACCEPT))
             {
                 return;
             }
@@ -297,7 +298,9 @@ namespace TopDownEditor
             // flags are only refreshed in mouse mode.
             if (mouseOverUnlock && !BaseGame.LastUsedController && GameStatePlayGame.IsPrimaryMouseButtonClicked())
             {
+                acceptFromMouse = true;
                 PressA();
+                acceptFromMouse = false;
             }
             // While the claim screen is open, dial clicks and the scroll wheel do nothing.
             if (!rewardClaimScreen)
