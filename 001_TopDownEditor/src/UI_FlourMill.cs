@@ -205,6 +205,11 @@ namespace TopDownEditor
                     rotateamount = 1.4f;
                 }
             }
+            else if(playerActionSound != null)
+            {
+                SoundManager.FadeOutSound(playerActionSound, .2);
+                playerActionSound = null;
+            }
         }
 
         private void CompleteFlour()
