@@ -351,9 +351,8 @@ namespace TopDownEditor
                         if (interactableObject.stall != null)
                         {
                             // The stand is overwritten with the full count, including units taken
-                            // from its old stock. The loop below removes the whole count from the
-                            // inventory; when the stand already held this item at this quality,
-                            // those units are part of itemCount but not in the inventory.
+                            // from its old stock. SetShopPlinth first gives that old stock back to
+                            // the inventory, so the loop below removes the whole count from it.
                             interactableObject.stall.SetShopPlinth(sellingItem, itemCount, priceWidget.GetValue(), itemQuality);
 
                             //remove from items for sale
