@@ -52,7 +52,7 @@ namespace TopDownEditor
             {
                 // Adding needs either a primary click inside the item grid or the interact
                 // mapping, and only while a valid food item is selected and the trough has room.
-                if ((gridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)  && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || 
+                if ((UIPositionManager.Gifting_ItemGridSize.OnScreenRect.Intersects(BaseGame.mouseInput.MousePosition)  && GameStatePlayGame.IsPrimaryMouseButtonClicked()) || 
                     GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ACCEPT))
                 {
                     // The selection is read before RemoveOneOfSelectedItem runs, so the stock
