@@ -80,8 +80,8 @@ namespace TopDownEditor
         currentOfferings.Add(new Stock() { UID = -1 });
       }
 
-      // Modifiers are rebuilt every time the screen opens, so unconfirmed point changes do not
-      // carry over between visits.
+      // Modifiers are rebuilt every time the screen opens, and the points of any offerings still
+      // held in the slots are applied to them again.
       modifiers.Clear();
       modifiers.Add(new OfferingModifier());
       modifiers.Add(new OfferingModifier());
@@ -89,6 +89,27 @@ namespace TopDownEditor
       modifiers.Add(new OfferingModifier());
       modifiers.Add(new OfferingModifier());
       modifiers.Add(new OfferingModifier());
+      // The points are summed first, because AdjustValue drops a target that has not finished
+      // animating, and neighbouring slots share a modifier.
+      int[] heldPoints = new int[6];
+      for (int i = 0; i < 6; i++)
+      {
+        if (currentOfferings[i].UID != -1)
+        {
+          int primary;
+          int secondaryleft;
+          int secondaryright;
+          GetPointsForRating(currentOfferings[i].StarRating, currentOfferings[i].Count, out primary, out secondaryleft, out secondaryright);
+          heldPoints[i] += primary;
+          heldPoints[i == 0 ? 5 : i - 1] += secondaryleft;
+          heldPoints[i == 5 ? 0 : i + 1] += secondaryright;
+          adjustingToItemProgress = itemProgressMaxCount;
+        }
+      }
+      for (int i = 0; i < 6; i++)
+      {
+        modifiers[i].AdjustValue(heldPoints[i]);
+      }
 
       if (interactableObject == null)
       {
