@@ -338,11 +338,10 @@ namespace TopDownEditor
                         SoundManager.PlaySound("UITick");
                         heldDelay = BaseGame.gametime.TotalGameTime.TotalSeconds + INVENTORY_HELD_TIME_TILL_MOVE;
                     }
-                    else
+                    else if (BaseGame.currentGamePadState.Triggers.Left <= PlayerEntity.MINIMUM_TRIGGER_SENSITIVITY && BaseGame.currentGamePadState.Triggers.Right <= PlayerEntity.MINIMUM_TRIGGER_SENSITIVITY)
                     {
-                        // Triggers set heldDelay above, but with no movement key down this line
-                        // resets it to -1, so a held trigger can step the filter again on the next
-                        // frame.
+                        // With no movement key or trigger held, this line resets heldDelay to -1,
+                        // so the next press acts at once.
                         heldDelay = -1;
                     }
 
