@@ -66,7 +66,7 @@ namespace TopDownEditor
 
                 // Only the secondary slot can be cleared with a right click, which leaves the
                 // primary slot always bound.
-                if (BaseGame.mouseInput.mouseRightClickedOnScreen && !mappingPrimary)
+                if (mappingToBind != MappingLookup.NONE && BaseGame.mouseInput.mouseRightClickedOnScreen && !mappingPrimary)
                 {
                     TempBindingLookup[mappingToBind].alternativeMappedKey = Keys.None;
                     changesToApply = true;
