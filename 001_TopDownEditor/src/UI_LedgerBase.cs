@@ -1063,6 +1063,7 @@ namespace TopDownEditor {
 							// The hired worker leaves the candidate list. The index is clamped,
 							// becoming 0 through Max when the list empties.
 							forHireWorkers.RemoveAt(workerIdx);
+							hireStaffPrompt = false;
 							if (workerIdx > forHireWorkers.Count - 1) {
 								SetWorkerIdx( forHireWorkers.Count - 1 );
 							}
