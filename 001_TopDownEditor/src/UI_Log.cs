@@ -149,7 +149,9 @@ namespace TopDownEditor
 
             // The bounds check is needed because the list can shrink between the Draw that set
             // mouseOnLine and this Update.
-            if (mouseOnLine != -1 && mouseOnLine < filteredList.Count)
+            bool mouseOverControl = filterChecklist.mouseover || characterFilterDropdown.mouseover ||
+                (logFileDropdown != null && logFileDropdown.mouseover);
+            if (mouseOnLine != -1 && mouseOnLine < filteredList.Count && !mouseOverControl)
             {
                 if (BaseGame.mouseInput.mouseLeftClickedOnScreen)
                 {
@@ -201,7 +203,8 @@ namespace TopDownEditor
                     game.DrawColoredRectangle(new Rectangle(xPosition, yPosition, BaseGame.GameWindowWidth, 20), i % 2 == 0 ? Color.DarkSlateGray : Color.LightSlateGray);
                     game.DrawString(filteredList[i].GetReadableString(), new Vector2(xPosition + 10, yPosition + 2), Color.White, GlobalFonts.GUIFontSmall);
 
-                    if (BaseGame.mouseInput.MousePosition.Y > yPosition &&
+                    if (BaseGame.mouseInput.MousePosition.X >= xPosition &&
+                        BaseGame.mouseInput.MousePosition.Y > yPosition &&
                         BaseGame.mouseInput.MousePosition.Y < yPosition + 20)
                     {
                         mouseOnLine = i;
