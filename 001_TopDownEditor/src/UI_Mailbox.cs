@@ -382,7 +382,7 @@ namespace TopDownEditor
                     GameStatePlayGame.saveData.PlayerData.giftMails.Remove(giftMail);
                 }
             }
-            // Discard is only armed on the ARCHIVE_MAIL screen (see Update), so CurrentMailList is
+            // Discard is only armed on the ARCHIVE_MAIL_DETAILS screen (see Update), so CurrentMailList is
             // archiveMails here and the same index can be used on it directly.
             archiveMails.RemoveAt(currentMailIndex);
             // After removing the last entry the index steps back one. When the list becomes empty
@@ -490,7 +490,7 @@ namespace TopDownEditor
             }
 
 
-            if (GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ALT) || (mouseOverNext && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
+            if ((GameStatePlayGame.keybindings.IsMappingJustDown(MappingLookup.UI_ALT) && currentScreen != MailboxScreen.ARCHIVE_MAIL_DETAILS) || (mouseOverNext && GameStatePlayGame.IsPrimaryMouseButtonClicked()))
             {
                 PressUp();
             }
@@ -511,9 +511,9 @@ namespace TopDownEditor
                 currentMailIndex = mouseoverIndex;
                 currentScreen = MailboxScreen.ARCHIVE_MAIL_DETAILS;
             }
-            // Discard is offered only from the archive list, and only for mails whose CanDiscard
+            // Discard is offered only from the archive detail view, and only for mails whose CanDiscard
             // allows it.
-            if (currentScreen == MailboxScreen.ARCHIVE_MAIL && IsValidCurrentMailIndex() && CurrentMailList[currentMailIndex].CanDiscard())
+            if (currentScreen == MailboxScreen.ARCHIVE_MAIL_DETAILS && IsValidCurrentMailIndex() && CurrentMailList[currentMailIndex].CanDiscard())
             {
                 if (mouseOverDelete && GameStatePlayGame.IsPrimaryMouseButtonClicked() || (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_ALT) || BaseGame.WasButtonPressed_Old(Buttons.X)))
                 {
@@ -908,8 +908,9 @@ namespace TopDownEditor
         private void DrawGift(BaseGame game, GiftMail gift)
         {
             Vector2 offset = Vector2.Zero;
+            Mail shownMail = singlemail != null ? singlemail : CurrentMailList[currentMailIndex];
             // Jacob's letter shows its gift 50 pixels lower.
-            if (CurrentMailList[currentMailIndex].Topic == MailType.Info && CurrentMailList[currentMailIndex].UID == (int)PlayerLetterType.Jacob)
+            if (shownMail.Topic == MailType.Info && shownMail.UID == (int)PlayerLetterType.Jacob)
             {
                 offset.Y = 50;
             }
@@ -1158,9 +1159,10 @@ namespace TopDownEditor
             // gift is shown under the letter.
             if (currentScreen != MailboxScreen.NEW_MAIL_GIFT)
             {
-                if (CurrentMailList[currentMailIndex].LinkedMail is GiftMail && !GameStatePlayGame.player.IsPlayerMode(PlayerMode.AnyKeyDismissRead))
+                Mail shownMail = singlemail != null ? singlemail : CurrentMailList[currentMailIndex];
+                if (shownMail.LinkedMail is GiftMail && !GameStatePlayGame.player.IsPlayerMode(PlayerMode.AnyKeyDismissRead))
                 {
-                    DrawGift(game, (GiftMail)CurrentMailList[currentMailIndex].LinkedMail);
+                    DrawGift(game, (GiftMail)shownMail.LinkedMail);
                 }
             }
         }
