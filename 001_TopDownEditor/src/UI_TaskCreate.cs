@@ -115,6 +115,7 @@ namespace TopDownEditor
                             // The quantity starts at 1, the lowest value MoveLeft allows for these
                             // types.
                             Option2ID = 1;
+                            return;
                         }
                     }
                 }
