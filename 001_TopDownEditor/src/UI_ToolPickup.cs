@@ -21,7 +21,7 @@ namespace TopDownEditor
 
 		/// <summary>
 		/// Indexed by Slot + 1 in Draw, so Slot -1 shows the first frame and controller slots 0..2
-		/// the rest; Slot values above 2 would index past the end.
+		/// the rest; Slot values above 2 show the first frame.
 		/// </summary>
 		string[] animationFrames = new string[] { "5129", "5129_1", "5129_2", "5129_3" };
 
@@ -420,8 +420,8 @@ namespace TopDownEditor
 			else
 			{
 				Point pointToUse = BaseGame.allSprites.sprites[5129].sourceSize * new Point(2);
-				SpriteSheets.DrawFrame("UI Tileset 01 - Tiles.png", animationFrames[Slot + 1], new Rectangle(new Point(dialogSidesTwoPanel.Left + 100, dialogSidesTwoPanel.Bottom - 60), pointToUse), Color.White, 0, null);
-				if (Slot != -1)
+				SpriteSheets.DrawFrame("UI Tileset 01 - Tiles.png", animationFrames[(Slot >= -1 && Slot < animationFrames.Length - 1) ? Slot + 1 : 0], new Rectangle(new Point(dialogSidesTwoPanel.Left + 100, dialogSidesTwoPanel.Bottom - 60), pointToUse), Color.White, 0, null);
+				if (Slot >= 0 && Slot < animationFrames.Length - 1)
 				{
 					game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(LootManager.GetMasterItemEntryFromUID(objectid).spriteIdx), new Rectangle(dialogSidesTwoPanel.Left + 128 + (Slot * 50), dialogSidesTwoPanel.Bottom - 28, 42, 44), Color.White);
 				}
