@@ -108,7 +108,7 @@ namespace TopDownEditor
         {
             if (PageShowing != 1) return;
             //Cannot go to the past
-            if(DateToSet.Year == GameStatePlayGame.CURRENT_YEAR)
+            if(DateToSet.Year == GameStatePlayGame.CURRENT_YEAR || (GameStatePlayGame.CURRENT_SEASON == 4 && GameStatePlayGame.CURRENT_DAY == 14 && GameStatePlayGame.CURRENT_YEAR+1 == DateToSet.Year && DateToSet.Season == 1))
             {
                 // Blocks stepping back into the current season, or into the next season when today
                 // is day 14 of the current one, since no later day would remain there.
