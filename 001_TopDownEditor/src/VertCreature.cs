@@ -237,9 +237,10 @@ using Microsoft.Xna.Framework;using System;using System.Collections.Generic;usin
                 switch (state)
                 {
                     case EnemyState.Attacking:
-                        // Reads lanesForAttack[0] without checking for an empty list, unlike the
-                        // hitbox getters below.
-                        drawpos = parent.GetPositionForLaneAttack(lanesForAttack[0]);
+                        // Like the hitbox getters below, stays at its own position if no lane
+                        // was chosen.
+                        if (lanesForAttack.Count > 0)
+                            drawpos = parent.GetPositionForLaneAttack(lanesForAttack[0]);
                         break;
                     case EnemyState.Node:
                         drawpos = nodeHit.LocCenter;
