@@ -95,7 +95,7 @@ namespace TopDownEditor.Weather
       }
       else
       {
-        if (!suitableLocation)
+        if (!suitableLocation || lerp <= 0)
         {
           lerp = 0;
           return;
