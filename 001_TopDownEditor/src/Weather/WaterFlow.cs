@@ -265,9 +265,11 @@ namespace TopDownEditor.Weather
                 }
             }
             // With no rivers and no lakes, the on-screen table stays empty. Every draw method then
-            // returns at once, and UpdateSounds is not called.
+            // returns at once, and UpdateSounds is called with all volumes 0 to stop any playing
+            // water sound.
             if (GameStatePlayGame.currentMap.Rivers.Count == 0 && GameStatePlayGame.currentMap.Lakes.Count == 0)
             {
+                this.UpdateSounds(0f, 0f, 0f, 0f, 0f);
                 return;
             }
             // With no rivers there is no longest river to wait for, so the river half of the
@@ -517,7 +519,7 @@ namespace TopDownEditor.Weather
             // It is also called during fast-forward with all volumes 0, which stops any playing
             // water sound.
             this.UpdateSounds(streamVolume, riverVolume, lakeVolume, fallsSmallVolume, fallsBigVolume);
-            if (!fastForward && !this.AnyWaterSourcesToUpdate())
+            if (!fastForward && !this.AnyWaterSourcesToUpdate() && this.liveRippleParticles.Count == 0)
             {
                 return;
             }
