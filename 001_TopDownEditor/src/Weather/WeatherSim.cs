@@ -1557,7 +1557,7 @@ namespace TopDownEditor.Weather
 
             if (speed == SetSpeed.Instant)
             {
-                targetWind = ScaleToTarget(windFogScale) * windDirection;
+                targetWind = -ScaleToTarget(windFogScale) * windDirection;
                 WindValue = targetWind;
             }
         }
