@@ -102,8 +102,8 @@ namespace TopDownEditor.Weather {
 			if (weather.WindValue > 0 && GameStatePlayGame.IsInInteriorMask(new Rectangle((int)position.X, (int)position.Y,
 							128 + (int)(weather.WindValue * 256), 32), Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.All))
 				live = false;
-			if (weather.WindValue < 0 && GameStatePlayGame.IsInInteriorMask(new Rectangle((int)position.X - 128 - (int)(weather.WindValue * 256), (int)position.Y,
-							128 + (int)(weather.WindValue * 256), 32), Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.All))
+			if (weather.WindValue < 0 && GameStatePlayGame.IsInInteriorMask(new Rectangle((int)position.X - 128 + (int)(weather.WindValue * 256), (int)position.Y,
+							128 - (int)(weather.WindValue * 256), 32), Editor_InteriorMasks.MaskTypes.Interior, Editor_InteriorMasks.MaskFilter.All))
 				live = false;
 			return;
 		}
