@@ -200,8 +200,8 @@ namespace TopDownEditor
 			location.Height = 4;
 			glow = 0.1f;
 			
-			// Next(5) can return 0, which divides by zero and gives an infinite speed.
-			glowspeed = 0.05f / BaseGame.randgenerator.Next(5);
+			// Next(1, 5) gives a divisor from 1 to 4, so the speed stays finite.
+			glowspeed = 0.05f / BaseGame.randgenerator.Next(1, 5);
 		}
 
 		internal void Update()
