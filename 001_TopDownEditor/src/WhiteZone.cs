@@ -40,7 +40,8 @@ namespace TopDownEditor
             // counter changes made with the mouse rebuild the animation list too.
             currentCharacterCounter.ChangedIndex += ChangedCharacter;
 
-            PopulateCharacterAnims();
+            if (CharacterManager.Characters.Count > 0)
+                PopulateCharacterAnims();
         }
 
         #region EDITOR_FUNCS
@@ -66,11 +67,15 @@ namespace TopDownEditor
                 currentCharacterAnims.Add(item.Key);
             }
 
-            // Only clamps from above. A stale -1 left over from an empty character stays -1 even
-            // after states are added, until SetAnimState or the bracket keys move it.
+            // Clamps into range. A stale -1 left over from an empty character moves to 0 once
+            // states are added.
             if (animIdx >= currentCharacterAnims.Count)
             {
                 animIdx = currentCharacterAnims.Count - 1;
+            }
+            else if (animIdx < 0 && currentCharacterAnims.Count > 0)
+            {
+                animIdx = 0;
             }
 
             UpdateCurrentAnim();
@@ -115,7 +120,7 @@ namespace TopDownEditor
 
             // Reads currentCharacterAnims[animIdx] directly. That needs animIdx to be a valid
             // index, so at least one state must exist.
-            if(BaseGame.WasKeyPressed(Keys.Delete))
+            if(BaseGame.WasKeyPressed(Keys.Delete) && animIdx >= 0 && animIdx < currentCharacterAnims.Count)
             {
                 CharacterManager.Characters[currentCharacterCounter.CounterValue].DeleteAnimationState(currentCharacterAnims[animIdx]);
                 PopulateCharacterAnims();
@@ -222,39 +227,38 @@ namespace TopDownEditor
                 }
             }
 
-            // The frame, speed and flip keys call currentAnim without a null check, so they assume
-            // the character has at least one state.
-            if (BaseGame.WasKeyPressed(Keys.Left))
+            // The frame, speed and flip keys do nothing when no state is selected.
+            if (currentAnim != null && BaseGame.WasKeyPressed(Keys.Left))
             {
                 currentAnim.FrameChange(-1);
             }
 
-            if (BaseGame.WasKeyPressed(Keys.Right))
+            if (currentAnim != null && BaseGame.WasKeyPressed(Keys.Right))
             {
                 currentAnim.FrameChange(1);
             }
 
-            if (BaseGame.WasKeyPressed(Keys.OemPeriod))
+            if (currentAnim != null && BaseGame.WasKeyPressed(Keys.OemPeriod))
             {
                 currentAnim.TotalFrameChange(1);
             }
 
-            if (BaseGame.WasKeyPressed(Keys.OemComma))
+            if (currentAnim != null && BaseGame.WasKeyPressed(Keys.OemComma))
             {
                 currentAnim.TotalFrameChange(-1);
             }
 
-            if (BaseGame.WasKeyPressed(Keys.H))
+            if (currentAnim != null && BaseGame.WasKeyPressed(Keys.H))
             {
                 currentAnim.ToggleHorizontalFlip();
             }
 
-            if (BaseGame.WasKeyPressed(Keys.Up))
+            if (currentAnim != null && BaseGame.WasKeyPressed(Keys.Up))
             {
                 currentAnim.SpeedChange(1);
             }
 
-            if (BaseGame.WasKeyPressed(Keys.Down))
+            if (currentAnim != null && BaseGame.WasKeyPressed(Keys.Down))
             {
                 currentAnim.SpeedChange(-1);
             }
@@ -321,7 +325,8 @@ namespace TopDownEditor
             if (BaseGame.spriteListEditor.IsExpandedSpriteMode())
             {
                 CharacterManager.Characters[currentCharacterCounter.CounterValue].TryAssignInitialFrame(newIdx);
-                currentAnim.SetStartFrame(newIdx);
+                if (currentAnim != null)
+                    currentAnim.SetStartFrame(newIdx);
             }
 
             BaseGame.camera.SetCameraPositionArea(0f, 0f, BaseGame.GameWindowWidth, BaseGame.GameWindowHeight, true);
