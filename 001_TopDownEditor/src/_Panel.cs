@@ -130,8 +130,8 @@ namespace TopDownEditor
             ShopSpecialisationDropdown.UpdateLocation(HeaderButton.Location.X, SelectTilesCheckbox.Location.Bottom);
             XAdjustCounter.UpdateLocation(HeaderButton.Location.X, ShopSpecialisationDropdown.Location.Bottom);
             YAdjustCounter.UpdateLocation(HeaderButton.Location.X, XAdjustCounter.Location.Bottom);
-            AdjustPositionButton.UpdateLocation(HeaderButton.Location.X, YAdjustCounter.Location.Bottom);
-            ReturnToSavedVersionButton.UpdateLocation(HeaderButton.Location.X, AdjustPositionButton.Location.Bottom);
+            ReturnToSavedVersionButton.UpdateLocation(HeaderButton.Location.X, YAdjustCounter.Location.Bottom);
+            AdjustPositionButton.UpdateLocation(HeaderButton.Location.X, ReturnToSavedVersionButton.Location.Bottom);
         }
     }
 
