@@ -660,6 +660,7 @@ namespace TopDownEditor
         /// </summary>
         void SetEditNewSimName()
         {
+            this.onlyNPCs = false;
             this.Setup(false);
             mode = SimEditMode.ENTER_NAME;
             this.enterName.Reset("");
