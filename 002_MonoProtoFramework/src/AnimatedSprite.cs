@@ -59,7 +59,11 @@ namespace MonoProtoFramework
             if (playbackdirection == PlaybackDirection.FORWARD)
                 currentframe = 0;
             else if (playbackdirection == PlaybackDirection.REVERSE)
+            {
                 currentframe = framecount - 1;
+                if (animatedtexture != null)
+                    MoveToLastFrame();
+            }
 
             framestillnext = framespeed;
 
@@ -142,13 +146,27 @@ namespace MonoProtoFramework
                         if (loop)
                         { // set back to end
                             currentframe = framecount - 1;
-                            // Jumps back to startimage, the position of the first frame, while
-                            // currentframe is set to the last index; reverse looping therefore
-                            // restarts on the sheet's first frame.
-                            currentimage.X = startimage.X;
-                            currentimage.Y = startimage.Y;
+                            // Jumps to the position of the last frame, matching currentframe.
+                            MoveToLastFrame();
                         }
                     }
+                }
+            }
+        }
+
+        // place the rectangle on the last frame, stepping the same way forward playback does
+        private void MoveToLastFrame()
+        {
+            currentimage.X = startimage.X;
+            currentimage.Y = startimage.Y;
+            for (int i = 1; i < framecount; i++)
+            {
+                if (currentimage.X + currentimage.Width < animatedtexture.Texture.Width)
+                    currentimage.X += currentimage.Width;
+                else
+                {
+                    currentimage.X = 0;
+                    currentimage.Y += currentimage.Height;
                 }
             }
         }
