@@ -36,7 +36,7 @@ namespace MonoProtoFramework
 
 		private WaveOutEvent SoundEffectFromFile(string path)
 		{
-			using (VorbisWaveReader _VorbisReader = new VorbisWaveReader(path))
+			VorbisWaveReader _VorbisReader = new VorbisWaveReader(path);
 			{
 				WaveOutEvent newEvent = new WaveOutEvent();
 				// Volume is fixed at 0.05 and pan at 0 (centre) for sound effects loaded this way.
