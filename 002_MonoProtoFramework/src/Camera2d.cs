@@ -242,6 +242,7 @@ namespace MonoProtoFramework
                 else {
                     Vector2 movevect = centerpos - MidPoint;
                     Vector2 movestepvect = VectorMath.GetVectorForAngleInDegreesAndLength(maxposchangeperframe.Value, VectorMath.GetAngleForVectorInDegrees(movevect, false));
+                    MidPoint = MidPoint + movestepvect;
                 }
             }
             else {
