@@ -137,8 +137,8 @@ namespace MonoProtoFramework
             // limit camera angle movement
             if (cameraArc > 90)
             { cameraArc = 90; }
-            else if (cameraArc < -90)
-            { cameraArc = -90; }
+            else if (cameraArc < -44)
+            { cameraArc = -44; }
 
             if (currentKeyboardState.IsKeyDown(Keys.Right))
             {
