@@ -464,6 +464,7 @@ namespace MonoProtoFramework
 
 		public List<PathPoint> path;
 		int currentPoint = 0;
+		bool startPending = false;
 
 		public CameraPlaybackPath() : base()
 		{
@@ -474,11 +475,13 @@ namespace MonoProtoFramework
 		{
 			base.PrepForPlayback();
 			currentPoint = 0;
+			startPending = true;
 		}
 		internal override void Update(CameraPlaybackMode playback)
 		{
 			if (playback == CameraPlaybackMode.PLAY || playback == CameraPlaybackMode.PLAY_LOOP)
 			{
+				startPending = false;
 				// Once past the last point playback stops, or restarts at 0 when looping;
 				// StartPlaybackTime is not reset, so the first segment may end at once.
 				if (currentPoint < path.Count)
@@ -511,9 +514,14 @@ namespace MonoProtoFramework
 			}
 			else if (playback == CameraPlaybackMode.REVERSE || playback == CameraPlaybackMode.REVERSE_LOOP)
 			{
+				if (startPending)
+				{
+					currentPoint = path.Count - 1;
+					startPending = false;
+				}
 				// Mirrors forward playback: it moves toward the previous point using the current
 				// point's duration and ends once the index drops below 0.
-				if (currentPoint >= 0)
+				if (currentPoint >= 0 && currentPoint < path.Count)
 				{
 					if (currentPoint != 0)
 					{
