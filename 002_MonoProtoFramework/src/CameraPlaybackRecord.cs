@@ -70,6 +70,7 @@ namespace MonoProtoFramework
                 case CameraPlaybackMode.REVERSE_LOOP:
                     // Index 0 is the stop point. Non-looping reverse stops there without drawing
                     // it, and looping reverse jumps back to the last point.
+                    if (currentPoint >= recordedPoints.Count && currentPoint > 0) currentPoint = recordedPoints.Count - 1;
                     if (currentPoint > 0)
                     {
                         BaseGame.camera.SetNewMidPoint(recordedPoints[currentPoint].X, recordedPoints[currentPoint].Y);
