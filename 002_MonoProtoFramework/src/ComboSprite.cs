@@ -223,7 +223,7 @@ namespace MonoProtoFramework
             }
             else if (currentComponent < 0)
             {
-                currentComponent = components.Count - 1;
+                currentComponent = Math.Max(0, components.Count - 1);
             }
         }
 
