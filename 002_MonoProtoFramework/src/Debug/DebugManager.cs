@@ -96,8 +96,8 @@ namespace MonoProtoFramework.Debug
             if (altervariablemode)
             {
                 // Rows that fit below the header with a 20-pixel bottom margin; e.g. a 720-pixel
-                // window gives (720 - 80 - 20) / 22 = 28 rows.
-                MAX_VARIABLES_ON_SCREEN = (BaseGame.GameWindowHeight - START_Y - 20) / SLIDER_TOTAL_HEIGHT;
+                // window gives (720 - 80 - 20) / 35 = 17 rows.
+                MAX_VARIABLES_ON_SCREEN = (BaseGame.GameWindowHeight - START_Y - 20) / SLIDER_GAP;
 
                 // Only visible sliders get input, so off-screen sliders cannot be changed by
                 // mouse.
@@ -530,9 +530,13 @@ namespace MonoProtoFramework.Debug
 
         internal void ClearVariables()
         {
-            // Only the dictionary is cleared; the name list and sliders keep their entries, and
-            // the index guards above skip any stale names.
+            // The dictionary, name list and sliders are cleared together, and the selection
+            // returns to the top.
             variabledictionary.Clear();
+            variableslist.Clear();
+            variable_sliders.Clear();
+            variableindex = 0;
+            firstonscreenvariable = 0;
         }
 	}
 }
