@@ -64,7 +64,7 @@ namespace MonoProtoFramework.Debug
                         activeState.InterpretLeft();
                         if (activeState.Parent != null)
                         {
-                            while (!activeState.Parent.IsChild(item))
+                            while (activeState.Parent != null && !activeState.Parent.IsChild(item))
                             {
                                 activeState.Parent.InterpretLeft();
                                 activeState = activeState.Parent;
@@ -243,6 +243,8 @@ namespace MonoProtoFramework.Debug
         public void ClearMenuItems()
         {
             menuItems.Clear();
+            highlightedoption = 0;
+            activeState = null;
         }
 
 		/// <summary>
