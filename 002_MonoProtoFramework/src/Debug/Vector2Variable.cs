@@ -55,7 +55,7 @@ namespace MonoProtoFramework.Debug
         }
         public override void SetPercent(double newpercent)
         {
-            Vector2 newvalue = (maxvalue - minvalue) * new Vector2(1f / (float)newpercent, 1f / (float)newpercent) + minvalue;
+            Vector2 newvalue = (maxvalue - minvalue) * new Vector2((float)newpercent, (float)newpercent) + minvalue;
             Value = newvalue;
         }
 
