@@ -54,7 +54,7 @@ namespace MonoProtoFramework.Debug
         }
         public override void SetPercent(double newpercent)
         {
-            Vector3 newvalue = (maxvalue - minvalue) * new Vector3(1f / (float)newpercent, 1f / (float)newpercent, 1f / (float)newpercent) + minvalue;
+            Vector3 newvalue = (maxvalue - minvalue) * new Vector3((float)newpercent, (float)newpercent, (float)newpercent) + minvalue;
             Value = newvalue;
         }
 
