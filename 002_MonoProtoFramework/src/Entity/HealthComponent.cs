@@ -93,11 +93,10 @@ namespace MonoProtoFramework.Entity
                     DOTs.Remove(dot);
                 }
 
-                // This only clamps. Dead and IsDying are set by CheckHealthState, which the DOT
-                // tick does not call.
-                if (Health < 0)
+                // CheckHealthState clamps to zero and sets Dead and IsDying.
+                if (Health <= 0)
                 {
-                    Health = 0;
+                    CheckHealthState();
                 }
             }
 
