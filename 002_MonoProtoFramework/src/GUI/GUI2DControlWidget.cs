@@ -68,7 +68,7 @@ namespace MonoProtoFramework.GUI
 
 		public void Draw(GameTime gameTime, BaseGame game, int xoffset = 0, int yoffset = 0)
 		{
-			game.DrawBaseGUITexture(buttonrect, controlRect, Color.Gray);
+			game.DrawBaseGUITexture(buttonrect, new Rectangle(controlRect.X + xoffset, controlRect.Y + yoffset, controlRect.Width, controlRect.Height), Color.Gray);
 			if (xAxisSelected || xAxisMouseOver)
 			{
 				game.DrawBaseGUITexture(xAxisrect, new Vector2(controlRect.X + xoffset, controlRect.Y + yoffset), Color.Yellow);
