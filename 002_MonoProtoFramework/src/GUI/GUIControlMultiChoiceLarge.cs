@@ -334,8 +334,8 @@ namespace MonoProtoFramework.GUI
         {
             if (EnableLeftRight)
             {
-                leftbutton.Active = !(index == 0);
-                rightbutton.Active = !(index == options.Length - 1);
+                leftbutton.Active = !(displayindex == 0);
+                rightbutton.Active = !(displayindex == options.Length - 1);
             }
         }
     }
