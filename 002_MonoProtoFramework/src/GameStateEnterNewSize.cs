@@ -118,14 +118,15 @@ namespace MonoProtoFramework
 		}
 		
 		/// <summary>
-		/// IgnoreChanges is not cleared here, so after one Cancel every later Accept still reads as
-		/// cancelled unless the owner clears it.
+		/// IgnoreChanges is cleared here, so an earlier Cancel does not make a later Accept read as
+		/// cancelled.
 		/// </summary>
 		public void Reset(int w, int h)
 		{
 			Width = w;
 			Height = h;
 			ReadyToGo = false;
+			IgnoreChanges = false;
 		}
 	}
 }
