@@ -142,7 +142,7 @@ namespace MonoProtoFramework
 
         public float Rotation { get { return rotation; } }
 
-        public Level2DPiece() { }
+        public Level2DPiece() { color = Color.White; }
         public Level2DPiece(Color color, Sprite s, bool hascollision)
         {
             // Random placement: X in 300..899, Y in 150..649.
@@ -210,7 +210,7 @@ namespace MonoProtoFramework
         {
             // The sprite origin is added so that destination acts as the top-left corner while
             // drawing rotates about the origin.
-            game.DrawSprite(sprite, destination + sprite.Origin, Color.White, rotation);
+            game.DrawSprite(sprite, destination + sprite.Origin, color, rotation);
         }
 
     }
