@@ -257,13 +257,12 @@ namespace MonoProtoFramework
 
                 textWriter.WriteStartAttribute("Version"); textWriter.WriteString(CURRENT_EMITTER_VERSION.ToString()); textWriter.WriteEndAttribute();
 
-                // Floats are written with the current culture but read back with
-                // BaseGame.parsingCulture, so a round trip relies on both using the same decimal
-                // separator.
-                textWriter.WriteStartAttribute("DirectionX"); textWriter.WriteString(direction.X.ToString()); textWriter.WriteEndAttribute();
-                textWriter.WriteStartAttribute("DirectionY"); textWriter.WriteString(direction.Y.ToString()); textWriter.WriteEndAttribute();
+                // Floats are written and read back with BaseGame.parsingCulture, so a round trip
+                // uses the same decimal separator.
+                textWriter.WriteStartAttribute("DirectionX"); textWriter.WriteString(direction.X.ToString(BaseGame.parsingCulture)); textWriter.WriteEndAttribute();
+                textWriter.WriteStartAttribute("DirectionY"); textWriter.WriteString(direction.Y.ToString(BaseGame.parsingCulture)); textWriter.WriteEndAttribute();
 
-                textWriter.WriteStartAttribute("DecayRate"); textWriter.WriteString(decayrate.ToString()); textWriter.WriteEndAttribute();
+                textWriter.WriteStartAttribute("DecayRate"); textWriter.WriteString(decayrate.ToString(BaseGame.parsingCulture)); textWriter.WriteEndAttribute();
 
                 textWriter.WriteStartAttribute("SourceX"); textWriter.WriteString(sourcerect.X.ToString()); textWriter.WriteEndAttribute();
                 textWriter.WriteStartAttribute("SourceY"); textWriter.WriteString(sourcerect.Y.ToString()); textWriter.WriteEndAttribute();
