@@ -31,17 +31,20 @@ namespace MonoProtoFramework
         /// call.
         /// </summary>
         private int currentPoint;
+        private bool startPending = false;
         public CameraPlaybackRecord() : base()
         {
 
         }
         /// <summary>
-        /// Playback always restarts from the first recorded point, whatever mode is used next.
+        /// Playback restarts from the first recorded point, or from the last when it starts in
+        /// reverse.
         /// </summary>
         internal override void PrepForPlayback()
         {
             base.PrepForPlayback();
             currentPoint = 0;
+            startPending = true;
         }
 
         /// <summary>
@@ -54,6 +57,7 @@ namespace MonoProtoFramework
             {
                 case CameraPlaybackMode.PLAY:
                 case CameraPlaybackMode.PLAY_LOOP:
+                    startPending = false;
                     // After the last point, PLAY holds the camera on it. PLAY_LOOP spends one
                     // frame resetting, then shows point 0 on the next call.
                     if (currentPoint < recordedPoints.Count)
@@ -70,6 +74,11 @@ namespace MonoProtoFramework
                 case CameraPlaybackMode.REVERSE_LOOP:
                     // Index 0 is the stop point. Non-looping reverse stops there without drawing
                     // it, and looping reverse jumps back to the last point.
+                    if (startPending)
+                    {
+                        currentPoint = recordedPoints.Count - 1;
+                        startPending = false;
+                    }
                     if (currentPoint >= recordedPoints.Count && currentPoint > 0) currentPoint = recordedPoints.Count - 1;
                     if (currentPoint > 0)
                     {
