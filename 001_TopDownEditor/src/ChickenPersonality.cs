@@ -61,7 +61,8 @@ namespace TopDownEditor
                 // again each time the countdown runs out.
                 ForcedSleepTimeRemaining = 2;
             }
-            else if (GameStatePlayGame.TimeOfDay >= sim.SleepTime && (sim.RiseTime < sim.SleepTime || GameStatePlayGame.TimeOfDay < sim.RiseTime))
+            else if (GameStatePlayGame.TimeOfDay >= sim.SleepTime && (sim.RiseTime < sim.SleepTime || GameStatePlayGame.TimeOfDay < sim.RiseTime)
+                || (sim.RiseTime < sim.SleepTime && GameStatePlayGame.TimeOfDay < sim.RiseTime))
             {
                 if (!sim.BrainOrders.IsTop<SimOrder_Sleep>())
                 {
