@@ -370,7 +370,8 @@ namespace TopDownEditor
                 ForcedSleepTimeRemaining = 2;
                 return;
             }
-            if (GameStatePlayGame.TimeOfDay >= sim.SleepTime && (sim.RiseTime < sim.SleepTime || GameStatePlayGame.TimeOfDay < sim.RiseTime))
+            if (GameStatePlayGame.TimeOfDay >= sim.SleepTime && (sim.RiseTime < sim.SleepTime || GameStatePlayGame.TimeOfDay < sim.RiseTime)
+                || (sim.RiseTime < sim.SleepTime && GameStatePlayGame.TimeOfDay < sim.RiseTime))
             {
                 if (!sim.BrainOrders.IsTop<SimOrder_Sleep>())
                 {
