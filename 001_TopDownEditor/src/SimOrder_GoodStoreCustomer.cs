@@ -18,6 +18,7 @@ namespace TopDownEditor
         /// </summary>
         int pausecount = -1;
         List<InteractableObject> podiums;
+        Component_Stall interestStall;
 
         internal int firstChoiceLootTable;
         internal bool chooseWindowDisplay;
@@ -176,6 +177,7 @@ namespace TopDownEditor
                                 //Note on the item that we're buying it here
                                 //This is so the player can edit based on priority or higher demand
                                 podiums[0].stall.FlaggedInterest++;
+                                interestStall = podiums[0].stall;
                                 myOrder.Price = podiums[0].stall.setPrice;
                                 myOrder.ItemID = podiums[0].stall.ItemToSell;
                                 // The base entry step is delayed until an item is committed, so
@@ -304,6 +306,16 @@ namespace TopDownEditor
             myOrder.Accepted = true;
         }
 
+        protected override void HandleCustomOnLeave()
+        {
+            // Interest not given back on another path is given back when the customer leaves.
+            if (interestStall != null)
+            {
+                interestStall.FlaggedInterest--;
+                interestStall = null;
+            }
+        }
+
         /// <summary>
         /// Gives back the interest counted at commit, but only if an item was actually committed.
         /// </summary>
@@ -312,6 +324,7 @@ namespace TopDownEditor
             if (myOrder != null && myOrder.ItemID != -1 && podiums.Count == 1 && podiums[0] != null)
             {
                 podiums[0].stall.FlaggedInterest--;
+                interestStall = null;
             }
         }
 
@@ -322,6 +335,7 @@ namespace TopDownEditor
             if (myOrder.ItemID != -1 && podiums.Count == 1 && podiums[0] != null)
             {
                 podiums[0].stall.FlaggedInterest--;
+                interestStall = null;
             }
         }
 
@@ -389,6 +403,7 @@ namespace TopDownEditor
                     podiums[0].stall.RemoveOneItem();
 
                     podiums[0].stall.FlaggedInterest--;
+                    interestStall = null;
                 }
 
                 //We bought it - let's close the books
