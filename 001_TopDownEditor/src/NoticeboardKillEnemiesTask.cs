@@ -122,7 +122,7 @@ namespace TopDownEditor
             // type all count down together.
             foreach (KillEnemiesTaskItem item in Items)
             {
-                if (item.EnemyType == message.Enemy.EntityType)
+                if (item.EnemyType == message.Enemy.EntityType && item.Remaining > 0)
                 {
                     item.Remaining--;
                 }
