@@ -32,7 +32,7 @@ namespace TopDownEditor
 
         public override string GetDetails()
         {
-            return SimManager.PermanentSimLookup[PersonID].Name + " to say " + LineID;
+            return (SimManager.PermanentSimLookup.TryGetValue(PersonID, out var sim) ? sim.Name : PersonID.ToString()) + " to say " + LineID;
         }
 
         public override bool IsConditionMet()
