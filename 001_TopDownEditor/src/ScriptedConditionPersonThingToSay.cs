@@ -31,7 +31,7 @@ namespace TopDownEditor
 
         public override string GetDetails()
         {
-            return SimManager.PermanentSimLookup[PersonID].Name + " ready to say " + LineID;
+            return (SimManager.PermanentSimLookup.TryGetValue(PersonID, out var sim) ? sim.Name : PersonID.ToString()) + " ready to say " + LineID;
         }
 
         public override bool IsConditionMet()
