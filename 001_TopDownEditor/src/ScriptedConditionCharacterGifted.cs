@@ -31,7 +31,7 @@ namespace TopDownEditor
 
         public override string GetDetails()
         {
-            return "Check when " + SimManager.PermanentSimLookup[PersonID].Name + " received gift " + LootManager.FullItemLookup[ItemID].Name;
+            return "Check when " + (SimManager.PermanentSimLookup.TryGetValue(PersonID, out var sim) ? sim.Name : PersonID.ToString()) + " received gift " + LootManager.FullItemLookup[ItemID].Name;
         }
 
         public override bool IsConditionMet()
