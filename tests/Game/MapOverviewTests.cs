@@ -1,4 +1,5 @@
 using System.IO;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using TopDownEditor;
@@ -31,7 +32,38 @@ namespace Tests.GameProgram
                 Assert.Equal(11, overview.allMaps.Count);
                 Assert.True(File.Exists("Data/Maps/World.xml"));
 
-                overview.SelectMap(overview.GetLevelIndexOf("Cowpat Farm"), true);
+                // A click selects Cowpat Farm and a right drag moves it: the overview stays, the
+                // right button's release ends the drag and opens no level.
+                OverviewMap cowpat = overview.GetSelectableMap("Cowpat Farm");
+                Point start = cowpat.OnScreenRect.Location;
+                Point at = ((BaseGame)driver.Game).ConvertToScreenSpace(cowpat.OnScreenRect.Center);
+                driver.Click(at);
+                Assert.Same(cowpat, overview.editingMap);
+                XDoTool("mousedown", "3");
+                for (int i = 0; i < 100 && Mouse.GetState().RightButton != ButtonState.Pressed; i++)
+                    driver.Frames(1);
+                for (int step = 1; step <= 6; step++)
+                {
+                    Mouse.SetPosition(at.X + step * 5, at.Y + step * 3);
+                    for (int i = 0; i < 100 && Mouse.GetState().Position != new Point(at.X + step * 5, at.Y + step * 3); i++)
+                        driver.Frames(1);
+                    driver.Frames(1);
+                }
+                XDoTool("mouseup", "3");
+                for (int i = 0; i < 100 && Mouse.GetState().RightButton != ButtonState.Released; i++)
+                    driver.Frames(1);
+                driver.Frames(3);
+                Assert.Null(GameStateGameModeEditor.currentMap);
+                Assert.False(overview.SelectedMap);
+                Assert.Equal(start + new Point(30, 18), cowpat.OnScreenRect.Location);
+
+                // A plain right click on the area opens its level.
+                XDoTool("mousedown", "3");
+                for (int i = 0; i < 100 && Mouse.GetState().RightButton != ButtonState.Pressed; i++)
+                    driver.Frames(1);
+                XDoTool("mouseup", "3");
+                for (int i = 0; i < 100 && Mouse.GetState().RightButton != ButtonState.Released; i++)
+                    driver.Frames(1);
                 driver.Frames(3);
                 Assert.Equal("Cowpat Farm", GameStateGameModeEditor.currentMap.MapName);
 
