@@ -50,6 +50,28 @@ namespace Tests.GameProgram
                     Assert.Contains(Field<IList>(GameStateGameModeEditor.editingPanel, "activePanels").Cast<object>(), p => p.GetType() == panels[mode]);
                 }
 
+                // The Misc panel, opened by its header: Load Saved Map lies clear of the minimap
+                // drawn below Adjust Position, and a click on it loads the level again.
+                PanelMisc misc = GameStateGameModeEditor.editingPanel.miscPanel;
+                driver.Click(misc.HeaderButton.Location.Center);
+                Rectangle loadSaved = Field<MonoProtoFramework.GUI.GUIControlButton>(misc, "ReturnToSavedVersionButton").Location;
+                Assert.False(loadSaved.Intersects(misc.map.maparea));
+                driver.Click(loadSaved.Center);
+                Assert.NotSame(map, GameStateGameModeEditor.currentMap);
+                map = GameStateGameModeEditor.currentMap;
+                driver.Click(misc.HeaderButton.Location.Center);
+
+                // Notes mode with three notes: the Misc panel starts right under the Project
+                // Tracking header and its three 20 px rows, and that header still folds it.
+                driver.Press(Keys.LeftControl, Keys.D6);
+                PanelProjectTracking tracking = GameStateGameModeEditor.editingPanel.projectTrackingPanel;
+                for (int i = 0; i < 3; i++)
+                    GameStateGameModeEditor.currentOverview.mouseoverMap.DevNotes.Add(new DevelopmentNote { Details = "Note " + i });
+                driver.Frames(2);
+                Assert.Equal(tracking.HeaderButton.Location.Bottom + 3 * 20, misc.HeaderButton.Location.Y);
+                driver.Click(tracking.HeaderButton.Location.Center);
+                Assert.Equal(tracking.HeaderButton.Location.Bottom, misc.HeaderButton.Location.Y);
+
                 // U leaves read-only mode, Home shows the map's top left. A tile is picked in the
                 // tile panel and painted on the map.
                 driver.Press(Keys.U);
