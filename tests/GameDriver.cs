@@ -116,7 +116,10 @@ namespace Tests
             Frames(2);
         }
 
-        private void FramesUntil(Func<bool> seen)
+        /// <summary>
+        /// Runs frames, at least one, until the game sees the pointer's new state (at most 5 s).
+        /// </summary>
+        public void FramesUntil(Func<bool> seen)
         {
             Stopwatch waited = Stopwatch.StartNew();
             do

@@ -230,8 +230,7 @@ namespace Tests.GameProgram
                 Mouse.SetPosition(460, 510);
                 driver.Frames(5);
                 XDoTool("mousedown", "1");
-                for (int i = 0; i < 100 && Mouse.GetState().LeftButton != ButtonState.Pressed; i++)
-                    driver.Frames(1);
+                driver.FramesUntil(() => Mouse.GetState().LeftButton == ButtonState.Pressed);
                 driver.Press(Keys.Escape);
                 Assert.Null(PanelLight.selectedLight);
                 XDoTool("mouseup", "1");

@@ -40,18 +40,16 @@ namespace Tests.GameProgram
                 driver.Click(at);
                 Assert.Same(cowpat, overview.editingMap);
                 XDoTool("mousedown", "3");
-                for (int i = 0; i < 100 && Mouse.GetState().RightButton != ButtonState.Pressed; i++)
-                    driver.Frames(1);
+                driver.FramesUntil(() => Mouse.GetState().RightButton == ButtonState.Pressed);
                 for (int step = 1; step <= 6; step++)
                 {
-                    Mouse.SetPosition(at.X + step * 5, at.Y + step * 3);
-                    for (int i = 0; i < 100 && Mouse.GetState().Position != new Point(at.X + step * 5, at.Y + step * 3); i++)
-                        driver.Frames(1);
+                    Point to = at + new Point(step * 5, step * 3);
+                    Mouse.SetPosition(to.X, to.Y);
+                    driver.FramesUntil(() => Mouse.GetState().Position == to);
                     driver.Frames(1);
                 }
                 XDoTool("mouseup", "3");
-                for (int i = 0; i < 100 && Mouse.GetState().RightButton != ButtonState.Released; i++)
-                    driver.Frames(1);
+                driver.FramesUntil(() => Mouse.GetState().RightButton == ButtonState.Released);
                 driver.Frames(3);
                 Assert.Null(GameStateGameModeEditor.currentMap);
                 Assert.False(overview.SelectedMap);
@@ -59,11 +57,9 @@ namespace Tests.GameProgram
 
                 // A plain right click on the area opens its level.
                 XDoTool("mousedown", "3");
-                for (int i = 0; i < 100 && Mouse.GetState().RightButton != ButtonState.Pressed; i++)
-                    driver.Frames(1);
+                driver.FramesUntil(() => Mouse.GetState().RightButton == ButtonState.Pressed);
                 XDoTool("mouseup", "3");
-                for (int i = 0; i < 100 && Mouse.GetState().RightButton != ButtonState.Released; i++)
-                    driver.Frames(1);
+                driver.FramesUntil(() => Mouse.GetState().RightButton == ButtonState.Released);
                 driver.Frames(3);
                 Assert.Equal("Cowpat Farm", GameStateGameModeEditor.currentMap.MapName);
 
