@@ -37,8 +37,8 @@ namespace MonoProtoFramework
             // Fixed one-sixtieth step, so one second lasts 60 updates whatever the real frame
             // rate.
             seconds -= 1f / 60f;
-            // Never reports removal; the manager keeps it until a collision hits.
-            return false;
+            // Reports removal once the lifespan has run out.
+            return seconds <= 0f;
         }
     }
 }
