@@ -69,7 +69,7 @@ namespace MonoProtoFramework
 					string line;
 					while ((line = sr.ReadLine()) != null) {
 						string[] split = line.Split('|');
-						if(split.Length != 0) {
+						if(split[0].Length != 0) {
 							// Add throws on a duplicate event name, so each name must appear once
 							// in the file.
 							eventsAndSounds.Add(split[0], new EventSoundDefinition(split));
@@ -197,6 +197,10 @@ namespace MonoProtoFramework
 				// Started at volume 0 so the fade rises from silence; the target defaults to 1
 				// when volume is -1.
 				SoundEffectInstance sound = SoundManager.eventsAndSounds[EventName].PlayLoopingSound(0);
+				if (sound == null)
+				{
+					return null;
+				}
 
 				SoundsToControl control = new SoundsToControl()
 				{
