@@ -508,9 +508,9 @@ namespace MonoProtoFramework
             }
             // Everything after this reads CurrentSpriteList and indexes the active list with the
             // current index. This guard returns when no list has been added yet, or when the index
-            // for the active selection mode is past the end of its list. It must stay ahead of the
+            // for the active selection mode is outside its list. It must stay ahead of the
             // first such access.
-            if (this.currentSpriteListIdx == -1 || (this.selectMode == SpriteSelectionMode.GENERATED && this.CurrentSpriteList.expandedSprites.Count <= this.CurrentGeneratedSpriteIndex) || (this.selectMode == SpriteSelectionMode.HAND_CREATED && this.CurrentSpriteList.sprites.Count <= this.CurrentSpriteIndex))
+            if (this.currentSpriteListIdx == -1 || (this.selectMode == SpriteSelectionMode.GENERATED && (this.CurrentGeneratedSpriteIndex < 0 || this.CurrentSpriteList.expandedSprites.Count <= this.CurrentGeneratedSpriteIndex)) || (this.selectMode == SpriteSelectionMode.HAND_CREATED && this.CurrentSpriteList.sprites.Count <= this.CurrentSpriteIndex))
             {
                 return;
             }
@@ -543,11 +543,11 @@ namespace MonoProtoFramework
                 {
                     this.CurrentSpriteList.sprites[this.CurrentSpriteIndex].Origin.Y--;
                 }
-                if (BaseGame.WasKeyPressed(Keys.A))
+                if (BaseGame.WasKeyPressed(Keys.A) && this.editMode != SpriteListEditMode.EDIT)
                 {
                     this.CurrentSpriteList.sprites[this.CurrentSpriteIndex].Origin.Y++;
                 }
-                if (BaseGame.WasKeyPressed(Keys.W))
+                if (BaseGame.WasKeyPressed(Keys.W) && this.editMode != SpriteListEditMode.EDIT)
                 {
                     this.CurrentSpriteList.sprites[this.CurrentSpriteIndex].Origin.X--;
                 }
@@ -576,11 +576,17 @@ namespace MonoProtoFramework
                     {
                         this.CurrentSpriteList.sprites.RemoveAt(this.CurrentSpriteIndex);
                         // After removing a sprite, the index is clamped so it still points inside
-                        // the list. Removing the last remaining sprite leaves it at -1.
+                        // the list. Removing the last remaining sprite leaves one blank sprite at 0.
                         if (this.CurrentSpriteIndex >= this.CurrentSpriteList.sprites.Count)
                         {
                             this.CurrentSpriteIndex = this.CurrentSpriteList.sprites.Count - 1;
                         }
+                        if (this.CurrentSpriteList.sprites.Count == 0)
+                        {
+                            this.CurrentSpriteList.sprites.Add(new Sprite());
+                            this.CurrentSpriteIndex = 0;
+                        }
+                        SetCurrentSpriteIndex(this.CurrentSpriteIndex);
                     }
                 }
                 if (this.editMode != SpriteListEditMode.EDIT)
@@ -628,6 +634,7 @@ namespace MonoProtoFramework
                             this.CurrentSpriteIndex = this.CurrentSpriteList.sprites.Count - 1;
                         }
                     }
+                    SetCurrentSpriteIndex(this.CurrentSpriteIndex);
                 }
                 if (BaseGame.WasKeyPressed(Keys.D0) && !BaseGame.IsCtrlDown() && this.currentSpriteListIdx < this.targetLists.Count - 1)
                 {
@@ -644,6 +651,7 @@ namespace MonoProtoFramework
                             this.CurrentSpriteIndex = this.CurrentSpriteList.sprites.Count - 1;
                         }
                     }
+                    SetCurrentSpriteIndex(this.CurrentSpriteIndex);
                 }
             }
             if (BaseGame.WasKeyPressed(Keys.S) && BaseGame.IsCtrlDown())
@@ -674,6 +682,9 @@ namespace MonoProtoFramework
             if (BaseGame.WasKeyPressed(Keys.F5))
             {
                 ToggleHandGenerated();
+                // The new mode's index may be outside its list (-1 with no generated sprites),
+                // and only the guard above checks it, from the next frame.
+                return;
             }
             BaseGame.CheckControllerCameraMove(false);
             BaseGame.CheckMouseCameraMove(BaseGame.GameWindowWidth);
@@ -1175,12 +1186,12 @@ namespace MonoProtoFramework
                 {
                     // Moving the left edge left grows Width by the same amount, so the right edge
                     // stays put. Example: bounds X=32,W=16 and a sprite at X=0 give X=0,W=48.
-                    bounds.Width += CurrentSpriteList.expandedSprites[index].sourcerect.X - bounds.X;
+                    bounds.Width += bounds.X - CurrentSpriteList.expandedSprites[index].sourcerect.X;
                     bounds.X = CurrentSpriteList.expandedSprites[index].sourcerect.X;
                 }
                 if (CurrentSpriteList.expandedSprites[index].sourcerect.Y < bounds.Y)
                 {
-                    bounds.Height += CurrentSpriteList.expandedSprites[index].sourcerect.Y - bounds.Y;
+                    bounds.Height += bounds.Y - CurrentSpriteList.expandedSprites[index].sourcerect.Y;
                     bounds.Y = CurrentSpriteList.expandedSprites[index].sourcerect.Y;
                 }
                 // Extends the right edge to the sprite's right edge. Example: bounds 0..48 and a
@@ -1223,7 +1234,11 @@ namespace MonoProtoFramework
 
         internal void MoveCameraToCurrentSprite()
         {
-            SetCurrentSpriteIndex(this.CurrentSpriteIndex);
+            // With no list added there is no sprite to move to.
+            if (this.currentSpriteListIdx != -1)
+            {
+                SetCurrentSpriteIndex(this.CurrentSpriteIndex);
+            }
         }
 
         private void TileRectModeUpdate()
@@ -1526,6 +1541,17 @@ namespace MonoProtoFramework
             {
                 return;
             }
+            if (targetLists.Count == 0)
+            {
+                game.DrawString("No sprite lists found!", new Vector2(BaseGame.GameWindowWidth / 2, 400), Color.Red, true);
+                return;
+            }
+            // Returns before any per-sprite drawing when the cached index is outside the active
+            // list.
+            if (this.spriteInfoIdx == -1 || this.listForInfo.Count <= this.spriteInfoIdx)
+            {
+                return;
+            }
             int maximagewidth = BaseGame.GetBackgroundTexture(listForInfo[spriteInfoIdx].OverallImageIndex).Width;
             int maximageheight = BaseGame.GetBackgroundTexture(listForInfo[spriteInfoIdx].OverallImageIndex).Height;
             if (this.editMode == SpriteListEditMode.GENERATE)
@@ -1541,16 +1567,6 @@ namespace MonoProtoFramework
                     }
                 }
                 game.DrawBackgroundTexture(listForInfo[spriteInfoIdx].OverallImageIndex, Vector2.Zero, Color.White * 0.4f);
-            }
-            if (targetLists.Count == 0)
-            {
-                game.DrawString("No sprite lists found!", new Vector2(BaseGame.GameWindowWidth / 2, 400), Color.Red, true);
-            }
-            // Returns before any per-sprite drawing when the cached index is outside the active
-            // list.
-            if (this.spriteInfoIdx == -1 || this.listForInfo.Count <= this.spriteInfoIdx)
-            {
-                return;
             }
             if (this.rotateDemo)
             {
@@ -1831,7 +1847,8 @@ namespace MonoProtoFramework
                     game.DrawString("Backspace to remove current sprite", new Vector2(info_x, HELPSTRING_START_Y + 300), fontcolor);
                     game.DrawString("& to create a sprite from the selected ones (rectangle using extents)", new Vector2(info_x, HELPSTRING_START_Y + 320), fontcolor);
                 }
-                if (this.info)
+                // Like Draw, shows nothing of a sprite with no list or with the index outside it.
+                if (this.info && targetLists.Count > 0 && this.spriteInfoIdx != -1 && this.listForInfo.Count > this.spriteInfoIdx)
                 {
                     game.DrawColoredRectangle(new Rectangle(info2_x - 10, 0, 350, 230), Color.Black);
                     game.DrawString("(F2) Info", new Vector2(info2_x, 10), fontcolor);
