@@ -82,11 +82,9 @@ namespace MonoProtoFramework
                 // case the editor still returns to browsing.
                 if(!string.IsNullOrWhiteSpace(NewTagName) && !AllTags.Contains(NewTagName))
                 {
-                    // The renamed tag is moved to the end of AllTags. Every tag after
-                    // editingTagIdx therefore shifts down by one, and assigned indices no longer
-                    // point to the same names.
-                    AllTags.RemoveAt(editingTagIdx);
-                    AllTags.Add(NewTagName);
+                    // The renamed tag keeps its place in AllTags, so assigned indices still
+                    // point to the same tags.
+                    AllTags[editingTagIdx] = NewTagName;
                     NewTagName = "";
                     TagFilterName = "";
                     RefreshFilteredTags();
