@@ -67,6 +67,10 @@ namespace Tests.Framework
                 Vector2 view = BaseGame.camera.MidPoint;
                 driver.Press(Keys.F11);
                 Assert.True(BaseGame.IsInSpriteEditorMode());
+                // Minus on the only hand-made sprite (F5 shows those) leaves a blank one in its place.
+                driver.Press(Keys.F5);
+                driver.Press(Keys.OemMinus);
+                Assert.Single(BaseGame.allSprites.sprites);
                 driver.Press(Keys.F11);
                 Assert.False(BaseGame.IsInSpriteEditorMode());
                 // Leaving the sprite list editor gives back the view it was opened over.
