@@ -99,20 +99,22 @@ namespace Tests
         }
 
         /// <summary>
-        /// Clicks the left button at a point of the game window. The pointer is put there through
+        /// Clicks the left (or the right) button at a point of the game window. The pointer is put there through
         /// MonoGame, since the window here may miss the X server's motion events and then learns
         /// the position only from the press, one frame too late for the game's world position;
         /// the button goes through the X server, which takes it a moment later, so each step
         /// waits, frame by frame, until the game sees it.
         /// </summary>
-        public void Click(Point inWindow)
+        public void Click(Point inWindow, bool right = false)
         {
+            string button = right ? "3" : "1";
+            Func<ButtonState> state = () => right ? Mouse.GetState().RightButton : Mouse.GetState().LeftButton;
             Mouse.SetPosition(inWindow.X, inWindow.Y);
             FramesUntil(() => Mouse.GetState().Position == inWindow);
-            XDoTool("mousedown", "1");
-            FramesUntil(() => Mouse.GetState().LeftButton == ButtonState.Pressed);
-            XDoTool("mouseup", "1");
-            FramesUntil(() => Mouse.GetState().LeftButton == ButtonState.Released);
+            XDoTool("mousedown", button);
+            FramesUntil(() => state() == ButtonState.Pressed);
+            XDoTool("mouseup", button);
+            FramesUntil(() => state() == ButtonState.Released);
             Frames(2);
         }
 

@@ -71,6 +71,16 @@ namespace Tests.Framework
                 driver.Press(Keys.F5);
                 driver.Press(Keys.OemMinus);
                 Assert.Single(BaseGame.allSprites.sprites);
+                // Renaming a tag (right click, type, Enter) keeps it in its place in the tag
+                // editor, so the tags given to the sprite keep their names.
+                driver.Press(Keys.T);
+                driver.Click(new Point(395, 160));       // Tag 3
+                driver.Click(new Point(595, 160));       // Tag 5
+                driver.Click(new Point(195, 160), true); // Tag 1
+                driver.Type("x");
+                driver.Press(Keys.Enter);
+                Assert.Equal(new[] { "Tag 3", "Tag 5" }, BaseGame.allSprites.GetTagsForSprite(0));
+                driver.Press(Keys.T);
                 driver.Press(Keys.F11);
                 Assert.False(BaseGame.IsInSpriteEditorMode());
                 // Leaving the sprite list editor gives back the view it was opened over.

@@ -32,6 +32,8 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), false, () => new Game1()))
             {
+                // Blank lines in the sound list are skipped as it loads.
+                File.AppendAllText("Data/AllSounds.txt", "\n\n");
                 driver.Frames(3);
                 Assert.IsType<GameStatePlayGame>(Field<GameStateBase>(driver.Game, "currentGameState"));
                 Assert.Equal("Willowdown Farm", GameStatePlayGame.currentMap.MapName);

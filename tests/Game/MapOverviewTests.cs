@@ -56,10 +56,7 @@ namespace Tests.GameProgram
                 Assert.Equal(start + new Point(30, 18), cowpat.OnScreenRect.Location);
 
                 // A plain right click on the area opens its level.
-                XDoTool("mousedown", "3");
-                driver.FramesUntil(() => Mouse.GetState().RightButton == ButtonState.Pressed);
-                XDoTool("mouseup", "3");
-                driver.FramesUntil(() => Mouse.GetState().RightButton == ButtonState.Released);
+                driver.Click(at + new Point(30, 18), true);
                 driver.Frames(3);
                 Assert.Equal("Cowpat Farm", GameStateGameModeEditor.currentMap.MapName);
 
