@@ -99,11 +99,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// Clicks the left (or the right) button at a point of the game window. The pointer is put there through
-        /// MonoGame, since the window here may miss the X server's motion events and then learns
-        /// the position only from the press, one frame too late for the game's world position;
-        /// the button goes through the X server, which takes it a moment later, so each step
-        /// waits, frame by frame, until the game sees it.
+        /// Clicks the left (or the right) button at a point of the game window. The pointer is put
+        /// there through MonoGame, since the window here may miss the X server's motion events and
+        /// then learns the position only from the press, one frame too late for the game's world
+        /// position; the button goes through the X server, which takes it a moment later, so each
+        /// step waits, frame by frame, until the game sees it.
         /// </summary>
         public void Click(Point inWindow, bool right = false)
         {
