@@ -1,161 +1,205 @@
-using System;
-using System.Linq;
-
 using MonoProtoFramework;
-
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 using Microsoft.Xna.Framework;
-using System.Xml.Serialization;
 
 namespace TopDownEditor
 {
     /// <summary>
-    /// XmlInclude lets the serializer write and read ItemRequest through the abstract base type.
+    /// A bundle of requests for TargetSimID, completed when every request reports completed.
     /// </summary>
-    [XmlInclude(typeof(ItemRequest))]
-    public abstract class NoticeboardRequest
+    public class NoticeboardRequestTask : NoticeboardTask
     {
-        internal abstract bool IsCompleted();
-        internal abstract bool RequiresItem(int itemID);
+        public string Key;
+        public List<NoticeboardRequest> requests = new List<NoticeboardRequest>();
+        public ItemRequestRarity RandomItemRarity;
 
-        internal abstract int GetRequestBrassWorth();
+        // The sim who will receive the request.
+        public int SimID = -1;
 
-        internal abstract void LogComplete();
-    }
-
-    public class ItemRequest : NoticeboardRequest
-    {
-        public int UID;
-        public int StarRating = 1;
-        public int Count = 1;
-        public int Given;
-
-        public int Requester;
-
-        public ItemRequestRarity Rarity;
-        public FilterForItems? ItemFilter;
-        public ItemTrait? HasTrait;
-        public PickupType? PickupType;
-
-        public CookingRequestType? CookingRequestType;
-        public int? CookingRequestSpecificItemID;
-
-        public int GiftedItemStarRating = -1;
-        public int GiftedItemID = -1;
-
-        public ItemRequest()
+        public int TargetSimID
         {
-            
+            get { return SimID != -1 ? SimID : TaskGiverID; }
+        }
+
+        public NoticeboardRequestTask() : base()
+        {
+            SuppressTaskUpdate = true;
+        }
+
+        public NoticeboardRequestTask(int triggerUID) : base(triggerUID)
+        {
+            SuppressTaskUpdate = true;
         }
 
         /// <summary>
-        /// Copies only identity and progress; rarity, filter, trait, type, cooking and gifted-item
-        /// fields go back to their defaults.
+        /// Each request is cast to ItemRequest and its UID read without a null check, so every
+        /// entry must be an ItemRequest. A single request uses unindexed placeholders, while
+        /// several requests get the index i.
         /// </summary>
-        public ItemRequest(ItemRequest existing)
+        protected override string InternalGetFavourText(string text)
         {
-            UID = existing.UID;
-            StarRating = existing.StarRating;
-            Count = existing.Count;
-            Given = existing.Given;
-            Requester = existing.Requester;
+            if (requests.Count <= 0)
+                return text;
+
+            if (requests.Count == 1)
+            {
+                ItemRequest request = requests[0] as ItemRequest;
+                text = NoticeboardTaskManager.ItemTextReplace(text, request.UID);
+            }
+            else
+            {
+                for (int i = 0; i < requests.Count; i++)
+                {
+                    ItemRequest request = requests[i] as ItemRequest;
+                    text = NoticeboardTaskManager.ItemTextReplace(text, request.UID, i);
+                }
+            }
+            return text;
         }
 
-        internal override bool IsCompleted()
+        internal override string InternalGetStoryTaskText(string text)
         {
-            return Count <= Given;
+            return InternalGetFavourText(text);
+        }
+
+        internal override TriggerTaskType GetTaskType()
+        {
+            return TriggerTaskType.Big_Request;
+        }
+
+        protected override string InternalGetTaskDisplayText()
+        {
+            // An empty or whitespace Key falls back to "Big Request".
+            return string.IsNullOrWhiteSpace(Key) ? "Big Request" : Key;
+        }
+
+        protected override string InternalGetNoticeboardText()
+        {
+            return string.IsNullOrWhiteSpace(Key) ? "Big Request" : Key;
+        }
+
+        internal override bool RequiresItemDelivery()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Pinned text contains the full description, which runs to one line per request.
+        /// </summary>
+        protected override string InternalGetPinnedTaskText()
+        {
+            return GetTaskDisplayText() + "\n" + GetDisplayDescription();
+        }
+
+        internal override void LogTaskComplete()
+        {
+            for (int i = 0; i < requests.Count; i++)
+            {
+                requests[i].LogComplete();
+            }
+        }
+
+        protected override string InternalGetDisplayDescription()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.Append(SimManager.PermanentSimLookup[TargetSimID].Name);
+            sb.Append(" " + TextManager.Get("BigRequest_AfterTheFollowing"));
+            for (int i = 0; i < requests.Count; i++)
+            {
+                sb.Append(requests[i].ToString());
+                sb.Append("\n");
+            }
+            return sb.ToString();
+        }
+
+        internal override int GetMapID()
+        {
+            ScriptSimBase target = SimManager.GetSimFromPermOrTempLists(TargetSimID);
+            if (target == null) return base.GetMapID();
+            return target.AssociatedLevel;
+        }
+
+        /// <summary>
+        /// Leads only to a region unless the player is already on the target's level, or when the
+        /// target cannot be found.
+        /// </summary>
+        internal override bool ShouldOnlyLeadToRegion()
+        {
+            ScriptSimBase target = SimManager.GetSimFromPermOrTempLists(TargetSimID);
+            if (target == null) return true;
+            return !(GameStatePlayGame.GetCurrentMapID() == target.AssociatedLevel);
+        }
+
+        /// <summary>
+        /// Points to the target home's postbox, or to Vector2.Zero when the target or the postbox
+        /// is missing.
+        /// </summary>
+        internal override Vector2 GetExactThatterwayTarget()
+        {
+            ScriptSimBase target = SimManager.GetSimFromPermOrTempLists(TargetSimID);
+            if (target == null) return Vector2.Zero;
+            InteractableObject io = GameStatePlayGame.FindInteractableOfTypeForHomeID(InteractType.Postbox, target.AssociatedHome);
+            if (io == null) return Vector2.Zero;
+            return io.GetNavPoint().ToVector2();
+        }
+
+        /// <summary>
+        /// Once completed it stays completed. An empty request list completes at once.
+        /// </summary>
+        internal override void Update()
+        {
+            if (Completed) return;
+            Completed = true;
+            for (int i = 0; i < requests.Count; i++)
+            {
+                if (!requests[i].IsCompleted())
+                    Completed = false;
+            }
+        }
+
+        public override bool OnGiftRecievedFromUI(ItemLookup itemType, int starRating, int quantity)
+        {
+            return HandleGift(itemType, starRating, quantity);
+        }
+
+        /// <summary>
+        /// The gift goes only to the first ItemRequest that needs the item. Quantity adds to Given,
+        /// and the gifted ID and rating replace earlier values. Passing false means the task itself
+        /// is not completed here.
+        /// </summary>
+        public bool HandleGift(ItemLookup itemType, int starRating, int quantity)
+        {
+            foreach (NoticeboardRequest request in requests)
+            {
+                if (request is ItemRequest)
+                {
+                    if (request.RequiresItem((int)itemType))
+                    {
+                        ItemRequest ir = request as ItemRequest;
+                        HandleGiftComplete(itemType, starRating, false);
+                        ir.GiftedItemID = (int)itemType;
+                        ir.GiftedItemStarRating = starRating;
+                        ir.Given += quantity;
+                        return true;
+                    }
+                }
+            }
+
+            return false;
         }
 
         internal override bool RequiresItem(int itemID)
         {
-            // Each set criterion must also pass; unset ones are skipped, so a request with none
-            // accepts any item.
-            bool result = true;
-
-            //cooking specific
-            if (CookingRequestType.HasValue)
+            for (int i = 0; i < requests.Count; i++)
             {
-                // Uses the indexer, so an item ID missing from the lookup throws on cooking
-                // requests, while the filter and type checks below just skip it.
-                PickupableObject theItem = LootManager.FullItemLookup[itemID];
-                result = NoticeboardCookingTask.IsCorrectTypeOfFood(itemID, CookingRequestType.Value, theItem, CookingRequestSpecificItemID, HasTrait);
+                if (requests[i].RequiresItem(itemID))
+                    return true;
             }
 
-            // Filter
-            if (result && ItemFilter.HasValue && LootManager.FullItemLookup.TryGetValue(itemID, out PickupableObject theItem2))
-            {
-                result = Component_Inventory.MatchesFilter(theItem2, ItemFilter.Value);
-            }
-
-            // Type
-            if (result && PickupType.HasValue && LootManager.FullItemLookup.TryGetValue(itemID, out PickupableObject theItem3))
-            {
-                result = theItem3.typeOfPickup == PickupType;
-            }
-
-            if (result && HasTrait.HasValue)
-            {
-                ItemTraitDetails details = ItemTraitManager.GetTraitInfoForItem(itemID);
-                if (details == null)
-                {
-                    result = false;
-                } 
-                else
-                {
-                    result = details.itemTraits.Contains(HasTrait.Value);
-                }
-            }
-
-            // Rarity
-            if (result && Rarity != 0)
-            {
-                result = ItemMatchesRarity(Rarity, itemID);
-            }
-
-            // Uid
-            if (result && UID > 0)
-            {
-                // A UID above zero pins the exact item, and the request also stops accepting once
-                // Given reaches Count.
-                result = itemID == UID && Count > Given;
-            }
-
-            return result;
-        }
-
-        public static bool ItemMatchesRarity(ItemRequestRarity rarity, int itemID)
-        {
-            if (rarity == ItemRequestRarity.Common)
-            {
-                return PickupableObject.GetRarity((ItemLookup)itemID) == PickupRarity.Common;
-            }
-            else if (rarity == ItemRequestRarity.Rare)
-            {
-                return PickupableObject.GetRarity((ItemLookup)itemID) == PickupRarity.Rare;
-            }
-            else if (rarity == ItemRequestRarity.Fae)
-            {
-                return LootManager.IsFaeItem((ItemLookup)itemID);
-            }
-
-            return true;
-        }
-
-        internal override void LogComplete()
-        {
-            GameStatePlayGame.log.AddEntry(LogEntryType.REQUEST_COMPLETE, Requester, UID, StarRating, this.Count);
-        }
-
-        public override string ToString()
-        {
-            if (NewUI.Settings.NoticeBoard) return StringCache.GetItemTag(UID, StarRating > 1 ? (int?)StarRating : null) + " - " + Given + "/" + Count;
-            return LootManager.FullItemLookup[UID].Name + " (" + Given + "/" + Count + ")";
-        }
-
-        internal override int GetRequestBrassWorth()
-        {
-            // Value of one item at StarRating, times Count; for example a worth of 12 at that
-            // rating and Count 3 gives 36.
-            return LootManager.FullItemLookup[UID].GetRewardPriceBasedOnRating(StarRating) * Count;
+            return false;
         }
     }
 }
