@@ -86,11 +86,11 @@ namespace TopDownEditor
 				return;
 
 			var offset = GetMinimapOffset();
-			// The map sits in the bottom-right corner despite the variable name. MinimapRect is
-			// set here, so mouse hits use the last drawn position.
-			var topRight = new Point(BaseGame.GameWindowRect.Width - MinimapSize.X, BaseGame.GameWindowHeight - MinimapSize.Y);
+			// The map sits in the bottom-right corner. MinimapRect is set here, so mouse hits use
+			// the last drawn position.
+			var minimapLocation = new Point(BaseGame.GameWindowRect.Width - MinimapSize.X, BaseGame.GameWindowHeight - MinimapSize.Y);
 
-			MinimapRect = new Rectangle(topRight, MinimapSize);
+			MinimapRect = new Rectangle(minimapLocation, MinimapSize);
 			game.DrawColoredRectangle(MinimapRect, BackgroundColor);
 
 			foreach (var b in Parent.Behaviours)
@@ -104,7 +104,7 @@ namespace TopDownEditor
 				var behaviourPos = bPos * Scale;
 				var behaviourSize = b.EditorBounds.Size.ToVector2() * Scale;
 
-				var rect = new Rectangle(topRight + behaviourPos.ToPoint(), behaviourSize.ToPoint());
+				var rect = new Rectangle(minimapLocation + behaviourPos.ToPoint(), behaviourSize.ToPoint());
 				game.DrawColoredRectangle(rect, bgColor);
 			}
 
@@ -112,7 +112,7 @@ namespace TopDownEditor
 			var cameraPos = (Parent.Camera.Position * new Point(-1) + offset).ToVector2() * Scale;
 			var cameraSize = BaseGame.GameWindowRect.Size.ToVector2() * Scale;
 
-			var cameraRect = new Rectangle(topRight + cameraPos.ToPoint(), cameraSize.ToPoint());
+			var cameraRect = new Rectangle(minimapLocation + cameraPos.ToPoint(), cameraSize.ToPoint());
 
 
 			// Clips the camera rectangle to the map edges.

@@ -41,9 +41,9 @@ namespace TopDownEditor
 
         public override void Update(GameTime gameTime)
         {
-            // The flag really means "not moving"; in that case the movement component is updated
-            // after the base update, because the movement state updates it itself.
-            bool wasUpdateMovingCalled = false;
+            // When not moving, the movement component is updated after the base update; while
+            // moving, the movement state updates it itself.
+            bool notMoving = false;
             if (CurrentState is SimStateMovement)
             {
                 // While moving, orders still get a chance to react, such as choosing a new
@@ -51,11 +51,11 @@ namespace TopDownEditor
                 SimOrderState?.UpdateWhileMoving();
             }
             else
-                wasUpdateMovingCalled = true;
+                notMoving = true;
 
             base.Update(gameTime);
 
-            if (wasUpdateMovingCalled)
+            if (notMoving)
             {
                 Sim.moveComp.Update();
             }

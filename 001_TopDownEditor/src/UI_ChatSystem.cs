@@ -933,9 +933,9 @@ namespace TopDownEditor
                     if (!stoppedDueAge)
                     {
                         int unknownBirthdayNPC = GetNPCWithUnknownInfo(InfoType.BIRTHDAY, npcInteract.GetAssociatedRegion());
-                        // Despite its name, this is an item/rating pair for the NPC's item filter.
-                        // X = -1 means nothing is unknown.
-                        Point unknownBirthdayOfAnyNPC = ItemRatingManager.GetUnknownItemInfoTier1(npcInteract.GetNPCItemFilter());
+                        // An item/rating pair for the NPC's item filter. X = -1 means nothing is
+                        // unknown.
+                        Point unknownItemRating = ItemRatingManager.GetUnknownItemInfoTier1(npcInteract.GetNPCItemFilter());
                         if (rando < 60 && unknownBirthdayNPC != -1)
                         {
                             ScriptSim_NPC otherNPC;
@@ -951,10 +951,10 @@ namespace TopDownEditor
                             }
                             GameStatePlayGame.player.AddKnownInfo(SimManager.PermanentSimLookup[unknownBirthdayNPC] as ScriptSim_NPC, InfoType.BIRTHDAY);
                         }
-                        else if (rando < 80 && unknownBirthdayOfAnyNPC.X != -1)
+                        else if (rando < 80 && unknownItemRating.X != -1)
                         {
-                            ResponseText = GetLineAboutItem(unknownBirthdayOfAnyNPC);
-                            GameStatePlayGame.saveData.PlayerData.AddKnownItemRatingInfo(unknownBirthdayOfAnyNPC);
+                            ResponseText = GetLineAboutItem(unknownItemRating);
+                            GameStatePlayGame.saveData.PlayerData.AddKnownItemRatingInfo(unknownItemRating);
                         }
                         else if (rando < 95)
                         {
