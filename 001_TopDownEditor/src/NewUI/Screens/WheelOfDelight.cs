@@ -84,62 +84,62 @@ namespace TopDownEditor.NewUI.Screens
 			// 2, 6} give the order 2, 1, 0 (6 segments, then 2, then 4). On a tie the lower index
 			// wins, because the comparisons are strict.
 			List<int> list = GameStatePlayGame.player.ui_Wheel.GenerateSegmentCount();
-			List<int> list2 = new List<int>();
-			bool flag = true;
-			while (list2.Count < list.Count)
+			List<int> runOrder = new List<int>();
+			bool pickLargest = true;
+			while (runOrder.Count < list.Count)
 			{
-				int num = -1;
+				int nextIndex = -1;
 				for (int j = 0; j < list.Count; j++)
 				{
-					if (!list2.Contains(j) && (num == -1 || (flag && list[j] > list[num]) || (!flag && list[j] < list[num])))
+					if (!runOrder.Contains(j) && (nextIndex == -1 || (pickLargest && list[j] > list[nextIndex]) || (!pickLargest && list[j] < list[nextIndex])))
 					{
-						num = j;
+						nextIndex = j;
 					}
 				}
-				list2.Add(num);
-				flag = !flag;
+				runOrder.Add(nextIndex);
+				pickLargest = !pickLargest;
 			}
 			int segment_count = 0;
-			for (int k = 0; k < list2.Count; k++)
+			for (int k = 0; k < runOrder.Count; k++)
 			{
-				int num2 = list2[k];
-				for (int l = 0; l < list[num2]; l++)
+				int resultIndex = runOrder[k];
+				for (int l = 0; l < list[resultIndex]; l++)
 				{
-					segments[segment_count].SetColor(PLACEHOLDER_COLOURS[num2], (WheelResult)num2);
+					segments[segment_count].SetColor(PLACEHOLDER_COLOURS[resultIndex], (WheelResult)resultIndex);
 					segment_count++;
 				}
-				if (list[num2] > 0)
+				if (list[resultIndex] > 0)
 				{
 					// The icon sits at the middle of its run. A run of 4 segments ending at
 					// segment 10 centres on 8, so the angle is 8 / 32 * 2π = π/2.
-					new WheelOfDelight.Icon(this, wheel, (WheelResult)num2, (segment_count - (float)list[num2] / 2) / 32f * 6.28318548f);
+					new WheelOfDelight.Icon(this, wheel, (WheelResult)resultIndex, (segment_count - (float)list[resultIndex] / 2) / 32f * MathHelper.TwoPi);
 				}
 			}
 			ticker = new UISprite(this, "UI/WheelOfDelight", "ticker", new Point(150, 8));
 			ticker.Sprite.SetOrigin(6f, 6f);
-			UISprite uisprite = new UISprite(this, "UI/WheelOfDelight", "outer", new Point(150, 150));
-			uisprite.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
-			UISprite uisprite2 = new UISprite(this, "UI/WheelOfDelight", "inner", new Point(152, 149));
-			uisprite2.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
-			uiSim = new UISim(uisprite2, theLuckySim, new Point(-12, -12), true, UISim.Types.Avatar, UISim.Outlines.None, null, false);
+			UISprite outer = new UISprite(this, "UI/WheelOfDelight", "outer", new Point(150, 150));
+			outer.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
+			UISprite inner = new UISprite(this, "UI/WheelOfDelight", "inner", new Point(152, 149));
+			inner.Sprite.SetOrigin(MonoProtoFramework.NewSprites.NewSprite.Origins.MiddleCenter);
+			uiSim = new UISim(inner, theLuckySim, new Point(-12, -12), true, UISim.Types.Avatar, UISim.Outlines.None, null, false);
 			notches = new List<UISprite>(32);
-			for (int num3 = 0; num3 < 32; num3++)
+			for (int notchIndex = 0; notchIndex < 32; notchIndex++)
 			{
-				UISprite uisprite3 = new UISprite(this, "UI/WheelOfDelight", "notch", new Point(150, 150));
-				uisprite3.Sprite.SetOrigin(3f, 132f);
-				notches.Add(uisprite3);
+				UISprite notch = new UISprite(this, "UI/WheelOfDelight", "notch", new Point(150, 150));
+				notch.Sprite.SetOrigin(3f, 132f);
+				notches.Add(notch);
 			}
 			this.pressable = base.AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.WalkTowards, null, UIFeature_Pressable.MouseClicks.LMB, UIFeature_Pressable.ActiveModes.Both, false, null, false, null), true) as UIFeature_Pressable;
 			this.pressable.DownClicked += this.MouseDown;
 			this.dragVelocities = new List<float>();
 			this.autoSpin = new UI_ControlHint(this.Root, UIRoot.Corners.BottomLeft, "UI_WheelOfDelight_Auto", UIManagerBase.Actions.WalkTowards, null, false, false, false, UIControlHintBase.Modes.FreeOneKey, null, null);
-			UISprite uisprite4 = new UISprite(this, "UI/WheelOfDelight", "arrows", new Point(0, 96));
-			this.arrowIcon = uisprite4.Align(UIElementBase.Aligns.Center) as UISprite;
+			UISprite arrows = new UISprite(this, "UI/WheelOfDelight", "arrows", new Point(0, 96));
+			this.arrowIcon = arrows.Align(UIElementBase.Aligns.Center) as UISprite;
 			// The random friction is between 0 and 0.0000199 per frame. It varies where the wheel
 			// finally stops.
-			this.randomFriction = (float)BaseGame.randgenerator.Next(200) / 10000000f;
+			this.randomFriction = BaseGame.randgenerator.Next(200) / 10000000f;
 			// The wheel starts at a random whole-degree angle.
-			this.rotation = MathHelper.ToRadians((float)BaseGame.randgenerator.Next(360));
+			this.rotation = MathHelper.ToRadians(BaseGame.randgenerator.Next(360));
 		}
 		
 		private void MouseDown()
@@ -177,7 +177,7 @@ namespace TopDownEditor.NewUI.Screens
 			// This is the rotation in degrees from before this frame's update. The ticker loop
 			// below interpolates from it to the new angle, so a fast spin cannot jump over a notch
 			// between frames.
-			float num = MathHelper.ToDegrees(this.rotation) % 360f;
+			float previousDegrees = MathHelper.ToDegrees(this.rotation) % 360f;
 			this.arrowIcon.Visible = false;
 			if (this.state == WheelOfDelight.States.Idle)
 			{
@@ -203,22 +203,22 @@ namespace TopDownEditor.NewUI.Screens
 				this.autoSpin.Visible = false;
 				// This is 5.625 degrees in radians (π/32), half a segment. It is the rest angle
 				// the thumbstick pulls the wheel back toward.
-				float num2 = 5.625f / 180f * 3.14159274f;
-				float num3 = GameStatePlayGame.keybindings.PrimaryThumbstick().X;
+				float restAngle = 5.625f / 180f * MathHelper.Pi;
+				float stickX = GameStatePlayGame.keybindings.PrimaryThumbstick().X;
 				// The wheel returns to Idle only when the stick is centred, was centred last
 				// frame, and the wheel has eased back to the rest angle.
-				if (Math.Abs(num3) < 0.01f && Math.Abs(this.thumbstickLimit) < 0.01f && Math.Abs(this.rotation - this.baseRotation - num2) < 0.01f)
+				if (Math.Abs(stickX) < 0.01f && Math.Abs(this.thumbstickLimit) < 0.01f && Math.Abs(this.rotation - this.baseRotation - restAngle) < 0.01f)
 				{
 					this.state = WheelOfDelight.States.Idle;
 				}
 				else
 				{
-					this.thumbstickLimit = num3;
-					float num4 = this.rotation;
+					this.thumbstickLimit = stickX;
+					float previousRotation = this.rotation;
 					// Each frame the rotation eases 10% of the way toward the stick-driven target.
 					// The per-frame change becomes the velocity.
-					this.rotation += (this.baseRotation - num3 + num2 - this.rotation) * 0.1f;
-					this.velocity = this.rotation - num4;
+					this.rotation += (this.baseRotation - stickX + restAngle - this.rotation) * 0.1f;
+					this.velocity = this.rotation - previousRotation;
 					if (this.velocity < 0f)
 					{
 						this.spinDirection = false;
@@ -231,12 +231,12 @@ namespace TopDownEditor.NewUI.Screens
 					// boost of up to 0.05 rad/frame in the direction of travel.
 					if (this.rotation - this.baseRotation >= 0f && this.velocity < -0.05f)
 					{
-						this.velocity -= (float)BaseGame.randgenerator.Next(250) / 1000f / 5f;
+						this.velocity -= BaseGame.randgenerator.Next(250) / 1000f / 5f;
 						this.ActivateSpin();
 					}
 					if (this.rotation - this.baseRotation <= 0f && this.velocity > 0.05f)
 					{
-						this.velocity += (float)BaseGame.randgenerator.Next(250) / 1000f / 5f;
+						this.velocity += BaseGame.randgenerator.Next(250) / 1000f / 5f;
 						this.ActivateSpin();
 					}
 				}
@@ -248,20 +248,20 @@ namespace TopDownEditor.NewUI.Screens
 				// The wheel follows the mouse angle relative to the angle at which it was grabbed,
 				// offset from the rotation it had in Idle.
 				this.rotation = this.baseRotation + VectorMath.AngleBetween(this.Position.Center.ToVector2(), this.MousePosition.ToVector2()) - this.clickAngle;
-				float num5 = this.rotation - rotation;
+				float delta = this.rotation - rotation;
 				// The mouse angle wraps around, so a small movement across the seam can look like
 				// nearly ±2π. This folds the delta back into [-π, π].
-				if (num5 > 3.14159274f)
+				if (delta > MathHelper.Pi)
 				{
-					num5 -= 6.28318548f;
+					delta -= MathHelper.TwoPi;
 				}
-				if (num5 < -3.14159274f)
+				if (delta < -MathHelper.Pi)
 				{
-					num5 += 6.28318548f;
+					delta += MathHelper.TwoPi;
 				}
 				// Velocity is the mean of the last 10 clamped frame deltas. This smooths out
 				// jitter at the moment the mouse is released.
-				this.dragVelocities.Add(MathHelper.Clamp(num5, -0.5f, 0.5f));
+				this.dragVelocities.Add(MathHelper.Clamp(delta, -0.5f, 0.5f));
 				if (this.dragVelocities.Count > 10)
 				{
 					this.dragVelocities.RemoveAt(0);
@@ -271,11 +271,11 @@ namespace TopDownEditor.NewUI.Screens
 				{
 					while (enumerator.MoveNext())
 					{
-						float num6 = enumerator.Current;
-						this.velocity += num6;
+						float dragVelocity = enumerator.Current;
+						this.velocity += dragVelocity;
 					}
 				}
-				this.velocity /= (float)this.dragVelocities.Count;
+				this.velocity /= this.dragVelocities.Count;
 				if (this.velocity > 0.001f)
 				{
 					this.spinDirection = true;
@@ -315,7 +315,7 @@ namespace TopDownEditor.NewUI.Screens
 					this.ActivateSpin();
 					// The launch speed is between 0 and (1 + 1) / 5 = 0.4 rad/frame.
 					// UpdateSpinning still caps the per-frame movement at 0.08.
-					this.velocity = (this.autoWindUp + (float)BaseGame.randgenerator.Next(1000) / 1000f) / 5f;
+					this.velocity = (this.autoWindUp + BaseGame.randgenerator.Next(1000) / 1000f) / 5f;
 					this.spinDirection = true;
 					this.baseRotation = this.rotation;
 				}
@@ -369,14 +369,14 @@ namespace TopDownEditor.NewUI.Screens
 			}
 			for (int i = 0; i < this.notches.Count; i++)
 			{
-				this.notches[i].Rotation = this.rotation + MathHelper.Lerp(0f, 6.28318548f, (float)i / (float)this.notches.Count);
+				this.notches[i].Rotation = this.rotation + MathHelper.Lerp(0f, MathHelper.TwoPi, (float)i / this.notches.Count);
 			}
-			bool flag = false;
+			bool hitPeg = false;
 			// The ticker is sampled at 4 points between the old and new angle: j / 3 gives 0, 1/3,
 			// 2/3 and 1.
 			for (int j = 0; j < 4; j++)
 			{
-				this.angleForTicker = MathHelper.Lerp(num, MathHelper.ToDegrees(this.rotation) % 360f, (float)j / 3f);
+				this.angleForTicker = MathHelper.Lerp(previousDegrees, MathHelper.ToDegrees(this.rotation) % 360f, j / 3f);
 				while (this.angleForTicker < 0f)
 				{
 					this.angleForTicker += 360f;
@@ -391,12 +391,12 @@ namespace TopDownEditor.NewUI.Screens
 					if (this.angleForTicker > 0.9f)
 					{
 						this.ticker.Rotation = (-this.angleForTicker + 0.9f) * 2.5f;
-						flag = true;
+						hitPeg = true;
 					}
 					else if (this.angleForTicker < 0.2f)
 					{
 						this.ticker.Rotation = (this.angleForTicker + 0.1f) * -2.5f;
-						flag = true;
+						hitPeg = true;
 					}
 					else
 					{
@@ -423,12 +423,12 @@ namespace TopDownEditor.NewUI.Screens
 					if (this.angleForTicker < 0.2f)
 					{
 						this.ticker.Rotation = (this.angleForTicker - 0.2f) * -4f;
-						flag = true;
+						hitPeg = true;
 					}
 					else if (this.angleForTicker > 0.9)
 					{
 						this.ticker.Rotation = 0.8f;
-						flag = true;
+						hitPeg = true;
 					}
 					else
 					{
@@ -449,7 +449,7 @@ namespace TopDownEditor.NewUI.Screens
 					}
 				}
 			}
-			if (flag && !this.playedSound)
+			if (hitPeg && !this.playedSound)
 			{
 				// Faster spins give a higher separation value, capped at 0.25. The volume also
 				// scales with speed, except during the Auto wind-up, where it is fixed.
@@ -558,7 +558,7 @@ namespace TopDownEditor.NewUI.Screens
 		
 		private float DistanceFromTop(float angle)
 		{
-			return Math.Abs(angle - 1.57079637f);
+			return Math.Abs(angle - MathHelper.PiOver2);
 		}
 		
 		private void UpdateSpinning()
@@ -624,19 +624,19 @@ namespace TopDownEditor.NewUI.Screens
 			{
 				// This is the centre of the segment as a fraction of a full turn, plus the wheel's
 				// rotation. For example, segment 7 at zero rotation gives 7.5 / 32 * 2π ≈ 1.47.
-				float num = (float)this.number + 0.5f;
-				num /= 32f;
-				num *= 6.28318548f;
-				float num2 = num + this.Sprite.Rotation;
-				while (num2 >= 6.28318548f)
+				float centreAngle = this.number + 0.5f;
+				centreAngle /= 32f;
+				centreAngle *= MathHelper.TwoPi;
+				float angle = centreAngle + this.Sprite.Rotation;
+				while (angle >= MathHelper.TwoPi)
 				{
-					num2 -= 6.28318548f;
+					angle -= MathHelper.TwoPi;
 				}
-				while (num2 < 0f)
+				while (angle < 0f)
 				{
-					num2 += 6.28318548f;
+					angle += MathHelper.TwoPi;
 				}
-				return num2;
+				return angle;
 			}
 			
 			public void Flash()
@@ -699,11 +699,11 @@ namespace TopDownEditor.NewUI.Screens
 			
 			protected override void Update()
 			{
-				float num = 3.14159274f;
+				float halfTurn = MathHelper.Pi;
 				// The icon orbits at a radius of 200 around the centre of the window, offset by π
 				// from its segment angle. It is turned a further π/2 so that it faces outward.
-				this.icon.OverridenPosition = BaseGame.CameraWindowRect.Center.ToVector2() + VectorMath.Move(this.rotator.Rotation + this.angleOffset + num, 200f);
-				this.icon.Rotation = 1.57079637f + this.rotator.Rotation + this.angleOffset + num;
+				this.icon.OverridenPosition = BaseGame.CameraWindowRect.Center.ToVector2() + VectorMath.Move(this.rotator.Rotation + this.angleOffset + halfTurn, 200f);
+				this.icon.Rotation = MathHelper.PiOver2 + this.rotator.Rotation + this.angleOffset + halfTurn;
 			}
 			
 			private UISprite rotator;
