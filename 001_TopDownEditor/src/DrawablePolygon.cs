@@ -37,7 +37,7 @@ namespace TopDownEditor
 
         /// <summary>
         /// Two walks around the closed outline: the first measures the perimeter in 1-unit steps,
-        /// the second places a dot every num3 units in 0.1-unit steps. The sprite lists only grow,
+        /// the second places a dot every dotGap units in 0.1-unit steps. The sprite lists only grow,
         /// so sprites from a longer earlier outline stay in the lists and are still drawn by Draw.
         /// </summary>
         public void Update(bool andAddDrawObjects = true)
@@ -45,38 +45,38 @@ namespace TopDownEditor
             // Nodes[0] must exist. Each walk starts here, and the last node wraps back to node 0,
             // so the outline is always closed.
             Vector2 lastPosition = this.polygon.Nodes[0].Position;
-            float num1 = 0.0f;
+            float perimeter = 0.0f;
             for (int nodeIndex = 0; nodeIndex < this.polygon.Nodes.Count; ++nodeIndex)
             {
                 Vector2 position = this.polygon.Nodes[nodeIndex == this.polygon.Nodes.Count - 1 ? 0 : nodeIndex + 1].Position;
-                while ((double)Vector2.Distance(lastPosition, position) > 1.0)
+                while (Vector2.Distance(lastPosition, position) > 1.0)
                 {
                     lastPosition += VectorMath.Move(VectorMath.AngleBetween(lastPosition, position), 1f);
-                    ++num1;
+                    ++perimeter;
                 }
             }
-            // If the perimeter is shorter than dotSpacing, num2 is 0, num3 becomes infinity and no
+            // If the perimeter is shorter than dotSpacing, dotCount is 0, dotGap becomes infinity and no
             // dot is ever placed.
-            int num2 = (int)((double)num1 / (double)this.dotSpacing);
-            // num3 is the actual gap, so the dots spread evenly over the perimeter. Example: a
+            int dotCount = (int)((double)perimeter / this.dotSpacing);
+            // dotGap is the actual gap, so the dots spread evenly over the perimeter. Example: a
             // perimeter of 410 with dotSpacing 40 gives 10 dots, 41 units apart.
-            float num3 = num1 / (float)num2;
-            // num4 gives back the dot count (about num2), so index / num4 runs from 0 to 1 over
+            float dotGap = perimeter / dotCount;
+            // dotsAround gives back the dot count (about dotCount), so index / dotsAround runs from 0 to 1 over
             // the ring.
-            float num4 = num1 / num3;
-            float num5 = 0.0f;
+            float dotsAround = perimeter / dotGap;
+            float sinceLastDot = 0.0f;
             int index = 0;
             for (int nodeIndex = 0; nodeIndex < this.polygon.Nodes.Count; ++nodeIndex)
             {
                 Vector2 position = this.polygon.Nodes[nodeIndex == this.polygon.Nodes.Count - 1 ? 0 : nodeIndex + 1].Position;
-                while ((double)Vector2.Distance(lastPosition, position) > 0.100000001490116)
+                while (Vector2.Distance(lastPosition, position) > 0.100000001490116)
                 {
                     lastPosition += VectorMath.Move(VectorMath.AngleBetween(lastPosition, position), 0.1f);
-                    num5 += 0.1f;
-                    if (num5 >= num3)
+                    sinceLastDot += 0.1f;
+                    if (sinceLastDot >= dotGap)
                     {
-                        num5 -= num3;
-                        float num6;
+                        sinceLastDot -= dotGap;
+                        float bob;
                         if (this.sprites.Count < index + 1)
                         {
                             SpriteIDraw spriteIdraw = new SpriteIDraw("OvalZone", this.sprite, 2f);
@@ -93,12 +93,12 @@ namespace TopDownEditor
                         }
                         // The lerp to 4π gives two full sine waves around the ring. rotate / 10
                         // shifts the phase each frame, so the waves travel around the outline.
-                        num6 = (float)(Math.Sin((double)(MathHelper.Lerp(0.0f, 12.56637f, (float)index / num4) + (float)this.rotate / 10f)) * (double)this.bobAmount);
-                        this.sprites[index].height = this.height + (int)Math.Round((double)num6);
+                        bob = (float)(Math.Sin(MathHelper.Lerp(0.0f, 12.56637f, index / dotsAround) + this.rotate / 10f) * this.bobAmount);
+                        this.sprites[index].height = this.height + (int)Math.Round(bob);
                         // The dot is lifted by the height, plus twice the bob amount so it never
                         // dips down to the shadow. The bob offset is subtracted so that a greater
                         // sort height also appears higher on screen.
-                        this.sprites[index].sprite.SetPosition(lastPosition + new Vector2(0.0f, (float)-this.height - (float)(this.bobAmount * 2) - (float)(int)Math.Round((double)num6)));
+                        this.sprites[index].sprite.SetPosition(lastPosition + new Vector2(0.0f, (float)-this.height - this.bobAmount * 2 - (int)Math.Round(bob)));
                         this.spriteShadows[index].height = 0;
                         this.spriteShadows[index].sprite.SetPosition(lastPosition);
                         this.spriteShadows[index].sprite.Color = Color.Black * 0.3f;

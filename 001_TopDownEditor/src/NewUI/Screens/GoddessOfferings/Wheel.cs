@@ -48,26 +48,26 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 				this.goddessOfferings.SetBowl();
 			}
 			// The target angle is selected/6 of a full turn; for example, selected = 2 gives 2π/3.
-			float num = (float)this.selected / 6f * 2f * 3.14159274f;
+			float targetAngle = this.selected / 6f * 2f * MathHelper.Pi;
 			if (!this.bump)
 			{
-				if (this.angle < num)
+				if (this.angle < targetAngle)
 				{
 					// The wheel eases in at 15% of the remaining gap per frame, but never by less
 					// than 0.07 rad, so it always arrives and snaps exactly onto the target.
-					this.angle += Math.Max((num - this.angle) * 0.15f, 0.07f);
-					if (this.angle >= num)
+					this.angle += Math.Max((targetAngle - this.angle) * 0.15f, 0.07f);
+					if (this.angle >= targetAngle)
 					{
-						this.angle = num;
+						this.angle = targetAngle;
 						this.bump = true;
 					}
 				}
-				else if (this.angle > num)
+				else if (this.angle > targetAngle)
 				{
-					this.angle += Math.Min((num - this.angle) * 0.15f, -0.07f);
-					if (this.angle <= num)
+					this.angle += Math.Min((targetAngle - this.angle) * 0.15f, -0.07f);
+					if (this.angle <= targetAngle)
 					{
-						this.angle = num;
+						this.angle = targetAngle;
 						this.bump = true;
 					}
 				}
@@ -77,23 +77,23 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 			if (this.bump)
 			{
 				this.lerpAngle = Math.Min(this.lerpAngle + 0.08f, 1f);
-				this.angle = num + (float)Math.Sin((double)this.lerpAngle * 3.14159274) / 20f * (float)this.lastDirection;
+				this.angle = targetAngle + (float)Math.Sin(this.lerpAngle * 3.14159274) / 20f * this.lastDirection;
 			}
 			// Only the offset from the target is drawn, so the wheel sprite wobbles but does not
 			// visibly turn. The goddess sprites do use the full angle.
-			this.renderAngle = this.angle - num;
+			this.renderAngle = this.angle - targetAngle;
 			for (int i = 0; i < 6; i++)
 			{
 				// Each goddess sits 112 px out, half a slot (π/6) past the slot boundary, with
 				// slots π/3 apart.
-				Vector2 vector = VectorMath.Move(this.angle + 1.04719758f * ((float)i + 0.5f), 112f);
-				this.goddesses[i].Offset.Location = new Point((int)Math.Round((double)vector.X), (int)Math.Round((double)vector.Y));
+				Vector2 goddessOffset = VectorMath.Move(this.angle + 1.04719758f * (i + 0.5f), 112f);
+				this.goddesses[i].Offset.Location = new Point((int)Math.Round(goddessOffset.X), (int)Math.Round(goddessOffset.Y));
 			}
 		}
 
 		protected override void DrawUnique(BaseGame game, Color color)
 		{
-			this.sprite.Draw(base.ScaledPosition.Center.ToVector2(), Color.White, this.renderAngle, this.sprite.Origin, new Vector2((float)UIElementBase.Scale.X, (float)UIElementBase.Scale.X), SpriteEffects.None, null, true);
+			this.sprite.Draw(base.ScaledPosition.Center.ToVector2(), Color.White, this.renderAngle, this.sprite.Origin, new Vector2(UIElementBase.Scale.X, UIElementBase.Scale.X), SpriteEffects.None, null, true);
 		}
 
 		private float angle;
