@@ -341,7 +341,7 @@ namespace TopDownEditor.NewUI
 			{
 				return;
 			}
-			float time = (float)buttonCount * 0.15f;
+			float time = buttonCount * 0.15f;
 			float x = 0f;
 			float y = 0f;
 			switch (alt)
@@ -368,30 +368,30 @@ namespace TopDownEditor.NewUI
 						// The fixed +2 shifts the sprite from its base position; the cosine term
 						// adds up to 2 pixels of travel in the push direction, negated for left
 						// and up.
-						Offset.X = originalOffset.X + 2 + (int)Math.Round((double)(x * -2f));
+						Offset.X = originalOffset.X + 2 + (int)Math.Round(x * -2f);
 						break;
 					case Alts.RightStickDown:
 						sprites = RightStick_Down;
-						Offset.Y = originalOffset.Y + 2 + (int)Math.Round((double)(x * 2f));
+						Offset.Y = originalOffset.Y + 2 + (int)Math.Round(x * 2f);
 						break;
 					case Alts.LeftStick_Right:
 						sprites = LeftStick_Right;
-						Offset.X = originalOffset.X + 2 + (int)Math.Round((double)(x * 2f));
+						Offset.X = originalOffset.X + 2 + (int)Math.Round(x * 2f);
 						break;
 					case Alts.LeftStick_Up:
 						sprites = LeftStick_Up;
-						Offset.Y = originalOffset.Y + 2 + (int)Math.Round((double)(x * -2f));
+						Offset.Y = originalOffset.Y + 2 + (int)Math.Round(x * -2f);
 						break;
 					case Alts.LeftStick_Down:
 						sprites = LeftStick_Down;
-						Offset.Y = originalOffset.Y + 2 + (int)Math.Round((double)(x * 2f));
+						Offset.Y = originalOffset.Y + 2 + (int)Math.Round(x * 2f);
 						break;
 					}
 					// Index is round(0.33 + x/2) with x in [-1, 1]: x = -1 gives round(-0.17) = 0
 					// (neutral), x = 1 gives round(0.83) = 1 (pushed), so the push frame shows
 					// while the cosine is above about 0.34. Both indexes stay inside the two-entry
 					// arrays.
-					spriteButton.SetSprite("UI/Buttons", sprites[(int)Math.Round((double)(0.33f + x / 2f))]);
+					spriteButton.SetSprite("UI/Buttons", sprites[(int)Math.Round(0.33f + x / 2f)]);
 				}
 				if (!(time > (float)Math.PI * 3f))
 				{
@@ -409,10 +409,10 @@ namespace TopDownEditor.NewUI
 					Finished = true;
 				}
 				x = (float)Math.Cos(x);
-				Offset.X = originalOffset.X + (int)Math.Round((double)(x * 4f));
+				Offset.X = originalOffset.X + (int)Math.Round(x * 4f);
 				// (1 + x) / 2 * 2 maps x in [-1, 1] to an index of 0 to 2, so the three frames
 				// left, neutral and right follow the sprite's offset.
-				spriteButton.SetSprite("UI/Buttons", LeftStick_Horizontal[(int)Math.Round((double)((1f + x) / 2f * 2f))]);
+				spriteButton.SetSprite("UI/Buttons", LeftStick_Horizontal[(int)Math.Round((1f + x) / 2f * 2f)]);
 				break;
 			case Alts.LeftStickCircle:
 				x = time * 0.5f - (float)Math.PI;
@@ -422,11 +422,11 @@ namespace TopDownEditor.NewUI
 				}
 				// Each quarter turn of the phase picks the matching pushed sprite, in the order
 				// right, down, left, up, while the offset traces the same circle.
-				spriteButton.SetSprite("UI/Buttons", LeftStick_Circle[((int)Math.Round((double)(x / ((float)Math.PI / 2f))) % 4 + 4) % 4]);
+				spriteButton.SetSprite("UI/Buttons", LeftStick_Circle[((int)Math.Round(x / ((float)Math.PI / 2f)) % 4 + 4) % 4]);
 				y = (float)Math.Sin(x);
 				x = (float)Math.Cos(x);
-				Offset.X = originalOffset.X + (int)Math.Round((double)(x * 4f));
-				Offset.Y = originalOffset.Y + (int)Math.Round((double)(y * 4f));
+				Offset.X = originalOffset.X + (int)Math.Round(x * 4f);
+				Offset.Y = originalOffset.Y + (int)Math.Round(y * 4f);
 				break;
 			case Alts.RightStickCircle:
 				x = time * 0.5f - (float)Math.PI;
@@ -439,8 +439,8 @@ namespace TopDownEditor.NewUI
 				// circle.
 				y = (float)Math.Sin(x);
 				x = (float)Math.Cos(x);
-				Offset.X = originalOffset.X + (int)Math.Round((double)(x * 4f));
-				Offset.Y = originalOffset.Y + (int)Math.Round((double)(y * 4f));
+				Offset.X = originalOffset.X + (int)Math.Round(x * 4f);
+				Offset.Y = originalOffset.Y + (int)Math.Round(y * 4f);
 				spriteButton.SetSprite("UI/Buttons", "rightstick_neutral");
 				break;
 			}
@@ -551,7 +551,7 @@ namespace TopDownEditor.NewUI
 			{
 				// Moving starts only after frame 60, and angle grows 0.075 per frame, so one full
 				// cycle (2*pi) ends near frame 144, when Finished stops further updates.
-				float angle = (float)(mouseCount - 60) * 0.075f;
+				float angle = (mouseCount - 60) * 0.075f;
 				switch (MouseMotion)
 				{
 				case MouseMotions.Horizontal:
