@@ -41,10 +41,10 @@ namespace MonoProtoFramework
             // Built with max set to the recipe count; Refresh resets the max to the item count,
             // since the value is a result item index. Refresh should run before editing.
             this.resultEditCounter = new MonoProtoFramework.GUI.GUIControlCounter(new Microsoft.Xna.Framework.Rectangle(450, 115, 150, 25), "", 0, 0, TopDownEditor.RecipeManager.recipes.Count);
-            this.uiControls.Add((GUIControlBase)this.returntoeditorButton);
-            this.uiControls.Add((GUIControlBase)this.resultEditCounter);
-            this.uiControls.Add((GUIControlBase)this.createnewButton);
-            this.uiControls.Add((GUIControlBase)this.saveButton);
+            this.uiControls.Add(this.returntoeditorButton);
+            this.uiControls.Add(this.resultEditCounter);
+            this.uiControls.Add(this.createnewButton);
+            this.uiControls.Add(this.saveButton);
             this.returntoeditorButton.Clicked += new MonoProtoFramework.GUI.GUIControlButton.EventHandler(this.ReturnToEditorButton_Clicked);
             this.createnewButton.Clicked += new MonoProtoFramework.GUI.GUIControlButton.EventHandler(this.CreateNewButton_Clicked);
             this.saveButton.Clicked += new MonoProtoFramework.GUI.GUIControlButton.EventHandler(this.SaveButton_Clicked);
@@ -116,16 +116,16 @@ namespace MonoProtoFramework
             this.mouseHoverIdx = -1;
             // Cell layout must match DrawOverlay: cell i sits in row i/12, column i%12. Example:
             // i=13 is row 1, column 1, at x=170, y=245.
-            for (int index1 = 0; index1 < ITEMS_LISTED_ON_SCREEN; ++index1)
+            for (int cellIndex = 0; cellIndex < ITEMS_LISTED_ON_SCREEN; ++cellIndex)
             {
-                int index2 = this.lootIdx + index1;
-                int num1 = index1 / ITEMS_PER_ROW;
-                int num2 = index1 % ITEMS_PER_ROW;
-                if (index2 < TopDownEditor.LootManager.FullItemList.Count)
+                int itemIndex = this.lootIdx + cellIndex;
+                int row = cellIndex / ITEMS_PER_ROW;
+                int column = cellIndex % ITEMS_PER_ROW;
+                if (itemIndex < TopDownEditor.LootManager.FullItemList.Count)
                 {
-                    Rectangle rectangle = new Rectangle(100 + num2 * WIDTH_PER_ITEM, START_Y + num1 * HEIGHT_PER_ITEM, ITEM_SIZE, ITEM_SIZE);
-                    if (BaseGame.mouseInput.MousePosition.Intersects(rectangle))
-                        this.mouseHoverIdx = index2;
+                    Rectangle cellRect = new Rectangle(100 + column * WIDTH_PER_ITEM, START_Y + row * HEIGHT_PER_ITEM, ITEM_SIZE, ITEM_SIZE);
+                    if (BaseGame.mouseInput.MousePosition.Intersects(cellRect))
+                        this.mouseHoverIdx = itemIndex;
                 }
             }
             // The hover index is an index into the full item list, not the cell number, so it is
@@ -143,30 +143,30 @@ namespace MonoProtoFramework
         internal void DrawOverlay(BaseGame game)
         {
             game.DrawColoredRectangle(BaseGame.GameWindowRect, Color.White);
-            for (int index1 = 0; index1 < ITEMS_LISTED_ON_SCREEN; ++index1)
+            for (int cellIndex = 0; cellIndex < ITEMS_LISTED_ON_SCREEN; ++cellIndex)
             {
-                int index2 = this.lootIdx + index1;
-                int num1 = index1 / ITEMS_PER_ROW;
-                int num2 = index1 % ITEMS_PER_ROW;
-                if (index2 >= TopDownEditor.LootManager.FullItemList.Count)
+                int itemIndex = this.lootIdx + cellIndex;
+                int row = cellIndex / ITEMS_PER_ROW;
+                int column = cellIndex % ITEMS_PER_ROW;
+                if (itemIndex >= TopDownEditor.LootManager.FullItemList.Count)
                     break;
-                TopDownEditor.PickupableObject fullItem = TopDownEditor.LootManager.FullItemList[index2];
-                Rectangle rectangle = new Rectangle(100 + num2 * WIDTH_PER_ITEM, START_Y + num1 * HEIGHT_PER_ITEM, ITEM_SIZE, ITEM_SIZE);
+                TopDownEditor.PickupableObject fullItem = TopDownEditor.LootManager.FullItemList[itemIndex];
+                Rectangle cellRect = new Rectangle(100 + column * WIDTH_PER_ITEM, START_Y + row * HEIGHT_PER_ITEM, ITEM_SIZE, ITEM_SIZE);
                 // Ingredient cells are green with full-opacity sprites; the others are red with
                 // faded sprites.
-                bool flag = TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].ContainsItemID(index2);
-                game.DrawColoredRectangle(rectangle, flag ? Color.Green : Color.Red);
-                if (this.mouseHoverIdx == index2)
+                bool isIngredient = TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].ContainsItemID(itemIndex);
+                game.DrawColoredRectangle(cellRect, isIngredient ? Color.Green : Color.Red);
+                if (this.mouseHoverIdx == itemIndex)
                 {
-                    game.DrawRectOutline(Color.Gold, rectangle, 3f);
-                    game.DrawString(fullItem.Name, new Vector2((float)rectangle.X, (float)rectangle.Bottom), Color.Black, false);
+                    game.DrawRectOutline(Color.Gold, cellRect, 3f);
+                    game.DrawString(fullItem.Name, new Vector2(cellRect.X, cellRect.Bottom), Color.Black, false);
                 }
                 // The sprite is inset 10 px on each side of the 60 px cell, giving a 40 px icon.
-                rectangle.X += 10;
-                rectangle.Y += 10;
-                rectangle.Width = ITEM_SIZE - 20;
-                rectangle.Height = ITEM_SIZE - 20;
-                game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(fullItem.spriteIdx), rectangle, Color.White * (flag ? 1f : 0.3f));
+                cellRect.X += 10;
+                cellRect.Y += 10;
+                cellRect.Width = ITEM_SIZE - 20;
+                cellRect.Height = ITEM_SIZE - 20;
+                game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(fullItem.spriteIdx), cellRect, Color.White * (isIngredient ? 1f : 0.3f));
             }
             game.DrawString("Recipe #" + (object)(this.CurrentRecipeComboIdx + 1) + " of " + (object)TopDownEditor.RecipeManager.recipes.Count, new Vector2(200f, 80f), Color.Black, false);
             game.DrawString(TopDownEditor.RecipeManager.recipes[this.CurrentRecipeComboIdx].GetResultName(), new Vector2(200f, 118f), Color.Black, false);
