@@ -12,11 +12,11 @@ namespace TopDownEditor
 		/// </summary>
 		public static Vector2 GetPointOnCircle(Vector2 position, float radius, int index, int numPoints)
 		{
-			float num = 6.28318548f / (float)numPoints * (float)index;
-			Vector2 zero = Vector2.Zero;
-			zero.X = (float)Math.Cos((double)num) * radius + position.X;
-			zero.Y = (float)Math.Sin((double)num) * radius + position.Y;
-			return zero;
+			float angle = MathHelper.TwoPi / numPoints * index;
+			Vector2 point = Vector2.Zero;
+			point.X = (float)Math.Cos(angle) * radius + position.X;
+			point.Y = (float)Math.Sin(angle) * radius + position.Y;
+			return point;
 		}
 	}
 }

@@ -13,27 +13,27 @@ namespace TopDownEditor
             Name = place.HintTag;
         }
 
-        internal override void Draw(BaseGame game, Vector2 vector2, ColumnType colType)
+        internal override void Draw(BaseGame game, Vector2 location, ColumnType colType)
         {
             switch (colType)
             {
                 case ColumnType.Level:
                     // Throws if the place's level is missing from MapLookup.
-                    game.DrawStyledString(GameStateGameModeEditor.currentOverview.MapLookup[place.Level].LevelName, vector2, TextStyleEnum.Title1, TextAlignment.Left, null);
+                    game.DrawStyledString(GameStateGameModeEditor.currentOverview.MapLookup[place.Level].LevelName, location, TextStyleEnum.Title1, TextAlignment.Left, null);
                     break;
                 case ColumnType.Location:
-                    game.DrawStyledString(GameStateGameModeEditor.currentOverview.GetRegionForLevel(place.Level).ToString(), vector2, TextStyleEnum.Title1, TextAlignment.Left, null);
+                    game.DrawStyledString(GameStateGameModeEditor.currentOverview.GetRegionForLevel(place.Level).ToString(), location, TextStyleEnum.Title1, TextAlignment.Left, null);
                     break;
                 case ColumnType.Name:
-                    game.DrawStyledString(place.HintTag, vector2, TextStyleEnum.Title1, TextAlignment.Left, null);
+                    game.DrawStyledString(place.HintTag, location, TextStyleEnum.Title1, TextAlignment.Left, null);
                     break;
                 case ColumnType.Wheel_Section:
                     // -1 means the place affects no wheel section and is shown as NONE; other
                     // values are shown as WheelResult names.
-                    game.DrawStyledString((place.SectionAffect != -1) ? ((WheelResult)place.SectionAffect).ToString() : "NONE", vector2, TextStyleEnum.Title1, TextAlignment.Left, null);
+                    game.DrawStyledString((place.SectionAffect != -1) ? ((WheelResult)place.SectionAffect).ToString() : "NONE", location, TextStyleEnum.Title1, TextAlignment.Left, null);
                     break;
                 case ColumnType.Amount:
-                    game.DrawStyledString(place.AffectAmount.ToString(), vector2, TextStyleEnum.Title1, TextAlignment.Left, null);
+                    game.DrawStyledString(place.AffectAmount.ToString(), location, TextStyleEnum.Title1, TextAlignment.Left, null);
                     break;
             }
         }

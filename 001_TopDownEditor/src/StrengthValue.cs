@@ -15,18 +15,18 @@ namespace TopDownEditor
             this.Name = name;
         }
 
-        internal override void Draw(BaseGame game, Vector2 vector2, ColumnType colType)
+        internal override void Draw(BaseGame game, Vector2 location, ColumnType colType)
         {
             switch (colType)
             {
                 case ColumnType.Stat1:
-                    game.DrawStyledString(preset.AnimSpeed.ToString(), vector2, TextStyleEnum.DIALGUEBOLD, GUI.TextAlignment.LEFT);
+                    game.DrawStyledString(preset.AnimSpeed.ToString(), location, TextStyleEnum.DIALGUEBOLD, GUI.TextAlignment.LEFT);
                     break;
                 case ColumnType.Stat2:
-                    game.DrawStyledString(preset.Damage.ToString(), vector2, TextStyleEnum.DIALGUEBOLD, GUI.TextAlignment.LEFT);
+                    game.DrawStyledString(preset.Damage.ToString(), location, TextStyleEnum.DIALGUEBOLD, GUI.TextAlignment.LEFT);
                     break;
                 case ColumnType.Stat3:
-                    game.DrawStyledString(preset.StaminaRecovery.ToString(), vector2, TextStyleEnum.DIALGUEBOLD, GUI.TextAlignment.LEFT);
+                    game.DrawStyledString(preset.StaminaRecovery.ToString(), location, TextStyleEnum.DIALGUEBOLD, GUI.TextAlignment.LEFT);
                     break;
             }
         }
