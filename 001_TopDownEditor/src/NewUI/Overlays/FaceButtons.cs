@@ -239,11 +239,11 @@ namespace TopDownEditor.NewUI.Overlays
             protected override void Update()
             {
                 SlotMappingBase mapping = Mapping();
-                bool flag = Held();
+                bool held = Held();
                 // Presses the slot down 1 pixel while its button is held in game; in other roots,
                 // such as the item picker, the whole cluster is moved down 124 pixels instead.
                 if (Root.Type == UIRoot.Types.Game)
-                    Offset.Y = originalOffset.Y + (flag ? 1 : 0);
+                    Offset.Y = originalOffset.Y + (held ? 1 : 0);
                 else
                     Offset.Y = originalOffset.Y + 124;
                 if (mapping != null)
@@ -271,19 +271,19 @@ namespace TopDownEditor.NewUI.Overlays
                 lerp += ((active ? 6f : 0.0f) - lerp) * 0.333f;
                 // Outside the game root the side slots are also shifted 263 pixels right,
                 // alongside the 124-pixel drop applied above.
-                int num = Root.Type != UIRoot.Types.Game ? 263 : 0;
+                int sideShift = Root.Type != UIRoot.Types.Game ? 263 : 0;
                 switch (Lookup)
                 {
                     case MappingLookup.HOTBAR_1:
-                        Offset.X = originalOffset.X - (int)Math.Round((double)lerp) + num;
+                        Offset.X = originalOffset.X - (int)Math.Round(lerp) + sideShift;
                         break;
                     case MappingLookup.HOTBAR_2:
                         // The top slot moves up relative to the Y offset set above, so both the
                         // hold press and the lerp apply to it.
-                        Offset.Y -= (int)Math.Round((double)lerp);
+                        Offset.Y -= (int)Math.Round(lerp);
                         break;
                     case MappingLookup.HOTBAR_3:
-                        Offset.X = originalOffset.X + (int)Math.Round((double)lerp) + num;
+                        Offset.X = originalOffset.X + (int)Math.Round(lerp) + sideShift;
                         break;
                 }
             }
