@@ -37,9 +37,9 @@ namespace TopDownEditor
             {
                 for (int index = 0; index < this.Paragraphs.Count; ++index)
                 {
-                    Vector2 the2;
-                    BaseGame.WrapTextAndGetCursorPos(fontused, this.Paragraphs[index], (float)width, out the2);
-                    this.height += (int)the2.Y;
+                    Vector2 cursorPos;
+                    BaseGame.WrapTextAndGetCursorPos(fontused, this.Paragraphs[index], width, out cursorPos);
+                    this.height += (int)cursorPos.Y;
                     this.height += 30;
                 }
             }
@@ -53,28 +53,28 @@ namespace TopDownEditor
         /// </summary>
         internal void ReadTextFromFile(string filename, int NPCID, PlayerLetterType? letterType = null)
         {
-            bool flag = false;
+            bool charactersReplaced = false;
             string path = Path.Combine(BaseGame.TextPath, ConfigSetup.DefaultLanguage, filename + ".txt");
             if (File.Exists(path))
             {
                 using (StreamReader streamReader = new StreamReader(path))
                 {
-                    string str;
-                    while ((str = streamReader.ReadLine()) != null)
+                    string line;
+                    while ((line = streamReader.ReadLine()) != null)
                     {
-                        if (str.Contains("<PlayerName>"))
-                            str = str.Replace("<PlayerName>", GameStatePlayGame.saveData.PlayerData.Name);
-                        if (str.Contains("<SenderName>"))
+                        if (line.Contains("<PlayerName>"))
+                            line = line.Replace("<PlayerName>", GameStatePlayGame.saveData.PlayerData.Name);
+                        if (line.Contains("<SenderName>"))
                         {
                             // When the NPC is not in the lookup, "Sibling" is used as the sender
                             // name.
                             string Name = SimManager.PermanentSimLookup.ContainsKey(NPCID) ? SimManager.PermanentSimLookup[NPCID].Name : "Sibling";
-                            str = str.Replace("<SenderName>", Name);
+                            line = line.Replace("<SenderName>", Name);
                         }
                         AnnualCompetition letterCompetition = AnnualCompetitionManager.GetLetterCompetition(letterType);
                         if (letterCompetition != null)
-                            str = AnnualCompetitionManager.ReplaceCompetitionText(letterCompetition, str);
-                        this.Paragraphs.Add(str.Replace("\\n", "\n").Replace("\t", "   "));
+                            line = AnnualCompetitionManager.ReplaceCompetitionText(letterCompetition, line);
+                        this.Paragraphs.Add(line.Replace("\\n", "\n").Replace("\t", "   "));
                         // Debug builds check that each paragraph can be measured by the GUI font,
                         // replace any characters it cannot draw, and report once at the end if
                         // anything was changed.
@@ -88,13 +88,13 @@ namespace TopDownEditor
                             {
                                 BaseGame.NoteInvalidInputForString(this.Paragraphs[this.Paragraphs.Count - 1]);
                                 this.Paragraphs[this.Paragraphs.Count - 1] = BaseGame.GetValidInputFromString(this.Paragraphs[this.Paragraphs.Count - 1]);
-                                flag = true;
+                                charactersReplaced = true;
                             }
                             string Input = WindowsSpecific.ClipboardWorkContainer.ReplaceMicrosoftOfficeCharacters(this.Paragraphs[this.Paragraphs.Count - 1]);
                             if (!Input.Equals(this.Paragraphs[this.Paragraphs.Count - 1]))
                             {
                                 this.Paragraphs[this.Paragraphs.Count - 1] = Input;
-                                flag = true;
+                                charactersReplaced = true;
                             }
                         }
                     }
@@ -102,7 +102,7 @@ namespace TopDownEditor
             }
             else
                 BaseGame.AddBanner("File not found " + path, Color.Red);
-            if (!flag)
+            if (!charactersReplaced)
                 return;
             BaseGame.AddBanner("Characters had to be replaced");
         }

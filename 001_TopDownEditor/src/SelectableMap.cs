@@ -180,10 +180,10 @@ namespace TopDownEditor
             
         }
 
-        internal void AdjustPosition(Vector2 vector2)
+        internal void AdjustPosition(Vector2 positionChange)
         {
-            OnScreenRect.X += (int)vector2.X;
-            OnScreenRect.Y += (int)vector2.Y;
+            OnScreenRect.X += (int)positionChange.X;
+            OnScreenRect.Y += (int)positionChange.Y;
         }
 
         internal void RenameLevel(string newName)
