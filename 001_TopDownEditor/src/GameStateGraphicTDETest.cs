@@ -240,11 +240,11 @@ public class GameStateGraphicTDETest : GameStateBase
 		// riding is set up.
 		for (int z = 0; z < players.Count; z++)
 		{
-			ScriptSim_Animal obj = SimManager.CreateSim("A Pig Name:TempPIG|0,0|None|0|-1|3|30|M|0", false) as ScriptSim_Animal;
-			GameStatePlayGame.saveData.PlayerData.SetOwnedAnimal(obj);
-			obj.Opinion.SetCurrentRating(FriendshipRating.Love);
-			obj.AnimComp.SetAnimInfo(PigRacingEvent.GetRandomPig());
-			players[z].SetupRiding(obj);
+			ScriptSim_Animal pig = SimManager.CreateSim("A Pig Name:TempPIG|0,0|None|0|-1|3|30|M|0", false) as ScriptSim_Animal;
+			GameStatePlayGame.saveData.PlayerData.SetOwnedAnimal(pig);
+			pig.Opinion.SetCurrentRating(FriendshipRating.Love);
+			pig.AnimComp.SetAnimInfo(PigRacingEvent.GetRandomPig());
+			players[z].SetupRiding(pig);
 		}
 		SetupControlsForTest();
 	}
@@ -321,12 +321,12 @@ public class GameStateGraphicTDETest : GameStateBase
 	{
 		// Only the first 10 values of AnimalType are listed, taken by casting 0–9. Values outside
 		// the enum print as numbers.
-		string[] array = new string[10];
-		for (int i = 0; i < array.Length; i++)
+		string[] typeNames = new string[10];
+		for (int i = 0; i < typeNames.Length; i++)
 		{
-			array[i] = ((AnimalType)i).ToString();
+			typeNames[i] = ((AnimalType)i).ToString();
 		}
-		return array;
+		return typeNames;
 	}
 
 	private void TransitionChanged()
