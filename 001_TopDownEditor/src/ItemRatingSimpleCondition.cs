@@ -487,7 +487,7 @@ namespace TopDownEditor
             }
             else if (newVal < 0)
             {
-                type = (SimpleConditionType)(0);
+                type = SimpleConditionType.Any;
             }
             else
             {

@@ -27,10 +27,10 @@ namespace TopDownEditor.AI
 					// These are the whole hours left before the day ends. For example, with 24
 					// hours and TimeOfDay 20, 3 hours are left. If none are left, nothing is
 					// forced.
-					int num = GameStatePlayGame.HOURS_IN_DAY - GameStatePlayGame.TimeOfDay - 1;
-					if (num > 0)
+					int hoursLeft = GameStatePlayGame.HOURS_IN_DAY - GameStatePlayGame.TimeOfDay - 1;
+					if (hoursLeft > 0)
 					{
-						GameStatePlayGame.Weather.ForceWeather(num, Weather.WeatherSim.Scale.Neutral, Weather.WeatherSim.Scale.Neutral, Weather.WeatherSim.Scale.Light, null, null, null, null, null);
+						GameStatePlayGame.Weather.ForceWeather(hoursLeft, Weather.WeatherSim.Scale.Neutral, Weather.WeatherSim.Scale.Neutral, Weather.WeatherSim.Scale.Light, null, null, null, null, null);
 					}
 				}
 			}
