@@ -68,8 +68,8 @@ namespace TopDownEditor.NewUI.Apothecary {
                 Vector2 rowOffset = Vector2.Zero;
                 // Even angular spacing: fixer i sits at i * 2π / 8, so fixer 2 starts at π/2.
                 float value = MathHelper.Lerp(0f, MathHelper.TwoPi, i / (float)fixers.Length);
-                float cos = (float)Math.Cos((double)(value + rotate));
-                float sin = (float)Math.Sin((double)(value + rotate));
+                float cos = (float)Math.Cos(value + rotate);
+                float sin = (float)Math.Sin(value + rotate);
                 // Only the cosine feeds X, so the ring is seen edge-on; radius 96 pixels, shifted
                 // left by 4.
                 rowOffset.X = (int)(cos * 16f * 6f) - 4;

@@ -47,8 +47,8 @@ internal class SelectedItem : UIElementBase
     /// </summary>
     public void TransferObjects(UIPickupableObject ringStack, UIPickupableObject baseStack)
     {
-        PickupableObject obj = new PickupableObject(ringStack.PickupableObject);
-        PickupableObject = new UIPickupableObject(this, obj).Align(Aligns.Center) as UIPickupableObject;
+        PickupableObject itemCopy = new PickupableObject(ringStack.PickupableObject);
+        PickupableObject = new UIPickupableObject(this, itemCopy).Align(Aligns.Center) as UIPickupableObject;
         PickupableObject.Offset.Location = ringStack.Position.Location - base.Position.Location + new Point(16);
         PickupableObject.GoToOffset(offsetItemIcon, new Vector2(0f, -8f));
         PickupableObject.DrawQuantity = UIPickupableObject.NumberModes.None;
@@ -93,7 +93,7 @@ internal class SelectedItem : UIElementBase
     /// Sets the slot directly; the removal and graying of an item placed by TransferObjects are
     /// undone first. No source stack is kept for the new item, so ReturnObject does nothing for it.
     /// </summary>
-    public void SetPickupableObject(PickupableObject obj, bool animate = true)
+    public void SetPickupableObject(PickupableObject newItem, bool animate = true)
     {
         if (PickupableObject != null)
         {
@@ -105,17 +105,17 @@ internal class SelectedItem : UIElementBase
             }
             PickupableObject.Destroy();
         }
-        if (obj == null)
+        if (newItem == null)
         {
             PickupableObject = null;
             objectLanded = true;
             return;
         }
-        PickupableObject obj2 = new PickupableObject(obj);
-        this.PickupableObject = new UIPickupableObject(this, obj2, UIPickupableObject.Features.Pressable, ReturnObject);
+        PickupableObject itemCopy = new PickupableObject(newItem);
+        this.PickupableObject = new UIPickupableObject(this, itemCopy, UIPickupableObject.Features.Pressable, ReturnObject);
         if (animate)
         {
-            PickupableObject.AnimateDropIn(AnimationTypes.MoveY, (float)id * 0.5f);
+            PickupableObject.AnimateDropIn(AnimationTypes.MoveY, id * 0.5f);
         }
         PickupableObject.HideStars();
         objectLanded = true;
