@@ -61,40 +61,40 @@ namespace TopDownEditor
                     }
                 }
             }
-            using (List<ScriptSimBase>.Enumerator enumerator2 = SimManager.TemporarySims.GetEnumerator())
+            using (List<ScriptSimBase>.Enumerator temporaryEnumerator = SimManager.TemporarySims.GetEnumerator())
             {
-                while (enumerator2.MoveNext())
+                while (temporaryEnumerator.MoveNext())
                 {
-                    ScriptSimBase entry2 = enumerator2.Current;
-                    ScriptSim_NPC scriptSim_NPC2;
-                    if ((scriptSim_NPC2 = (entry2 as ScriptSim_NPC)) != null)
+                    ScriptSimBase temporaryEntry = temporaryEnumerator.Current;
+                    ScriptSim_NPC temporaryNpc;
+                    if ((temporaryNpc = (temporaryEntry as ScriptSim_NPC)) != null)
                     {
-                        list.Add(scriptSim_NPC2);
+                        list.Add(temporaryNpc);
                     }
                 }
             }
-            using (List<ScriptSim_NPC>.Enumerator enumerator3 = list.GetEnumerator())
+            using (List<ScriptSim_NPC>.Enumerator npcEnumerator = list.GetEnumerator())
             {
-                while (enumerator3.MoveNext())
+                while (npcEnumerator.MoveNext())
                 {
-                    ScriptSim_NPC scriptSimNpc = enumerator3.Current;
-                    AILogManager.AILogSimData entry3 = default(AILogManager.AILogSimData);
-                    entry3.UniqueID = scriptSimNpc.UniqueID;
-                    entry3.LevelID = scriptSimNpc.CurrentLevel;
-                    entry3.Name = scriptSimNpc.Name;
+                    ScriptSim_NPC scriptSimNpc = npcEnumerator.Current;
+                    AILogManager.AILogSimData simEntry = default(AILogManager.AILogSimData);
+                    simEntry.UniqueID = scriptSimNpc.UniqueID;
+                    simEntry.LevelID = scriptSimNpc.CurrentLevel;
+                    simEntry.Name = scriptSimNpc.Name;
                     // Contains is a linear search per NPC, so the save costs O(n²) in the number
                     // of permanent sims.
-                    entry3.Permanent = SimManager.PermanentSims.Contains(scriptSimNpc);
-                    entry3.CurrentState = scriptSimNpc.SimStateMachine.CurrentState.GetType().FullName;
-                    entry3.Position = scriptSimNpc.moveComp.Position;
-                    entry3.OrderTypes = new List<string>();
+                    simEntry.Permanent = SimManager.PermanentSims.Contains(scriptSimNpc);
+                    simEntry.CurrentState = scriptSimNpc.SimStateMachine.CurrentState.GetType().FullName;
+                    simEntry.Position = scriptSimNpc.moveComp.Position;
+                    simEntry.OrderTypes = new List<string>();
                     foreach (SimOrder current in scriptSimNpc.BrainOrders.orders)
                     {
-                        entry3.OrderTypes.Add(current.GetType().FullName);
+                        simEntry.OrderTypes.Add(current.GetType().FullName);
                     }
-                    entry3.Destination = scriptSimNpc.Destination;
-                    entry3.MovementPath = scriptSimNpc.moveComp.currentRouteToDestination;
-                    data.SimData.Add(entry3);
+                    simEntry.Destination = scriptSimNpc.Destination;
+                    simEntry.MovementPath = scriptSimNpc.moveComp.currentRouteToDestination;
+                    data.SimData.Add(simEntry);
                 }
             }
             SerializationUtil.WriteJSONToFile<AILogManager.AILogData>(data, AILogManager.OutputFolder + filename);

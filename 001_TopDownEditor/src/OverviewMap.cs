@@ -272,10 +272,10 @@ namespace TopDownEditor
             AssociatedMap = TopDownMap.LoadMap(LevelName, MapWidth, MapHeight, HiddenMap);
         }
 
-        internal void AdjustPosition(Vector2 vector2)
+        internal void AdjustPosition(Vector2 offset)
         {
-            OnScreenRect.X += (int)vector2.X;
-            OnScreenRect.Y += (int)vector2.Y;
+            OnScreenRect.X += (int)offset.X;
+            OnScreenRect.Y += (int)offset.Y;
         }
 
         internal void RenameLevel(string newName)

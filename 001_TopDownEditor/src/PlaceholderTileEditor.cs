@@ -168,10 +168,10 @@ namespace TopDownEditor
         private bool TestTexture(int tileToTest)
         {
             Sprite sprite = BaseGame.allSprites.GetExpandedSprite(tileToConvert);
-            Sprite sprite2 = BaseGame.allSprites.GetExpandedSprite(tileToTest);
+            Sprite testedSprite = BaseGame.allSprites.GetExpandedSprite(tileToTest);
 
             // Only the tested sprite is null-checked; the placeholder sprite is used as is.
-            if(sprite2 == null)
+            if(testedSprite == null)
             {
                 return false;
             }
@@ -180,14 +180,14 @@ namespace TopDownEditor
             // which is why this runs only on selection changes.
             Color[] colors = new Color[sprite.sourceSize.X * sprite.sourceSize.Y];
             BaseGame.GetBackgroundTexture(sprite.OverallImageIndex).GetData(0, sprite.sourcerect, colors, 0, colors.Length);
-            Color[] colors2 = new Color[sprite2.sourceSize.X * sprite2.sourceSize.Y];
-            BaseGame.GetBackgroundTexture(sprite2.OverallImageIndex).GetData(0, sprite2.sourcerect, colors2, 0, colors2.Length);
+            Color[] testedColors = new Color[testedSprite.sourceSize.X * testedSprite.sourceSize.Y];
+            BaseGame.GetBackgroundTexture(testedSprite.OverallImageIndex).GetData(0, testedSprite.sourcerect, testedColors, 0, testedColors.Length);
 
             // Loops over the tested tile's length and indexes the placeholder array with it, so
             // both sprites are expected to share one source size.
-            for (int i = 0; i < colors2.Length; i++)
+            for (int i = 0; i < testedColors.Length; i++)
             {
-                if (colors2[i] != colors[i])
+                if (testedColors[i] != colors[i])
                 {
                     return false;
                 }
@@ -316,10 +316,10 @@ namespace TopDownEditor
                                             }
                                         }
                                         game.DrawString(">", new Vector2(currentPosition.X + 70, currentPosition.Y + 20), Color.White);
-                                        Rectangle rect2 = new Rectangle(currentPosition + new Point(80, 0), new Point(64));
-                                        if (rect2.Intersects(BaseGame.mouseInput.MousePosition))
+                                        Rectangle replacementRect = new Rectangle(currentPosition + new Point(80, 0), new Point(64));
+                                        if (replacementRect.Intersects(BaseGame.mouseInput.MousePosition))
                                         {
-                                            game.DrawRectOutline(Color.White, rect2);
+                                            game.DrawRectOutline(Color.White, replacementRect);
                                             if (pair.Value >= 0)
                                             {
                                                 hoverString = BaseGame.allSprites.GetExpandedSprite(pair.Value).GetTextureName() + " " + pair.Key;
@@ -336,7 +336,7 @@ namespace TopDownEditor
 
                                         if (pair.Value >= 0)
                                         {
-                                            game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(pair.Value), rect2, Color.White);
+                                            game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(pair.Value), replacementRect, Color.White);
                                         }
                                         else
                                         {
@@ -344,15 +344,15 @@ namespace TopDownEditor
                                             // maps, dark red covers the remaining negative values.
                                             if (pair.Value == BLANK_VALUE)
                                             {
-                                                game.DrawRectOutline(Color.Purple, rect2, 8);
+                                                game.DrawRectOutline(Color.Purple, replacementRect, 8);
                                             }
                                             else if (pair.Value == -1 && GameStateGameModeEditor.TileAnalysis.ContainsKey(pair.Key))
                                             {
-                                                game.DrawRectOutline(Color.Red, rect2, 5);
+                                                game.DrawRectOutline(Color.Red, replacementRect, 5);
                                             }
                                             else
                                             {
-                                                game.DrawRectOutline(Color.DarkRed, rect2, 5);
+                                                game.DrawRectOutline(Color.DarkRed, replacementRect, 5);
                                             }
                                         }
 
@@ -400,7 +400,7 @@ namespace TopDownEditor
         /// computed for this screen's lifetime.
         /// </summary>
         Dictionary<int, int> tilecountlookup = new Dictionary<int, int>();
-        private int GetTileCount(int id, Dictionary<int, int> item2)
+        private int GetTileCount(int id, Dictionary<int, int> countsPerMap)
         {
             if (tilecountlookup.ContainsKey(id))
             {
@@ -410,7 +410,7 @@ namespace TopDownEditor
             int count = 0;
             // The dictionary's values are per-map counts, so their sum is the tile's total use;
             // e.g. {map 1: 4, map 2: 6} gives 10.
-            foreach (KeyValuePair<int, int> pair in item2)
+            foreach (KeyValuePair<int, int> pair in countsPerMap)
             {
                 count += pair.Value;
             }

@@ -26,11 +26,11 @@ namespace TopDownEditor
             return null;
         }
 
-        internal virtual void Draw(BaseGame game, Vector2 vector2, ColumnType currentColumn)
+        internal virtual void Draw(BaseGame game, Vector2 location, ColumnType currentColumn)
         {
         }
 
-        internal virtual void DrawCentered(BaseGame game, Vector2 vector2, ColumnType currentColumn)
+        internal virtual void DrawCentered(BaseGame game, Vector2 location, ColumnType currentColumn)
         { 
         }
 

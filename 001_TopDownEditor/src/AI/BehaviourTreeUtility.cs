@@ -97,13 +97,13 @@ namespace TopDownEditor.AI
         /// </summary>
         public static T GetTreeVariable<T>(string variableName, BehaviourTree tree)
         {
-            if (!tree.State.Variables.TryGetValue(variableName, out object obj))
+            if (!tree.State.Variables.TryGetValue(variableName, out object storedValue))
             {
                 throw new ArgumentException("Tree state variable doesn't exist " + variableName, "variable");
             }
-            if (obj is T)
+            if (storedValue is T)
             {
-                return (T)obj;
+                return (T)storedValue;
             }
             throw new Exception("Tree state variable " + variableName + " is not a " + typeof(T).Name);
         }
@@ -118,8 +118,8 @@ namespace TopDownEditor.AI
             {
                 throw new ArgumentException("Tree state variable doesn't exist " + variableName, "variable");
             }
-            object obj = tree.State.Variables[variableName];
-            if (!(obj is T))
+            object currentValue = tree.State.Variables[variableName];
+            if (!(currentValue is T))
             {
                 throw new Exception("Tree state variable " + variableName + " is not a " + typeof(T).Name);
             }

@@ -28,31 +28,31 @@ namespace TopDownEditor.AI
 			{
 				// TeleportLocation must be "x,y", for example "120,45". Any other number of parts
 				// makes the node fail.
-				string[] array = Data.TeleportLocation.Split(new char[]
+				string[] parts = Data.TeleportLocation.Split(new char[]
 				{
 					','
 				});
-				if (array.Length != 2)
+				if (parts.Length != 2)
 				{
 					return BehaviourStatus.Failure;
 				}
-				point = new Point(int.Parse(array[0]), int.Parse(array[1]));
+				point = new Point(int.Parse(parts[0]), int.Parse(parts[1]));
 				break;
 			}
 			case TeleportPlayerType.TilePosition:
 			{
-				string[] array2 = Data.TeleportLocation.Split(new char[]
+				string[] parts = Data.TeleportLocation.Split(new char[]
 				{
 					','
 				});
-				if (array2.Length != 2)
+				if (parts.Length != 2)
 				{
 					return BehaviourStatus.Failure;
 				}
-				Point point2 = new Point(int.Parse(array2[0]), int.Parse(array2[1]));
+				Point tilePoint = new Point(int.Parse(parts[0]), int.Parse(parts[1]));
 				// The same "x,y" format as Position, but in tiles, converted to world space before
 				// loading.
-				point = TopDownMap.ToWorldPoint(point2, true);
+				point = TopDownMap.ToWorldPoint(tilePoint, true);
 				break;
 			}
 			case TeleportPlayerType.Region:

@@ -20,20 +20,20 @@ namespace TopDownEditor.AI
 
 		public override BehaviourStatus Run()
 		{
-			int num = Data.UseCurrentLevel ? GameStatePlayGame.GetCurrentMapID() : Data.LevelID;
+			int targetLevel = Data.UseCurrentLevel ? GameStatePlayGame.GetCurrentMapID() : Data.LevelID;
 			// If the sim is already on the target level, the node succeeds without moving it.
-			if (Tree.Sim.CurrentLevel == num)
+			if (Tree.Sim.CurrentLevel == targetLevel)
 			{
 				return BehaviourStatus.Success;
 			}
 			int currentLevel = Tree.Sim.CurrentLevel;
 			// CurrentLevel is changed before the exit checks. A later Failure therefore leaves the
 			// sim on the new level without a position.
-			Tree.Sim.CurrentLevel = num;
+			Tree.Sim.CurrentLevel = targetLevel;
 			if (Data.TeleportToLevelType == TeleportToLevelType.UseNearestEntry)
 			{
 				OverviewMap overviewMap;
-				if (!GameStatePlayGame.Overview.MapLookup.TryGetValue(num, out overviewMap))
+				if (!GameStatePlayGame.Overview.MapLookup.TryGetValue(targetLevel, out overviewMap))
 				{
 					return BehaviourStatus.Failure;
 				}

@@ -28,14 +28,14 @@ namespace TopDownEditor.NewUI.Screens.SpecialNPCs
 		private void Begin()
 		{
 			BaseGame.AddBanner("Need to program in whether the player is already cursed.");
-			bool flag = false;
+			bool alreadyCursed = false;
 			// A player already under the ghost curse gets only the refusal line, with no trade
 			// option.
 			if (GameStatePlayGame.player.activeBuff != null && GameStatePlayGame.player.activeBuff.BuffEffectType == BuffEffectType.GhostTraderCurse)
 			{
-				flag = true;
+				alreadyCursed = true;
 			}
-			if (flag)
+			if (alreadyCursed)
 			{
 				this.conversation.SetText("GhostTrader_AlreadyCursed", DialogueConversation.Modes.Single, false, DialogueBox.Colors.Neutral);
 			}
@@ -88,10 +88,10 @@ namespace TopDownEditor.NewUI.Screens.SpecialNPCs
 				genericReward.AddItem(randomPickupBasedOnFilter, 5, 1);
 			}
 			List<ItemTrait> list = new List<ItemTrait>();
-			int num = 3;
+			int traitCount = 3;
 			// Draws three distinct side-effect traits. This only ends if the trait pool holds at
 			// least three entries.
-			while (list.Count < num)
+			while (list.Count < traitCount)
 			{
 				ItemTrait randomItem = ItemTraitManager.SideEffectTraits.GetRandomItem(BaseGame.randgenerator);
 				if (!list.Contains(randomItem))
