@@ -54,15 +54,15 @@ namespace TopDownEditor
 
         private int GetActiveTempCount()
         {
-            int num = 0;
+            int activeCount = 0;
             for (int i = 0; i < SimManager.TemporarySims.Count; i++)
             {
                 if (SimManager.TemporarySims[i].Active)
                 {
-                    num++;
+                    activeCount++;
                 }
             }
-            return num;
+            return activeCount;
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace TopDownEditor
         {
             // This flag is never cleared, so every on-screen permanent NPC gets a label, not just
             // the first one.
-            bool flag = true;
+            bool showLabels = true;
             for (int i = 0; i < SimManager.PermanentSims.Count; i++)
             {
                 ScriptSimBase scriptSimBase = SimManager.PermanentSims[i];
@@ -82,15 +82,15 @@ namespace TopDownEditor
                     game.DrawLine(Color.White, game.ConvertToScreenSpace(SimManager.PermanentSims[i].moveComp.Centre), game.ConvertToScreenSpace(SimManager.PermanentSims[i].Destination.ToVector2()), 2f);
                     if (scriptSimBase.IsOnScreen())
                     {
-                        if (flag && scriptSimBase is ScriptSim_NPC)
+                        if (showLabels && scriptSimBase is ScriptSim_NPC)
                         {
-                            Vector2 vector = game.ConvertToScreenSpace(scriptSimBase.moveComp.Centre);
+                            Vector2 screenPosition = game.ConvertToScreenSpace(scriptSimBase.moveComp.Centre);
                             // The first label turns to warning style while the sim's movement
                             // reports it is stuck. The rows below sit 25 and 45 pixels under the
                             // sim's centre.
-                            game.DrawStyledString(scriptSimBase.FocusInfo(), new Vector2(0f, 0f) + vector, scriptSimBase.moveComp.IsStuck() ? TextStyleEnum.WARNING : TextStyleEnum.DEFAULT, TextAlignment.CENTRE_WITH_OUTLINE);
-                            game.DrawStyledString(scriptSimBase.BrainOrders.GetTopOrderInfo(), new Vector2(0f, 25f) + vector, TextStyleEnum.DEFAULT, TextAlignment.CENTRE_WITH_OUTLINE);
-                            game.DrawStyledString(scriptSimBase.CurrentScriptedBehaviour.ToString(), new Vector2(0f, 45f) + vector, TextStyleEnum.BLUE, TextAlignment.CENTRE_WITH_OUTLINE);
+                            game.DrawStyledString(scriptSimBase.FocusInfo(), new Vector2(0f, 0f) + screenPosition, scriptSimBase.moveComp.IsStuck() ? TextStyleEnum.WARNING : TextStyleEnum.DEFAULT, TextAlignment.CENTRE_WITH_OUTLINE);
+                            game.DrawStyledString(scriptSimBase.BrainOrders.GetTopOrderInfo(), new Vector2(0f, 25f) + screenPosition, TextStyleEnum.DEFAULT, TextAlignment.CENTRE_WITH_OUTLINE);
+                            game.DrawStyledString(scriptSimBase.CurrentScriptedBehaviour.ToString(), new Vector2(0f, 45f) + screenPosition, TextStyleEnum.BLUE, TextAlignment.CENTRE_WITH_OUTLINE);
                         }
                     }
                 }
@@ -98,15 +98,15 @@ namespace TopDownEditor
             // Temporary sims get the same line and labels but no scripted-behaviour row.
             for (int j = 0; j < SimManager.TemporarySims.Count; j++)
             {
-                ScriptSimBase scriptSimBase2 = SimManager.TemporarySims[j];
-                if (!scriptSimBase2.Dead && scriptSimBase2.Active)
+                ScriptSimBase temporarySim = SimManager.TemporarySims[j];
+                if (!temporarySim.Dead && temporarySim.Active)
                 {
                     game.DrawLine(Color.White, game.ConvertToScreenSpace(SimManager.TemporarySims[j].moveComp.Centre), game.ConvertToScreenSpace(SimManager.TemporarySims[j].Destination.ToVector2()), 2f);
-                    if (scriptSimBase2.IsOnScreen() && scriptSimBase2 is ScriptSim_NPC)
+                    if (temporarySim.IsOnScreen() && temporarySim is ScriptSim_NPC)
                     {
-                        Vector2 vector2 = game.ConvertToScreenSpace(scriptSimBase2.moveComp.Centre);
-                        game.DrawStyledString(scriptSimBase2.FocusInfo(), new Vector2(0f, 0f) + vector2, scriptSimBase2.moveComp.IsStuck() ? TextStyleEnum.WARNING : TextStyleEnum.DEFAULT, TextAlignment.CENTRE_WITH_OUTLINE);
-                        game.DrawStyledString(scriptSimBase2.BrainOrders.GetTopOrderInfo(), new Vector2(0f, 25f) + vector2, TextStyleEnum.DEFAULT, TextAlignment.CENTRE_WITH_OUTLINE);
+                        Vector2 screenPosition = game.ConvertToScreenSpace(temporarySim.moveComp.Centre);
+                        game.DrawStyledString(temporarySim.FocusInfo(), new Vector2(0f, 0f) + screenPosition, temporarySim.moveComp.IsStuck() ? TextStyleEnum.WARNING : TextStyleEnum.DEFAULT, TextAlignment.CENTRE_WITH_OUTLINE);
+                        game.DrawStyledString(temporarySim.BrainOrders.GetTopOrderInfo(), new Vector2(0f, 25f) + screenPosition, TextStyleEnum.DEFAULT, TextAlignment.CENTRE_WITH_OUTLINE);
                     }
                 }
             }
@@ -173,27 +173,27 @@ namespace TopDownEditor
                     {
                         // Four 32 pixel icon buttons sit 38 pixels apart starting at x=5. They are
                         // shifted up 6 pixels to centre them on the 20 pixel row.
-                        Point location = new Point(5, ypos - 6);
-                        Point location2 = new Point(43, ypos - 6);
-                        Point location3 = new Point(81, ypos - 6);
-                        Point location4 = new Point(119, ypos - 6);
-                        Rectangle location5 = new Rectangle(BaseGame.GameWindowWidth - 180, ypos, 35, 20);
+                        Point homeButton = new Point(5, ypos - 6);
+                        Point targetButton = new Point(43, ypos - 6);
+                        Point followButton = new Point(81, ypos - 6);
+                        Point hideButton = new Point(119, ypos - 6);
+                        Rectangle activityColumn = new Rectangle(BaseGame.GameWindowWidth - 180, ypos, 35, 20);
                         Rectangle location6 = new Rectangle(BaseGame.GameWindowWidth - 130, ypos, 35, 20);
                         Rectangle location7 = new Rectangle(BaseGame.GameWindowWidth - 80, ypos, 35, 20);
                         // Hover is tested on Y only, so the mouse counts as over a row anywhere
                         // along its width.
-                        bool flag = BaseGame.mouseInput.MousePosition.Y >= ypos && BaseGame.mouseInput.MousePosition.Y < ypos + 20;
+                        bool mouseOverRow = BaseGame.mouseInput.MousePosition.Y >= ypos && BaseGame.mouseInput.MousePosition.Y < ypos + 20;
                         if (sims[i].moveComp.IsStuck())
                         {
                             game.DrawColoredRectangle(new Rectangle(0, ypos, BaseGame.GameWindowWidth, 20), Color.Red * 0.8f);
                         }
-                        if (flag)
+                        if (mouseOverRow)
                         {
                             mouseoversim = sims[i];
                             game.DrawColoredRectangle(new Rectangle(0, ypos, BaseGame.GameWindowWidth, 20), Color.White * 0.8f);
                             // The home check runs only after the click test returns true, so the
                             // icon is drawn even when the sim has no home.
-                            if (DrawAndReturnIfClicked(game, location, GUIControlBase.HOME) && sims[i].GetHome(GameStatePlayGame.Overview) != null)
+                            if (DrawAndReturnIfClicked(game, homeButton, GUIControlBase.HOME) && sims[i].GetHome(GameStatePlayGame.Overview) != null)
                             {
                                 // Camera follow is cleared first; otherwise it would keep the view
                                 // on the followed sim instead of the moved player.
@@ -203,7 +203,7 @@ namespace TopDownEditor
                                 }
                                 GameStatePlayGame.player.MovementComp.SetPosition(sims[i].GetHome(GameStatePlayGame.Overview).Position.X, sims[i].GetHome(GameStatePlayGame.Overview).Position.Y, false, true, false);
                             }
-                            if (DrawAndReturnIfClicked(game, location2, GUIControlBase.TARGET))
+                            if (DrawAndReturnIfClicked(game, targetButton, GUIControlBase.TARGET))
                             {
                                 if (GameStatePlayGame.cameraFollow != null)
                                 {
@@ -211,11 +211,11 @@ namespace TopDownEditor
                                 }
                                 GameStatePlayGame.player.MovementComp.SetPosition(sims[i].moveComp.Location.X, sims[i].moveComp.Location.Y, false, true, false);
                             }
-                            if (DrawAndReturnIfClicked(game, location3, GUIControlBase.VISIBLE))
+                            if (DrawAndReturnIfClicked(game, followButton, GUIControlBase.VISIBLE))
                             {
                                 GameStatePlayGame.SetCameraFollow(sims[i]);
                             }
-                            if (DrawAndReturnIfClicked(game, location4, GUIControlBase.NOT_VISIBLE))
+                            if (DrawAndReturnIfClicked(game, hideButton, GUIControlBase.NOT_VISIBLE))
                             {
                                 excludedList.Add(sims[i]);
                             }
@@ -231,25 +231,25 @@ namespace TopDownEditor
                         {
                             // The activity column shows the player-family rota first, then a
                             // non-NULL override routine, and otherwise the normal routine.
-                            game.DrawStyledString(sims[i].saveData.orderRota.GetActivityForCurrentHour().ToString(), new Vector2(location5.X - 10, ypos), TextStyleEnum.DEFAULT, TextAlignment.CENTRE);
+                            game.DrawStyledString(sims[i].saveData.orderRota.GetActivityForCurrentHour().ToString(), new Vector2(activityColumn.X - 10, ypos), TextStyleEnum.DEFAULT, TextAlignment.CENTRE);
                         }
                         else if (sims[i].OverrideRoutine != null && sims[i].OverrideRoutine.GetActivityForHour() != SimActivity.NONE)
                         {
-                            game.DrawStyledString(sims[i].OverrideRoutine.GetActivityForHour().ToString(), new Vector2(location5.X - 10, ypos), TextStyleEnum.BLUE, TextAlignment.CENTRE);
+                            game.DrawStyledString(sims[i].OverrideRoutine.GetActivityForHour().ToString(), new Vector2(activityColumn.X - 10, ypos), TextStyleEnum.BLUE, TextAlignment.CENTRE);
                         }
                         else
                         {
-                            game.DrawStyledString(sims[i].routine.GetActivityForHour().ToString(), new Vector2(location5.X - 10, ypos), TextStyleEnum.DEFAULT, TextAlignment.CENTRE);
+                            game.DrawStyledString(sims[i].routine.GetActivityForHour().ToString(), new Vector2(activityColumn.X - 10, ypos), TextStyleEnum.DEFAULT, TextAlignment.CENTRE);
                         }
                         // Shown in red when the top order's level is not the current map.
                         game.DrawString(sims[i].BrainOrders.GetLevelAssociatedWithOrder().ToString(), new Vector2(xpos + 570, ypos), (sims[i].BrainOrders.GetLevelAssociatedWithOrder() != GameStatePlayGame.GetCurrentMapID()) ? Color.Red : Color.White);
-                        if (flag)
+                        if (mouseOverRow)
                         {
                             game.DrawLine(Color.White, new Vector2(0f, ypos + 19), new Vector2(BaseGame.GameWindowWidth, ypos + 19));
                             // Right-click selects a sim only between the list start and the AI
                             // column, so clicks on the right-hand controls do not change the
                             // selection.
-                            if (BaseGame.mouseInput.MouseRightButtonJustPressed && BaseGame.mouseInput.MousePosition.X > xpos && BaseGame.mouseInput.MousePosition.X < location5.X)
+                            if (BaseGame.mouseInput.MouseRightButtonJustPressed && BaseGame.mouseInput.MousePosition.X > xpos && BaseGame.mouseInput.MousePosition.X < activityColumn.X)
                             {
                                 selectedSim = sims[i];
                             }
@@ -303,9 +303,9 @@ namespace TopDownEditor
         private bool DrawAndReturnIfClicked(BaseGame game, Point location, Rectangle uiIcon)
         {
             Rectangle rectangle = new Rectangle(location, new Point(32));
-            bool flag = rectangle.Intersects(BaseGame.mouseInput.MousePosition);
-            game.DrawGUITexture(uiIcon, rectangle, flag ? Color.White : (Color.White * 0.4f));
-            return game.IsActive && BaseGame.mouseInput.mouseLeftClickedOnScreen && flag;
+            bool hovered = rectangle.Intersects(BaseGame.mouseInput.MousePosition);
+            game.DrawGUITexture(uiIcon, rectangle, hovered ? Color.White : (Color.White * 0.4f));
+            return game.IsActive && BaseGame.mouseInput.mouseLeftClickedOnScreen && hovered;
         }
 
         public void DrawAIOverview(BaseGame game)
@@ -320,14 +320,14 @@ namespace TopDownEditor
             game.DrawString(GetActiveSimDetails(), new Vector2(20f, 35f), Color.Gold);
             // The scroll limit uses only the permanent count, so temporary and inactive rows past
             // that depth cannot be reached.
-            int num = SimManager.PermanentSims.Count;
+            int permanentCount = SimManager.PermanentSims.Count;
             if (BaseGame.WasKeyPressed(Keys.PageDown, false) || BaseGame.mouseInput.GetScrollWheelDifference() < 0)
             {
                 // One wheel notch or key press scrolls two rows (40 pixels).
                 yoffset -= 40;
-                if (yoffset < -num * 20)
+                if (yoffset < -permanentCount * 20)
                 {
-                    yoffset = -num * 20;
+                    yoffset = -permanentCount * 20;
                 }
             }
             else if (BaseGame.WasKeyPressed(Keys.PageUp, false) || BaseGame.mouseInput.GetScrollWheelDifference() > 0)
@@ -340,12 +340,12 @@ namespace TopDownEditor
             }
             if (!FocusMode)
             {
-                int num2 = 150;
-                int num3 = 55 + yoffset;
-                num3 = DrawSimList(game, num2, num3);
-                game.DrawString("NOT Active " + (SimManager.TemporarySims.Count + SimManager.PermanentSims.Count - SimManager.GetActiveSimCount()), new Vector2(20f, num3), Color.Gold);
-                num3 += 20;
-                num3 = DrawInactiveSimList(game, num2, num3);
+                int xpos = 150;
+                int ypos = 55 + yoffset;
+                ypos = DrawSimList(game, xpos, ypos);
+                game.DrawString("NOT Active " + (SimManager.TemporarySims.Count + SimManager.PermanentSims.Count - SimManager.GetActiveSimCount()), new Vector2(20f, ypos), Color.Gold);
+                ypos += 20;
+                ypos = DrawInactiveSimList(game, xpos, ypos);
                 // Temp and Inactive toggle on this frame's click. The NPC, Animal and Creature
                 // boxes only store their hover state here and are toggled in Update.
                 if (game.DrawStringInBox("Temp:" + (ShowTemporaryInOverview ? "Hide" : "Show"), new Vector2(270f, 10f), Color.White) && BaseGame.mouseInput.mouseLeftClickedOnScreen)
