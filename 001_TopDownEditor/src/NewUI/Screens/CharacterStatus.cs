@@ -107,10 +107,10 @@ namespace TopDownEditor.NewUI.Screens
 				foreach (UISimRow uisimRow in this.familyRows)
 				{
 					int? uniqueID = uisimRow.Sim?.UniqueID;
-					int uniqueID2 = sim.UniqueID;
+					int simID = sim.UniqueID;
 					// The null check is needed because the player's own row has no Sim. Without
 					// it, a null id would compare equal to a sim whose UniqueID is 0.
-					if (uniqueID.GetValueOrDefault() == uniqueID2 && uniqueID != null)
+					if (uniqueID.GetValueOrDefault() == simID && uniqueID != null)
 					{
 						uisimRow.SelectableListItem.SetIsSelectedOne(true, true);
 						base.Root.ForceSelectElement(uisimRow, true);
@@ -121,30 +121,30 @@ namespace TopDownEditor.NewUI.Screens
 				}
 				return;
 			}
-			// The region's tab key is found by scanning values. If no key matches, text stays null
+			// The region's tab key is found by scanning values. If no key matches, regionTab stays null
 			// and is passed to SelectPanelOrTab as is.
 			int associatedRegion = sim.GetAssociatedRegion();
-			string text = null;
+			string regionTab = null;
 			foreach (KeyValuePair<string, int> keyValuePair in CharacterStatus.StringToRegion)
 			{
 				if (keyValuePair.Value == associatedRegion)
 				{
-					text = keyValuePair.Key;
+					regionTab = keyValuePair.Key;
 					break;
 				}
 			}
-			this.tabbedPanels.SelectPanelOrTab(text, false, false, TabbedPanels.RunActions.OnUpdate);
+			this.tabbedPanels.SelectPanelOrTab(regionTab, false, false, TabbedPanels.RunActions.OnUpdate);
 			// Regional rows are only moved under the scroll box by ChangeNPCTab. This search
 			// therefore assumes the tab selection above has already reparented them, which leaves
 			// Parent null for any row outside the chosen region.
-			foreach (UISimRow uisimRow2 in this.simRows)
+			foreach (UISimRow regionRow in this.simRows)
 			{
-				if (uisimRow2.Sim.UniqueID == sim.UniqueID)
+				if (regionRow.Sim.UniqueID == sim.UniqueID)
 				{
-					uisimRow2.SelectableListItem.SetIsSelectedOne(true, true);
-					base.Root.ForceSelectElement(uisimRow2, true);
-					this.selectedRow = uisimRow2;
-					(uisimRow2.Parent as UINineSlice).ScrollToChildElement(uisimRow2, true);
+					regionRow.SelectableListItem.SetIsSelectedOne(true, true);
+					base.Root.ForceSelectElement(regionRow, true);
+					this.selectedRow = regionRow;
+					(regionRow.Parent as UINineSlice).ScrollToChildElement(regionRow, true);
 					break;
 				}
 			}
@@ -174,43 +174,43 @@ namespace TopDownEditor.NewUI.Screens
 
 		private void CreatePlayerPanel(TabbedPanels tabbedPanels, PlayerEntity player)
 		{
-			UIElementBase uielementBase = tabbedPanels.AddPanel("Family", "family", "UI_Character_Family", null, 0, 0, true, TabbedPanels.SideColors.Green);
-			UINineSlice uinineSlice = new UINineSlice(uielementBase, UINineSlice.Types.Inventory, UINineSliceBase.Modes.Default, false, ScrollBar.Styles.Inventory);
-			UINineSlice uinineSlice2 = new UINineSlice(uinineSlice, UINineSlice.Types.Invisible, new Rectangle(0, 0, uielementBase.Offset.Width, 288), UINineSliceBase.Modes.Mask, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
-			uinineSlice2.ScrollNotchSize = 36;
-			int num = 0;
-			UISimRow uisimRow = new UISimRow(uinineSlice2, num, uinineSlice.WidthSubPadding - 24, GameStatePlayGame.player);
+			UIElementBase panel = tabbedPanels.AddPanel("Family", "family", "UI_Character_Family", null, 0, 0, true, TabbedPanels.SideColors.Green);
+			UINineSlice uinineSlice = new UINineSlice(panel, UINineSlice.Types.Inventory, UINineSliceBase.Modes.Default, false, ScrollBar.Styles.Inventory);
+			UINineSlice scrollBox = new UINineSlice(uinineSlice, UINineSlice.Types.Invisible, new Rectangle(0, 0, panel.Offset.Width, 288), UINineSliceBase.Modes.Mask, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
+			scrollBox.ScrollNotchSize = 36;
+			int rowY = 0;
+			UISimRow uisimRow = new UISimRow(scrollBox, rowY, uinineSlice.WidthSubPadding - 24, GameStatePlayGame.player);
 			uisimRow.SelectableListItem.Selected += delegate ()
 			{
 				this.SelectSim(null, true, GameStatePlayGame.player);
 			};
 			this.familyRows.Add(uisimRow);
-			num += uisimRow.Offset.Height;
+			rowY += uisimRow.Offset.Height;
 			if (!GameStatePlayGame.saveData.PlayerData.EnteredSandbox)
 			{
 				for (int i = 0; i < 2; i++)
 				{
 					// Fixed ids 43 then 5 are listed as family only before the sandbox is entered.
 					// SetSim relies on this same rule.
-					UISimRow row = new UISimRow(uinineSlice2, num, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[(i == 0) ? 43 : 5], true, UISimRow.Modes.SelectableListItem, null);
+					UISimRow row = new UISimRow(scrollBox, rowY, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[(i == 0) ? 43 : 5], true, UISimRow.Modes.SelectableListItem, null);
 					row.SelectableListItem.Selected += delegate ()
 					{
 						this.SelectSim(row.Sim, true, null);
 					};
 					this.familyRows.Add(row);
-					num += row.Offset.Height;
+					rowY += row.Offset.Height;
 				}
 			}
 			// A negative Partner means the player has none.
 			if (GameStatePlayGame.saveData.PlayerData.Partner >= 0)
 			{
-				UISimRow row = new UISimRow(uinineSlice2, num, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Partner], true, UISimRow.Modes.SelectableListItem, null);
+				UISimRow row = new UISimRow(scrollBox, rowY, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Partner], true, UISimRow.Modes.SelectableListItem, null);
 				row.SelectableListItem.Selected += delegate ()
 				{
 					this.SelectSim(row.Sim, true, null);
 				};
 				this.familyRows.Add(row);
-				num += row.Offset.Height;
+				rowY += row.Offset.Height;
 			}
 			for (int j = 0; j < GameStatePlayGame.saveData.PlayerData.Children.Count; j++)
 			{
@@ -218,13 +218,13 @@ namespace TopDownEditor.NewUI.Screens
 				// indices do not match Children indices.
 				if (GameStatePlayGame.saveData.PlayerData.Children[j].ShouldSpawn())
 				{
-					UISimRow child = new UISimRow(uinineSlice2, num, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Children[j].UID], true, UISimRow.Modes.SelectableListItem, null);
+					UISimRow child = new UISimRow(scrollBox, rowY, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Children[j].UID], true, UISimRow.Modes.SelectableListItem, null);
 					child.SelectableListItem.Selected += delegate ()
 					{
 						this.SelectSim(child.Sim, true, null);
 					};
 					this.familyRows.Add(child);
-					num += child.Offset.Height;
+					rowY += child.Offset.Height;
 				}
 			}
 		}
@@ -232,7 +232,7 @@ namespace TopDownEditor.NewUI.Screens
 		private void CreateNPCPanel(TabbedPanels tabbedPanels)
 		{
 			bool entered = GameStatePlayGame.saveData.PlayerData.EnteredSandbox;
-			UIElementBase panel2;
+			UIElementBase scrollHolder;
 			// The region tabs after Vale pass panel as their content, so every region tab shares
 			// one panel. Rows are moved in and out of it by ChangeNPCTab.
 			UIElementBase panel = tabbedPanels.AddPanel("Vale", "vale", "RegionVALE", null, 0, 0, true, TabbedPanels.SideColors.Green);
@@ -240,9 +240,9 @@ namespace TopDownEditor.NewUI.Screens
 			tabbedPanels.AddPanel("Mellowfields", "mellowfields", entered ? "RegionMELLOWFIELDS" : "UI_Unknown", panel, 0, 0, true, TabbedPanels.SideColors.Green);
 			tabbedPanels.AddPanel("Woemarsh", "woemarsh", entered ? "RegionWOEMARSH" : "UI_Unknown", panel, 0, 0, true, TabbedPanels.SideColors.Green);
 			UINineSlice uinineSlice = new UINineSlice(panel, UINineSlice.Types.Inventory, UINineSliceBase.Modes.Default, false, ScrollBar.Styles.Inventory);
-			// panel2 is a plain holder sized to the frame's inner area minus the scrollbar gutter.
+			// scrollHolder is a plain holder sized to the frame's inner area minus the scrollbar gutter.
 			// The clipping scroll box sits inside it, so rows cannot draw over the bar.
-			UINineSlice scrollBox = new UINineSlice(panel2 = new UIEmpty(uinineSlice, new Rectangle(0, 0, uinineSlice.Offset.Width - uinineSlice.Padding - 6, uinineSlice.HeightSubPadding)), UINineSlice.Types.Invisible, new Rectangle(0, 0, panel.Offset.Width, 288), UINineSliceBase.Modes.Clip, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
+			UINineSlice scrollBox = new UINineSlice(scrollHolder = new UIEmpty(uinineSlice, new Rectangle(0, 0, uinineSlice.Offset.Width - uinineSlice.Padding - 6, uinineSlice.HeightSubPadding)), UINineSlice.Types.Invisible, new Rectangle(0, 0, panel.Offset.Width, 288), UINineSliceBase.Modes.Clip, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
 			scrollBox.ScrollNotchSize = 36;
 			tabbedPanels.ChangeTab += delegate ()
 			{
@@ -258,10 +258,10 @@ namespace TopDownEditor.NewUI.Screens
 			for (int i = 0; i < 2; i++)
 			{
 				bool known = i == 0;
-				foreach (ScriptSimBase sim2 in CharacterStatus.tempSims)
+				foreach (ScriptSimBase baseSim in CharacterStatus.tempSims)
 				{
 					ScriptSim_NPC sim;
-					if ((sim = (sim2 as ScriptSim_NPC)) != null && !UI_NPCOverview.SpecialSecretCharacter.Contains(sim2.UniqueID) && !sim2.IsDead() && sim2.PlayerKnows(InfoType.NAME) == known)
+					if ((sim = (baseSim as ScriptSim_NPC)) != null && !UI_NPCOverview.SpecialSecretCharacter.Contains(baseSim.UniqueID) && !baseSim.IsDead() && baseSim.PlayerKnows(InfoType.NAME) == known)
 					{
 						// Rows are created without a parent. ChangeNPCTab attaches only those of
 						// the current region.
@@ -282,10 +282,10 @@ namespace TopDownEditor.NewUI.Screens
 		{
 			// Every tab key must appear in StringToRegion, or the indexer throws. Family maps to a
 			// region number no sim uses, so every regional row gets detached.
-			int num = CharacterStatus.StringToRegion[mainTab];
+			int region = CharacterStatus.StringToRegion[mainTab];
 			npcPanel.Visible = (mainTab != "Family");
-			int num2 = 0;
-			bool flag = false;
+			int rowY = 0;
+			bool rowSelected = false;
 			if (parent != null)
 			{
 				(parent as UINineSlice).SetScroll(Vector2.Zero, true);
@@ -294,18 +294,18 @@ namespace TopDownEditor.NewUI.Screens
 			// 2h. All other rows are detached so they neither draw nor take focus.
 			foreach (UISimRow uisimRow in this.simRows)
 			{
-				if (uisimRow.Sim.GetAssociatedRegion() == num)
+				if (uisimRow.Sim.GetAssociatedRegion() == region)
 				{
-					if (!flag && mainTab != "Family")
+					if (!rowSelected && mainTab != "Family")
 					{
 						this.selectedRow = uisimRow;
-						flag = true;
+						rowSelected = true;
 						base.Root.Select(uisimRow);
 					}
 					uisimRow.SetParent(parent, false);
-					uisimRow.SetLocationAndOriginalLocation(new Point(uisimRow.OriginalOffset.X, num2));
+					uisimRow.SetLocationAndOriginalLocation(new Point(uisimRow.OriginalOffset.X, rowY));
 					uisimRow.UpdatePosition(true);
-					num2 += uisimRow.Offset.Height;
+					rowY += uisimRow.Offset.Height;
 				}
 				else
 				{
@@ -315,13 +315,13 @@ namespace TopDownEditor.NewUI.Screens
 			// On the Family tab only the first family row is selected. The loop does nothing else.
 			if (mainTab == "Family")
 			{
-				foreach (UISimRow uisimRow2 in this.familyRows)
+				foreach (UISimRow familyRow in this.familyRows)
 				{
-					if (!flag)
+					if (!rowSelected)
 					{
-						this.selectedRow = uisimRow2;
-						flag = true;
-						base.Root.Select(uisimRow2);
+						this.selectedRow = familyRow;
+						rowSelected = true;
+						base.Root.Select(familyRow);
 					}
 				}
 			}
@@ -337,11 +337,11 @@ namespace TopDownEditor.NewUI.Screens
 			this.toggleSheets.Bounce();
 			if (sim != null)
 			{
-				foreach (UIElementBase uielementBase in this.permTraitElements)
+				foreach (UIElementBase traitElement in this.permTraitElements)
 				{
-					uielementBase.Visible = true;
+					traitElement.Visible = true;
 				}
-				bool flag = sim.PlayerKnows(InfoType.NAME);
+				bool knowsName = sim.PlayerKnows(InfoType.NAME);
 				if (sim.PlayerKnows(InfoType.BIRTHDAY))
 				{
 					// A saved date of birth wins over the preset birthdate.
@@ -351,7 +351,7 @@ namespace TopDownEditor.NewUI.Screens
 				{
 					this.labelBirthday.SetText(TextManager.Get("UI_Unknown", null), false);
 				}
-				if (flag)
+				if (knowsName)
 				{
 					this.labelLocation.SetText(GameStatePlayGame.Overview.MapLookup[sim.AssociatedLevel].DisplayName, false);
 				}
@@ -381,26 +381,26 @@ namespace TopDownEditor.NewUI.Screens
 					this.stats.SetSim(sim as ScriptSim_NPC, true, null, true);
 					// The trait slots are blanked first so that values from a previously selected
 					// sim do not remain when nothing is known.
-					int num = 0;
-					for (num = 0; num < 3; num++)
+					int traitIndex = 0;
+					for (traitIndex = 0; traitIndex < 3; traitIndex++)
 					{
-						this.permTraits[num].SetText("", false);
-						this.tempTraits[num].SetText("", false);
+						this.permTraits[traitIndex].SetText("", false);
+						this.tempTraits[traitIndex].SetText("", false);
 					}
-					if (flag)
+					if (knowsName)
 					{
-						num = 0;
+						traitIndex = 0;
 						// Only the first three traits are shown. Each one's slot stays blank until
 						// the matching TRAIT_n info is known, while later slots may still fill.
 						foreach (int id in scriptSim_NPC.GetTraits())
 						{
-							if ((num == 0 && sim.PlayerKnows(InfoType.TRAIT_1)) || ((num == 1 && sim.PlayerKnows(InfoType.TRAIT_2)) || (num == 2 && sim.PlayerKnows(InfoType.TRAIT_3))))
+							if ((traitIndex == 0 && sim.PlayerKnows(InfoType.TRAIT_1)) || ((traitIndex == 1 && sim.PlayerKnows(InfoType.TRAIT_2)) || (traitIndex == 2 && sim.PlayerKnows(InfoType.TRAIT_3))))
 							{
 								string traitTag = StringCache.GetTraitTag(id);
-								this.permTraits[num].SetText(traitTag, false);
+								this.permTraits[traitIndex].SetText(traitTag, false);
 							}
-							num++;
-							if (num == 3)
+							traitIndex++;
+							if (traitIndex == 3)
 							{
 								break;
 							}
@@ -410,12 +410,12 @@ namespace TopDownEditor.NewUI.Screens
 						// the three available labels.
 						if ((traitEffect = (scriptSim_NPC.saveData.CurrentBuff as TraitEffect)) != null)
 						{
-							num = 0;
+							traitIndex = 0;
 							foreach (ItemTrait itemTrait in traitEffect.details.itemTraits)
 							{
-								this.tempTraits[num].SetText(StringCache.GetTraitTag((int)itemTrait), false);
-								num++;
-								if (num == 3)
+								this.tempTraits[traitIndex].SetText(StringCache.GetTraitTag((int)itemTrait), false);
+								traitIndex++;
+								if (traitIndex == 3)
 								{
 									break;
 								}
@@ -426,11 +426,11 @@ namespace TopDownEditor.NewUI.Screens
 			}
 			if (player != null)
 			{
-				foreach (UIElementBase uielementBase2 in this.permTraitElements)
+				foreach (UIElementBase traitElement in this.permTraitElements)
 				{
 					// The permanent trait heading and brackets are hidden when the player has no
 					// permanent traits.
-					uielementBase2.Visible = (GameStatePlayGame.saveData.PlayerData.PermanentTraits.Count > 0);
+					traitElement.Visible = (GameStatePlayGame.saveData.PlayerData.PermanentTraits.Count > 0);
 				}
 				this.labelBirthday.SetText(GameStatePlayGame.saveData.PlayerData.Date.DaySeasonString(), false);
 				this.labelBirthday.Visible = true;
@@ -441,28 +441,28 @@ namespace TopDownEditor.NewUI.Screens
 				this.labelMood.Visible = false;
 				this.labelMoodDescription.Visible = false;
 				this.stats.SetPlayer(true);
-				int num = 0;
-				for (num = 0; num < 3; num++)
+				int traitIndex = 0;
+				for (traitIndex = 0; traitIndex < 3; traitIndex++)
 				{
-					if (GameStatePlayGame.saveData.PlayerData.PermanentTraits.Count > num)
+					if (GameStatePlayGame.saveData.PlayerData.PermanentTraits.Count > traitIndex)
 					{
-						this.permTraits[num].SetText(StringCache.GetTraitTag((int)GameStatePlayGame.saveData.PlayerData.PermanentTraits[num]), false);
+						this.permTraits[traitIndex].SetText(StringCache.GetTraitTag((int)GameStatePlayGame.saveData.PlayerData.PermanentTraits[traitIndex]), false);
 					}
 					else
 					{
-						this.permTraits[num].SetText("", false);
+						this.permTraits[traitIndex].SetText("", false);
 					}
-					this.tempTraits[num].SetText("", false);
+					this.tempTraits[traitIndex].SetText("", false);
 				}
-				TraitEffect traitEffect2;
-				if ((traitEffect2 = (GameStatePlayGame.saveData.PlayerData.CurrentBuff as TraitEffect)) != null)
+				TraitEffect traitEffect;
+				if ((traitEffect = (GameStatePlayGame.saveData.PlayerData.CurrentBuff as TraitEffect)) != null)
 				{
-					num = 0;
-					foreach (ItemTrait itemTrait2 in traitEffect2.details.itemTraits)
+					traitIndex = 0;
+					foreach (ItemTrait itemTrait in traitEffect.details.itemTraits)
 					{
-						this.tempTraits[num].SetText(StringCache.GetTraitTag((int)itemTrait2), false);
-						num++;
-						if (num == 3)
+						this.tempTraits[traitIndex].SetText(StringCache.GetTraitTag((int)itemTrait), false);
+						traitIndex++;
+						if (traitIndex == 3)
 						{
 							// This return leaves the method once three temporary traits are
 							// filled. Nothing follows it, so it only stops the loop.
