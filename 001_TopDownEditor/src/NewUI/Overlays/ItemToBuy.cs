@@ -31,17 +31,17 @@ namespace TopDownEditor.NewUI.Overlays
         {
             holder = ((UIElementBase)new UISprite(this, "UI/Misc", "itemholder_shop")).Align((Aligns)0) as UISprite;
             holder.OverrideDrawPosition = true;
-            item = new UISprite(this, 0, Point.Zero, (SpriteTypes)1)
+            item = new UISprite(this, 0, Point.Zero, SpriteTypes.Expanded)
             {
                 OverrideDrawPosition = true
             };
             stars = new List<UISprite>(5);
-            cost = new UILabel(this, "", Point.Zero, (UILabel.TextHAlignments)0, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, (TextStyleEnum)8, false, null, true)
+            cost = new UILabel(this, "", Point.Zero, (UILabel.TextHAlignments)0, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.NORMAL, false, null, true)
             {
                 DrawAtWorldPosition = true,
                 DoNotQueue = true
             };
-            name = new UILabel(this, "", Point.Zero, (UILabel.TextHAlignments)0, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, (TextStyleEnum)8, false, null, true)
+            name = new UILabel(this, "", Point.Zero, (UILabel.TextHAlignments)0, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.NORMAL, false, null, true)
             {
                 DrawAtWorldPosition = true,
                 DoNotQueue = true
@@ -73,38 +73,38 @@ namespace TopDownEditor.NewUI.Overlays
             base.Visible = true;
             if (interactable != null)
             {
-                Vector2 vector = new Vector2((float)interactable.Location.Center.X, (float)interactable.Location.Top);
+                Vector2 anchor = new Vector2(interactable.Location.Center.X, interactable.Location.Top);
                 // Anchor is the top centre of the interactable, moved up and left by the holder
                 // size plus 56 px so the holder sits above the object.
-                vector -= holder.Sprite.SpriteFrame.SourceSize.ToVector2() + new Vector2(0f, 56f);
+                anchor -= holder.Sprite.SpriteFrame.SourceSize.ToVector2() + new Vector2(0f, 56f);
                 // Labels are right-aligned at x = 45 from the anchor: a 30 px wide price starts 15
                 // px to the right.
-                cost.WorldPosition = vector + new Vector2((float)(45 - cost.RenderedWidth), 46f);
-                name.WorldPosition = vector + new Vector2((float)(45 - name.RenderedWidth), 72f);
+                cost.WorldPosition = anchor + new Vector2(45 - cost.RenderedWidth, 46f);
+                name.WorldPosition = anchor + new Vector2(45 - name.RenderedWidth, 72f);
                 // The labels are placed before the per-type nudge, so plinths and most stalls move
                 // only the holder, not the text.
                 switch (interactable.type)
                 {
                     case InteractType.ShopPlinth:
-                        vector.Y -= 14f;
+                        anchor.Y -= 14f;
                         break;
                     case InteractType.Stall:
                         // On this map stalls need a large extra shift, so the labels are placed
                         // again from the moved anchor.
                         if (GameStatePlayGame.IsCurrentMap(LevelLookup.E_ergreen))
                         {
-                            vector.X += 100f;
-                            vector.Y += 290f;
-                            cost.WorldPosition = vector + new Vector2((float)(45 - cost.RenderedWidth), 46f);
-                            name.WorldPosition = vector + new Vector2((float)(45 - name.RenderedWidth), 72f);
+                            anchor.X += 100f;
+                            anchor.Y += 290f;
+                            cost.WorldPosition = anchor + new Vector2(45 - cost.RenderedWidth, 46f);
+                            name.WorldPosition = anchor + new Vector2(45 - name.RenderedWidth, 72f);
                         }
                         else
                         {
-                            vector.Y += 28f;
+                            anchor.Y += 28f;
                         }
                         break;
                 }
-                holder.OverridenPosition = vector;
+                holder.OverridenPosition = anchor;
                 // The position is still set before this check, so an empty stall hides the tag but
                 // keeps the holder placed.
                 if (!interactable.stall.HasItemToSell)
@@ -112,14 +112,14 @@ namespace TopDownEditor.NewUI.Overlays
                     base.Visible = false;
                     return;
                 }
-                SpriteFrame spriteFrame = SpriteSheets.GetSpriteFrame(interactable.stall.GetItemIcon(), (SpriteTypes)1);
+                SpriteFrame spriteFrame = SpriteSheets.GetSpriteFrame(interactable.stall.GetItemIcon(), SpriteTypes.Expanded);
                 item.SetSprite(spriteFrame);
-                item.Sprite.SetOrigin((NewSprite.Origins)4);
+                item.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                 item.OverridenPosition = holder.OverridenPosition + new Vector2(46f, 38f);
                 int quality = interactable.stall.quality;
                 // Centring offset for the stars: quality 3 gives -1, so indices run -1, 0, 1
                 // around the top.
-                float num = (float)(quality - 1) / -2f;
+                float centringOffset = (quality - 1) / -2f;
                 foreach (UISprite star in stars)
                 {
                     ((UIElementBase)star).Visible = false;
@@ -134,9 +134,9 @@ namespace TopDownEditor.NewUI.Overlays
                     }
                     // Each star sits on a 38 px radius arc, 0.52 rad apart, centred straight up
                     // (-π/2) from the icon.
-                    Vector2 vector2 = VectorMath.Move(((float)j + num) * 0.52f - (float)Math.PI / 2f, 38f);
-                    vector2.Y += MathHelper.Lerp(7f, 0f, 1f);
-                    stars[j].OverridenPosition = item.OverridenPosition + vector2 + new Vector2(-8f, -8f);
+                    Vector2 starOffset = VectorMath.Move((j + centringOffset) * 0.52f - (float)Math.PI / 2f, 38f);
+                    starOffset.Y += MathHelper.Lerp(7f, 0f, 1f);
+                    stars[j].OverridenPosition = item.OverridenPosition + starOffset + new Vector2(-8f, -8f);
                     stars[j].OverrideDrawPosition = true;
                     ((UIElementBase)stars[j]).Visible = true;
                 }
