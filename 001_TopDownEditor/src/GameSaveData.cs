@@ -561,7 +561,7 @@ namespace TopDownEditor
             GameSaveData.SaveName = filename.Replace(".xml", "").Replace(BaseGame.SavePath + "\\", "");
             if (!File.Exists(filename))
             {
-                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.RIGHT, 2.0, false, TextStyles.Get(TextStyleEnum.Outlined).Inner, null));
+                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2(500f, 100f), TextDirection.RIGHT, 2.0, false, TextStyles.Get(TextStyleEnum.Outlined).Inner, null));
                 gameSaveData = new GameSaveData();
             }
             else
@@ -608,7 +608,7 @@ namespace TopDownEditor
 
             if (!File.Exists(filename))
             {
-                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2((float)500, 100f), TextDirection.RIGHT, 2.0, false, TextStyles.Get(TextStyleEnum.Outlined).Inner, null));
+                BaseGame.AddTempText(new MovingText(string.Format("Save file {0} not found", filename), new Vector2(500f, 100f), TextDirection.RIGHT, 2.0, false, TextStyles.Get(TextStyleEnum.Outlined).Inner, null));
                 // A missing file yields a new default save rather than null.
                 gameSaveData = new GameSaveData();
             }

@@ -179,9 +179,9 @@ namespace TopDownEditor.NewUI.Apothecary
             }
             else
             {
-                float R = (int)color.R / 255f;
-                float G = (int)color.G / 255f;
-                float B = (int)color.B / 255f;
+                float R = color.R / 255f;
+                float G = color.G / 255f;
+                float B = color.B / 255f;
 
                 float min;
                 float max;
