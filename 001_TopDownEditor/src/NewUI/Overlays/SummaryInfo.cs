@@ -98,7 +98,7 @@ namespace TopDownEditor.NewUI.Overlays
         {
             UILabel.TextHAlignments alignment = UILabel.TextHAlignments.Center;
             string text = null;
-            string text2 = null;
+            string title = null;
 
             switch (obj.type)
             {
@@ -119,7 +119,7 @@ namespace TopDownEditor.NewUI.Overlays
                     {
                         if (s.HomeID == obj.HomeID)
                         {
-                            text2 = s.Name;
+                            title = s.Name;
                             break;
                         }
                     }
@@ -133,7 +133,7 @@ namespace TopDownEditor.NewUI.Overlays
                 // AddSummaryToDict guarantees a live summary for obj, so this lookup cannot return
                 // null.
                 GetLiveSummary(obj).SetMain(text, alignment);
-                if (!string.IsNullOrWhiteSpace(text2)) GetLiveSummary(obj).SetTitle(text2);
+                if (!string.IsNullOrWhiteSpace(title)) GetLiveSummary(obj).SetTitle(title);
             }
         }
 
@@ -364,10 +364,10 @@ namespace TopDownEditor.NewUI.Overlays
                             case IconAnimation.Up:
                                 // Maps lerp 0.75..1 to 0..1, so the icon eases back and then moves
                                 // up to 20 units. At lerp 0.875 the input is 0.5.
-                                offset.Y = -(float)PennerDoubleAnimation.BackEaseIn((double)((iconLerp - 0.75f) * 4), 0, 20, 1);
+                                offset.Y = -(float)PennerDoubleAnimation.BackEaseIn((iconLerp - 0.75f) * 4, 0, 20, 1);
                                 break;
                             case IconAnimation.Down:
-                                offset.Y = (float)PennerDoubleAnimation.BackEaseIn((double)((iconLerp - 0.75f) * 4), 0, 20, 1);
+                                offset.Y = (float)PennerDoubleAnimation.BackEaseIn((iconLerp - 0.75f) * 4, 0, 20, 1);
                                 break;
                         }
                     }
