@@ -92,10 +92,10 @@ namespace TopDownEditor
                         // The onscreen prefab list is only rebuilt when the camera rectangle or
                         // the number of prefabs changes since the last frame. Moving an existing
                         // prefab without moving the camera does not refresh it.
-                        bool flag = oldExtents != BaseGame.CameraWindowRect || (currentMap != null && oldobjectcount != currentMap.PrefabObjects.Count);
+                        bool onscreenChanged = oldExtents != BaseGame.CameraWindowRect || (currentMap != null && oldobjectcount != currentMap.PrefabObjects.Count);
                         oldExtents = BaseGame.CameraWindowRect;
                         oldobjectcount = ((currentMap != null) ? currentMap.PrefabObjects.Count : 0);
-                        if (flag)
+                        if (onscreenChanged)
                         {
                             GetOnscreenPrefabs();
                         }
@@ -554,7 +554,7 @@ namespace TopDownEditor
                 BaseGame.returningFromComboSpriteEditor = false;
                 if (InTestZone)
                 {
-                    BaseGame.camera.SetCameraPositionArea(0f, 0f, (float)BaseGame.GameWindowWidth, (float)BaseGame.GameWindowHeight, true);
+                    BaseGame.camera.SetCameraPositionArea(0f, 0f, BaseGame.GameWindowWidth, BaseGame.GameWindowHeight, true);
                     theTestZone.InitKeys();
                 }
                 else
@@ -605,19 +605,19 @@ namespace TopDownEditor
                 if (TopDownMap.AnimatedTiles.ContainsKey(keyValuePair.Key))
                 {
                     int key = keyValuePair.Key;
-                    int num = TopDownMap.AnimatedTiles[keyValuePair.Key];
+                    int nextFrame = TopDownMap.AnimatedTiles[keyValuePair.Key];
                     // The AnimatedTiles entry for a tile holds the next frame of its animation, so
                     // this walks the whole cycle from the keyed tile until it comes back round to
                     // it. Every frame met on the way that has no rectangle of its own gets the
                     // keyed tile's rectangle. The loop only ends if the chain returns to the
                     // starting tile.
-                    while (num != key)
+                    while (nextFrame != key)
                     {
-                        if (!listToCompare.TileToRectangleDictionary.ContainsKey(num) && !dictionary.ContainsKey(num))
+                        if (!listToCompare.TileToRectangleDictionary.ContainsKey(nextFrame) && !dictionary.ContainsKey(nextFrame))
                         {
-                            dictionary.Add(num, keyValuePair.Value);
+                            dictionary.Add(nextFrame, keyValuePair.Value);
                         }
-                        num = TopDownMap.AnimatedTiles[num];
+                        nextFrame = TopDownMap.AnimatedTiles[nextFrame];
                     }
                 }
             }
@@ -625,9 +625,9 @@ namespace TopDownEditor
             // filled in. A fully set-up list leaves the file untouched.
             if (dictionary.Count > 0)
             {
-                foreach (KeyValuePair<int, int> keyValuePair2 in dictionary)
+                foreach (KeyValuePair<int, int> addedPair in dictionary)
                 {
-                    listToCompare.TileToRectangleDictionary.Add(keyValuePair2.Key, keyValuePair2.Value);
+                    listToCompare.TileToRectangleDictionary.Add(addedPair.Key, addedPair.Value);
                 }
                 BaseGame.AddBanner("Found " + dictionary.Count + " unsetup tiles and have now set them up!");
                 listToCompare.SaveList();
@@ -635,7 +635,7 @@ namespace TopDownEditor
         }
         private void LightingPreviewUpdate()
         {
-            previewPlayer.MovementComp.SetPosition((float)(BaseGame.MouseRelativePosition.X - 30), (float)(BaseGame.MouseRelativePosition.Y - 50), true, true, false);
+            previewPlayer.MovementComp.SetPosition(BaseGame.MouseRelativePosition.X - 30, BaseGame.MouseRelativePosition.Y - 50, true, true, false);
             // The preview player follows the mouse, and the time of day comes from the panel, so
             // lighting is previewed at the chosen hour.
             GameStatePlayGame.TimeOfDay = editingPanel.timeOfDayPanel.HourOfDay;
@@ -648,7 +648,7 @@ namespace TopDownEditor
                 }
                 else if (mouseMode == LockMouseMode.NONE || mouseStartPoint == BaseGame.mouseInput.MousePosition.Location)
                 {
-                    bool flag = false;
+                    bool lightPicked = false;
                     for (int i = 0; i < currentMap.Lights.Count; i++)
                     {
                         // A light that is already selected is skipped, so clicking on overlapping
@@ -657,13 +657,13 @@ namespace TopDownEditor
                         if (currentMap.Lights[i].lightSize.Intersects(BaseGame.MouseRelativePosition) && PanelLight.selectedLight != currentMap.Lights[i])
                         {
                             PanelLight.SetSelectedLight(currentMap.Lights[i]);
-                            flag = true;
+                            lightPicked = true;
                             break;
                         }
                     }
                     // Light components on prefabs are only tried when no map light was picked. The
                     // loop doesn't stop early, so if several overlap, the last match is selected.
-                    if (!flag)
+                    if (!lightPicked)
                     {
                         for (int j = 0; j < onscreenPrefabs.Count; j++)
                         {
@@ -679,16 +679,16 @@ namespace TopDownEditor
             {
                 if (PanelLight.selectedLight != null)
                 {
-                    int num = currentMap.Lights.IndexOf(PanelLight.selectedLight);
+                    int selectedIndex = currentMap.Lights.IndexOf(PanelLight.selectedLight);
                     // IndexOf gives -1 when the selected light is no longer in the map's list. In
                     // that case, as at the end of the list, selection wraps to the first light.
-                    if (num == currentMap.Lights.Count - 1 || num == -1)
+                    if (selectedIndex == currentMap.Lights.Count - 1 || selectedIndex == -1)
                     {
                         PanelLight.SetSelectedLight(currentMap.Lights[0]);
                     }
                     else
                     {
-                        PanelLight.SetSelectedLight(currentMap.Lights[num + 1]);
+                        PanelLight.SetSelectedLight(currentMap.Lights[selectedIndex + 1]);
                     }
                 }
                 else
@@ -700,16 +700,16 @@ namespace TopDownEditor
             {
                 if (PanelLight.selectedLight != null)
                 {
-                    int num2 = currentMap.Lights.IndexOf(PanelLight.selectedLight);
+                    int selectedIndex = currentMap.Lights.IndexOf(PanelLight.selectedLight);
                     // Going back from the first light, or from a light not in the list, wraps to
                     // the last one.
-                    if (num2 == 0 || num2 == -1)
+                    if (selectedIndex == 0 || selectedIndex == -1)
                     {
                         PanelLight.SetSelectedLight(currentMap.Lights[currentMap.Lights.Count - 1]);
                     }
                     else
                     {
-                        PanelLight.SetSelectedLight(currentMap.Lights[num2 - 1]);
+                        PanelLight.SetSelectedLight(currentMap.Lights[selectedIndex - 1]);
                     }
                 }
                 else
@@ -768,7 +768,7 @@ namespace TopDownEditor
                             mouseStartPoint = BaseGame.mouseInput.MousePosition.Location;
                         }
                         mouseMode = LockMouseMode.MOVE;
-                        Vector2 positionChange2 = BaseGame.mouseInput.GetPositionChange();
+                        Vector2 positionChange = BaseGame.mouseInput.GetPositionChange();
                         if (PanelLight.selectedLight != null)
                         {
                             // Width and height grow by twice the mouse movement while the location
@@ -776,9 +776,9 @@ namespace TopDownEditor
                             // both sides. For example, a move of (5, 3) adds 10 to the width and 6
                             // to the height, and moves the location by (-5, -3). The size never
                             // drops below 1.
-                            PanelLight.selectedLight.lightSize.Width = Math.Max(PanelLight.selectedLight.lightSize.Width + (int)positionChange2.X * 2, 1);
-                            PanelLight.selectedLight.lightSize.Height = Math.Max(PanelLight.selectedLight.lightSize.Height + (int)positionChange2.Y * 2, 1);
-                            PanelLight.selectedLight.lightSize.Location -= positionChange2.ToPoint();
+                            PanelLight.selectedLight.lightSize.Width = Math.Max(PanelLight.selectedLight.lightSize.Width + (int)positionChange.X * 2, 1);
+                            PanelLight.selectedLight.lightSize.Height = Math.Max(PanelLight.selectedLight.lightSize.Height + (int)positionChange.Y * 2, 1);
+                            PanelLight.selectedLight.lightSize.Location -= positionChange.ToPoint();
                             return;
                         }
                     }
