@@ -417,7 +417,7 @@ namespace TopDownEditor
                         // become 33 and 66. Math.Max(1, ...) keeps a tiny share from rounding to
                         // zero and dropping out of later passes. Because of truncation and that
                         // floor, the sum can differ slightly from PresenceTotal.
-                        this.RegionPresence[i] = System.Math.Max(1, (int)(((double)this.RegionPresence[i] / (double)total) * (double)GameStatePlayGame.shopBalance.PresenceTotal));
+                        this.RegionPresence[i] = System.Math.Max(1, (int)(((double)this.RegionPresence[i] / total) * GameStatePlayGame.shopBalance.PresenceTotal));
                     }
                 }
             }
@@ -1147,7 +1147,7 @@ namespace TopDownEditor
             // The worker steps in once the customer's patience counter falls below this threshold.
             // For example, MaxPatience 600 and speed 10 give 300, so a faster worker with a higher
             // speed acts sooner.
-            return (int)(((double)maxPatience * (double)speed) / 20.0);
+            return (int)(((double)maxPatience * speed) / 20.0);
         }
 
         private ScriptedBehaviours GetWorkerType()
@@ -2008,7 +2008,7 @@ namespace TopDownEditor
             // Charm scales a negative reputation change by a percentage, and Math.Min(-1, ...)
             // keeps it a loss of at least one point. For example, -20 with a 50 percent adjust
             // gives -10, and -1 with a 50 percent adjust truncates to 0 but is returned as -1.
-            return System.Math.Min(-1, (int)(((float)baseRep / 100f) * GameStatePlayGame.balance.characterStatBalance.GetCharmStatForLevel(charm).RepLossPercentAdjust));
+            return System.Math.Min(-1, (int)((baseRep / 100f) * GameStatePlayGame.balance.characterStatBalance.GetCharmStatForLevel(charm).RepLossPercentAdjust));
         }
 
         private bool IsClosed()
@@ -2253,49 +2253,49 @@ namespace TopDownEditor
                         GroupingGameObject groupingGO;
                         if ((groupingGO = (GameStatePlayGame.currentMap.GameObjects[i] as GroupingGameObject)) != null)
                         {
-                            foreach (ScriptableGameObject item2 in groupingGO.groupedObjects)
+                            foreach (ScriptableGameObject groupedObject in groupingGO.groupedObjects)
                             {
-                                InteractableObject gamebase2;
-                                if ((gamebase2 = (item2 as InteractableObject)) != null)
+                                InteractableObject groupedInteractable;
+                                if ((groupedInteractable = (groupedObject as InteractableObject)) != null)
                                 {
-                                    if (gamebase2.type == InteractType.ShopPlinth || gamebase2.type == InteractType.PetPlinth)
+                                    if (groupedInteractable.type == InteractType.ShopPlinth || groupedInteractable.type == InteractType.PetPlinth)
                                     {
-                                        Podiums.Add(gamebase2);
+                                        Podiums.Add(groupedInteractable);
                                     }
                                     if (this.IsPlayerOwned())
                                     {
                                         continue;
                                     }
-                                    if (gamebase2.type == InteractType.ShopPlinth)
+                                    if (groupedInteractable.type == InteractType.ShopPlinth)
                                     {
                                         if (Podiums[Podiums.Count - 1].Stall.HasItemToSell)
                                         {
                                             continue;
                                         }
-                                        int item3 = LootManager.LootTables[this.LootTableID].GetLootAtPosition(assignedLootMax);
-                                        if (LootManager.FullItemLookup[item3].instancePickupType == PickupType.RECIPE && GameStatePlayGame.player.Inventory.ContainsItemOfID(item3))
+                                        int item = LootManager.LootTables[this.LootTableID].GetLootAtPosition(assignedLootMax);
+                                        if (LootManager.FullItemLookup[item].instancePickupType == PickupType.RECIPE && GameStatePlayGame.player.Inventory.ContainsItemOfID(item))
                                         {
                                             if (GameStatePlayGame.CURRENT_DAY == 1)
                                             {
-                                                int replacementItem2 = LootManager.LootTables[54].FindItemNotInInventory(GameStatePlayGame.saveData.GetPlayerProverbBias());
-                                                if (replacementItem2 != -1)
+                                                int replacementItem = LootManager.LootTables[54].FindItemNotInInventory(GameStatePlayGame.saveData.GetPlayerProverbBias());
+                                                if (replacementItem != -1)
                                                 {
-                                                    item3 = replacementItem2;
+                                                    item = replacementItem;
                                                 }
                                             }
                                             else
                                             {
                                                 assignedLootMax++;
-                                                while (LootManager.FullItemLookup[item3].instancePickupType == PickupType.RECIPE && GameStatePlayGame.player.Inventory.ContainsItemOfID(item3))
+                                                while (LootManager.FullItemLookup[item].instancePickupType == PickupType.RECIPE && GameStatePlayGame.player.Inventory.ContainsItemOfID(item))
                                                 {
-                                                    item3 = LootManager.LootTables[this.LootTableID].GetRandomLoot();
+                                                    item = LootManager.LootTables[this.LootTableID].GetRandomLoot();
                                                 }
                                             }
                                         }
-                                        Podiums[Podiums.Count - 1].Stall.SetItem(item3);
+                                        Podiums[Podiums.Count - 1].Stall.SetItem(item);
                                         assignedLootMax++;
                                     }
-                                    else if (gamebase2.type == InteractType.PetPlinth && !Podiums[Podiums.Count - 1].Stall.HasItemToSell && CanSetPet((this.HomeID == 28) ? 83 : 112))
+                                    else if (groupedInteractable.type == InteractType.PetPlinth && !Podiums[Podiums.Count - 1].Stall.HasItemToSell && CanSetPet((this.HomeID == 28) ? 83 : 112))
                                     {
                                         Podiums[Podiums.Count - 1].Stall.SetPet((this.HomeID != 28) ? 112 : 83);
                                     }
@@ -2555,10 +2555,10 @@ namespace TopDownEditor
                         GameStatePlayGame.player.ui_Mailbox.LoadMails();
                     }
                 }
-                for (int num = 0; num < this.currentWeek.Length; num++)
+                for (int i = 0; i < this.currentWeek.Length; i++)
                 {
-                    this.currentWeek[num].income = 0;
-                    this.currentWeek[num].outgoings = 0;
+                    this.currentWeek[i].income = 0;
+                    this.currentWeek[i].outgoings = 0;
                 }
             }
             // Day 1 also starts a season and clears every daily and half-season balance.
@@ -2566,9 +2566,9 @@ namespace TopDownEditor
             {
                 this.currentSeasonWeek[0].Reset();
                 this.currentSeasonWeek[1].Reset();
-                for (int num = 0; num < this.currentSeason.Length; num++)
+                for (int i = 0; i < this.currentSeason.Length; i++)
                 {
-                    this.currentSeason[num].Reset();
+                    this.currentSeason[i].Reset();
                 }
             }
             // Adds a year record whenever the last one is not the current year. The income and
