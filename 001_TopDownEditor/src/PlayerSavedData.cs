@@ -366,7 +366,7 @@ namespace TopDownEditor
 
 		internal void ObtainedMap(string name)
 		{
-			bool flag = true;
+			bool allMapped = true;
 			// The achievement fires only when every node has HasMap set after this update. With no
 			// nodes at all it fires as well.
 			foreach (MapNode item in MapNodes)
@@ -379,10 +379,10 @@ namespace TopDownEditor
 				}
 				if (!item.HasMap)
 				{
-					flag = false;
+					allMapped = false;
 				}
 			}
-			if (flag)
+			if (allMapped)
 			{
 				AchievementManager.CompleteAchievement(AchievementType.AllMappedOut);
 			}
@@ -527,11 +527,11 @@ namespace TopDownEditor
 			GatheringResult gatheringResult = null;
 			// There is at most one overflow result. The first one found is reused, and one is
 			// created only when none exists.
-			foreach (GatheringResult gatheringResult2 in gatheringResults)
+			foreach (GatheringResult overflowResult in gatheringResults)
 			{
-				if (gatheringResult2.larderOverflow)
+				if (overflowResult.larderOverflow)
 				{
-					gatheringResult = gatheringResult2;
+					gatheringResult = overflowResult;
 					break;
 				}
 			}
@@ -707,13 +707,13 @@ namespace TopDownEditor
 					return;
 				}
 			}
-			RatingInfo ratingInfo2 = new RatingInfo
+			RatingInfo newRatingInfo = new RatingInfo
 			{
 				UID = iteminfo.X,
 				Info = 0
 			};
-			ratingInfo2.SetKnowsInfo(iteminfo.Y);
-			KnownItemRatingInfo.Add(ratingInfo2);
+			newRatingInfo.SetKnowsInfo(iteminfo.Y);
+			KnownItemRatingInfo.Add(newRatingInfo);
 			if (TopDownEditor.NewUI.Settings.General)
 			{
 				// The item UID must be a key in FullItemLookup, otherwise the indexer throws while
@@ -1351,7 +1351,7 @@ namespace TopDownEditor
 
 		internal void SpawnBabies(bool pickRandomName)
 		{
-			int num = 0;
+			int babiesSpawned = 0;
 			for (int i = 0; i < Children.Count; i++)
 			{
 				// A past due date also counts, so babies missed on their birth day still spawn on
@@ -1371,9 +1371,9 @@ namespace TopDownEditor
 					// accepted.
 					if (!pickRandomName)
 					{
-						// From the second baby of the same call onward, num is above zero and the
+						// From the second baby of the same call onward, babiesSpawned is above zero and the
 						// prompt gets the "another one" line in front.
-						TopDownEditor.NewUI.PopUpBoxPrefab.PopUpTextInput(((num > 0) ? (TextManager.Get("UI_NameBaby_AnotherOne") + "\n") : "") + TextManager.Get((babySim.SimGender == Gender.Male) ? "UI_NameBaby_NameBoy" : "UI_NameBaby_NameGirl"), babySim.Name, babySim, 192, "UI_Accept",  delegate(string text)
+						TopDownEditor.NewUI.PopUpBoxPrefab.PopUpTextInput(((babiesSpawned > 0) ? (TextManager.Get("UI_NameBaby_AnotherOne") + "\n") : "") + TextManager.Get((babySim.SimGender == Gender.Male) ? "UI_NameBaby_NameBoy" : "UI_NameBaby_NameGirl"), babySim.Name, babySim, 192, "UI_Accept",  delegate(string text)
 						{
 							babySim.Name = text;
 							Children[capturedIndex].Name = text;
@@ -1381,7 +1381,7 @@ namespace TopDownEditor
 					}
 					GameStatePlayGame.saveData.PlayerData.KynseedTree.CurrentYear.AddChild(babySim.UniqueID);
 					babySim.saveData.SetupBabyLikesDislikes();
-					num++;
+					babiesSpawned++;
 				}
 			}
 		}
