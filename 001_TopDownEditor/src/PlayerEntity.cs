@@ -3627,7 +3627,7 @@ namespace TopDownEditor
                     smallest = buttonBDownStart;
                 }
                 buttonSlots.DrawActionIcons(game, Buttons.Back);
-                int width = (int)System.Math.Min(BaseGame.GameWindowWidth, (int)((BaseGame.gametime.TotalGameTime.TotalSeconds - smallest) * 275));
+                int width = System.Math.Min(BaseGame.GameWindowWidth, (int)((BaseGame.gametime.TotalGameTime.TotalSeconds - smallest) * 275));
                 if (width > 25)
                 {
                     width -= 25;
