@@ -113,7 +113,7 @@ namespace TopDownEditor.NewUI
                 });
             }
 
-            new UILabel(root, "v" + UI_ScreenBase.VERSION_NUMBER, new Point(-8), (UILabel.TextHAlignments)2, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, (TextStyleEnum)8, true, null, true)
+            new UILabel(root, "v" + UI_ScreenBase.VERSION_NUMBER, new Point(-8), (UILabel.TextHAlignments)2, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.NORMAL, true, null, true)
             {
                 IgnoreParentPosition = true
             }.Align((UIElementBase.Aligns)8);
@@ -124,27 +124,27 @@ namespace TopDownEditor.NewUI
         /// </summary>
         public static void Options(bool showVersion)
         {
-            UIRoot uIRoot = UIManagerBase.Instance.AddNewRoot(false, true, true, (UIRoot.SoundSets)0, null);
-            uIRoot.ClickOutsideAction = UIRoot.ClickOutsideActions.CancelRoot;
+            UIRoot root = UIManagerBase.Instance.AddNewRoot(false, true, true, (UIRoot.SoundSets)0, null);
+            root.ClickOutsideAction = UIRoot.ClickOutsideActions.CancelRoot;
             // The save happens on close, which covers the back hint, cancel and clicking outside.
             // No tab saves on its own.
-            uIRoot.OnClose += delegate
+            root.OnClose += delegate
             {
                 ConfigSetup.SaveConfig();
             }; 
             if (showVersion)
             {
-                new UILabel(uIRoot, "v" + UI_ScreenBase.VERSION_NUMBER, new Point(-8), (UILabel.TextHAlignments)2, (UILabel.TextVAlignments)0, 2147483647, (UILabel.WriteStyles)0, (TextStyleEnum)8, true, null, true)
+                new UILabel(root, "v" + UI_ScreenBase.VERSION_NUMBER, new Point(-8), (UILabel.TextHAlignments)2, (UILabel.TextVAlignments)0, 2147483647, (UILabel.WriteStyles)0, TextStyleEnum.NORMAL, true, null, true)
                 {
                     IgnoreParentPosition = true
                 }.Align((UIElementBase.Aligns)8);
             }
 
-            new UI_ControlHint(uIRoot).Activated += new Action(uIRoot.Manager.RequestCloseRoot);
+            new UI_ControlHint(root).Activated += new Action(root.Manager.RequestCloseRoot);
             int listWidth = 320;
             // The panel is the list width plus 32, which leaves the 16 pixel list inset on both
             // sides: 320 + 32 = 352.
-            UIElementBase parent = new UINineSlice(uIRoot, UINineSlice.Types.Inventory, new Rectangle(0, 16, listWidth + 32, 296), UINineSlice.Modes.InnerSizeIsOffset, false, ScrollBar.Styles.Inventory).Align((UIElementBase.Aligns)4);
+            UIElementBase parent = new UINineSlice(root, UINineSlice.Types.Inventory, new Rectangle(0, 16, listWidth + 32, 296), UINineSlice.Modes.InnerSizeIsOffset, false, ScrollBar.Styles.Inventory).Align((UIElementBase.Aligns)4);
             TabbedPanels panels = new TabbedPanels(parent, new Point(0, -15), TabbedPanels.Styles.Top);
 
             // Tabs appear in the order they are added. The variable numbers (p4, p1, p2, p3, p5)
@@ -156,20 +156,20 @@ namespace TopDownEditor.NewUI
             UIElementBase p5 = panels.AddPanel("Accessibility", "accessibility", "UI_Settings_Accessibility", null, 0, 0, true, TabbedPanels.SideColors.Green);
 
 
-            ElementList list4 = new ElementList(p4, new Point(16, 16), listWidth, 4);
-            ElementList list3 = new ElementList(p3, new Point(16, 16), listWidth, 4);
-            ElementList list5 = new ElementList(p5, new Point(16, 16), listWidth, 4);
+            ElementList displayOptions = new ElementList(p4, new Point(16, 16), listWidth, 4);
+            ElementList uiOptions = new ElementList(p3, new Point(16, 16), listWidth, 4);
+            ElementList accessibilityOptions = new ElementList(p5, new Point(16, 16), listWidth, 4);
             ElementList genericControlsOptions = new ElementList(p2, new Point(16, 16), listWidth, 4);
-            ElementList list1 = new ElementList(p1, new Point(16, 16), listWidth, 4);
+            ElementList audioOptions = new ElementList(p1, new Point(16, 16), listWidth, 4);
 
-            list4.AddCheckBox("UI_Settings_Fullscreen", BaseGame.graphics.IsFullScreen, new Action<bool>(TopDownEditor.Program.ActiveGame.SetFullScreen));
-            list4.AddCheckBox("UI_Settings_Vsync", ConfigSetup.VSync, delegate (bool value)
+            displayOptions.AddCheckBox("UI_Settings_Fullscreen", BaseGame.graphics.IsFullScreen, new Action<bool>(TopDownEditor.Program.ActiveGame.SetFullScreen));
+            displayOptions.AddCheckBox("UI_Settings_Vsync", ConfigSetup.VSync, delegate (bool value)
             {
                 ConfigSetup.VSync = value;
                 TopDownEditor.Program.ActiveGame.SetVsyncMode(value);
             });
-            list4.AddSpace();
-            list4.AddSideList(TextManager.Get("UI_Settings_Emission"), new List<string>
+            displayOptions.AddSpace();
+            displayOptions.AddSideList(TextManager.Get("UI_Settings_Emission"), new List<string>
             {
                 StrOff,
                 StrLow,
@@ -178,7 +178,7 @@ namespace TopDownEditor.NewUI
             {
                 Renderer.EmissionQuality = value;
             });
-            list4.AddSideList(TextManager.Get("UI_Settings_Bloom"), new List<string>
+            displayOptions.AddSideList(TextManager.Get("UI_Settings_Bloom"), new List<string>
             {
                 StrOff,
                 StrLow,
@@ -189,7 +189,7 @@ namespace TopDownEditor.NewUI
             });
             // The water side list holds only two entries, so index 1 maps to flowing water on and
             // index 0 to off.
-            list4.AddSideList(TextManager.Get("UI_Settings_Water"), new List<string>
+            displayOptions.AddSideList(TextManager.Get("UI_Settings_Water"), new List<string>
             {
                 StrLow,
                 StrHigh
@@ -197,8 +197,8 @@ namespace TopDownEditor.NewUI
             {
                 Renderer.FlowingWater = value > 0;
             });
-            list4.AddSpace();
-            list4.AddSideList(TextManager.Get("UI_Settings_PlayerOuthouse"), new List<string>
+            displayOptions.AddSpace();
+            displayOptions.AddSideList(TextManager.Get("UI_Settings_PlayerOuthouse"), new List<string>
             {
                 TextManager.Get("OuthouseBasic"),
                 TextManager.Get("OuthouseMonster"),
@@ -213,7 +213,7 @@ namespace TopDownEditor.NewUI
             // the gamepad entry, every time this screen opens.
             if (!SteamManager.IsSteamDeck)
             {
-                list3.AddSideList(TextManager.Get("UI_Settings_InputMode"), new List<string>
+                uiOptions.AddSideList(TextManager.Get("UI_Settings_InputMode"), new List<string>
                 {
                     TextManager.Get("UI_Settings_AutoDetect"),
                     TextManager.Get("UI_Settings_Gamepad"),
@@ -230,24 +230,24 @@ namespace TopDownEditor.NewUI
 
             // Several checkboxes are worded as "hide" or "disable" while the setting they change
             // is the positive flag, so the value is negated both when read and when written.
-            list3.AddCheckBox("UI_Settings_HideHUD", !GameStatePlayGame.DrawUI, delegate (bool value)
+            uiOptions.AddCheckBox("UI_Settings_HideHUD", !GameStatePlayGame.DrawUI, delegate (bool value)
             {
                 GameStatePlayGame.DrawUI = !value;
             });
-            list3.AddSpace();
-            list3.AddCheckBox("UI_Settings_HidePCToolbar", !ButtonSlots.USE_PC_MAPPINGS, delegate (bool value)
+            uiOptions.AddSpace();
+            uiOptions.AddCheckBox("UI_Settings_HidePCToolbar", !ButtonSlots.USE_PC_MAPPINGS, delegate (bool value)
             {
                 ButtonSlots.USE_PC_MAPPINGS = !value;
             });
-            list3.AddCheckBox("UI_Settings_HideItemTooltips", !ConfigSetup.ShowTooltips, delegate (bool value)
+            uiOptions.AddCheckBox("UI_Settings_HideItemTooltips", !ConfigSetup.ShowTooltips, delegate (bool value)
             {
                 ConfigSetup.ShowTooltips = !value;
             });
-            list3.AddSpace();
+            uiOptions.AddSpace();
             // The slider has five steps, 0 to 4, spread over 0–75 percent. Step 2 gives 37
             // percent, because the int cast truncates 37.5, and 37 percent reads back through
             // Math.Round as step 2 again.
-            list3.AddSlider(TextManager.Get("UI_Settings_TextAntiAliasing"), 4, (int)Math.Round(MathHelper.Lerp(0, 4f, UILabel.TextAntiAliasingPercent / 75f)), delegate (int value)
+            uiOptions.AddSlider(TextManager.Get("UI_Settings_TextAntiAliasing"), 4, (int)Math.Round(MathHelper.Lerp(0, 4f, UILabel.TextAntiAliasingPercent / 75f)), delegate (int value)
             {
                 UILabel.TextAntiAliasingPercent = (int)MathHelper.Lerp(0f, 75f, value / 4f);
             });
@@ -257,9 +257,9 @@ namespace TopDownEditor.NewUI
             // BlockEnding keeps the preview from closing when its text finishes. DialogueTester
             // waits for that end state and then restarts the text.
             testBox.BlockEnding = true;
-            // The label is placed to the right of the preview box and below list3. It uses list3's
+            // The label is placed to the right of the preview box and below uiOptions. It uses uiOptions's
             // height at this moment, so only the rows added before this line move it.
-            UILabel contextLabel = new UILabel(p3, TextManager.Get("UI_Settings_ContextDialogue"), new Point(testBox.Offset.Width + 36, list3.Offset.Height + 16), (UILabel.TextHAlignments)0, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, (TextStyleEnum)12, false, null, true)
+            UILabel contextLabel = new UILabel(p3, TextManager.Get("UI_Settings_ContextDialogue"), new Point(testBox.Offset.Width + 36, uiOptions.Offset.Height + 16), (UILabel.TextHAlignments)0, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.BIG_TEXT, false, null, true)
             {
                 AutoSetWidth = true
             };
@@ -267,7 +267,7 @@ namespace TopDownEditor.NewUI
 
             // Each of the five steps is 25 percent of background strength. For example, 75 reads
             // back as step 3, assuming the normalized value is strength / 100.
-            list3.AddSlider(TextManager.Get("UI_Settings_TextBackground"), 4, (int)Math.Round(MathHelper.Lerp(0f, 4f, UILabel.TextBackgroundStrengthNormalized)), delegate (int value)
+            uiOptions.AddSlider(TextManager.Get("UI_Settings_TextBackground"), 4, (int)Math.Round(MathHelper.Lerp(0f, 4f, UILabel.TextBackgroundStrengthNormalized)), delegate (int value)
             {
                 UILabel.TextBackgroundStrength = value * 25;
                 // The label background is updated right away so the change shows without reopening
@@ -275,7 +275,7 @@ namespace TopDownEditor.NewUI
                 contextLabel.SolidBackground = Color.Black * UILabel.TextBackgroundStrengthNormalized;
             });
 
-            list3.AddSideList(TextManager.Get("UI_Settings_DialogueSpeed"), new List<string>
+            uiOptions.AddSideList(TextManager.Get("UI_Settings_DialogueSpeed"), new List<string>
             {
                 TextManager.Get("UI_Settings_DialogueNormal"),
                 TextManager.Get("UI_Settings_DialogueFast"),
@@ -288,29 +288,29 @@ namespace TopDownEditor.NewUI
                 // style 1.
                 testBox.SetWriteStyle(value == 2 ? (UILabel.WriteStyles)2 : (UILabel.WriteStyles)1);
             });
-            list3.AddElement(new DialogueTester(list3, testBox));
+            uiOptions.AddElement(new DialogueTester(uiOptions, testBox));
 
 
-            list5.AddCheckBox("UI_Settings_DisableScreenshake", !ConfigSetup.Screenshake, delegate (bool value)
+            accessibilityOptions.AddCheckBox("UI_Settings_DisableScreenshake", !ConfigSetup.Screenshake, delegate (bool value)
             {
                 ConfigSetup.Screenshake = !value;
             });
-            list5.AddCheckBox("UI_Settings_RigidCamera", !ConfigSetup.SmoothCameraFollow, delegate (bool value)
+            accessibilityOptions.AddCheckBox("UI_Settings_RigidCamera", !ConfigSetup.SmoothCameraFollow, delegate (bool value)
             {
                 ConfigSetup.SmoothCameraFollow = !value;
             });
-            list5.AddCheckBox("UI_Settings_ReduceFlashing", ConfigSetup.Accessibility_ReduceFlashing, delegate (bool value)
+            accessibilityOptions.AddCheckBox("UI_Settings_ReduceFlashing", ConfigSetup.Accessibility_ReduceFlashing, delegate (bool value)
             {
                 ConfigSetup.Accessibility_ReduceFlashing = value;
             });
-            list5.AddCheckBox("UI_Settings_NoWarping", Renderer.NoWarping, delegate (bool value)
+            accessibilityOptions.AddCheckBox("UI_Settings_NoWarping", Renderer.NoWarping, delegate (bool value)
             {
                 Renderer.NoWarping = value;
             });
             // The slider runs 0–5 and maps to combat speeds 50–100 in steps of 10. For example,
             // step 2 is 70. The stored value must be a multiple of 10 from 50 to 100 to read back
             // exactly.
-            list5.AddSlider(TextManager.Get("UI_Settings_CombatSpeed"), 5, (ConfigSetup.Accessibility_CombatSpeed / 10) - 5, delegate (int v)
+            accessibilityOptions.AddSlider(TextManager.Get("UI_Settings_CombatSpeed"), 5, (ConfigSetup.Accessibility_CombatSpeed / 10) - 5, delegate (int v)
             {
                 ConfigSetup.Accessibility_CombatSpeed = (v + 5) * 10;
             });
@@ -318,7 +318,7 @@ namespace TopDownEditor.NewUI
             // on every time this screen opens.
             if (!SteamManager.IsSteamDeck)
             {
-                list5.AddCheckBox("UI_Settings_DisableGamepad", ConfigSetup.DisableGamepad, delegate (bool value)
+                accessibilityOptions.AddCheckBox("UI_Settings_DisableGamepad", ConfigSetup.DisableGamepad, delegate (bool value)
                 {
                     ConfigSetup.DisableGamepad = value;
                 });
@@ -388,20 +388,20 @@ namespace TopDownEditor.NewUI
 
             // Twenty steps of 5 percent each. The read back truncates, so 57 percent shows as step
             // 11.
-            list1.AddSlider(TextManager.Get("UI_Settings_Music"), 20, (int)MathHelper.Lerp(0f, 20f, ConfigSetup.musicvolumeVariable.Value / 100f), delegate (int value)
+            audioOptions.AddSlider(TextManager.Get("UI_Settings_Music"), 20, (int)MathHelper.Lerp(0f, 20f, ConfigSetup.musicvolumeVariable.Value / 100f), delegate (int value)
             {
                 ConfigSetup.musicvolumeVariable.SetPercent(value / 20f);
                 ConfigSetup.MusicVolume_Changed();
             });
 
-            list1.AddSlider(TextManager.Get("UI_Settings_SoundEffects"), 20, (int)MathHelper.Lerp(0f, 20f, ConfigSetup.volumeVariable.Value / 100f), delegate (int value)
+            audioOptions.AddSlider(TextManager.Get("UI_Settings_SoundEffects"), 20, (int)MathHelper.Lerp(0f, 20f, ConfigSetup.volumeVariable.Value / 100f), delegate (int value)
             {
                 ConfigSetup.volumeVariable.SetPercent(value / 20f);
                 ConfigSetup.Volume_Changed();
             });
 
-            list1.AddSpace();
-            list1.AddButton(TextManager.Get("UI_Settings_Pronounce"), PronounceKynseed);
+            audioOptions.AddSpace();
+            audioOptions.AddButton(TextManager.Get("UI_Settings_Pronounce"), PronounceKynseed);
         }
 
         /// <summary>
@@ -517,31 +517,31 @@ namespace TopDownEditor.NewUI
             // The panel fits three columns of 200 plus a 32 pixel margin: 3 × 200 + 32 = 632.
             UIElementBase parent = new UINineSlice(root, UINineSlice.Types.Inventory, new Rectangle(0, 16, listItemWidth * 3 + 32, 296), UINineSlice.Modes.InnerSizeIsOffset, false, ScrollBar.Styles.Inventory).Align((UIElementBase.Aligns)4);
             TabbedPanels panels = new TabbedPanels(parent, new Point(0, -15), TabbedPanels.Styles.Top);
-            UIScrollableBox uiscrollableBox = new UIScrollableBox(panels.AddPanel("gameplay", "family", "UI_Settings_Remap_Gameplay", null, 0, 0, true, TabbedPanels.SideColors.Green), new Rectangle(0, 8, parent.Offset.Width - 8, parent.Offset.Height - 16), UINineSlice.Types.Invisible, true, false, 16, false, ScrollBar.Styles.Inventory);
-            UIScrollableBox item = new UIScrollableBox(panels.AddPanel("combat", "skill_melee", "UI_Settings_Remap_Combat", null, 0, 0, true, TabbedPanels.SideColors.Green), new Rectangle(0, 8, parent.Offset.Width - 8, parent.Offset.Height - 16), UINineSlice.Types.Invisible, true, false, 16, false, ScrollBar.Styles.Inventory);
-            UIScrollableBox item2 = new UIScrollableBox(panels.AddPanel("ui", "ui", "UI_Settings_Remap_UI", null, 0, 0, true, TabbedPanels.SideColors.Green), new Rectangle(0, 8, parent.Offset.Width - 8, parent.Offset.Height - 16), UINineSlice.Types.Invisible, true, false, 16, false, ScrollBar.Styles.Inventory);
+            UIScrollableBox gameplayBox = new UIScrollableBox(panels.AddPanel("gameplay", "family", "UI_Settings_Remap_Gameplay", null, 0, 0, true, TabbedPanels.SideColors.Green), new Rectangle(0, 8, parent.Offset.Width - 8, parent.Offset.Height - 16), UINineSlice.Types.Invisible, true, false, 16, false, ScrollBar.Styles.Inventory);
+            UIScrollableBox combatBox = new UIScrollableBox(panels.AddPanel("combat", "skill_melee", "UI_Settings_Remap_Combat", null, 0, 0, true, TabbedPanels.SideColors.Green), new Rectangle(0, 8, parent.Offset.Width - 8, parent.Offset.Height - 16), UINineSlice.Types.Invisible, true, false, 16, false, ScrollBar.Styles.Inventory);
+            UIScrollableBox uiBox = new UIScrollableBox(panels.AddPanel("ui", "ui", "UI_Settings_Remap_UI", null, 0, 0, true, TabbedPanels.SideColors.Green), new Rectangle(0, 8, parent.Offset.Width - 8, parent.Offset.Height - 16), UINineSlice.Types.Invisible, true, false, 16, false, ScrollBar.Styles.Inventory);
 
             // Each column is narrowed to 184 for its inset, and the columns start at 16, 216 and
             // 416.
             listItemWidth -= 16;
 
-            ElementList gameplayMaplist1 = new ElementList(uiscrollableBox, new Point(16, 8), listItemWidth, 4);
-            ElementList gameplayMaplist2 = new ElementList(uiscrollableBox, new Point(32 + listItemWidth, 8), listItemWidth, 4);
-            ElementList gameplayMaplist3 = new ElementList(uiscrollableBox, new Point(48 + listItemWidth * 2, 8), listItemWidth, 4);
-            ElementList combatMaplist = new ElementList(item, new Point(16, 8), listItemWidth, 4);
-            ElementList uiMaplist = new ElementList(item2, new Point(16, 8), listItemWidth, 4);
+            ElementList gameplayMaplist1 = new ElementList(gameplayBox, new Point(16, 8), listItemWidth, 4);
+            ElementList gameplayMaplist2 = new ElementList(gameplayBox, new Point(32 + listItemWidth, 8), listItemWidth, 4);
+            ElementList gameplayMaplist3 = new ElementList(gameplayBox, new Point(48 + listItemWidth * 2, 8), listItemWidth, 4);
+            ElementList combatMaplist = new ElementList(combatBox, new Point(16, 8), listItemWidth, 4);
+            ElementList uiMaplist = new ElementList(uiBox, new Point(16, 8), listItemWidth, 4);
 
             UI_ControlHint elem = new UI_ControlHint(root);
             elem.Activated += new Action(delegate ()
             {
-                foreach (KeyValuePair<MappingLookup, Mapping> keyValuePair in GameStatePlayGame.keybindings.BindingLookup)
+                foreach (KeyValuePair<MappingLookup, Mapping> binding in GameStatePlayGame.keybindings.BindingLookup)
                 {
                     // Only keyboard key fields are checked here, even on the gamepad screen.
                     // COMBAT_BOW is exempt, and the keyboard screen does not list it.
-                    if (keyValuePair.Key != MappingLookup.COMBAT_BOW && keyValuePair.Value.mappedkey == (Keys)0 && keyValuePair.Value.alternativeMappedKey == (Keys)0)
+                    if (binding.Key != MappingLookup.COMBAT_BOW && binding.Value.mappedkey == Keys.None && binding.Value.alternativeMappedKey == Keys.None)
                     {
                         // The popup names the first unbound action, and the screen stays open.
-                        PopUpBoxPrefab.PopUpSimpleText("UI_Settings_Remap_NotMapped", null, null, 0, UIRoot.ClickOutsideActions.CloseRoot, 180, TextManager.Get(string.Format("UI_Mapping_{0}", keyValuePair.Value.lookup)), null, true, null);
+                        PopUpBoxPrefab.PopUpSimpleText("UI_Settings_Remap_NotMapped", null, null, 0, UIRoot.ClickOutsideActions.CloseRoot, 180, TextManager.Get(string.Format("UI_Mapping_{0}", binding.Value.lookup)), null, true, null);
                         return;
                     }
                 }
@@ -620,22 +620,22 @@ namespace TopDownEditor.NewUI
             AddKeybinding(combatMaplist, MappingLookup.COMBAT_ITEM, elem, gamepad);
             AddKeybinding(combatMaplist, MappingLookup.COMBAT_TOGGLE_WEAPON, elem, gamepad);
 
-            UIButton uibutton = new UIButton(uiscrollableBox, -8, -8, listItemWidth, TextManager.Get("UI_Settings_RestoreDefault"), 32, UINineSlice.Types.Button_Neutral, UINineSlice.Types.Button_Hover, UINineSlice.Types.Button_Press, false, (UIFeature_Pressable.ActiveModes)0, null).Align((UIElementBase.Aligns)8) as UIButton;
-            uibutton.Activated += new Action(delegate ()
+            UIButton gameplayDefaultsButton = new UIButton(gameplayBox, -8, -8, listItemWidth, TextManager.Get("UI_Settings_RestoreDefault"), 32, UINineSlice.Types.Button_Neutral, UINineSlice.Types.Button_Hover, UINineSlice.Types.Button_Press, false, (UIFeature_Pressable.ActiveModes)0, null).Align((UIElementBase.Aligns)8) as UIButton;
+            gameplayDefaultsButton.Activated += new Action(delegate ()
             {
                 // Only the bindings under this tab's scroll box return to their defaults. The
                 // other tabs keep their current bindings.
                 SetDefaults(gameplayMaplist1.Parent, gamepad, true);
             });
 
-            UIButton uibutton2 = new UIButton(item, -8, -8, listItemWidth, TextManager.Get("UI_Settings_RestoreDefault"), 32, UINineSlice.Types.Button_Neutral, UINineSlice.Types.Button_Hover, UINineSlice.Types.Button_Press, false, (UIFeature_Pressable.ActiveModes)0, null).Align((UIElementBase.Aligns)8) as UIButton;
-            uibutton2.Activated += new Action(delegate ()
+            UIButton combatDefaultsButton = new UIButton(combatBox, -8, -8, listItemWidth, TextManager.Get("UI_Settings_RestoreDefault"), 32, UINineSlice.Types.Button_Neutral, UINineSlice.Types.Button_Hover, UINineSlice.Types.Button_Press, false, (UIFeature_Pressable.ActiveModes)0, null).Align((UIElementBase.Aligns)8) as UIButton;
+            combatDefaultsButton.Activated += new Action(delegate ()
             {
                 SetDefaults(combatMaplist.Parent, gamepad, true);
             });
 
-            UIButton uibutton3 = new UIButton(item2, -8, -8, listItemWidth, TextManager.Get("UI_Settings_RestoreDefault"), 32, UINineSlice.Types.Button_Neutral, UINineSlice.Types.Button_Hover, UINineSlice.Types.Button_Press, false, (UIFeature_Pressable.ActiveModes)0, null).Align((UIElementBase.Aligns)8) as UIButton;
-            uibutton3.Activated += new Action(delegate ()
+            UIButton uiDefaultsButton = new UIButton(uiBox, -8, -8, listItemWidth, TextManager.Get("UI_Settings_RestoreDefault"), 32, UINineSlice.Types.Button_Neutral, UINineSlice.Types.Button_Hover, UINineSlice.Types.Button_Press, false, (UIFeature_Pressable.ActiveModes)0, null).Align((UIElementBase.Aligns)8) as UIButton;
+            uiDefaultsButton.Activated += new Action(delegate ()
             {
                 SetDefaults(uiMaplist.Parent, gamepad, true);
             });
@@ -692,25 +692,25 @@ namespace TopDownEditor.NewUI
         /// </summary>
         private static void UnstuckButton_Clicked(object sender)
         {
-            ScriptObject_LevelExit scriptObject_LevelExit = null;
+            ScriptObject_LevelExit nearestExit = null;
             for (int i = 0; i < GameStatePlayGame.Overview.mouseoverMap.LevelLinks.Count; i++)
             {
                 if (GameStatePlayGame.Overview.mouseoverMap.LevelLinks[i].ValidNPCExit)
                 {
                     // A link replaces the current best only when it is strictly closer, so on a
                     // tie the earlier link wins.
-                    if (scriptObject_LevelExit != null && Vector2.Distance(GameStatePlayGame.Overview.mouseoverMap.LevelLinks[i].StartPoint.ToVector2(), GameStatePlayGame.player.MovementComp.Centre) >= Vector2.Distance(scriptObject_LevelExit.StartPoint.ToVector2(), GameStatePlayGame.player.MovementComp.Centre))
+                    if (nearestExit != null && Vector2.Distance(GameStatePlayGame.Overview.mouseoverMap.LevelLinks[i].StartPoint.ToVector2(), GameStatePlayGame.player.MovementComp.Centre) >= Vector2.Distance(nearestExit.StartPoint.ToVector2(), GameStatePlayGame.player.MovementComp.Centre))
                     {
                         continue;
                     }
-                    scriptObject_LevelExit = GameStatePlayGame.Overview.mouseoverMap.LevelLinks[i];
+                    nearestExit = GameStatePlayGame.Overview.mouseoverMap.LevelLinks[i];
                 }
             }
             // The teleport happens only in free-move mode. If there is no valid exit, or the
             // player is in any other mode, nothing changes.
-            if (scriptObject_LevelExit != null && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
+            if (nearestExit != null && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
             {
-                GameStatePlayGame.player.MovementComp.SetPosition((float)scriptObject_LevelExit.StartPoint.X, (float)scriptObject_LevelExit.StartPoint.Y, false, true, false);
+                GameStatePlayGame.player.MovementComp.SetPosition(nearestExit.StartPoint.X, nearestExit.StartPoint.Y, false, true, false);
                 // The camera offset is cleared so the view re-centres on the new position.
                 GameStatePlayGame.player.MovementComp.CameraOffset = Point.Zero;
             }
