@@ -240,10 +240,10 @@ namespace TopDownEditor
 		/// </summary>
 		private void ChangedWeighting(string newname)
 		{
-			int num;
-			if (int.TryParse(newname, out num))
+			int weighting;
+			if (int.TryParse(newname, out weighting))
 			{
-				this.currentTaskTrigger.Weighting = num;
+				this.currentTaskTrigger.Weighting = weighting;
 				return;
 			}
 			this.weightingTextBox.Name = this.currentTaskTrigger.Weighting.ToString();
@@ -750,37 +750,37 @@ namespace TopDownEditor
 								break;
 							}
 						}
-						GUIControlDropdown item = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, SimManager.GetPermanentNPCs(), selection, -1, false);
-						item.ChangedIndex = delegate(int value)
+						GUIControlDropdown npcDropdown = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, SimManager.GetPermanentNPCs(), selection, -1, false);
+						npcDropdown.ChangedIndex = delegate(int value)
 						{
 							// Converts the chosen position back to a character ID before storing
 							// it, so the field always holds an ID, never a list index.
 							attrib.SetValue((T)((object)sourceClass), SimManager.GetCharacterID(SimManager.GetPermanentNPCs()[value]));
 						};
-						this.OnscreenControls.Insert(0, item);
+						this.OnscreenControls.Insert(0, npcDropdown);
 					}
 					else if (homeAttribute != null)
 					{
 						// The stored value is used as the initial dropdown index, while a change
 						// stores the home ID from GetHomeID; the two line up only when a home's ID
 						// equals its position in GetAllHomes.
-						GUIControlDropdown item2 = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, GameStatePlayGame.Overview.GetAllHomes(), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
-						item2.ChangedIndex = delegate(int value)
+						GUIControlDropdown homeDropdown = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, GameStatePlayGame.Overview.GetAllHomes(), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
+						homeDropdown.ChangedIndex = delegate(int value)
 						{
 							attrib.SetValue((T)((object)sourceClass), GameStatePlayGame.Overview.GetHomeID(GameStatePlayGame.Overview.GetAllHomes()[value]));
 						};
-						this.OnscreenControls.Insert(0, item2);
+						this.OnscreenControls.Insert(0, homeDropdown);
 					}
 					else if (lootTableAttribute != null)
 					{
 						// The loot table is stored as its position in GetLootTableNames, so
 						// reordering that list changes which table existing triggers point to.
-						GUIControlDropdown item3 = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, LootManager.GetLootTableNames(), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
-						item3.ChangedIndex = delegate(int value)
+						GUIControlDropdown lootTableDropdown = new GUIControlDropdown(new Rectangle(xpos, ypos, 200, 30), attrib.Name, LootManager.GetLootTableNames(), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
+						lootTableDropdown.ChangedIndex = delegate(int value)
 						{
 							attrib.SetValue((T)((object)sourceClass), value);
 						};
-						this.OnscreenControls.Insert(0, item3);
+						this.OnscreenControls.Insert(0, lootTableDropdown);
 					}
 					else
 					{
@@ -820,16 +820,16 @@ namespace TopDownEditor
 					{
 						// Float counters step by 0.01 and display two decimals, within the
 						// attribute's Min and Max.
-						FloatVariable variable2 = new FloatVariable((float)attrib.GetValue((T)((object)sourceClass)), floatCounterAttribute.Min, floatCounterAttribute.Max, 0.01f, 2, "{0}");
-						this.OnscreenControls.Insert(0, new GUIControlSlider(new Rectangle(xpos, ypos, 400, 30), 22, attrib.Name, variable2, false, TextAlignment.Left, delegate(float value)
+						FloatVariable floatVariable = new FloatVariable((float)attrib.GetValue((T)((object)sourceClass)), floatCounterAttribute.Min, floatCounterAttribute.Max, 0.01f, 2, "{0}");
+						this.OnscreenControls.Insert(0, new GUIControlSlider(new Rectangle(xpos, ypos, 400, 30), 22, attrib.Name, floatVariable, false, TextAlignment.Left, delegate(float value)
 						{
 							attrib.SetValue((T)((object)sourceClass), value);
 						}));
 					}
 					else
 					{
-						float value2 = (float)attrib.GetValue((T)((object)sourceClass));
-						GUIControlTextBox textbox = new GUIControlTextBox(new Rectangle(xpos, ypos, 400, 30), value2.ToString(), false, false, true);
+						float currentFloat = (float)attrib.GetValue((T)((object)sourceClass));
+						GUIControlTextBox textbox = new GUIControlTextBox(new Rectangle(xpos, ypos, 400, 30), currentFloat.ToString(), false, false, true);
 						textbox.NameChanged += delegate(string sender)
 						{
 							float floatvalue;
@@ -843,20 +843,20 @@ namespace TopDownEditor
 				}
 				else if (attrib.FieldType.BaseType.Name == "Enum")
 				{
-					GUIControlDropdown item4 = new GUIControlDropdown(new Rectangle(xpos, ypos, 300, 30), attrib.Name, UtilityFunctions.GetEnumValues(attrib.FieldType), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
-					item4.ChangedIndex = delegate(int value)
+					GUIControlDropdown enumDropdown = new GUIControlDropdown(new Rectangle(xpos, ypos, 300, 30), attrib.Name, UtilityFunctions.GetEnumValues(attrib.FieldType), (int)attrib.GetValue((T)((object)sourceClass)), -1, false);
+					enumDropdown.ChangedIndex = delegate(int value)
 					{
 						attrib.SetValue((T)((object)sourceClass), value);
 					};
-					this.OnscreenControls.Insert(0, item4);
+					this.OnscreenControls.Insert(0, enumDropdown);
 				}
 				else if (attrib.FieldType.Name == "Boolean")
 				{
-					GUIControlCheckbox item5 = new GUIControlCheckbox(new Rectangle(xpos, ypos, 200, 30), attrib.Name, (bool)attrib.GetValue((T)((object)sourceClass)), false, Color.DarkGray, delegate(bool value)
+					GUIControlCheckbox checkbox = new GUIControlCheckbox(new Rectangle(xpos, ypos, 200, 30), attrib.Name, (bool)attrib.GetValue((T)((object)sourceClass)), false, Color.DarkGray, delegate(bool value)
 					{
 						attrib.SetValue((T)((object)sourceClass), value);
 					});
-					this.OnscreenControls.Insert(0, item5);
+					this.OnscreenControls.Insert(0, checkbox);
 				}
 				else if (attrib.FieldType.Name == "String")
 				{
@@ -1271,23 +1271,23 @@ namespace TopDownEditor
 
 		private void DrawTaskList(BaseGame game)
 		{
-			int num = 100;
-			int num2 = this.newButton.Location.Y - 50;
+			int rowY = 100;
+			int listBottom = this.newButton.Location.Y - 50;
 			// Filtering happens in the draw loop, so the #number shown is the trigger's real index
 			// plus one, not its position among the visible rows.
 			for (int i = this.triggerOffset; i < NoticeboardTaskManager.taskTriggers.Count; i++)
 			{
-				NoticeboardTaskTrigger noticeboardTaskTrigger = NoticeboardTaskManager.taskTriggers[i];
+				NoticeboardTaskTrigger trigger = NoticeboardTaskManager.taskTriggers[i];
 				// A trigger flagged both NPC story and witch hunter is governed only by the NPC
 				// story checkbox.
-				if (noticeboardTaskTrigger.IsNPCStory)
+				if (trigger.IsNPCStory)
 				{
 					if (!this.ShowNPCStoryTasks)
 					{
 						continue;
 					}
 				}
-				else if (noticeboardTaskTrigger.IsWitchHunterTask)
+				else if (trigger.IsWitchHunterTask)
 				{
 					if (!this.ShowWitchHunterTasks)
 					{
@@ -1300,31 +1300,31 @@ namespace TopDownEditor
 				}
 				// Name filtering is case-insensitive and matches any part of the name; an empty
 				// filter shows every row that passed the category checks.
-				if (string.IsNullOrEmpty(this.FilterTasksByName) || noticeboardTaskTrigger.Name.ToUpper().Contains(this.FilterTasksByName.ToUpper()))
+				if (string.IsNullOrEmpty(this.FilterTasksByName) || trigger.Name.ToUpper().Contains(this.FilterTasksByName.ToUpper()))
 				{
 					game.DrawStyledString(string.Concat(new object[]
 					{
 						"#",
 						i + 1,
 						"  ",
-						noticeboardTaskTrigger.Name,
+						trigger.Name,
 						" - ",
-						noticeboardTaskTrigger.taskType,
+						trigger.taskType,
 						" - ",
-						noticeboardTaskTrigger.Weighting
-					}), new Vector2(130f, (float)num), (this.currentSelectedTrigger == i) ? TextStyleEnum.NORMAL_BIG_BOLD : TextStyleEnum.NORMAL_BOLD, TextAlignment.Top, null, 0, 1f);
+						trigger.Weighting
+					}), new Vector2(130f, rowY), (this.currentSelectedTrigger == i) ? TextStyleEnum.NORMAL_BIG_BOLD : TextStyleEnum.NORMAL_BOLD, TextAlignment.Top, null, 0, 1f);
 					// Hovering over a row on the left half selects it and regenerates the sample
 					// tasks; the check against the current selection keeps this from running every
 					// frame the mouse stays on one row.
-					if (BaseGame.mouseInput.MousePosition.Y >= num && BaseGame.mouseInput.MousePosition.Y < num + 30 && BaseGame.mouseInput.MousePosition.X < BaseGame.GameWindowWidth / 2 && this.currentSelectedTrigger != i)
+					if (BaseGame.mouseInput.MousePosition.Y >= rowY && BaseGame.mouseInput.MousePosition.Y < rowY + 30 && BaseGame.mouseInput.MousePosition.X < BaseGame.GameWindowWidth / 2 && this.currentSelectedTrigger != i)
 					{
 						this.currentSelectedTrigger = i;
 						this.Generate();
 					}
-					num += 30;
+					rowY += 30;
 					// Rows stop once they pass 50 pixels above the New button, so the list never
 					// draws over the bottom controls.
-					if (num > num2)
+					if (rowY > listBottom)
 					{
 						break;
 					}
@@ -1334,26 +1334,26 @@ namespace TopDownEditor
 			{
 				UI_Helpers.DrawSpriteIsMouseOver(game, 6554, new Point(240, 80));
 			}
-			// After the loop, num above num2 means rows were cut off, so the lower scroll marker
+			// After the loop, rowY above listBottom means rows were cut off, so the lower scroll marker
 			// is drawn.
-			if (num > num2)
+			if (rowY > listBottom)
 			{
-				UI_Helpers.DrawSpriteIsMouseOver(game, 6555, new Point(240, num2 + 25));
+				UI_Helpers.DrawSpriteIsMouseOver(game, 6555, new Point(240, listBottom + 25));
 			}
-			num = 100;
+			rowY = 100;
 			if (this.currentTaskTrigger != null)
 			{
 				for (int j = 0; j < this.currentTaskTrigger.conditions.Count; j++)
 				{
-					game.DrawStyledString(this.currentTaskTrigger.conditions[j].GetDisplayInfo(), new Vector2((float)(BaseGame.GameWindowWidth / 2 + 10), (float)num), TextStyleEnum.NORMAL, TextAlignment.Top, GlobalFonts.GUIFontSmall, 0, 1f);
-					num += (int)GlobalFonts.GUIFontSmall.MeasureString(this.currentTaskTrigger.conditions[j].GetDisplayInfo()).Y;
+					game.DrawStyledString(this.currentTaskTrigger.conditions[j].GetDisplayInfo(), new Vector2(BaseGame.GameWindowWidth / 2 + 10, rowY), TextStyleEnum.NORMAL, TextAlignment.Top, GlobalFonts.GUIFontSmall, 0, 1f);
+					rowY += (int)GlobalFonts.GUIFontSmall.MeasureString(this.currentTaskTrigger.conditions[j].GetDisplayInfo()).Y;
 				}
 			}
-			num = 100;
+			rowY = 100;
 			for (int k = 0; k < this.generatedTasks.Count; k++)
 			{
-				game.DrawStyledString(this.generatedTasks[k], new Vector2((float)(BaseGame.GameWindowWidth / 2 + 310), (float)num), TextStyleEnum.NORMAL, TextAlignment.Top, GlobalFonts.GUIFontSmall, 0, 1f);
-				num += (int)GlobalFonts.GUIFontSmall.MeasureString(this.generatedTasks[k]).Y;
+				game.DrawStyledString(this.generatedTasks[k], new Vector2(BaseGame.GameWindowWidth / 2 + 310, rowY), TextStyleEnum.NORMAL, TextAlignment.Top, GlobalFonts.GUIFontSmall, 0, 1f);
+				rowY += (int)GlobalFonts.GUIFontSmall.MeasureString(this.generatedTasks[k]).Y;
 			}
 		}
 
