@@ -56,7 +56,7 @@ namespace TopDownEditor.NewUI.Overlays
             /// Angle of this seed around the head: each hour adds 30 degrees, offset by a quarter
             /// turn.
             /// </summary>
-            private float Angle => (float)number / 12f * ((float)Math.PI * 2f) + (float)Math.PI / 2f;
+            private float Angle => number / 12f * ((float)Math.PI * 2f) + (float)Math.PI / 2f;
 
             public DandelionSeed(UIElementBase parent, int number, Uses use)
                 : base(parent, new Rectangle(0, 0, 0, 0), false)
@@ -69,7 +69,7 @@ namespace TopDownEditor.NewUI.Overlays
                 bigSprite = ((number % 3 != 0) ? ((number % 3 != 1) ? "dandelion_big_2" : "dandelion_big_1") : "dandelion_big_0");
                 bigSprite = ((number % 3 != 0) ? ((number % 3 != 1) ? "dandelion_big_2" : "dandelion_big_1") : "dandelion_big_0");
                 sprite = ((UIElementBase)new UISprite(this, "UI/Clocks", mainSprite, Point.Zero)).Align((Aligns)4) as UISprite;
-                sprite.Sprite.SetOrigin((NewSprite.Origins)4);
+                sprite.Sprite.SetOrigin(NewSprite.Origins.MiddleCenter);
                 // Seeds are turned in quarter steps by hour band: 3–5 by 90°, 6–8 by 180°, 9–11 by
                 // 270°; 12 is not rotated.
                 if (number < 12)
@@ -120,14 +120,14 @@ namespace TopDownEditor.NewUI.Overlays
                     {
                         // Converts 24-hour time to a 1–12 hour so it can match the seed number; 0
                         // and 12 both map to 12.
-                        int num3 = GameStatePlayGame.TimeOfDay % 12;
-                        if (num3 == 0)
+                        int hourOnDial = GameStatePlayGame.TimeOfDay % 12;
+                        if (hourOnDial == 0)
                         {
-                            num3 = 12;
+                            hourOnDial = 12;
                         }
                         // Only Ready, Active and Blowing (values 0 to 2) respond to the current
                         // hour.
-                        if ((int)State <= 2 && num3 == number)
+                        if ((int)State <= 2 && hourOnDial == number)
                         {
                             if (State == States.Ready)
                             {
@@ -145,8 +145,8 @@ namespace TopDownEditor.NewUI.Overlays
                                 // by at least 1 px, to hint it is about to blow away.
                                 if (minutesPassed >= 55)
                                 {
-                                    int num4 = (int)Math.Round(Math.Sin(Root.Frames * 0.3f) * 2.0);
-                                    position = VectorMath.Move(Angle, Math.Min(-1, num4));
+                                    int jitter = (int)Math.Round(Math.Sin(Root.Frames * 0.3f) * 2.0);
+                                    position = VectorMath.Move(Angle, Math.Min(-1, jitter));
                                 }
                                 break;
                             }
@@ -184,20 +184,20 @@ namespace TopDownEditor.NewUI.Overlays
                     {
                         // Wake-up mode highlights every hour from the next hour up to and
                         // including WakeUpTime, at most twelve, wrapping past midnight.
-                        int num = (GameStatePlayGame.TimeOfDay + 1) % 24;
+                        int hour = (GameStatePlayGame.TimeOfDay + 1) % 24;
                         sprite.SetSprite("UI/Clocks", mainSprite);
                         for (int i = 0; i < 12; i++)
                         {
-                            if (num % 12 == number)
+                            if (hour % 12 == number)
                             {
                                 sprite.SetSprite("UI/Clocks", bigSprite);
                             }
-                            num++;
-                            if (num == 24)
+                            hour++;
+                            if (hour == 24)
                             {
-                                num = 0;
+                                hour = 0;
                             }
-                            if (num == (WakeUpTime + 1) % 24)
+                            if (hour == (WakeUpTime + 1) % 24)
                             {
                                 break;
                             }
@@ -245,14 +245,14 @@ namespace TopDownEditor.NewUI.Overlays
             base.IgnoreMouseover = true;
             dandelionBase = ((UIElementBase)new UIEmpty(this, new Rectangle(-48, 48, 0, 0))).Align((Aligns)2);
             clockworkBase = ((UIElementBase)new UIEmpty(this, new Rectangle(-48, 30, 0, 0))).Align((Aligns)2);
-            UIElementBase uIElementBase = ((UIElementBase)new UISprite(dandelionBase, "UI/Clocks", "dandelion_middle", Point.Zero)).Align((Aligns)4);
+            UIElementBase dandelionMiddle = ((UIElementBase)new UISprite(dandelionBase, "UI/Clocks", "dandelion_middle", Point.Zero)).Align((Aligns)4);
             dandelionSeeds = new DandelionSeed[12];
             for (int i = 1; i <= 12; i++)
             {
-                dandelionSeeds[i - 1] = new DandelionSeed(uIElementBase, i, DandelionSeed.Uses.Clock).Align((Aligns)4) as DandelionSeed;
+                dandelionSeeds[i - 1] = new DandelionSeed(dandelionMiddle, i, DandelionSeed.Uses.Clock).Align((Aligns)4) as DandelionSeed;
             }
-            UISprite uISprite = ((UIElementBase)new UISprite(clockworkBase, "UI/Clocks", "clockwork_centre", new Point(21, 21))).Align((Aligns)4) as UISprite;
-            uISprite.Sprite.SetOrigin(new Vector2(21.5f));
+            UISprite clockworkCentre = ((UIElementBase)new UISprite(clockworkBase, "UI/Clocks", "clockwork_centre", new Point(21, 21))).Align((Aligns)4) as UISprite;
+            clockworkCentre.Sprite.SetOrigin(new Vector2(21.5f));
             clockworkLeft = ((UIElementBase)new UISprite(clockworkBase, "UI/Clocks", "clockwork_day1", new Point(21, 21))).Align((Aligns)4) as UISprite;
             clockworkLeft.Sprite.SetOrigin(new Vector2(21.5f));
             clockworkRight = ((UIElementBase)new UISprite(clockworkBase, "UI/Clocks", "clockwork_day2", new Point(21, 21))).Align((Aligns)4) as UISprite;
@@ -263,9 +263,9 @@ namespace TopDownEditor.NewUI.Overlays
             clockworkOutlines2.Sprite.SetOrigin(new Vector2(21.5f));
             clockworkOutlines3 = ((UIElementBase)new UISprite(clockworkBase, "UI/Clocks", "clockwork_outline", new Point(21, 21))).Align((Aligns)4) as UISprite;
             clockworkOutlines3.Sprite.SetOrigin(new Vector2(21.5f));
-            UIElementBase uIElementBase2 = ((UIElementBase)new UISprite(clockworkBase, "UI/Clocks", "clockwork_base", Point.Zero)).Align((Aligns)4);
-            text = ((UIElementBase)new UILabel(clockworkBase, "12am", new Point(0, 12), (UILabel.TextHAlignments)1, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, (TextStyleEnum)8, false, null, true)).Align((Aligns)4) as UILabel;
-            dayOfWeek = new UISolidColor(uIElementBase2, new Rectangle(5, 46, 5, 3), new Color(74, 111, 34));
+            UIElementBase clockworkBackplate = ((UIElementBase)new UISprite(clockworkBase, "UI/Clocks", "clockwork_base", Point.Zero)).Align((Aligns)4);
+            text = ((UIElementBase)new UILabel(clockworkBase, "12am", new Point(0, 12), (UILabel.TextHAlignments)1, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.NORMAL, false, null, true)).Align((Aligns)4) as UILabel;
+            dayOfWeek = new UISolidColor(clockworkBackplate, new Rectangle(5, 46, 5, 3), new Color(74, 111, 34));
             waterman = ((UIElementBase)new UISprite(clockworkBase, "UI/Clocks", "waterman", new Point(0, 38))).Align((Aligns)7);
             waterman.Visible = false;
         }
@@ -285,17 +285,17 @@ namespace TopDownEditor.NewUI.Overlays
             ((UIElementBase)clockworkRight).Visible = true;
             // Dial angle is hours plus minutes on a 12-hour turn, then turned by 180° and another
             // 30° so the face lines up with the art.
-            float num = (float)GameStatePlayGame.TimeOfDay / 12f * ((float)Math.PI * 2f);
-            num += (float)GameStatePlayGame.GetMinutesPassed() / 60f / 12f * ((float)Math.PI * 2f);
-            num += (float)Math.PI / 2f;
-            num += (float)Math.PI / 2f;
-            num += (float)Math.PI / 6f;
-            clockworkLeft.Rotation = 0f - num;
-            clockworkRight.Rotation = 0f - num;
-            clockworkOutlines1.Rotation = 0f - num;
+            float dialAngle = GameStatePlayGame.TimeOfDay / 12f * ((float)Math.PI * 2f);
+            dialAngle += (float)GameStatePlayGame.GetMinutesPassed() / 60f / 12f * ((float)Math.PI * 2f);
+            dialAngle += (float)Math.PI / 2f;
+            dialAngle += (float)Math.PI / 2f;
+            dialAngle += (float)Math.PI / 6f;
+            clockworkLeft.Rotation = 0f - dialAngle;
+            clockworkRight.Rotation = 0f - dialAngle;
+            clockworkOutlines1.Rotation = 0f - dialAngle;
             // Outlines sit 30° and 60° behind the main face.
-            clockworkOutlines2.Rotation = 0f - num + (float)Math.PI / 6f;
-            clockworkOutlines3.Rotation = 0f - num + (float)Math.PI / 3f;
+            clockworkOutlines2.Rotation = 0f - dialAngle + (float)Math.PI / 6f;
+            clockworkOutlines3.Rotation = 0f - dialAngle + (float)Math.PI / 3f;
             clockworkOutlines1.SetColor(Color.White * 0.6f);
             clockworkOutlines2.SetColor(Color.White * 0.6f);
             clockworkOutlines3.SetColor(Color.White * 0.6f);
@@ -333,8 +333,8 @@ namespace TopDownEditor.NewUI.Overlays
 
         public void NewGame()
         {
-            DandelionSeed[] array = dandelionSeeds;
-            foreach (DandelionSeed dandelionSeed in array)
+            DandelionSeed[] seeds = dandelionSeeds;
+            foreach (DandelionSeed dandelionSeed in seeds)
             {
                 dandelionSeed.End();
             }
@@ -351,8 +351,8 @@ namespace TopDownEditor.NewUI.Overlays
             // The clock counts as active while any seed is not Finished; once all are, the head
             // animates out.
             DandelionClockActive = false;
-            DandelionSeed[] array = dandelionSeeds;
-            foreach (DandelionSeed dandelionSeed in array)
+            DandelionSeed[] seeds = dandelionSeeds;
+            foreach (DandelionSeed dandelionSeed in seeds)
             {
                 if (dandelionSeed.State != DandelionSeed.States.Finished)
                 {
@@ -361,14 +361,14 @@ namespace TopDownEditor.NewUI.Overlays
             }
             if (!DandelionClockActive)
             {
-                dandelionBase.AnimateOut((AnimationTypes)3, 1f, 3f, 0f, false, false, true);
+                dandelionBase.AnimateOut(AnimationTypes.PopOutDown, 1f, 3f, 0f, false, false, true);
             }
         }
 
         public void ForceUpdateDandelionSeeds()
         {
-            DandelionSeed[] array = dandelionSeeds;
-            foreach (DandelionSeed dandelionSeed in array)
+            DandelionSeed[] seeds = dandelionSeeds;
+            foreach (DandelionSeed dandelionSeed in seeds)
             {
                 dandelionSeed.Update(game);
             }
@@ -380,8 +380,8 @@ namespace TopDownEditor.NewUI.Overlays
         public void BeginDandelion()
         {
             startHour = GameStatePlayGame.TimeOfDay;
-            DandelionSeed[] array = dandelionSeeds;
-            foreach (DandelionSeed dandelionSeed in array)
+            DandelionSeed[] seeds = dandelionSeeds;
+            foreach (DandelionSeed dandelionSeed in seeds)
             {
                 dandelionSeed.Reset();
             }
