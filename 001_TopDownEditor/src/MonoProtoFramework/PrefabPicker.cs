@@ -158,7 +158,7 @@ namespace MonoProtoFramework
             // Sets the scroll step per wheel notch as the visible height over the total list
             // height. An empty list makes this a division by zero in float, giving infinity rather
             // than throwing.
-            this.ScrollBar.SetMaxScrollPerWheel((float)(BaseGame.GameWindowHeight - 100) / (float)(this.SPACE_PER_LINE * this.PrefabsList.Count));
+            this.ScrollBar.SetMaxScrollPerWheel((float)(BaseGame.GameWindowHeight - 100) / (this.SPACE_PER_LINE * this.PrefabsList.Count));
             this.SetupKeys();
         }
 
@@ -273,7 +273,7 @@ namespace MonoProtoFramework
             this.objectTypeFilter.Update();
             // Example: 40 rows scrolled 50% gives row 20. Min keeps 100% from indexing one past
             // the end; with an empty list this gives -1.
-            this.onscreenIDStart = Math.Min(this.PrefabsList.Count - 1, (int)((double)this.ScrollBar.PercentScrolled * (double)this.PrefabsList.Count));
+            this.onscreenIDStart = Math.Min(this.PrefabsList.Count - 1, (int)((double)this.ScrollBar.PercentScrolled * this.PrefabsList.Count));
             if (BaseGame.WasButtonPressed(Buttons.Y))
                 this.AcceptBtn_Clicked((object)null);
             else if (BaseGame.WasButtonPressed(Buttons.B))
@@ -284,12 +284,12 @@ namespace MonoProtoFramework
                 this.SetOnscreenID(0);
             if (BaseGame.WasKeyPressed(Keys.End))
                 this.SetOnscreenID(this.PrefabsList.Count - 1);
-            if (BaseGame.WasKeyPressed(Keys.Down) || BaseGame.mouseInput.GetScrollWheelDifference() < 0 || (double)BaseGame.currentGamePadState.ThumbSticks.Right.Y < 0.0)
+            if (BaseGame.WasKeyPressed(Keys.Down) || BaseGame.mouseInput.GetScrollWheelDifference() < 0 || BaseGame.currentGamePadState.ThumbSticks.Right.Y < 0.0)
             {
                 int newval = this.onscreenIDStart + (BaseGame.IsShiftDown() ? 10 : 1);
                 this.SetOnscreenID(newval);
             }
-            if (BaseGame.WasKeyPressed(Keys.Up) || BaseGame.mouseInput.GetScrollWheelDifference() > 0 || (double)BaseGame.currentGamePadState.ThumbSticks.Right.Y > 0.0)
+            if (BaseGame.WasKeyPressed(Keys.Up) || BaseGame.mouseInput.GetScrollWheelDifference() > 0 || BaseGame.currentGamePadState.ThumbSticks.Right.Y > 0.0)
             {
                 int newval = this.onscreenIDStart - (BaseGame.IsShiftDown() ? 10 : 1);
                 this.SetOnscreenID(newval);
@@ -314,8 +314,8 @@ namespace MonoProtoFramework
             // that row's "Edit" label.
             if (this.mouseHoverIdx != -1 && System.Diagnostics.Debugger.IsAttached)
             {
-                Rectangle rectangle = new Rectangle(550, y, 50, 20);
-                if (BaseGame.mouseInput.mouseLeftClickedOnScreen && BaseGame.mouseInput.MousePosition.Intersects(rectangle))
+                Rectangle editHitBox = new Rectangle(550, y, 50, 20);
+                if (BaseGame.mouseInput.mouseLeftClickedOnScreen && BaseGame.mouseInput.MousePosition.Intersects(editHitBox))
                 {
                     // A collision component is created before handing off, so the collision editor
                     // always gets a non-null one.
@@ -342,7 +342,7 @@ namespace MonoProtoFramework
                 this.onscreenIDStart = 0;
             if (this.onscreenIDStart > this.PrefabsList.Count - 1)
                 this.onscreenIDStart = this.PrefabsList.Count - 1;
-            this.ScrollBar.SetPercentScrolled((float)this.onscreenIDStart / (float)(this.PrefabsList.Count - 1));
+            this.ScrollBar.SetPercentScrolled((float)this.onscreenIDStart / (this.PrefabsList.Count - 1));
         }
 
         private void MoveDownList()
@@ -376,36 +376,36 @@ namespace MonoProtoFramework
             this.objectTypeFilter.Draw(game, (Microsoft.Xna.Framework.Graphics.SpriteFont)null);
             if (this.SelectedPrefab != null && GameStateGameModeEditor.currentMap.HasMultipleObjectsOfThisPrefab(this.SelectedPrefab.PrefabID))
                 this.NewBtn.Draw(game, (Microsoft.Xna.Framework.Graphics.SpriteFont)null);
-            int num1 = 50;
-            int index1 = this.onscreenIDStart;
+            int rowY = 50;
+            int rowIndex = this.onscreenIDStart;
             // Stops when the next row would pass 50 px above the window bottom; the index check
             // also guards a start of -1 from an empty list.
-            while (index1 >= 0 && index1 < this.PrefabsList.Count)
+            while (rowIndex >= 0 && rowIndex < this.PrefabsList.Count)
             {
-                if (this.mouseSelectedIdx != index1)
+                if (this.mouseSelectedIdx != rowIndex)
                 {
-                    game.DrawColoredRectangle(new Rectangle(40, num1, BaseGame.GameWindowWidth - 100, 20), this.mouseHoverIdx == index1 ? Color.BlueViolet : Color.BlueViolet * 0.7f);
-                    if (this.mouseHoverIdx == index1)
-                        game.DrawRectOutline(Color.White, new Rectangle(40, num1, BaseGame.GameWindowWidth - 100, 20), 1f);
+                    game.DrawColoredRectangle(new Rectangle(40, rowY, BaseGame.GameWindowWidth - 100, 20), this.mouseHoverIdx == rowIndex ? Color.BlueViolet : Color.BlueViolet * 0.7f);
+                    if (this.mouseHoverIdx == rowIndex)
+                        game.DrawRectOutline(Color.White, new Rectangle(40, rowY, BaseGame.GameWindowWidth - 100, 20), 1f);
                 }
                 else
-                    game.DrawColoredRectangle(new Rectangle(40, num1, BaseGame.GameWindowWidth - 100, 20), Color.DarkBlue * 0.9f);
-                game.DrawString(this.PrefabsList[index1].PrefabType, new Vector2(50f, (float)num1), Color.Black, false);
-                if (this.SelectedPrefab != null && this.PrefabsList[index1].UniqueID == this.SelectedPrefab.PrefabID)
-                    game.DrawString("SELECTED", new Vector2(300f, (float)num1), Color.Gold, false);
-                if (TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabUseCount.ContainsKey(this.PrefabsList[index1].UniqueID))
-                    game.DrawString(TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.GetAllUsesOfPrefab(this.PrefabsList[index1].UniqueID).ToString() + " uses", new Vector2(400f, (float)num1), Color.White, false);
-                if (this.PrefabsList[index1].fabbedObject.collisionComp != null)
+                    game.DrawColoredRectangle(new Rectangle(40, rowY, BaseGame.GameWindowWidth - 100, 20), Color.DarkBlue * 0.9f);
+                game.DrawString(this.PrefabsList[rowIndex].PrefabType, new Vector2(50f, rowY), Color.Black, false);
+                if (this.SelectedPrefab != null && this.PrefabsList[rowIndex].UniqueID == this.SelectedPrefab.PrefabID)
+                    game.DrawString("SELECTED", new Vector2(300f, rowY), Color.Gold, false);
+                if (TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.PrefabUseCount.ContainsKey(this.PrefabsList[rowIndex].UniqueID))
+                    game.DrawString(TopDownEditor.GameStateGameModeEditor.EditorPrefabManager.GetAllUsesOfPrefab(this.PrefabsList[rowIndex].UniqueID).ToString() + " uses", new Vector2(400f, rowY), Color.White, false);
+                if (this.PrefabsList[rowIndex].fabbedObject.collisionComp != null)
                 {
-                    game.DrawColoredRectangle(new Rectangle(20, num1, 20, 20), Color.Red);
-                    game.DrawGUITexture(MonoProtoFramework.GUI.GUIControlBase.COLLISION, new Rectangle(20, num1, 20, 20), Color.White);
+                    game.DrawColoredRectangle(new Rectangle(20, rowY, 20, 20), Color.Red);
+                    game.DrawGUITexture(MonoProtoFramework.GUI.GUIControlBase.COLLISION, new Rectangle(20, rowY, 20, 20), Color.White);
                 }
                 if (System.Diagnostics.Debugger.IsAttached)
-                    game.DrawString("Edit", new Vector2(550f, (float)num1), Color.LawnGreen, false);
-                num1 += this.SPACE_PER_LINE;
-                if (num1 > BaseGame.GameWindowHeight - 50)
+                    game.DrawString("Edit", new Vector2(550f, rowY), Color.LawnGreen, false);
+                rowY += this.SPACE_PER_LINE;
+                if (rowY > BaseGame.GameWindowHeight - 50)
                     break;
-                ++index1;
+                ++rowIndex;
             }
             if (this.mouseSelectedIdx != -1)
             {
@@ -421,9 +421,9 @@ namespace MonoProtoFramework
             {
                 // The hover preview follows the mouse but is clamped so its right edge stays 10 px
                 // inside the window.
-                Point point = new Point(Math.Min(BaseGame.GameWindowWidth - this.PrefabsList[this.mouseHoverIdx].fabbedObject.Location.Width - 10, BaseGame.mouseInput.MousePosition.X + 20), BaseGame.mouseInput.MousePosition.Y + 20);
-                game.DrawColoredRectangle(new Rectangle(point.X, point.Y, this.PrefabsList[this.mouseHoverIdx].fabbedObject.Location.Width + 10, this.PrefabsList[this.mouseHoverIdx].fabbedObject.Location.Height + 10), Color.DeepPink);
-                this.PrefabsList[this.mouseHoverIdx].fabbedObject.UpdateLocation(new Point(point.X + 5, point.Y + 5));
+                Point previewLocation = new Point(Math.Min(BaseGame.GameWindowWidth - this.PrefabsList[this.mouseHoverIdx].fabbedObject.Location.Width - 10, BaseGame.mouseInput.MousePosition.X + 20), BaseGame.mouseInput.MousePosition.Y + 20);
+                game.DrawColoredRectangle(new Rectangle(previewLocation.X, previewLocation.Y, this.PrefabsList[this.mouseHoverIdx].fabbedObject.Location.Width + 10, this.PrefabsList[this.mouseHoverIdx].fabbedObject.Location.Height + 10), Color.DeepPink);
+                this.PrefabsList[this.mouseHoverIdx].fabbedObject.UpdateLocation(new Point(previewLocation.X + 5, previewLocation.Y + 5));
                 this.PrefabsList[this.mouseHoverIdx].fabbedObject.Draw(game);
             }
         }
