@@ -162,32 +162,32 @@ namespace TopDownEditor
         // Public API
         //=====================================================================================
 
-        internal void ActivateNewSystem(ScriptSimBase sim, PickupableObject item1, PickupableObject item2, PickupableObject item3, 
+        internal void ActivateNewSystem(ScriptSimBase sim, PickupableObject slot1Item, PickupableObject slot2Item, PickupableObject slot3Item, 
             RegionRep? region, CombatDungeonType? combat)
         {
             // Starts a trip: records the sim and the three slot items, sets the destination and
             // makes the sim inactive.
             this.GathererNPCID = sim.UniqueID;
 
-            if (item1 != null)
+            if (slot1Item != null)
             {
-                this.Slot1 = item1.UniqueID;
-                Slot1Rating = item1.StarRating;
-                Slot1Quantity = item1.Count;
+                this.Slot1 = slot1Item.UniqueID;
+                Slot1Rating = slot1Item.StarRating;
+                Slot1Quantity = slot1Item.Count;
             }
 
-            if (item2 != null)
+            if (slot2Item != null)
             {
-                this.Slot2 = item2.UniqueID;
-                Slot2Rating = item2.StarRating;
-                Slot2Quantity = item2.Count;
+                this.Slot2 = slot2Item.UniqueID;
+                Slot2Rating = slot2Item.StarRating;
+                Slot2Quantity = slot2Item.Count;
             }
 
-            if (item3 != null)
+            if (slot3Item != null)
             {
-                this.Slot3 = item3.UniqueID;
-                Slot3Rating = item3.StarRating;
-                Slot3Quantity = item3.Count;
+                this.Slot3 = slot3Item.UniqueID;
+                Slot3Rating = slot3Item.StarRating;
+                Slot3Quantity = slot3Item.Count;
 
                 // Only slot 3 is checked for food; a food item there is taken from the player's
                 // inventory and becomes the meal effect.
@@ -287,7 +287,7 @@ namespace TopDownEditor
                 // level 0 at that point.
                 Point ideal = GameStatePlayGame.Overview.GetNearestExitFromLevelToDestinationLevel(16, 0);
                 SimManager.SetSimToLevel(sim as ScriptSim_NPC, 0);
-                sim.moveComp.SetPosition((float)ideal.X, (float)ideal.Y, false, true, false);
+                sim.moveComp.SetPosition(ideal.X, ideal.Y, false, true, false);
 
                 ScreenBannerManager.SetupTextToDisplay(BannerType.ConciseNeutral,
                     TextManager.Get("GATHERING_RETURN"),
