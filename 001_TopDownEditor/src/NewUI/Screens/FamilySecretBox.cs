@@ -162,7 +162,7 @@ namespace TopDownEditor.NewUI.Screens
             {
                 // Capped at 0.9 so the lid settles part-way open instead of finishing the ease.
                 this.openLid = Math.Min(this.openLid + 0.03f, 0.9f);
-                this.lid.Offset.Y = this.lid.OriginalOffset.Y + (int)PennerDoubleAnimation.BackEaseOut((double)this.openLid, 0.0, -14.0, 1.0);
+                this.lid.Offset.Y = this.lid.OriginalOffset.Y + (int)PennerDoubleAnimation.BackEaseOut(this.openLid, 0.0, -14.0, 1.0);
             }
             // The timeline pauses while the root animates, so frame counts only advance once the
             // screen has settled.
@@ -185,7 +185,7 @@ namespace TopDownEditor.NewUI.Screens
             if (this.unlockFrames > 260 && this.currentCode.SequenceEqual(this.unlockCode))
             {
                 this.openLid = Math.Min(this.openLid + 0.025f, 0.9f);
-                this.lid.Offset.Y = this.lid.OriginalOffset.Y + (int)PennerDoubleAnimation.BackEaseIn((double)this.openLid, 0.0, -32.0, 1.0);
+                this.lid.Offset.Y = this.lid.OriginalOffset.Y + (int)PennerDoubleAnimation.BackEaseIn(this.openLid, 0.0, -32.0, 1.0);
                 if (this.openLid >= 0.9f)
                 {
                     this.ClaimContents();
@@ -215,19 +215,19 @@ namespace TopDownEditor.NewUI.Screens
                     this.closeHint.Disabled = UIElementBase.DisabledValues.Normal;
                     this.unlockHint.Disabled = UIElementBase.DisabledValues.Normal;
                     this.numberInput.Disabled = UIElementBase.DisabledValues.Normal;
-                    bool flag = false;
-                    foreach (UISprite uisprite in this.buttons)
+                    bool anyReversed = false;
+                    foreach (UISprite buttonSprite in this.buttons)
                     {
                         // Only buttons that showed a correct digit are pressed, so only those are
                         // played back in reverse. The button sound plays once, however many
                         // buttons reverse.
-                        if (uisprite.Sprite.Animation != null && uisprite.Sprite.Animation.Name == "button")
+                        if (buttonSprite.Sprite.Animation != null && buttonSprite.Sprite.Animation.Name == "button")
                         {
-                            uisprite.SetAnimation("UI/SecretBox", "reversebutton", false, new int?(6), false);
-                            flag = true;
+                            buttonSprite.SetAnimation("UI/SecretBox", "reversebutton", false, new int?(6), false);
+                            anyReversed = true;
                         }
                     }
-                    if (flag)
+                    if (anyReversed)
                     {
                         SoundManager.PlaySound("UI_SecretBox_Button", 1f, 0.5f, false, 0);
                     }
@@ -240,15 +240,15 @@ namespace TopDownEditor.NewUI.Screens
             }
             else if (this.unlockFrames <= 150 && this.unlockFrames % 50 == 0)
             {
-                int num = this.unlockFrames / 50 - 1;
-                if (this.currentCode[num] == this.unlockCode[num])
+                int digitIndex = this.unlockFrames / 50 - 1;
+                if (this.currentCode[digitIndex] == this.unlockCode[digitIndex])
                 {
-                    this.buttons[num].SetAnimation("UI/SecretBox", "button", false, new int?(6), false);
+                    this.buttons[digitIndex].SetAnimation("UI/SecretBox", "button", false, new int?(6), false);
                     SoundManager.PlaySound("UI_SecretBox_Button", 1f, 0f, false, 0);
                 }
                 else
                 {
-                    this.buttons[num].Shake(0.5f, UIElementBase.ShakeModes.Normal);
+                    this.buttons[digitIndex].Shake(0.5f, UIElementBase.ShakeModes.Normal);
                     SoundManager.PlaySound("UI_SecretBox_Fail", 1f, 0f, false, 0);
                 }
             }
