@@ -2686,8 +2686,7 @@ namespace TopDownEditor
                     // Counts minutes from MORNING_START_HOUR over a 240-minute ramp. At 07:00 this
                     // is (2 * 60) / 240 = 0.5. From 09:00 onwards the amount is 1 or more.
                     float Percentage = ((float)((inHourOfDay - MORNING_START_HOUR) * 60 + Minutes) / 240);
-                    Color retVal = Color.Lerp(Sunrise, Midday, Percentage);
-                    return retVal;
+                    return Color.Lerp(Sunrise, Midday, Percentage);
                 }
                 else
                 {
