@@ -1661,7 +1661,7 @@ namespace TopDownEditor {
 		private void DrawRepBar( BaseGame game, Point location, long currentrep, long maxrep, bool local, int currentLevel ) {
 			int iconSprite = local ? 6466 : 6468;
 			int spriteWidth = BaseGame.allSprites.sprites[iconSprite].sourcerect.Width;
-			int repWidth = Math.Min( spriteWidth, (int)(((double)currentrep / (double)maxrep) * spriteWidth) );
+			int repWidth = Math.Min( spriteWidth, (int)(((double)currentrep / maxrep) * spriteWidth) );
 
 			UI_Helpers.DrawSprite( game, iconSprite, location );
 			UI_Helpers.DrawPartialSprite( game, iconSprite - 1, location, new Rectangle(0,0,maxrep == 0 ? -1 : repWidth, -1) ); 
