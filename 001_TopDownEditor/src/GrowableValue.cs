@@ -14,23 +14,23 @@ namespace TopDownEditor
             Name = preset.ResultName;
         }
 
-        internal override void Draw(BaseGame game, Vector2 vector2, ColumnType colType)
+        internal override void Draw(BaseGame game, Vector2 position, ColumnType colType)
         {
             switch (colType)
             {
                 case ColumnType.Spring:
                     // Invalid seasons are drawn in the highlight style so they stand out from
                     // valid ones.
-                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.SPRING) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.SPRING) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.SPRING) ? "True" : "False", position, preset.ValidForSeason(SeasonEnum.SPRING) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
                     break;
                 case ColumnType.Summer:
-                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.SUMMER) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.SUMMER)?TextStyleEnum.Title1: TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.SUMMER) ? "True" : "False", position, preset.ValidForSeason(SeasonEnum.SUMMER)?TextStyleEnum.Title1: TextStyleEnum.SimHighlight, TextAlignment.Left, null);
                     break;
                 case ColumnType.Autumn:
-                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.AUTUMN) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.AUTUMN) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.AUTUMN) ? "True" : "False", position, preset.ValidForSeason(SeasonEnum.AUTUMN) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
                     break;
                 case ColumnType.Winter:
-                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.WINTER) ? "True" : "False", vector2, preset.ValidForSeason(SeasonEnum.WINTER) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
+                    game.DrawStyledString(preset.ValidForSeason(SeasonEnum.WINTER) ? "True" : "False", position, preset.ValidForSeason(SeasonEnum.WINTER) ? TextStyleEnum.Title1 : TextStyleEnum.SimHighlight, TextAlignment.Left, null);
                     break;
             }
         }
