@@ -57,10 +57,10 @@ namespace TopDownEditor
         /// </summary>
         internal virtual void AdjustShadowBasedOnSize(Point Location, double scaleX, double scaleY)
         {
-            this.shadow.X = (int)((double)this.relativeShadow.Location.X * scaleX) + Location.X;
-            this.shadow.Y = (int)((double)this.relativeShadow.Location.Y * scaleY) + Location.Y;
-            this.shadow.Width = (int)((double)this.relativeShadow.Size.X * scaleX);
-            this.shadow.Height = (int)((double)this.relativeShadow.Size.Y * scaleY);
+            this.shadow.X = (int)(this.relativeShadow.Location.X * scaleX) + Location.X;
+            this.shadow.Y = (int)(this.relativeShadow.Location.Y * scaleY) + Location.Y;
+            this.shadow.Width = (int)(this.relativeShadow.Size.X * scaleX);
+            this.shadow.Height = (int)(this.relativeShadow.Size.Y * scaleY);
         }
 
         /// <summary>
