@@ -195,8 +195,8 @@ namespace TopDownEditor.Combat
 			this.backingA.SpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
 			// Both backings swing out by up to 8 px at lerp 0.5 (sin peaks there) and rest 11 px
 			// either side of centre at the ends; A moves left, B moves right.
-			this.backingA.Offset.X = (int)(Math.Sin((double)(this.lerp * -3.14159274f)) * 8.0) - 11;
-			this.backingB.Offset.X = (int)(Math.Sin((double)(this.lerp * 3.14159274f)) * 8.0) + 11;
+			this.backingA.Offset.X = (int)(Math.Sin(this.lerp * -MathHelper.Pi) * 8.0) - 11;
+			this.backingB.Offset.X = (int)(Math.Sin(this.lerp * MathHelper.Pi) * 8.0) + 11;
 			// Each backing stays on its last slice (3) for its own half of the slide and steps
 			// down to slice 0 at the far end; e.g. lerp 0.75 gives sliceA 0.5, i.e. slice 1.
 			float sliceA = Math.Min((1f - this.lerp) * 2f, 1f);
