@@ -88,11 +88,11 @@ namespace TopDownEditor.Combat.UI
 					{
 						while (enumerator.MoveNext())
 						{
-							PetSelector current = enumerator.Current;
-							if (current.Animal == animal)
+							PetSelector otherSelector = enumerator.Current;
+							if (otherSelector.Animal == animal)
 							{
-								current.Set(null, "", "");
-								current.Shake(1f, UIElementBase.ShakeModes.TwoDirection);
+								otherSelector.Set(null, "", "");
+								otherSelector.Shake(1f, UIElementBase.ShakeModes.TwoDirection);
 							}
 						}
 					}
