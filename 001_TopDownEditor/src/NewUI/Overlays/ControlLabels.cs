@@ -150,19 +150,19 @@ namespace TopDownEditor.NewUI.Overlays
                 Label(ControlLabels.Mouse.Right).SetTextKey("UI_Throw");
             // Visible labels are packed 16 pixels apart starting at -16, so hidden ones leave no
             // gaps; e.g. the third visible label lands at -48.
-            int num = -16;
+            int labelY = -16;
             foreach (ControlLabel label in labels)
             {
                 if (label.Visible)
                 {
                     // Repositions only when the offset changed, which avoids recomputing layout
                     // every frame.
-                    if (label.Offset.Y != num)
+                    if (label.Offset.Y != labelY)
                     {
-                        label.Offset.Y = num;
+                        label.Offset.Y = labelY;
                         label.UpdatePosition(true);
                     }
-                    num -= 16;
+                    labelY -= 16;
                 }
             }
         }
