@@ -60,11 +60,11 @@ namespace TopDownEditor.NewUI.Screens
                 q.SetItem( item, sim );
                 requiredItems.Add( q );
 
-                foreach ( var item2 in LootManager.FullItemLookup )
+                foreach ( var entry in LootManager.FullItemLookup )
                 {
-                    if ( GameStatePlayGame.player.Inventory.GetItemIDCount( item2.Key ) > 0 && item.RequiresItem( item2.Key ) )
+                    if ( GameStatePlayGame.player.Inventory.GetItemIDCount( entry.Key ) > 0 && item.RequiresItem( entry.Key ) )
                     {
-                        filteredItems.Add( item2.Key );
+                        filteredItems.Add( entry.Key );
                     }
                 }
             }
