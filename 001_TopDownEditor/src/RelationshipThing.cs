@@ -270,13 +270,13 @@ namespace TopDownEditor
 				{
 					// While flashing after a rollover, the bar refills from 0 to the overflow. 80
 					// + 30 gives 0 rising to 10 over the stage.
-					intermediatepercent = (int)((double)count / (double)GetCurrentStageDuration() * (intermediatepercent + percentchange - 100));
+					intermediatepercent = (int)((double)count / GetCurrentStageDuration() * (intermediatepercent + percentchange - 100));
 				}
 				else if (intermediatepercent + percentchange < 0)
 				{
 					// After a drop below 0, the bar runs from 100 down to 100 + the deficit. 20 -
 					// 40 gives 100 falling toward 80.
-					intermediatepercent = 100 + (int)((double)count / (double)GetCurrentStageDuration() * (intermediatepercent + percentchange));
+					intermediatepercent = 100 + (int)((double)count / GetCurrentStageDuration() * (intermediatepercent + percentchange));
 				}
 			}
 			else if(stage > AnimStage.HeartsIntoNPCHeart)
@@ -285,7 +285,7 @@ namespace TopDownEditor
 			}
 			else if (stage == AnimStage.HeartsIntoNPCHeart)
 			{
-				intermediatepercent += (int)((double)count / (double)GetCurrentStageDuration() * (percentchange));
+				intermediatepercent += (int)((double)count / GetCurrentStageDuration() * (percentchange));
 			}
 
 			if (intermediatepercent < 0)
