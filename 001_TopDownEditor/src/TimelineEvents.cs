@@ -442,7 +442,7 @@ namespace TopDownEditor
 
         internal float InterpolationForTime(int time)
         {
-            var delta = (float)(time - this.StartTick) / (float)this.Duration;
+            var delta = (float)(time - this.StartTick) / this.Duration;
 
             return this.InterpolateF(this.StartAlpha, this.EndAlpha, time, this.mode);
         }
@@ -545,8 +545,8 @@ namespace TopDownEditor
             this.previousEvent = previousEvent;
             // Integer linear interpolation with no clamp, so times outside the event extrapolate
             // past the end points. A Duration of 0 divides by zero in floating point.
-            var xPos = this.GetStartPosition().X + (int)((this.GetEndPosition().X - this.GetStartPosition().X) * ((float)(time - this.StartTick) / (float)this.Duration));
-            var yPos = this.GetStartPosition().Y + (int)((this.GetEndPosition().Y - this.GetStartPosition().Y) * ((float)(time - this.StartTick) / (float)this.Duration));
+            var xPos = this.GetStartPosition().X + (int)((this.GetEndPosition().X - this.GetStartPosition().X) * ((float)(time - this.StartTick) / this.Duration));
+            var yPos = this.GetStartPosition().Y + (int)((this.GetEndPosition().Y - this.GetStartPosition().Y) * ((float)(time - this.StartTick) / this.Duration));
 
             // With the flag set, every interpolation call also moves the player entity.
             if (this.SetPlayerEntityPosition)
