@@ -118,7 +118,7 @@ namespace TopDownEditor.NewUI.Apothecary
 		/// <summary>
 		/// The board's right edge is 96 from the board sprite's offset.
 		/// </summary>
-		private bool ChopperLeftOfBoardRight => ChopperX < (float)(BoardSprite.Offset.X + 96);
+		private bool ChopperLeftOfBoardRight => ChopperX < BoardSprite.Offset.X + 96;
 
 		public float BoardTilt { get; private set; }
 
@@ -278,22 +278,22 @@ namespace TopDownEditor.NewUI.Apothecary
 					}
 				}
 			}
-			foreach (UIElementBase child2 in behindChopperPanel.children)
+			foreach (UIElementBase behindChild in behindChopperPanel.children)
 			{
-				if (child2.GetType() == typeof(IngredientPiece))
+				if (behindChild.GetType() == typeof(IngredientPiece))
 				{
-					IngredientPiece ingredientPiece2 = (IngredientPiece)child2;
-					if (ingredientPiece2.Infront)
+					IngredientPiece behindPiece = (IngredientPiece)behindChild;
+					if (behindPiece.Infront)
 					{
-						InfrontChopperPanel.children.Add(ingredientPiece2);
+						InfrontChopperPanel.children.Add(behindPiece);
 						panelChanged = true;
 					}
 				}
 			}
 			bool anyFinished = false;
-			foreach (UIElementBase child3 in behindChopperPanel.children)
+			foreach (UIElementBase behindChild in behindChopperPanel.children)
 			{
-				IngredientPiece piece = child3 as IngredientPiece;
+				IngredientPiece piece = behindChild as IngredientPiece;
 				if (piece != null && piece.Finished)
 				{
 					anyFinished = true;
@@ -302,10 +302,10 @@ namespace TopDownEditor.NewUI.Apothecary
 			}
 			if (!anyFinished)
 			{
-				foreach (UIElementBase child4 in behindChopperPanel.children)
+				foreach (UIElementBase behindChild in behindChopperPanel.children)
 				{
-					IngredientPiece piece2 = child4 as IngredientPiece;
-					if (piece2 != null && piece2.Finished)
+					IngredientPiece piece = behindChild as IngredientPiece;
+					if (piece != null && piece.Finished)
 					{
 						anyFinished = true;
 						break;
@@ -451,7 +451,7 @@ namespace TopDownEditor.NewUI.Apothecary
 							// Dragging left while held pulls the blade upward (negative Y),
 							// halving toward the offset each frame. Moving right decays the lift
 							// quickly.
-							raiseChopperBackwards = (raiseChopperBackwards - (float)(chopperDown ? 12 : 0)) * 0.5f;
+							raiseChopperBackwards = (raiseChopperBackwards - (chopperDown ? 12 : 0)) * 0.5f;
 						}
 						else
 						{
@@ -462,7 +462,7 @@ namespace TopDownEditor.NewUI.Apothecary
 					{
 						if (global::MonoProtoFramework.BaseGame.mouseInput.MouseVelocity.X < 0)
 						{
-							raiseChopperBackwards = (raiseChopperBackwards - (float)(chopperDown ? 12 : 0)) * 0.5f;
+							raiseChopperBackwards = (raiseChopperBackwards - (chopperDown ? 12 : 0)) * 0.5f;
 						}
 						if (global::MonoProtoFramework.BaseGame.mouseInput.MouseVelocity.X > 0)
 						{
@@ -525,7 +525,7 @@ namespace TopDownEditor.NewUI.Apothecary
 				{
 					// Maps thumbstick -1..1 to minX..minX+maxX, which is -216..232. The mouse path
 					// below can reach 448 instead.
-					targetX = minX + (int)((GameStatePlayGame.keybindings.PrimaryThumbstick().X + 1f) * 0.5f * (float)maxX);
+					targetX = minX + (int)((GameStatePlayGame.keybindings.PrimaryThumbstick().X + 1f) * 0.5f * maxX);
 				}
 				else
 				{
@@ -661,14 +661,14 @@ namespace TopDownEditor.NewUI.Apothecary
 			{
 				if (child.GetType() == typeof(IngredientPiece))
 				{
-					((IngredientPiece)child).Bounce((float)amount * 0.5f);
+					((IngredientPiece)child).Bounce(amount * 0.5f);
 				}
 			}
-			foreach (UIElementBase child2 in behindChopperPanel.children)
+			foreach (UIElementBase behindChild in behindChopperPanel.children)
 			{
-				if (child2.GetType() == typeof(IngredientPiece))
+				if (behindChild.GetType() == typeof(IngredientPiece))
 				{
-					((IngredientPiece)child2).Bounce((float)amount * 0.5f);
+					((IngredientPiece)behindChild).Bounce(amount * 0.5f);
 				}
 			}
 		}
