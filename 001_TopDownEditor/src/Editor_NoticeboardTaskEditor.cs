@@ -125,12 +125,12 @@ namespace TopDownEditor
 				// Conditions are evaluated first, with their result ignored, before each
 				// CreateTask; the same order is used in CompileNoticeboardTaskList.
 				this.currentTaskTrigger.AreConditionsMet(0, new HashSet<int>(), false);
-				NoticeboardTask noticeboardTask = this.currentTaskTrigger.CreateTask(0, -1);
-				if (noticeboardTask != null)
+				NoticeboardTask sampleTask = this.currentTaskTrigger.CreateTask(0, -1);
+				if (sampleTask != null)
 				{
-					this.generatedTasks.Add(this.ReplaceItemReference(noticeboardTask.GetNoticeboardText()));
-					this.generatedTasks.Add(noticeboardTask.GetDisplayDescription());
-					this.generatedTasks.Add(noticeboardTask.GetRewardText());
+					this.generatedTasks.Add(this.ReplaceItemReference(sampleTask.GetNoticeboardText()));
+					this.generatedTasks.Add(sampleTask.GetDisplayDescription());
+					this.generatedTasks.Add(sampleTask.GetRewardText());
 				}
 			}
 		}
@@ -146,19 +146,19 @@ namespace TopDownEditor
 			string result = name;
 			if (name.Contains("<item:"))
 			{
-				// The offset 6 is the length of "<item:", so text starts at the item ID.
-				string text = name.Substring(name.IndexOf("<item:") + 6);
+				// The offset 6 is the length of "<item:", so idText starts at the item ID.
+				string idText = name.Substring(name.IndexOf("<item:") + 6);
 				// A colon counts as the end of the ID only if it comes before the closing ">";
 				// otherwise the ID runs up to ">".
-				if (text.IndexOf(":") != -1 && text.IndexOf(":") < text.IndexOf(">"))
+				if (idText.IndexOf(":") != -1 && idText.IndexOf(":") < idText.IndexOf(">"))
 				{
-					text = text.Remove(text.IndexOf(":"));
+					idText = idText.Remove(idText.IndexOf(":"));
 				}
 				else
 				{
-					text = text.Remove(text.IndexOf(">"));
+					idText = idText.Remove(idText.IndexOf(">"));
 				}
-				int itemID = UtilityFunctions.ParseInt(text);
+				int itemID = UtilityFunctions.ParseInt(idText);
 				result = name.Replace(name.Substring(name.IndexOf("<item:"), name.IndexOf(">") + 1 - name.IndexOf("<item:")), LootManager.FullItemLookup[itemID].Name);
 			}
 			return result;
@@ -1192,43 +1192,43 @@ namespace TopDownEditor
 		/// </summary>
 		private void CompileNoticeboardTaskList()
 		{
-			StringBuilder stringBuilder = new StringBuilder();
+			StringBuilder export = new StringBuilder();
 			for (int i = 0; i < NoticeboardTaskManager.taskTriggers.Count; i++)
 			{
-				NoticeboardTaskTrigger noticeboardTaskTrigger = NoticeboardTaskManager.taskTriggers[i];
-				if (!noticeboardTaskTrigger.IsNPCStory && !noticeboardTaskTrigger.IsWitchHunterTask)
+				NoticeboardTaskTrigger trigger = NoticeboardTaskManager.taskTriggers[i];
+				if (!trigger.IsNPCStory && !trigger.IsWitchHunterTask)
 				{
-					string text = string.Concat(new object[]
+					string row = string.Concat(new object[]
 					{
-						noticeboardTaskTrigger.Name,
+						trigger.Name,
 						"\t",
-						noticeboardTaskTrigger.taskType,
+						trigger.taskType,
 						"\t",
-						noticeboardTaskTrigger.AfterPrologue.ToString(),
+						trigger.AfterPrologue.ToString(),
 						"\t"
 					});
-					text = text + noticeboardTaskTrigger.Favour.ToString() + "\t";
-					for (int j = 0; j < noticeboardTaskTrigger.conditions.Count; j++)
+					row = row + trigger.Favour.ToString() + "\t";
+					for (int j = 0; j < trigger.conditions.Count; j++)
 					{
-						text += noticeboardTaskTrigger.conditions[j].GetDisplayInfo();
-						if (j < noticeboardTaskTrigger.conditions.Count - 1)
+						row += trigger.conditions[j].GetDisplayInfo();
+						if (j < trigger.conditions.Count - 1)
 						{
-							text += " AND ";
+							row += " AND ";
 						}
 					}
-					noticeboardTaskTrigger.AreConditionsMet(0, new HashSet<int>(), false);
-					NoticeboardTask noticeboardTask = noticeboardTaskTrigger.CreateTask(0, -1);
+					trigger.AreConditionsMet(0, new HashSet<int>(), false);
+					NoticeboardTask sampleTask = trigger.CreateTask(0, -1);
 					// Assumes CreateTask returns a task for every exported trigger; unlike
 					// Generate there is no null check here.
-					text = text + "\t" + noticeboardTask.GetNoticeboardText();
-					text = text + "\t" + noticeboardTask.GetDisplayDescription();
-					text = text + "\t" + noticeboardTask.GetRewardText();
+					row = row + "\t" + sampleTask.GetNoticeboardText();
+					row = row + "\t" + sampleTask.GetDisplayDescription();
+					row = row + "\t" + sampleTask.GetRewardText();
 					// Line breaks are stripped from each row so that one trigger stays on one row
 					// when pasted into a spreadsheet.
-					stringBuilder.Append(text.Replace("\r\n", "").Replace("\n", "") + "\n");
+					export.Append(row.Replace("\r\n", "").Replace("\n", "") + "\n");
 				}
 			}
-			GameStateEnterName.clipboardThing.PasteToClipboard(stringBuilder.ToString());
+			GameStateEnterName.clipboardThing.PasteToClipboard(export.ToString());
 		}
 
 		/// <summary>
