@@ -219,20 +219,20 @@ namespace TopDownEditor.NewUI.Apothecary
 		{
 			while (stock.Count < 3)
 			{
-				PickupableObject pickupableObject;
+				PickupableObject randomItem;
 				switch (global::MonoProtoFramework.BaseGame.randgenerator.Next(3))
 				{
 				case 0:
-					pickupableObject = LootManager.FullItemLookup[LootManager.GetRandomPickupBasedOnType(PickupType.HERB)];
+					randomItem = LootManager.FullItemLookup[LootManager.GetRandomPickupBasedOnType(PickupType.HERB)];
 					break;
 				case 1:
-					pickupableObject = LootManager.FullItemLookup[LootManager.GetRandomPickupBasedOnType(PickupType.MONSTER_DROP)];
+					randomItem = LootManager.FullItemLookup[LootManager.GetRandomPickupBasedOnType(PickupType.MONSTER_DROP)];
 					break;
 				default:
-					pickupableObject = LootManager.FullItemLookup[LootManager.GetRandomPickupBasedOnType(PickupType.MATERIALS)];
+					randomItem = LootManager.FullItemLookup[LootManager.GetRandomPickupBasedOnType(PickupType.MATERIALS)];
 					break;
 				}
-				stock.Add(new Stock(pickupableObject));
+				stock.Add(new Stock(randomItem));
 			}
 		}
 
