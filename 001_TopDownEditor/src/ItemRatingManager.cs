@@ -112,7 +112,7 @@ namespace TopDownEditor
                 Vector2 pos = new Vector2(BaseGame.GameWindowWidth - 190, 60);
 
                 // Style 8 is used here as a raw cast on TextStyleEnum.
-                game.DrawStyledString(LootManager.FullItemLookup[resultLootID].Name, pos, (TextStyleEnum)8, GUI.TextAlignment.BorderLeft);
+                game.DrawStyledString(LootManager.FullItemLookup[resultLootID].Name, pos, TextStyleEnum.NORMAL, GUI.TextAlignment.BorderLeft);
                 pos.Y += 25;
 
                 if (conditions.firstCondition != null)

@@ -164,9 +164,9 @@ namespace TopDownEditor
             switch (currentActionToAdd)
             {
                 case ScriptedActionType.SAY_LINE:
-                    return new ScriptedActionCharacterSayLine((NPCLookup)5, "TextID");
+                    return new ScriptedActionCharacterSayLine(NPCLookup.Uncle_Bill, "TextID");
                 case ScriptedActionType.CLEAR_LINES:
-                    return new ScriptedActionClearCharacterLines((NPCLookup)5);
+                    return new ScriptedActionClearCharacterLines(NPCLookup.Uncle_Bill);
                 case ScriptedActionType.ADD_EVENT:
                     return new ScriptedActionAddCalendarEvent(1, 2, "EventName", 0, CalendarEventType.DRUIDA_DAY);
                 case ScriptedActionType.ADD_TASK:

@@ -636,7 +636,7 @@ namespace TopDownEditor
 
             // The sword pushes into the heat by up to SWORD_INTO_HEAT_DISTANCE. Pos is scaled
             // against maxCoolLevel * 30, which is 450 for 15. For example, Pos 225 gives 200 + 50.
-            int hotSwordPosition = 200 + Math.Min(SWORD_INTO_HEAT_DISTANCE, (int)(((float)easingHot.Pos / (float)(maxCoolLevel * 30)) * SWORD_INTO_HEAT_DISTANCE));
+            int hotSwordPosition = 200 + Math.Min(SWORD_INTO_HEAT_DISTANCE, (int)(((float)easingHot.Pos / (maxCoolLevel * 30)) * SWORD_INTO_HEAT_DISTANCE));
             if (Transition > 0)
             {
                 // During the transition the sword withdraws 3 pixels per step, and the coal loop
@@ -646,7 +646,7 @@ namespace TopDownEditor
             }
             spriteSize = BaseGame.allSprites.sprites[3139].sourceSize * new Point(2);
             MonoProtoFramework.NewSprites.SpriteSheets.DrawFrame("Black Smith UI", "swords_horizontal", new Rectangle(BaseGame.GameWindowWidth / 2 - (spriteSize.X / 2) + movement.X, hotSwordPosition + movement.Y, spriteSize.X, spriteSize.Y),
-            Color.White, 0, null, (SpriteEffects)0, true, new Rectangle(GetHeatingSwordLocation(new Point(0, 659), easingHot.GetDrawLevel()), new Point(219, 28)));
+            Color.White, 0, null, SpriteEffects.None, true, new Rectangle(GetHeatingSwordLocation(new Point(0, 659), easingHot.GetDrawLevel()), new Point(219, 28)));
 
 
 
@@ -710,7 +710,7 @@ namespace TopDownEditor
             progressingSword = vertYPos != 50 + ((spriteSize.Y / 3) * 2);
 
             MonoProtoFramework.NewSprites.SpriteSheets.DrawFrame("Black Smith UI", "swords_vertical", new Rectangle(xpos + 35 + movement.X, vertYPos + movement.Y, spriteSize.X, spriteSize.Y),
-           Color.White, 0, null, (SpriteEffects)0, true, new Rectangle(GetCoolingSwordLocation(new Point(34, 0), easingCool.GetDrawLevel()), new Point(28, 219)));
+           Color.White, 0, null, SpriteEffects.None, true, new Rectangle(GetCoolingSwordLocation(new Point(34, 0), easingCool.GetDrawLevel()), new Point(28, 219)));
 
 
 
