@@ -103,7 +103,7 @@ namespace TopDownEditor
                 Microsoft.Xna.Framework.Audio.SoundEffect.MasterVolume = 0f;
                 return;
             }
-            Microsoft.Xna.Framework.Audio.SoundEffect.MasterVolume = ((float)this.volumeVariable.Value) / 100f;
+            Microsoft.Xna.Framework.Audio.SoundEffect.MasterVolume = this.volumeVariable.Value / 100f;
         }
 
         private void FullScreen_Changed()

@@ -150,7 +150,7 @@ namespace TopDownEditor
         /// <summary>
         /// Same memoized sum as in PlaceholderTileEditor; the first call for an id fixes its value.
         /// </summary>
-        private int GetTileCount(int id, Dictionary<int, int> item2)
+        private int GetTileCount(int id, Dictionary<int, int> perMapCounts)
         {
             if (tilecountlookup.ContainsKey(id))
             {
@@ -158,7 +158,7 @@ namespace TopDownEditor
             }
 
             int count = 0;
-            foreach (KeyValuePair<int, int> pair in item2)
+            foreach (KeyValuePair<int, int> pair in perMapCounts)
             {
                 count += pair.Value;
             }

@@ -340,7 +340,7 @@ namespace TopDownEditor
 			if (GameStatePlayGame.saveData.PlayerData.offeringData.CurrentWeeklyPoints > 0)
 			{
 				game.DrawStyledString(GameStatePlayGame.saveData.PlayerData.offeringData.CurrentWeeklyPoints + " Grace to spend" + (GameStatePlayGame.IsGoddessDay() ? "" : " on Goddess Day"),
-					new Vector2((float)(BaseGame.GameWindowWidth / 6 * 5), (BaseGame.GameWindowHeight - 150)),
+					new Vector2(BaseGame.GameWindowWidth / 6 * 5, (BaseGame.GameWindowHeight - 150)),
 					TextStyleEnum.NORMAL, TextAlignment.VERTICAL);
 			}
 
