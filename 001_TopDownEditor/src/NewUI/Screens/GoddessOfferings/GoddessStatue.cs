@@ -16,66 +16,66 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 	{
 		public static void Open()
 		{
-			UIRoot uIRoot;
+			UIRoot root;
 			// The first visit clears the other roots and shows the tutorial banner; later visits
 			// stack a new root on top.
 			if (!GameStatePlayGame.saveData.PlayerData.GoddessStatueTutorialCompleted)
 			{
 				GoddessStatue.Help();
-				uIRoot = UIManagerBase.Instance.AddNewRootAfterCurrentRootsCleared(false, true, true, UIRoot.SoundSets.ShopIn);
+				root = UIManagerBase.Instance.AddNewRootAfterCurrentRootsCleared(false, true, true, UIRoot.SoundSets.ShopIn);
 			}
 			else
 			{
-				uIRoot = UIManagerBase.Instance.AddNewRoot(false, true, true, UIRoot.SoundSets.ShopIn, null);
+				root = UIManagerBase.Instance.AddNewRoot(false, true, true, UIRoot.SoundSets.ShopIn, null);
 			}
-			new UI_ControlHint(uIRoot, UIRoot.Corners.BottomRight, "UI_Close", UIManagerBase.Actions.Back, default(Buttons?), false, false, false, UIControlHintBase.Modes.RegisterBlocks, default(Keys?), null).Activated += new Action(UIManagerBase.Instance.RequestCloseRoot);
-			new UI_ControlHint(uIRoot, UIRoot.Corners.BottomRight, "UI_Help", UIManagerBase.Actions.Help, default(Buttons?), false, false, false, UIControlHintBase.Modes.RegisterBlocks, default(Keys?), null).Activated += new Action(GoddessStatue.Help);
+			new UI_ControlHint(root, UIRoot.Corners.BottomRight, "UI_Close", UIManagerBase.Actions.Back, default(Buttons?), false, false, false, UIControlHintBase.Modes.RegisterBlocks, default(Keys?), null).Activated += new Action(UIManagerBase.Instance.RequestCloseRoot);
+			new UI_ControlHint(root, UIRoot.Corners.BottomRight, "UI_Help", UIManagerBase.Actions.Help, default(Buttons?), false, false, false, UIControlHintBase.Modes.RegisterBlocks, default(Keys?), null).Activated += new Action(GoddessStatue.Help);
 			// The button reads "make" only on a goddess day before an offering has been made that
 			// day; otherwise the same button opens the screen in view mode.
-			UI_ControlHint ui_ControlHint = new UI_ControlHint(uIRoot, UIRoot.Corners.BottomMiddle, (GameStatePlayGame.IsGoddessDay() && !GameStatePlayGame.saveData.PlayerData.MadeOffering) ? "UI_GoddessOfferings_MakeOfferings" : "UI_GoddessOfferings_ViewOfferings", UIManagerBase.Actions.Start, default(Buttons?), false, false, false, UIControlHintBase.Modes.RegisterBlocks, default(Keys?), null);
-			UI_ControlHint ui_ControlHint2 = new UI_ControlHint(uIRoot, UIRoot.Corners.BottomMiddle, "UI_GoddessOfferings_TravelButton", UIManagerBase.Actions.Jump, default(Buttons?), false, false, false, UIControlHintBase.Modes.RegisterBlocks, default(Keys?), null);
+			UI_ControlHint offeringsHint = new UI_ControlHint(root, UIRoot.Corners.BottomMiddle, (GameStatePlayGame.IsGoddessDay() && !GameStatePlayGame.saveData.PlayerData.MadeOffering) ? "UI_GoddessOfferings_MakeOfferings" : "UI_GoddessOfferings_ViewOfferings", UIManagerBase.Actions.Start, default(Buttons?), false, false, false, UIControlHintBase.Modes.RegisterBlocks, default(Keys?), null);
+			UI_ControlHint travelHint = new UI_ControlHint(root, UIRoot.Corners.BottomMiddle, "UI_GoddessOfferings_TravelButton", UIManagerBase.Actions.Jump, default(Buttons?), false, false, false, UIControlHintBase.Modes.RegisterBlocks, default(Keys?), null);
 			// Travel needs at least one item of ID 1 in the inventory; with none the hint is shown
 			// but marked illegal.
 			if (GameStatePlayGame.player.Inventory.GetItemIDCount(1) == 0)
 			{
-				ui_ControlHint2.Disabled = UIElementBase.DisabledValues.Illegal;
+				travelHint.Disabled = UIElementBase.DisabledValues.Illegal;
 			}
-			ui_ControlHint.Activated += new Action(GoddessStatue.Offerings);
-			ui_ControlHint2.Activated += new Action(GoddessStatue.Travel);
+			offeringsHint.Activated += new Action(GoddessStatue.Offerings);
+			travelHint.Activated += new Action(GoddessStatue.Travel);
 			// The bowls and statue head hang off their hints, so they move and hide with those
 			// buttons.
-			UIElementBase uIElementBase = new UISprite(ui_ControlHint, "UI/GoddessOffering", "bowls", new Point(0, -64)).Align(UIElementBase.Aligns.BottomMiddle);
-			UIElementBase uIElementBase2 = new UISprite(ui_ControlHint2, "UI/GoddessOffering", "statue_head", new Point(0, -64)).Align(UIElementBase.Aligns.BottomMiddle);
-			uIRoot.CentralBottomControlHintOffset = -128;
-			uIRoot.CentralBottomControlHintSpread = 16;
+			UIElementBase bowls = new UISprite(offeringsHint, "UI/GoddessOffering", "bowls", new Point(0, -64)).Align(UIElementBase.Aligns.BottomMiddle);
+			UIElementBase statueHead = new UISprite(travelHint, "UI/GoddessOffering", "statue_head", new Point(0, -64)).Align(UIElementBase.Aligns.BottomMiddle);
+			root.CentralBottomControlHintOffset = -128;
+			root.CentralBottomControlHintSpread = 16;
 			if (GameStatePlayGame.saveData.PlayerData.MadeOffering)
 			{
 				// Slot 1 sits in the middle and 24 px higher; slots 0 and 2 sit 40 px to the left
 				// and right and 8 px lower.
 				for (int i = 0; i < 3; i++)
 				{
-					int num = GameStatePlayGame.saveData.PlayerData.offeringData.NewUI_ItemsOffered[i];
-					int num2 = GameStatePlayGame.saveData.PlayerData.offeringData.NewUI_ItemRatingsOffered[i];
+					int itemId = GameStatePlayGame.saveData.PlayerData.offeringData.NewUI_ItemsOffered[i];
+					int starRating = GameStatePlayGame.saveData.PlayerData.offeringData.NewUI_ItemRatingsOffered[i];
 					// A negative item ID marks an empty slot and draws nothing.
-					if (num >= 0)
+					if (itemId >= 0)
 					{
-						UIPickupableObject uipickupableObject = new UIPickupableObject(uIElementBase, new PickupableObject(LootManager.FullItemLookup[num])
+						UIPickupableObject offeredItem = new UIPickupableObject(bowls, new PickupableObject(LootManager.FullItemLookup[itemId])
 						{
-							StarRating = num2
+							StarRating = starRating
 						}, false, false).Align(UIElementBase.Aligns.BottomMiddle) as UIPickupableObject;
-						uipickupableObject.DrawQuantity = UIPickupableObject.NumberModes.None;
-						uipickupableObject.MaximiseStars();
+						offeredItem.DrawQuantity = UIPickupableObject.NumberModes.None;
+						offeredItem.MaximiseStars();
 						if (i == 1)
 						{
-							uipickupableObject.Offset.Location = new Point(0, -24);
+							offeredItem.Offset.Location = new Point(0, -24);
 						}
 						if (i == 0)
 						{
-							uipickupableObject.Offset.Location = new Point(-40, 8);
+							offeredItem.Offset.Location = new Point(-40, 8);
 						}
 						if (i == 2)
 						{
-							uipickupableObject.Offset.Location = new Point(40, 8);
+							offeredItem.Offset.Location = new Point(40, 8);
 						}
 					}
 				}

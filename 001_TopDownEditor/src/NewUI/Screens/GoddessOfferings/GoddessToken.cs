@@ -78,14 +78,14 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 			// The tokens are spaced a third of a turn apart, so FinalRotation plus index plus 1
 			// over 3 gives the phase in radians. For example, a rotation of 0 with index 2 gives a
 			// phase of 2π, which puts that token at the front.
-			float num = (this.goddessOffering.FinalRotation + (float)this.index + 1f) / 3f * 6.28318548f;
-			float num2 = (float)Math.Sin((double)num) * 34f;
-			float num3 = (float)Math.Cos((double)num);
+			float phase = (this.goddessOffering.FinalRotation + this.index + 1f) / 3f * MathHelper.TwoPi;
+			float yOffset = (float)Math.Sin(phase) * 34f;
+			float depth = (float)Math.Cos(phase);
 			// Draw order is left alone on the first frame. A token moving to the front is raised
 			// once each time it crosses, tracked by the top flag.
 			if (base.Root.Frames > 1)
 			{
-				if (num3 > 0f)
+				if (depth > 0f)
 				{
 					if (!this.top)
 					{
@@ -100,14 +100,14 @@ namespace TopDownEditor.NewUI.Screens.GoddessOfferings
 			}
 			// Cosine below zero clamps to gray, so the back half stays dim and the front brightens
 			// up to white.
-			this.sprite.SetColor(Color.Lerp(Color.Gray, Color.White, num3));
+			this.sprite.SetColor(Color.Lerp(Color.Gray, Color.White, depth));
 			// A pushed token that is not near the front dips 2 px as press feedback.
-			if (this.pressable.State == UIFeature_Pressable.States.Pushed && num3 < 0.8f)
+			if (this.pressable.State == UIFeature_Pressable.States.Pushed && depth < 0.8f)
 			{
-				this.Offset.Y = (int)Math.Round((double)(num2 + 2f));
+				this.Offset.Y = (int)Math.Round(yOffset + 2f);
 				return;
 			}
-			this.Offset.Y = (int)Math.Round((double)num2);
+			this.Offset.Y = (int)Math.Round(yOffset);
 		}
 
 		private const string GROUP = "UI/GoddessOffering";

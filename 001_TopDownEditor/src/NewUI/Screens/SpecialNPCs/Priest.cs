@@ -113,7 +113,7 @@ namespace TopDownEditor.NewUI.Screens.SpecialNPCs
 
 		private void BlessWater()
 		{
-			bool flag = false;
+			bool blessed = false;
 			// The bottle is converted as soon as the priest speaks, before the player presses
 			// Accept.
 			ItemContainer bottle = GameStatePlayGame.player.Inventory.GetBottle(BottleContent.WATER, true);
@@ -123,9 +123,9 @@ namespace TopDownEditor.NewUI.Screens.SpecialNPCs
 				this.conversation.SetText_FullText(TextManager.Get("PriestBlessedWater", null), true, DialogueBox.Colors.Neutral);
 				this.conversation.ShowItem(ItemLookup.Blessed_Water);
 				this.conversation.AddOption("UI_Accept", new Action(this.ReceiveBlessedWater), DialogueConversation.OptionButtons.Accept, false, null, false);
-				flag = true;
+				blessed = true;
 			}
-			if (!flag)
+			if (!blessed)
 			{
 				this.conversation.SetText_FullText(TextManager.Get("PriestNoWater", null), true, DialogueBox.Colors.Neutral);
 				this.AddOptions();
