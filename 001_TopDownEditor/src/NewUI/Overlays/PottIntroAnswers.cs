@@ -29,37 +29,37 @@ namespace TopDownEditor.NewUI.Overlays
             // than the inner two.
             for (int i = 0; i < 4; i++)
             {
-                Point point = new Point(-210, 56);
+                Point cardPosition = new Point(-210, 56);
                 if (i == 1)
                 {
-                    point = new Point(-80, 10);
+                    cardPosition = new Point(-80, 10);
                 }
                 if (i == 2)
                 {
-                    point = new Point(80, 10);
+                    cardPosition = new Point(80, 10);
                 }
                 if (i == 3)
                 {
-                    point = new Point(210, 56);
+                    cardPosition = new Point(210, 56);
                 }
-                answers[i] = ((UIElementBase)new UIEmpty(this, new Rectangle(point.X, point.Y, 128, 32))
+                answers[i] = ((UIElementBase)new UIEmpty(this, new Rectangle(cardPosition.X, cardPosition.Y, 128, 32))
                 {
                     Visible = false
                 }).Align((Aligns)1);
                 // Each card gets a three-slice background holding two labels: the answer text and
                 // the reward line under it.
-                ThreeSlice threeSlice = ((UIElementBase)new ThreeSlice(answers[i], "UI/ThreeSlice", "PottIntro", Point.Zero, 40, null, 0, false, true, (TextStyleEnum)28, true, false, null)).Align((Aligns)1) as ThreeSlice;
+                ThreeSlice threeSlice = ((UIElementBase)new ThreeSlice(answers[i], "UI/ThreeSlice", "PottIntro", Point.Zero, 40, null, 0, false, true, TextStyleEnum.MiniInfoBold, true, false, null)).Align((Aligns)1) as ThreeSlice;
                 // The answer text key is the question tag plus "A" and a 1-based index, e.g. tag
                 // "Q2V3" and i = 2 gives "Q2V3A3".
-                UILabel uILabel = ((UIElementBase)new UILabel(threeSlice, TextManager.GiveMeTextFromSingleLineGroup(string.Format("{0}A{1}", questionTag, i + 1), null, true, ""), new Point(0, 16), (UILabel.TextHAlignments)1, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, (TextStyleEnum)19, true, null, true)).Align((Aligns)1) as UILabel;
+                UILabel answerLabel = ((UIElementBase)new UILabel(threeSlice, TextManager.GiveMeTextFromSingleLineGroup(string.Format("{0}A{1}", questionTag, i + 1), null, true, ""), new Point(0, 16), (UILabel.TextHAlignments)1, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.Name, true, null, true)).Align((Aligns)1) as UILabel;
                 string newText = "";
-                string text;
+                string rewardName;
                 // Stat names here are suffixes for "UI_Stats_" text keys, so they must match those
                 // keys exactly; an unknown tag yields an empty reward line.
                 switch (questionTag)
                 {
                     case "Q1":
-                        text = i switch
+                        rewardName = i switch
                         {
                             0 => "Barter", 
                             1 => "Virility", 
@@ -69,7 +69,7 @@ namespace TopDownEditor.NewUI.Overlays
                         };
                         break;
                     case "Q2V1":
-                        text = i switch
+                        rewardName = i switch
                         {
                             0 => "Speed", 
                             1 => "Constitution", 
@@ -79,7 +79,7 @@ namespace TopDownEditor.NewUI.Overlays
                         };
                         break;
                     case "Q2V2":
-                        text = i switch
+                        rewardName = i switch
                         {
                             0 => "Intelligence", 
                             1 => "Speed", 
@@ -89,7 +89,7 @@ namespace TopDownEditor.NewUI.Overlays
                         };
                         break;
                     case "Q2V3":
-                        text = i switch
+                        rewardName = i switch
                         {
                             0 => "Accuracy", 
                             1 => "Intelligence", 
@@ -99,7 +99,7 @@ namespace TopDownEditor.NewUI.Overlays
                         };
                         break;
                     case "Q2V4":
-                        text = i switch
+                        rewardName = i switch
                         {
                             0 => "Barter", 
                             1 => "Intelligence", 
@@ -111,7 +111,7 @@ namespace TopDownEditor.NewUI.Overlays
                     case "Q3":
                         // Q3 rewards are items, so the label shows the looked-up display name; a
                         // missing id in FullItemLookup throws here.
-                        text = i switch
+                        rewardName = i switch
                         {
                             0 => LootManager.FullItemLookup[847].DisplayName, 
                             1 => LootManager.FullItemLookup[850].DisplayName, 
@@ -121,39 +121,39 @@ namespace TopDownEditor.NewUI.Overlays
                         };
                         break;
                     default:
-                        text = "";
+                        rewardName = "";
                         break;
                 }
                 // Every stat question shows the localized stat name followed by "+2"; Q3 shows the
                 // item name with no bonus.
                 if (questionTag == "Q1")
                 {
-                    newText = $"{TextManager.Get($"UI_Stats_{text}")} +2";
+                    newText = $"{TextManager.Get($"UI_Stats_{rewardName}")} +2";
                 }
                 else if (questionTag == "Q2V1")
                 {
-                    newText = $"{TextManager.Get($"UI_Stats_{text}")} +2";
+                    newText = $"{TextManager.Get($"UI_Stats_{rewardName}")} +2";
                 }
                 else if (questionTag == "Q2V2")
                 {
-                    newText = $"{TextManager.Get($"UI_Stats_{text}")} +2";
+                    newText = $"{TextManager.Get($"UI_Stats_{rewardName}")} +2";
                 }
                 else if (questionTag == "Q2V3")
                 {
-                    newText = $"{TextManager.Get($"UI_Stats_{text}")} +2";
+                    newText = $"{TextManager.Get($"UI_Stats_{rewardName}")} +2";
                 }
                 else if (questionTag == "Q2V4")
                 {
-                    newText = $"{TextManager.Get($"UI_Stats_{text}")} +2";
+                    newText = $"{TextManager.Get($"UI_Stats_{rewardName}")} +2";
                 }
                 else if (questionTag == "Q3")
                 {
-                    newText = text;
+                    newText = rewardName;
                 }
-                UILabel uILabel2 = ((UIElementBase)new UILabel(threeSlice, newText, new Point(0, 37), (UILabel.TextHAlignments)1, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, (TextStyleEnum)19, false, null, true)).Align((Aligns)1) as UILabel;
+                UILabel rewardLabel = ((UIElementBase)new UILabel(threeSlice, newText, new Point(0, 37), (UILabel.TextHAlignments)1, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.Name, false, null, true)).Align((Aligns)1) as UILabel;
                 // Card width fits the longer label plus padding, never below 156: a 100 px answer
                 // needs 128, a 100 px reward line needs 164, so 164 is used.
-                threeSlice.Offset.Width = Math.Max(156, Math.Max(uILabel.RenderedWidth + 28, uILabel2.RenderedWidth + 64));
+                threeSlice.Offset.Width = Math.Max(156, Math.Max(answerLabel.RenderedWidth + 28, rewardLabel.RenderedWidth + 64));
             }
         }
 
