@@ -122,7 +122,7 @@ namespace TopDownEditor.NewUI.Overlays
       ++this.frames;
 
 
-      Vector2 anchor = this.sim == null ? new Vector2((float) GameStatePlayGame.player.MovementComp.Location.Center.X, (float) (GameStatePlayGame.player.MovementComp.Location.Top - 8)) : new Vector2((float) this.sim.moveComp.Location.Center.X, (float) (this.sim.moveComp.Location.Top - 24));
+      Vector2 anchor = this.sim == null ? new Vector2(GameStatePlayGame.player.MovementComp.Location.Center.X, GameStatePlayGame.player.MovementComp.Location.Top - 8) : new Vector2(this.sim.moveComp.Location.Center.X, this.sim.moveComp.Location.Top - 24);
       // Babies are shorter, so the anchor is raised a further 12.
       if (this.sim?.IsBaby() ?? false)
         anchor.Y -= 12f;
@@ -183,7 +183,7 @@ namespace TopDownEditor.NewUI.Overlays
             {
               this.name.SetText(this.sim.DisplayName, false);
               this.name.Visible = true;
-              this.name.WorldPosition = anchor + new Vector2((float) -this.name.RenderedWidth, 0.0f) + nameOffset;
+              this.name.WorldPosition = anchor + new Vector2(-this.name.RenderedWidth, 0.0f) + nameOffset;
               this.name.SolidBackground = Color.Black * UILabel.TextBackgroundStrengthNormalized;
             }
             else
@@ -196,11 +196,11 @@ namespace TopDownEditor.NewUI.Overlays
           this.name.Visible = false;
         // Moves a quarter of the remaining distance each frame, an exponential ease. From 8 to -16
         // the gap goes 24, 18, 13.5 and so on, so the dialogue slides up rather than jumping.
-        this.dialogueOffset += (new Vector2(0.0f, (float)(this.name.Visible || this.icon.Visible ? -16 : 8)) - this.dialogueOffset) * 0.25f;
+        this.dialogueOffset += (new Vector2(0.0f, (this.name.Visible || this.icon.Visible ? -16 : 8)) - this.dialogueOffset) * 0.25f;
         if (this.dialogueFrames > 0)
         {
           this.dialogue.Visible = true;
-          this.dialogue.WorldPosition = anchor + new Vector2((float) -this.dialogue.RenderedWidth, (float) -this.dialogue.RenderedHeight) + this.dialogueOffset;
+          this.dialogue.WorldPosition = anchor + new Vector2(-this.dialogue.RenderedWidth, -this.dialogue.RenderedHeight) + this.dialogueOffset;
           this.dialogue.SolidBackground = Color.Black * UILabel.TextBackgroundStrengthNormalized;
         }
         else
@@ -208,10 +208,10 @@ namespace TopDownEditor.NewUI.Overlays
       }
       // The icon eases to sit 18 past the right edge of the name, or to the anchor when no name is
       // shown. X is rounded when placed so the eased value never draws on a half pixel.
-      this.iconOffset += ((this.name?.Visible ?? false ? new Vector2((float) (this.name.RenderedWidth + 18), 0.0f) + nameOffset : Vector2.Zero) - this.iconOffset) * 0.25f;
-      this.icon.OverridenPosition = anchor + new Vector2((float) (int) Math.Round((double) this.iconOffset.X), this.iconOffset.Y) + new Vector2(0.0f, 18f) + new Vector2(0.0f, (float) this.icon.ShakeOffset.Y) + iconNudge;
+      this.iconOffset += ((this.name?.Visible ?? false ? new Vector2(this.name.RenderedWidth + 18, 0.0f) + nameOffset : Vector2.Zero) - this.iconOffset) * 0.25f;
+      this.icon.OverridenPosition = anchor + new Vector2((int) Math.Round(this.iconOffset.X), this.iconOffset.Y) + new Vector2(0.0f, 18f) + new Vector2(0.0f, this.icon.ShakeOffset.Y) + iconNudge;
       if (this.bobIcon)
-        this.icon.OverridenPosition += new Vector2(0.0f, (float) Math.Sin((double) ((this.randomOffset + this.frames) / 15f)) * 2f);
+        this.icon.OverridenPosition += new Vector2(0.0f, (float) Math.Sin((this.randomOffset + this.frames) / 15f) * 2f);
       this.icon2.OverridenPosition = this.icon.OverridenPosition + new Vector2(32f, 0.0f);
       this.icon3.OverridenPosition = this.icon.OverridenPosition + new Vector2(64f, 0.0f);
 
@@ -221,12 +221,12 @@ namespace TopDownEditor.NewUI.Overlays
         this.itemDisplaySpriteBack.Visible = false;
         this.number.Visible = false;
       }
-      this.itemOffset += (new Vector2(0.0f, (float) (this.dialogue?.Visible ?? false ? -this.dialogue.RenderedHeight : 8)) - this.itemOffset) * 0.25f;
+      this.itemOffset += (new Vector2(0.0f, (this.dialogue?.Visible ?? false ? -this.dialogue.RenderedHeight : 8)) - this.itemOffset) * 0.25f;
       Vector2 bob = new Vector2(0.0f, (float)Math.Sin(this.frames * 0.1f) * 2f);
       // The player has no dialogue label, so its eased offset is overridden with a fixed 18.
       if (player)
         itemOffset.Y = 18f;
-      this.itemDisplaySprite.OverridenPosition = anchor + this.dialogueOffset + this.itemOffset + bob + new Vector2(0.0f,2.0f) + new Vector2(0.0f, (float) this.itemDisplaySprite.ShakeOffset.Y);
+      this.itemDisplaySprite.OverridenPosition = anchor + this.dialogueOffset + this.itemOffset + bob + new Vector2(0.0f,2.0f) + new Vector2(0.0f, this.itemDisplaySprite.ShakeOffset.Y);
       this.number.WorldPosition = this.itemDisplaySprite.OverridenPosition + new Vector2(0.0f, -48f);
       this.itemDisplaySpriteBack.OverridenPosition = this.itemDisplaySprite.OverridenPosition;
       // itemsCarried never exceeds itemDisplayObject.Count, because every SetItem grows the list
@@ -236,10 +236,10 @@ namespace TopDownEditor.NewUI.Overlays
         // Spreads the carried items from -8 to 8. Max(1, n-1) avoids dividing by zero; for
         // example, 3 items sit at -8, 0 and 8. A single item is forced to centre, since Lerp at 0
         // would give -8.
-        int num = (int) MathHelper.Lerp(-8f, 8f, (float) index / Math.Max(1f, (float) (this.itemsCarried - 1)));
+        int xOffset = (int) MathHelper.Lerp(-8f, 8f, index / Math.Max(1f, this.itemsCarried - 1));
         if (this.itemsCarried == 1)
-          num = 0;
-        this.itemDisplayObject[index].OverridenPosition = this.itemDisplaySprite.OverridenPosition + new Vector2((float) num, -24f);
+          xOffset = 0;
+        this.itemDisplayObject[index].OverridenPosition = this.itemDisplaySprite.OverridenPosition + new Vector2(xOffset, -24f);
         if (this.itemType == UIOverhead.SetItemTypes.Pet)
           this.itemDisplayObject[index].OverridenPosition.Y += -40f;
       }
