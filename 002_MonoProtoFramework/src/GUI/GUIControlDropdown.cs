@@ -248,10 +248,10 @@ namespace MonoProtoFramework.GUI
             if (ShowingDropdown && IsMouseInUse())
             {
                 bool typed;
-                string text = BaseGame.CheckForTextInput(filterText, out typed);
-                if (typed && text != filterText)
+                string newFilter = BaseGame.CheckForTextInput(filterText, out typed);
+                if (typed && newFilter != filterText)
                 {
-                    filterText = text;
+                    filterText = newFilter;
                     RefreshShown();
                 }
             }

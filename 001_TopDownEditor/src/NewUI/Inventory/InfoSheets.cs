@@ -169,9 +169,9 @@ namespace TopDownEditor.NewUI.Inventory {
         // Picks the grid to describe. A grid that is selected itself or through a parent wins, and
         // the last such grid in the list takes priority. If no grid has been picked yet, the first
         // one is used.
-        foreach (UI_ObjectGrid item2 in grids) {
-          if (currentGrid == null || item2.IsSelfOrParentSelected) {
-            currentGrid = item2;
+        foreach (UI_ObjectGrid grid in grids) {
+          if (currentGrid == null || grid.IsSelfOrParentSelected) {
+            currentGrid = grid;
           }
         }
         if (currentGrid?.FilteredProverbs == true) {
@@ -324,7 +324,7 @@ namespace TopDownEditor.NewUI.Inventory {
                 // Fills the bar in proportion to progress, with a 4 px inset on each side of the
                 // back plate and a minimum width of 4. For example, a 100 px back plate at 30 of
                 // 60 XP gives (100 - 8) * 0.5 = 46 px.
-                experienceBar.Offset.Width = (int)Math.Max(4f, (float)((experienceBar.Parent.Offset.Width - 8)) * (currentXP / xpToNextLevel));
+                experienceBar.Offset.Width = (int)Math.Max(4f, (experienceBar.Parent.Offset.Width - 8) * (currentXP / xpToNextLevel));
                 this.toolLevel.SetText(toolLevel.GetItemLevelName(), false);
               }
               // The bottle line is centered, while other items keep it left-aligned from the reset
@@ -410,14 +410,14 @@ namespace TopDownEditor.NewUI.Inventory {
           // Only the first non-empty paragraph is used as the excerpt.
           foreach (string descriptionFromIndex in BookManager.Books[item.UniqueID].Paragraphs) {
             if (descriptionFromIndex.Length > 0) {
-              string text = "\"" + descriptionFromIndex;
+              string excerpt = "\"" + descriptionFromIndex;
               // The opening quote counts toward the 100-character limit. A 150-character paragraph
               // becomes the quote plus 99 characters, then "...", then the closing quote.
-              if (text.Length > 100) {
-                text = text.Substring(0, 100) + "...";
+              if (excerpt.Length > 100) {
+                excerpt = excerpt.Substring(0, 100) + "...";
               }
-              text = text + "\"\n" + TextManager.Get("UI_Inventory_ReadMore");
-              basicDescription.SetText(text, false);
+              excerpt = excerpt + "\"\n" + TextManager.Get("UI_Inventory_ReadMore");
+              basicDescription.SetText(excerpt, false);
               break;
             }
           }
