@@ -88,18 +88,18 @@ namespace TopDownEditor.Combat
 					// Enemies also get the permanent changes registered under
 					// CombatEntityType.All, then the ones for their own type. Both lists add up,
 					// and each entry counts every time, duplicates included.
-					if (PermanentEnemyStatChanges.TryGetValue(CombatEntityType.All, out var value))
+					if (PermanentEnemyStatChanges.TryGetValue(CombatEntityType.All, out var allTypeChanges))
 					{
-						foreach (CombatStats item in value)
+						foreach (CombatStats statChange in allTypeChanges)
 						{
-							result += item;
+							result += statChange;
 						}
 					}
-					if (PermanentEnemyStatChanges.TryGetValue(character.EntityType, out var value2))
+					if (PermanentEnemyStatChanges.TryGetValue(character.EntityType, out var ownTypeChanges))
 					{
-						foreach (CombatStats item2 in value2)
+						foreach (CombatStats statChange in ownTypeChanges)
 						{
-							result += item2;
+							result += statChange;
 						}
 					}
 				}
@@ -156,11 +156,11 @@ namespace TopDownEditor.Combat
 				// The list is rented from GlobalObjectPool by GetAllBuffs and goes back to the
 				// pool below, so it must not be kept after the Return call.
 				List<CombatBuffModifyDebuffDuration> allBuffs = GetAllBuffs<CombatBuffModifyDebuffDuration>(buff.Character);
-				foreach (CombatBuffModifyDebuffDuration item in allBuffs)
+				foreach (CombatBuffModifyDebuffDuration durationBuff in allBuffs)
 				{
 					// BuffAmountSeconds can be negative (AntiSickness traits add -0.5 per
 					// intensity point), so this sum can fall below zero and is clamped next.
-					buff.Duration += item.BuffAmountSeconds;
+					buff.Duration += durationBuff.BuffAmountSeconds;
 				}
 				// Duration is never left negative. A zero-duration debuff is still added, and it
 				// is up to the buff's own Update whether it drops at once.
@@ -470,14 +470,14 @@ namespace TopDownEditor.Combat
 		public static void ApplyWardCharm(PickupableObject item)
 		{
 			ItemLookup itemLookup = item.GetItemLookup();
-			if (!CombatData.WardsCharmsData.TryGetValue(itemLookup, out var value))
+			if (!CombatData.WardsCharmsData.TryGetValue(itemLookup, out var wardCharm))
 			{
 				return;
 			}
 			// StarRating is 1-based, so a StarRating of 1 reads index 0. A rating of zero or one
 			// past the table throws.
-			float buffValue = value.BuffValueByStarRating[item.StarRating - 1];
-			switch (value.BuffType)
+			float buffValue = wardCharm.BuffValueByStarRating[item.StarRating - 1];
+			switch (wardCharm.BuffType)
 			{
 			case CombatBuffType.TinWard:
 				AddBuffToCharacter(new CombatBuffTinWard(CurrentCombat.Player, buffValue));
@@ -716,24 +716,24 @@ namespace TopDownEditor.Combat
 		/// </summary>
 		public static void AddPermanentEnemyStatChanges(CombatEntityType entityType, CombatStats stats)
 		{
-			if (!PermanentEnemyStatChanges.TryGetValue(entityType, out var value))
+			if (!PermanentEnemyStatChanges.TryGetValue(entityType, out var statList))
 			{
-				value = new List<CombatStats>();
-				PermanentEnemyStatChanges.Add(entityType, value);
+				statList = new List<CombatStats>();
+				PermanentEnemyStatChanges.Add(entityType, statList);
 			}
-			value.Add(stats);
+			statList.Add(stats);
 		}
 
 		public static T GetEnemyTypeBuffEffect<T>(CombatEntityType entityType) where T : CombatBuffEffect
 		{
-			if (BuffEffectsByEnemyType.TryGetValue(entityType, out var value))
+			if (BuffEffectsByEnemyType.TryGetValue(entityType, out var effects))
 			{
-				foreach (CombatBuffEffect item in value)
+				foreach (CombatBuffEffect effect in effects)
 				{
-					T val = item as T;
-					if (val != null)
+					T typedEffect = effect as T;
+					if (typedEffect != null)
 					{
-						return val;
+						return typedEffect;
 					}
 				}
 				return null;
@@ -743,13 +743,13 @@ namespace TopDownEditor.Combat
 
 		public static CombatBuffEffect GetEnemyTypeBuffEffect(CombatEntityType entityType, CombatBuffType buffType)
 		{
-			if (BuffEffectsByEnemyType.TryGetValue(entityType, out var value))
+			if (BuffEffectsByEnemyType.TryGetValue(entityType, out var effects))
 			{
-				foreach (CombatBuffEffect item in value)
+				foreach (CombatBuffEffect effect in effects)
 				{
-					if (item.Type == buffType)
+					if (effect.Type == buffType)
 					{
-						return item;
+						return effect;
 					}
 				}
 				return null;
@@ -759,16 +759,16 @@ namespace TopDownEditor.Combat
 
 		public static void AddEnemyTypeBuffEffect(CombatEntityType entityType, CombatBuffEffect buffEffect)
 		{
-			if (!BuffEffectsByEnemyType.TryGetValue(entityType, out var value))
+			if (!BuffEffectsByEnemyType.TryGetValue(entityType, out var effects))
 			{
-				value = new List<CombatBuffEffect>();
-				BuffEffectsByEnemyType.Add(entityType, value);
+				effects = new List<CombatBuffEffect>();
+				BuffEffectsByEnemyType.Add(entityType, effects);
 			}
 			// Only one buff per Buff type is kept for each enemy type. A later add of the same
 			// type is ignored, not refreshed.
 			if (GetEnemyTypeBuffEffect(entityType, buffEffect.Type) == null)
 			{
-				value.Add(buffEffect);
+				effects.Add(buffEffect);
 			}
 		}
 
@@ -836,9 +836,9 @@ namespace TopDownEditor.Combat
 					Toughness = 2
 				}, CombatBuffType.BumpaPlayerBuff));
 				List<CombatEntityType> allEntityTypesWithTag = CombatData.GetAllEntityTypesWithTag(CombatEntityTagType.Elite);
-				foreach (CombatEntityType item in allEntityTypesWithTag)
+				foreach (CombatEntityType eliteType in allEntityTypesWithTag)
 				{
-					AddEnemyTypeBuffEffect(item, new CombatBuffLootMultiplier(null, CombatBuffType.BumpaLootBuff));
+					AddEnemyTypeBuffEffect(eliteType, new CombatBuffLootMultiplier(null, CombatBuffType.BumpaLootBuff));
 				}
 				break;
 			}
