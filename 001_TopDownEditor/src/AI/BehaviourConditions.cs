@@ -82,11 +82,11 @@ namespace TopDownEditor.AI
             // Pooled lists can come back holding entries from an earlier user, so each one is
             // cleared right after it is rented. Both must be returned on every path that reaches
             // the end of Run.
-            List<ScriptSim_NPC> scriptSimNpcList1 = GlobalObjectPool<List<ScriptSim_NPC>>.Rent();
-            scriptSimNpcList1.Clear();
-            List<ScriptSim_NPC> scriptSimNpcList2 = GlobalObjectPool<List<ScriptSim_NPC>>.Rent();
-            scriptSimNpcList2.Clear();
-            bool flag;
+            List<ScriptSim_NPC> candidates = GlobalObjectPool<List<ScriptSim_NPC>>.Rent();
+            candidates.Clear();
+            List<ScriptSim_NPC> matches = GlobalObjectPool<List<ScriptSim_NPC>>.Rent();
+            matches.Clear();
+            bool anyFound;
             // Fills the candidate list for the chosen mode. A mode value outside the enum adds
             // nothing, so the check fails.
             switch (this.Data.Mode)
@@ -97,7 +97,7 @@ namespace TopDownEditor.AI
                     foreach (ScriptSimBase temporarySim in SimManager.TemporarySims)
                     {
                         if (temporarySim is ScriptSim_NPC scriptSimNpc && scriptSimNpc.UniqueID == this.Data.SimID)
-                            scriptSimNpcList1.Add(scriptSimNpc);
+                            candidates.Add(scriptSimNpc);
                     }
                     break;
                 // Only permanent sims are searched here. SimID must name a permanent NPC.
@@ -105,7 +105,7 @@ namespace TopDownEditor.AI
                     foreach (ScriptSimBase permanentSim in SimManager.PermanentSims)
                     {
                         if (permanentSim is ScriptSim_NPC scriptSimNpc && scriptSimNpc.UniqueID == this.Data.SimID)
-                            scriptSimNpcList1.Add(scriptSimNpc);
+                            candidates.Add(scriptSimNpc);
                     }
                     break;
                 // Permanent sims are gathered first, then temporary ones. The order only affects
@@ -114,53 +114,53 @@ namespace TopDownEditor.AI
                     foreach (ScriptSimBase permanentSim in SimManager.PermanentSims)
                     {
                         if (permanentSim is ScriptSim_NPC scriptSimNpc2)
-                            scriptSimNpcList1.Add(scriptSimNpc2);
+                            candidates.Add(scriptSimNpc2);
                     }
                     foreach (ScriptSimBase temporarySim in SimManager.TemporarySims)
                     {
                         if (temporarySim is ScriptSim_NPC scriptSimNpc2)
-                            scriptSimNpcList1.Add(scriptSimNpc2);
+                            candidates.Add(scriptSimNpc2);
                     }
                     break;
                 case IsNPCWithinDistance.Mode.AnyPermanentNPC:
                     foreach (ScriptSimBase permanentSim in SimManager.PermanentSims)
                     {
                         if (permanentSim is ScriptSim_NPC scriptSimNpc2)
-                            scriptSimNpcList1.Add(scriptSimNpc2);
+                            candidates.Add(scriptSimNpc2);
                     }
                     break;
                 case IsNPCWithinDistance.Mode.AnyTempNPC:
                     foreach (ScriptSimBase temporarySim in SimManager.TemporarySims)
                     {
                         if (temporarySim is ScriptSim_NPC scriptSimNpc2)
-                            scriptSimNpcList1.Add(scriptSimNpc2);
+                            candidates.Add(scriptSimNpc2);
                     }
                     break;
             }
             // The tree's own sim is always skipped, so an NPC never counts as near itself. The
             // distance test is inclusive: with Distance 64 an NPC exactly 64 units away, centre to
             // centre, still matches.
-            foreach (ScriptSim_NPC scriptSimNpc in scriptSimNpcList1)
+            foreach (ScriptSim_NPC scriptSimNpc in candidates)
             {
                 if (scriptSimNpc != this.Tree.Sim && (double) Vector2.Distance(scriptSimNpc.moveComp.Location.Center.ToVector2(), this.Tree.Sim.moveComp.Location.Center.ToVector2()) <= (double) this.Data.Distance)
-                    scriptSimNpcList2.Add(scriptSimNpc);
+                    matches.Add(scriptSimNpc);
             }
             // Matches are appended to the list variable and never replace what it holds, so
             // results from earlier runs pile up unless the tree clears the list. Nothing is
             // written when there is no match or the variable name is blank.
-            if (scriptSimNpcList2.Count > 0 && !string.IsNullOrWhiteSpace(this.Data.ListVariableName))
+            if (matches.Count > 0 && !string.IsNullOrWhiteSpace(this.Data.ListVariableName))
             {
                 List<object> variable = TreeVariableManager.GetVariable<List<object>>(this.Tree, this.Data.ListVariableName, this.Data.ListSharedVariable, false, false);
                 // AddRange copies the entries into the variable, so the pooled list can be
                 // returned right after without emptying the variable.
-                variable.AddRange((IEnumerable<object>) scriptSimNpcList2);
+                variable.AddRange((IEnumerable<object>) matches);
             }
             // The result is read before the lists go back to the pool, because a returned list may
             // be reused at once.
-            flag = scriptSimNpcList2.Count > 0;
-            GlobalObjectPool.Return<List<ScriptSim_NPC>>(scriptSimNpcList1);
-            GlobalObjectPool.Return<List<ScriptSim_NPC>>(scriptSimNpcList2);
-            return !flag ? BehaviourStatus.Failure : BehaviourStatus.Success;
+            anyFound = matches.Count > 0;
+            GlobalObjectPool.Return<List<ScriptSim_NPC>>(candidates);
+            GlobalObjectPool.Return<List<ScriptSim_NPC>>(matches);
+            return !anyFound ? BehaviourStatus.Failure : BehaviourStatus.Success;
         }
 
         /// <summary>
@@ -310,7 +310,7 @@ namespace TopDownEditor.AI
             Stopwatch variable = TreeVariableManager.GetVariable<Stopwatch>(this.Tree, this.Data.VariableName, this.Data.SharedVariable, false, false);
             // The threshold is inclusive: with Seconds 2.5 the check succeeds once 2.5 s or more
             // have passed. Seconds 0 succeeds as soon as the stopwatch exists.
-            return variable.Elapsed.TotalSeconds < (double) this.Data.Seconds ? BehaviourStatus.Failure : BehaviourStatus.Success;
+            return variable.Elapsed.TotalSeconds < this.Data.Seconds ? BehaviourStatus.Failure : BehaviourStatus.Success;
         }
 
         public class BehaviourData : BaseBehaviourData
@@ -378,11 +378,11 @@ namespace TopDownEditor.AI
 
         public override BehaviourStatus Run()
         {
-            int num = GameStatePlayGame.player.eventsController.ContainsEvent(EventType.CUTSCENE_FINISHED);
+            int finishedCutsceneId = GameStatePlayGame.player.eventsController.ContainsEvent(EventType.CUTSCENE_FINISHED);
             // ContainsEvent gives -1 when no cutscene-finished event is pending, otherwise the ID
             // carried by the event. InvalidCutscene acts as a wildcard: any finished cutscene then
             // succeeds.
-            return num == -1 || num != (int) this.Data.CutsceneID && this.Data.CutsceneID != CutsceneID.InvalidCutscene ? BehaviourStatus.Failure : BehaviourStatus.Success;
+            return finishedCutsceneId == -1 || finishedCutsceneId != (int) this.Data.CutsceneID && this.Data.CutsceneID != CutsceneID.InvalidCutscene ? BehaviourStatus.Failure : BehaviourStatus.Success;
         }
 
         public class BehaviourData : BaseBehaviourData
@@ -411,10 +411,10 @@ namespace TopDownEditor.AI
 
         public override BehaviourStatus Run()
         {
-            int num = GameStatePlayGame.player.eventsController.ContainsEvent(this.Data.EventType);
+            int eventObjectId = GameStatePlayGame.player.eventsController.ContainsEvent(this.Data.EventType);
             // -1 from ContainsEvent means no such event is pending. An ObjectID of -1 in the data
             // matches an event for any object; any other value must equal the event's ID.
-            return num == -1 || num != this.Data.ObjectID && this.Data.ObjectID != -1 ? BehaviourStatus.Failure : BehaviourStatus.Success;
+            return eventObjectId == -1 || eventObjectId != this.Data.ObjectID && this.Data.ObjectID != -1 ? BehaviourStatus.Failure : BehaviourStatus.Success;
         }
 
         public class BehaviourData : BaseBehaviourData
@@ -571,13 +571,13 @@ namespace TopDownEditor.AI
 
         public override BehaviourStatus Run()
         {
-            object obj;
+            object followingValue;
             // Reads the raw tree-state entry named "IsFollowing" directly, bypassing the
             // shared-variable lookup. A missing entry means not following.
-            if (!this.Tree.State.Variables.TryGetValue("IsFollowing", out obj))
+            if (!this.Tree.State.Variables.TryGetValue("IsFollowing", out followingValue))
                 return BehaviourStatus.Failure;
             // The stored value must be a boxed bool. Any other type makes the unboxing cast throw.
-            return !(bool) obj ? BehaviourStatus.Failure : BehaviourStatus.Success;
+            return !(bool) followingValue ? BehaviourStatus.Failure : BehaviourStatus.Success;
         }
 
         public class BehaviourData : BaseBehaviourData
@@ -803,14 +803,14 @@ namespace TopDownEditor.AI
 
         public override BehaviourStatus Run()
         {
-            int num = this.Data.LevelID;
+            int levelId = this.Data.LevelID;
             // When CheckCurrentSim is set, LevelID is ignored. The test becomes whether this sim
             // is on the map currently loaded.
             if (this.Data.CheckCurrentSim)
-                num = this.Tree.Sim.CurrentLevel;
+                levelId = this.Tree.Sim.CurrentLevel;
             // Compares against the loaded map ID, not the player's position, so any sim on that
             // map passes.
-            return GameStatePlayGame.GetCurrentMapID() != num ? BehaviourStatus.Failure : BehaviourStatus.Success;
+            return GameStatePlayGame.GetCurrentMapID() != levelId ? BehaviourStatus.Failure : BehaviourStatus.Success;
         }
 
         public class BehaviourData : BaseBehaviourData
