@@ -236,10 +236,10 @@ namespace MonoProtoFramework
 
             // The wheel step is the visible height as a fraction of the total list height. With
             // 980 visible pixels and 100 items at 30 pixels each, that is 980 / 3000, about 0.33.
-            ScrollBar.SetMaxScrollPerWheel((float)(BaseGame.GameWindowHeight - 100) / (float)(filteredList.Count * HEIGHT_PER_ITEM));
+            ScrollBar.SetMaxScrollPerWheel((float)(BaseGame.GameWindowHeight - 100) / (filteredList.Count * HEIGHT_PER_ITEM));
             // With exactly one item the divisor is zero, so 0 / 0 in float gives NaN rather than
             // throwing.
-            ScrollBar.SetPercentScrolled((float)filteredIdx / (float)(filteredList.Count - 1));
+            ScrollBar.SetPercentScrolled((float)filteredIdx / (filteredList.Count - 1));
 
             // Recomputed on every call, so the visible row count follows the window height. For
             // example, a 1080 pixel window gives (1080 - 100) / 38 = 25 rows.
@@ -301,12 +301,12 @@ namespace MonoProtoFramework
         {
             // The copy goes into the EA set if "Show EA" is ticked. The filters are then cleared
             // so the new item is sure to appear in the list and can be selected.
-            int num = LootManager.CopyToNewItem(lootIdx, showEACheckbox.Checked);
+            int newItemIdx = LootManager.CopyToNewItem(lootIdx, showEACheckbox.Checked);
             this.filter.SetName("");
             this.ResetFilteredList();
             for (int i = 0; i < this.filteredList.Count; i++)
             {
-                if (this.filteredList[i] == num)
+                if (this.filteredList[i] == newItemIdx)
                 {
                     this.filteredIdx = i;
                 }
@@ -320,11 +320,11 @@ namespace MonoProtoFramework
         {
             // No filter.SetName("") happens here, so a name filter that excludes the new default
             // name leaves the selection on row 0.
-            int num = LootManager.AddNewItem(showEACheckbox.Checked);
+            int newItemIdx = LootManager.AddNewItem(showEACheckbox.Checked);
             this.ResetFilteredList();
             for (int i = 0; i < this.filteredList.Count; i++)
             {
-                if (this.filteredList[i] == num)
+                if (this.filteredList[i] == newItemIdx)
                 {
                     this.filteredIdx = i;
                 }
@@ -404,7 +404,7 @@ namespace MonoProtoFramework
                     filteredIdx = i;
                     // Passes count / index, which differs from the index / (count - 1) ratio that
                     // SetupValues uses. SetupValues runs next and sets the ratio again.
-                    ScrollBar.SetPercentScrolled((float)filteredList.Count / (float)i);
+                    ScrollBar.SetPercentScrolled((float)filteredList.Count / i);
                     SetupValues();
                     return;
                 }
@@ -551,7 +551,7 @@ namespace MonoProtoFramework
                     int oldIdx = filteredIdx;
                     // Converts the scroll fraction to a row index. It is clamped to the last row
                     // because a fraction of 1.0 would give Count.
-                    filteredIdx = Math.Min(filteredList.Count - 1, (int)(ScrollBar.PercentScrolled * (float)(filteredList.Count)));
+                    filteredIdx = Math.Min(filteredList.Count - 1, (int)(ScrollBar.PercentScrolled * filteredList.Count));
                     if (oldIdx != filteredIdx)
                         SetupValues();
                 }
