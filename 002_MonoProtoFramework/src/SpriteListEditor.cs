@@ -1580,7 +1580,7 @@ namespace MonoProtoFramework
                 this.centersprite.Y = BaseGame.GameWindowHeight / 2 - this.listForInfo[this.spriteInfoIdx].sourcerect.Height / 2;
                 this.centersprite.Width = this.listForInfo[this.spriteInfoIdx].sourcerect.Width;
                 this.centersprite.Height = this.listForInfo[this.spriteInfoIdx].sourcerect.Height;
-                game.DrawSprite(this.listForInfo[this.spriteInfoIdx], this.centersprite, Color.White, (float)this.currentRotation);
+                game.DrawSprite(this.listForInfo[this.spriteInfoIdx], this.centersprite, Color.White, this.currentRotation);
             }
             else
             {
@@ -1687,10 +1687,10 @@ namespace MonoProtoFramework
                         // yellow, then selected turquoise, then hovered green or red depending on
                         // whether a drag would add or remove. Selected sprites get a 2-pixel
                         // outline.
-                        Color color = j == spriteInfoIdx ? Color.Yellow : Color.Black;
-                        color = allSelectedSprites.Contains(j) ? Color.Turquoise : color;
-                        color = j == mouseOverSpriteIndex ? (addingToSelection ? Color.YellowGreen : Color.Red) : color;
-                        game.DrawRectOutline(color, sprites[j].sourcerect, this.allSelectedSprites.Contains(j) ? 2 : 1);
+                        Color outlineColor = j == spriteInfoIdx ? Color.Yellow : Color.Black;
+                        outlineColor = allSelectedSprites.Contains(j) ? Color.Turquoise : outlineColor;
+                        outlineColor = j == mouseOverSpriteIndex ? (addingToSelection ? Color.YellowGreen : Color.Red) : outlineColor;
+                        game.DrawRectOutline(outlineColor, sprites[j].sourcerect, this.allSelectedSprites.Contains(j) ? 2 : 1);
                     }
                 }
             }
