@@ -22,26 +22,26 @@ namespace TopDownEditor
             else
                 Name = "Unused " + presetID;
         }
-        internal override void Draw(MonoProtoFramework.BaseGame game, Microsoft.Xna.Framework.Vector2 vector2, ColumnType currentColumn)
+        internal override void Draw(MonoProtoFramework.BaseGame game, Microsoft.Xna.Framework.Vector2 position, ColumnType currentColumn)
         {
             switch (currentColumn)
             {
                 case ColumnType.BoxContent:
-                    (game).DrawStyledString(contents.boxContentType.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
+                    (game).DrawStyledString(contents.boxContentType.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
                     break;
                 case ColumnType.ItemID:
                     // Only item and loot-table-recipe boxes carry an item ID. Other content types
                     // leave the cell blank.
                     if (contents.boxContentType == BoxContentType.ITEMS || contents.boxContentType == BoxContentType.LOOTTABLERECIPE)
-                        DrawItemInfo(game, vector2, LootManager.GetMasterItemEntryFromUID(contents.itemID));
+                        DrawItemInfo(game, position, LootManager.GetMasterItemEntryFromUID(contents.itemID));
                     else
-                        (game).DrawStyledString("", vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
+                        (game).DrawStyledString("", position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
                     break;
                 case ColumnType.StarRating:
-                    (game).DrawStyledString(contents.starrating.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
+                    (game).DrawStyledString(contents.starrating.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
                     break;
                 case ColumnType.Amount:
-                    (game).DrawStyledString(contents.count.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
+                    (game).DrawStyledString(contents.count.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
                     break;
             }
         }
@@ -136,14 +136,14 @@ namespace TopDownEditor
             this.sliders = sliders;
             this.Name = name; 
         }
-        internal override void Draw(MonoProtoFramework.BaseGame game, Microsoft.Xna.Framework.Vector2 vector2, ColumnType colType)
+        internal override void Draw(MonoProtoFramework.BaseGame game, Microsoft.Xna.Framework.Vector2 position, ColumnType colType)
         {
             // Example: column value 36 gives slider index 2. Columns outside the slider range draw
             // nothing.
             int index = (int)colType - 34;
             if (index >= 0 && index < sliders.Count)
             {
-                game.DrawStyledString(sliders[index].GetValue(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
+                game.DrawStyledString(sliders[index].GetValue(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Center, null, 0, 1f);
             }
         }
 
@@ -178,33 +178,33 @@ namespace TopDownEditor
             Name = name;
         }
 
-        internal override void DrawCentered(MonoProtoFramework.BaseGame game, Microsoft.Xna.Framework.Vector2 vector2, ColumnType colType)
+        internal override void DrawCentered(MonoProtoFramework.BaseGame game, Microsoft.Xna.Framework.Vector2 position, ColumnType colType)
         {
             switch (colType)
             {
                 case ColumnType.Stat1:
-                    game.DrawStyledString(shopLevels[displayedIndex].RepCap.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                    game.DrawStyledString(shopLevels[displayedIndex].RepCap.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                     break;
                 case ColumnType.Stat19:
-                    game.DrawStyledString(shopLevels[displayedIndex].firstUpgrade.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                    game.DrawStyledString(shopLevels[displayedIndex].firstUpgrade.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                     break;
                 case ColumnType.Stat20:
-                    game.DrawStyledString(shopLevels[displayedIndex].secondUpgrade.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                    game.DrawStyledString(shopLevels[displayedIndex].secondUpgrade.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                     break;
 
                 case ColumnType.Stat2:
-                    game.DrawStyledString(shopspawner.SpreadWithinHour.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                    game.DrawStyledString(shopspawner.SpreadWithinHour.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                     break;
                 case ColumnType.Stat3:
                     // Slot 0 is read without a count check, so every level's spawner needs at
                     // least one potential spawn.
-                    game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[0].ChanceOfSpawn.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                    game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[0].ChanceOfSpawn.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                     break;
                 case ColumnType.Stat4:
-                    game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[0].ChancesPerSpawn.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                    game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[0].ChancesPerSpawn.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                     break;
                 case ColumnType.Stat5:
-                    game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[0].SpawnRatePerHour.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                    game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[0].SpawnRatePerHour.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                     break;
             }
             // Slots 1 to 3 are drawn only when they exist. Each later block needs one more entry,
@@ -214,16 +214,16 @@ namespace TopDownEditor
                 switch (colType)
                 {
                     case ColumnType.Stat6:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[1].shopperBehaviour.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[1].shopperBehaviour.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat7:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[1].ChanceOfSpawn.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[1].ChanceOfSpawn.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat8:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[1].ChancesPerSpawn.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[1].ChancesPerSpawn.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat9:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[1].SpawnRatePerHour.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[1].SpawnRatePerHour.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                 }
             }
@@ -232,16 +232,16 @@ namespace TopDownEditor
                 switch (colType)
                 {
                     case ColumnType.Stat10:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[2].shopperBehaviour.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[2].shopperBehaviour.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat11:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[2].ChanceOfSpawn.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[2].ChanceOfSpawn.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat12:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[2].ChancesPerSpawn.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[2].ChancesPerSpawn.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat13:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[2].SpawnRatePerHour.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[2].SpawnRatePerHour.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                 }
             }
@@ -250,16 +250,16 @@ namespace TopDownEditor
                 switch (colType)
                 {
                     case ColumnType.Stat14:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[3].shopperBehaviour.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[3].shopperBehaviour.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat15:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[3].ChanceOfSpawn.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[3].ChanceOfSpawn.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat16:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[3].ChancesPerSpawn.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[3].ChancesPerSpawn.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                     case ColumnType.Stat17:
-                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[3].SpawnRatePerHour.ToString(), vector2, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
+                        game.DrawStyledString(shopspawner.potentialSpawnsWithinShop[3].SpawnRatePerHour.ToString(), position, MonoProtoFramework.TextStyleEnum.TwoLines, MonoProtoFramework.GUI.TextAlignment.Right, null, 0, 1f);
                         break;
                 }
             }
