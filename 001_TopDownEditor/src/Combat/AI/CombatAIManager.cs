@@ -95,16 +95,16 @@ namespace TopDownEditor.Combat.AI
 			}
 			else if (CombatData.MoveData.ContainsKey(character.EntityType))
 			{
-				foreach (CombatMoveData current in CombatData.MoveData[character.EntityType])
+				foreach (CombatMoveData candidateMove in CombatData.MoveData[character.EntityType])
 				{
-					if (this.CanMoveTrigger(current, character))
+					if (this.CanMoveTrigger(candidateMove, character))
 					{
 						// Weighting is applied by adding the move that many times, so a weight of
 						// 3 makes it three times as likely as weight 1; weight 0 or less never
 						// picks it.
-						for (int i = 0; i < current.Weighting; i++)
+						for (int i = 0; i < candidateMove.Weighting; i++)
 						{
-							CombatAIManager._tempMoveList.Add(current);
+							CombatAIManager._tempMoveList.Add(candidateMove);
 						}
 					}
 				}
@@ -130,8 +130,8 @@ namespace TopDownEditor.Combat.AI
 					CombatAIManager._tempMoveList.RemoveAt(j);
 				}
 			}
-			CombatMoveData randomItem = CombatAIManager._tempMoveList.GetRandomItem<CombatMoveData>();
-			List<CharacterNode> targetNodes = this.GetTargetNodes(randomItem, character);
+			CombatMoveData chosenMove = CombatAIManager._tempMoveList.GetRandomItem<CombatMoveData>();
+			List<CharacterNode> targetNodes = this.GetTargetNodes(chosenMove, character);
 			if (mustProvideTarget)
 			{
 				if (targetNodes == null || targetNodes.Count == 0)
@@ -142,10 +142,10 @@ namespace TopDownEditor.Combat.AI
 				// other query reuses it.
 				targetNodeList.AddRange(targetNodes);
 			}
-			character.LastUsedMove = randomItem;
+			character.LastUsedMove = chosenMove;
 			// Returned to the pool only on this path; the early return above does not return it.
 			GlobalObjectPool.Return<List<Character>>(livingOpponents);
-			return randomItem;
+			return chosenMove;
 		}
 
 		public CharacterNode.Locations? GetEnemyOppositeLocation(Character character)
@@ -172,12 +172,12 @@ namespace TopDownEditor.Combat.AI
 		public bool CanMoveTrigger(CombatMoveData move, Character character)
 		{
 			int occupiedAllies = 0;
-			using (List<CharacterNode>.Enumerator enumerator = this.AllyNodes.GetEnumerator())
+			using (List<CharacterNode>.Enumerator allyEnumerator = this.AllyNodes.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (allyEnumerator.MoveNext())
 				{
-					CharacterNode current = enumerator.Current;
-					if (current != character.Node && !current.IsNodeVacant())
+					CharacterNode allyNode = allyEnumerator.Current;
+					if (allyNode != character.Node && !allyNode.IsNodeVacant())
 					{
 						occupiedAllies++;
 					}
@@ -219,11 +219,11 @@ namespace TopDownEditor.Combat.AI
 			{
 				return true;
 			}
-			using (List<CombatMoveTriggerType>.Enumerator enumerator2 = move.TriggerTypes.GetEnumerator())
+			using (List<CombatMoveTriggerType>.Enumerator triggerEnumerator = move.TriggerTypes.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (triggerEnumerator.MoveNext())
 				{
-					switch (enumerator2.Current)
+					switch (triggerEnumerator.Current)
 					{
 					case CombatMoveTriggerType.SelfHealthBelow:
 						// TriggerValue must be set for SelfHealthBelow moves; HP equal to the
@@ -236,11 +236,11 @@ namespace TopDownEditor.Combat.AI
 					case CombatMoveTriggerType.AlliesAlive:
 					{
 						bool allyAlive = false;
-						using (List<CharacterNode>.Enumerator enumerator3 = this.AllyNodes.GetEnumerator())
+						using (List<CharacterNode>.Enumerator allyEnumerator = this.AllyNodes.GetEnumerator())
 						{
-							while (enumerator3.MoveNext())
+							while (allyEnumerator.MoveNext())
 							{
-								Character ally = this.Combat.GetCharacter(enumerator3.Current.Location);
+								Character ally = this.Combat.GetCharacter(allyEnumerator.Current.Location);
 								if (ally != null && ally != character)
 								{
 									allyAlive = true;
@@ -256,11 +256,11 @@ namespace TopDownEditor.Combat.AI
 					case CombatMoveTriggerType.BarghestsAlive:
 					{
 						bool barghestAlive = false;
-						using (List<CharacterNode>.Enumerator enumerator4 = this.AllyNodes.GetEnumerator())
+						using (List<CharacterNode>.Enumerator allyEnumerator = this.AllyNodes.GetEnumerator())
 						{
-							while (enumerator4.MoveNext())
+							while (allyEnumerator.MoveNext())
 							{
-								Character ally = this.Combat.GetCharacter(enumerator4.Current.Location);
+								Character ally = this.Combat.GetCharacter(allyEnumerator.Current.Location);
 								if (ally != null && ally != character && ally.EntityType == CombatEntityType.Barghest)
 								{
 									barghestAlive = true;
@@ -276,11 +276,11 @@ namespace TopDownEditor.Combat.AI
 					case CombatMoveTriggerType.OnlyOneHagTurret:
 					{
 						int turretCount = 0;
-						using (List<CharacterNode>.Enumerator enumerator5 = this.AllyNodes.GetEnumerator())
+						using (List<CharacterNode>.Enumerator allyEnumerator = this.AllyNodes.GetEnumerator())
 						{
-							while (enumerator5.MoveNext())
+							while (allyEnumerator.MoveNext())
 							{
-								Character characterAtNode = enumerator5.Current.GetCharacterAtNode(true);
+								Character characterAtNode = allyEnumerator.Current.GetCharacterAtNode(true);
 								if (characterAtNode != null && characterAtNode.EntityType == CombatEntityType.ForestHagTurret)
 								{
 									turretCount++;
@@ -298,11 +298,11 @@ namespace TopDownEditor.Combat.AI
 					case CombatMoveTriggerType.OnlyOneRemnant:
 					{
 						int remnantCount = 0;
-						using (List<CharacterNode>.Enumerator enumerator6 = this.AllyNodes.GetEnumerator())
+						using (List<CharacterNode>.Enumerator allyEnumerator = this.AllyNodes.GetEnumerator())
 						{
-							while (enumerator6.MoveNext())
+							while (allyEnumerator.MoveNext())
 							{
-								Character characterAtNode = enumerator6.Current.GetCharacterAtNode(true);
+								Character characterAtNode = allyEnumerator.Current.GetCharacterAtNode(true);
 								if (characterAtNode != null && characterAtNode.EntityType == CombatEntityType.Remnant)
 								{
 									remnantCount++;
@@ -330,7 +330,7 @@ namespace TopDownEditor.Combat.AI
 					}
 					// Reached only for trigger types not handled above, so a new trigger value
 					// fails loudly instead of passing.
-					throw new Exception(string.Format("Unhandled ability trigger type {0}", enumerator2.Current));
+					throw new Exception(string.Format("Unhandled ability trigger type {0}", triggerEnumerator.Current));
 				}
 			}
 			return true;
@@ -350,11 +350,11 @@ namespace TopDownEditor.Combat.AI
 			CharacterNode characterNode = this.NodeLocationMapping[location];
 			List<Character> livingOpponents = this.GetLivingOpponents(null);
 			bool targeted = false;
-			foreach (Character current in livingOpponents)
+			foreach (Character opponent in livingOpponents)
 			{
 				// A slot already aimed at or walked to by another living opponent counts as taken,
 				// so two opponents do not place items on the same slot.
-				if ((current.TargetNode == characterNode || current.GoToNode == characterNode) && current != sourceCharacter)
+				if ((opponent.TargetNode == characterNode || opponent.GoToNode == characterNode) && opponent != sourceCharacter)
 				{
 					targeted = true;
 				}
@@ -368,11 +368,11 @@ namespace TopDownEditor.Combat.AI
 
 		public CharacterNode GetEmptySpawnAllyNode()
 		{
-			foreach (CharacterNode current in this.SpawnAllyNodes)
+			foreach (CharacterNode spawnNode in this.SpawnAllyNodes)
 			{
-				if (current.IsNodeVacant())
+				if (spawnNode.IsNodeVacant())
 				{
-					return current;
+					return spawnNode;
 				}
 			}
 			return null;
@@ -449,14 +449,14 @@ namespace TopDownEditor.Combat.AI
 			// GlobalObjectPool.
 			List<Character> list = GlobalObjectPool<List<Character>>.Rent();
 			list.Clear();
-			using (List<Character>.Enumerator enumerator = this.Combat.opponents.GetEnumerator())
+			using (List<Character>.Enumerator opponentEnumerator = this.Combat.opponents.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (opponentEnumerator.MoveNext())
 				{
-					Character current = enumerator.Current;
-					if (current != exclude && !current.Dead)
+					Character opponent = opponentEnumerator.Current;
+					if (opponent != exclude && !opponent.Dead)
 					{
-						list.Add(current);
+						list.Add(opponent);
 					}
 				}
 			}
@@ -475,9 +475,9 @@ namespace TopDownEditor.Combat.AI
 				List<CharacterNode> possibleTargetNodesForEnemy = this.GetPossibleTargetNodesForEnemy(character, move.TargetType == CombatTargetType.EnemySupportAttack);
 				if (possibleTargetNodesForEnemy.Count > 0)
 				{
-					CharacterNode randomItem = possibleTargetNodesForEnemy.GetRandomItem<CharacterNode>();
+					CharacterNode targetNode = possibleTargetNodesForEnemy.GetRandomItem<CharacterNode>();
 					CombatAIManager._tempNodeList.Clear();
-					CombatAIManager._tempNodeList.Add(randomItem);
+					CombatAIManager._tempNodeList.Add(targetNode);
 				}
 				break;
 			}
@@ -499,9 +499,9 @@ namespace TopDownEditor.Combat.AI
 				List<CharacterNode> possibleTargetNodesForEnemyItem = this.GetPossibleTargetNodesForEnemyItem(character);
 				if (possibleTargetNodesForEnemyItem.Count > 0)
 				{
-					CharacterNode randomItem2 = possibleTargetNodesForEnemyItem.GetRandomItem<CharacterNode>();
+					CharacterNode targetNode = possibleTargetNodesForEnemyItem.GetRandomItem<CharacterNode>();
 					CombatAIManager._tempNodeList.Clear();
-					CombatAIManager._tempNodeList.Add(randomItem2);
+					CombatAIManager._tempNodeList.Add(targetNode);
 				}
 				break;
 			}
@@ -524,33 +524,33 @@ namespace TopDownEditor.Combat.AI
 			{
 				// Includes dead opponents still in the list, since Combat.opponents is not
 				// filtered here.
-				using (List<Character>.Enumerator enumerator = this.Combat.opponents.GetEnumerator())
+				using (List<Character>.Enumerator opponentEnumerator = this.Combat.opponents.GetEnumerator())
 				{
-					while (enumerator.MoveNext())
+					while (opponentEnumerator.MoveNext())
 					{
-						Character current = enumerator.Current;
-						if (current != character)
+						Character opponent = opponentEnumerator.Current;
+						if (opponent != character)
 						{
-							CombatAIManager._tempNodeList.Add(current.Node);
+							CombatAIManager._tempNodeList.Add(opponent.Node);
 						}
 					}
 				}
 				if (CombatAIManager._tempNodeList.Count > 0)
 				{
-					CharacterNode randomItem3 = CombatAIManager._tempNodeList.GetRandomItem<CharacterNode>();
+					CharacterNode targetNode = CombatAIManager._tempNodeList.GetRandomItem<CharacterNode>();
 					CombatAIManager._tempNodeList.Clear();
-					CombatAIManager._tempNodeList.Add(randomItem3);
+					CombatAIManager._tempNodeList.Add(targetNode);
 				}
 				break;
 			}
 			case CombatTargetType.AllAllies:
 			{
-				using (List<Character>.Enumerator enumerator2 = this.Combat.opponents.GetEnumerator())
+				using (List<Character>.Enumerator opponentEnumerator = this.Combat.opponents.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (opponentEnumerator.MoveNext())
 					{
-						Character current2 = enumerator2.Current;
-						CombatAIManager._tempNodeList.Add(current2.Node);
+						Character opponent = opponentEnumerator.Current;
+						CombatAIManager._tempNodeList.Add(opponent.Node);
 					}
 				}
 				break;
@@ -566,12 +566,12 @@ namespace TopDownEditor.Combat.AI
 			}
 			case CombatTargetType.All:
 			{
-				using (List<Character>.Enumerator enumerator3 = this.Combat.opponents.GetEnumerator())
+				using (List<Character>.Enumerator opponentEnumerator = this.Combat.opponents.GetEnumerator())
 				{
-					while (enumerator3.MoveNext())
+					while (opponentEnumerator.MoveNext())
 					{
-						Character current3 = enumerator3.Current;
-						CombatAIManager._tempNodeList.Add(current3.Node);
+						Character opponent = opponentEnumerator.Current;
+						CombatAIManager._tempNodeList.Add(opponent.Node);
 					}
 				}
 				this.AddNodeIfOccupied(CombatAIManager._tempNodeList, CharacterNode.Locations.PlayerTop);
@@ -596,10 +596,10 @@ namespace TopDownEditor.Combat.AI
 				return;
 			}
 			CombatAIManager._combatAIDebugSB.Clear();
-			foreach (KeyValuePair<CharacterNode.Locations, CharacterNode> current in this.NodeLocationMapping)
+			foreach (KeyValuePair<CharacterNode.Locations, CharacterNode> nodeEntry in this.NodeLocationMapping)
 			{
-				Character character = combat.GetCharacter(current.Key);
-				CombatAIManager._combatAIDebugSB.AppendLine(string.Format("{0}: {1}", current.Key, (character == null) ? "EMPTY" : character.EntityType.ToString()));
+				Character character = combat.GetCharacter(nodeEntry.Key);
+				CombatAIManager._combatAIDebugSB.AppendLine(string.Format("{0}: {1}", nodeEntry.Key, (character == null) ? "EMPTY" : character.EntityType.ToString()));
 			}
 			game.DrawString(CombatAIManager._combatAIDebugSB.ToString(), new Vector2(25f, 200f), Color.White);
 		}
