@@ -355,7 +355,7 @@ namespace TopDownEditor
 
 
             game.DrawStyledString(string.Format("{0} tag(s) found", tagsToDraw.Count), new Vector2(750f, 10f), TextStyleEnum.DialogueDisplayBold, TextAlignment.CENTER, GlobalFonts.HeadingsFont, 0, 1f);
-            int num = 80;
+            int currentY = 80;
 
             // Rebuilt every frame. If the pointer is over no tag group, selectedTag ends up empty.
             string newSelectedTag = "";
@@ -368,41 +368,41 @@ namespace TopDownEditor
             {
                 if (i >= 0)
                 {
-                    int oldY = num;
+                    int oldY = currentY;
                     if (TextManager.AllText.ContainsKey(tagsToDraw[i]))
                     {
-                        game.DrawStyledString(string.Format("{0} ({1} lines in {2})", tagsToDraw[i], TextManager.AllText[tagsToDraw[i]].Count, TextManager.GetFileForKey(tagsToDraw[i])), new Vector2(10f, num), tagsToDraw[i] == selectedTag ? TextStyleEnum.DialogueDisplayBold : TextStyleEnum.DialogueDisplay, TextAlignment.CENTER, tagsToDraw[i] == selectedTag ? GlobalFonts.HeadingsFont : null);
-                        num += 30;
+                        game.DrawStyledString(string.Format("{0} ({1} lines in {2})", tagsToDraw[i], TextManager.AllText[tagsToDraw[i]].Count, TextManager.GetFileForKey(tagsToDraw[i])), new Vector2(10f, currentY), tagsToDraw[i] == selectedTag ? TextStyleEnum.DialogueDisplayBold : TextStyleEnum.DialogueDisplay, TextAlignment.CENTER, tagsToDraw[i] == selectedTag ? GlobalFonts.HeadingsFont : null);
+                        currentY += 30;
                         int x = 100;
                         for (int j = 0; j < TextManager.AllText[tagsToDraw[i]].Count; j++)
                         {
-                            Vector2 vector;
-                            BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, TextManager.AllText[tagsToDraw[i]][j], BaseGame.GameWindowWidth - x - 20, out vector);
+                            Vector2 cursorPos;
+                            BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, TextManager.AllText[tagsToDraw[i]][j], BaseGame.GameWindowWidth - x - 20, out cursorPos);
                             // Row height is the wrapped text height plus 25, at least 25. For
                             // example, a wrap ending at Y 40 gives a row of 65.
-                            int num5 = Math.Max((int)vector.Y + 25, 25);
+                            int lineHeight = Math.Max((int)cursorPos.Y + 25, 25);
                             
-                            if(enterName == null && BaseGame.mouseInput.MousePosition.Y >= num && BaseGame.mouseInput.MousePosition.Y < num + num5)
+                            if(enterName == null && BaseGame.mouseInput.MousePosition.Y >= currentY && BaseGame.mouseInput.MousePosition.Y < currentY + lineHeight)
                             {
                                 selectedLine = j;
                             }
                                                         
-                            game.DrawStyledString((j + 1).ToString() + ":", new Vector2(10f, num), (selectedTag == tagsToDraw[i] && selectedLine == j) ? TextStyleEnum.DialogueNameHighlight : TextStyleEnum.DialogueName, TextAlignment.CENTER, null, BaseGame.GameWindowWidth - x - 20);
+                            game.DrawStyledString((j + 1).ToString() + ":", new Vector2(10f, currentY), (selectedTag == tagsToDraw[i] && selectedLine == j) ? TextStyleEnum.DialogueNameHighlight : TextStyleEnum.DialogueName, TextAlignment.CENTER, null, BaseGame.GameWindowWidth - x - 20);
 
-                            game.DrawStyledString(TextManager.AllText[tagsToDraw[i]][j], new Vector2(x, num), (selectedTag == tagsToDraw[i] && selectedLine == j) ? TextStyleEnum.DialogueNameHighlight : TextStyleEnum.DialogueName, TextAlignment.CENTER, null, BaseGame.GameWindowWidth - x - 20);
+                            game.DrawStyledString(TextManager.AllText[tagsToDraw[i]][j], new Vector2(x, currentY), (selectedTag == tagsToDraw[i] && selectedLine == j) ? TextStyleEnum.DialogueNameHighlight : TextStyleEnum.DialogueName, TextAlignment.CENTER, null, BaseGame.GameWindowWidth - x - 20);
 
-                            num += num5;
+                            currentY += lineHeight;
                         }
 
                         // The hover area for a tag spans from its header to the end of its last
                         // line. The 25-pixel gap after it is not included.
-                        if (enterName == null && BaseGame.mouseInput.MousePosition.Y >= oldY && BaseGame.mouseInput.MousePosition.Y < num)
+                        if (enterName == null && BaseGame.mouseInput.MousePosition.Y >= oldY && BaseGame.mouseInput.MousePosition.Y < currentY)
                         {
                             newSelectedTag = tagsToDraw[i];                            
                         }
-                        num += 25;
+                        currentY += 25;
                         // Stops once past the window bottom, so only visible tags are laid out.
-                        if (num > BaseGame.GameWindowHeight)
+                        if (currentY > BaseGame.GameWindowHeight)
                         {
                             break;
                         }
@@ -442,16 +442,16 @@ namespace TopDownEditor
         private void DrawRecent(BaseGame game)
         {
             game.DrawStyledString(string.Format("Recent Text Editor ({0})", TextManager.RecentLookups.Count), new Vector2(10f, 50f), TextStyleEnum.DialogueDisplayBold, TextAlignment.CENTER, GlobalFonts.HeadingsFont, 0, 1f);
-            int num = 80;
+            int currentY = 80;
             for (int i = TextManager.RecentLookups.Count - 1; i >= 0; i--)
             {
-                game.DrawStyledString(TextManager.RecentLookups[i].Key, new Vector2(10f, num), TextStyleEnum.DialogueDisplayBold, TextAlignment.CENTER, null, 0);
-                game.DrawStyledString(TextManager.RecentLookups[i].LineSaid, new Vector2(400f, num), TextStyleEnum.DialogueName, TextAlignment.CENTER, null, BaseGame.GameWindowWidth - 400);
-                Vector2 vector;
-                BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, TextManager.RecentLookups[i].LineSaid, BaseGame.GameWindowWidth - 400, out vector);
-                int num2 = Math.Max((int)vector.Y + 25, 25);
-                num += num2;
-                if (num > BaseGame.GameWindowHeight)
+                game.DrawStyledString(TextManager.RecentLookups[i].Key, new Vector2(10f, currentY), TextStyleEnum.DialogueDisplayBold, TextAlignment.CENTER, null, 0);
+                game.DrawStyledString(TextManager.RecentLookups[i].LineSaid, new Vector2(400f, currentY), TextStyleEnum.DialogueName, TextAlignment.CENTER, null, BaseGame.GameWindowWidth - 400);
+                Vector2 cursorPos;
+                BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, TextManager.RecentLookups[i].LineSaid, BaseGame.GameWindowWidth - 400, out cursorPos);
+                int lineHeight = Math.Max((int)cursorPos.Y + 25, 25);
+                currentY += lineHeight;
+                if (currentY > BaseGame.GameWindowHeight)
                 {
                     break;
                 }
