@@ -175,11 +175,11 @@ namespace TopDownEditor
 			{
 				if (RightTriggerDownStart != -1f)
 				{
-					result = result + (float)-20;
+					result = result + -20;
 				}
 				else
 				{
-					result = (float)-20;
+					result = -20;
 				}
 			}
 			return result;
@@ -248,7 +248,7 @@ namespace TopDownEditor
 					// pullback fraction times range, floored at 0.48. With PullbackPercent 20 and
 					// range 1.5 this gives 1.7; with 0 it gives 0.48. The percent is cleared so
 					// the next charge starts from zero.
-					AttackStrengthMultiplier = Math.Max(0.48d, 0.2d + ((double)this.PullbackPercent / 20d) * FISHING_RANGE);
+					AttackStrengthMultiplier = Math.Max(0.48d, 0.2d + (this.PullbackPercent / 20d) * FISHING_RANGE);
 					PullbackPercent = 0;
 				}
 			}
