@@ -171,7 +171,7 @@ namespace TopDownEditor.Weather
                         // The comparison is against a float, so partial counts round up. A fall
                         // 200 px wide gives 2.5, which spawns 3 particles; anything narrower than
                         // 80 px spawns 1.
-                        for (int i = 0; i < Math.Max(1f, (float)waterfall.Bounds.Width / 80f); i++)
+                        for (int i = 0; i < Math.Max(1f, waterfall.Bounds.Width / 80f); i++)
                         {
                             FlowParticle fallParticle = this.GetParticle();
                             fallParticle.BeginWaterfall(waterfall);
@@ -341,10 +341,10 @@ namespace TopDownEditor.Weather
             this.riverNodes.Clear();
             this.waterfallNodes.Clear();
             this.bigWaterfallNodes.Clear();
-            Rectangle rectangle = BaseGame.CameraWindowRect;
+            Rectangle soundArea = BaseGame.CameraWindowRect;
             // Sound range: water whose bounds come within 640 px of the camera window contributes
             // volume and pan nodes.
-            rectangle.Inflate(640, 640);
+            soundArea.Inflate(640, 640);
             if (!fastForward)
             {
                 foreach (Polygon river in GameStatePlayGame.currentMap.Rivers)
@@ -363,7 +363,7 @@ namespace TopDownEditor.Weather
                     }
                     // Both volumes stop being searched once either reaches 1, since a full volume
                     // cannot grow further.
-                    if (streamVolume < 1f && riverVolume < 1f && rectangle.Intersects(river.Bounds))
+                    if (streamVolume < 1f && riverVolume < 1f && soundArea.Intersects(river.Bounds))
                     {
                         foreach (Polygon.Node node in river.Nodes)
                         {
@@ -387,7 +387,7 @@ namespace TopDownEditor.Weather
                             }
                         }
                     }
-                    if (rectangle.Intersects(river.Bounds))
+                    if (soundArea.Intersects(river.Bounds))
                     {
                         Vector2 cameraCenter = BaseGame.CameraWindowRect.Center.ToVector2();
                         foreach (Polygon.Node node in river.Nodes)
@@ -426,17 +426,17 @@ namespace TopDownEditor.Weather
                             this.WaterSourcesOnScreen.Add(lake, WaterDistanceModes.Off);
                         }
                     }
-                    if (lakeVolume < 1f && rectangle.Intersects(lake.Bounds))
+                    if (lakeVolume < 1f && soundArea.Intersects(lake.Bounds))
                     {
                         // Area is scaled so a 700,000 px² lake, such as 700 x 1000, reaches full
                         // size factor. The distance falloff reaches 0 at 1000 px.
-                        float sizeFactor = Math.Min(1f, (float)(lake.Bounds.Width * lake.Bounds.Height) / 700000f);
+                        float sizeFactor = Math.Min(1f, (lake.Bounds.Width * lake.Bounds.Height) / 700000f);
                         foreach (Polygon.Node node in lake.Nodes)
                         {
                             lakeVolume = Math.Max(lakeVolume, Math.Min(1f, (1000f - Vector2.Distance(BaseGame.camera.MidPoint, node.Position)) / 1000f) * sizeFactor);
                         }
                     }
-                    if (rectangle.Intersects(lake.Bounds))
+                    if (soundArea.Intersects(lake.Bounds))
                     {
                         // Only the lake centre is used for panning, one entry per lake regardless
                         // of size.
@@ -464,12 +464,12 @@ namespace TopDownEditor.Weather
                             this.WaterSourcesOnScreen.Add(waterfall, WaterDistanceModes.Off);
                         }
                     }
-                    Vector2 fallBase = new Vector2((float)waterfall.Bounds.Center.X, (float)waterfall.Bounds.Bottom);
+                    Vector2 fallBase = new Vector2(waterfall.Bounds.Center.X, waterfall.Bounds.Bottom);
                     bool isSmall = false;
                     bool isBig = false;
                     // Uses the 768-inflated bounds, so a fall up to that far outside the
                     // 640-inflated sound window can still be heard.
-                    if (rectangle.Intersects(updateBounds))
+                    if (soundArea.Intersects(updateBounds))
                     {
                         int area = waterfall.Bounds.Width * waterfall.Bounds.Height;
                         // Falls under 6000 px² use the small sound. Their size factor reaches 1 at
@@ -478,7 +478,7 @@ namespace TopDownEditor.Weather
                         {
                             if (fallsSmallVolume < 1f)
                             {
-                                float sizeFactor = Math.Min(1f, (float)area / 5000f);
+                                float sizeFactor = Math.Min(1f, area / 5000f);
                                 fallsSmallVolume = Math.Max(fallsSmallVolume, MathHelper.Clamp((1000f - Vector2.Distance(BaseGame.camera.MidPoint, fallBase)) / 1000f * sizeFactor, 0f, 1f));
                             }
                             isSmall = true;
@@ -490,7 +490,7 @@ namespace TopDownEditor.Weather
                                 // Big falls get at least half strength. Squaring the distance term
                                 // makes volume drop fast: at 750 px with full size factor, 0.5
                                 // squared gives 0.25.
-                                float sizeFactor = MathHelper.Clamp((float)area / 20000f, 0.5f, 1f);
+                                float sizeFactor = MathHelper.Clamp(area / 20000f, 0.5f, 1f);
                                 float volume = MathHelper.Clamp((1500f - Vector2.Distance(BaseGame.camera.MidPoint, fallBase)) / 1500f, 0f, 1f) * sizeFactor;
                                 volume *= volume;
                                 fallsBigVolume = Math.Max(fallsBigVolume, volume);
@@ -549,7 +549,7 @@ namespace TopDownEditor.Weather
                             // The last argument asks lakes to refresh their sprites only when they
                             // will be drawn. During fast-forward it is false, and the table is not
                             // read.
-                            entry.Value[k].Update(k, (float)(fastForward ? particleInterval : 1), fastForward, !fastForward && this.WaterSourcesOnScreen[entry.Key] >= WaterDistanceModes.UpdateAndDraw);
+                            entry.Value[k].Update(k, (fastForward ? particleInterval : 1), fastForward, !fastForward && this.WaterSourcesOnScreen[entry.Key] >= WaterDistanceModes.UpdateAndDraw);
                             if (entry.Value[k].Finished)
                             {
                                 // Finished particles are only collected here. Removing them while
@@ -566,7 +566,7 @@ namespace TopDownEditor.Weather
                     // out of range.
                     if (fastForward || this.WaterSourcesOnScreen[this.liveFogParticles[l].Polygon] >= WaterDistanceModes.Update)
                     {
-                        this.liveFogParticles[l].Update(l, (float)(fastForward ? particleInterval : 1), fastForward, !fastForward && this.WaterSourcesOnScreen[this.liveFogParticles[l].Polygon] == WaterDistanceModes.UpdateAndDraw);
+                        this.liveFogParticles[l].Update(l, (fastForward ? particleInterval : 1), fastForward, !fastForward && this.WaterSourcesOnScreen[this.liveFogParticles[l].Polygon] == WaterDistanceModes.UpdateAndDraw);
                     }
                     if (this.liveFogParticles[l].Finished)
                     {
@@ -593,7 +593,7 @@ namespace TopDownEditor.Weather
             // Runs backwards so RemoveAt does not skip the next ripple.
             for (int m = this.liveRippleParticles.Count - 1; m >= 0; m--)
             {
-                this.liveRippleParticles[m].Update(m, (float)(fastForward ? particleInterval : 1), fastForward, true);
+                this.liveRippleParticles[m].Update(m, (fastForward ? particleInterval : 1), fastForward, true);
                 if (this.liveRippleParticles[m].Finished)
                 {
                     this.pool.Add(this.liveRippleParticles[m]);
@@ -726,7 +726,7 @@ namespace TopDownEditor.Weather
                         // Math.Max avoids dividing by zero when no node was gathered; the average
                         // stays at zero. Dividing by 1200 means an average offset 1200 px to the
                         // right asks for full right pan.
-                        average /= (float)Math.Max(1, nodes.Count);
+                        average /= Math.Max(1, nodes.Count);
                         average /= 1200f;
                         float pan = 0f;
                         switch (i)
@@ -813,11 +813,11 @@ namespace TopDownEditor.Weather
             }
             // The 128 px margin lets mist whose anchor point is just outside the view still be
             // drawn.
-            Rectangle rectangle = BaseGame.CameraWindowRect;
-            rectangle.Inflate(128, 128);
+            Rectangle fogArea = BaseGame.CameraWindowRect;
+            fogArea.Inflate(128, 128);
             foreach (FlowParticle particle in this.liveFogParticles)
             {
-                particle.DrawFog(rectangle);
+                particle.DrawFog(fogArea);
             }
         }
         public void DrawUnderwaterObjects()
@@ -951,13 +951,13 @@ namespace TopDownEditor.Weather
                 this.sparkleAnimation = 0f;
                 // SmoothStep on a uniform 0..0.99 value bunches spawn points toward the fall's
                 // left and right edges.
-                this.position = new Vector2(MathHelper.SmoothStep((float)fall.Bounds.Left, (float)fall.Bounds.Right, (float)BaseGame.randgenerator.Next(100) / 100f), (float)fall.Bounds.Bottom);
+                this.position = new Vector2(MathHelper.SmoothStep(fall.Bounds.Left, fall.Bounds.Right, BaseGame.randgenerator.Next(100) / 100f), fall.Bounds.Bottom);
                 // Starts at the bottom of the fall, heading at a random angle between 45 and 134
                 // degrees.
-                this.velocity = VectorMath.Move(MathHelper.ToRadians((float)(45 + BaseGame.randgenerator.Next(90))), 1f);
+                this.velocity = VectorMath.Move(MathHelper.ToRadians(45 + BaseGame.randgenerator.Next(90)), 1f);
                 // The lifetime in update steps equals the fall width in pixels, so wider falls
                 // have longer-lived spray.
-                this.waterfallLife = (float)fall.Bounds.Width;
+                this.waterfallLife = fall.Bounds.Width;
             }
             public void BeginRipple(Vector2 location, float scale, float speedScale)
             {
@@ -981,11 +981,11 @@ namespace TopDownEditor.Weather
                 this.sparkleAnimation = 0f;
                 // The mist starts up to 64 px below the fall's base, an eighth of its width at
                 // most, and never within 8 px of either side.
-                this.position = new Vector2(MathHelper.SmoothStep((float)(fall.Bounds.Left + 8), (float)(fall.Bounds.Right - 8), (float)BaseGame.randgenerator.Next(100) / 100f), (float)(fall.Bounds.Bottom + Math.Min(64, fall.Bounds.Width / 8)));
+                this.position = new Vector2(MathHelper.SmoothStep(fall.Bounds.Left + 8, fall.Bounds.Right - 8, BaseGame.randgenerator.Next(100) / 100f), fall.Bounds.Bottom + Math.Min(64, fall.Bounds.Width / 8));
                 // Heads upward at 68 to 112 degrees, at speeds from 0.25 to 0.475 px per step.
-                this.velocity = VectorMath.Move(MathHelper.ToRadians((float)(-68 - BaseGame.randgenerator.Next(45))), 0.25f + (float)BaseGame.randgenerator.Next(10) / 40f);
+                this.velocity = VectorMath.Move(MathHelper.ToRadians(-68 - BaseGame.randgenerator.Next(45)), 0.25f + BaseGame.randgenerator.Next(10) / 40f);
                 // For a fall 200 px tall this is 64 times 2 to 4, so 128 to 256 steps.
-                this.waterfallLife = (float)Math.Min(128, fall.Bounds.Height) / 2f * (float)(2 + BaseGame.randgenerator.Next(3));
+                this.waterfallLife = Math.Min(128, fall.Bounds.Height) / 2f * (2 + BaseGame.randgenerator.Next(3));
                 this.fogSprite.SetSprite("Weather", (fall.Bounds.Width < 64 || fall.Bounds.Height < 128) ? "mist_small" : "mist", false);
                 // SetSprite may change the frame, so the origin is set again.
                 this.fogSprite.SetOrigin(NewSprite.Origins.BottomCenter);
@@ -1036,8 +1036,8 @@ namespace TopDownEditor.Weather
                 while (attempt <= maxAttempts)
                 {
                     this.position = this.polygon.Bounds.Location.ToVector2();
-                    this.position.X += (float)BaseGame.randgenerator.Next(this.polygon.Bounds.Width);
-                    this.position.Y += (float)BaseGame.randgenerator.Next(this.polygon.Bounds.Height);
+                    this.position.X += BaseGame.randgenerator.Next(this.polygon.Bounds.Width);
+                    this.position.Y += BaseGame.randgenerator.Next(this.polygon.Bounds.Height);
                     bool inside = true;
                     for (int i = -1; i <= 1; i++)
                     {
@@ -1066,11 +1066,11 @@ namespace TopDownEditor.Weather
                 // Zero speed means the first update does not advance lerp; the real speed is
                 // computed after the first step.
                 this.speed = 0f;
-                this.frames = (float)BaseGame.randgenerator.Next(1000);
+                this.frames = BaseGame.randgenerator.Next(1000);
                 // Gives 0.75 to 1.745. It scales speed and sprite size and is used to detect the
                 // slowest particles.
-                this.speedMultiplier = 0.75f + (float)BaseGame.randgenerator.Next(200) / 200f;
-                this.widthLerp = (float)BaseGame.randgenerator.Next(1000) / 1000f;
+                this.speedMultiplier = 0.75f + BaseGame.randgenerator.Next(200) / 200f;
+                this.widthLerp = BaseGame.randgenerator.Next(1000) / 1000f;
                 this.Finished = false;
                 this.velocity = Vector2.Zero;
                 this.position = river.Nodes[0].Position;
@@ -1165,7 +1165,7 @@ namespace TopDownEditor.Weather
                 this.sprite.Color = Color.Lerp(new Color(255, 100, 0), Color.Transparent, this.frames / this.waterfallLife);
                 this.sprite.Update(this.position, null);
                 this.sprite.SetScale(new Vector2(0.33f, 2f));
-                this.sprite.Rotation = 1.57079637f;
+                this.sprite.Rotation = MathHelper.PiOver2;
                 if (this.frames > this.waterfallLife)
                 {
                     this.Finished = true;
@@ -1196,7 +1196,7 @@ namespace TopDownEditor.Weather
                 if (this.frames == 0f)
                 {
                     this.sprite.SetScale(new Vector2(0.33f, 3f) * this.lakeScale);
-                    this.sprite.Rotation = 1.57079637f;
+                    this.sprite.Rotation = MathHelper.PiOver2;
                 }
                 // 0.005 per processed update gives 200 updates, about 400 frames with the parity
                 // skip, until frames reaches 1.
@@ -1206,7 +1206,7 @@ namespace TopDownEditor.Weather
                     this.sprite.Update(this.position + new Vector2(MathHelper.Lerp(-128f, 128f, this.frames) * this.speed, 0f), null);
                     // Alpha is 1 - |cos(pi * frames)|. It is 0 at the start and end and peaks at
                     // frames 0.5.
-                    float wave = (float)Math.Cos((double)(this.frames * 3.14159274f));
+                    float wave = (float)Math.Cos(this.frames * MathHelper.Pi);
                     this.sprite.Color = new Color(160, 0, 0) * (1f - Math.Abs(wave));
                 }
                 // Lakes sparkle only after 40% of their life. The sparkle advances 0.02 per
@@ -1301,7 +1301,7 @@ namespace TopDownEditor.Weather
                     this.sparkleSprite.Animation.SetFrameLerp(this.sparkleAnimation, this.sparkleSprite, false);
                     this.sparkleAnimation += 0.04f;
                 }
-                float shimmer = (float)Math.Sin((double)(this.frames * 0.005f * this.speedMultiplier));
+                float shimmer = (float)Math.Sin(this.frames * 0.005f * this.speedMultiplier);
                 // A new sparkle starts only once the previous one has finished, while the shimmer
                 // wave is positive, and on a whole frame count that is a multiple of 60.
                 if (this.sparkleAnimation >= 1f && shimmer > 0f && (int)this.frames % 60 == 0)
@@ -1321,7 +1321,7 @@ namespace TopDownEditor.Weather
                             break;
                     }
                 }
-                this.sprite.Rotation = 1.57079637f;
+                this.sprite.Rotation = MathHelper.PiOver2;
                 this.sprite.Color = new Color(160, 0, 0) * (0.75f + shimmer * 0.25f);
                 this.sparkleSprite.Color = Color.White;
                 this.sprite.Update(this.position, null);
