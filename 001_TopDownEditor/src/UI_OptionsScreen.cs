@@ -116,7 +116,7 @@ namespace TopDownEditor
         {
             get
             {
-                return new Vector2(150f, (float)(BaseGame.GameWindowHeight - 30));
+                return new Vector2(150f, BaseGame.GameWindowHeight - 30);
             }
         }
 
@@ -296,7 +296,7 @@ namespace TopDownEditor
             }
             if (scriptObject_LevelExit != null && GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove))
             {
-                GameStatePlayGame.player.MovementComp.SetPosition((float)scriptObject_LevelExit.StartPoint.X, (float)scriptObject_LevelExit.StartPoint.Y, false, true, false);
+                GameStatePlayGame.player.MovementComp.SetPosition(scriptObject_LevelExit.StartPoint.X, scriptObject_LevelExit.StartPoint.Y, false, true, false);
                 // The camera offset is cleared so the view recentres on the new position rather
                 // than staying offset from the old spot.
                 GameStatePlayGame.player.MovementComp.CameraOffset = Point.Zero;
@@ -423,7 +423,7 @@ namespace TopDownEditor
             {
                 // Uses the slider value scaled to 0 to 1 when ticked, for example 20 becomes 0.2.
                 // Uses 0 when unticked.
-                GameStatePlayGame.music.SetVolume(musicToggleCheckbox.Checked ? ((float)musicvolumeVariable.Value / 100f) : 0f);
+                GameStatePlayGame.music.SetVolume(musicToggleCheckbox.Checked ? (musicvolumeVariable.Value / 100f) : 0f);
                 if (!musicToggleCheckbox.Checked)
                 {
                     musicvolumeVariable.Value = 0;
@@ -481,24 +481,24 @@ namespace TopDownEditor
                 SoundEffect.MasterVolume = 0f;
                 return;
             }
-            SoundEffect.MasterVolume = (float)volumeVariable.Value / 100f;
+            SoundEffect.MasterVolume = volumeVariable.Value / 100f;
         }
 
         private void AmbientVolume_Changed()
         {
             if (GameStatePlayGame.ambient != null)
             {
-                GameStatePlayGame.ambient.Volume = (float)ambientvolumeVariable.Value / 100f;
+                GameStatePlayGame.ambient.Volume = ambientvolumeVariable.Value / 100f;
             }
             if (GameStatePlayGame.nightAmbient != null)
             {
-                GameStatePlayGame.nightAmbient.Volume = (float)ambientvolumeVariable.Value / 100f;
+                GameStatePlayGame.nightAmbient.Volume = ambientvolumeVariable.Value / 100f;
             }
             if (GameStatePlayGame.mineAmbient != null)
             {
                 // The mine ambience plays at a tenth of the slider level. Example: a value of 20
                 // gives 0.2 × 0.1 = 0.02.
-                GameStatePlayGame.mineAmbient.SetVolume((float)ambientvolumeVariable.Value / 100f * 0.1f);
+                GameStatePlayGame.mineAmbient.SetVolume(ambientvolumeVariable.Value / 100f * 0.1f);
             }
         }
 
@@ -515,15 +515,15 @@ namespace TopDownEditor
                 {
                     musicToggleCheckbox.SilentSet(true, false);
                 }
-                GameStatePlayGame.music.SetVolume((float)musicvolumeVariable.Value / 100f);
+                GameStatePlayGame.music.SetVolume(musicvolumeVariable.Value / 100f);
             }
             if (GameStatePlayGame.tempMusic != null)
             {
-                GameStatePlayGame.tempMusic.SetVolume((float)musicvolumeVariable.Value / 100f);
+                GameStatePlayGame.tempMusic.SetVolume(musicvolumeVariable.Value / 100f);
             }
             if (GameStatePlayGame.TitleSound != null)
             {
-                GameStatePlayGame.TitleSound.SetVolume((float)musicvolumeVariable.Value / 100f);
+                GameStatePlayGame.TitleSound.SetVolume(musicvolumeVariable.Value / 100f);
             }
         }
 
@@ -537,7 +537,7 @@ namespace TopDownEditor
             {
                 return 0f;
             }
-            return (float)musicvolumeVariable.Value / 100f;
+            return musicvolumeVariable.Value / 100f;
         }
 
         internal float GetVolume()
@@ -546,7 +546,7 @@ namespace TopDownEditor
             {
                 return 0f;
             }
-            return (float)volumeVariable.Value / 100f;
+            return volumeVariable.Value / 100f;
         }
 
         internal float GetAmbientVolume()
@@ -555,7 +555,7 @@ namespace TopDownEditor
             {
                 return 0f;
             }
-            return (float)ambientvolumeVariable.Value / 100f;
+            return ambientvolumeVariable.Value / 100f;
         }
 
         /// <summary>
@@ -761,7 +761,7 @@ namespace TopDownEditor
         internal override void ResolutionChange()
         {
             BUTTON_HEIGHT = BaseGame.GameWindowHeight / 10;
-            int num = BUTTON_HEIGHT + BaseGame.GameWindowHeight / 100;
+            int rowHeight = BUTTON_HEIGHT + BaseGame.GameWindowHeight / 100;
             // Sliders are null when this runs before the constructor creates them. Once they
             // exist, all three are created together, so checking one covers all three.
             if (volumeSlider != null)
@@ -791,11 +791,11 @@ namespace TopDownEditor
             ailogButton.UpdatePosition(UIPositionManager.OptionsScreenAILog.OnScreenRect);
             restartButton.UpdateLocationSize(BaseGame.GameWindowWidth / 4, BUTTON_HEIGHT);
             feedbackNoteButton.UpdateLocationSize(BaseGame.GameWindowWidth / 10, BUTTON_HEIGHT);
-            int num2 = 5;
-            feedbackNoteButton.UpdateLocation(50, num2);
+            int topY = 5;
+            feedbackNoteButton.UpdateLocation(50, topY);
             // Centred horizontally using the button's own width, which was set just above, so the
             // size must be set before the location.
-            restartButton.UpdateLocation(BaseGame.GameWindowWidth / 2 - restartButton.Location.Size.X / 2, num2 + num * 6);
+            restartButton.UpdateLocation(BaseGame.GameWindowWidth / 2 - restartButton.Location.Size.X / 2, topY + rowHeight * 6);
             backButton.UpdateLocationSize(BaseGame.GameWindowWidth / 8, 30);
             prevButton.UpdateLocationSize(BaseGame.GameWindowWidth / 8, 30);
             nextButton.UpdateLocationSize(BaseGame.GameWindowWidth / 8, 30);
@@ -825,18 +825,18 @@ namespace TopDownEditor
                     y += options[i].Location.Height + 5;
                 }
             }
-            int num = 25;
+            int sliderInset = 25;
             if (options.Count > 0)
             {
                 // The slider track is inset 25 pixels on each side of the control. Example: a
                 // control 600 wide at x = 100 gives a track at x = 125 that is 550 wide. The
                 // options.Count check does not guard the sliders against null.
-                volumeSlider.SliderArea.X = volumeSlider.Location.X + num;
-                volumeSlider.SliderArea.Width = volumeSlider.Location.Width - num * 2;
-                musicVolumeSlider.SliderArea.X = musicVolumeSlider.Location.X + num;
-                musicVolumeSlider.SliderArea.Width = musicVolumeSlider.Location.Width - num * 2;
-                ambientvolumeSlider.SliderArea.X = ambientvolumeSlider.Location.X + num;
-                ambientvolumeSlider.SliderArea.Width = ambientvolumeSlider.Location.Width - num * 2;
+                volumeSlider.SliderArea.X = volumeSlider.Location.X + sliderInset;
+                volumeSlider.SliderArea.Width = volumeSlider.Location.Width - sliderInset * 2;
+                musicVolumeSlider.SliderArea.X = musicVolumeSlider.Location.X + sliderInset;
+                musicVolumeSlider.SliderArea.Width = musicVolumeSlider.Location.Width - sliderInset * 2;
+                ambientvolumeSlider.SliderArea.X = ambientvolumeSlider.Location.X + sliderInset;
+                ambientvolumeSlider.SliderArea.Width = ambientvolumeSlider.Location.Width - sliderInset * 2;
             }
             backButton.UpdateLocation(BaseGame.GameWindowWidth - 200, BaseGame.GameWindowHeight - 80);
         }
@@ -965,7 +965,7 @@ namespace TopDownEditor
         {
             for (int i = 0; i < options.Count; i++)
             {
-                if ((float)options[i].Location.Y < tipLocation.Y - 10f)
+                if (options[i].Location.Y < tipLocation.Y - 10f)
                 {
                     options[i].Draw(game, TextStyleEnum.NORMAL, null);
                 }
@@ -980,7 +980,7 @@ namespace TopDownEditor
             }
             if (quitButton.Location.Intersects(BaseGame.mouseInput.MousePosition))
             {
-                game.DrawStyledString("The game autosaves every morning at 6am.  You will lose any unsaved progess by quitting.", new Vector2((float)(BaseGame.GameWindowWidth / 2), (float)(quitButton.Location.Bottom + 20)), TextStyleEnum.BIG_TEXT, TextAlignment.CENTRE, null, 0, 1f);
+                game.DrawStyledString("The game autosaves every morning at 6am.  You will lose any unsaved progess by quitting.", new Vector2(BaseGame.GameWindowWidth / 2, quitButton.Location.Bottom + 20), TextStyleEnum.BIG_TEXT, TextAlignment.CENTRE, null, 0, 1f);
             }
             GameStatePlayGame.DrawTickerTapeStats(game);
         }
@@ -990,36 +990,36 @@ namespace TopDownEditor
             new UI_TileBox(BaseGame.GameWindowRect, GameStatePlayGame.CompleteDarkTileBoxSource).Draw(game);
             // Page 1 sets the title lower, at y = 30 rather than 10, and starts text at y = 70
             // rather than 32. Page 2 packs denser lines.
-            game.DrawStyledString("Kynseed Credits", new Vector2(90f, (float)((creditPage == 1) ? 30 : 10)), TextStyleEnum.NORMAL, TextAlignment.RIGHT, GlobalFonts.HeadingsFont, 0, 1f);
-            int num = 70;
-            int num2 = (creditPage == 1) ? 70 : 32;
-            int num3 = BaseGame.GameWindowWidth - num * 2;
+            game.DrawStyledString("Kynseed Credits", new Vector2(90f, (creditPage == 1) ? 30 : 10), TextStyleEnum.NORMAL, TextAlignment.RIGHT, GlobalFonts.HeadingsFont, 0, 1f);
+            int leftX = 70;
+            int currentY = (creditPage == 1) ? 70 : 32;
+            int wrapWidth = BaseGame.GameWindowWidth - leftX * 2;
             // UI text book 2 holds the page 1 credits and book 3 holds the page 2 credits.
             foreach (string textToDraw in BookManager.UIText[(creditPage == 1) ? 2 : 3].Paragraphs)
             {
                 if (creditPage == 1)
                 {
-                    game.DrawStyledString(textToDraw, new Vector2((float)num, (float)num2), TextStyleEnum.HEADING, TextAlignment.RIGHT, null, num3, 1f);
-                    Vector2 vector = default(Vector2);
-                    // The wrap is measured with GUIFont at width num3, the window width minus 140
+                    game.DrawStyledString(textToDraw, new Vector2(leftX, currentY), TextStyleEnum.HEADING, TextAlignment.RIGHT, null, wrapWidth, 1f);
+                    Vector2 cursorPos = default(Vector2);
+                    // The wrap is measured with GUIFont at width wrapWidth, the window width minus 140
                     // pixels. Blank paragraphs advance 24 pixels plus their height, and others
                     // advance 36 pixels plus their height.
-                    BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, textToDraw, (float)num3, out vector);
+                    BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, textToDraw, wrapWidth, out cursorPos);
                     if (string.IsNullOrWhiteSpace(textToDraw))
                     {
-                        num2 += (int)vector.Y + 24;
+                        currentY += (int)cursorPos.Y + 24;
                     }
                     else
                     {
-                        num2 += (int)vector.Y + 36;
+                        currentY += (int)cursorPos.Y + 36;
                     }
                 }
                 else
                 {
-                    game.DrawStyledString(textToDraw, new Vector2((float)num, (float)num2), TextStyleEnum.HEADING, TextAlignment.RIGHT, GlobalFonts.GUIFontSmall, 0, 1f);
+                    game.DrawStyledString(textToDraw, new Vector2(leftX, currentY), TextStyleEnum.HEADING, TextAlignment.RIGHT, GlobalFonts.GUIFontSmall, 0, 1f);
                     // Page 2 lines are not wrapped and advance a fixed 18 pixels, so every
                     // paragraph there must fit on a single small-font line.
-                    num2 += 18;
+                    currentY += 18;
                 }
             }
             backButton.Draw(game, TextStyleEnum.NORMAL, GlobalFonts.HeadingsFont);
