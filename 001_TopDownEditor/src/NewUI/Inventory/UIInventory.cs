@@ -422,11 +422,11 @@ namespace TopDownEditor.NewUI.Inventory
             // the three-slice banner already shows it.
             if (title != null && title != "" && !threeSliceTitle)
             {
-                UILabel text = (new UILabel(null, title, new Point(0, -12), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Instant, TextStyleEnum.Header_InventorySheet, false)).Align(Aligns.TopMiddle) as UILabel;
-                UIElementBase coverUp = (new UINineSlice(inventoryBackground, UINineSlice.Types.Inventory_Properties, new Rectangle(0, -26, text.RenderedWidth + 16, 24), scrollBar: ScrollBar.Styles.Inventory)).Align(Aligns.TopMiddle);
+                UILabel titleLabel = (new UILabel(null, title, new Point(0, -12), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Instant, TextStyleEnum.Header_InventorySheet, false)).Align(Aligns.TopMiddle) as UILabel;
+                UIElementBase coverUp = (new UINineSlice(inventoryBackground, UINineSlice.Types.Inventory_Properties, new Rectangle(0, -26, titleLabel.RenderedWidth + 16, 24), scrollBar: ScrollBar.Styles.Inventory)).Align(Aligns.TopMiddle);
                 // The label is created without a parent so its width can size the patch before it
                 // is attached.
-                text.SetParent(coverUp);
+                titleLabel.SetParent(coverUp);
             }
 
             OnClose += () =>
@@ -1010,10 +1010,10 @@ namespace TopDownEditor.NewUI.Inventory
             // as well when that ring is the current root.
             if (overridePressed != null)
             {
-                bool result2 = overridePressed(obj, false);
-                if (result2)
+                bool handled = overridePressed(obj, false);
+                if (handled)
                     Manager.RequestCloseRoot(UI_ObjectGrid.ItemRingRoot == Manager.CurrentRoot ? 2 : 1);
-                return result2;
+                return handled;
             }
             else if (itemBox != null && obj.Quantity > 0)
             {
@@ -1132,8 +1132,7 @@ namespace TopDownEditor.NewUI.Inventory
                     }
                 case Configurations.Blacksmith:
                     {
-                        bool result = SelectableItemList.TransferObjects(obj, ObjectGrid.Hovered);
-                        return result;
+                        return SelectableItemList.TransferObjects(obj, ObjectGrid.Hovered);
                     }
             }
             return false;
