@@ -556,8 +556,7 @@ namespace TopDownEditor
             }
             if (characterSelect != null)
             {
-                CharacterPicker characterPicker = new CharacterPicker(defaultValue, characterSelect);
-                return characterPicker;
+                return new CharacterPicker(defaultValue, characterSelect);
             }
             return base.LeftClickValue(currentColumn);
         }
