@@ -233,10 +233,10 @@ namespace TopDownEditor
 
                                 if (BaseGame.mouseInput.mouseRightClickedOnScreen && selectedLine != -1 && selectedTag != "")
                                 {
-                                    UIRoot uIRoot = UIManagerBase.Instance.AddNewRoot(false, true, true, UIRoot.SoundSets.Bookkeeper);
+                                    UIRoot previewRoot = UIManagerBase.Instance.AddNewRoot(false, true, true, UIRoot.SoundSets.Bookkeeper);
                                     // The preview uses a fixed sim from the permanent lookup as
                                     // the speaker.
-                                    conversation = new DialogueConversation(uIRoot, SimManager.PermanentSimLookup[10], DialogueConversation.Modes.CustomGroup);
+                                    conversation = new DialogueConversation(previewRoot, SimManager.PermanentSimLookup[10], DialogueConversation.Modes.CustomGroup);
 
                                     conversation.SetText(selectedTag, DialogueConversation.Modes.CustomGroup);
                                 }
@@ -298,11 +298,11 @@ namespace TopDownEditor
         {
             tagsToDraw.Clear();
 
-            foreach (KeyValuePair<string, List<Text>> keyValuePair in TextManager.AllText)
+            foreach (KeyValuePair<string, List<Text>> entry in TextManager.AllText)
             {
-                if (filterType.CurrentIndex == 0 && MatchesFilter(keyValuePair.Key) || filterType.CurrentIndex == 1 && MatchesFilter(keyValuePair.Value) || filterType.CurrentIndex == 2 && MatchesFilter(TextManager.GetFileForKey(keyValuePair.Key)))
+                if (filterType.CurrentIndex == 0 && MatchesFilter(entry.Key) || filterType.CurrentIndex == 1 && MatchesFilter(entry.Value) || filterType.CurrentIndex == 2 && MatchesFilter(TextManager.GetFileForKey(entry.Key)))
                 {
-                    tagsToDraw.Add(keyValuePair.Key);
+                    tagsToDraw.Add(entry.Key);
                 }
             }
 
