@@ -307,10 +307,10 @@ namespace TopDownEditor.Combat
 		{
 			foreach (CombatBuffEffect activeBuff in character.ActiveBuffs)
 			{
-				T val = activeBuff as T;
-				if (val != null)
+				T typedBuff = activeBuff as T;
+				if (typedBuff != null)
 				{
-					return val;
+					return typedBuff;
 				}
 			}
 			return null;
@@ -325,10 +325,10 @@ namespace TopDownEditor.Combat
 			list.Clear();
 			foreach (CombatBuffEffect activeBuff in character.ActiveBuffs)
 			{
-				T val = activeBuff as T;
-				if (val != null)
+				T typedBuff = activeBuff as T;
+				if (typedBuff != null)
 				{
-					list.Add(val);
+					list.Add(typedBuff);
 				}
 			}
 			return list;
@@ -386,10 +386,10 @@ namespace TopDownEditor.Combat
 		{
 			foreach (CombatBuffEffect activeBuff in character.ActiveBuffs)
 			{
-				T val = activeBuff as T;
-				if (val != null)
+				T typedBuff = activeBuff as T;
+				if (typedBuff != null)
 				{
-					return val;
+					return typedBuff;
 				}
 			}
 			return null;
