@@ -662,13 +662,13 @@ namespace MonoProtoFramework
             {
                 SetHomePoint();
             }
-            Sprite sprite2 = (this.selectMode == SpriteSelectionMode.GENERATED) ? this.CurrentSpriteList.expandedSprites[this.CurrentGeneratedSpriteIndex] : this.CurrentSpriteList.sprites[this.CurrentSpriteIndex];
+            Sprite currentSprite = (this.selectMode == SpriteSelectionMode.GENERATED) ? this.CurrentSpriteList.expandedSprites[this.CurrentGeneratedSpriteIndex] : this.CurrentSpriteList.sprites[this.CurrentSpriteIndex];
             if (BaseGame.WasKeyPressed(Keys.End))
             {
                 // Moves the camera midpoint to the texture's width and height, which is its far
                 // corner.
-                int newMidX = BaseGame.GetBackgroundTexture(sprite2.OverallImageIndex).Width;
-                int newMidY = BaseGame.GetBackgroundTexture(sprite2.OverallImageIndex).Height;
+                int newMidX = BaseGame.GetBackgroundTexture(currentSprite.OverallImageIndex).Width;
+                int newMidY = BaseGame.GetBackgroundTexture(currentSprite.OverallImageIndex).Height;
                 BaseGame.camera.SetNewMidPoint(newMidX, newMidY);
             }
             if (BaseGame.WasKeyPressed(Keys.F3))

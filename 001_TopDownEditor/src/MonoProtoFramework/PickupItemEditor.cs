@@ -637,20 +637,20 @@ namespace MonoProtoFramework
                 {
                     if (editMode == PickupItemEditor.EditMode.EDIT_NAME)
                     {
-                        string sanitisedResult = enterName.SanitisedResult;
-                        PickupableObject masterItemEntryFromUID = LootManager.GetMasterItemEntryFromUID(lootIdx);
+                        string newName = enterName.SanitisedResult;
+                        PickupableObject entry = LootManager.GetMasterItemEntryFromUID(lootIdx);
                         // Writes the name into the first string for the item's text key and also
                         // sets Name on the entry.
-                        TopDownEditor.TextManager.AllText[masterItemEntryFromUID.DisplayNameKey()][0].String = sanitisedResult;
+                        TopDownEditor.TextManager.AllText[entry.DisplayNameKey()][0].String = newName;
                         LootManager.GetMasterItemEntryFromUID(lootIdx).Name = enterName.SanitisedResult;
                     }
                     else if (editMode == PickupItemEditor.EditMode.EDIT_DESCRIPTION)
                     {
-                        string sanitisedResult2 = enterName.SanitisedResult;
-                        PickupableObject masterItemEntryFromUID2 = LootManager.GetMasterItemEntryFromUID(lootIdx);
+                        string newDescription = enterName.SanitisedResult;
+                        PickupableObject entry = LootManager.GetMasterItemEntryFromUID(lootIdx);
                         // A description is stored only in the text table. The entry itself is not
                         // changed.
-                        TopDownEditor.TextManager.AllText[masterItemEntryFromUID2.DisplayDescriptionKey()][0].String = sanitisedResult2;
+                        TopDownEditor.TextManager.AllText[entry.DisplayDescriptionKey()][0].String = newDescription;
                     }
                     this.editMode = PickupItemEditor.EditMode.BROWSING;
                     return;
@@ -760,18 +760,18 @@ namespace MonoProtoFramework
             }
             if (lootIdx != -1)
             {
-                TopDownEditor.PickupableObject pickupableObject2 = LootManager.GetMasterItemEntryFromUID(lootIdx);
-                if (pickupableObject2 != null)
+                TopDownEditor.PickupableObject selectedItem = LootManager.GetMasterItemEntryFromUID(lootIdx);
+                if (selectedItem != null)
                 {
-                    game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(pickupableObject2.spriteIdx), new Microsoft.Xna.Framework.Rectangle(DETAILS_START_X, spriteeditButton.Location.Y - 10, 64, 64), Color.White);
-                    if (pickupableObject2.inGameSpriteIdx != -1)
-                        game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(pickupableObject2.inGameSpriteIdx), new Microsoft.Xna.Framework.Rectangle(600, inGameSpriteeditButton.Location.Y - 10, 64, 64), Color.White);
+                    game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(selectedItem.spriteIdx), new Microsoft.Xna.Framework.Rectangle(DETAILS_START_X, spriteeditButton.Location.Y - 10, 64, 64), Color.White);
+                    if (selectedItem.inGameSpriteIdx != -1)
+                        game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(selectedItem.inGameSpriteIdx), new Microsoft.Xna.Framework.Rectangle(600, inGameSpriteeditButton.Location.Y - 10, 64, 64), Color.White);
                     // For recipes the counter value is an item UID, so the result is looked up as
                     // an item. For everything else it is an index into the growable presets.
-                    if (pickupableObject2.typeOfPickup != PickupType.RECIPE)
-                        game.DrawStyledString("Result " + GrowablePresetManager.presets[pickupableObject2.GrowablePresetIdx].ResultName, new Vector2(DETAILS_START_X, growablePresetCounter.Location.Bottom + 10), TextStyleEnum.BODYSMALL, TextAlignment.LEFT_BASELINE, null, 0, 1f);
+                    if (selectedItem.typeOfPickup != PickupType.RECIPE)
+                        game.DrawStyledString("Result " + GrowablePresetManager.presets[selectedItem.GrowablePresetIdx].ResultName, new Vector2(DETAILS_START_X, growablePresetCounter.Location.Bottom + 10), TextStyleEnum.BODYSMALL, TextAlignment.LEFT_BASELINE, null, 0, 1f);
                     else
-                        game.DrawStyledString("Result " + LootManager.FullItemLookup[pickupableObject2.GrowablePresetIdx].DisplayName, new Vector2(DETAILS_START_X, growablePresetCounter.Location.Bottom + 10), TextStyleEnum.BODYSMALL, TextAlignment.LEFT_BASELINE, null, 0, 1f);
+                        game.DrawStyledString("Result " + LootManager.FullItemLookup[selectedItem.GrowablePresetIdx].DisplayName, new Vector2(DETAILS_START_X, growablePresetCounter.Location.Bottom + 10), TextStyleEnum.BODYSMALL, TextAlignment.LEFT_BASELINE, null, 0, 1f);
                 }
             }
             createnewButton.Draw(game, TextStyleEnum.BODYSTANDARD, null);
