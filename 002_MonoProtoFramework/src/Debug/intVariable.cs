@@ -51,7 +51,7 @@ namespace MonoProtoFramework.Debug
         public override double GetPercent()
         {
             // Double division, so min equal to max gives NaN or infinity rather than an exception.
-            return (double)(countervalue - minvalue) / (double)(maxvalue - minvalue);
+            return (double)(countervalue - minvalue) / (maxvalue - minvalue);
         }
         public override void SetPercent(double newpercent)
         {

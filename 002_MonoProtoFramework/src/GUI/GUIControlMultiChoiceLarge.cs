@@ -159,7 +159,7 @@ namespace MonoProtoFramework.GUI
             }
             // Number of whole option slots that fit, e.g. width 400 with arrows leaves
             // 400-10-64=326, and 326/80 gives 4 slots.
-            optionsonscreen = (int)Math.Floor((double)(remainingedge) / (double)(optionwidth + optiongap));
+            optionsonscreen = (int)Math.Floor((double)(remainingedge) / (optionwidth + optiongap));
 
             if (choices.Length < optionsonscreen)
             {
