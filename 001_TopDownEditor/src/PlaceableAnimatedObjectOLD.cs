@@ -62,7 +62,7 @@ namespace TopDownEditor
                 if (size.X != width || size.Y != height)
                 {
 
-                    collisionComp.AdjustCollisionBasedOnSize(Location.Location, ((double)width / (double)size.X), ((double)height / (double)size.Y));
+                    collisionComp.AdjustCollisionBasedOnSize(Location.Location, ((double)width / size.X), ((double)height / size.Y));
                 }
             }
         }

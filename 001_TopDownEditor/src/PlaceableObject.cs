@@ -40,7 +40,7 @@ namespace TopDownEditor
                 Point currentsize = new Point(BaseGame.allSprites.sprites[SpriteIdx].sourcerect.Width * 2, BaseGame.allSprites.sprites[SpriteIdx].sourcerect.Height * 2);
                 if(currentsize.X != width || currentsize.Y != height)
                 {
-                    collisionComp.AdjustCollisionBasedOnSize(Location.Location, (double)width / (double)currentsize.X, (double)height / (double)currentsize.Y);
+                    collisionComp.AdjustCollisionBasedOnSize(Location.Location, (double)width / currentsize.X, (double)height / currentsize.Y);
                 }
             }
         }
