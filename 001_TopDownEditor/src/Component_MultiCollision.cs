@@ -84,7 +84,7 @@ namespace TopDownEditor
         internal override void AdjustCollisionBasedOnSize(Point Location, double scaleX, double scaleY)
         {
             for (int index = 0; index < this.relativeCollisions.Count; ++index)
-                this.collisions[index] = new Rectangle((int)((double)this.relativeCollisions[index].X * scaleX + (double)Location.X), (int)((double)this.relativeCollisions[index].Y * scaleY + (double)Location.Y), (int)((double)this.relativeCollisions[index].Width * scaleX), (int)((double)this.relativeCollisions[index].Height * scaleY));
+                this.collisions[index] = new Rectangle((int)(this.relativeCollisions[index].X * scaleX + Location.X), (int)(this.relativeCollisions[index].Y * scaleY + Location.Y), (int)(this.relativeCollisions[index].Width * scaleX), (int)(this.relativeCollisions[index].Height * scaleY));
         }
 
         internal override void GetIntersects(Rectangle movement, List<Rectangle> result)
