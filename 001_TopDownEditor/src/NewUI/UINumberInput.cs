@@ -69,7 +69,7 @@ namespace TopDownEditor.NewUI
 			foreach (UIRoller roll in numbers)
 			{
 				// The weights run left to right: with 3 digits they are 100, 10, 1.
-				int index = (int)Math.Pow(10, (double)i);
+				int index = (int)Math.Pow(10, i);
 				r += (roll.Number * index);
 				i--;
 			}

@@ -1146,7 +1146,7 @@ namespace TopDownEditor.NewUI
                                     // the width/height ratio. For example, on an 8x4 grid the
                                     // scale is 2, so slot (3,2) waits (3+2*2)/10 = 0.7s, and the
                                     // delay is capped at 1s.
-                                    float scale = (float)GridSize.X / (float)GridSize.Y;
+                                    float scale = (float)GridSize.X / GridSize.Y;
                                     float delay = (x + y * scale) / 10f;
                                     if (animateDropIn)
                                         pickup.AnimateDropIn(AnimationTypes.ScaleXFirstHalf, Math.Min(delay, 1f));

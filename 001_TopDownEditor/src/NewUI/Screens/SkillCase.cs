@@ -170,7 +170,7 @@ namespace TopDownEditor.NewUI.Screens {
 
 			// animates and animate the circle thingie so it gets bigger when it contains the skill info for required things.
 			size += (targetSize - size) * 0.5f;
-			circleThreeslice.Offset.Width = (int)System.Math.Round((double)size);
+			circleThreeslice.Offset.Width = (int)System.Math.Round(size);
 
 			// Achievement checks run only while this screen is the active root or overlay.
 			if (Root.IsCurrentRootOrOverlay) {

@@ -95,7 +95,7 @@ namespace TopDownEditor.NewUI.Screens
 							int reqQty = GameStatePlayGame.saveData.PlayerData.NewSkillsData.GetItemRequiredQuantity(skill.SkillTreeId, skill.SkillId, obj.PickupableObject.UniqueID);
                             // The landing pitch rises with progress. For example, 1 of 4 gives
                             // -0.4 + 0.25 * 0.4 = -0.3, and a full requirement gives 0.
-                            float soundOffset = -0.4f + ((float)currentQty / (float)reqQty) * 0.4f;
+                            float soundOffset = -0.4f + ((float)currentQty / reqQty) * 0.4f;
 
                             var root = UI_ObjectGrid.ItemRingRoot;
 							// The flyer gets its own copy with a count of one, so the grid stack

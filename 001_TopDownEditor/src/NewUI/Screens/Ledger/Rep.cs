@@ -61,7 +61,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 				if (shop.shopStats.GetNextWorldRepTarget(shop.typeOfShop) > 0)
 				{
 					bias = (float)shop.shopStats.ProgressToNextWorldRep
-					/ (float)shop.shopStats.GetNextWorldRepTarget(shop.typeOfShop);
+					/ shop.shopStats.GetNextWorldRepTarget(shop.typeOfShop);
 				}
 				else
 				{
@@ -85,7 +85,7 @@ namespace TopDownEditor.NewUI.Screens.Ledger
 				// it. Example: rank 4 at 50 of 200 progress gives 4.25 / 20 of 181, which floors
 				// to 38 pixels. The scissoring parent clips the bar sprite to this height from the
 				// bottom.
-				barCropper.Offset.Height = (int)Math.Floor((double)(barCropper.OriginalOffset.Height * ((float)rank / 20f + bias / 20f)));
+				barCropper.Offset.Height = (int)Math.Floor(barCropper.OriginalOffset.Height * (rank / 20f + bias / 20f));
 
 
 

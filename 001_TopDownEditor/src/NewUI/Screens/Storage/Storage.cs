@@ -526,7 +526,7 @@ namespace TopDownEditor.NewUI.Screens.Storage
 					// totalCount/3 clamped to 1..5, scaled by how many have launched. Example:
 					// totalCount 9 gives a spread of 3, so the fourth item (launched 3) starts at
 					// Time -1.0 and needs ten extra frames before it appears.
-					float delay = MathHelper.Lerp(0f, MathHelper.Clamp((float)totalCount / 3f, 1f, 5f), (float)launched / (float)totalCount);
+					float delay = MathHelper.Lerp(0f, MathHelper.Clamp(totalCount / 3f, 1f, 5f), (float)launched / totalCount);
 					this.flyingObjects.Add(new Storage.FlyingObject
 					{
 						From = obj.Position.Location.ToVector2(),
@@ -583,7 +583,7 @@ namespace TopDownEditor.NewUI.Screens.Storage
 							DrawQuantity = UIPickupableObject.NumberModes.None,
 							Visible = false
 						};
-						float delay = MathHelper.Lerp(0f, MathHelper.Clamp((float)totalCount / 3f, 1f, 5f), (float)launched / (float)totalCount);
+						float delay = MathHelper.Lerp(0f, MathHelper.Clamp(totalCount / 3f, 1f, 5f), (float)launched / totalCount);
 						this.flyingObjects.Add(new Storage.FlyingObject
 						{
 							From = obj.Position.Location.ToVector2(),
