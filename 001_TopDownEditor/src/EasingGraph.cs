@@ -220,7 +220,7 @@ namespace TopDownEditor
         /// </summary>
         private int GetEasing(int value, int maxHeight)
         {
-            return (int)PennerDoubleAnimation.CubicEaseIn((double)value, 0, maxHeight, maxHeight);
+            return (int)PennerDoubleAnimation.CubicEaseIn(value, 0, maxHeight, maxHeight);
         }
 
         internal void Reset(int inOptimum, int balance)

@@ -115,7 +115,7 @@ namespace TopDownEditor
             {
                 // A given amount is scaled by the player's XP rate; without one, a single gain is
                 // the rate itself.
-                amountToGain = (double)amount.Value * amountToGain;
+                amountToGain = amount.Value * amountToGain;
             }
 
             // Any XP beyond the threshold is dropped, since LevelUp sets XP to 0 and gains at most
@@ -154,7 +154,7 @@ namespace TopDownEditor
         internal float GetPercentToLevel()
         {
             // With Level 1 at 20 of 50 XP this gives 0.4. The clamp keeps the result in 0..1.
-            return MathHelper.Clamp((float)CurrentXP / (float)GetXPToNextLevel(), 0, 1);
+            return MathHelper.Clamp((float)CurrentXP / GetXPToNextLevel(), 0, 1);
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace TopDownEditor
             }
             // Bounce ease-out from 0 to maxFrames over framesperAnim calls; Min keeps the frame
             // offset within the sequence once count passes the duration.
-            frameExtra = Math.Min(maxFrames, (int)PennerDoubleAnimation.BounceEaseOut((double)count, 0, maxFrames, framesperAnim));
+            frameExtra = Math.Min(maxFrames, (int)PennerDoubleAnimation.BounceEaseOut(count, 0, maxFrames, framesperAnim));
         }
 
         internal void Draw(BaseGame game)
