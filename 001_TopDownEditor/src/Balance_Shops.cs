@@ -449,7 +449,7 @@ namespace TopDownEditor
         {
             // Treats modifier as a percentage. Example: rep 10 at modifier 300 gives 10/100*300 =
             // 30. The cast truncates toward zero, so rep 3 at 150 gives 4 and -3 at 150 gives -4.
-            return ((int)((double)rep/(double)100*modifier));
+            return ((int)((double)rep/100*modifier));
         }
 
         internal List<RepUpgrade> GetWorldList(ShopType typeOfShop)

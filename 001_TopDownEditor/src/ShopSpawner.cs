@@ -181,7 +181,7 @@ namespace TopDownEditor
             game.DrawColoredRectangle(new Rectangle(10, ypos, 200, 20), Color.White);
             // Top half of the bar shows how much of the current spawn interval is left. The bottom
             // half shows how far the hour has passed.
-            game.DrawColoredRectangle(new Rectangle(10, ypos, (int)(((float)CountTillNextSpawn / (float)GetSpawnRate()) * 200), 10), Color.Black);
+            game.DrawColoredRectangle(new Rectangle(10, ypos, (int)(((float)CountTillNextSpawn / GetSpawnRate()) * 200), 10), Color.Black);
             game.DrawColoredRectangle(new Rectangle(10, ypos + 10, (int)((GameStatePlayGame.GetMinutesPassed() / 60f) * 200), 10), Color.Black);
 
 

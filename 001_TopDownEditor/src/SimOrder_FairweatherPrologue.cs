@@ -698,7 +698,7 @@ namespace TopDownEditor
                             // The silhouette grows from its bottom centre over silltime. For
                             // example, at framecounter 600 the scale is (600-300)/600 = 0.5,
                             // giving a 64x64 shape.
-                            float silouffecrop = Math.Min(1.0f, (float)(framecounter - sillDelay) / (float)silltime);
+                            float silouffecrop = Math.Min(1.0f, (float)(framecounter - sillDelay) / silltime);
                             Rectangle silouffrectcrop = new Rectangle(silhouettePos.Center.X - (int)(silouffecrop * silhouettePos.Width / 2), silhouettePos.Bottom - (int)(silouffecrop * silhouettePos.Height), (int)(silouffecrop * silhouettePos.Width), (int)(silouffecrop * silhouettePos.Height));
                             game.DrawSprite(BaseGame.allSprites.GetExpandedSprite(42660 + animframe), silouffrectcrop, Color.Black);
                         }

@@ -71,7 +71,7 @@ namespace TopDownEditor
             {
                 // Absolutely terrible effect
 
-                float decimalcount = (float)this.PrayCount / (float)1000;
+                float decimalcount = (float)this.PrayCount / 1000;
 
 
                 // Bobs 4 pixels up and down, five radians per second, 55 pixels above the sim's
