@@ -856,7 +856,7 @@ namespace TopDownEditor
                     else
                     {
                         // Hazardous
-                        game.DrawRectOutline(Color.Lerp(Color.DarkGreen, Color.Yellow, (float)(-TopDownMap.navDepthCollision[j, i, layerDepth]) / 5f), drawRect, 4);
+                        game.DrawRectOutline(Color.Lerp(Color.DarkGreen, Color.Yellow, -TopDownMap.navDepthCollision[j, i, layerDepth] / 5f), drawRect, 4);
                     }
 
                     // Draw preview grid over navmap

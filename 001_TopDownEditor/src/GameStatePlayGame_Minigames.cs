@@ -444,7 +444,7 @@ namespace TopDownEditor
                 for (int j = 0; j < 4; j++)
                 {
                     buttonSize--;
-                    Vector2 circlePosition = VectorMath.GetPositionOnCircle(this.Centre, (float)(sectionSize * i), this.Radius + ((j * buttonSize) / 2));
+                    Vector2 circlePosition = VectorMath.GetPositionOnCircle(this.Centre, sectionSize * i, this.Radius + ((j * buttonSize) / 2));
                     Color clr = Vector2.Distance(circlePosition, BaseGame.MouseRelativePosition.Center.ToVector2()) < 15f ? Color.White : Color.White;
                     game.DrawSprite(sprite, new Rectangle((int)circlePosition.X - (buttonSize / 2), (int)circlePosition.Y - (buttonSize / 2), buttonSize, buttonSize), clr * (breathingValue - (j * 0.1f)));
 

@@ -502,7 +502,7 @@ namespace TopDownEditor {
             {
                 // At most 300/600 = 0.5, since ActiveTimeRemaining never starts above 300 and only
                 // decreases.
-                return ((float)ActiveTimeRemaining) / 600f;
+                return ActiveTimeRemaining / 600f;
             }
         }
 
