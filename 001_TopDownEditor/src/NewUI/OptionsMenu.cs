@@ -367,7 +367,7 @@ namespace TopDownEditor.NewUI
             });
             genericControlsOptions.AddButton(TextManager.Get("UI_Settings_MapGamepad"), delegate
             {
-                OpenMapKeyboard(true);
+                OpenRemapScreen(true);
             });
 
 
@@ -383,7 +383,7 @@ namespace TopDownEditor.NewUI
 
             genericControlsOptions.AddButton(TextManager.Get("UI_Settings_MapKeyboard"), delegate
             {
-                OpenMapKeyboard(false);
+                OpenRemapScreen(false);
             });
 
             // Twenty steps of 5 percent each. The read back truncates, so 57 percent shows as step
@@ -504,11 +504,11 @@ namespace TopDownEditor.NewUI
         }
 
         /// <summary>
-        /// Opens the remapping screen for one device. Pressing back is refused while any binding
-        /// other than COMBAT_BOW has neither a primary nor an alternative key. The parameter is
-        /// named for the keyboard, but true means gamepad.
+        /// Opens the remapping screen for one device, the gamepad when gamepad is true. Pressing
+        /// back is refused while any binding other than COMBAT_BOW has neither a primary nor an
+        /// alternative key.
         /// </summary>
-        private static void OpenMapKeyboard(bool gamepad)
+        private static void OpenRemapScreen(bool gamepad)
         {
             int listItemWidth = 200;
 
