@@ -129,7 +129,7 @@ namespace TopDownEditor
 			}
 			if (interactableObject2 != null && !interactableObject2.Open)
 			{
-				GameStatePlayGame.log.AddEntry(LogEntryType.OPENED_SHOP, (ushort)GameStatePlayGame.GetCurrentMapID(), (ushort)this.sim.AssociatedHome, 2147483647, 2147483647, int.MaxValue);
+				GameStatePlayGame.log.AddEntry(LogEntryType.OPENED_SHOP, (ushort)GameStatePlayGame.GetCurrentMapID(), (ushort)this.sim.AssociatedHome, int.MaxValue, int.MaxValue, int.MaxValue);
 				interactableObject2.Open = true;
 			}
 			Shop shopForHomeID = GameStatePlayGame.saveData.GetShopForHomeID(this.sim.AssociatedHome);

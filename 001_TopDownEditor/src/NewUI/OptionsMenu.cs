@@ -134,7 +134,7 @@ namespace TopDownEditor.NewUI
             }; 
             if (showVersion)
             {
-                new UILabel(root, "v" + UI_ScreenBase.VERSION_NUMBER, new Point(-8), (UILabel.TextHAlignments)2, (UILabel.TextVAlignments)0, 2147483647, (UILabel.WriteStyles)0, TextStyleEnum.NORMAL, true, null, true)
+                new UILabel(root, "v" + UI_ScreenBase.VERSION_NUMBER, new Point(-8), (UILabel.TextHAlignments)2, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.NORMAL, true, null, true)
                 {
                     IgnoreParentPosition = true
                 }.Align((UIElementBase.Aligns)8);

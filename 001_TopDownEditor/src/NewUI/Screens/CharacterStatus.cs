@@ -175,11 +175,11 @@ namespace TopDownEditor.NewUI.Screens
 		private void CreatePlayerPanel(TabbedPanels tabbedPanels, PlayerEntity player)
 		{
 			UIElementBase panel = tabbedPanels.AddPanel("Family", "family", "UI_Character_Family", null, 0, 0, true, TabbedPanels.SideColors.Green);
-			UINineSlice uinineSlice = new UINineSlice(panel, UINineSlice.Types.Inventory, UINineSliceBase.Modes.Default, false, ScrollBar.Styles.Inventory);
-			UINineSlice scrollBox = new UINineSlice(uinineSlice, UINineSlice.Types.Invisible, new Rectangle(0, 0, panel.Offset.Width, 288), UINineSliceBase.Modes.Mask, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
+			UINineSlice frame = new UINineSlice(panel, UINineSlice.Types.Inventory, UINineSliceBase.Modes.Default, false, ScrollBar.Styles.Inventory);
+			UINineSlice scrollBox = new UINineSlice(frame, UINineSlice.Types.Invisible, new Rectangle(0, 0, panel.Offset.Width, 288), UINineSliceBase.Modes.Mask, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
 			scrollBox.ScrollNotchSize = 36;
 			int rowY = 0;
-			UISimRow uisimRow = new UISimRow(scrollBox, rowY, uinineSlice.WidthSubPadding - 24, GameStatePlayGame.player);
+			UISimRow uisimRow = new UISimRow(scrollBox, rowY, frame.WidthSubPadding - 24, GameStatePlayGame.player);
 			uisimRow.SelectableListItem.Selected += delegate ()
 			{
 				this.SelectSim(null, true, GameStatePlayGame.player);
@@ -192,7 +192,7 @@ namespace TopDownEditor.NewUI.Screens
 				{
 					// Fixed ids 43 then 5 are listed as family only before the sandbox is entered.
 					// SetSim relies on this same rule.
-					UISimRow row = new UISimRow(scrollBox, rowY, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[(i == 0) ? 43 : 5], true, UISimRow.Modes.SelectableListItem, null);
+					UISimRow row = new UISimRow(scrollBox, rowY, frame.WidthSubPadding - 24, SimManager.PermanentSimLookup[(i == 0) ? 43 : 5], true, UISimRow.Modes.SelectableListItem, null);
 					row.SelectableListItem.Selected += delegate ()
 					{
 						this.SelectSim(row.Sim, true, null);
@@ -204,7 +204,7 @@ namespace TopDownEditor.NewUI.Screens
 			// A negative Partner means the player has none.
 			if (GameStatePlayGame.saveData.PlayerData.Partner >= 0)
 			{
-				UISimRow row = new UISimRow(scrollBox, rowY, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Partner], true, UISimRow.Modes.SelectableListItem, null);
+				UISimRow row = new UISimRow(scrollBox, rowY, frame.WidthSubPadding - 24, SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Partner], true, UISimRow.Modes.SelectableListItem, null);
 				row.SelectableListItem.Selected += delegate ()
 				{
 					this.SelectSim(row.Sim, true, null);
@@ -218,7 +218,7 @@ namespace TopDownEditor.NewUI.Screens
 				// indices do not match Children indices.
 				if (GameStatePlayGame.saveData.PlayerData.Children[j].ShouldSpawn())
 				{
-					UISimRow child = new UISimRow(scrollBox, rowY, uinineSlice.WidthSubPadding - 24, SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Children[j].UID], true, UISimRow.Modes.SelectableListItem, null);
+					UISimRow child = new UISimRow(scrollBox, rowY, frame.WidthSubPadding - 24, SimManager.PermanentSimLookup[GameStatePlayGame.saveData.PlayerData.Children[j].UID], true, UISimRow.Modes.SelectableListItem, null);
 					child.SelectableListItem.Selected += delegate ()
 					{
 						this.SelectSim(child.Sim, true, null);
@@ -239,10 +239,10 @@ namespace TopDownEditor.NewUI.Screens
 			tabbedPanels.AddPanel("Summerdown", "summerdown", entered ? "RegionSUMMERDOWN" : "UI_Unknown", panel, 0, 0, true, TabbedPanels.SideColors.Green);
 			tabbedPanels.AddPanel("Mellowfields", "mellowfields", entered ? "RegionMELLOWFIELDS" : "UI_Unknown", panel, 0, 0, true, TabbedPanels.SideColors.Green);
 			tabbedPanels.AddPanel("Woemarsh", "woemarsh", entered ? "RegionWOEMARSH" : "UI_Unknown", panel, 0, 0, true, TabbedPanels.SideColors.Green);
-			UINineSlice uinineSlice = new UINineSlice(panel, UINineSlice.Types.Inventory, UINineSliceBase.Modes.Default, false, ScrollBar.Styles.Inventory);
+			UINineSlice frame = new UINineSlice(panel, UINineSlice.Types.Inventory, UINineSliceBase.Modes.Default, false, ScrollBar.Styles.Inventory);
 			// scrollHolder is a plain holder sized to the frame's inner area minus the scrollbar gutter.
 			// The clipping scroll box sits inside it, so rows cannot draw over the bar.
-			UINineSlice scrollBox = new UINineSlice(scrollHolder = new UIEmpty(uinineSlice, new Rectangle(0, 0, uinineSlice.Offset.Width - uinineSlice.Padding - 6, uinineSlice.HeightSubPadding)), UINineSlice.Types.Invisible, new Rectangle(0, 0, panel.Offset.Width, 288), UINineSliceBase.Modes.Clip, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
+			UINineSlice scrollBox = new UINineSlice(scrollHolder = new UIEmpty(frame, new Rectangle(0, 0, frame.Offset.Width - frame.Padding - 6, frame.HeightSubPadding)), UINineSlice.Types.Invisible, new Rectangle(0, 0, panel.Offset.Width, 288), UINineSliceBase.Modes.Clip, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
 			scrollBox.ScrollNotchSize = 36;
 			tabbedPanels.ChangeTab += delegate ()
 			{
@@ -265,7 +265,7 @@ namespace TopDownEditor.NewUI.Screens
 					{
 						// Rows are created without a parent. ChangeNPCTab attaches only those of
 						// the current region.
-						UISimRow row = new UISimRow(null, 0, uinineSlice.WidthSubPadding - 24, sim, true, UISimRow.Modes.SelectableListItem, null);
+						UISimRow row = new UISimRow(null, 0, frame.WidthSubPadding - 24, sim, true, UISimRow.Modes.SelectableListItem, null);
 						row.SelectableListItem.Selected += delegate()
 						{
 							this.SelectSim(row.Sim, false, null);

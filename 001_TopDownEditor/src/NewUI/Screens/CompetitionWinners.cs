@@ -24,7 +24,7 @@ namespace TopDownEditor.NewUI.Screens
 				// Place 1 uses GridEntryBack3 and place 2 uses GridEntryBack2. Any other place
 				// uses GridEntryBack1.
 				new UINineSlice(this, (place == 2) ? UINineSlice.Types.GridEntryBack2 : ((place == 1) ? UINineSlice.Types.GridEntryBack3 : UINineSlice.Types.GridEntryBack1), new Rectangle(0, 0, 224, 64));
-				new UILabel(this, StringCache.GetOrdinal(place), new Point(-24, 22), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, 2147483647, UILabel.WriteStyles.Instant, TextStyleEnum.DarkenTint3).Align(Aligns.Top);
+				new UILabel(this, StringCache.GetOrdinal(place), new Point(-24, 22), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.Instant, TextStyleEnum.DarkenTint3).Align(Aligns.Top);
 				for (int i = 0; i < 3; i++)
 				{
 					UIElementBase holder = new UISprite(this, "UI/Misc", (place == 2) ? "itemholder_silver" : ((place == 1) ? "itemholder_gold" : "itemholder_bronze"), new Point(-48 + i * 48, -24)).Align(Aligns.Top);

@@ -23,11 +23,11 @@ namespace TopDownEditor.NewUI.Screens
         {
             this.homeId = homeId;
             this.boxId = boxId;
-            UIElementBase uiElementBase = new ThreeSlice(this, "UI/SecretBox", "box",
+            UIElementBase box = new ThreeSlice(this, "UI/SecretBox", "box",
                     Point.Zero, 192).Align(UIElementBase.Aligns.Full);
             this.lid = new ThreeSlice(this, "UI/SecretBox", "box_lid",
                     Point.Zero, 192).Align(UIElementBase.Aligns.Full);
-            UIElementBase uiElementBase2 = new ThreeSlice(uiElementBase, "UI/SecretBox", "panel",
+            UIElementBase panel = new ThreeSlice(box, "UI/SecretBox", "panel",
                     new Point(0, 32), 65).Align(UIElementBase.Aligns.Full);
             string text = TextManager.GetSub("UI_SecretBox_Property", GameStatePlayGame.Overview.HomeLookup[homeId].DisplayName, null);
 
@@ -74,15 +74,15 @@ namespace TopDownEditor.NewUI.Screens
             }
             else
             {
-                this.numberInput = new UINumberInput(uiElementBase2, 1, -1, 0, 999, false, true, UINumberInput.Themes.GoldBlack, new Color?(Color.Lerp(Color.White, TextStyleManager.COLOR_UI_GOLD, 0.5f)), new Color?(Color.White), 0).Align(UIElementBase.Aligns.Full) as UINumberInput;                
+                this.numberInput = new UINumberInput(panel, 1, -1, 0, 999, false, true, UINumberInput.Themes.GoldBlack, new Color?(Color.Lerp(Color.White, TextStyleManager.COLOR_UI_GOLD, 0.5f)), new Color?(Color.White), 0).Align(UIElementBase.Aligns.Full) as UINumberInput;                
                 this.unlockHint = new UI_ControlHint(base.Root, UIRoot.Corners.BottomRight, "UI_SecretBox_Unlock", UIManagerBase.Actions.Accept, default(Buttons?), false, false, false, UIControlHintBase.Modes.Normal, default(Keys?), null);
                 this.unlockHint.Activated += this.AttemptUnlock;
-                UIElementBase uiElementBase3 = new UINineSlice(this, UINineSlice.Types.Paper_Reward, new Rectangle(210, 0, 96, 48), UINineSliceBase.Modes.Normal, true, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Full);
+                UIElementBase rewardPaper = new UINineSlice(this, UINineSlice.Types.Paper_Reward, new Rectangle(210, 0, 96, 48), UINineSliceBase.Modes.Normal, true, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Full);
                 SecretBoxData secretBoxData = GameStatePlayGame.saveData.SavedSecretBoxes[homeId];
                 for (int k = 0; k < 3; k++)
                 {
                     // Shows each found digit by position, or "?" for one not yet known.
-                    new UILabel(uiElementBase3, (k < secretBoxData.NumbersFound.Count) ? StringCache.Get(secretBoxData.NumbersFound[k]) : "?", new Point(-20 + k * 20, 16), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, 2147483647, UILabel.WriteStyles.PrintFull, TextStyleEnum.NarrIndentStandard, false, null, true).Align(UIElementBase.Aligns.Top);
+                    new UILabel(rewardPaper, (k < secretBoxData.NumbersFound.Count) ? StringCache.Get(secretBoxData.NumbersFound[k]) : "?", new Point(-20 + k * 20, 16), UILabel.TextHAlignments.Center, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.PrintFull, TextStyleEnum.NarrIndentStandard, false, null, true).Align(UIElementBase.Aligns.Top);
                 }
             }
             this.closeHint = new UI_ControlHint(base.Root, UIRoot.Corners.BottomRight, "UI_Cancel", UIManagerBase.Actions.Cancel, default(Buttons?), false, false, false, UIControlHintBase.Modes.Normal, default(Keys?), null);
