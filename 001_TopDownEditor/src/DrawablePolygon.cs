@@ -37,8 +37,9 @@ namespace TopDownEditor
 
         /// <summary>
         /// Two walks around the closed outline: the first measures the perimeter in 1-unit steps,
-        /// the second places a dot every dotGap units in 0.1-unit steps. The sprite lists only grow,
-        /// so sprites from a longer earlier outline stay in the lists and are still drawn by Draw.
+        /// the second places a dot every dotGap units in 0.1-unit steps. The sprite lists only
+        /// grow, so sprites from a longer earlier outline stay in the lists and are still drawn by
+        /// Draw.
         /// </summary>
         public void Update(bool andAddDrawObjects = true)
         {
@@ -55,14 +56,14 @@ namespace TopDownEditor
                     ++perimeter;
                 }
             }
-            // If the perimeter is shorter than dotSpacing, dotCount is 0, dotGap becomes infinity and no
-            // dot is ever placed.
+            // If the perimeter is shorter than dotSpacing, dotCount is 0, dotGap becomes infinity
+            // and no dot is ever placed.
             int dotCount = (int)((double)perimeter / this.dotSpacing);
             // dotGap is the actual gap, so the dots spread evenly over the perimeter. Example: a
             // perimeter of 410 with dotSpacing 40 gives 10 dots, 41 units apart.
             float dotGap = perimeter / dotCount;
-            // dotsAround gives back the dot count (about dotCount), so index / dotsAround runs from 0 to 1 over
-            // the ring.
+            // dotsAround gives back the dot count (about dotCount), so index / dotsAround runs from
+            // 0 to 1 over the ring.
             float dotsAround = perimeter / dotGap;
             float sinceLastDot = 0.0f;
             int index = 0;

@@ -1334,8 +1334,8 @@ namespace TopDownEditor
 			{
 				UI_Helpers.DrawSpriteIsMouseOver(game, 6554, new Point(240, 80));
 			}
-			// After the loop, rowY above listBottom means rows were cut off, so the lower scroll marker
-			// is drawn.
+			// After the loop, rowY above listBottom means rows were cut off, so the lower scroll
+			// marker is drawn.
 			if (rowY > listBottom)
 			{
 				UI_Helpers.DrawSpriteIsMouseOver(game, 6555, new Point(240, listBottom + 25));

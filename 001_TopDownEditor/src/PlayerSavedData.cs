@@ -1371,8 +1371,8 @@ namespace TopDownEditor
 					// accepted.
 					if (!pickRandomName)
 					{
-						// From the second baby of the same call onward, babiesSpawned is above zero and the
-						// prompt gets the "another one" line in front.
+						// From the second baby of the same call onward, babiesSpawned is above zero
+						// and the prompt gets the "another one" line in front.
 						TopDownEditor.NewUI.PopUpBoxPrefab.PopUpTextInput(((babiesSpawned > 0) ? (TextManager.Get("UI_NameBaby_AnotherOne") + "\n") : "") + TextManager.Get((babySim.SimGender == Gender.Male) ? "UI_NameBaby_NameBoy" : "UI_NameBaby_NameGirl"), babySim.Name, babySim, 192, "UI_Accept",  delegate(string text)
 						{
 							babySim.Name = text;

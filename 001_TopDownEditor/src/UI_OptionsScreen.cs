@@ -1001,8 +1001,8 @@ namespace TopDownEditor
                 {
                     game.DrawStyledString(textToDraw, new Vector2(leftX, currentY), TextStyleEnum.HEADING, TextAlignment.RIGHT, null, wrapWidth, 1f);
                     Vector2 cursorPos = default(Vector2);
-                    // The wrap is measured with GUIFont at width wrapWidth, the window width minus 140
-                    // pixels. Blank paragraphs advance 24 pixels plus their height, and others
+                    // The wrap is measured with GUIFont at width wrapWidth, the window width minus
+                    // 140 pixels. Blank paragraphs advance 24 pixels plus their height, and others
                     // advance 36 pixels plus their height.
                     BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, textToDraw, wrapWidth, out cursorPos);
                     if (string.IsNullOrWhiteSpace(textToDraw))

@@ -257,8 +257,8 @@ namespace TopDownEditor.NewUI
             // BlockEnding keeps the preview from closing when its text finishes. DialogueTester
             // waits for that end state and then restarts the text.
             testBox.BlockEnding = true;
-            // The label is placed to the right of the preview box and below uiOptions. It uses uiOptions's
-            // height at this moment, so only the rows added before this line move it.
+            // The label is placed to the right of the preview box and below uiOptions. It uses the
+            // height uiOptions has at this moment, so only the rows added before this line move it.
             UILabel contextLabel = new UILabel(p3, TextManager.Get("UI_Settings_ContextDialogue"), new Point(testBox.Offset.Width + 36, uiOptions.Offset.Height + 16), (UILabel.TextHAlignments)0, (UILabel.TextVAlignments)0, int.MaxValue, (UILabel.WriteStyles)0, TextStyleEnum.BIG_TEXT, false, null, true)
             {
                 AutoSetWidth = true

@@ -121,8 +121,8 @@ namespace TopDownEditor.NewUI.Screens
 				}
 				return;
 			}
-			// The region's tab key is found by scanning values. If no key matches, regionTab stays null
-			// and is passed to SelectPanelOrTab as is.
+			// The region's tab key is found by scanning values. If no key matches, regionTab stays
+			// null and is passed to SelectPanelOrTab as is.
 			int associatedRegion = sim.GetAssociatedRegion();
 			string regionTab = null;
 			foreach (KeyValuePair<string, int> keyValuePair in CharacterStatus.StringToRegion)
@@ -240,8 +240,8 @@ namespace TopDownEditor.NewUI.Screens
 			tabbedPanels.AddPanel("Mellowfields", "mellowfields", entered ? "RegionMELLOWFIELDS" : "UI_Unknown", panel, 0, 0, true, TabbedPanels.SideColors.Green);
 			tabbedPanels.AddPanel("Woemarsh", "woemarsh", entered ? "RegionWOEMARSH" : "UI_Unknown", panel, 0, 0, true, TabbedPanels.SideColors.Green);
 			UINineSlice frame = new UINineSlice(panel, UINineSlice.Types.Inventory, UINineSliceBase.Modes.Default, false, ScrollBar.Styles.Inventory);
-			// scrollHolder is a plain holder sized to the frame's inner area minus the scrollbar gutter.
-			// The clipping scroll box sits inside it, so rows cannot draw over the bar.
+			// scrollHolder is a plain holder sized to the frame's inner area minus the scrollbar
+			// gutter. The clipping scroll box sits inside it, so rows cannot draw over the bar.
 			UINineSlice scrollBox = new UINineSlice(scrollHolder = new UIEmpty(frame, new Rectangle(0, 0, frame.Offset.Width - frame.Padding - 6, frame.HeightSubPadding)), UINineSlice.Types.Invisible, new Rectangle(0, 0, panel.Offset.Width, 288), UINineSliceBase.Modes.Clip, false, ScrollBar.Styles.Inventory).Align(UIElementBase.Aligns.Top_Left) as UINineSlice;
 			scrollBox.ScrollNotchSize = 36;
 			tabbedPanels.ChangeTab += delegate ()
