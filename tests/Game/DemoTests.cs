@@ -173,5 +173,33 @@ namespace Tests.GameProgram
                 }
             }
         }
+
+        /// <summary>
+        /// The combat banner's task rows, one for each of the player's three combo tasks in the
+        /// dungeon: each row (58 px high) starts 4 px below the one above it.
+        /// </summary>
+        [Fact]
+        public void CombatTaskRowsStackOneBelowAnother()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                try
+                {
+                    driver.Frames(3);
+                    driver.Press(Keys.D);
+                    for (int i = 0; i < 3; i++)
+                        GameStatePlayGame.player.ptm.GameTasks.Add(new GameTask(new NoticeboardCombatComboTask { DungeonType = TopDownEditor.Combat.CombatDungeonType.Simplewood, CombosNeeded = 3 }));
+                    TopDownEditor.Combat.Combat combat = new TopDownEditor.Combat.Combat { DungeonType = TopDownEditor.Combat.CombatDungeonType.Simplewood };
+                    combat.UI.Create();
+
+                    MonoProtoFramework.NewUI.UIElementBase root = Field<MonoProtoFramework.NewUI.UIElementBase>(combat.UI, "overlayRoot");
+                    Assert.Equal(new[] { 54, 116, 178 }, root.children.OfType<TopDownEditor.Combat.UI.Task>().Select(row => row.Offset.Y));
+                }
+                finally
+                {
+                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                }
+            }
+        }
     }
 }

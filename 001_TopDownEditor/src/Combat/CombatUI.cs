@@ -87,14 +87,14 @@ namespace TopDownEditor.Combat
 			titleSlice.Visible = false;
 
             // Task rows are stacked down the left edge starting at 54. Each next offset adds the
-            // current row's vertical offset plus a 4-pixel gap.
+            // current row's height plus a 4-pixel gap.
             int offset = 54;
             List<GameTask> tasks = GameStatePlayGame.player.ptm.GetCombatTasks(combat.DungeonType);
 
             foreach (var task in tasks)
             {
                 UIElementBase taskUI = new Task(overlayRoot, task, offset).Align(UIElementBase.Aligns.Left);
-                offset += taskUI.Offset.Y + 4;
+                offset += taskUI.Offset.Height + 4;
             }
 
             // The task list is pooled and goes back to the pool here, so no reference to it may be
