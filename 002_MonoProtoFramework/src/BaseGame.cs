@@ -1209,7 +1209,7 @@ namespace MonoProtoFramework
         /// <summary>
         /// Two one-dimensional passes, first along X and then along Y, with offsets in texture
         /// coordinates. For a 960-wide window the blur targets are 480 wide, so one texel is 1/480.
-        /// The result in blurTarget2 is then stretched to the full window.
+        /// The result in blurTarget1 is then stretched to the full window.
         /// </summary>
         private void DrawGaussianBlur()
         {
@@ -1222,7 +1222,7 @@ namespace MonoProtoFramework
             GraphicsDevice.SetRenderTarget(null);
             GraphicsDevice.Clear(BaseGame.BackgroundColor);
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
-            spriteBatch.Draw(blurTarget2, new Rectangle(0, 0, GameWindowWidth, GameWindowHeight), Color.White);
+            spriteBatch.Draw(blurTarget1, new Rectangle(0, 0, GameWindowWidth, GameWindowHeight), Color.White);
             spriteBatch.End();
         }
 
@@ -2289,7 +2289,7 @@ namespace MonoProtoFramework
         public void SaveToAllConfigs()
         {
             string[] configs = Directory.GetFiles(DataPath, "Config*.xml");
-            for(int i = 1; i < configs.Length; i++)
+            for(int i = 1; i <= configs.Length; i++)
             {
                 configManager.SaveConfig("Config" + i);
             }

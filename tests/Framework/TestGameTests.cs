@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using MonoProtoFramework.GUI;
@@ -140,6 +142,58 @@ namespace Tests.Framework
                 driver.Press(Keys.N);
                 Assert.False(Field<bool>(driver.Game, "AwaitingExitConfirmation"));
                 BaseGame.CheckBeforeExit = false;
+            }
+        }
+
+        [Fact]
+        public void BlurShownSpreadsDownAsWellAsAcross()
+        {
+            using (GameDriver driver = Start(false))
+            {
+                // The half-size scene the blur starts from: a white band 9 rows high across black.
+                RenderTarget2D scene = Field<RenderTarget2D>(driver.Game, "blurTarget1");
+                int band = scene.Height / 2;
+                Color[] pixels = new Color[scene.Width * scene.Height];
+                for (int i = 0; i < pixels.Length; i++)
+                    pixels[i] = Math.Abs(i / scene.Width - band) <= 4 ? Color.White : Color.Black;
+                scene.SetData(pixels);
+
+                typeof(BaseGame).GetMethod("DrawGaussianBlur", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(driver.Game, null);
+
+                // 12 half-size rows above the band (24 on screen) is within the blur's reach.
+                PresentationParameters screen = driver.Game.GraphicsDevice.PresentationParameters;
+                Color[] shown = new Color[screen.BackBufferWidth * screen.BackBufferHeight];
+                driver.Game.GraphicsDevice.GetBackBufferData(shown);
+                Assert.InRange(shown[(band - 12) * 2 * screen.BackBufferWidth + screen.BackBufferWidth / 2].R, 20, 255);
+            }
+        }
+
+        [Fact]
+        public void SaveToAllConfigsSavesEveryConfig()
+        {
+            using (GameDriver driver = Start(false))
+            {
+                ConfigSettings held = BaseGame.configManager.currentSettings;
+                try
+                {
+                    BaseGame.configManager.currentSettings = new ConfigSettings();
+                    BaseGame.configManager.currentSettings.Values.Add(new ConfigSettings.ConfigValue { Name = "Speed", Value = 1 });
+                    for (int i = 1; i <= 3; i++)
+                        BaseGame.configManager.SaveConfig("Config" + i);
+
+                    BaseGame.configManager.currentSettings.Values[0].Value = 2;
+                    ((BaseGame)driver.Game).SaveToAllConfigs();
+
+                    for (int i = 1; i <= 3; i++)
+                    {
+                        BaseGame.configManager.LoadConfig("Config" + i);
+                        Assert.Equal(2, BaseGame.configManager.currentSettings.Values[0].Value);
+                    }
+                }
+                finally
+                {
+                    BaseGame.configManager.currentSettings = held;
+                }
             }
         }
     }
