@@ -1259,9 +1259,11 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// Writes the Details line, then one block of MapHeight rows for each layer that has
-        /// content. Empty layers are skipped entirely, and the loader assigns blocks to layers in
-        /// the order they appear. Prefabs and dev notes are saved to their own files after the map.
+        /// Writes the Details line, then one block of MapHeight rows for each layer up to the
+        /// highest one with content. The loader assigns blocks to layers in the order they appear,
+        /// so an empty layer below one with content is written too; only the empty layers above
+        /// the last block are left out. Prefabs and dev notes are saved to their own files after
+        /// the map.
         /// </summary>
         public void SaveMap()
         {
@@ -1271,7 +1273,7 @@ namespace TopDownEditor
                 stream.WriteLine(string.Format("Details,{0},{1},{2},{3}", MapName, MapWidth, MapHeight, MapDepthInfo()));
                 for (int layer = 0; layer < LayerCount; layer++)
                 {
-                    if (DoesLayerHaveContent(layer))
+                    if (Enumerable.Range(layer, LayerCount - layer).Any(DoesLayerHaveContent))
                     {
                         for (int y = 0; y < MapHeight; y++)
                         {

@@ -18,9 +18,10 @@ namespace Tests.GameProgram
     public class EditorTests
     {
         /// <summary>
-        /// Each editing mode shows its panel; a tile painted from the tile panel and a marker placed
-        /// from the object panel are saved with Ctrl+S and are there when the editor is opened
-        /// again; the preview walks the player and ends; console commands open their editors.
+        /// Each editing mode shows its panel; a tile painted from the tile panel on layer 1, over
+        /// an empty layer 0, and a marker placed from the object panel are saved with Ctrl+S and
+        /// are there, on their layer, when the editor is opened again; the preview walks the player
+        /// and ends; console commands open their editors.
         /// Edge cases of the tools do nothing rather than fail: a tile pasted with the pointer
         /// below the map (then back on it), the object brush stepped onto a tag no sprite has and through that empty
         /// list, a tree name added twice in the tree editor, a set repeated or cloned in the
@@ -73,13 +74,15 @@ namespace Tests.GameProgram
                 Assert.Equal(tracking.HeaderButton.Location.Bottom, misc.HeaderButton.Location.Y);
 
                 // U leaves read-only mode, Home shows the map's top left. A tile is picked in the
-                // tile panel and painted on the map.
+                // tile panel and painted on layer 1 (']'), above the empty layer 0.
                 driver.Press(Keys.U);
                 driver.Press(Keys.Home);
                 driver.Press(Keys.LeftControl, Keys.D1);
+                driver.Press(Keys.OemCloseBrackets);
                 driver.Click(GameStateGameModeEditor.editingPanel.tileSelectorPanel.destRects[1].Center);
                 driver.Click(new Point(300, 300));
                 Assert.Equal(1, Enumerable.Range(0, map.LayerCount).Sum(map.GetTileCount));
+                Assert.Equal(1, map.GetTileCount(1));
 
                 // Y opens the object panel: the Marker filter, its first row, Accept; Ctrl+click places it.
                 driver.Press(Keys.LeftControl, Keys.D4);
@@ -102,6 +105,7 @@ namespace Tests.GameProgram
                 Assert.NotSame(map, loaded);
                 Assert.Equal(map.MapName, loaded.MapName);
                 Assert.Equal(1, Enumerable.Range(0, loaded.LayerCount).Sum(loaded.GetTileCount));
+                Assert.Equal(1, loaded.GetTileCount(1));
                 Assert.IsType<ScriptObject_LevelMarker>(Assert.Single(loaded.PrefabObjects).GetGameObject());
 
                 // F7 starts the preview, with the HUD open, where D walks the player right; F7
