@@ -537,7 +537,7 @@ namespace TopDownEditor
                     }
                     else if (playerXchange < 0 && predictRect.Left > obj.collisionComp.collision.Left && predictRect.Left < obj.collisionComp.collision.Right)
                     {
-                        playerXchange = inCollision.Left - obj.collisionComp.collision.Right - remainder.X;
+                        playerXchange = obj.collisionComp.collision.Right - inCollision.Left - remainder.X;
                     }
                 }
 
@@ -549,7 +549,7 @@ namespace TopDownEditor
                     }
                     else if (playerYchange < 0 && predictRect.Top < obj.collisionComp.collision.Bottom && predictRect.Top > obj.collisionComp.collision.Top)
                     {
-                        playerYchange = (inCollision.Top) - obj.collisionComp.collision.Bottom - remainder.Y;
+                        playerYchange = obj.collisionComp.collision.Bottom - (inCollision.Top) - remainder.Y;
                     }
                 }
 

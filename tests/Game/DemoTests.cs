@@ -201,5 +201,23 @@ namespace Tests.GameProgram
                 }
             }
         }
+
+        /// <summary>
+        /// A footprint 3 px right of, or 3 px below, a collision object that moves 5 px
+        /// left, or up, into it moves only the 3 px that bring it flush; it is not pushed back.
+        /// </summary>
+        [Fact]
+        public void FootprintMovingLeftOrUpIntoAnObjectStopsFlushAgainstIt()
+        {
+            TopDownMap map = new TopDownMap();
+            map.GameObjects.Add(new CollisionObject { collisionComp = new Component_Collision { collision = new Rectangle(100, 100, 50, 50) } });
+            float xChange = -5, yChange = 0;
+            map.AdjustForGameObjectCollision(new Rectangle(153, 110, 20, 10), Vector2.Zero, ref xChange, ref yChange, 0);
+            Assert.Equal(-3, xChange);
+            xChange = 0;
+            yChange = -5;
+            map.AdjustForGameObjectCollision(new Rectangle(110, 153, 20, 10), Vector2.Zero, ref xChange, ref yChange, 0);
+            Assert.Equal(-3, yChange);
+        }
     }
 }
