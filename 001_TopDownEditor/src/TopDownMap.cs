@@ -307,12 +307,12 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// The outside check uses &gt; rather than &gt;=, so a point exactly on the far map edge
-        /// goes on to the array lookup.
+        /// A point exactly on the far map edge is already outside the grid, so it counts as a
+        /// collision like any other point outside the map.
         /// </summary>
         internal bool AccurateDoesPositionHaveCollision(Point point, int layerDepth = 0)
         {
-            if (point.X < 0 || point.X > MapWidth * actualTileSize || point.Y < 0 || point.Y > MapHeight * actualTileSize)
+            if (point.X < 0 || point.X >= MapWidth * actualTileSize || point.Y < 0 || point.Y >= MapHeight * actualTileSize)
             {
                 return true; // Consider anything outside the area to be a collision
             }
@@ -355,7 +355,7 @@ namespace TopDownEditor
         /// </summary>
         internal bool DoesPositionHaveCollision(Point point, int layerDepth = 0)
         {
-            if (point.X < 0 || point.X > MapWidth * actualTileSize || point.Y < 0 || point.Y > MapHeight * actualTileSize)
+            if (point.X < 0 || point.X >= MapWidth * actualTileSize || point.Y < 0 || point.Y >= MapHeight * actualTileSize)
             {
                 return true; // Consider anything outside the area to be a collision
             }

@@ -23,7 +23,8 @@ namespace Tests.GameProgram
         /// are there, on their layer, when the editor is opened again; the preview walks the player
         /// and ends; console commands open their editors.
         /// Edge cases of the tools do nothing rather than fail: a tile pasted with the pointer
-        /// below the map (then back on it), the object brush stepped onto a tag no sprite has and through that empty
+        /// below the map (then back on it), the pointer on the map's bottom edge, the object brush
+        /// stepped onto a tag no sprite has and through that empty
         /// list, a tree name added twice in the tree editor, a set repeated or cloned in the
         /// Animated Tiles Editor (F12 menu) when there are no sets, and a light let go of with
         /// Escape while it is held in Preview mode.
@@ -164,6 +165,15 @@ namespace Tests.GameProgram
                 driver.Frames(5);
                 driver.Press(Keys.LeftControl, Keys.V);
                 Assert.Equal(tiles, Enumerable.Range(0, loaded.LayerCount).Sum(loaded.GetTileCount));
+                // The pointer moved onto the map's bottom edge (while the view settles): the pointer
+                // readout's collision look-up counts that row of pixels as outside the map.
+                int edge = loaded.MapHeight * loaded.actualTileSize;
+                for (int i = 0; i < 60 && BaseGame.MouseRelativePosition.Y != edge; i++)
+                {
+                    Mouse.SetPosition(300, Mouse.GetState().Y + edge - BaseGame.MouseRelativePosition.Y);
+                    driver.Frames(1);
+                }
+                Assert.Equal(edge, BaseGame.MouseRelativePosition.Y);
 
                 // B turns the object brush on; Shift+period steps the tag list back onto its last
                 // tag, which no sprite has, and period (a held key repeats only each 0.2 s) and
