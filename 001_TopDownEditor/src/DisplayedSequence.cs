@@ -176,10 +176,6 @@ namespace TopDownEditor {
                     if (startypos >= 40) {
                         var Details = scriptedStep.actions.Actions[a].GetDetails();
                         game.DrawString(Details, new Vector2(40, startypos + 5), MainTextColor);
-                        // Visible actions move down by the measured text height as well as the
-                        // fixed 30, while hidden ones move only by the fixed 30, so the two
-                        // layouts can differ from GetDisplayHeight.
-                        startypos += (int)GlobalFonts.GUIFont.MeasureString(Details).Y;
                     }
 
                     if(scriptedStep.actions.Actions[a] is ScriptedActionCharacterSayLine) {
