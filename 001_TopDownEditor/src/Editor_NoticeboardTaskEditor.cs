@@ -369,7 +369,7 @@ namespace TopDownEditor
 					this.OnscreenControls.Add(this.deleteTask);
 					this.nameTextBox.SetName(this.currentTaskTrigger.Name);
 					this.nameTextBox.SetTooltip("Name", Vector2.Zero);
-					this.descriptionTextBox.SetName(this.currentTaskTrigger.Description);
+					this.descriptionTextBox.SetName(this.currentTaskTrigger.Description ?? "");
 					this.descriptionTextBox.SetTooltip("Description", Vector2.Zero);
 					this.weightingTextBox.SetName(this.currentTaskTrigger.Weighting.ToString());
 					this.weightingTextBox.SetTooltip("Weighting", Vector2.Zero);
@@ -1104,9 +1104,8 @@ namespace TopDownEditor
 				if (BaseGame.WasKeyPressed_Old(Keys.D, false) && BaseGame.IsCtrlDown(false) && this.currentPanel == Editor_NoticeboardTaskEditor.DisplayPanel.LIST && this.currentTaskTrigger != null && Environment.UserName == "EditorAdmin")
 				{
 					NoticeboardTaskTrigger trigger = new NoticeboardTaskTrigger(this.currentTaskTrigger);
-					// UID is set to the list count, which only matches a fresh, unused number
-					// while UIDs run 0 to Count-1.
-					trigger.UID = NoticeboardTaskManager.taskTriggers.Count;
+					// One past the highest UID in use, so it stays unique after deletions.
+					trigger.UID = NoticeboardTaskManager.taskTriggers.Max(t => t.UID) + 1;
 					NoticeboardTaskManager.taskTriggers.Add(trigger);
 					BaseGame.AddBanner("Save and quit required otherwise the object data is edited in both instances", Color.Red);
 				}
@@ -1164,13 +1163,13 @@ namespace TopDownEditor
 					this.Generate();
 				}
 				// Each wheel notch moves the list start five triggers, kept between 0 and the last
-				// trigger index.
+				// trigger index (0 when there are none).
 				if (BaseGame.mouseInput.GetScrollWheelDifference() < 0)
 				{
 					this.triggerOffset += 5;
 					if (this.triggerOffset > NoticeboardTaskManager.taskTriggers.Count - 1)
 					{
-						this.triggerOffset = NoticeboardTaskManager.taskTriggers.Count - 1;
+						this.triggerOffset = Math.Max(NoticeboardTaskManager.taskTriggers.Count - 1, 0);
 					}
 				}
 				if (BaseGame.mouseInput.GetScrollWheelDifference() > 0)
