@@ -220,17 +220,15 @@ namespace MonoProtoFramework
                 carryCheckbox.Checked = masterItemEntryFromUID.IsCarryable;
                 pickupTypeDropdown.ClearFilterText();
                 pickupTypeDropdown.SetCurrentOption((int)masterItemEntryFromUID.typeOfPickup);
-                growablePresetCounter.SetValue(masterItemEntryFromUID.GrowablePresetIdx);
                 // For recipes the counter picks an item UID rather than a growable preset, so its
-                // range tracks the item count instead of the preset count.
+                // range tracks the item count instead of the preset count. The range is set before
+                // the value, so the value is not clamped to the previous item's range.
                 if (masterItemEntryFromUID.typeOfPickup == PickupType.RECIPE)
                     growablePresetCounter.SetMax(LootManager.FullItemLookup.Count);
                 else
                     growablePresetCounter.SetMax(GrowablePresetManager.presets.Count - 1);
+                growablePresetCounter.SetValue(masterItemEntryFromUID.GrowablePresetIdx);
                 costCounter.SetValue(masterItemEntryFromUID.Cost);
-                // This overwrites the star rating of every item shown, so the change is saved with
-                // the item files.
-                masterItemEntryFromUID.StarRating = 1;
                 listSwitchButton.SetName((LootManager.EAItems.Contains(masterItemEntryFromUID) ? "Take Out of EA" : "Put in EA"));
             }
 
