@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -248,6 +249,83 @@ namespace Tests.GameProgram
                 driver.Press(Keys.Escape);
                 Assert.Null(PanelLight.selectedLight);
                 XDoTool("mouseup", "1");
+            }
+        }
+
+        /// <summary>
+        /// Editors opened from the level editor show and keep their data: the noticeboard task
+        /// editor adds a trigger and shows its properties, and with no triggers the wheel over its
+        /// list scrolls nowhere; the item editor (=) shows a recipe's result item in its counter
+        /// after a seed was shown; the sequence editor puts each sequence right below the one
+        /// before by that one's display height, so a click on its +/- folds it.
+        /// </summary>
+        [Fact]
+        public void ToolEditorsShowTheirData()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                File.WriteAllText(Path.Combine("Data", "TaskTriggers.xml"), "<ArrayOfNoticeboardTaskTrigger />");
+                driver.Frames(3);
+                driver.Press(Keys.E);
+                driver.Frames(10);
+                FieldInfo editorMode = typeof(GameStateGameModeEditor).GetField("CurrentSpecialEditorModeOverride", BindingFlags.NonPublic | BindingFlags.Static);
+
+                // The trigger file holds none: New adds one, with no description, and opens its
+                // properties, where Delete removes it again.
+                driver.Press(Keys.OemTilde);
+                driver.Type("editor");
+                driver.Press(Keys.LeftShift, Keys.OemMinus);
+                driver.Type("noticeboard");
+                driver.Press(Keys.Enter);
+                driver.Frames(5);
+                Editor_NoticeboardTaskEditor noticeboard = Assert.IsType<Editor_NoticeboardTaskEditor>(editorMode.GetValue(null));
+                Assert.Empty(NoticeboardTaskManager.taskTriggers);
+                driver.Click(Field<MonoProtoFramework.GUI.GUIControlButton>(noticeboard, "newButton").Location.Center);
+                Assert.Single(NoticeboardTaskManager.taskTriggers);
+                driver.Click(Field<MonoProtoFramework.GUI.GUIControlButton>(noticeboard, "deleteTask").Location.Center);
+                Assert.Empty(NoticeboardTaskManager.taskTriggers);
+                // A notch of the wheel down over the list, given as SDL's wheel event gives it
+                // (the window here gets no wheel events from the X server).
+                Mouse.SetPosition(200, 300);
+                driver.Frames(5);
+                FieldInfo wheel = typeof(Mouse).GetField("ScrollY", BindingFlags.NonPublic | BindingFlags.Static);
+                wheel.SetValue(null, (int)wheel.GetValue(null) - 120);
+                driver.Frames(3);
+                Assert.Equal(0, Field<int>(noticeboard, "triggerOffset"));
+                driver.Press(Keys.Escape);
+                Assert.Null(editorMode.GetValue(null));
+
+                // = opens the item editor on its first item, a seed; the next is a recipe whose
+                // result item lies beyond the growable presets' range.
+                driver.Press(Keys.OemPlus);
+                PickupItemEditor items = Assert.IsType<PickupItemEditor>(editorMode.GetValue(null));
+                PickupableObject recipe = LootManager.FullItemLookup[Field<List<int>>(items, "filteredList")[1]];
+                recipe.typeOfPickup = PickupType.RECIPE;
+                recipe.GrowablePresetIdx = GrowablePresetManager.presets.Count + 5;
+                driver.Press(Keys.Down);
+                Assert.Equal(recipe.GrowablePresetIdx, Field<MonoProtoFramework.GUI.GUIControlCounter>(items, "growablePresetCounter").CounterValue);
+                driver.Press(Keys.Escape);
+                Assert.Null(editorMode.GetValue(null));
+
+                // Nothing in the editor opens the sequence editor yet; it is entered as the
+                // console's editors are. Its rows read clicks while drawing, so each frame runs
+                // one update and one draw.
+                ScriptedSequenceManager.SequencesForEdit.Clear();
+                for (int s = 0; s < 2; s++)
+                {
+                    ScriptedStep step = new ScriptedStep { actions = new ScriptedActionCombo() };
+                    for (int a = 0; a < 3; a++)
+                        step.actions.Actions.Add(new ScriptedActionChangeMoney(a));
+                    ScriptedSequenceManager.SequencesForEdit.Add(new MiniScriptedSequence("Sequence " + s, s) { Steps = { step } });
+                }
+                driver.Game.IsFixedTimeStep = false;
+                SequenceEditorMode sequences = new SequenceEditorMode();
+                GameStateGameModeEditor.EnterEditorMode(sequences);
+                driver.Frames(3);
+                List<DisplayedSequence> shown = Field<List<DisplayedSequence>>(sequences, "currentSequences");
+                driver.Click(new Point(500, 40 + shown[0].GetDisplayHeight() + 15));
+                Assert.True(shown[0].Expanded);
+                Assert.False(shown[1].Expanded);
             }
         }
     }
