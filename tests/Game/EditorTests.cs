@@ -262,6 +262,10 @@ namespace Tests.GameProgram
         [Fact]
         public void ToolEditorsShowTheirData()
         {
+            // BaseGame's scissor state stays bound to the graphics device of the first game that
+            // draws with it; this game, and the next one in this process, get one of their own.
+            FieldInfo scissor = typeof(BaseGame).GetField("scissorTestState", BindingFlags.NonPublic | BindingFlags.Static);
+            scissor.SetValue(null, new Microsoft.Xna.Framework.Graphics.RasterizerState { ScissorTestEnable = true });
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
                 File.WriteAllText(Path.Combine("Data", "TaskTriggers.xml"), "<ArrayOfNoticeboardTaskTrigger />");
@@ -326,7 +330,10 @@ namespace Tests.GameProgram
                 driver.Click(new Point(500, 40 + shown[0].GetDisplayHeight() + 15));
                 Assert.True(shown[0].Expanded);
                 Assert.False(shown[1].Expanded);
+                driver.Press(Keys.Escape);
+                Assert.Null(editorMode.GetValue(null));
             }
+            scissor.SetValue(null, new Microsoft.Xna.Framework.Graphics.RasterizerState { ScissorTestEnable = true });
         }
     }
 }
