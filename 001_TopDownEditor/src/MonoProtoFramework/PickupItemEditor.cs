@@ -229,6 +229,9 @@ namespace MonoProtoFramework
                     growablePresetCounter.SetMax(GrowablePresetManager.presets.Count - 1);
                 growablePresetCounter.SetValue(masterItemEntryFromUID.GrowablePresetIdx);
                 costCounter.SetValue(masterItemEntryFromUID.Cost);
+                // This overwrites the star rating of every item shown, so the change is saved with
+                // the item files.
+                masterItemEntryFromUID.StarRating = 1;
                 listSwitchButton.SetName((LootManager.EAItems.Contains(masterItemEntryFromUID) ? "Take Out of EA" : "Put in EA"));
             }
 
