@@ -159,6 +159,10 @@ namespace Tests
             // game in this process would find no sound device; marked as not started, it starts again.
             FieldInfo audioState = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
             audioState.SetValue(null, Enum.ToObject(audioState.FieldType, 0));
+            // BaseGame's scissor state stays bound to the graphics device of the game that first
+            // drew with it; the next game in this process gets one of its own.
+            typeof(MonoProtoFramework.BaseGame).GetField("scissorTestState", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, new Microsoft.Xna.Framework.Graphics.RasterizerState { ScissorTestEnable = true });
             // Volume ramps left running are timed by the disposed game's clock.
             StaticField<System.Collections.IList>(typeof(MonoProtoFramework.SoundManager), "ControlledSounds").Clear();
             Directory.SetCurrentDirectory(previousFolder);

@@ -37,9 +37,8 @@ namespace TopDownEditor
         }
 		internal static void AddNewTaskTrigger()
 		{
-			// The UID is the list count, which only stays unique while UIDs run 0..Count-1 with no
-			// gaps or removals.
-			taskTriggers.Add(new NoticeboardTaskTrigger() { Name = "NewTrigger", frequency = TriggerFrequency.Trigger_Can_Repeat, UID = taskTriggers.Count });
+			// One past the highest UID in use, so it stays unique after deletions.
+			taskTriggers.Add(new NoticeboardTaskTrigger() { Name = "NewTrigger", frequency = TriggerFrequency.Trigger_Can_Repeat, UID = taskTriggers.Count == 0 ? 0 : taskTriggers.Max(t => t.UID) + 1 });
 		}
         public static void SaveTriggers()
         {

@@ -255,17 +255,13 @@ namespace Tests.GameProgram
         /// <summary>
         /// Editors opened from the level editor show and keep their data: the noticeboard task
         /// editor adds a trigger and shows its properties, and with no triggers the wheel over its
-        /// list scrolls nowhere; the item editor (=) shows a recipe's result item in its counter
+        /// list scrolls nowhere, and a new trigger takes a UID no other holds; the item editor (=) shows a recipe's result item in its counter
         /// after a seed was shown; the sequence editor puts each sequence right below the one
         /// before by that one's display height, so a click on its +/- folds it.
         /// </summary>
         [Fact]
         public void ToolEditorsShowTheirData()
         {
-            // BaseGame's scissor state stays bound to the graphics device of the first game that
-            // draws with it; this game, and the next one in this process, get one of their own.
-            FieldInfo scissor = typeof(BaseGame).GetField("scissorTestState", BindingFlags.NonPublic | BindingFlags.Static);
-            scissor.SetValue(null, new Microsoft.Xna.Framework.Graphics.RasterizerState { ScissorTestEnable = true });
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
                 File.WriteAllText(Path.Combine("Data", "TaskTriggers.xml"), "<ArrayOfNoticeboardTaskTrigger />");
@@ -296,6 +292,11 @@ namespace Tests.GameProgram
                 wheel.SetValue(null, (int)wheel.GetValue(null) - 120);
                 driver.Frames(3);
                 Assert.Equal(0, Field<int>(noticeboard, "triggerOffset"));
+                // A trigger left after the one before it was deleted keeps UID 1; New takes 2.
+                NoticeboardTaskManager.taskTriggers.Add(new NoticeboardTaskTrigger { Name = "Kept", UID = 1 });
+                driver.Click(Field<MonoProtoFramework.GUI.GUIControlButton>(noticeboard, "newButton").Location.Center);
+                Assert.Equal(new[] { 1, 2 }, NoticeboardTaskManager.taskTriggers.Select(trigger => trigger.UID));
+                driver.Click(Field<MonoProtoFramework.GUI.GUIControlButton>(noticeboard, "deleteTask").Location.Center);
                 driver.Press(Keys.Escape);
                 Assert.Null(editorMode.GetValue(null));
 
@@ -333,7 +334,6 @@ namespace Tests.GameProgram
                 driver.Press(Keys.Escape);
                 Assert.Null(editorMode.GetValue(null));
             }
-            scissor.SetValue(null, new Microsoft.Xna.Framework.Graphics.RasterizerState { ScissorTestEnable = true });
         }
     }
 }
