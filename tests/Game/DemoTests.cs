@@ -219,5 +219,33 @@ namespace Tests.GameProgram
             map.AdjustForGameObjectCollision(new Rectangle(110, 153, 20, 10), Vector2.Zero, ref xChange, ref yChange, 0);
             Assert.Equal(-3, yChange);
         }
+
+        /// <summary>
+        /// A combat gauge's fill, drawn as HealthBar and StaminaBar draw it: the width given as the
+        /// 9th argument (the missing share) is cut off the fill's right end, so a 16 px fill with 4
+        /// px missing draws its left 12 px.
+        /// </summary>
+        [Fact]
+        public void GaugeFillHasItsMissingShareCutOffItsRightEnd()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                driver.Frames(3);
+                Microsoft.Xna.Framework.Graphics.GraphicsDevice device = driver.Game.GraphicsDevice;
+                Microsoft.Xna.Framework.Graphics.Texture2D texture = new Microsoft.Xna.Framework.Graphics.Texture2D(device, 16, 1);
+                texture.SetData(Enumerable.Repeat(Color.White, 16).ToArray());
+                MonoProtoFramework.NewSprites.SpriteFrame fill = new MonoProtoFramework.NewSprites.SpriteFrame { Frame = new Rectangle(0, 0, 16, 1), SourceSize = new Point(16, 1), OverrideTexture = texture };
+                Microsoft.Xna.Framework.Graphics.RenderTarget2D target = new Microsoft.Xna.Framework.Graphics.RenderTarget2D(device, 16, 1);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                Renderer.StaticSpriteBatch.Begin();
+                fill.Draw(Vector2.Zero, Color.White, 0f, null, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, true, null, false, new Rectangle?(new Rectangle(0, 0, 4, 0)), Vector2.One, false, false);
+                Renderer.StaticSpriteBatch.End();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[16];
+                target.GetData(pixels);
+                Assert.Equal(Enumerable.Range(0, 16).Select(x => x < 12), pixels.Select(pixel => pixel.A == 255));
+            }
+        }
     }
 }

@@ -291,8 +291,8 @@ namespace TopDownEditor.Combat
             if (character.Player)
                 offset.X += 68;
 
-            // With inverse set, the front and trailing fractions swap roles and are flipped to
-            // fill from the opposite side.
+            // Each fraction is the share cut off a fill's right end. With inverse set, the front
+            // and trailing fractions swap roles and are flipped, so the bar fills as HP is lost.
             float lerp = inverse ? 1 - this.lerp : this.targetLerp;
             float lerp2 = inverse ? 1 - this.targetLerp : this.lerp;
 
@@ -353,7 +353,8 @@ namespace TopDownEditor.Combat
                     effigyInputIcon.Offset.Y = effigyInputIcon.OriginalOffset.Y + (isFull ? 1 : 0);
 
                     Color effigyColor = isFull ? Color.Lerp(EffigyColor, Color.White, (float)Math.Sin(BaseGame.UpdateFrames / 15f)) : EffigyColor;
-                    // The width term shrinks as charge rises: (1 - charge) of the frame width.
+                    // (1 - charge) of the frame width is cut off the right end, so the fill grows
+                    // with charge.
                     spriteFrameEffigyInner.Draw(spriteEffigyOuter.drawPosition + new Vector2(8), effigyColor, 0f, null, SpriteEffects.None, true, null, false,
                          new Rectangle?(new Rectangle(0, 0, (int)Math.Round(spriteFrameEffigyInner.Frame.Width * (1 - Combat.Instance.Player.EffigyChargeNormalized)), 0)), new Vector2(2), false, false);
 
@@ -409,8 +410,8 @@ namespace TopDownEditor.Combat
                 }
 
 
-                // The front portion shows target depletion in blue; the blinking white segment
-                // behind it trails via staminaLerp.
+                // The blue front shows what is left once the target depletion is cut off; the
+                // blinking white segment behind it trails via staminaLerp.
                 spriteFrameStamina?.Draw(stamPos, new Color(0, 152, 220), 0f, null, SpriteEffects.None, true, null, false,
                     new Rectangle?(new Rectangle(0, 0, (int)Math.Round(iw * targetStaminaLerp), 0)), new Vector2(2), false, false);
             }

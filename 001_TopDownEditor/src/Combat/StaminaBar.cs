@@ -87,8 +87,8 @@ namespace TopDownEditor.Combat
             if (offset.X % 2 != 0)
                 offset.X++;
 
-            // A black full-width underlay shows through where the white depletion width leaves it
-            // uncovered.
+            // A black full-width underlay shows through where the missing share is cut off the
+            // white strip's right end.
             spriteFrameInnerSmall.Draw(spriteOuter.drawPosition + offset + new Vector2(2, 0), Color.Black, 0f, null, SpriteEffects.None, true, null, false, null, new Vector2(2), false, false);
             spriteFrameInnerSmall.Draw(spriteOuter.drawPosition + offset + new Vector2(2, 0), Color.White, 0f, null, SpriteEffects.None, true, null, false,
                 new Rectangle?(new Rectangle(0, 0, (int)Math.Round(w * lerp), 0)), new Vector2(2), false, false);

@@ -138,7 +138,7 @@ namespace MonoProtoFramework.NewSprites
         /// null).
         /// </summary>
         public void Draw(Vector2 position, Color color, float rotation = 0, Vector2? origin = null, SpriteEffects effects = SpriteEffects.None, bool allOrNothing = false,
-            Rectangle? cutRect = null, bool partialIsPercent = false, Rectangle? partial = null, Vector2? scale = null, bool pixelAlign = false, bool solidColor = false)
+            Rectangle? partial = null, bool partialIsPercent = false, Rectangle? cutRect = null, Vector2? scale = null, bool pixelAlign = false, bool solidColor = false)
         {
             Rectangle region = GetRegion(partial, partialIsPercent, cutRect);
             if (pixelAlign)
