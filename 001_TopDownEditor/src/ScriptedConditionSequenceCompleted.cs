@@ -9,7 +9,7 @@ namespace TopDownEditor
 {
     public class ScriptedConditionSequenceCompleted : ScriptedConditionBase
     {
-        public static ScriptedConditionType ID;
+        public static ScriptedConditionType ID = ScriptedConditionType.SEQUENCE_COMPLETED;
 
         private int SequenceID;
 
@@ -44,8 +44,6 @@ namespace TopDownEditor
 
         internal override string GetSaveInfo()
         {
-            // ID is never assigned here, so the tag written is whatever value that static field
-            // holds at save time.
             return ID + ":" + SequenceID.ToString();
         }
     }
