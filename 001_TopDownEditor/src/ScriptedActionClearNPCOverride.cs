@@ -18,10 +18,10 @@ namespace TopDownEditor
         public ScriptedActionClearNPCOverride(string line)
         {
             string[] data = line.Split(':');
-            // The same field layout as the set override action: the NPC at position 1 and the
-            // routine at position 2.
-            NPC_ID = UtilityFunctions.ParseInt(data[1]);
-            ROUTINE_ID = UtilityFunctions.ParseInt(data[2]);
+            // The NPC at position 0 and the routine at position 1, as GetSaveInfo writes them
+            // after the type tag that the loader strips.
+            NPC_ID = UtilityFunctions.ParseInt(data[0]);
+            ROUTINE_ID = UtilityFunctions.ParseInt(data[1]);
         }
         public ScriptedActionClearNPCOverride(NPCLookup npcID, NPCRoutineOverride routineID)
         {

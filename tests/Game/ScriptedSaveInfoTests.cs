@@ -1,0 +1,31 @@
+using TopDownEditor;
+using Xunit;
+
+namespace Tests.GameProgram
+{
+    /// <summary>
+    /// Scripted conditions and actions written with GetSaveInfo and read back as the sequence
+    /// loader reads them: the type tag names the type, and the rest, past the tag and its colon,
+    /// goes to the type's text constructor.
+    /// </summary>
+    [Collection("Games")]
+    public class ScriptedSaveInfoTests
+    {
+        [Fact]
+        public void SequenceCompletedConditionIsSavedUnderItsOwnTag()
+        {
+            string saved = new ScriptedConditionSequenceCompleted(5).GetSaveInfo();
+            Assert.Equal("SEQUENCE_COMPLETED:5", saved);
+            Assert.Equal(saved, new ScriptedConditionSequenceCompleted(saved.Substring(ScriptedConditionSequenceCompleted.ID.ToString().Length + 1)).GetSaveInfo());
+        }
+
+        [Fact]
+        public void ClearNPCOverrideActionReadsBackItsNPCAndRoutine()
+        {
+            string saved = new ScriptedActionClearNPCOverride(NPCLookup.Uncle_Bill, NPCRoutineOverride.UncleFestival).GetSaveInfo();
+            ScriptedActionClearNPCOverride read = new ScriptedActionClearNPCOverride(saved.Substring(ScriptedActionClearNPCOverride.ID.ToString().Length + 1));
+            Assert.Equal((int)NPCLookup.Uncle_Bill, read.NPC_ID);
+            Assert.Equal((int)NPCRoutineOverride.UncleFestival, read.ROUTINE_ID);
+        }
+    }
+}
