@@ -103,6 +103,7 @@ namespace TopDownEditor
                     // idle size, so it does not stay stuck at the bed-sized rectangle.
                     sim.moveComp.SetPosition(new Rectangle(sleepPoint.Location.Location, size * new Point(2)));
                 }
+                sleepPoint.LeftItem(sim);
                 sleepPoint = null;
             }
 
