@@ -26,6 +26,9 @@ namespace TopDownEditor
             base.Init(sim, inObject);
 
             StateMachine = new SimpleStateMachine(true);
+            // Set before the states are made and started, so an order they cancel here gets it
+            // put back to 0 by cleanup.
+            sim.moveComp.SpeedBoost = 2;
 
             // Movement ends once the sim is within range, rather than at the target's exact
             // position.
@@ -37,10 +40,6 @@ namespace TopDownEditor
 
             if (!StateMachine.Start())
                 Cancel();
-
-            // Runs even if Start failed and Cancel was called, so the boost is set after cleanup.
-            // Cleanup sets it back to 0.
-            sim.moveComp.SpeedBoost = 2;
         }
 
         protected bool InScareRange()
