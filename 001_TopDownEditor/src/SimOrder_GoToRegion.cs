@@ -14,8 +14,13 @@ namespace TopDownEditor
 		public SimOrder_GoToRegion(LevelRegion region)
 		{
 			this.Region = region;
+		}
+		public override void Init(ScriptSimBase sim, object inObject)
+		{
+			base.Init(sim, inObject);
+			this.StateMachine = new SimpleStateMachine(true);
 			this.sim.SetStopByPlayerTarget(false);
-			this.StateMachine.QueueState(new SimOrderState_MoveToDestination(this.sim, this, region.Bounds.Center));
+			this.StateMachine.QueueState(new SimOrderState_MoveToDestination(this.sim, this, this.Region.Bounds.Center));
 			this.StateMachine.QueueState(new SimOrderState_WaitForStoryTaskToComplete(this.sim, this));
 			// Cancels straight away if the queued states cannot start.
 			if (!this.StateMachine.Start())
