@@ -1094,6 +1094,8 @@ namespace TopDownEditor
             ScriptSim_NPC.ResetNPCStates();
             showOptions = false;
             StartSleepSequence = -1;
+            WakeSequence = -1;
+            MadeDadIll = false;
             RememberedGameObjectsPerLevel.Clear();
             GameRestart = true;
         }

@@ -61,10 +61,22 @@ namespace Tests.GameProgram
                 Assert.True(GameStatePlayGame.player.MovementComp.Location.X > start.X);
                 AssertNoDataMissing();
 
+                ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
+                // Frames until the Father is ill and each morning's banner is read (E); it is day 4.
+                void RunToFathersIllness()
+                {
+                    for (int i = 0; i < 3000 && (!Field<bool>(father, "Ill") || GameStatePlayGame.player.IsPlayerMode(PlayerMode.AnyKeyDismissRead)); i++)
+                    {
+                        if (GameStatePlayGame.player.IsPlayerMode(PlayerMode.AnyKeyDismissRead))
+                            driver.Press(Keys.E);
+                        driver.Frames(1);
+                    }
+                    Assert.Equal(4, GameStatePlayGame.CURRENT_DAY);
+                }
+
                 // The Father's intro: he is talked to, the rod he drops is picked up (its banner
                 // dismissed), then a fish of the pond in hand near him lifts the blockage and the
                 // clock runs into day 2.
-                ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
                 father.SetText();
                 driver.Frames(2);
                 GameStatePlayGame.player.HandleSimplePickupableObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<SimplePickupableObject>().Single());
@@ -82,6 +94,9 @@ namespace Tests.GameProgram
                     father.SetText();
                 driver.Frames(1);
                 AssertNoDataMissing();
+                // The days run to day 4, whose morning makes him ill; the end screen then comes as
+                // he wakes, as the demo's own end comes on day 8's waking.
+                RunToFathersIllness();
 
                 // The debug menu's jump to the end (F12, down to "Skips ->", Enter opens it, Enter on
                 // its first item): the Enter that closes the menu does not also restart the demo.
@@ -100,14 +115,75 @@ namespace Tests.GameProgram
                 AssertNoDataMissing();
                 // Back asleep on the DEMO_START marker, 50 px right of and 20 px below where he woke.
                 Assert.Equal(start + new Point(50, 20), GameStatePlayGame.player.MovementComp.Location.Location);
-                // Woken again, the pond has its fish again and the clock stands still until his
-                // intro is done again.
+                // Woken again, free to move (no wake-up left over from before), the pond has its
+                // fish again and the clock stands still until his intro is done again.
                 driver.Press(Keys.Space);
                 driver.Press(Keys.Space);
                 driver.Frames(240);
                 Assert.False(Field<bool>(play, "DemoScreenEntry"));
+                Assert.True(GameStatePlayGame.player.IsPlayerMode(PlayerMode.FreeMove));
                 Assert.Equal(10, GameStatePlayGame.TimeOfDay);
                 Assert.Contains(GameStatePlayGame.currentMap.DynamicGameObjects, gameObject => gameObject is GameObject_Fish);
+
+                // His intro played again lets the days run, and day 4 makes him ill again.
+                father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
+                keys.Add(Keys.D);
+                driver.Frames(30);
+                keys.Clear();
+                driver.Frames(2);
+                father.SetText();
+                driver.Frames(2);
+                GameStatePlayGame.player.HandleSimplePickupableObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<SimplePickupableObject>().Single());
+                driver.Press(Keys.E);
+                GameStatePlayGame.player.HandlePickupObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<GameObject_Fish>().First().ConvertToPickup());
+                RunToFathersIllness();
+            }
+        }
+
+        /// <summary>
+        /// Orders given to the Father as the game gives them (pushed on top, then initialised):
+        /// a walk to a region starts walking him to its centre, and he cannot be stopped until it
+        /// ends; the baby's awake order takes a free bed of his home and gives it back when it
+        /// ends.
+        /// </summary>
+        [Fact]
+        public void OrdersGivenToTheFatherStartAndGiveBackWhatTheyHold()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                try
+                {
+                    driver.Frames(3);
+                    driver.Press(Keys.D);
+                    driver.Press(Keys.Space);
+                    driver.Press(Keys.Space);
+                    driver.Frames(240);
+                    ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
+
+                    LevelRegion region = new LevelRegion { LevelID = GameStatePlayGame.GetCurrentMapID(), Bounds = new Rectangle(father.moveComp.Location.Location + new Point(300, 0), new Point(200)) };
+                    SimOrder_GoToRegion walk = new SimOrder_GoToRegion(region);
+                    father.BrainOrders.PushTopOrder(walk);
+                    Assert.Same(walk, father.BrainOrders.GetTop());
+                    Assert.Equal(region.Bounds.Center, father.Destination);
+                    Assert.False(father.StopByPlayerTarget);
+                    walk.Cancel();
+                    Assert.True(father.StopByPlayerTarget);
+
+                    // A bed of his home, put down beside him.
+                    InteractableObject bed = new InteractableObject { type = InteractType.Bed, HomeID = father.AssociatedHome, Location = new Rectangle(father.moveComp.Location.Location + new Point(0, 200), new Point(128)) };
+                    GameStatePlayGame.currentMap.GameObjects.Add(bed);
+                    SimOrder_BabyAwake awake = new SimOrder_BabyAwake();
+                    father.BrainOrders.PushTopOrder(awake);
+                    driver.Frames(1);
+                    Assert.True(bed.IsSimOccupying(father));
+                    awake.Cancel();
+                    GameStatePlayGame.currentMap.GameObjects.Remove(bed);
+                    Assert.False(bed.Occupied);
+                }
+                finally
+                {
+                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                }
             }
         }
 
