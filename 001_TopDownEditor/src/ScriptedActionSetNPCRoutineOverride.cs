@@ -17,10 +17,10 @@ namespace TopDownEditor
         public ScriptedActionSetNPCRoutineOverride(string line)
         {
             string[] data = line.Split(':');
-            // The fields are read from positions 1 and 2, matching the layout written by
-            // GetSaveInfo, where the type comes first.
-            NPC_ID = UtilityFunctions.ParseInt(data[1]);
-            ROUTINE_ID = UtilityFunctions.ParseInt(data[2]);
+            // The NPC at position 0 and the routine at position 1, as GetSaveInfo writes them
+            // after the type tag that the loader strips.
+            NPC_ID = UtilityFunctions.ParseInt(data[0]);
+            ROUTINE_ID = UtilityFunctions.ParseInt(data[1]);
         }
         public ScriptedActionSetNPCRoutineOverride(NPCLookup npcID, NPCRoutineOverride routineID, bool place)
         {

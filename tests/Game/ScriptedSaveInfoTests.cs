@@ -20,12 +20,16 @@ namespace Tests.GameProgram
         }
 
         [Fact]
-        public void ClearNPCOverrideActionReadsBackItsNPCAndRoutine()
+        public void NPCOverrideActionsReadBackTheirNPCAndRoutine()
         {
             string saved = new ScriptedActionClearNPCOverride(NPCLookup.Uncle_Bill, NPCRoutineOverride.UncleFestival).GetSaveInfo();
             ScriptedActionClearNPCOverride read = new ScriptedActionClearNPCOverride(saved.Substring(ScriptedActionClearNPCOverride.ID.ToString().Length + 1));
             Assert.Equal((int)NPCLookup.Uncle_Bill, read.NPC_ID);
             Assert.Equal((int)NPCRoutineOverride.UncleFestival, read.ROUTINE_ID);
+            saved = new ScriptedActionSetNPCRoutineOverride(NPCLookup.Lucy_Arrows, NPCRoutineOverride.LucyArrowsHenge, false).GetSaveInfo();
+            ScriptedActionSetNPCRoutineOverride set = new ScriptedActionSetNPCRoutineOverride(saved.Substring(ScriptedActionSetNPCRoutineOverride.ID.ToString().Length + 1));
+            Assert.Equal((int)NPCLookup.Lucy_Arrows, set.NPC_ID);
+            Assert.Equal((int)NPCRoutineOverride.LucyArrowsHenge, set.ROUTINE_ID);
         }
     }
 }
