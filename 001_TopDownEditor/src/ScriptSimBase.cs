@@ -1600,12 +1600,14 @@ namespace TopDownEditor
         }
 
         /// <summary>
-        /// The order becomes the sim's whole brain until ClearScript.
+        /// The order becomes the sim's whole brain until ClearScript; null, as an order's states
+        /// give when they end or cancel it, only drops the scripted behaviour.
         /// </summary>
         internal void SetScriptedBehaviour(SimOrder order)
         {
             ScriptedBehaviour = order;
-            BrainOrders.ClearAndAddOrder(order);
+            if (order != null)
+                BrainOrders.ClearAndAddOrder(order);
         }
 
         /// <summary>

@@ -143,7 +143,7 @@ namespace Tests.GameProgram
         /// <summary>
         /// Orders given to the Father as the game gives them (pushed on top, then initialised):
         /// a walk to a region starts walking him to its centre, and he cannot be stopped until it
-        /// ends; the baby's awake order takes a free bed of his home and gives it back when it
+        /// ends, by him or by a state of it that cannot go on; the baby's awake order takes a free bed of his home and gives it back when it
         /// ends.
         /// </summary>
         [Fact]
@@ -168,6 +168,11 @@ namespace Tests.GameProgram
                     Assert.False(father.StopByPlayerTarget);
                     walk.Cancel();
                     Assert.True(father.StopByPlayerTarget);
+                    // A state that cannot go on cancels its order, as one with no free tile does.
+                    walk = new SimOrder_GoToRegion(region);
+                    father.BrainOrders.PushTopOrder(walk);
+                    ((SimpleSimOrderStateBase)walk.StateMachine.CurrentState).Cancel();
+                    Assert.NotSame(walk, father.BrainOrders.GetTop());
 
                     // A bed of his home, put down beside him.
                     InteractableObject bed = new InteractableObject { type = InteractType.Bed, HomeID = father.AssociatedHome, Location = new Rectangle(father.moveComp.Location.Location + new Point(0, 200), new Point(128)) };
