@@ -164,10 +164,10 @@ namespace TopDownEditor.NewUI.Apothecary
             if (shop.ShopData?.currentlyServingOrder != null)
             {
                 shop.HandlePlacebo(shop.ShopData?.currentlyServingOrder);
-            }
 
-            conversation.SetText_FullText(
-                TextManager.Get(shop.ShopData.currentlyServingOrder.OnCompleteReactionTag));
+                conversation.SetText_FullText(
+                    TextManager.Get(shop.ShopData.currentlyServingOrder.OnCompleteReactionTag));
+            }
 
             // The root closes only after the reaction text ends.
             conversation.SetEndAction(() => { Manager.RequestCloseRoot(); });
@@ -176,7 +176,7 @@ namespace TopDownEditor.NewUI.Apothecary
         void Dismiss()
         {
             Shop shop = GameStatePlayGame.saveData.GetShopTypeInLevel(ShopType.Apothecary, GameStatePlayGame.GetCurrentMapID());
-            if (shop != null)
+            if (shop?.ShopData?.currentlyServingOrder != null)
             {
                 // The order is marked declined before the reply is shown, so it is recorded even
                 // if the closing never happens.
