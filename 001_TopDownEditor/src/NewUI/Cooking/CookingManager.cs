@@ -105,11 +105,10 @@ namespace TopDownEditor.NewUI.Cooking
             Ingredients.Clear();
             foreach (SelectedItem ingredient in ingredients)
             {
-                // The item is removed before the null check below, so a null PickupableObject
-                // fails on this line rather than being skipped.
-                GameStatePlayGame.player.Inventory.RemoveOneItemOfIDAtRating(ingredient.PickupableObject.PickupableObject.UniqueID, ingredient.PickupableObject.PickupableObject.StarRating);
+                // Empty slots are skipped.
                 if (ingredient.PickupableObject != null)
                 {
+                    GameStatePlayGame.player.Inventory.RemoveOneItemOfIDAtRating(ingredient.PickupableObject.PickupableObject.UniqueID, ingredient.PickupableObject.PickupableObject.StarRating);
                     Ingredients.Add(ingredient.PickupableObject.PickupableObject);
                 }
             }
