@@ -52,6 +52,10 @@ namespace TopDownEditor.NewUI.Inventory
 				}
 			}
 
+			// One arrow sprite for both buttons, flipped for the left one.
+			left = new UIButton(this, Point.Zero, SpriteGroup, "arrow", "arrow", "arrow") { Selectable = false, SpriteEffect = SpriteEffects.FlipHorizontally };
+			right = new UIButton(this, Point.Zero, SpriteGroup, "arrow", "arrow", "arrow") { Selectable = false, HAlign = HAligns.Right };
+
 			left.Pressable.HeldFrequency = 10;
 			right.Pressable.HeldFrequency = 10;
 
@@ -69,10 +73,10 @@ namespace TopDownEditor.NewUI.Inventory
 			if (IsSelfOrParentSelected)
 			{
 				if (ActionHeld(Actions.ARight))
-					left.OverridePress();
+					right.OverridePress();
 
 				if (ActionHeld(Actions.ALeft))
-					right.OverridePress();
+					left.OverridePress();
 			}
 
 			middleSprite.SetWidth(Offset.Width - 32);
