@@ -44,7 +44,7 @@ namespace TopDownEditor.NewUI.Screens
 			}, true);
 			BlockScrolling(MonoProtoFramework.NewUI.UIElementBase.Directions.South, () =>
 			{
-				this.SelectOption(1);
+				this.SelectOption(3);
 			}, true);
 			BlockScrolling(MonoProtoFramework.NewUI.UIElementBase.Directions.East, () =>
 			{
@@ -52,7 +52,7 @@ namespace TopDownEditor.NewUI.Screens
 			}, true);
 			BlockScrolling(MonoProtoFramework.NewUI.UIElementBase.Directions.West, () =>
 			{
-				this.SelectOption(3);
+				this.SelectOption(1);
 			}, true);
 		}
 
