@@ -159,13 +159,13 @@ namespace TopDownEditor.NewUI
 				Renderer.StaticGraphicsDevice.SetRenderTarget(labelTarget);
 				Renderer.StaticGraphicsDevice.Clear(Color.Transparent);
 				Renderer.StaticSpriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, null);
-				Renderer.StaticSpriteBatch.End();
 				// Centres the text in the 128-pixel-wide target.
 				label.Offset.X = labelTarget.Width / 2 - label.RenderedWidth / 2;
 				label.Offset.Y = 0;
 				label.UpdatePosition();
 				label.SetDrawColor_SpecialUse(Color.White);
 				label.ActualDraw(null, Color.White);
+				Renderer.StaticSpriteBatch.End();
 			}
 			// Types not listed keep the previous enabled value.
 			switch (type)
