@@ -56,10 +56,10 @@ namespace TopDownEditor
             BaseGame.inputManager.AddKeyAction(new KeyBinding(6, Microsoft.Xna.Framework.Input.Buttons.DPadLeft, KeyBindingType.JUST_DOWN, 0.2), this.PressLeft);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(6, Microsoft.Xna.Framework.Input.Buttons.DPadRight, KeyBindingType.JUST_DOWN, 0.2), this.PressRight);
 
-            // Right stick directions call PressLeft and left stick directions call PressRight, the
-            // reverse of the keyboard and d-pad bindings above.
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT, KeyBindingType.JUST_DOWN, 0.2), this.PressLeft);
-            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), this.PressRight);
+            // The left stick pushed right or left moves the highlight the same way as the keyboard
+            // and d-pad bindings above.
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT, KeyBindingType.JUST_DOWN, 0.2), this.PressRight);
+            BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT, KeyBindingType.JUST_DOWN, 0.2), this.PressLeft);
 
             BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.RIGHT_DOWN, KeyBindingType.JUST_DOWN, 0.2), this.PressLeft);
             BaseGame.inputManager.AddKeyAction(new KeyBinding(6, StickDirection.LEFT_UP, KeyBindingType.JUST_DOWN, 0.2), this.PressRight);
