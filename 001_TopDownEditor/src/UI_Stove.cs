@@ -191,18 +191,18 @@ namespace TopDownEditor
                 }
             }
 
-            // Up raises the heat and down lowers it, clamped to 0..MAX_HEAT_LEVEL. The thumbstick
-            // test is inverted on Y, with negative meaning up. A held stick changes the level
-            // every frame, while a key press changes it once.
+            // Up raises the heat and down lowers it, clamped to 0..MAX_HEAT_LEVEL. The thumbstick's
+            // Y is positive up. A held stick changes the level every frame, while a key press
+            // changes it once.
             if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_UP) ||
-                BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY)
+                BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY)
             {
                 HeatLevel++;
                 if (HeatLevel > MAX_HEAT_LEVEL)
                     HeatLevel = MAX_HEAT_LEVEL;
             }
             if (GameStatePlayGame.keybindings.WasMappingPressed(MappingLookup.UI_DOWN) ||
-                BaseGame.currentGamePadState.ThumbSticks.Left.Y > ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY)
+                BaseGame.currentGamePadState.ThumbSticks.Left.Y < -ButtonSlots.MINIMUM_THUMBSTICK_SENSITIVITY)
             {
                 HeatLevel--;
                 if (HeatLevel < 0)
