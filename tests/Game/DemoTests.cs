@@ -328,5 +328,253 @@ namespace Tests.GameProgram
                 Assert.Equal(Enumerable.Range(0, 16).Select(x => x < 12), pixels.Select(pixel => pixel.A == 255));
             }
         }
+
+        /// <summary>
+        /// Game1's menu loads the demo (D) and the player is woken (two keys, then its fade-in).
+        /// </summary>
+        private static void StartDemoAwake(GameDriver driver)
+        {
+            driver.Frames(3);
+            driver.Press(Keys.D);
+            driver.Press(Keys.Space);
+            driver.Press(Keys.Space);
+            driver.Frames(240);
+            Assert.False(GameStatePlayGame.player.sleeping);
+        }
+
+        /// <summary>
+        /// The menu around the Father (gift above, talk left, his third slot right, cancel below):
+        /// each arrow key picks the option on its side.
+        /// </summary>
+        [Fact]
+        public void InteractMenuArrowKeysPickTheOptionOnThatSide()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                try
+                {
+                    StartDemoAwake(driver);
+                    ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
+                    TopDownEditor.NewUI.Screens.NPCInteract.SetSim(father, false, true, true, false, false);
+                    driver.Frames(30);
+                    TopDownEditor.NewUI.Screens.NPCInteract menu = TopDownEditor.NewUI.Screens.NPCInteract.npcInteract;
+                    // The first key puts the cursor on the menu.
+                    driver.Press(Keys.Up);
+                    driver.Press(Keys.Down);
+                    Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Close, menu.Selected.Mode);
+                    driver.Press(Keys.Left);
+                    Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Talk, menu.Selected.Mode);
+                    driver.Press(Keys.Up);
+                    Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Gift, menu.Selected.Mode);
+                }
+                finally
+                {
+                    // The demo's text has none of these lines: the "not found" banners stay in a
+                    // static list, which the next game in this process would show, so it is cleared.
+                    StaticField<List<GUIControlBanner>>(typeof(BaseGame), "Banners").Clear();
+                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A game controller plugged in through SDL's virtual joysticks (in the SDL library
+        /// MonoGame has loaded), so the game reads its left stick as a player's pad.
+        /// </summary>
+        private sealed class VirtualPad : System.IDisposable
+        {
+            [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+            private delegate int SdlAttachVirtual(int type, int axes, int buttons, int hats);
+            [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+            private delegate System.IntPtr SdlJoystickOpen(int index);
+            [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+            private delegate int SdlSetVirtualAxis(System.IntPtr joystick, int axis, short value);
+            [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+            private delegate void SdlJoystickClose(System.IntPtr joystick);
+            [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+            private delegate int SdlDetachVirtual(int index);
+
+            private readonly GameDriver driver;
+            private readonly int index;
+            private readonly System.IntPtr joystick;
+
+            private static T Sdl<T>(string name)
+            {
+                System.IntPtr library = System.Runtime.InteropServices.NativeLibrary.Load("libSDL2-2.0.so.0");
+                return System.Runtime.InteropServices.Marshal.GetDelegateForFunctionPointer<T>(System.Runtime.InteropServices.NativeLibrary.GetExport(library, name));
+            }
+
+            public VirtualPad(GameDriver driver)
+            {
+                this.driver = driver;
+                // Type 1 is a game controller: six axes, fifteen buttons, no hats.
+                index = Sdl<SdlAttachVirtual>("SDL_JoystickAttachVirtual")(1, 6, 15, 0);
+                joystick = Sdl<SdlJoystickOpen>("SDL_JoystickOpen")(index);
+                driver.Frames(2);
+                Assert.True(BaseGame.currentGamePadState.IsConnected);
+            }
+
+            /// <summary>
+            /// Pushes the left stick (x, y from -1 to 1, y up as the game reads it) for a frame.
+            /// </summary>
+            public void LeftStick(float x, float y)
+            {
+                SdlSetVirtualAxis set = Sdl<SdlSetVirtualAxis>("SDL_JoystickSetVirtualAxis");
+                set(joystick, 0, (short)(x * short.MaxValue));
+                set(joystick, 1, (short)(-y * short.MaxValue));
+                driver.Frames(1);
+            }
+
+            public void Dispose()
+            {
+                Sdl<SdlJoystickClose>("SDL_JoystickClose")(joystick);
+                Sdl<SdlDetachVirtual>("SDL_JoystickDetachVirtual")(index);
+                driver.Frames(2);
+            }
+        }
+
+        /// <summary>
+        /// On a pad, the left stick pushed right moves the skill talk's highlight right and left
+        /// moves it back, and at the stove pushed up it raises the heat and down lowers it.
+        /// </summary>
+        [Fact]
+        public void LeftStickMovesTheSkillTalkHighlightAndTheStoveHeatTheWayItIsPushed()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                try
+                {
+                    StartDemoAwake(driver);
+                    using (VirtualPad pad = new VirtualPad(driver))
+                    {
+                        // A master's next skill asks for an apple and a carrot.
+                        SkillTree tree = new SkillTree();
+                        tree.AddSkillLine("1:1:1|4:1:1|Skil=900|p");
+                        SkillTreeManager.SkillTreesLookup[900] = tree;
+                        UI_SkillTalk talk = new UI_SkillTalk(GameStatePlayGame.player);
+                        Assert.True(talk.Prep(900));
+                        Assert.True(GameStatePlayGame.player.OpenScreen(talk));
+                        driver.Frames(2);
+                        pad.LeftStick(1, 0);
+                        pad.LeftStick(0, 0);
+                        Assert.Equal(1, Field<int>(talk, "currentHighlight"));
+                        pad.LeftStick(-1, 0);
+                        pad.LeftStick(0, 0);
+                        Assert.Equal(0, Field<int>(talk, "currentHighlight"));
+                        talk.Finished = true;
+                        driver.Frames(2);
+
+                        // The stove cooking: its art is not in this build, so it is not opened
+                        // and drawn; its update runs after a frame has read the pad.
+                        UI_Stove stove = new UI_Stove(GameStatePlayGame.player);
+                        Assert.True(stove.InitForUse());
+                        System.Reflection.FieldInfo state = typeof(UI_CookingBase).GetField("state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                        state.SetValue(stove, System.Enum.Parse(state.FieldType, "COOKING"));
+                        pad.LeftStick(0, 1);
+                        stove.Update();
+                        Assert.Equal(1, Field<int>(stove, "HeatLevel"));
+                        pad.LeftStick(0, 0);
+                        pad.LeftStick(0, -1);
+                        stove.Update();
+                        Assert.Equal(0, Field<int>(stove, "HeatLevel"));
+                        pad.LeftStick(0, 0);
+                        stove.Cleanup();
+                    }
+                    Assert.False(BaseGame.currentGamePadState.IsConnected);
+                }
+                finally
+                {
+                    SkillTreeManager.SkillTreesLookup.Remove(900);
+                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The apothecary's customer chat on a shop serving no order (the customer has gone):
+        /// taking the placebo or sending the customer away leaves the shop as it was.
+        /// </summary>
+        [Fact]
+        public void ApothecaryChatWithNoOrderBeingServedTakesPlaceboAndDismiss()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                try
+                {
+                    StartDemoAwake(driver);
+                    Shop shop = new Shop { typeOfShop = ShopType.Apothecary, LevelID = GameStatePlayGame.GetCurrentMapID(), HomeID = 900 };
+                    GameStatePlayGame.currentMap.shopsInLevel.Add(new ShopLevelData { ShopID = 900 });
+                    GameStatePlayGame.saveData.SavedShops.Add(shop);
+                    TopDownEditor.NewUI.Apothecary.CustomerChat chat = new TopDownEditor.NewUI.Apothecary.CustomerChat(
+                        MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot(), shop, new CustomerOrder { patientType = PatientType.SHELF }, null);
+                    chat.Placebo();
+                    typeof(TopDownEditor.NewUI.Apothecary.CustomerChat).GetMethod("Dismiss", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(chat, null);
+                    Assert.Null(shop.ShopData.currentlyServingOrder);
+                }
+                finally
+                {
+                    // The demo's text has none of these lines: the "not found" banners stay in a
+                    // static list, which the next game in this process would show, so it is cleared.
+                    StaticField<List<GUIControlBanner>>(typeof(BaseGame), "Banners").Clear();
+                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Cooking starts with the first ingredient slot left empty and a carrot in the second: the
+        /// carrot alone is taken from the inventory and cooked.
+        /// </summary>
+        [Fact]
+        public void CookingSkipsAnEmptyIngredientSlot()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                try
+                {
+                    StartDemoAwake(driver);
+                    PickupableObject carrot = LootManager.GetNewPickupableBasedOnID(ItemLookup.Carrot, 1);
+                    GameStatePlayGame.player.Inventory.Add(carrot, true);
+                    int carrots = GameStatePlayGame.player.Inventory.GetItemIDCount(ItemLookup.Carrot);
+                    MonoProtoFramework.NewUI.UIRoot root = MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot();
+                    TopDownEditor.NewUI.Inventory.SelectedItem empty = new TopDownEditor.NewUI.Inventory.SelectedItem(root, new Rectangle(0, 0, 32, 32), 0, null, false);
+                    TopDownEditor.NewUI.Inventory.SelectedItem filled = new TopDownEditor.NewUI.Inventory.SelectedItem(root, new Rectangle(32, 0, 32, 32), 1, null, false);
+                    filled.SetPickupableObject(carrot, false);
+                    TopDownEditor.NewUI.Cooking.CookingManager.SetIngredients(new List<TopDownEditor.NewUI.Inventory.SelectedItem> { empty, filled }, new TopDownEditor.NewUI.Inventory.SelectedItem[0], 0);
+                    Assert.Equal((int)ItemLookup.Carrot, Assert.Single(TopDownEditor.NewUI.Cooking.CookingManager.Ingredients).UniqueID);
+                    Assert.Equal(carrots - 1, GameStatePlayGame.player.Inventory.GetItemIDCount(ItemLookup.Carrot));
+                }
+                finally
+                {
+                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The inventory's star filter over an item grid: clicking its third star filters the grid
+        /// to three stars.
+        /// </summary>
+        [Fact]
+        public void RatingFilterStarSetsTheGridsFilter()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                try
+                {
+                    StartDemoAwake(driver);
+                    MonoProtoFramework.NewUI.UIRoot root = MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot();
+                    TopDownEditor.NewUI.UI_ObjectGrid grid = new TopDownEditor.NewUI.UI_ObjectGrid(root, new Point(156), new Point(5, 5), TopDownEditor.NewUI.UIPickupableObject.Features.None, null, new List<PickupableObject>());
+                    TopDownEditor.NewUI.Inventory.RatingFilter filter = new TopDownEditor.NewUI.Inventory.RatingFilter(root, Point.Zero, grid);
+                    driver.Frames(2);
+                    Field<MonoProtoFramework.NewUI.UIFeature_Pressable[]>(filter, "starHovers")[3].InvokeClicked();
+                    Assert.Equal(TopDownEditor.NewUI.UI_ObjectGrid.StarFilters.Three, grid.StarFilter);
+                }
+                finally
+                {
+                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                }
+            }
+        }
     }
 }
