@@ -163,6 +163,8 @@ namespace Tests
             // drew with it; the next game in this process gets one of its own.
             typeof(MonoProtoFramework.BaseGame).GetField("scissorTestState", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, new Microsoft.Xna.Framework.Graphics.RasterizerState { ScissorTestEnable = true });
+            // The game's sims stay in a static list that a new game adds to and does not reload.
+            TopDownEditor.SimManager.ClearSims();
             // Volume ramps left running are timed by the disposed game's clock.
             StaticField<System.Collections.IList>(typeof(MonoProtoFramework.SoundManager), "ControlledSounds").Clear();
             Directory.SetCurrentDirectory(previousFolder);
