@@ -92,10 +92,18 @@ namespace Tests
             Frames(2);
         }
 
+        /// <summary>
+        /// Types letters, digits, spaces and underscores (Shift+minus).
+        /// </summary>
         public void Type(string text)
         {
             foreach (char c in text)
-                Press(c == ' ' ? Keys.Space : (Keys)char.ToUpperInvariant(c));
+            {
+                if (c == '_')
+                    Press(Keys.LeftShift, Keys.OemMinus);
+                else
+                    Press(c == ' ' ? Keys.Space : (Keys)char.ToUpperInvariant(c));
+            }
         }
 
         /// <summary>
@@ -163,8 +171,12 @@ namespace Tests
             // drew with it; the next game in this process gets one of its own.
             typeof(MonoProtoFramework.BaseGame).GetField("scissorTestState", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, new Microsoft.Xna.Framework.Graphics.RasterizerState { ScissorTestEnable = true });
-            // The game's sims stay in a static list that a new game adds to and does not reload.
+            // The game's sims, and the level's objects, stay in static lists that a new game adds
+            // to or reuses (only the game's own restart clears the objects); cleared, the next game
+            // in this process makes its own (and its pond spawns fish again). So do the banners.
             TopDownEditor.SimManager.ClearSims();
+            TopDownEditor.GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+            StaticField<List<MonoProtoFramework.GUI.GUIControlBanner>>(typeof(MonoProtoFramework.BaseGame), "Banners").Clear();
             // Volume ramps left running are timed by the disposed game's clock.
             StaticField<System.Collections.IList>(typeof(MonoProtoFramework.SoundManager), "ControlledSounds").Clear();
             Directory.SetCurrentDirectory(previousFolder);

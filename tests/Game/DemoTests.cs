@@ -151,44 +151,33 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
-                try
-                {
-                    driver.Frames(3);
-                    driver.Press(Keys.D);
-                    driver.Press(Keys.Space);
-                    driver.Press(Keys.Space);
-                    driver.Frames(240);
-                    ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
+                StartDemoAwake(driver);
+                ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
 
-                    LevelRegion region = new LevelRegion { LevelID = GameStatePlayGame.GetCurrentMapID(), Bounds = new Rectangle(father.moveComp.Location.Location + new Point(300, 0), new Point(200)) };
-                    SimOrder_GoToRegion walk = new SimOrder_GoToRegion(region);
-                    father.BrainOrders.PushTopOrder(walk);
-                    Assert.Same(walk, father.BrainOrders.GetTop());
-                    Assert.Equal(region.Bounds.Center, father.Destination);
-                    Assert.False(father.StopByPlayerTarget);
-                    walk.Cancel();
-                    Assert.True(father.StopByPlayerTarget);
-                    // A state that cannot go on cancels its order, as one with no free tile does.
-                    walk = new SimOrder_GoToRegion(region);
-                    father.BrainOrders.PushTopOrder(walk);
-                    ((SimpleSimOrderStateBase)walk.StateMachine.CurrentState).Cancel();
-                    Assert.NotSame(walk, father.BrainOrders.GetTop());
+                LevelRegion region = new LevelRegion { LevelID = GameStatePlayGame.GetCurrentMapID(), Bounds = new Rectangle(father.moveComp.Location.Location + new Point(300, 0), new Point(200)) };
+                SimOrder_GoToRegion walk = new SimOrder_GoToRegion(region);
+                father.BrainOrders.PushTopOrder(walk);
+                Assert.Same(walk, father.BrainOrders.GetTop());
+                Assert.Equal(region.Bounds.Center, father.Destination);
+                Assert.False(father.StopByPlayerTarget);
+                walk.Cancel();
+                Assert.True(father.StopByPlayerTarget);
+                // A state that cannot go on cancels its order, as one with no free tile does.
+                walk = new SimOrder_GoToRegion(region);
+                father.BrainOrders.PushTopOrder(walk);
+                ((SimpleSimOrderStateBase)walk.StateMachine.CurrentState).Cancel();
+                Assert.NotSame(walk, father.BrainOrders.GetTop());
 
-                    // A bed of his home, put down beside him.
-                    InteractableObject bed = new InteractableObject { type = InteractType.Bed, HomeID = father.AssociatedHome, Location = new Rectangle(father.moveComp.Location.Location + new Point(0, 200), new Point(128)) };
-                    GameStatePlayGame.currentMap.GameObjects.Add(bed);
-                    SimOrder_BabyAwake awake = new SimOrder_BabyAwake();
-                    father.BrainOrders.PushTopOrder(awake);
-                    driver.Frames(1);
-                    Assert.True(bed.IsSimOccupying(father));
-                    awake.Cancel();
-                    GameStatePlayGame.currentMap.GameObjects.Remove(bed);
-                    Assert.False(bed.Occupied);
-                }
-                finally
-                {
-                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
-                }
+                // A bed of his home, put down beside him.
+                InteractableObject bed = new InteractableObject { type = InteractType.Bed, HomeID = father.AssociatedHome, Location = new Rectangle(father.moveComp.Location.Location + new Point(0, 200), new Point(128)) };
+                GameStatePlayGame.currentMap.GameObjects.Add(bed);
+                SimOrder_BabyAwake awake = new SimOrder_BabyAwake();
+                father.BrainOrders.PushTopOrder(awake);
+                driver.Frames(1);
+                Assert.True(bed.IsSimOccupying(father));
+                awake.Cancel();
+                GameStatePlayGame.currentMap.GameObjects.Remove(bed);
+                Assert.False(bed.Occupied);
             }
         }
 
@@ -203,55 +192,40 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
-                try
-                {
-                    driver.Frames(3);
-                    driver.Press(Keys.D);
-                    driver.Press(Keys.Space);
-                    driver.Press(Keys.Space);
-                    driver.Frames(240);
-                    Assert.False(GameStatePlayGame.player.sleeping);
-                    TopDownMap map = GameStatePlayGame.currentMap;
-                    MovementComponent movement = GameStatePlayGame.player.MovementComp;
-                    int size = map.actualTileSize;
-                    List<Keys> keys = StaticField<List<Keys>>(typeof(Keyboard), "_keys");
+                StartDemoAwake(driver);
+                TopDownMap map = GameStatePlayGame.currentMap;
+                MovementComponent movement = GameStatePlayGame.player.MovementComp;
+                int size = map.actualTileSize;
+                List<Keys> keys = StaticField<List<Keys>>(typeof(Keyboard), "_keys");
 
-                    movement.SetPosition(movement.Location.X, map.MapHeight * size - movement.Location.Height);
-                    keys.Add(Keys.S);
-                    driver.Frames(10);
-                    keys.Clear();
-                    driver.Frames(2);
-                    Assert.Equal(map.MapHeight * size, movement.Location.Bottom);
+                movement.SetPosition(movement.Location.X, map.MapHeight * size - movement.Location.Height);
+                keys.Add(Keys.S);
+                driver.Frames(10);
+                keys.Clear();
+                driver.Frames(2);
+                Assert.Equal(map.MapHeight * size, movement.Location.Bottom);
 
-                    // A free cell with a fully blocked one left of it and no object's collision
-                    // near; the footprint is put in the middle of its row, 3 px right of the wall.
-                    int depth = movement.playerLayerDepth;
-                    Point cell = (from y in Enumerable.Range(0, map.MapHeight)
-                                  from x in Enumerable.Range(1, map.MapWidth - 1)
-                                  where map.layerDepthCollision[y, x - 1, depth] == 0 && map.layerDepthCollision[y, x, depth] == -1
-                                      && !map.GameObjects.Any(obj => obj.collisionComp != null && obj.collisionComp.collision.Intersects(new Rectangle((x - 1) * size, y * size, 2 * size, size)))
-                                  select new Point(x, y)).First();
-                    Rectangle foot = movement.RelativeCollision;
-                    movement.SetPosition(cell.X * size + 3 - foot.X, cell.Y * size + (size - foot.Height) / 2 - foot.Y);
-                    int left = movement.Collision.Left;
-                    keys.Add(Keys.A);
-                    for (int i = 0; i < 20; i++)
-                    {
-                        driver.Frames(1);
-                        Assert.True(movement.Collision.Left <= left, $"stepped back right from {left} to {movement.Collision.Left}");
-                        left = movement.Collision.Left;
-                    }
-                    keys.Clear();
-                    driver.Frames(2);
-                    Assert.Equal(cell.X * size, movement.Collision.Left);
-                }
-                finally
+                // A free cell with a fully blocked one left of it and no object's collision
+                // near; the footprint is put in the middle of its row, 3 px right of the wall.
+                int depth = movement.playerLayerDepth;
+                Point cell = (from y in Enumerable.Range(0, map.MapHeight)
+                              from x in Enumerable.Range(1, map.MapWidth - 1)
+                              where map.layerDepthCollision[y, x - 1, depth] == 0 && map.layerDepthCollision[y, x, depth] == -1
+                                  && !map.GameObjects.Any(obj => obj.collisionComp != null && obj.collisionComp.collision.Intersects(new Rectangle((x - 1) * size, y * size, 2 * size, size)))
+                              select new Point(x, y)).First();
+                Rectangle foot = movement.RelativeCollision;
+                movement.SetPosition(cell.X * size + 3 - foot.X, cell.Y * size + (size - foot.Height) / 2 - foot.Y);
+                int left = movement.Collision.Left;
+                keys.Add(Keys.A);
+                for (int i = 0; i < 20; i++)
                 {
-                    // The level's objects stay remembered in a static list that only the game's
-                    // own restart clears; cleared, the next game in this process makes its own
-                    // (and its pond spawns fish again).
-                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
+                    driver.Frames(1);
+                    Assert.True(movement.Collision.Left <= left, $"stepped back right from {left} to {movement.Collision.Left}");
+                    left = movement.Collision.Left;
                 }
+                keys.Clear();
+                driver.Frames(2);
+                Assert.Equal(cell.X * size, movement.Collision.Left);
             }
         }
 
@@ -264,22 +238,15 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
-                try
-                {
-                    driver.Frames(3);
-                    driver.Press(Keys.D);
-                    for (int i = 0; i < 3; i++)
-                        GameStatePlayGame.player.ptm.GameTasks.Add(new GameTask(new NoticeboardCombatComboTask { DungeonType = TopDownEditor.Combat.CombatDungeonType.Simplewood, CombosNeeded = 3 }));
-                    TopDownEditor.Combat.Combat combat = new TopDownEditor.Combat.Combat { DungeonType = TopDownEditor.Combat.CombatDungeonType.Simplewood };
-                    combat.UI.Create();
+                driver.Frames(3);
+                driver.Press(Keys.D);
+                for (int i = 0; i < 3; i++)
+                    GameStatePlayGame.player.ptm.GameTasks.Add(new GameTask(new NoticeboardCombatComboTask { DungeonType = TopDownEditor.Combat.CombatDungeonType.Simplewood, CombosNeeded = 3 }));
+                TopDownEditor.Combat.Combat combat = new TopDownEditor.Combat.Combat { DungeonType = TopDownEditor.Combat.CombatDungeonType.Simplewood };
+                combat.UI.Create();
 
-                    MonoProtoFramework.NewUI.UIElementBase root = Field<MonoProtoFramework.NewUI.UIElementBase>(combat.UI, "overlayRoot");
-                    Assert.Equal(new[] { 54, 116, 178 }, root.children.OfType<TopDownEditor.Combat.UI.Task>().Select(row => row.Offset.Y));
-                }
-                finally
-                {
-                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
-                }
+                MonoProtoFramework.NewUI.UIElementBase root = Field<MonoProtoFramework.NewUI.UIElementBase>(combat.UI, "overlayRoot");
+                Assert.Equal(new[] { 54, 116, 178 }, root.children.OfType<TopDownEditor.Combat.UI.Task>().Select(row => row.Offset.Y));
             }
         }
 
@@ -351,29 +318,19 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
-                try
-                {
-                    StartDemoAwake(driver);
-                    ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
-                    TopDownEditor.NewUI.Screens.NPCInteract.SetSim(father, false, true, true, false, false);
-                    driver.Frames(30);
-                    TopDownEditor.NewUI.Screens.NPCInteract menu = TopDownEditor.NewUI.Screens.NPCInteract.npcInteract;
-                    // The first key puts the cursor on the menu.
-                    driver.Press(Keys.Up);
-                    driver.Press(Keys.Down);
-                    Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Close, menu.Selected.Mode);
-                    driver.Press(Keys.Left);
-                    Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Talk, menu.Selected.Mode);
-                    driver.Press(Keys.Up);
-                    Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Gift, menu.Selected.Mode);
-                }
-                finally
-                {
-                    // The demo's text has none of these lines: the "not found" banners stay in a
-                    // static list, which the next game in this process would show, so it is cleared.
-                    StaticField<List<GUIControlBanner>>(typeof(BaseGame), "Banners").Clear();
-                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
-                }
+                StartDemoAwake(driver);
+                ScriptSim_NPC father = (ScriptSim_NPC)SimManager.PermanentSims.Find(sim => sim.Name == "Father");
+                TopDownEditor.NewUI.Screens.NPCInteract.SetSim(father, false, true, true, false, false);
+                driver.Frames(30);
+                TopDownEditor.NewUI.Screens.NPCInteract menu = TopDownEditor.NewUI.Screens.NPCInteract.npcInteract;
+                // The first key puts the cursor on the menu.
+                driver.Press(Keys.Up);
+                driver.Press(Keys.Down);
+                Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Close, menu.Selected.Mode);
+                driver.Press(Keys.Left);
+                Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Talk, menu.Selected.Mode);
+                driver.Press(Keys.Up);
+                Assert.Equal(TopDownEditor.NewUI.Screens.NPCInteract.Option.Modes.Gift, menu.Selected.Mode);
             }
         }
 
@@ -485,7 +442,6 @@ namespace Tests.GameProgram
                 finally
                 {
                     SkillTreeManager.SkillTreesLookup.Remove(900);
-                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
                 }
             }
         }
@@ -499,25 +455,15 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
-                try
-                {
-                    StartDemoAwake(driver);
-                    Shop shop = new Shop { typeOfShop = ShopType.Apothecary, LevelID = GameStatePlayGame.GetCurrentMapID(), HomeID = 900 };
-                    GameStatePlayGame.currentMap.shopsInLevel.Add(new ShopLevelData { ShopID = 900 });
-                    GameStatePlayGame.saveData.SavedShops.Add(shop);
-                    TopDownEditor.NewUI.Apothecary.CustomerChat chat = new TopDownEditor.NewUI.Apothecary.CustomerChat(
-                        MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot(), shop, new CustomerOrder { patientType = PatientType.SHELF }, null);
-                    chat.Placebo();
-                    typeof(TopDownEditor.NewUI.Apothecary.CustomerChat).GetMethod("Dismiss", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(chat, null);
-                    Assert.Null(shop.ShopData.currentlyServingOrder);
-                }
-                finally
-                {
-                    // The demo's text has none of these lines: the "not found" banners stay in a
-                    // static list, which the next game in this process would show, so it is cleared.
-                    StaticField<List<GUIControlBanner>>(typeof(BaseGame), "Banners").Clear();
-                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
-                }
+                StartDemoAwake(driver);
+                Shop shop = new Shop { typeOfShop = ShopType.Apothecary, LevelID = GameStatePlayGame.GetCurrentMapID(), HomeID = 900 };
+                GameStatePlayGame.currentMap.shopsInLevel.Add(new ShopLevelData { ShopID = 900 });
+                GameStatePlayGame.saveData.SavedShops.Add(shop);
+                TopDownEditor.NewUI.Apothecary.CustomerChat chat = new TopDownEditor.NewUI.Apothecary.CustomerChat(
+                    MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot(), shop, new CustomerOrder { patientType = PatientType.SHELF }, null);
+                chat.Placebo();
+                typeof(TopDownEditor.NewUI.Apothecary.CustomerChat).GetMethod("Dismiss", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(chat, null);
+                Assert.Null(shop.ShopData.currentlyServingOrder);
             }
         }
 
@@ -530,24 +476,17 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
-                try
-                {
-                    StartDemoAwake(driver);
-                    PickupableObject carrot = LootManager.GetNewPickupableBasedOnID(ItemLookup.Carrot, 1);
-                    GameStatePlayGame.player.Inventory.Add(carrot, true);
-                    int carrots = GameStatePlayGame.player.Inventory.GetItemIDCount(ItemLookup.Carrot);
-                    MonoProtoFramework.NewUI.UIRoot root = MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot();
-                    TopDownEditor.NewUI.Inventory.SelectedItem empty = new TopDownEditor.NewUI.Inventory.SelectedItem(root, new Rectangle(0, 0, 32, 32), 0, null, false);
-                    TopDownEditor.NewUI.Inventory.SelectedItem filled = new TopDownEditor.NewUI.Inventory.SelectedItem(root, new Rectangle(32, 0, 32, 32), 1, null, false);
-                    filled.SetPickupableObject(carrot, false);
-                    TopDownEditor.NewUI.Cooking.CookingManager.SetIngredients(new List<TopDownEditor.NewUI.Inventory.SelectedItem> { empty, filled }, new TopDownEditor.NewUI.Inventory.SelectedItem[0], 0);
-                    Assert.Equal((int)ItemLookup.Carrot, Assert.Single(TopDownEditor.NewUI.Cooking.CookingManager.Ingredients).UniqueID);
-                    Assert.Equal(carrots - 1, GameStatePlayGame.player.Inventory.GetItemIDCount(ItemLookup.Carrot));
-                }
-                finally
-                {
-                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
-                }
+                StartDemoAwake(driver);
+                PickupableObject carrot = LootManager.GetNewPickupableBasedOnID(ItemLookup.Carrot, 1);
+                GameStatePlayGame.player.Inventory.Add(carrot, true);
+                int carrots = GameStatePlayGame.player.Inventory.GetItemIDCount(ItemLookup.Carrot);
+                MonoProtoFramework.NewUI.UIRoot root = MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot();
+                TopDownEditor.NewUI.Inventory.SelectedItem empty = new TopDownEditor.NewUI.Inventory.SelectedItem(root, new Rectangle(0, 0, 32, 32), 0, null, false);
+                TopDownEditor.NewUI.Inventory.SelectedItem filled = new TopDownEditor.NewUI.Inventory.SelectedItem(root, new Rectangle(32, 0, 32, 32), 1, null, false);
+                filled.SetPickupableObject(carrot, false);
+                TopDownEditor.NewUI.Cooking.CookingManager.SetIngredients(new List<TopDownEditor.NewUI.Inventory.SelectedItem> { empty, filled }, new TopDownEditor.NewUI.Inventory.SelectedItem[0], 0);
+                Assert.Equal((int)ItemLookup.Carrot, Assert.Single(TopDownEditor.NewUI.Cooking.CookingManager.Ingredients).UniqueID);
+                Assert.Equal(carrots - 1, GameStatePlayGame.player.Inventory.GetItemIDCount(ItemLookup.Carrot));
             }
         }
 
@@ -560,20 +499,13 @@ namespace Tests.GameProgram
         {
             using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
             {
-                try
-                {
-                    StartDemoAwake(driver);
-                    MonoProtoFramework.NewUI.UIRoot root = MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot();
-                    TopDownEditor.NewUI.UI_ObjectGrid grid = new TopDownEditor.NewUI.UI_ObjectGrid(root, new Point(156), new Point(5, 5), TopDownEditor.NewUI.UIPickupableObject.Features.None, null, new List<PickupableObject>());
-                    TopDownEditor.NewUI.Inventory.RatingFilter filter = new TopDownEditor.NewUI.Inventory.RatingFilter(root, Point.Zero, grid);
-                    driver.Frames(2);
-                    Field<MonoProtoFramework.NewUI.UIFeature_Pressable[]>(filter, "starHovers")[3].InvokeClicked();
-                    Assert.Equal(TopDownEditor.NewUI.UI_ObjectGrid.StarFilters.Three, grid.StarFilter);
-                }
-                finally
-                {
-                    GameStatePlayGame.RememberedGameObjectsPerLevel.Clear();
-                }
+                StartDemoAwake(driver);
+                MonoProtoFramework.NewUI.UIRoot root = MonoProtoFramework.NewUI.UIManagerBase.Instance.AddNewRoot();
+                TopDownEditor.NewUI.UI_ObjectGrid grid = new TopDownEditor.NewUI.UI_ObjectGrid(root, new Point(156), new Point(5, 5), TopDownEditor.NewUI.UIPickupableObject.Features.None, null, new List<PickupableObject>());
+                TopDownEditor.NewUI.Inventory.RatingFilter filter = new TopDownEditor.NewUI.Inventory.RatingFilter(root, Point.Zero, grid);
+                driver.Frames(2);
+                Field<MonoProtoFramework.NewUI.UIFeature_Pressable[]>(filter, "starHovers")[3].InvokeClicked();
+                Assert.Equal(TopDownEditor.NewUI.UI_ObjectGrid.StarFilters.Three, grid.StarFilter);
             }
         }
     }

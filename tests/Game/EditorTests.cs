@@ -198,9 +198,7 @@ namespace Tests.GameProgram
                 // tree_editor opens the tree editor; a name typed into New Tree Name and Add Tree
                 // clicked twice adds one tree.
                 driver.Press(Keys.OemTilde);
-                driver.Type("tree");
-                driver.Press(Keys.LeftShift, Keys.OemMinus);
-                driver.Type("editor");
+                driver.Type("tree_editor");
                 driver.Press(Keys.Enter);
                 driver.Frames(5);
                 AIEditorStateChooseTree chooser = (AIEditorStateChooseTree)Assert.IsType<Editor_AI>(editorMode.GetValue(null)).States[AIEditorStateType.ChooseTree];
@@ -273,9 +271,7 @@ namespace Tests.GameProgram
                 // The trigger file holds none: New adds one, with no description, and opens its
                 // properties, where Delete removes it again.
                 driver.Press(Keys.OemTilde);
-                driver.Type("editor");
-                driver.Press(Keys.LeftShift, Keys.OemMinus);
-                driver.Type("noticeboard");
+                driver.Type("editor_noticeboard");
                 driver.Press(Keys.Enter);
                 driver.Frames(5);
                 Editor_NoticeboardTaskEditor noticeboard = Assert.IsType<Editor_NoticeboardTaskEditor>(editorMode.GetValue(null));
