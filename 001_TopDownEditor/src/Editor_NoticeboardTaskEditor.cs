@@ -1104,8 +1104,7 @@ namespace TopDownEditor
 				if (BaseGame.WasKeyPressed_Old(Keys.D, false) && BaseGame.IsCtrlDown(false) && this.currentPanel == Editor_NoticeboardTaskEditor.DisplayPanel.LIST && this.currentTaskTrigger != null && Environment.UserName == "EditorAdmin")
 				{
 					NoticeboardTaskTrigger trigger = new NoticeboardTaskTrigger(this.currentTaskTrigger);
-					// One past the highest UID in use, so it stays unique after deletions.
-					trigger.UID = NoticeboardTaskManager.taskTriggers.Max(t => t.UID) + 1;
+					trigger.UID = NoticeboardTaskManager.GetNewTriggerUID();
 					NoticeboardTaskManager.taskTriggers.Add(trigger);
 					BaseGame.AddBanner("Save and quit required otherwise the object data is edited in both instances", Color.Red);
 				}

@@ -37,8 +37,14 @@ namespace TopDownEditor
         }
 		internal static void AddNewTaskTrigger()
 		{
-			// One past the highest UID in use, so it stays unique after deletions.
-			taskTriggers.Add(new NoticeboardTaskTrigger() { Name = "NewTrigger", frequency = TriggerFrequency.Trigger_Can_Repeat, UID = taskTriggers.Count == 0 ? 0 : taskTriggers.Max(t => t.UID) + 1 });
+			taskTriggers.Add(new NoticeboardTaskTrigger() { Name = "NewTrigger", frequency = TriggerFrequency.Trigger_Can_Repeat, UID = GetNewTriggerUID() });
+		}
+		/// <summary>
+		/// One past the highest UID in use, so it stays unique after deletions.
+		/// </summary>
+		internal static int GetNewTriggerUID()
+		{
+			return taskTriggers.Count == 0 ? 0 : taskTriggers.Max(t => t.UID) + 1;
 		}
         public static void SaveTriggers()
         {
