@@ -1271,9 +1271,10 @@ namespace TopDownEditor
             using (StreamWriter stream = new StreamWriter(GetFile(MapName, Hidden)))
             {
                 stream.WriteLine(string.Format("Details,{0},{1},{2},{3}", MapName, MapWidth, MapHeight, MapDepthInfo()));
+                int highestLayerWithContent = Enumerable.Range(0, LayerCount).LastOrDefault(DoesLayerHaveContent, -1);
                 for (int layer = 0; layer < LayerCount; layer++)
                 {
-                    if (Enumerable.Range(layer, LayerCount - layer).Any(DoesLayerHaveContent))
+                    if (layer <= highestLayerWithContent)
                     {
                         for (int y = 0; y < MapHeight; y++)
                         {
