@@ -229,8 +229,8 @@ namespace MonoProtoFramework
                     growablePresetCounter.SetMax(GrowablePresetManager.presets.Count - 1);
                 growablePresetCounter.SetValue(masterItemEntryFromUID.GrowablePresetIdx);
                 costCounter.SetValue(masterItemEntryFromUID.Cost);
-                // This overwrites the star rating of every item shown, so the change is saved with
-                // the item files.
+                // This sets the star rating of every item shown to 1. The item files do not write
+                // star ratings and every catalogue entry holds 1, so nothing that is kept changes.
                 masterItemEntryFromUID.StarRating = 1;
                 listSwitchButton.SetName((LootManager.EAItems.Contains(masterItemEntryFromUID) ? "Take Out of EA" : "Put in EA"));
             }
