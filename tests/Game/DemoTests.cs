@@ -73,17 +73,21 @@ namespace Tests.GameProgram
                     }
                     Assert.Equal(4, GameStatePlayGame.CURRENT_DAY);
                 }
-
                 // The Father's intro: he is talked to, the rod he drops is picked up (its banner
-                // dismissed), then a fish of the pond in hand near him lifts the blockage and the
-                // clock runs into day 2.
-                father.SetText();
-                driver.Frames(2);
-                GameStatePlayGame.player.HandleSimplePickupableObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<SimplePickupableObject>().Single());
-                driver.Press(Keys.E);
-                Assert.True(GameStatePlayGame.player.buttonSlots.HasItem("Fishing Rod"));
-                GameStatePlayGame.player.HandlePickupObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<GameObject_Fish>().First().ConvertToPickup());
-                Assert.True(GameStatePlayGame.player.IsHolding("Fish"));
+                // dismissed), then a fish of the pond is taken in hand near him.
+                void PlayFathersIntro()
+                {
+                    father.SetText();
+                    driver.Frames(2);
+                    GameStatePlayGame.player.HandleSimplePickupableObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<SimplePickupableObject>().Single());
+                    driver.Press(Keys.E);
+                    Assert.True(GameStatePlayGame.player.buttonSlots.HasItem("Fishing Rod"));
+                    GameStatePlayGame.player.HandlePickupObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<GameObject_Fish>().First().ConvertToPickup());
+                    Assert.True(GameStatePlayGame.player.IsHolding("Fish"));
+                }
+
+                // His intro lifts the blockage and the clock runs into day 2.
+                PlayFathersIntro();
                 AssertNoDataMissing();
                 for (int i = 0; i < 600 && GameStatePlayGame.CURRENT_DAY == 1; i++)
                     driver.Frames(1);
@@ -131,11 +135,7 @@ namespace Tests.GameProgram
                 driver.Frames(30);
                 keys.Clear();
                 driver.Frames(2);
-                father.SetText();
-                driver.Frames(2);
-                GameStatePlayGame.player.HandleSimplePickupableObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<SimplePickupableObject>().Single());
-                driver.Press(Keys.E);
-                GameStatePlayGame.player.HandlePickupObject(GameStatePlayGame.currentMap.DynamicGameObjects.OfType<GameObject_Fish>().First().ConvertToPickup());
+                PlayFathersIntro();
                 RunToFathersIllness();
             }
         }
