@@ -179,6 +179,10 @@ namespace Tests
             StaticField<List<MonoProtoFramework.GUI.GUIControlBanner>>(typeof(MonoProtoFramework.BaseGame), "Banners").Clear();
             // Volume ramps left running are timed by the disposed game's clock.
             StaticField<System.Collections.IList>(typeof(MonoProtoFramework.SoundManager), "ControlledSounds").Clear();
+            // A debug editor closed in the disposed game leaves its return flags set, and the next
+            // game's editor would take them as its own return and move the camera.
+            MonoProtoFramework.BaseGame.returningFromEditorMode = false;
+            MonoProtoFramework.BaseGame.returningFromComboSpriteEditor = false;
             Directory.SetCurrentDirectory(previousFolder);
             Directory.Delete(root, true);
         }
