@@ -49,6 +49,45 @@ namespace Tests.Framework
             }
         }
 
+        /// <summary>
+        /// A screen with only a large multi-choice on it, updated and drawn as screens do their controls.
+        /// </summary>
+        private class ChoiceScreen : GameStateBase
+        {
+            public GUIControlMultiChoiceLarge Choice;
+
+            public override void Update(GameTime gameTime, BaseGame game) { Choice.Update(); }
+
+            public override void Draw(GameTime gameTime, BaseGame game) { Choice.Draw(game); }
+        }
+
+        /// <summary>
+        /// Six choices with room for three (200 wide less 10 and the two 32 pixel arrows leaves 126,
+        /// three 32 pixel choices 8 apart): the right arrow brings the fourth into the last slot, the
+        /// left arrow the first back into the first.
+        /// </summary>
+        [Fact]
+        public void LargeChoiceArrowsBringTheHiddenChoicesIntoView()
+        {
+            using (GameDriver driver = Start(false))
+            {
+                string[] letters = { "A", "B", "C", "D", "E", "F" };
+                GUIControlMultiChoiceLarge choice = new GUIControlMultiChoiceLarge(new Rectangle(100, 100, 200, 40), "Letters", letters,
+                    new System.Collections.Generic.List<Rectangle> { GUIControlBase.STAR, GUIControlBase.STAR, GUIControlBase.STAR, GUIControlBase.STAR, GUIControlBase.STAR, GUIControlBase.STAR }, 0, 32, 32, true, Color.White);
+                ((BaseGame)driver.Game).SetGameState(new ChoiceScreen { Choice = choice });
+                System.Collections.Generic.List<GUIControlButton> buttons = Field<System.Collections.Generic.List<GUIControlButton>>(choice, "buttons");
+                Point first = buttons[0].Location.Center, last = buttons[2].Location.Center;
+
+                driver.Click(Field<GUIControlButton>(choice, "rightbutton").Location.Center);
+                driver.Click(last);
+                Assert.Equal("D", choice.CurrentOption);
+
+                driver.Click(Field<GUIControlButton>(choice, "leftbutton").Location.Center);
+                driver.Click(first);
+                Assert.Equal("A", choice.CurrentOption);
+            }
+        }
+
         [Fact]
         public void DebugKeysOpenTheDebugTools()
         {

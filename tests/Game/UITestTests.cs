@@ -1,9 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoProtoFramework;
 using MonoProtoFramework.GameStates;
 using MonoProtoFramework.GUI;
+using MonoProtoFramework.NewUI;
 using TopDownEditor;
+using TopDownEditor.NewUI;
 using Xunit;
 using static Tests.GameDriver;
 
@@ -51,6 +55,27 @@ namespace Tests.GameProgram
                 driver.Click(new Point(410, 200));
                 Assert.InRange(scrollbar.PercentScrolled, 0.45f, 0.55f);
                 Assert.True(scrollbar.OffsetPixels < -400);
+            }
+        }
+
+        /// <summary>
+        /// Game1's table with a text column (as the stock order screen's "Order" column), filled with
+        /// the table's own text rows: a click on the header of the column it is sorted by flips it to
+        /// ascending, by text.
+        /// </summary>
+        [Fact]
+        public void TableHeaderClickSortsATextColumnByItsText()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                driver.Frames(3);
+                DataTable table = new DataTable(UIManagerBase.Instance.AddNewRoot(), new Rectangle(0, 0, 300, 200), new List<string> { "Order" },
+                    new List<DataTable.DataType> { DataTable.DataType.String }, true);
+                foreach (string order in new[] { "Order 10 from 2", "Order 10 from 3", "Arriving Day 2" })
+                    table.AddFakeRow(order);
+
+                Field<List<UIFeature_Pressable>>(table, "topPressables")[0].InvokeClicked();
+                Assert.Equal(new[] { "Arriving Day 2", "Order 10 from 2", "Order 10 from 3" }, Enumerable.Range(0, 3).Select(i => table.GetRow(i).data[0].StringValue));
             }
         }
     }

@@ -473,9 +473,9 @@ namespace TopDownEditor.NewUI
         public void ApplySort()
         {
             OrderBy orderBy = sortDirection ? OrderBy.Ascending : OrderBy.Descending;
-            // Item columns sort by name. All other columns sort by their numeric Value, including
-            // String cells.
-            SortType type = dataTypes[sortColumn] == DataType.PickupableObject ? SortType.String : SortType.Standard;
+            // Item and String columns sort by their text. All other columns sort by their numeric
+            // Value.
+            SortType type = dataTypes[sortColumn] == DataType.PickupableObject || dataTypes[sortColumn] == DataType.String ? SortType.String : SortType.Standard;
             rows.MergeSort(orderBy, StringCache.Get(sortColumn), type);
 
             // Rows are moved to their new order immediately. The target offset set elsewhere is

@@ -8,7 +8,7 @@ namespace MonoProtoFramework.GUI
 {
     /// <summary>
     /// Row of picture buttons, one per choice; the selected one is kept inactive, and optional left
-    /// and right arrows track displayindex.
+    /// and right arrows move displayindex, the first choice shown.
     /// </summary>
     public class GUIControlMultiChoiceLarge : GUIControlBase
     {
@@ -208,9 +208,9 @@ namespace MonoProtoFramework.GUI
             int i = 0;
             foreach (GUIControlButton button in buttons)
             {
-                // Every button is repositioned here, including those that started hidden with an
-                // empty rectangle.
-                button.UpdateLocation(startx + (OptionWidth + optiongap) * i, y);
+                // Every button is repositioned here, including those hidden with an empty
+                // rectangle; the shown ones count their slots from displayindex.
+                button.UpdateLocation(startx + (OptionWidth + optiongap) * (i - displayindex), y);
                 i++;
             }
 
@@ -259,10 +259,11 @@ namespace MonoProtoFramework.GUI
 
         void HandleLeftOptionEvent(object sender)
         {
-            // The arrows move displayindex, not the selected index.
+            // The arrows move displayindex, not the selected index, and the shown buttons with it.
             if (displayindex > 0)
             {
                 displayindex--;
+                ShowFromDisplayIndex(buttons[displayindex + 1].Location);
             }
             if (displayindex == 0)
             {
@@ -277,12 +278,26 @@ namespace MonoProtoFramework.GUI
             if (displayindex < options.Length - 1)
             {
                 displayindex++;
+                ShowFromDisplayIndex(buttons[displayindex - 1].Location);
             }
             if (displayindex == options.Length - 1)
             {
                 rightbutton.Active = false;
             }
             leftbutton.Active = true;
+        }
+
+        /// <summary>
+        /// Lays the optionsonscreen buttons from displayindex on into the slots, the first slot being
+        /// firstslot (where the first shown button was), and gives the others an empty rectangle.
+        /// </summary>
+        void ShowFromDisplayIndex(Rectangle firstslot)
+        {
+            for (int i = 0; i < buttons.Count; i++)
+            {
+                bool shown = i >= displayindex && i < displayindex + optionsonscreen;
+                buttons[i].UpdatePosition(shown ? new Rectangle(firstslot.X + (OptionWidth + OptionWidth / 4) * (i - displayindex), firstslot.Y, firstslot.Width, firstslot.Height) : Rectangle.Empty);
+            }
         }
 
         void HandleChoiceClickEvent(object sender)
