@@ -882,9 +882,9 @@ namespace TopDownEditor
         #region Collision Map
         /// <summary>
         /// Looks for a random water tile near a location that is itself water, checking layers 0 to
-        /// 2. It makes up to 10 tries within -5 to 4 tiles on each axis. A hit returns the tile
-        /// centre jittered by -10 to 9 pixels. If nothing is found, or the result is exactly (0,
-        /// 0), the input location is returned.
+        /// 2. It makes up to 10 tries within -5 to 4 tiles on each axis; a try off the map finds no
+        /// water. A hit returns the tile centre jittered by -10 to 9 pixels. If nothing is found,
+        /// or the result is exactly (0, 0), the input location is returned.
         /// </summary>
         internal Point GetNearbyWaterTileLocationToGoTo(Point location)
         {
@@ -897,9 +897,9 @@ namespace TopDownEditor
                     Point foundPoint = new Point(tilePoint.X + BaseGame.randgenerator.Next(-5, 5),
                         tilePoint.Y + BaseGame.randgenerator.Next(-5, 5));
 
-                    if (IsWaterTile(grid[foundPoint.Y, foundPoint.X, 1]) ||
+                    if (IsTileValid(foundPoint) && (IsWaterTile(grid[foundPoint.Y, foundPoint.X, 1]) ||
                         IsWaterTile(grid[foundPoint.Y, foundPoint.X, 2]) ||
-                        IsWaterTile(grid[foundPoint.Y, foundPoint.X, 0])
+                        IsWaterTile(grid[foundPoint.Y, foundPoint.X, 0]))
                         )
                     {
                         toReturn.X = foundPoint.X * this.actualTileSize + (this.actualTileSize / 2) + BaseGame.randgenerator.Next(-10, 10);

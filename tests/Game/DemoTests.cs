@@ -230,6 +230,32 @@ namespace Tests.GameProgram
         }
 
         /// <summary>
+        /// A fish in a pond in the map's top-left corner (3 by 3 water tiles) looks for a nearby
+        /// water tile as it does when it swims off: tries that land off the map find no water (they
+        /// threw IndexOutOfRangeException), so it always goes to a place in the pond.
+        /// </summary>
+        [Fact]
+        public void FishInAPondInTheMapsCornerSwimsToAPlaceInThePond()
+        {
+            using (GameDriver driver = new GameDriver(ProjectFolder("001_TopDownEditor"), true, () => new Game1()))
+            {
+                driver.Frames(3);
+                driver.Press(Keys.D);
+                TopDownMap map = GameStatePlayGame.currentMap;
+                int size = map.actualTileSize;
+                for (int y = 0; y < 3; y++)
+                    for (int x = 0; x < 3; x++)
+                        map.grid[y, x, 0].tileID = StaticField<int>(typeof(TopDownMap), "WATER_TILE");
+                for (int i = 0; i < 20; i++)
+                {
+                    Point destination = map.GetNearbyWaterTileLocationToGoTo(new Point(size / 2, size / 2));
+                    Assert.InRange(destination.X, 0, 3 * size - 1);
+                    Assert.InRange(destination.Y, 0, 3 * size - 1);
+                }
+            }
+        }
+
+        /// <summary>
         /// The combat banner's task rows, one for each of the player's three combo tasks in the
         /// dungeon: each row (58 px high) starts 4 px below the one above it.
         /// </summary>
