@@ -1216,11 +1216,14 @@ namespace TopDownEditor
 					}
 					trigger.AreConditionsMet(0, new HashSet<int>(), false);
 					NoticeboardTask sampleTask = trigger.CreateTask(0, -1);
-					// Assumes CreateTask returns a task for every exported trigger; unlike
-					// Generate there is no null check here.
-					row = row + "\t" + sampleTask.GetNoticeboardText();
-					row = row + "\t" + sampleTask.GetDisplayDescription();
-					row = row + "\t" + sampleTask.GetRewardText();
+					// A trigger that makes no task (as in Generate) keeps its row without the
+					// sample columns.
+					if (sampleTask != null)
+					{
+						row = row + "\t" + sampleTask.GetNoticeboardText();
+						row = row + "\t" + sampleTask.GetDisplayDescription();
+						row = row + "\t" + sampleTask.GetRewardText();
+					}
 					// Line breaks are stripped from each row so that one trigger stays on one row
 					// when pasted into a spreadsheet.
 					export.Append(row.Replace("\r\n", "").Replace("\n", "") + "\n");

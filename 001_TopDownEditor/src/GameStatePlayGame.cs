@@ -803,6 +803,7 @@ namespace TopDownEditor
         internal void EditorPreviewShutdown()
         {
             ambient.Stop();
+            nightAmbient?.Stop();
             player.minigame.Deactivate();
             SimManager.ClearSims();
         }

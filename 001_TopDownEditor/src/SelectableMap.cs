@@ -202,6 +202,8 @@ namespace TopDownEditor
                 if (AssociatedMap != null) AssociatedMap.MapName = newName;
             }
             LevelName = newName;
+            foreach (var link in LevelLinks)
+                link.StartLevel = newName;
         }
 
         internal ScriptObject_LevelExit AddLevelLink()

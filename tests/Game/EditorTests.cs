@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework;
 using TopDownEditor;
@@ -22,7 +23,8 @@ namespace Tests.GameProgram
         /// Each editing mode shows its panel; a tile painted from the tile panel on layer 1, over
         /// an empty layer 0, and a marker placed from the object panel are saved with Ctrl+S and
         /// are there, on their layer, when the editor is opened again; the preview walks the player
-        /// and ends; console commands open their editors.
+        /// and ends, and ending a night preview stops the night loop; console commands open their
+        /// editors.
         /// Edge cases of the tools do nothing rather than fail: a tile pasted with the pointer
         /// below the map (then back on it), the pointer on the map's bottom edge, the object brush
         /// stepped onto a tag no sprite has and through that empty
@@ -133,6 +135,15 @@ namespace Tests.GameProgram
                 Assert.Equal(overlays, BaseGame.uiManager.Overlays.Count());
                 driver.Press(Keys.F7);
                 Assert.Empty(BaseGame.uiManager.Overlays);
+
+                // In Preview mode (Ctrl+7) the preview starts at the time panel's hour, 0, a night
+                // hour, so the night loop plays; F7 ends the preview and stops it.
+                driver.Press(Keys.LeftControl, Keys.D7);
+                driver.Press(Keys.F7);
+                Assert.Equal(SoundState.Playing, GameStatePlayGame.nightAmbient.State);
+                driver.Press(Keys.F7);
+                Assert.Equal(SoundState.Stopped, GameStatePlayGame.nightAmbient.State);
+                driver.Press(Keys.LeftControl, Keys.D4);
 
                 // Commands typed into the console (backquote) open their editors, which draw, and
                 // Escape closes each back to the level editor.
@@ -253,7 +264,8 @@ namespace Tests.GameProgram
         /// <summary>
         /// Editors opened from the level editor show and keep their data: the noticeboard task
         /// editor adds a trigger and shows its properties, and with no triggers the wheel over its
-        /// list scrolls nowhere, and a new trigger takes a UID no other holds; the item editor (=) shows a recipe's result item in its counter
+        /// list scrolls nowhere, a new trigger takes a UID no other holds, and F7 copies a row for
+        /// a trigger that makes no task; the item editor (=) shows a recipe's result item in its counter
         /// after a seed was shown; the sequence editor puts each sequence right below the one
         /// before by that one's display height, so a click on its +/- folds it.
         /// </summary>
@@ -293,6 +305,13 @@ namespace Tests.GameProgram
                 driver.Click(Field<MonoProtoFramework.GUI.GUIControlButton>(noticeboard, "newButton").Location.Center);
                 Assert.Equal(new[] { 1, 2 }, NoticeboardTaskManager.taskTriggers.Select(trigger => trigger.UID));
                 driver.Click(Field<MonoProtoFramework.GUI.GUIControlButton>(noticeboard, "deleteTask").Location.Center);
+                // F7 copies one row a trigger, also for a big request with no details, which
+                // makes no sample task.
+                NoticeboardTaskTrigger empty = new NoticeboardTaskTrigger { Name = "Empty", UID = 3, taskType = TriggerTaskType.Big_Request };
+                NoticeboardTaskManager.taskTriggers.Add(empty);
+                driver.Press(Keys.F7);
+                Assert.Contains("Empty\tBig_Request\tFalse\tFalse\t\n", GameStateEnterName.clipboardThing.GetClipboardContents());
+                NoticeboardTaskManager.taskTriggers.Remove(empty);
                 driver.Press(Keys.Escape);
                 Assert.Null(editorMode.GetValue(null));
 
