@@ -80,12 +80,12 @@ namespace TopDownEditor
             if (!Active)
             {
                 // check for mouse proximity
-                bool interact = SlotMappingLight.CanUseDarkLight && GameStatePlayGame.player.HasLanternAndDarklightOn() && _parent.IsOnScreen() && BaseGame.LastUsedController
+                bool interact = SlotMappingLight.CanUseDarkLight && GameStatePlayGame.player.HasLanternAndDarklightOn() && _parent.IsOnScreen() && (BaseGame.LastUsedController
                     ? GameStatePlayGame.player.IsLanternFocusedAtPoint(_parent.Location.Center.ToVector2(), false)
-                    : GameStatePlayGame.player.IsLanternIntersecting(_parent) && InteractableObject.OnFocusPoint;
-                // The ternary binds looser than &&, so all four light conditions choose the
-                // focused-point test; if any fails, the intersect-and-focus-point test is used
-                // instead.
+                    : GameStatePlayGame.player.IsLanternIntersecting(_parent) && InteractableObject.OnFocusPoint);
+                // The darklight, lantern and on-screen conditions are always needed; the last used
+                // controller only picks the focused-point test over the intersect-and-focus-point
+                // test.
                 if (interact)
                 {
                     // Before the sandbox has been entered, portals only react on map 6; elsewhere

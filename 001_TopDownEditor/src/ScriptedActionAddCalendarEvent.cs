@@ -25,11 +25,15 @@ namespace TopDownEditor
         public ScriptedActionAddCalendarEvent(string line)
         {
             string[] data = line.Split(':');
-            // Only day, season and name come from the text form. levelID and eventType keep their
-            // defaults.
+            // levelID and eventType keep their defaults when an older save form leaves them out.
             this.day = UtilityFunctions.ParseInt(data[0]);
             this.season = UtilityFunctions.ParseInt(data[1]);
             this.Name = data[2];
+            if (data.Length > 4)
+            {
+                this.levelID = UtilityFunctions.ParseInt(data[3]);
+                this.eventType = (CalendarEventType)UtilityFunctions.ParseInt(data[4]);
+            }
         }
         public override void DoStuff(int uid)
         {
@@ -40,7 +44,7 @@ namespace TopDownEditor
         }
         public override string GetSaveInfo()
         {
-            return ID + ":" + day + ":" + season + ":" + Name;
+            return ID + ":" + day + ":" + season + ":" + Name + ":" + levelID + ":" + ((int)eventType);
         }
         public override string GetDetails()
         {

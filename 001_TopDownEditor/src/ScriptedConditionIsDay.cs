@@ -19,12 +19,13 @@ namespace TopDownEditor
 
         public ScriptedConditionIsDay(string line)
         {
-            // Only day, season and year are parsed; IncludeDaysAfter is not in the save string, so
-            // it always reloads as false.
+            // IncludeDaysAfter is read as "T" from a fourth part; older saves without it read as false.
             string[] parts = line.Split(new char[] { ':' });
             Day = UtilityFunctions.ParseInt(parts[0]);
             Season = UtilityFunctions.ParseInt(parts[1]);
             Year = UtilityFunctions.ParseInt(parts[2]);
+            if (parts.Length > 3)
+                IncludeDaysAfter = parts[3] == "T";
         }
 
         public ScriptedConditionIsDay(int day, int season = 0, int year = 0, bool includefuturedays = false)
@@ -71,8 +72,7 @@ namespace TopDownEditor
 
         internal override string GetSaveInfo()
         {
-            // IncludeDaysAfter is not written here.
-            return ID + ":" + Day + ":" + Season + ":" + Year;
+            return ID + ":" + Day + ":" + Season + ":" + Year + ":" + (IncludeDaysAfter ? "T" : "F");
         }
 
         internal string GetYear()

@@ -408,9 +408,9 @@ namespace TopDownEditor
 
         internal void Update(int time)
         {
-            // On the last tick the weather goes back to default rather than applying this event's
-            // values.
-            if (IsLastFrame(time))
+            // On the last tick the weather goes back to default when RevertToDefaultOnEnd is set;
+            // otherwise this event's values are applied as on any other tick.
+            if (IsLastFrame(time) && RevertToDefaultOnEnd)
             {
                 GameStatePlayGame.Weather.SnapToDefault();
             }

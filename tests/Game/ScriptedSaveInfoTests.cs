@@ -31,5 +31,25 @@ namespace Tests.GameProgram
             Assert.Equal((int)NPCLookup.Lucy_Arrows, set.NPC_ID);
             Assert.Equal((int)NPCRoutineOverride.LucyArrowsHenge, set.ROUTINE_ID);
         }
+
+        [Fact]
+        public void DayConditionKeepsItsIncludeDaysAfterFlag()
+        {
+            string saved = new ScriptedConditionIsDay(14, 2, 7, true).GetSaveInfo();
+            ScriptedConditionIsDay read = Assert.IsType<ScriptedConditionIsDay>(ScriptedSequenceManager.GetConditionToAdd(saved));
+            Assert.True(read.IncludeDaysAfter);
+            // A line saved before the flag was written still reads, with the flag off.
+            Assert.False(((ScriptedConditionIsDay)ScriptedSequenceManager.GetConditionToAdd("IS_DAY:14:2:7")).IncludeDaysAfter);
+        }
+
+        [Fact]
+        public void CalendarEventActionKeepsItsLevelAndEventType()
+        {
+            string saved = new ScriptedActionAddCalendarEvent(6, 2, "Pig Market", 14, CalendarEventType.PIG_AUCTION).GetSaveInfo();
+            ScriptedActionAddCalendarEvent read = Assert.IsType<ScriptedActionAddCalendarEvent>(ScriptedSequenceManager.GetActionToAdd(saved));
+            Assert.Equal(14, read.levelID);
+            Assert.Equal(CalendarEventType.PIG_AUCTION, read.eventType);
+            Assert.Equal("Pig Market", read.Name);
+        }
     }
 }
