@@ -59,9 +59,9 @@ namespace Tests.GameProgram
         }
 
         /// <summary>
-        /// Game1's table with a text column (as the stock order screen's "Order" column), filled with
-        /// the table's own text rows: a click on the header of the column it is sorted by flips it to
-        /// ascending, by text.
+        /// Game1's table with a text column (as the stock order screen's "Order" column), its cells
+        /// set as that screen sets them: a click on the header of the column it is sorted by flips it
+        /// to ascending, by text.
         /// </summary>
         [Fact]
         public void TableHeaderClickSortsATextColumnByItsText()
@@ -72,7 +72,7 @@ namespace Tests.GameProgram
                 DataTable table = new DataTable(UIManagerBase.Instance.AddNewRoot(), new Rectangle(0, 0, 300, 200), new List<string> { "Order" },
                     new List<DataTable.DataType> { DataTable.DataType.String }, true);
                 foreach (string order in new[] { "Order 10 from 2", "Order 10 from 3", "Arriving Day 2" })
-                    table.AddFakeRow(order);
+                    table.AddRow(new int?[] { null }).SetData(0, order);
 
                 Field<List<UIFeature_Pressable>>(table, "topPressables")[0].InvokeClicked();
                 Assert.Equal(new[] { "Arriving Day 2", "Order 10 from 2", "Order 10 from 3" }, Enumerable.Range(0, 3).Select(i => table.GetRow(i).data[0].StringValue));

@@ -149,7 +149,7 @@ namespace TopDownEditor.NewUI
             /// </summary>
             public void SetData(string stringData, UILabel.TextHAlignments? align)
             {
-                foreach (var element in children)
+                foreach (var element in children.ToArray())
                 {
                     element.Destroy();
                 }
